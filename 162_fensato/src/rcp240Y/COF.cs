@@ -12,7 +12,7 @@ public abstract GFK[] NZ();
 public abstract GGw[] yy(string p0);
 public abstract GCy[] tx();
 public abstract GCu[] yN(string p0);
-public abstract CqF[] tD();
+public abstract UserType[] tD();
 public abstract CqV[] yt(string p0);
 public abstract string[] tp();
 protected internal Xd x = new global::rcp240Y.XP((global::rcp240Y.CXb)null);

@@ -184,9 +184,9 @@ namespace rcp240Y
 	        return parameters;
 	    }
 
-	    public override CqF[] tD()
+	    public override UserType[] tD()
 		{
-			CqF[] types = new CqF[]{};
+			UserType[] types = new UserType[]{};
 			return types;
 		}
 

@@ -222,7 +222,7 @@ namespace rcp240Y
       }
     }
 
-    public override CqF[] tD()
+    public override UserType[] tD()
     {
       string query = TypesQuery;
       string sql = HG.uz(query, new string[]
@@ -230,19 +230,19 @@ namespace rcp240Y
         COH.EscapeLiteral(dfn)
       });
       Cqi reader = new Cqi(U, sql, false);
-      KJV<CqF> types = new KJV<CqF>();
+      KJV<UserType> types = new KJV<UserType>();
       // Field names and types are kept as the raw arrays from the row; nothing checks that their
       // lengths match.
       while (reader.NJ())
       {
-        CqF type = new CqF();
+        UserType type = new UserType();
         type.E = (string)reader.yi(0);
         type.R = (object[])reader.yi(1);
         type.O = (object[])reader.yi(2);
         types.Add(type);
       }
       reader.lt();
-      CqF[] result = types.d();
+      UserType[] result = types.d();
       return result;
     }
 

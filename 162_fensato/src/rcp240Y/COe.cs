@@ -195,9 +195,9 @@ namespace rcp240Y
       }
     }
 
-    public override CqF[] tD()
+    public override UserType[] tD()
     {
-      CqF[] types = new CqF[]{};
+      UserType[] types = new UserType[]{};
       return types;
     }
 

@@ -41,7 +41,7 @@ internal sealed class CqC {
   /// Field types are parsed before the user type is stored, so a field can reference only types
   /// already registered.
   /// </summary>
-  private void Register(CqF userType) {
+  private void Register(UserType userType) {
     int[] codes = new int[userType.R.Length];
     CyF[] fieldTypes = new CyF[userType.R.Length];
     string[] fieldNames = new string[userType.R.Length];
@@ -301,7 +301,7 @@ internal sealed class CqC {
     return 0;
   }
 
-  public void XX(CqF userType) {
+  public void XX(UserType userType) {
     Register(userType); 
   }
 }

@@ -18,7 +18,7 @@ namespace rcp240Y {
     public override void tr() {
       if (typeParser == null) {
         typeParser = new CqC(T); 
-        CqF[] userTypes = F.tD();
+        UserType[] userTypes = F.tD();
         for (int index = 0; index < userTypes.Length; index++) {
           typeParser.XX(userTypes[index]);
         }
