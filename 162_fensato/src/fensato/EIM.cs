@@ -14,7 +14,7 @@ internal sealed class EIM:EId {
         }
 
         public override void xk() {
-            if(this.typeParser==null) { this.typeParser=new EIg(this.y);EIN[]types=base.h.xN();for(int i=0;i<types.Length;i++) { EIN type=types[i];this.typeParser.bD(type); } }LoadTables(tables);
+            if(this.typeParser==null) { this.typeParser=new EIg(this.y);UserType[]types=base.h.xN();for(int i=0;i<types.Length;i++) { UserType type=types[i];this.typeParser.bD(type); } }LoadTables(tables);
         }
 
         public override OWC[]xM() {

@@ -32,7 +32,7 @@ namespace fensato
 		/// which are read as parallel arrays. A later type with the same name goes through
 		/// userTypes.n.
 		/// </summary>
-		private void AddUserType(EIN table)
+		private void AddUserType(UserType table)
 		{
 			int[] types = new int[table.C.Length];
 			EdN[] colTypes = new EdN[table.C.Length];
@@ -545,7 +545,7 @@ namespace fensato
 			}
 		}
 
-		public void bD(EIN ti)
+		public void bD(UserType ti)
 		{
 			AddUserType(ti);
 		}

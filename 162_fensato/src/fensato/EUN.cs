@@ -20,7 +20,7 @@ namespace fensato
         public abstract OWC[] xt();
         public abstract OWC[] xW();
         public abstract Vzb[] yv(string p0);
-        public abstract EIN[] xN();
+        public abstract UserType[] xN();
         public abstract EIX[] yC(string p0);
         public abstract string[] xJ();
 

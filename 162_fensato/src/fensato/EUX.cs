@@ -159,9 +159,9 @@ namespace fensato
             return result;
         }
 
-        public override EIN[] xN()
+        public override UserType[] xN()
         {
-            EIN[] result = new EIN[0];
+            UserType[] result = new UserType[0];
             return result;
         }
         public override EIX[] yC(string table)
