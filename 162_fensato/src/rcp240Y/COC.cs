@@ -8,7 +8,7 @@ namespace rcp240Y {
 // if no port is given, the default port will be used.
 // </p>
 internal sealed class COC {
-private COG[] servers;
+private ServerAddress[] servers;
 private readonly string serverSetting;
 private readonly int defaultPort;
 public COC(string serverSetting, int defaultPort) : base() {
@@ -24,7 +24,7 @@ int state;
 CbO host, port;
 char current;
 entries = HG.um(this.serverSetting,",");
-this.servers = new COG[entries.Length];
+this.servers = new ServerAddress[entries.Length];
 for (index = 0; index < entries.Length; index++)
 {
 entry = entries[index];
@@ -115,13 +115,13 @@ break;
 }
 // No port digits, as in "host:", falls back to defaultPort.
 if(port.W() >0) {
-this.servers[index] = new COG(host.ToString(), int.Parse(port.ToString()));
+this.servers[index] = new ServerAddress(host.ToString(), int.Parse(port.ToString()));
 }else {
-this.servers[index] = new COG(host.ToString(), this.defaultPort);
+this.servers[index] = new ServerAddress(host.ToString(), this.defaultPort);
 }}
 }
-internal COG[] O() {
-COG[] result;
+internal ServerAddress[] O() {
+ServerAddress[] result;
 result = this.servers;
 return result;
 }

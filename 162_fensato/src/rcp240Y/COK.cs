@@ -19,11 +19,11 @@ port = HG.Fn(settings.wp("port"), 9042);
 COC parser;
 parser = new COC(server,port);
 parser.R();
-COG[] hosts;
+ServerAddress[] hosts;
 hosts = parser.O();
 int index;
 for(index = 0; index < hosts.Length; index++) {
-COG host;
+ServerAddress host;
 host = hosts[index];
 CXd details;
 details = CXd.W(settings, host.m, host.dfj);
