@@ -24,11 +24,11 @@ namespace fensato
             int port = PP.xM(settings.JJ("port"), 9042);
             EUg parser = new EUg(servers, port);
             parser.b();
-            EUf[] nodes = parser.o();
+            ServerAddress[] nodes = parser.o();
             int index = 0;
             while (index < nodes.Length)
             {
-                EUf node = nodes[index];
+                ServerAddress node = nodes[index];
                 EUy nodeSettings = EUy.Y(settings, node.i, node.dgq);
                 string key = EUL.w(node.i, node.dgq);
                 EUL entry = registry.o(key);

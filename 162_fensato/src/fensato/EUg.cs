@@ -11,7 +11,7 @@ namespace fensato
         /// <summary>
         /// null until b has run.
         /// </summary>
-        private EUf[] nodes;
+        private ServerAddress[] nodes;
         private readonly string servers;
         private readonly int defaultPort;
 
@@ -31,7 +31,7 @@ namespace fensato
             // gives host ::1 with port 9043, and "h1" gives h1 with the default port. An empty
             // entry gives an empty host.
             string[] entries = PP.Ms(this.servers, ",");
-            this.nodes = new EUf[entries.Length];
+            this.nodes = new ServerAddress[entries.Length];
             int index = 0;
             while (index < entries.Length)
             {
@@ -132,20 +132,20 @@ namespace fensato
                 // int.Parse throw.
                 if (port.K() > 0)
                 {
-                    this.nodes[index] = new EUf(host.ToString(), int.Parse(port.ToString()));
+                    this.nodes[index] = new ServerAddress(host.ToString(), int.Parse(port.ToString()));
                 }
                 else
                 {
-                    this.nodes[index] = new EUf(host.ToString(), this.defaultPort);
+                    this.nodes[index] = new ServerAddress(host.ToString(), this.defaultPort);
                 }
 
                 index++;
             }
         }
 
-        internal EUf[] o()
+        internal ServerAddress[] o()
         {
-            EUf[] result = this.nodes;
+            ServerAddress[] result = this.nodes;
             return result;
         }
     }

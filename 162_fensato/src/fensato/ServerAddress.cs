@@ -3,12 +3,12 @@ namespace fensato
     /// <summary>
     /// One host and port pair from the server list, fixed at construction.
     /// </summary>
-    internal sealed class EUf
+    internal sealed class ServerAddress
     {
         public readonly string i;
         public readonly int dgq;
 
-        public EUf(string host, int port)
+        public ServerAddress(string host, int port)
         {
             this.i = host;
             this.dgq = port;
