@@ -2,7 +2,7 @@ using System;
 using nsoftware.Sys.Internal.Public;
 namespace dpp220Y
 {
-    internal sealed class Ovq
+    internal sealed class QosHelper
     {
         public static void u(System.Net.Sockets.Socket socket, System.Net.Sockets.Socket peerSocket, ref IntPtr qosHandle, short trafficType, ref int flowId, int priority)
         {
