@@ -4,7 +4,7 @@ namespace dpp220Y
 {
     internal sealed class QosHelper
     {
-        public static void u(System.Net.Sockets.Socket socket, System.Net.Sockets.Socket peerSocket, ref IntPtr qosHandle, short trafficType, ref int flowId, int priority)
+        public static void ApplyQos(System.Net.Sockets.Socket socket, System.Net.Sockets.Socket peerSocket, ref IntPtr qosHandle, short trafficType, ref int flowId, int priority)
         {
             // Both zero means no QoS was requested, so the update call is skipped entirely.
             bool noQos = (trafficType == 0) && (priority == 0);
@@ -14,7 +14,7 @@ namespace dpp220Y
             }
         }
 
-        public static void Y(ref IntPtr qosHandle)
+        public static void ReleaseQosHandle(ref IntPtr qosHandle)
         {
             bool isClosed = !(qosHandle != IntPtr.Zero);
             if (!isClosed)
