@@ -10,7 +10,7 @@ namespace qualaria
 		protected internal vdU<string> columnSplitPrefixes = new vdU<string>();
 		protected internal vdU<string> delimitedColumns = new vdU<string>();
 		protected internal NJb columnEncodings = new NJb();
-		protected internal vdU<hpI> referrals = new vdU<hpI>();
+		protected internal vdU<Referral> referrals = new vdU<Referral>();
 		protected internal string nextReferral = null;
 		protected internal bool followReferrals = false;
 		protected internal int rowCounter = 0;
@@ -93,7 +93,7 @@ namespace qualaria
                 // Marks the referral being followed as done before parsing it, so
                 // FindUnfollowedReferral will not pick it again and the recursion at the end can
                 // terminate.
-                int index = referrals.IndexOf(new hpI(nextReferral));
+                int index = referrals.IndexOf(new Referral(nextReferral));
                 if (index >= 0)
                 {
                     referrals.BQ(index).C(true);
@@ -318,7 +318,7 @@ namespace qualaria
                 // Port 636 or explicit SSL gives an "ldaps" scheme for the seed URL. This URL is
                 // only used for logging and comparison here.
                 bool secure = (!KQ.kY(port) && port.Equals("636")) || sslMode.Equals("EXPLICIT");
-                hpI initial = new hpI(string.Concat("ldap", secure ? "s" : "", "://", server, "/", baseDn));
+                Referral initial = new Referral(string.Concat("ldap", secure ? "s" : "", "://", server, "/", baseDn));
                 initial.C(true);
                 referrals.Add(initial);
             }
@@ -381,12 +381,12 @@ namespace qualaria
             if (!KQ.kY(logFile) && KQ.U(request.fu("Verbosity"), 1) > 3)
             {
                 NJc status = new NJc();
-                NJN<hpI> items = referrals.p();
+                NJN<Referral> items = referrals.p();
                 try
                 {
                     while (items.MoveNext())
                     {
-                        hpI referral = items.Current;
+                        Referral referral = items.Current;
                         status.fv(string.Concat(new object[] { "URL: ", referral.O(), "  -  IsFollowed: ", referral.b(), "\r\n" }));
                     }
                 }
@@ -597,8 +597,8 @@ namespace qualaria
 		}
 		private void AddReferral(string url) 
 		{
-            hpI d = new hpI(url);
-            // Duplicates are detected through hpI.Equals, which compares URLs, so the same
+            Referral d = new Referral(url);
+            // Duplicates are detected through Referral.Equals, which compares URLs, so the same
             // referral is queued only once.
             bool f = referrals.Contains(d);
             if (!f)

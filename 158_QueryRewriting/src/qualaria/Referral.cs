@@ -4,11 +4,11 @@ namespace qualaria
 	/// <summary>
 	/// A referral URL paired with a flag that records whether it has been followed.
 	/// </summary>
-	internal class hpI
+	internal class Referral
 	{
         private bool followed = false;
 		private string url = "";
-		public hpI(string a) 
+		public Referral(string a) 
 		{
 			url = a;
 		}
@@ -47,7 +47,7 @@ namespace qualaria
             {
                 return true;
             }
-            hpI c = a as hpI;
+            Referral c = a as Referral;
             if (c == null)
             {
                 return false;
