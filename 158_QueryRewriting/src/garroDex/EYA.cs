@@ -19,7 +19,7 @@ namespace garroDex
 		protected internal gYD<String> VirtualTableDataFormatByVirtColumns = new gYD<String>();
 		protected internal gYD<String> VirtualTableDataFormatDelimitedColumns = new gYD<String>();
 		protected internal EEk  VirtualTableFormatColumnEncoding = new EEk();
-		protected internal gYD<EYC>   ReferralURLs = new gYD<EYC>();
+		protected internal gYD<Referral>   ReferralURLs = new gYD<Referral>();
 		protected internal String current_url = null;//URL has NOT been fetched yet                     
 		protected internal bool FollowReferrals = false;
 		protected internal int internalCounter = 0;
@@ -115,7 +115,7 @@ namespace garroDex
                     return;
                 }
 
-                EYC next_url = new EYC(this.current_url);
+                Referral next_url = new Referral(this.current_url);
 
                 // The referral being chased is marked as fetched before the request is sent. This
                 // way the recursion at the end of this method does not pick it again.
@@ -373,7 +373,7 @@ namespace garroDex
 				if (!((lA.jw(portVal) ||  !portVal.Equals("636")) && !usesecureconn.Equals("EXPLICIT")))
 					overrideSecureSettings = true;
 				String url =  "ldap" + (overrideSecureSettings ? "s" : "") + "://" + server + "/" + dn;
-				EYC referral = new EYC(url);
+				Referral referral = new Referral(url);
 				referral.X(true);                 // Since we are just adding this URL, we must set it as fetched
 				ReferralURLs.Add(referral);
 			}
@@ -442,11 +442,11 @@ namespace garroDex
 			{
 				EEH urlDebugInfo = new EEH();
 
-                using (EEm<EYC> enumerator = ReferralURLs.o())
+                using (EEm<Referral> enumerator = ReferralURLs.o())
                 {
                     while (enumerator.MoveNext()) 
                     {
-                        EYC currOne = enumerator.Current;
+                        Referral currOne = enumerator.Current;
                         urlDebugInfo.JR("URL: " + currOne.w() + "  -  IsFollowed: " + currOne.g() + "\r\n");
                     }
                 }
@@ -671,7 +671,7 @@ namespace garroDex
 		{
 			for (int i = 0; i < ReferralURLs.AO(); i++) 
 			{
-				EYC currObj =  ReferralURLs.ix(i);
+				Referral currObj =  ReferralURLs.ix(i);
 				if ( ! currObj.g() )
 				{
 					return i;
@@ -720,7 +720,7 @@ namespace garroDex
 
 		private void AddReferralURL(string url)
 		{
-			EYC referral = new EYC(url);
+			Referral referral = new Referral(url);
 			// Duplicates are skipped, so a referral returned by several servers is queued once.
 			if (!ReferralURLs.Contains(referral))
 			{

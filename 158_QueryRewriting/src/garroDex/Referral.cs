@@ -7,12 +7,12 @@ namespace garroDex
   /// Equality and the hash code depend only on the name, so the flag set through X does not affect
   /// lookups in sets or dictionaries.
   /// </summary>
-  internal class EYC
+  internal class Referral
   {
     private bool flag = false;
     private string name = "";
 
-    public EYC(string value)
+    public Referral(string value)
     {
       name = value;
     }
@@ -42,7 +42,7 @@ namespace garroDex
 
     public override bool Equals(object other)
     {
-      EYC item;
+      Referral item;
       bool result;
 
       if (other == null)
@@ -53,13 +53,13 @@ namespace garroDex
       {
         result = true;
       }
-      else if (!(other is EYC))
+      else if (!(other is Referral))
       {
         result = false;
       }
       else
       {
-        item = (EYC) other;
+        item = (Referral) other;
 
         // Throws if either name is null, even though GetHashCode accepts a null name.
         if (item.w().Equals(this.w()))
