@@ -1,6 +1,6 @@
 namespace belmelia
 {
-    internal class AvG
+    internal class CancelFlag
     {
         private volatile bool isCanceled = false;
 
