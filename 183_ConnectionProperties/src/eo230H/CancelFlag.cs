@@ -1,6 +1,6 @@
 namespace eo230H
 {
-	internal class MFA
+	internal class CancelFlag
 	{
 		/// <summary>
 		/// Marked volatile so a cancel set from another thread is seen by the working thread
