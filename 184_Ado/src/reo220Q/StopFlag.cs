@@ -6,7 +6,7 @@ namespace reo220Q
 	/// <summary>
 	/// Stop flag; volatile so another thread sees the change.
 	/// </summary>
-	internal class TKE
+	internal class StopFlag
 	{
 		public void X()
 		{
