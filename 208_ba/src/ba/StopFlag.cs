@@ -1,6 +1,6 @@
 namespace ba
 {
-    internal class oEi
+    internal class StopFlag
     {
         /// <summary>
         /// Volatile so a stop set on one thread is seen by others.
