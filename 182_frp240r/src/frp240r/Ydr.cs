@@ -14,13 +14,13 @@ namespace frp240r {
 		int timeout;
 		OGV ownerConnection;
 		bool dataArrived = false;
-		YdE bufferStats;
+		ReceiveBufferTuner bufferStats;
 		object syncRoot = new object();
 		bool throttled = false;
 		bool streamReset = false;
 		System.Exception lastError = null;
 		/// <summary>
-		/// The initial throttle limit is 51200 bytes and is recalculated by YdE after each
+		/// The initial throttle limit is 51200 bytes and is recalculated by ReceiveBufferTuner after each
 		/// throttled period.
 		/// </summary>
 		long bufferLimit = 51200;
@@ -31,7 +31,7 @@ namespace frp240r {
 		{
 			timeout = conn.Ae();
 			ownerConnection = conn;
-			bufferStats = new YdE(conn.pi());
+			bufferStats = new ReceiveBufferTuner(conn.pi());
 		}
 
 		// Methods

@@ -5,7 +5,7 @@ namespace frp240r {
 	/// Adaptive buffer sizing. A positive pool size (c MiB) fixes the size and turns off all
 	/// measurements.
 	/// </summary>
-	sealed class YdE {
+	sealed class ReceiveBufferTuner {
 		// Fields
 		long startTicks;
 		double delta;
@@ -22,7 +22,7 @@ namespace frp240r {
 		private static bool trace = false;
 
 		// Constructors
-		public YdE(int c) {
+		public ReceiveBufferTuner(int c) {
 			poolSize = c * 1024 * 1024;
 		}
 
