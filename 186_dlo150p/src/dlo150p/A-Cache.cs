@@ -148,7 +148,7 @@ internal sealed class CaS : Cot {
          // evaluated.
          if (!dep.Equals("")) {
             modified = LatestModified(dep, vfs);
-         } else {throw new Cau("rsb:cache", "The dependency list should not be empty.");}
+         } else {throw new CodedException("rsb:cache", "The dependency list should not be empty.");}
          // The values are swapped so the test below reads the same in both branches. Here it is
          // fresh when the newest dependency is older than the cache file. For example, dependency
          // 1000 and file 2000 gives 1000 < 2000, so the cache is used.
@@ -246,7 +246,7 @@ internal sealed class CaS : Cot {
                dmod = vfs.bH(depend);
             }
             if  (dmod > modified) {modified = dmod;}
-         } catch (Exception e) {throw new Cau("rsb:cache", "Could not check the last modified time for the dependency: " + depend + ". The error was " + CxP.p(e));}
+         } catch (Exception e) {throw new CodedException("rsb:cache", "Could not check the last modified time for the dependency: " + depend + ". The error was " + CxP.p(e));}
       }
       return modified;
    }

@@ -27,11 +27,11 @@ namespace dlo150p
    }
    catch (System.IO.IOException ex)
    {
-    throw new Cau("rsb:write_response", "The MelmeTro Engine failed to write to the response because of the following error. " + CxP.p(ex));
+    throw new CodedException("rsb:write_response", "The MelmeTro Engine failed to write to the response because of the following error. " + CxP.p(ex));
    }
   }
 
-  public void RW(ChJ context, Cau error)
+  public void RW(ChJ context, CodedException error)
   {
    try
    {
@@ -44,7 +44,7 @@ namespace dlo150p
    }
    catch (System.IO.IOException ex)
    {
-    throw new Cau("rsb:write_response", "The MelmeTro Engine failed to write to the response because of the following error. " + CxP.p(ex));
+    throw new CodedException("rsb:write_response", "The MelmeTro Engine failed to write to the response because of the following error. " + CxP.p(ex));
    }
   }
 
@@ -127,7 +127,7 @@ namespace dlo150p
     info = new Chf(Cff.B(node.cpk.cqh));
     info.S(markup);
    }
-   catch (Cau ex)
+   catch (CodedException ex)
    {
     throw new Cad("rsb:info", ex.m(), node);
    }
@@ -344,7 +344,7 @@ namespace dlo150p
      item.x = "";
     }
    }
-   catch (Cau)
+   catch (CodedException)
    {
    }
   }
@@ -411,7 +411,7 @@ namespace dlo150p
    }
    catch (System.Exception ex)
    {
-    throw new Cau("rsb:invoke_function",
+    throw new CodedException("rsb:invoke_function",
                   "The function '" + className + "." + methodName + "' could not be found. The error was: " + CxP.p(ex));
    }
 
@@ -436,7 +436,7 @@ namespace dlo150p
     exists = !(key[0]=='_');
     if (!exists)
     {
-     throw new Cau("rsb:create_item", "Item names starting with the character '_' are reserved for internal items." + "Such items cannot be created.");
+     throw new CodedException("rsb:create_item", "Item names starting with the character '_' are reserved for internal items." + "Such items cannot be created.");
     }
 
     item = new Cat();
@@ -477,7 +477,7 @@ namespace dlo150p
     string key = Cff.cN(name);
     return (Cat)K().D(key);
    }
-   catch (Cau)
+   catch (CodedException)
    {
     return null;
    }

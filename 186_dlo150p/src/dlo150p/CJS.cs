@@ -47,7 +47,7 @@ namespace dlo150p
             {
                 // Reading or writing without a session throws, whereas listing simply returns an
                 // empty list.
-                throw new Cau("rsb:session", "An http session is not associated with the current request.");
+                throw new CodedException("rsb:session", "An http session is not associated with the current request.");
             }
 
             return returnValue;
@@ -94,7 +94,7 @@ namespace dlo150p
             }
             else
             {
-                throw new Cau("rsb:session", "An http session is not associated with the current request.");
+                throw new CodedException("rsb:session", "An http session is not associated with the current request.");
             }
 
         }

@@ -125,7 +125,7 @@ namespace dlo150p
 			int i = Value.IndexOf("settings:");
 
 			if (i == -1)
-				throw new Cau("rsb:context", "You can only change the settings using the context object.");
+				throw new CodedException("rsb:context", "You can only change the settings using the context object.");
 
 			string attribute = Cuo.c(Value, "settings:".Length);
 			attribute = attribute.ToLower();
@@ -135,7 +135,7 @@ namespace dlo150p
 				thread.bxw.W = value;
 			}
 			else
-				throw new Cau("rsb:context", "Invalid setting " + Value);
+				throw new CodedException("rsb:context", "Invalid setting " + Value);
 		}
 	}
 }

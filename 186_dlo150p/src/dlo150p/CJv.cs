@@ -107,7 +107,7 @@ namespace dlo150p
 				}
             }
             else
-                throw new Cau("rsb", "The attribute " + Value + " cannot be set.");
+                throw new CodedException("rsb", "The attribute " + Value + " cannot be set.");
         }
 
 		public override ObjectList OO(string pattern, bool nested)

@@ -119,7 +119,7 @@ namespace dlo150p
 				}
 				buffer = new Cue();
 				} catch (System.Exception ex){
-				throw new Cau("rsb:console_repsonse", "Unable to write csv/tsv to the response."+"The write failed because of the following error." + CxP.p(ex));
+				throw new CodedException("rsb:console_repsonse", "Unable to write csv/tsv to the response."+"The write failed because of the following error." + CxP.p(ex));
 			}
 		}
 		private string join(ObjectList values) {
@@ -144,7 +144,7 @@ namespace dlo150p
 			ret = result;
 			return ret;
 		}
-		public void RW(ChJ context, Cau error) {
+		public void RW(ChJ context, CodedException error) {
 			bool isFirst = itemCount == 0;
 			if(!isFirst){
 				buffer.Mj(lineBreak);

@@ -1,6 +1,6 @@
 namespace dlo150p
 {
-    internal sealed class CaG : Cau
+    internal sealed class CaG : CodedException
     {
         internal CaG() : base("rsb:item", "This item cannot be modified.")
         {

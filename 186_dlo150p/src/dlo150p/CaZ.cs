@@ -152,7 +152,7 @@ namespace dlo150p
                     {
                         // IO failures are wrapped so the template reports which response action
                         // failed.
-                        throw new Cau("_response.redirect", "Could not redirect." + CxP.p(ioe));
+                        throw new CodedException("_response.redirect", "Could not redirect." + CxP.p(ioe));
                     }
                 }
             }
@@ -170,7 +170,7 @@ namespace dlo150p
                     }
                     catch (IOException ioe)
                     {
-                        throw new Cau("_response.writefile", "Could not write the file to response." + CxP.p(ioe));
+                        throw new CodedException("_response.writefile", "Could not write the file to response." + CxP.p(ioe));
                     }
                 }
             }

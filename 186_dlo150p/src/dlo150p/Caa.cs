@@ -115,7 +115,7 @@ namespace dlo150p
             }
             catch (System.Exception ex)
             {
-                throw new Cau("rsb:console_repsonse", "Unable to write to the console.The write failed because of the following error." + CxP.p(ex));
+                throw new CodedException("rsb:console_repsonse", "Unable to write to the console.The write failed because of the following error." + CxP.p(ex));
             }
         }
 
@@ -166,7 +166,7 @@ namespace dlo150p
             return result;
         }
 
-        public void RW(ChJ context, Cau error)
+        public void RW(ChJ context, CodedException error)
         {
             throw error;
         }

@@ -1,6 +1,6 @@
 namespace dlo150p
 {
-    internal class Cad : Cau
+    internal class Cad : CodedException
     {
         internal Cxe J;
         internal string y = "";

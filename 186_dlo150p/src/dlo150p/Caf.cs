@@ -262,13 +262,13 @@ namespace dlo150p
                     catch (Cax)
                     {
                     }
-                    catch (Cau error)
+                    catch (CodedException error)
                     {
                         this.handleError(error, context);
                     }
                     catch (System.Exception ex)
                     {
-                        this.handleError(new Cau("system", CxP.p(ex)), context);
+                        this.handleError(new CodedException("system", CxP.p(ex)), context);
                     }
                 }
                 else
@@ -408,7 +408,7 @@ namespace dlo150p
             return this.element.cpk.cqh;
         }
 
-        private void handleError(Cau error, ChJ context)
+        private void handleError(CodedException error, ChJ context)
         {
             bool handled = false;
             int index = 0;

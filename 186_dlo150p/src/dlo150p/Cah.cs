@@ -51,7 +51,7 @@ namespace dlo150p
         {
             if (operationName == null)
             {
-                throw new Cau("rsb:call", "The operation must be specified.");
+                throw new CodedException("rsb:call", "The operation must be specified.");
             }
             else
             {
@@ -63,7 +63,7 @@ namespace dlo150p
         {
             if (operation == null)
             {
-                throw new Cau("rsb:call", "The operation must be specified.");
+                throw new CodedException("rsb:call", "The operation must be specified.");
             }
             else
             {
@@ -81,7 +81,7 @@ namespace dlo150p
             Chd item = null;
             if (operationName == null && operation == null)
             {
-                throw new Cau("rsb:call", "The operation must be specified.");
+                throw new CodedException("rsb:call", "The operation must be specified.");
             }
             else
             {
@@ -96,7 +96,7 @@ namespace dlo150p
                 }
                 else
                 {
-                    throw new Cau("rsb:call", "The input item used with the call is not a valid MelmeTro item.");
+                    throw new CodedException("rsb:call", "The input item used with the call is not a valid MelmeTro item.");
                 }
 
                 if (operationName != null)
@@ -121,7 +121,7 @@ namespace dlo150p
             CaC listener = null;
             if (operationName == null && operation == null)
             {
-                throw new Cau("rsb:call", "The operation must be specified.");
+                throw new CodedException("rsb:call", "The operation must be specified.");
             }
             else
             {
@@ -136,7 +136,7 @@ namespace dlo150p
                 }
                 else
                 {
-                    throw new Cau("rsb:call", "The input item used with the call is not a valid MelmeTro item.");
+                    throw new CodedException("rsb:call", "The input item used with the call is not a valid MelmeTro item.");
                 }
 
                 listener = new CaC(handler);
@@ -163,7 +163,7 @@ namespace dlo150p
             CaC listener;
             if (operationName == null && operation == null)
             {
-                throw new Cau("rsb:call", "The operation must be specified.");
+                throw new CodedException("rsb:call", "The operation must be specified.");
             }
             else
             {
@@ -184,7 +184,7 @@ namespace dlo150p
                 }
                 else
                 {
-                    throw new Cau("rsb:call", "The input item used with the call is not a valid MelmeTro item.");
+                    throw new CodedException("rsb:call", "The input item used with the call is not a valid MelmeTro item.");
                 }
 
                 if (output is Chd)
@@ -193,12 +193,12 @@ namespace dlo150p
                 }
                 else
                 {
-                    throw new Cau("rsb:call", "The input item used with the call is not a valid MelmeTro item.");
+                    throw new CodedException("rsb:call", "The input item used with the call is not a valid MelmeTro item.");
                 }
 
                 if (!outItem.u())
                 {
-                    throw new Cau("rsb:call", "Input item cannot be used as an output item for another operation.");
+                    throw new CodedException("rsb:call", "Input item cannot be used as an output item for another operation.");
                 }
 
                 listener = new CaC(handler);

@@ -1,9 +1,9 @@
 namespace dlo150p
 {
     using System.Runtime.CompilerServices;
-    internal sealed class Cai : Cau
+    internal sealed class Cai : CodedException
     {
-        internal Cai(Cau error) : base(error.B(), error.m(), error.n())
+        internal Cai(CodedException error) : base(error.B(), error.m(), error.n())
         {
 
         }

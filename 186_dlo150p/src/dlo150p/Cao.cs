@@ -67,7 +67,7 @@ namespace dlo150p
 
         public override void jO(ChJ context)
         {
-            throw new Cau("rsb:script_connector", "MelmeTro connectors cannot be executed by themselves, execute the operation inside.");
+            throw new CodedException("rsb:script_connector", "MelmeTro connectors cannot be executed by themselves, execute the operation inside.");
         }
 
         public override void jU(Cxe node)

@@ -72,7 +72,7 @@ namespace dlo150p
                         {
                             // Read failures are rethrown as the script error type so the template
                             // reports them under "_request.body".
-                            throw new Cau("_request.body", "Could not read request body." + CxP.p(ioe));
+                            throw new CodedException("_request.body", "Could not read request body." + CxP.p(ioe));
                         }
                     }
                     else
@@ -195,7 +195,7 @@ namespace dlo150p
                 }
             }
             else
-                throw new Cau("rsb:item", "You cannot set this attribute of the http request.");
+                throw new CodedException("rsb:item", "You cannot set this attribute of the http request.");
         }
     }
 }

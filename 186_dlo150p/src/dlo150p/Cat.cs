@@ -68,7 +68,7 @@ namespace dlo150p {
 				hash = new Che(source.o());
 				try {
 					hash.m(source.u());
-					} catch (Cau) {}
+					} catch (CodedException) {}
 				copy = new Cat(source.x, hash);
 				} else {
 				Chy vector;
@@ -178,7 +178,7 @@ namespace dlo150p {
 			CyB result;
 			if(flag){
 				result = this.hashStore.t();
-				} else {throw new Cau("rsbVectorItem", "The attribute hash is not available for the Vector items.");
+				} else {throw new CodedException("rsbVectorItem", "The attribute hash is not available for the Vector items.");
 			}
 			return result;
 		}
@@ -224,7 +224,7 @@ namespace dlo150p {
 			int result;
 			bool flag=isHash;
 			if(flag){
-				throw new Cau("rsbHashItem", "Using a key index is not applicable for a hashtable based item.");
+				throw new CodedException("rsbHashItem", "Using a key index is not applicable for a hashtable based item.");
 			}
 			result = vectorStore.X(key);
 			return result;
@@ -278,7 +278,7 @@ namespace dlo150p {
 						}
 						} else {flag=values.t() > 1;
 						if(flag){
-							throw new Cau("rsb:item", "More than one value is available for the " + "attribute '" + attr.A + "'. Please be explicit by using a name of the " + "form attrname#1.");
+							throw new CodedException("rsb:item", "More than one value is available for the " + "attribute '" + attr.A + "'. Please be explicit by using a name of the " + "form attrname#1.");
 						}
 						flag=values.t() == 1;
 						if(flag){
@@ -297,7 +297,7 @@ namespace dlo150p {
 		public virtual string VU(string name, bool inherit, int position) {
 			bool flag=position == 0;
 			if(flag){
-				throw new Cau("rsb:item", "Attribute value index cannot be 0. Attribute value index " + "start from 1.");
+				throw new CodedException("rsb:item", "Attribute value index cannot be 0. Attribute value index " + "start from 1.");
 			}
 			string value = null;
 			ObjectList values = null;
@@ -307,7 +307,7 @@ namespace dlo150p {
 				attr = Cff.h(name, this.hashStore.I());
 				flag=attr != null && !attr.b && !attr.d;
 				if(!flag){
-					throw new Cau("rsb:item", "Invalid attribute name: '" + name + "'.");
+					throw new CodedException("rsb:item", "Invalid attribute name: '" + name + "'.");
 				}
 				flag=attr.K == null;
 				if(flag){
@@ -329,14 +329,14 @@ namespace dlo150p {
 			bool flag=isHash;
 			string result;
 			if(flag){
-				throw new Cau("rsbHashItem", "Using an index is not applicable for a hashtable based item.");
+				throw new CodedException("rsbHashItem", "Using an index is not applicable for a hashtable based item.");
 			}
 			flag=index < 0 || index >= vectorStore.h().t();
 			if(flag){
 				result = null;
 				} else {flag=vectorStore.S(index)is ObjectList;
 				if(flag){
-					throw new Cau("rsb:item", "More than one value is available for the attribute at index '" + index + "'. Please be explicit by using the getAttr(index, arrayIndex) method.");
+					throw new CodedException("rsb:item", "More than one value is available for the attribute at index '" + index + "'. Please be explicit by using the getAttr(index, arrayIndex) method.");
 				}
 				flag=vectorStore.S(index)is string;
 				if(flag){
@@ -344,7 +344,7 @@ namespace dlo150p {
 					} else {flag=vectorStore.S(index) == null;
 					if(flag){
 						result = null;
-						} else {throw new Cau("rsbgetAttrCount", "Object type returned by getValue is not supported:" + vectorStore.S(index).GetType().Name);
+						} else {throw new CodedException("rsbgetAttrCount", "Object type returned by getValue is not supported:" + vectorStore.S(index).GetType().Name);
 					}
 				}
 			}
@@ -354,7 +354,7 @@ namespace dlo150p {
 			bool flag=isHash;
 			string result;
 			if(flag){
-				throw new Cau("rsbHashItem", "Using an index is not applicable for a hashtable based item.");
+				throw new CodedException("rsbHashItem", "Using an index is not applicable for a hashtable based item.");
 			}
 			result = vectorStore.L(index, position);
 			return result;
@@ -374,7 +374,7 @@ namespace dlo150p {
 			}
 			flag=attr == null || attr.d;
 			if(flag){
-				throw new Cau("rsb:item", "Invalid attribute name: '" + name + "'.");
+				throw new CodedException("rsb:item", "Invalid attribute name: '" + name + "'.");
 			}
 			flag=attr.K == null;
 			if(flag){
@@ -397,7 +397,7 @@ namespace dlo150p {
 			bool flag=isHash;
 			int result;
 			if(flag){
-				throw new Cau("rsbHashItem", "Using an index is not applicable for a hashtable based item.");
+				throw new CodedException("rsbHashItem", "Using an index is not applicable for a hashtable based item.");
 			}
 			flag=index < 0 || index >= vectorStore.h().t();
 			if(flag){
@@ -411,7 +411,7 @@ namespace dlo150p {
 						} else {flag=vectorStore.S(index) == null;
 						if(flag){
 							result = 0;
-							} else {throw new Cau("rsbgetAttrCount", "Object type returned by getValue is not supported:" + vectorStore.S(index).GetType().Name);
+							} else {throw new CodedException("rsbgetAttrCount", "Object type returned by getValue is not supported:" + vectorStore.S(index).GetType().Name);
 						}
 					}
 				}
@@ -516,7 +516,7 @@ namespace dlo150p {
 			bool done;
 			 {try {
 				done = setAttr(name, value, true);
-				} catch (Cau) {
+				} catch (CodedException) {
 				done = false;
 			}}bool result;
 			result = done;
@@ -532,7 +532,7 @@ namespace dlo150p {
 				attr = Cff.h(name, this.hashStore.I());
 				flag=attr == null || attr.d || attr.b;
 				if(flag){
-					throw new Cau("rsb:item", "Invalid attribute name: '" + name + "'.");
+					throw new CodedException("rsb:item", "Invalid attribute name: '" + name + "'.");
 				}
 				Oj(attr.t, values);
 				} else {Oj(name, values);
@@ -574,7 +574,7 @@ namespace dlo150p {
 			bool flag=isHash;
 			if(flag){
 				this.hashStore.m(hash);
-				} else {throw new Cau("rsbVectorItem", "Hashes are not supported in vector based items.");
+				} else {throw new CodedException("rsbVectorItem", "Hashes are not supported in vector based items.");
 			}
 		}
 		public override string ToString() {
@@ -603,7 +603,7 @@ namespace dlo150p {
 			bool flag=isHash;
 			CyB result;
 			if(flag){
-				throw new Cau("rsbHashItem", "Getting key index is not applicable for a hashtable based item.");
+				throw new CodedException("rsbHashItem", "Getting key index is not applicable for a hashtable based item.");
 			}
 			result = vectorStore.K();
 			return result;
@@ -611,7 +611,7 @@ namespace dlo150p {
 		public void hh(CyB keys) {
 			bool flag=isHash;
 			if(flag){
-				throw new Cau("rsbHashItem", "Setting key index is not applicable for a hashtable based item.");
+				throw new CodedException("rsbHashItem", "Setting key index is not applicable for a hashtable based item.");
 			}
 			vectorStore.c(keys);
 		}
@@ -623,7 +623,7 @@ namespace dlo150p {
 			bool flag=isHash;
 			ObjectList result;
 			if(flag){
-				throw new Cau("rsbHashItem", "Getting values is not applicable for a hashtable based item.");
+				throw new CodedException("rsbHashItem", "Getting values is not applicable for a hashtable based item.");
 			}
 			result = vectorStore.h();
 			return result;
@@ -631,7 +631,7 @@ namespace dlo150p {
 		public void hi(ObjectList values) {
 			bool flag=isHash;
 			if(flag){
-				throw new Cau("rsbHashItem", "Setting values is not applicable for a hashtable based item.");
+				throw new CodedException("rsbHashItem", "Setting values is not applicable for a hashtable based item.");
 			}
 			vectorStore.p(values);
 		}

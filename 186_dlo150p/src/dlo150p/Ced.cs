@@ -170,11 +170,11 @@ namespace dlo150p
 			}
 			catch (System.Exception ex)
 			{
-				throw new Cau("rsb:rss_repsonse", "Unable to write RSS to the response." + "The write failed because of the following error." + CxP.p(ex));
+				throw new CodedException("rsb:rss_repsonse", "Unable to write RSS to the response." + "The write failed because of the following error." + CxP.p(ex));
 			}
 		}
 
-		public void RW(ChJ context, Cau error)
+		public void RW(ChJ context, CodedException error)
 		{
 			String message = "";
 			message = message + error.m();

@@ -152,7 +152,7 @@ namespace dlo150p
 						// error names the failing line.
 						Cei.S(new Cei(cmt.itemName, skey, sval, cmt.nsDecl, null), dCxt);
 					}
-					catch (Cau aerr)
+					catch (CodedException aerr)
 					{
 						throw new Cad("rsb:setm", "Failed to execute set code: \"" + iLen + "\". Error: "
 						  + Cru.Ie(aerr), cmt.node);

@@ -68,15 +68,15 @@ namespace dlo150p
 				}//End of for
 
 			}
-			catch (Cau aEx)
+			catch (CodedException aEx)
 			{
 				// framework-generated exception requires special handling
 				this.HandleException(aEx, cxt);
 			}
 			catch (System.Exception eEx)
 			{
-				// Transform into a Cau
-				Cau aexEx = new Cau("system", CxP.p(eEx));
+				// Transform into a CodedException
+				CodedException aexEx = new CodedException("system", CxP.p(eEx));
 				// Non-script exceptions are wrapped with code "system" so the catches can match
 				// them.
 				this.HandleException(aexEx, cxt);
@@ -97,7 +97,7 @@ namespace dlo150p
 		/// </summary>
 		/// <param name="aerr">Exception</param>
 		/// <param name="cxt">The context where the command is going to be executed</param>
-		private void HandleException(Cau aerr, ChJ cxt)
+		private void HandleException(CodedException aerr, ChJ cxt)
 		{
 			bool executed = false;
 			// Find a matching catch, in order

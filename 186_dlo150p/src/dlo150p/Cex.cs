@@ -73,7 +73,7 @@ namespace dlo150p
 				{
 					this.pattern = new Regex(this.valueExpr.J(null));
 				}
-				catch (Cau ex)
+				catch (CodedException ex)
 				{
 					throw new Cad("rsb:case", ex.m(), element);
 				}

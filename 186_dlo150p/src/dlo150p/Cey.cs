@@ -7,7 +7,7 @@ namespace dlo150p
 	{
 		private mx sink = null;
 		private bool started = false;
-		private Cau pendingError = null;
+		private CodedException pendingError = null;
 		private CoJ formatter = null;
 		private ObjectList collected = null;
 		private Chf operation = null;
@@ -287,7 +287,7 @@ namespace dlo150p
 																												}
 																												else
 																												{
-																													pendingError = new Cau("format", "Feed formatter " + format + " could not be found. Using rss to report error.");
+																													pendingError = new CodedException("format", "Feed formatter " + format + " could not be found. Using rss to report error.");
 																												}
 																											}
 																										}
@@ -323,7 +323,7 @@ namespace dlo150p
 			return ;
 		}
 
-		public void D(ChJ context, Cau error)
+		public void D(ChJ context, CodedException error)
 		{
 			if ( !(started) )
 			{

@@ -1100,7 +1100,7 @@ internal sealed class Chf: ZC
 			CfP inp = (CfP) this.C.u(i);
 			Cfa b3 = Cff.cc(inp.U.Replace(" ", ""));
 			if(b3 == null)
-				throw new Cau("rsb:info_check", "Info could not be processed. An invalid attribute name '" + inp.U + "' was used.");;
+				throw new CodedException("rsb:info_check", "Info could not be processed. An invalid attribute name '" + inp.U + "' was used.");;
 
 			if(inp.bsr)
 				names.Add((object)b3.A);
@@ -1114,7 +1114,7 @@ internal sealed class Chf: ZC
 				int max = a.Od(b3.A, true);
 				if(max > 1)
 				{
-					throw new Cau("rsb:info_check", "The data table " + GetTitle() + " expects a single value for the attribute '" + inp.U + "'. More than one value was provided.");
+					throw new CodedException("rsb:info_check", "The data table " + GetTitle() + " expects a single value for the attribute '" + inp.U + "'. More than one value was provided.");
 				}
 
 				if(e2 == null)
@@ -1142,7 +1142,7 @@ internal sealed class Chf: ZC
 						}
 
 						if(j == inp.o.t()) // not found!
-							throw new Cau("rsb:info_check", "The data table " + GetTitle() + " expects one of the following as a value for the attribute '"
+							throw new CodedException("rsb:info_check", "The data table " + GetTitle() + " expects one of the following as a value for the attribute '"
 								+ inp.U + "'. The eligible values are: " + accepted);
 					}
 				}
@@ -1175,7 +1175,7 @@ internal sealed class Chf: ZC
 							}
 
 							if(k == inp.o.t()) // not found!
-								throw new Cau("rsb:info_check", "The operation " + GetTitle() + " expects one of the following as a value for the attribute '"
+								throw new CodedException("rsb:info_check", "The operation " + GetTitle() + " expects one of the following as a value for the attribute '"
 									+ inp.U + "'. The eligible values are: " + accepted);
 						}
 					}
@@ -1184,7 +1184,7 @@ internal sealed class Chf: ZC
 				m.Oj(b3.t, df);
 			}
 			else
-				throw new Cau("rsb:info_check", "Info could not be processed. An invalid attribute name '" + inp.U + "' was used.");;
+				throw new CodedException("rsb:info_check", "Info could not be processed. An invalid attribute name '" + inp.U + "' was used.");;
 		}
 
 		if(names.t() == 1 && (m.m((string)names.u(0)) == null))

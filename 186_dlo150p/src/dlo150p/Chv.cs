@@ -129,7 +129,7 @@ namespace dlo150p
             {
                 sFilecontent = Cff.F(null, filePath);
             }
-            catch (Cau ex)
+            catch (CodedException ex)
             {
                 throw new Cad("rsb:include",
                                "Unable to read the file specified in include." + CxP.p(ex), this.element);

@@ -8,7 +8,7 @@ namespace dlo150p {
 
     private
     void StartFeed(ChJ context, Cat record)
-    // throws Cau
+    // throws CodedException
     {
       feedStarted = true;
       
@@ -66,7 +66,7 @@ namespace dlo150p {
 
     private
     void AddNamespaces(Cat record)
-    // throws Cau
+    // throws CodedException
     {
       ObjectList names = record.OO(null, false);
       for (Int32 pos = 0; pos < names.t() ; pos++)
@@ -104,7 +104,7 @@ namespace dlo150p {
 
     public
     void Ri(ChJ context, Cat record)
-    // throws Cau
+    // throws CodedException
     {
       // Create feed when column data is received and we are still
       // waiting for header data.
@@ -122,7 +122,7 @@ namespace dlo150p {
 
     public
     void jl(ChJ context)
-    // throws Cau;
+    // throws CodedException;
     {
       // create feed when result set header is not received before first row
       if (!feedStarted)
@@ -138,7 +138,7 @@ namespace dlo150p {
 
     private
     void Flush(ChJ context)
-    // throws Cau
+    // throws CodedException
     {
       {
 	try
@@ -157,15 +157,15 @@ namespace dlo150p {
 	  } // end: try
 	catch (System.Exception error)
 	  {
-	    throw new Cau("rsb:atom_repsonse" , "Unable to write an ATOM feed to the response stream." + "The write failed because of the following error." + CxP.p(error)) ;
+	    throw new CodedException("rsb:atom_repsonse" , "Unable to write an ATOM feed to the response stream." + "The write failed because of the following error." + CxP.p(error)) ;
 	  }
       } // End: Try ...
     } // End: Method ...
 
     
     public
-    void RW(ChJ context, Cau error)
-    // throws Cau;
+    void RW(ChJ context, CodedException error)
+    // throws CodedException;
     {
       String message = "" + error.m();
       if (feedStarted == false)
@@ -188,7 +188,7 @@ namespace dlo150p {
 
     public
     void jd(ChJ context)
-    // throws Cau
+    // throws CodedException
     {
       if (attributes == null)
 	attributes = context.Q();

@@ -15,7 +15,7 @@ namespace dlo150p {
       }
 
     public override void bq()
-      // throws Cau
+      // throws CodedException
       {
 	if (this.target != null)
 	  {
@@ -44,7 +44,7 @@ namespace dlo150p {
     }
 
     public override void bN()
-      // throws Cau
+      // throws CodedException
       {
 	if (this.target != null)
 	  {
@@ -58,7 +58,7 @@ namespace dlo150p {
       }
 
     public override void jE(byte[] bytes)
-      // throws Cau
+      // throws CodedException
       {
 	if (this.target != null)
 	  {
@@ -84,7 +84,7 @@ namespace dlo150p {
       }
 
     public override void jE(Int32 value)
-      // throws Cau
+      // throws CodedException
       {
 	if (this.target != null)
 	  {

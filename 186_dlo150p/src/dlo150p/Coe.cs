@@ -10,7 +10,7 @@ namespace dlo150p
         /// <summary>
         /// Writer the error information to the response.
         /// </summary>
-        public void RW(ChJ context, Cau error)
+        public void RW(ChJ context, CodedException error)
         {
             String code = CoG.D(error.B());
             String mess = CoG.D(error.m());
@@ -153,7 +153,7 @@ namespace dlo150p
             }
             catch (Exception e)
             {
-                throw new Cau("rsb:ds_response", "Unable to write an ATOM feed to the response stream." +
+                throw new CodedException("rsb:ds_response", "Unable to write an ATOM feed to the response stream." +
                     "The write failed because of the following error." +
                     CxP.p(e));
             }

@@ -6,7 +6,7 @@ namespace dlo150p
         /// <summary>
         /// Write the error information to the response.
         /// </summary>
-        public void RW(ChJ context, Cau error)
+        public void RW(ChJ context, CodedException error)
         {
             try
             {
@@ -144,7 +144,7 @@ namespace dlo150p
             }
             catch (Exception e)
             {
-                throw new Cau("rsb:ds_response", "Unable to write an ATOM feed to the response stream." +
+                throw new CodedException("rsb:ds_response", "Unable to write an ATOM feed to the response stream." +
                     "The write failed because of the following error." +
                     CxP.p(e));
             }

@@ -7,7 +7,7 @@ namespace dlo150p {
     // Build the schema for an ADO.NET Dataservice 
     private
     void StartSchema(ChJ context)
-    // throws Cau
+    // throws CodedException
     {
       schemaStarted = true;
       String schema = "";
@@ -30,7 +30,7 @@ namespace dlo150p {
 	  
 	  output.Mj(schema);
 	} // end: try
-	catch(Cau error)
+	catch(CodedException error)
 	  {
 	    RW(context, error);
 	  }
@@ -39,7 +39,7 @@ namespace dlo150p {
     
     public
     void jl(ChJ context)
-    // throws Cau;
+    // throws CodedException;
     {
       // create schema when result set header is not received before first row
       if (!schemaStarted)
@@ -55,8 +55,8 @@ namespace dlo150p {
     }
 
     public
-    void RW(ChJ context, Cau error)
-    // throws Cau;
+    void RW(ChJ context, CodedException error)
+    // throws CodedException;
     {
       CJB reference = Cmv.I();
       {
@@ -113,7 +113,7 @@ namespace dlo150p {
     
     public
     void Ri(ChJ context, Cat meta)
-    // throws Cau;
+    // throws CodedException;
     {
       // create schema when result set header is not received before first row
       if (!schemaStarted)
@@ -131,7 +131,7 @@ namespace dlo150p {
     // Create  Schema from a given cursor metadata sent by MelmeTro 
     private
     void WriteEntitySchema(ChJ context, Cat meta)
-    // throws Cau
+    // throws CodedException
     {
       ObjectList columnNames = meta.OV("odata:cname", false);
       String table = meta.m("odata:table");
@@ -167,7 +167,7 @@ namespace dlo150p {
 
     // Create schema for stored procedure. 
     private void WriteActionSchema(ChJ context, Cat meta)
-    // throws Cau
+    // throws CodedException
     {
       ObjectList parameters = meta.OV("odata:pname", false);
       String action = meta.m("odata:action");
@@ -216,7 +216,7 @@ namespace dlo150p {
     // Write schema to the client stream 
     private
     void Flush(ChJ context)
-    // throws Cau
+    // throws CodedException
     {
       {
 	try
@@ -235,7 +235,7 @@ namespace dlo150p {
 	  } // end: try
 	catch (System.Exception error)
 	  {
-	    throw new Cau("rsb:ds_response" , "Unable to write an ATOM feed to the response stream." + "The write failed because of the following error." + CxP.p(error)) ;
+	    throw new CodedException("rsb:ds_response" , "Unable to write an ATOM feed to the response stream." + "The write failed because of the following error." + CxP.p(error)) ;
 	  }
       } // End: Try ...
     } // End: Method ...

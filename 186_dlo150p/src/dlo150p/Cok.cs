@@ -5,7 +5,7 @@ namespace dlo150p {
   sealed class Cok : Cot {
     public
     Cok(Cxe bxq)
-    // throws Cau
+    // throws CodedException
     {
       element = bxq;
       if (bxq.cpf != null && bxq.cpf.t() > 0)
@@ -17,7 +17,7 @@ namespace dlo150p {
     
     public
     void jO(ChJ context)
-    // throws Cau
+    // throws CodedException
     {
       context.D();
       

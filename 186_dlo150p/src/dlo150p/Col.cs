@@ -14,7 +14,7 @@ namespace dlo150p {
     { M = stream; }       
     
     internal         Col()
-      // throws Cau
+      // throws CodedException
     : this(new System.IO.MemoryStream())
       {}
 
@@ -32,7 +32,7 @@ namespace dlo150p {
 
     public virtual
     Boolean bT()
-      // throws Cau
+      // throws CodedException
       {
 	Boolean d = M.CanSeek;
 	return d;
@@ -40,7 +40,7 @@ namespace dlo150p {
     
     public virtual
     Int32 bx()
-      // throws Cau
+      // throws CodedException
       {
 	Int32 d = (Int32)((M.Length - M.Position) & 268435455);
 	return d;
@@ -48,7 +48,7 @@ namespace dlo150p {
     
     public virtual
     Int64 jj(Int64 offset)
-      // throws Cau
+      // throws CodedException
     {
 	Int64 d = M.Seek(offset, System.IO.SeekOrigin.Current);
 	return d;
@@ -56,7 +56,7 @@ namespace dlo150p {
     
     public virtual
     Int32 bH()
-      // throws Cau
+      // throws CodedException
     {
       Int32 d = M.ReadByte();
       return d;
@@ -64,7 +64,7 @@ namespace dlo150p {
     
     public virtual
     Int32 jM(byte[] buffer)
-      // throws Cau
+      // throws CodedException
       {
 	Int32 d = VG(buffer, 0, buffer.Length);
 	return d;
@@ -72,7 +72,7 @@ namespace dlo150p {
     
     public virtual
     Int32 VG(byte[] buffer, Int32 offset, Int32 count)
-      // throws Cau
+      // throws CodedException
       {
 	Int32 d1 = M.Read(buffer, offset, count);
 	Int32 d = ((d1 == 0) ? -1 : d1);
@@ -81,47 +81,47 @@ namespace dlo150p {
     
     public virtual
     void jE(String value)
-      // throws Cau;
+      // throws CodedException;
     { jE(Cuo.A(value)); }
 
     public virtual
     void jE(Int32 value)
-      // throws Cau;
+      // throws CodedException;
     {
       M.WriteByte((byte)value);
     }
 
     public virtual
     void jE(Int64 value)
-      // throws Cau;
+      // throws CodedException;
     {
       M.WriteByte((byte)value);
     }
 
     public virtual
     void jE(Char value)
-      // throws Cau;
+      // throws CodedException;
     {
       M.WriteByte((byte)value);
     }
 
     public virtual
     void Vb(byte[] buffer, Int32 offset, Int32 count)
-      // throws Cau;
+      // throws CodedException;
     {
       M.Write(buffer, offset, count);
     }
 
     public virtual
     void jE(byte[] buffer)
-      // throws Cau;
+      // throws CodedException;
     {
       Vb(buffer, 0, buffer.Length);
     }
 
     public virtual
     byte[] S()
-      // throws Cau
+      // throws CodedException
     {
       byte[] d = (M is System.IO.MemoryStream) ? ((System.IO.MemoryStream)M).ToArray() : null;
       return d;
@@ -129,7 +129,7 @@ namespace dlo150p {
 
     public virtual
     void bq()
-      // throws Cau
+      // throws CodedException
     {
       if (M != null) {
 	M.Close();
@@ -138,7 +138,7 @@ namespace dlo150p {
 
     public virtual
     void bN()
-      // throws Cau
+      // throws CodedException
     {
       M.Flush();
     }

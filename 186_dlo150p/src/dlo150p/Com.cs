@@ -20,7 +20,7 @@ namespace dlo150p {
 #region Public Methods
     public
     void Ra(ChJ context, Boolean option)
-      // throws Cau
+      // throws CodedException
       {
 	url = baseUrl + path;
 	
@@ -45,7 +45,7 @@ namespace dlo150p {
 	      records = store.n();
 	    }
 	  else
-	    throw new Cau("rsb:saved_feed" , "The URL specified '" + url + "', is not a valid MelmeTro saved feed URL.");
+	    throw new CodedException("rsb:saved_feed" , "The URL specified '" + url + "', is not a valid MelmeTro saved feed URL.");
 	  if (records != null)
 	    {
 	      if (records.t() > 0)
@@ -63,15 +63,15 @@ namespace dlo150p {
 		}
 	    } // End: If (...
 	  else
-	    throw new Cau("rsb:saved_feed" , "The feed '" + url + "' is not one of the saved feeds.");
+	    throw new CodedException("rsb:saved_feed" , "The feed '" + url + "' is not one of the saved feeds.");
 	}
       }
     
     public
     Chf jb(ChJ context)
-      // throws Cau;
+      // throws CodedException;
       {
-	throw new Cau("info_not_available" , "Info is not available for cached calls.");
+	throw new CodedException("info_not_available" , "Info is not available for cached calls.");
       }
 
     

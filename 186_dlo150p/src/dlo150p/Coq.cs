@@ -33,7 +33,7 @@ namespace dlo150p {
     }
 
     public override void bq()
-      // throws Cau
+      // throws CodedException
       {
 	byte[] result = buffer.A();
 	if (isRemote == false)
@@ -46,7 +46,7 @@ namespace dlo150p {
 		    Col c = (Col)service.dz(filePath, "wf", true);
 		    c.Vb(result, 0, result.Length);
 		    c.bq();
-		  } catch(Cau error) {
+		  } catch(CodedException error) {
 		    throw new System.IO.IOException(error.m()) ;
 		  }
 		} // End: Try ...
@@ -55,13 +55,13 @@ namespace dlo150p {
       } // End: Method ...
 
     public override void jE(byte[] bytes)
-      // throws Cau
+      // throws CodedException
       {
 	buffer.A(bytes);
       }
 
     public override void jE(Int32 value)
-      // throws Cau
+      // throws CodedException
       {
 	buffer.w(value);
       }

@@ -34,7 +34,7 @@ namespace dlo150p
             {
                this.Ry(context, record);
             }
-            catch (Cau error)
+            catch (CodedException error)
             {
                 this.RW(context, error);
             }
@@ -86,7 +86,7 @@ namespace dlo150p
         /// Set the current exception into the HTTP response and also reset
         /// the HTTP status code.
         /// </summary>
-        public void RW(ChJ context, Cau error)
+        public void RW(ChJ context, CodedException error)
         {
             
             CJB httpContext = Cmv.I();
@@ -271,7 +271,7 @@ namespace dlo150p
             }
             catch (Exception e)
             {
-                throw new Cau("rsb:ds_response", "Unable to write an ATOM feed to the response stream." +
+                throw new CodedException("rsb:ds_response", "Unable to write an ATOM feed to the response stream." +
                     "The write failed because of the following error." +
                     CxP.p(e));
             }
@@ -296,7 +296,7 @@ namespace dlo150p
         /// <summary>
         /// Write an error response.
         /// </summary>
-        protected internal virtual void Rs(ChJ context, Cau error)
+        protected internal virtual void Rs(ChJ context, CodedException error)
         {
             try
             {                
@@ -375,7 +375,7 @@ namespace dlo150p
                 {
                     // ID-based query - we should have only one record.
                     this.keyQueryFailed = true;
-                    throw new Cau("rsb:dataservices", "Multiple entries found for key-based query.");
+                    throw new CodedException("rsb:dataservices", "Multiple entries found for key-based query.");
                 }
                 else
                 {
@@ -652,7 +652,7 @@ namespace dlo150p
             this.entryUri = this.g + this.y;
         }
         
-        protected internal override void Rs(ChJ context, Cau error)
+        protected internal override void Rs(ChJ context, CodedException error)
         {
             String code = CoG.D(error.B());
             String mess = CoG.D(error.m());
@@ -884,7 +884,7 @@ namespace dlo150p
         /// <summary>
         /// Write the error information to the response.
         /// </summary>
-        public void RW(ChJ context, Cau error)
+        public void RW(ChJ context, CodedException error)
         {
             Cat request = null;
             String message = "";
@@ -1037,7 +1037,7 @@ namespace dlo150p
             }
             catch (Exception e)
             {
-                throw new Cau("rsb:atom_repsonse", "Unable to write an ATOM feed to the response stream." +
+                throw new CodedException("rsb:atom_repsonse", "Unable to write an ATOM feed to the response stream." +
                     "The write failed because of the following error." +
                     CxP.p(e));
             }

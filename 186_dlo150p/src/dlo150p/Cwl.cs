@@ -19,13 +19,13 @@ namespace dlo150p {
       string result;
       bool flag = parameters.Length >= 1;
       if (!flag) {
-        throw new Cau(Cru.IL(this), "YuiDatePicker Formatter requires an Id parameter.");
+        throw new CodedException(Cru.IL(this), "YuiDatePicker Formatter requires an Id parameter.");
       }
       flag = parameters.Length <= 0;
       if (!flag) {
         id = parameters[0];
         if (!IsScriptName(id, false)) {
-          throw new Cau(Cru.IL(this), "YuiDatePicker id parameter is incorrect.");
+          throw new CodedException(Cru.IL(this), "YuiDatePicker id parameter is incorrect.");
         }
       }
       flag = parameters.Length <= 1 || Cru.qn(parameters[1]);
@@ -39,14 +39,14 @@ namespace dlo150p {
           date = Cru.Ic(startDate);
           startDate = Cru.nt(date, "MM'/'dd'/'yyyy");
         } catch (System.Exception) {
-          throw new Cau(Cru.IL(this), "YuiDatePicker date parameter is incorrect " + startDate);
+          throw new CodedException(Cru.IL(this), "YuiDatePicker date parameter is incorrect " + startDate);
         }
       }
       flag = parameters.Length <= 3 || Cru.qn(parameters[3]);
       if (!flag) {
         callback = parameters[3];
         if (!IsScriptName(callback, true)) {
-          throw new Cau(Cru.IL(this), "YuiDatePicker callback parameter is incorrect.");
+          throw new CodedException(Cru.IL(this), "YuiDatePicker callback parameter is incorrect.");
         }
       }
       flag = parameters.Length <= 4;

@@ -9,7 +9,7 @@ namespace dlo150p
 	{
 		#region "Fields"
 
-		Cau err;
+		CodedException err;
 		ObjectList columns = new ObjectList ();        //The list of rows
 		Cue sb = new Cue ();               //Supports building strings simply
 
@@ -77,7 +77,7 @@ namespace dlo150p
 			}
 			catch (Exception ex)
 			{
-				throw new Cau ("rsb:soap_repsonse", "Unable to write SOAP to the response." +
+				throw new CodedException ("rsb:soap_repsonse", "Unable to write SOAP to the response." +
 					"The write failed because of the following error." + CxP.p (ex));
 			}
 		}
@@ -85,7 +85,7 @@ namespace dlo150p
 		/// <summary>
 		/// Sets an SOAP Fault.
 		/// </summary>
-		public void RW(ChJ res, Cau err)
+		public void RW(ChJ res, CodedException err)
 		{
 			this.err = err;
 		}

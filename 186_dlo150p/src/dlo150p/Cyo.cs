@@ -28,7 +28,7 @@ namespace dlo150p
 					read_rows (rs, results, null);
 				}
 			} catch (Exception ex) {
-				throw new Cau ("rsb:cache", ex.Message);
+				throw new CodedException ("rsb:cache", ex.Message);
 			} finally {
 				Crr.e (rs);
 			}
@@ -60,7 +60,7 @@ namespace dlo150p
 					write_rows (rs, rSet, csch);
 				}
 			} catch (Exception ex) {
-				throw new Cau ("rsb:cache", ex.Message);
+				throw new CodedException ("rsb:cache", ex.Message);
 			} finally {
 				Crr.e (rs);
 			}
@@ -92,7 +92,7 @@ namespace dlo150p
 					origRow.OM (pre, ns);
 				}
 			} catch (Exception ex) {
-				throw new Cau ("rsb:cache", ex.Message);
+				throw new CodedException ("rsb:cache", ex.Message);
 			}
 		}
 
@@ -132,10 +132,10 @@ namespace dlo150p
 
 					try {
 						r.jT ("*");
-					} catch (Cau) {}				// ignore if this fails
+					} catch (CodedException) {}				// ignore if this fails
 				}
 			} catch (Exception ex) {
-				throw new Cau ("rsb:cache", ex.Message);
+				throw new CodedException ("rsb:cache", ex.Message);
 			}
 		}
 
@@ -168,7 +168,7 @@ namespace dlo150p
 					i++;
 				}
 			} catch (Exception ex) {
-				throw new Cau ("rsb:cache", ex.Message);
+				throw new CodedException ("rsb:cache", ex.Message);
 			}
 		}
 
@@ -200,7 +200,7 @@ namespace dlo150p
 					link.g ();
 				}
 			} catch (Exception ex) {
-				throw new Cau ("rsb:cache", ex.Message);
+				throw new CodedException ("rsb:cache", ex.Message);
 			}
 		}
 
@@ -235,7 +235,7 @@ namespace dlo150p
 					link.g ();
 				}
 			} catch (Exception ex) {
-				throw new Cau ("rsb:cache", ex.Message);
+				throw new CodedException ("rsb:cache", ex.Message);
 			}
 		}
 
@@ -259,7 +259,7 @@ namespace dlo150p
 				p (link, curRow, cols);
 				link.g ();
 			} catch (Exception ex) {
-				throw new Cau ("rsb:cache", ex.Message);
+				throw new CodedException ("rsb:cache", ex.Message);
 			}
 		}
 

@@ -52,7 +52,7 @@ namespace dlo150p
     protected internal int bvk = 1;
     protected internal int bvl = -1;
     protected internal bool U = false;
-    protected internal Cau bvn = null;
+    protected internal CodedException bvn = null;
     protected internal Col H = null;
     protected internal ObjectList bvp = null;
     protected internal string bvq = null;
@@ -275,7 +275,7 @@ namespace dlo150p
         }
         catch (System.IO.IOException ex)
         {
-          throw new Cau("rsb:call", "Could not write the formatted output as RSBTemplate response. The write failed becasue of the following error. " + CxP.p(ex));
+          throw new CodedException("rsb:call", "Could not write the formatted output as RSBTemplate response. The write failed becasue of the following error. " + CxP.p(ex));
         }
         finally
         {
@@ -298,7 +298,7 @@ namespace dlo150p
         }
         catch (System.IO.IOException)
         {
-          throw new Cau("rsb:call", "Unable to write feed formatter output to template stream.");
+          throw new CodedException("rsb:call", "Unable to write feed formatter output to template stream.");
         }
       }
     }
@@ -340,7 +340,7 @@ namespace dlo150p
         catch (Cax)
         {
         }
-        catch (Cau error)
+        catch (CodedException error)
         {
           check = error is Cax;
           if (!check)
@@ -383,7 +383,7 @@ namespace dlo150p
             }
           }
         }
-        catch (Cau error)
+        catch (CodedException error)
         {
           e(context, error);
         }
@@ -547,7 +547,7 @@ namespace dlo150p
         S(context);
       }
       catch (Car) { }
-      catch (Cau error)
+      catch (CodedException error)
       {
         e(context, error);
       }
@@ -571,7 +571,7 @@ namespace dlo150p
           bool hasError = bvn != null;
           if (hasError)
           {
-            Cau pending = bvn;
+            CodedException pending = bvn;
             bvn = null;
             throw pending;
           }
@@ -593,7 +593,7 @@ namespace dlo150p
         }
         catch (System.IO.IOException ex)
         {
-          throw new Cau("rsb:call", "Could not write the formatted output as RSBTemplate response. The write failed becasue of the following error. " + CxP.p(ex));
+          throw new CodedException("rsb:call", "Could not write the formatted output as RSBTemplate response. The write failed becasue of the following error. " + CxP.p(ex));
         }
       }
     }
@@ -603,7 +603,7 @@ namespace dlo150p
     /// throws, that exception becomes the pending error; if none handles it, the original error is
     /// kept.
     /// </summary>
-    protected internal void e(ChJ context, Cau error)
+    protected internal void e(ChJ context, CodedException error)
     {
       bool handled = false;
       try
@@ -619,7 +619,7 @@ namespace dlo150p
             break;
         }
       }
-      catch (Cau handlerError)
+      catch (CodedException handlerError)
       {
         bvn = handlerError;
         handled = true;
@@ -660,7 +660,7 @@ namespace dlo150p
         bva.Oj("_op", operation);
         this.l = Cff.c(context, bve.cpk.cqi, operation);
       }
-      catch (Cau)
+      catch (CodedException)
       {
         throw new Cad("rsb:call", "Unable to load the operation " + operation + ".", bve);
       }
@@ -1063,7 +1063,7 @@ namespace dlo150p
     private CJa codeAttr;
     private string codePattern = null;
     private Cat errorItem = null;
-    private Cau error;
+    private CodedException error;
     private Cxe element;
     private string errorItemName = null;
 
@@ -1171,7 +1171,7 @@ namespace dlo150p
     /// <summary>
     /// Must be called before jO: it sets the error to match and clears the previous handled result.
     /// </summary>
-    public void w(Cau caught)
+    public void w(CodedException caught)
     {
         handled = false;
         this.error = caught;

@@ -1098,7 +1098,7 @@ namespace dlo150p {
 
 		public override void Rz (Cat other, bool deep)
 		{
-			throw new Cau ("rsb:item", "CopyFrom operation is not supported by " + this.itemName);
+			throw new CodedException ("rsb:item", "CopyFrom operation is not supported by " + this.itemName);
 		}
 
 		public override string VU (string name, bool deep, int index)
@@ -1109,7 +1109,7 @@ namespace dlo150p {
 			if (index == 1) {
 				value = source.Gf (name);
 			} else {
-				throw new Cau ("rsb:item", "Invalid index, there is only a single value for the attribute " + name + " in item " + this.itemName);
+				throw new CodedException ("rsb:item", "Invalid index, there is only a single value for the attribute " + name + " in item " + this.itemName);
 			}
 			return value;
 		}
@@ -1141,7 +1141,7 @@ namespace dlo150p {
 			// A lookup failure from the source gives an empty list instead of an exception.
 			try {
 				value = source.Gf (name);
-			} catch (Cau) {
+			} catch (CodedException) {
 			} ObjectList result;
 
 			if (value != null) {
@@ -1158,7 +1158,7 @@ namespace dlo150p {
 			if (values != null && values.t () > 0) {
 				try {
 					source.Vy (name, (string) values.u (0));
-				} catch (Cau) {
+				} catch (CodedException) {
 				}
 			}
 		}
@@ -1167,7 +1167,7 @@ namespace dlo150p {
 		{
 			try {
 				source.Vy (name, value);
-			} catch (Cau) {
+			} catch (CodedException) {
 			}
 		}
 
@@ -1205,7 +1205,7 @@ namespace dlo150p {
 			try {
 				source.Vy (name, value);
 				return true;
-			} catch (Cau) {
+			} catch (CodedException) {
 				return false;
 			}
 		}
@@ -1220,7 +1220,7 @@ namespace dlo150p {
 
 		public override void Rk (string name, string value)
 		{
-			throw new Cau("rsb:item", "appendAttr operation is not supported by " + this.itemName);
+			throw new CodedException("rsb:item", "appendAttr operation is not supported by " + this.itemName);
 		}
 
 		public override string jH (string name)

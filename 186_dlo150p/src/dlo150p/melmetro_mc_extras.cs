@@ -5,13 +5,13 @@ namespace dlo150p {
 		public Cak() {
 		}
 		public override void Rz(Cat source, bool withChildren) {
-			throw new Cau("rsb:item", "CopyFrom operation is not supported by " + M);
+			throw new CodedException("rsb:item", "CopyFrom operation is not supported by " + M);
 		}
 		public override string VU(string name, bool inherit, int position) {
 			bool flag=position == 1;
 			 {if(flag){
 				return Ol(name, inherit);
-				} else {throw new Cau("rsb:item", "Invalid index, there is only a single value for " + "the attribute " + name + " in item " + M);
+				} else {throw new CodedException("rsb:item", "Invalid index, there is only a single value for " + "the attribute " + name + " in item " + M);
 			}}
 		}
 		public override int Od(string name, bool inherit) {
@@ -22,7 +22,7 @@ namespace dlo150p {
 			}}return count;
 		}
 		public override string Ol(string name, bool inherit) {
-			throw new Cau("rsb:item", "getAttr operation is not supported by " + M);
+			throw new CodedException("rsb:item", "getAttr operation is not supported by " + M);
 		}
 		public override ObjectList OV(string name, bool inherit) {
 			ObjectList values = new ObjectList();
@@ -74,17 +74,17 @@ namespace dlo150p {
 			return done;
 		}
 		public override void Ob(string name, string value) {
-			throw new Cau("rsb:item", "setAttr operation is not supported by " + M);
+			throw new CodedException("rsb:item", "setAttr operation is not supported by " + M);
 		}
 		public override void Rk(string name, string value) {
-			throw new Cau("rsb:item", "AppendAttr operation is not supported by " + M);
+			throw new CodedException("rsb:item", "AppendAttr operation is not supported by " + M);
 		}
 		public override string jH(string name) {
 			string result = null;
 			return result;
 		}
 		public override void jT(string pattern) {
-			throw new Cau("rsb:item", "ClearAttr operation is not supported by " + M);
+			throw new CodedException("rsb:item", "ClearAttr operation is not supported by " + M);
 		}
 		public override CyB jO() {
 			CyB result = new CyB();

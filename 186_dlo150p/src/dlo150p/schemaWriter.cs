@@ -80,7 +80,7 @@ internal sealed class Cor : CoJ, Coa
           }
 
 
-          public void RW(ChJ context, Cau ex)
+          public void RW(ChJ context, CodedException ex)
           {
               output = new Cue();
               output.Mj("rsb:ecode::" + ex.B()).Mj(",");
@@ -169,13 +169,13 @@ internal sealed class Cor : CoJ, Coa
             {
                 if (Cru.qn(schema.m("odata:cprimaryKey")))
                 {
-                    throw new Cau("GetSharePointSchema", "The table must have a key column.");
+                    throw new CodedException("GetSharePointSchema", "The table must have a key column.");
                 }
                 this.keyColumn = schema.m("odata:cprimaryKey");
 
                 if (Cru.qn(schema.m("odata:table")))
                 {
-                    throw new Cau("GetSharePointSchema", "The table must have a table name.");
+                    throw new CodedException("GetSharePointSchema", "The table must have a table name.");
                 }
                 this.tableName = schema.m("odata:table").ToLower();
 
@@ -187,7 +187,7 @@ internal sealed class Cor : CoJ, Coa
                 this.WriteResponse(context);
 
             }
-            catch (Cau ex)
+            catch (CodedException ex)
             {
                 RW(context, ex);
             }
@@ -539,7 +539,7 @@ internal sealed class Cor : CoJ, Coa
             }
             catch (System.Exception e)
             {
-                throw new Cau("rsb:console_repsonse", "Unable to write ect to the response." + "The write failed because of the following error." + CxP.p(e));
+                throw new CodedException("rsb:console_repsonse", "Unable to write ect to the response." + "The write failed because of the following error." + CxP.p(e));
 
             }
         }

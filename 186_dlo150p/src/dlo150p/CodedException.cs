@@ -1,23 +1,23 @@
 namespace dlo150p
 {
     using System;
-    internal class Cau : System.Exception
+    internal class CodedException : System.Exception
     {
         private string code;
         private string details;
-        public Cau(string code, string message) : base(message)
+        public CodedException(string code, string message) : base(message)
         {
             this.code = code;
             this.details = (code == null ? "" : code) + " -- " + message;
         }
 
-        public Cau(string code, string message, System.Exception inner) : base(message, inner)
+        public CodedException(string code, string message, System.Exception inner) : base(message, inner)
         {
             this.code = code;
             this.details = (code == null ? "" : code) + " -- " + message;
         }
 
-        public Cau(string code, string message, string details) : base(message)
+        public CodedException(string code, string message, string details) : base(message)
         {
             this.code = code;
             this.details = details;
