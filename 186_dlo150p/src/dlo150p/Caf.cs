@@ -151,7 +151,7 @@ namespace dlo150p
                 }
 
                 request.D().i(418, "Access denied. " + denialMessage);
-                throw new Cai(new Cad("rsb:restrict", "Authentication is required for access to this resource. " + denialMessage, this.element));
+                throw new ScriptExecutionException(new Cad("rsb:restrict", "Authentication is required for access to this resource. " + denialMessage, this.element));
             }
 
             if (!fileAccessible && request != null && request.w() != null)
