@@ -6,7 +6,7 @@ namespace fx200S {
     /// Block cipher with a 128-bit block and 128-, 192- or 256-bit keys, defaulting to a 256-bit
     /// key, CBC and no padding.
     /// </summary>
-    internal class CGj: CGr {
+    internal class CGj: SymmetricCipherBase {
         public CGj() {
             base.LegalKeySizesValue = new KeySizes[] {new KeySizes(128, 256, 64)};
             base.LegalBlockSizesValue = new KeySizes[] {new KeySizes(128, 128, 0)};

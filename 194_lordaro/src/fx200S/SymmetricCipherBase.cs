@@ -6,7 +6,7 @@ namespace fx200S {
     /// Base for a symmetric cipher with accessor methods for the standard properties; Key and IV
     /// setters store copies.
     /// </summary>
-    internal abstract class CGr: SymmetricAlgorithm {
+    internal abstract class SymmetricCipherBase: SymmetricAlgorithm {
         public virtual int G() {
             return base.KeySize;
         }
