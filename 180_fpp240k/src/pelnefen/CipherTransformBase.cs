@@ -3,7 +3,7 @@ using System.Security.Cryptography;
 
 namespace pelnefen
 {
-	internal abstract class Qrc : ICryptoTransform, IDisposable
+	internal abstract class CipherTransformBase : ICryptoTransform, IDisposable
 	{
 		protected bool dlm = false;
 
@@ -33,7 +33,7 @@ namespace pelnefen
 
 		private bool disposed = false;
 
-		protected Qrc(byte[] key, int inputBlockSize, int outputBlockSize, CipherMode mode, PaddingMode padding, int feedbackSize)
+		protected CipherTransformBase(byte[] key, int inputBlockSize, int outputBlockSize, CipherMode mode, PaddingMode padding, int feedbackSize)
 		{
 			dlo = inputBlockSize;
 			dlp = outputBlockSize;
@@ -117,7 +117,7 @@ namespace pelnefen
 			}
 		}
 
-		~Qrc()
+		~CipherTransformBase()
 		{
 			I(false);
 		}
