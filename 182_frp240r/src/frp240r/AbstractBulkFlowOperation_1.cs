@@ -86,7 +86,7 @@ namespace frp240r {
 					suppressed = !eTr.f();
 					this.messages = eTr.I();
 				}
-				catch (YTA yTA) {
+				catch (ChannelBusyException yTA) {
 					// Validation is skipped rather than block a busy channel. Errors are not
 					// gathered and the owner is not notified.
 					suppressed = true;

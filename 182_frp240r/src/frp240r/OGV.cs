@@ -929,7 +929,7 @@ namespace frp240r
 					OSi request = statement.AU();
 					if (request.Ae() && request is YTO)
 					{
-						throw new YTA(((YTO)request).k());
+						throw new ChannelBusyException(((YTO)request).k());
 					}
 					OSX active = currentStatement;
 					string activeId = active.AU().AN();

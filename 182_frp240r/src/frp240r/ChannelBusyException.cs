@@ -2,11 +2,11 @@ using System;
 
 namespace frp240r
 {
-    sealed class YTA : Exception
+    sealed class ChannelBusyException : Exception
     {
         private string text;
 
-        public YTA(string message)
+        public ChannelBusyException(string message)
         {
             text = message;
         }
