@@ -2,11 +2,11 @@ using System;
 
 namespace fpp240k
 {
-    internal sealed class HeT : Exception
+    internal sealed class ChannelBusyException : Exception
     {
         private string value;
 
-        public HeT(string value)
+        public ChannelBusyException(string value)
         {
             this.value = value;
         }
