@@ -80,7 +80,7 @@ namespace frp240r {
 					this.context.q(eTE.Message);
 					failed = true;
 				}
-				catch (YTr eTr) {
+				catch (ChannelAccessException eTr) {
 					// Whether f() holds decides if collected errors are reported and the owner
 					// notified.
 					suppressed = !eTr.f();

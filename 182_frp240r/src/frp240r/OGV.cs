@@ -942,7 +942,7 @@ namespace frp240r
 								if (pendingCancellations.t(activeId))
 								{
 									pendingCancellations.q(activeId);
-									throw new YTr(false);
+									throw new ChannelAccessException(false);
 								}
 							}
 							else
@@ -976,7 +976,7 @@ namespace frp240r
 								{
 									OSi waiting = statement.AU();
 									string message = waiting is YTO ? "Concurrent queries timeout expired. Forced query interruption: " + ((YTO)waiting).k() : "Concurrent queries timeout expired. Forced interruption.";
-									throw new YTr(false, message);
+									throw new ChannelAccessException(false, message);
 								}
 							}
 							else
@@ -1020,7 +1020,7 @@ namespace frp240r
 				}
 				if (!channel.x())
 				{
-					throw new YTr(true);
+					throw new ChannelAccessException(true);
 				}
 				AttachBuffers();
 				OSi chained = statement.AU().Av();

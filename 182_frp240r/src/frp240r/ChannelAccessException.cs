@@ -2,17 +2,17 @@ using System;
 
 namespace frp240r
 {
-    sealed class YTr : Exception
+    sealed class ChannelAccessException : Exception
     {
         private bool remote;
         private string message;
 
-        public YTr(bool isremote)
+        public ChannelAccessException(bool isremote)
         {
             remote = isremote;
         }
 
-        public YTr(bool isremote, string message)
+        public ChannelAccessException(bool isremote, string message)
         {
             remote = isremote;
             this.message = message;
