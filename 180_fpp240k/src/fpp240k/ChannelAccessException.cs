@@ -2,18 +2,18 @@ using System;
 
 namespace fpp240k
 {
-    internal sealed class Hec : Exception
+    internal sealed class ChannelAccessException : Exception
     {
         private bool flag;
 
         private string detail;
 
-        public Hec(bool flag)
+        public ChannelAccessException(bool flag)
         {
             this.flag = flag;
         }
 
-        public Hec(bool flag, string detail)
+        public ChannelAccessException(bool flag, string detail)
         {
             this.flag = flag;
             this.detail = detail;
