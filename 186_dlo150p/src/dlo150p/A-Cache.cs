@@ -155,7 +155,7 @@ internal sealed class CaS : Cot {
          cached = modified;
          modified = filetime;
       } else {
-         cached = CyJ.X();
+         cached = SystemUtil.X();
          // The cache is fresh while now is before file time plus the duration. For example, a 5
          // minute duration gives filetime + 300000 ms.
          modified = filetime + this.bun * 60 * 1000;

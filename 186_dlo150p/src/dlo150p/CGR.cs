@@ -404,7 +404,7 @@ namespace dlo150p
     {
      object[] callArgs = new object[parameters.Length];
      callArgs[0] = new Cah(this);
-     CyJ.t(args, 0, callArgs, 1, args.Length);
+     SystemUtil.t(args, 0, callArgs, 1, args.Length);
      result = method.Invoke(null, callArgs);
     }
 

@@ -5,7 +5,7 @@ namespace dlo150p
 	/// <summary>
 	/// System Info from .NET Runtime
 	/// </summary>
-	internal sealed class CyJ
+	internal sealed class SystemUtil
 	{
 		internal static long X()
 		{
