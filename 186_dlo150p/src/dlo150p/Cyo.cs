@@ -246,7 +246,7 @@ namespace dlo150p
 				return;
 			}
 
-			Cyi df = new Cyi ("EEE, d MMM yyyy HH:mm:ss 'GMT'");
+			SimpleDateFormat df = new SimpleDateFormat ("EEE, d MMM yyyy HH:mm:ss 'GMT'");
 
 			curRow.Ob ("rsb:cached_date", System.DateTime.Now.ToString ("r"));
 			cols = h (curRow);

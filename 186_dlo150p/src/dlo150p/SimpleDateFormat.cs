@@ -3,15 +3,15 @@ namespace dlo150p
 	/// <summary>
 	/// Summary description for SimpleDateFormat.
 	/// </summary>
-	internal sealed class Cyi
+	internal sealed class SimpleDateFormat
 	{
-		internal Cyi () : this("")
+		internal SimpleDateFormat () : this("")
 		{
 		}
 
 		string pattern = "";
 
-		internal Cyi (string initPat)
+		internal SimpleDateFormat (string initPat)
 		{
 			pattern = initPat;
 		}
