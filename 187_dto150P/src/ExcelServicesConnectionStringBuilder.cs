@@ -159,7 +159,7 @@ namespace dto150P {
     [DisplayName("File")]
     [Category("Connection")]
     [Description("The name of the Excel file to which to connect.")]
-    [Bt]
+    [ConnectionSettingAttribute]
     [DefaultValue("")]
     [RefreshProperties(RefreshProperties.All)]
     public string File 
@@ -356,7 +356,7 @@ namespace dto150P {
     [Category("Authentication")]
     [DisplayName("Password")]
     [RefreshProperties(RefreshProperties.All)]
-    [Bt]
+    [ConnectionSettingAttribute]
     [PasswordPropertyText(true)]
     [DefaultValue("")]
     public string Password 
@@ -486,7 +486,7 @@ namespace dto150P {
     [DefaultValue("SharePoint Online")]
     [DisplayName("Share Point Edition")]
     [TypeConverter(typeof(StringListConverter))]
-    [Bt]
+    [ConnectionSettingAttribute]
     public string SharePointEdition 
       {
       get { var value = sharePointEdition; return value; }
@@ -537,7 +537,7 @@ namespace dto150P {
     [DisplayName("URL")]
     [Description("URL to the Organization root or the SharePoint online services file. For example, https://tenant.sharepoint.example.")]
     [RefreshProperties(RefreshProperties.All)]
-    [Bt]
+    [ConnectionSettingAttribute]
     [DefaultValue("")]
     public string URL 
       {
@@ -547,7 +547,7 @@ namespace dto150P {
     [RefreshProperties(RefreshProperties.All)]
     [Category("Authentication")]
     [DisplayName("User")]
-    [Bt]
+    [ConnectionSettingAttribute]
     [DefaultValue("")]
     [Description("The username of the SharePoint Online account used to authenticate to the server.")]
     public string User 

@@ -5,6 +5,6 @@ namespace dto150P {
   /// Marks the connection settings that name the workbook, site and account to connect to.
   /// </summary>
   [AttributeUsage(AttributeTargets.Property, Inherited = false, AllowMultiple = false)]
-  internal sealed class Bt : Attribute {
+  internal sealed class ConnectionSettingAttribute : Attribute {
   }
 }
