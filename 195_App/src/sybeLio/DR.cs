@@ -6,7 +6,7 @@ namespace sybeLio {
     /// Walks the tokens of an inferred schema document and builds flat column names, types and
     /// shapes. Each nested object adds a path segment and each array adds an integer index segment.
     /// </summary>
-    internal sealed class sWr : lY {
+    internal sealed class sWr : IJsonEvents {
         private int state;
         private VN stateStack;
         private hWa<object> path;
@@ -514,7 +514,7 @@ namespace sybeLio {
     /// Reads a samples array of documents and infers a type and shape for each flattened path,
     /// starting from the root field name.
     /// </summary>
-    internal sealed class sWJ : lY {
+    internal sealed class sWJ : IJsonEvents {
         private int state;
         private VN stateStack;
         private hWa<object> path;

@@ -6,7 +6,7 @@ namespace sybeLio {
 /// Streams a query response and turns each object in the "results" array into one row; a "msg"
 /// inside "errors" becomes a stored error instead.
 /// </summary>
-internal class sWV : lY {
+internal class sWV : IJsonEvents {
   private Na error;
 
   private ArrayList values;

@@ -7,7 +7,7 @@ namespace sybeLio
 /// Runs an INFER statement and turns its flavors and properties into schema rows or child-table
 /// rows, depending on the mode list.
 /// </summary>
-internal class sWb : sWs, JK, lY, lP, VV
+internal class sWb : sWs, JK, IJsonEvents, lP, VV
 {
 	private lOr schemaColumns;
 

@@ -4,7 +4,7 @@ using System.Data.Common;
 
 namespace sybeLio
 {
-  internal interface lY
+  internal interface IJsonEvents
   {
     /// <summary>
     /// Called when a named JSON element opens; sWb uses it to switch parsing state.
