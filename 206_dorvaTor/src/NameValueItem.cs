@@ -4,10 +4,10 @@ using System.Security.Cryptography.X509Certificates;
 using System.Security.Authentication;
 
 namespace dorvaTor {
-  internal class UkJ {
-    public UkJ() : this("", "", true) {}
-    public UkJ(string name, string value) : this(name, value, true) { }
-    public UkJ(string name, string value, bool enabled) {
+  internal class NameValueItem {
+    public NameValueItem() : this("", "", true) {}
+    public NameValueItem(string name, string value) : this(name, value, true) { }
+    public NameValueItem(string name, string value, bool enabled) {
       this.name = name;
       this.value = value;
       this.enabled = enabled;
