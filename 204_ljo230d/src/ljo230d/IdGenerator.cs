@@ -2,7 +2,7 @@ using System;
 
 namespace ljo230d
 {
-	internal class CCD
+	internal class IdGenerator
 	{
 		/// <summary>
 		/// Returns a short hexadecimal tag. It comes from a 32-bit hash, so two calls can return
