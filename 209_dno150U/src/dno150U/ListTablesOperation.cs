@@ -207,34 +207,34 @@ namespace dno150U
                     // With no search name, the prefix before the first '_' is matched against the
                     // transaction types, then the item types. For example, "Invoice_item" matches
                     // on "Invoice".
-                    for (int typeIndex = 0; typeIndex < PrF.w.Length; typeIndex++)
+                    for (int typeIndex = 0; typeIndex < RecordTypeTables.w.Length; typeIndex++)
                     {
                         string prefix = row.Gz("tablename");
                         if (prefix.IndexOf('_') > 0)
                         {
                             prefix = PHX.e(prefix, 0, prefix.IndexOf('_'));
                         }
-                        if (PrF.w[typeIndex].Equals(prefix))
+                        if (RecordTypeTables.w[typeIndex].Equals(prefix))
                         {
-                            entry.SearchType = PrF.r[typeIndex];
+                            entry.SearchType = RecordTypeTables.r[typeIndex];
                             entry.SearchName = "TransactionSearchAdvanced";
                             break;
                         }
                     }
                     if (Pcg.IY(entry.SearchName))
                     {
-                        for (int typeIndex = 0; typeIndex < PrF.c.Length; typeIndex++)
+                        for (int typeIndex = 0; typeIndex < RecordTypeTables.c.Length; typeIndex++)
                         {
                             string prefix = row.Gz("tablename");
                             if (prefix.IndexOf('_') > 0)
                             {
                                 prefix = PHX.e(prefix, 0, prefix.IndexOf('_'));
                             }
-                            if (PrF.c[typeIndex].Equals(prefix))
+                            if (RecordTypeTables.c[typeIndex].Equals(prefix))
                             {
-                                entry.SearchType = PrF.p[typeIndex];
-                                entry.SubType = PrF.a[typeIndex];
-                                entry.CostingMethod = PrF.V[typeIndex];
+                                entry.SearchType = RecordTypeTables.p[typeIndex];
+                                entry.SubType = RecordTypeTables.a[typeIndex];
+                                entry.CostingMethod = RecordTypeTables.V[typeIndex];
                                 entry.SearchName = "ItemSearchAdvanced";
                                 break;
                             }

@@ -170,7 +170,7 @@ namespace dno150U
                 {
                     // This is true only when the search name is TransactionSearchAdvanced and a
                     // search type is present. The table name before its first underscore is
-                    // matched against PrF.w, ignoring case. If nothing matches, searchTypeIndex
+                    // matched against RecordTypeTables.w, ignoring case. If nothing matches, searchTypeIndex
                     // stays -1.
                     if (!(!tableInfo.Gz("searchname").Equals("TransactionSearchAdvanced") || Pcg.IY(tableInfo.Gz("searchtype"))))
                     {
@@ -179,9 +179,9 @@ namespace dno150U
                         {
                             baseName = PHX.e(baseName, 0, baseName.IndexOf('_'));
                         }
-                        for (int i = 0; i < PrF.w.Length; i++)
+                        for (int i = 0; i < RecordTypeTables.w.Length; i++)
                         {
-                            if (PrF.w[i].ToLower().Equals(baseName.ToLower()))
+                            if (RecordTypeTables.w[i].ToLower().Equals(baseName.ToLower()))
                             {
                                 searchTypeIndex = i;
                                 break;
@@ -195,9 +195,9 @@ namespace dno150U
                         {
                             baseName = PHX.e(baseName, 0, baseName.IndexOf('_'));
                         }
-                        for (int i = 0; i < PrF.c.Length; i++)
+                        for (int i = 0; i < RecordTypeTables.c.Length; i++)
                         {
-                            if (PrF.c[i].ToLower().Equals(baseName.ToLower()))
+                            if (RecordTypeTables.c[i].ToLower().Equals(baseName.ToLower()))
                             {
                                 searchTypeIndex = i;
                                 break;
@@ -786,20 +786,20 @@ namespace dno150U
                 {
                     if (!Pcg.IY(flagPrefix))
                     {
-                        // Any found search type index, 0 included, reads the flag from the PrF
+                        // Any found search type index, 0 included, reads the flag from the RecordTypeTables
                         // tables. An index of -1 uses the flag named after the record instead.
                         if (searchTypeIndex > -1)
                         {
                             if (customizationType.Equals("transactionBodyCustomField"))
                             {
-                                // The flag name is the prefix followed by the PrF entry, for
+                                // The flag name is the prefix followed by the RecordTypeTables entry, for
                                 // example "body" plus the transaction entry for transaction body
                                 // fields.
-                                include = Pcg.L(field.Gz(flagPrefix + PrF.M[searchTypeIndex]), false);
+                                include = Pcg.L(field.Gz(flagPrefix + RecordTypeTables.M[searchTypeIndex]), false);
                             }
                             else
                             {
-                                include = Pcg.L(field.Gz(flagPrefix + PrF.s[searchTypeIndex]), false);
+                                include = Pcg.L(field.Gz(flagPrefix + RecordTypeTables.s[searchTypeIndex]), false);
                             }
                         }
                         else

@@ -220,9 +220,9 @@ namespace dno150U {
 
       string advancedSearch="";
       // With no search record of its own, a transaction or item type falls back to
-      // TransactionSearchAdvanced or ItemSearchAdvanced, picked by name from the lists in PrF.
+      // TransactionSearchAdvanced or ItemSearchAdvanced, picked by name from the lists in RecordTypeTables.
       if (Pcg.IY(searchSuffix)) {
-        string[] names=PrF.w;
+        string[] names=RecordTypeTables.w;
         for (int i=0; (i < names.Length); i++) {
           if (names[i].Equals(table.B)) {
             advancedSearch="TransactionSearchAdvanced";
@@ -231,7 +231,7 @@ namespace dno150U {
         }
 
         if (advancedSearch.Equals("")) {
-          names=PrF.c;
+          names=RecordTypeTables.c;
           for (int i=0; (i < names.Length); i++) {
             if (names[i].Equals(table.B)) {
               advancedSearch="ItemSearchAdvanced";

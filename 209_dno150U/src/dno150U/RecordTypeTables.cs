@@ -4,7 +4,7 @@ namespace dno150U
     /// Static lookup tables that are never instantiated. The arrays are parallel: the same index
     /// refers to one record type across all tables in its group.
     /// </summary>
-    internal class PrF
+    internal class RecordTypeTables
 {
     /// <summary>
     /// Transaction record type names, 53 entries. The r, M and s arrays must keep exactly this
@@ -406,7 +406,7 @@ namespace dno150U
         ""
     };
 
-    private PrF()
+    private RecordTypeTables()
     {
     }
     }
