@@ -11,7 +11,7 @@ using System.Management;
 
 namespace frp220H
 {
-	internal class Car
+	internal class AmazonErrorPaths
 	{
 		public static string[] k = new string[]
 		{
@@ -23,7 +23,7 @@ namespace frp220H
 		};
 		public static string J = "<ns prefix='amz' name='http://www.vendor.example/ns?AmazonOps/v1/'/>";
 		public static string f = "<ns name='http://www.vendor.example/ns?AmazonOps/v1/'/>";
-		private Car()
+		private AmazonErrorPaths()
 		{
 		}
 	}
