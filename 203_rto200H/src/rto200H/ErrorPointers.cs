@@ -1,12 +1,12 @@
 using rto200H;
 namespace rto200H
 {
-internal class JNv
+internal class ErrorPointers
 {
-		static JNv()
+		static ErrorPointers()
 		{
 		}
-		private JNv()
+		private ErrorPointers()
 		{
 		}
 		/// <summary>
