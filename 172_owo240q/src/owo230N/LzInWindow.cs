@@ -1,5 +1,5 @@
 namespace owo230N {
-    internal class hZV {
+    internal class LzInWindow {
         System.IO.Stream stream;
         uint posLimit;
         bool streamEndReached = false;
