@@ -7,7 +7,7 @@ namespace rxo220u
     /// Every string here is marshalled as a null-terminated UTF-16 pointer, so the field order must
     /// match the native structure exactly.
     /// </summary>
-    internal struct WGe
+    internal struct DomainControllerInfo
     {
         [MarshalAs(UnmanagedType.LPWStr)]
         public string t;
