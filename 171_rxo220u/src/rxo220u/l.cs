@@ -10,7 +10,7 @@ namespace rxo220u {
 		/// reference across the interop boundary.
 		/// </summary>
 		[StructLayout(LayoutKind.Sequential)]
-		internal struct i {
+		internal struct OsVersionInfoEx {
 			public int Q;
 
 			public int L;
@@ -49,7 +49,7 @@ namespace rxo220u {
 		/// tell these apart.
 		/// </summary>
 		[DllImport("kernel32.dll", EntryPoint = "VerifyVersionInfo", SetLastError = true)]
-		internal static extern bool Y([In] ref i p0, uint p1, ulong p2);
+		internal static extern bool Y([In] ref OsVersionInfoEx p0, uint p1, ulong p2);
 
 		internal static uint K() {
 			return (uint)Marshal.GetLastWin32Error();
