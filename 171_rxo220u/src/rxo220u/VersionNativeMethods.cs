@@ -4,7 +4,7 @@ namespace rxo220u {
 	/// <summary>
 	/// Declarations used to call the Windows version check and read its error code.
 	/// </summary>
-	internal sealed class l {
+	internal sealed class VersionNativeMethods {
 		/// <summary>
 		/// Field order and sizes must match the native structure exactly, since it is passed by
 		/// reference across the interop boundary.
