@@ -3,13 +3,13 @@ using System;
 namespace rxo220u {
 internal sealed class WWc
 {
-	public WWS V = null;
+	public BorderSide V = null;
 
-	public WWS d = null;
+	public BorderSide d = null;
 
-	public WWS q = null;
+	public BorderSide q = null;
 
-	public WWS s = null;
+	public BorderSide s = null;
 
 	public string m = "";
 
@@ -21,10 +21,10 @@ internal sealed class WWc
 
 	public WWc()
 	{
-		V = new WWS();
-		d = new WWS();
-		q = new WWS();
-		s = new WWS();
+		V = new BorderSide();
+		d = new BorderSide();
+		q = new BorderSide();
+		s = new BorderSide();
 	}
 
 	public bool b(WWc other)

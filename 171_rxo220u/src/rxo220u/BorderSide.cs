@@ -1,13 +1,13 @@
 using System;
 
 namespace rxo220u {
-internal sealed class WWS
+internal sealed class BorderSide
 {
 	public string s = "none";
 
 	public string h = "auto=;indexed=;rgb=;tint=;theme=";
 
-	public bool U(WWS other)
+	public bool U(BorderSide other)
 	{
 		if (other == null)
 		{
