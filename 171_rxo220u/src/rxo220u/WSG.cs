@@ -185,7 +185,7 @@ internal class WSG : WcO {
 
       private WSk currentFont;
       private WWY currentFill;
-      private WWc currentBorder;
+      private Border currentBorder;
       private WWA currentXf;
       private Wcf defaultStyle;
       private string colorsXml;
@@ -233,7 +233,7 @@ internal class WSG : WcO {
             } else if (name.Equals("fill")) {
                   this.currentFill = new WWY();
             } else if (name.Equals("border")) {
-                  this.currentBorder = new WWc();
+                  this.currentBorder = new Border();
             } else if (name.Equals("xf")) {
                   this.currentXf = new WWA();
             } else {
@@ -445,7 +445,7 @@ internal class WSG : WcO {
                                  }
                            }
                            if (xf.s != null && xf.s.Length > 0) {
-                                 WWc border = (WWc)this.borders.O(pO.Qw(xf.s, 0));
+                                 Border border = (Border)this.borders.O(pO.Qw(xf.s, 0));
                                  style.G(WSd.m(border.V.s));
                                  style.C(border.V.h);
                                  style.lm(WSd.m(border.d.s));
@@ -480,8 +480,8 @@ internal class WSG : WcO {
          }
       }
 
-      private WWc ToBorder(Wcf a) {
-          WWc border = new WWc();
+      private Border ToBorder(Wcf a) {
+          Border border = new Border();
           border.V.s = WSd.R(a.nQ());
           border.V.h = a.nV();
           border.d.s = WSd.R(a.nK());
@@ -574,7 +574,7 @@ internal class WSG : WcO {
 
       public void K() {
           Wcf xfStyle = this.defaultStyle == null ? Wcf.J : this.defaultStyle;
-          WWc border = this.ToBorder(xfStyle);
+          Border border = this.ToBorder(xfStyle);
           WWY fill = this.ToFill(xfStyle);
           WSk font = this.ToFont(xfStyle);
           WWp numFmt = new WWp("", xfStyle.nf());
@@ -697,7 +697,7 @@ internal class WSG : WcO {
                            }
                       }
                       if (!xf.s.Equals("0")) {
-                           WWc border = (WWc)this.borders.O(pO.Qw(xf.s, 0));
+                           Border border = (Border)this.borders.O(pO.Qw(xf.s, 0));
                            style.G(WSd.m(border.V.s));
                            style.C(border.V.h);
                            style.lm(WSd.m(border.d.s));

@@ -17,16 +17,16 @@ internal sealed class WWJ
 		return output.ToString();
 	}
 
-	public void j(WWc border)
+	public void j(Border border)
 	{
 		borders.Add(border);
 	}
 
-	public int w(WWc border)
+	public int w(Border border)
 	{
 		for (int i = 0; i < borders.O(); i++)
 		{
-			if (((WWc)borders.C(i)).b(border))
+			if (((Border)borders.C(i)).b(border))
 			{
 				return i;
 			}
@@ -55,7 +55,7 @@ internal sealed class WWJ
 		ckS output = new ckS();
 		for (int i = 0; i < borders.O(); i++)
 		{
-			WWc border = (WWc)borders.C(i);
+			Border border = (Border)borders.C(i);
 			output.Mg("<border");
 			if (border.dxx)
 			{

@@ -1,7 +1,7 @@
 using System;
 
 namespace rxo220u {
-internal sealed class WWc
+internal sealed class Border
 {
 	public BorderSide V = null;
 
@@ -19,7 +19,7 @@ internal sealed class WWc
     
     public bool dxx = false;
 
-	public WWc()
+	public Border()
 	{
 		V = new BorderSide();
 		d = new BorderSide();
@@ -27,7 +27,7 @@ internal sealed class WWc
 		s = new BorderSide();
 	}
 
-	public bool b(WWc other)
+	public bool b(Border other)
 	{
 		if (other == null)
 		{
