@@ -183,7 +183,7 @@ internal class WSG : WcO {
       public static WQZ<string, string> w;
       public static int A = 200;
 
-      private WSk currentFont;
+      private Font currentFont;
       private WWY currentFill;
       private Border currentBorder;
       private WWA currentXf;
@@ -229,7 +229,7 @@ internal class WSG : WcO {
             } else if (name.Equals("bottom") && this.section == 3) {
                   this.section = 10;
             } else if (name.Equals("font")) {
-                  this.currentFont = new WSk();
+                  this.currentFont = new Font();
             } else if (name.Equals("fill")) {
                   this.currentFill = new WWY();
             } else if (name.Equals("border")) {
@@ -426,7 +426,7 @@ internal class WSG : WcO {
                            Wcf style = new Wcf();
                            string formatCode = this.numFmts.Y(xf.C);
                            style.K(formatCode);
-                           WSk font = (WSk)this.fonts.K(pO.Qw(xf.W, 0));
+                           Font font = (Font)this.fonts.K(pO.Qw(xf.W, 0));
                            style.A(font.l);
                            double[] size = new double[] { 0.0 };
                            if (WSd.O(font.m, size)) {
@@ -493,8 +493,8 @@ internal class WSG : WcO {
           return border;
       }
 
-      private WSk ToFont(Wcf a) {
-          WSk font = new WSk();
+      private Font ToFont(Wcf a) {
+          Font font = new Font();
           font.l = a.Y();
           font.m = "" + a.d();
           if (a.x() == 0) {
@@ -576,7 +576,7 @@ internal class WSG : WcO {
           Wcf xfStyle = this.defaultStyle == null ? Wcf.J : this.defaultStyle;
           Border border = this.ToBorder(xfStyle);
           WWY fill = this.ToFill(xfStyle);
-          WSk font = this.ToFont(xfStyle);
+          Font font = this.ToFont(xfStyle);
           WWp numFmt = new WWp("", xfStyle.nf());
 
           int borderId = this.borders.w(border);
@@ -677,7 +677,7 @@ internal class WSG : WcO {
                       string numFmt = this.numFmts.Y(xf.C) ?? "";
                       style.K(numFmt);
                       if (!xf.W.Equals("0")) {
-                           WSk font = (WSk)this.fonts.K(pO.Qw(xf.W, 0));
+                           Font font = (Font)this.fonts.K(pO.Qw(xf.W, 0));
                            style.A(font.l);
                            double[] size = new double[1];
                            if (WSd.O(font.m, size)) {

@@ -10,7 +10,7 @@ internal sealed class WSu
 		fonts = new cup();
 	}
 
-	public void G(WSk font)
+	public void G(Font font)
 	{
 		if (font.N.Length == 0)
 		{
@@ -19,11 +19,11 @@ internal sealed class WSu
 		fonts.Add(font);
 	}
 
-	public int h(WSk font)
+	public int h(Font font)
 	{
 		for (int i = 0; i < fonts.O(); i++)
 		{
-			if (((WSk)fonts.C(i)).j(font))
+			if (((Font)fonts.C(i)).j(font))
 			{
 				return i;
 			}
@@ -52,7 +52,7 @@ internal sealed class WSu
 		ckS output = new ckS();
 		for (int i = 0; i < fonts.O(); i++)
 		{
-			WSk font = (WSk)fonts.C(i);
+			Font font = (Font)fonts.C(i);
 			output.Mg("<font>");
 			string vertAlign = "";
 			if (!font.S.Equals(""))

@@ -1,7 +1,7 @@
 using System;
 
 namespace rxo220u {
-internal sealed class WSk
+internal sealed class Font
 {
 	public string m = string.Concat(11);
 
@@ -20,7 +20,7 @@ internal sealed class WSk
 	public string N = "";
     public string A = "";
 
-	public bool j(WSk other)
+	public bool j(Font other)
 	{
 		if (other == null)
 		{
