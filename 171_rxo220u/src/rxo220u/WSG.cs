@@ -268,7 +268,7 @@ internal class WSG : WcO {
                } else if (name.Equals("numFmts")) {
                      this.section = 0;
                } else if (name.Equals("numFmt") && this.section == 6) {
-                     WWp p = new WWp(base.R("numFmtId"), base.R("formatCode"));
+                     NumberFormat p = new NumberFormat(base.R("numFmtId"), base.R("formatCode"));
                      this.numFmts.b(p);
                } else if (name.Equals("font") && this.section == 4) {
                      this.fonts.G(this.currentFont);
@@ -577,7 +577,7 @@ internal class WSG : WcO {
           Border border = this.ToBorder(xfStyle);
           WWY fill = this.ToFill(xfStyle);
           Font font = this.ToFont(xfStyle);
-          WWp numFmt = new WWp("", xfStyle.nf());
+          NumberFormat numFmt = new NumberFormat("", xfStyle.nf());
 
           int borderId = this.borders.w(border);
           int fontId = this.fonts.h(font);
@@ -752,7 +752,7 @@ internal class WSG : WcO {
                 xf.n = borderId != 0;
           }
           if (hasNumFmt) {
-                string formatId = this.numFmts.j(new WWp("", style.nf()));
+                string formatId = this.numFmts.j(new NumberFormat("", style.nf()));
                 xf.C = formatId;
                 xf.F = !xf.C.Equals("0");
           }

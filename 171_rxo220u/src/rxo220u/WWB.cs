@@ -10,7 +10,7 @@ internal sealed class WWB
 		formats = new cup();
 	}
 
-	public void b(WWp format)
+	public void b(NumberFormat format)
 	{
 		if (format.q.Length == 0)
 		{
@@ -31,7 +31,7 @@ internal sealed class WWB
 		formats.Add(format);
 	}
 
-	public string j(WWp format)
+	public string j(NumberFormat format)
 	{
 		if (!format.q.Equals("") && !format.q.Equals("0"))
 		{
@@ -42,7 +42,7 @@ internal sealed class WWB
 			}
 			for (int i = 0; i < formats.O(); i++)
 			{
-				WWp existing = (WWp)formats.C(i);
+				NumberFormat existing = (NumberFormat)formats.C(i);
 				if (existing.q.Equals(format.q))
 				{
 					return existing.R;
@@ -70,7 +70,7 @@ internal sealed class WWB
 			}
 			for (int i = 0; i < formats.O(); i++)
 			{
-				WWp format = (WWp)formats.C(i);
+				NumberFormat format = (NumberFormat)formats.C(i);
 				if (format.R.Equals(id))
 				{
 					return format.q;
@@ -96,7 +96,7 @@ internal sealed class WWB
 		ckS output = new ckS();
 		for (int i = 0; i < formats.O(); i++)
 		{
-			output.Mg( WSd.A( "<numFmt numFmtId=\"{0}\" formatCode=\"{1}\" />", new string[2] { ((WWp)formats.C(i)).R, ((WWp)formats.C(i)).q }));
+			output.Mg( WSd.A( "<numFmt numFmtId=\"{0}\" formatCode=\"{1}\" />", new string[2] { ((NumberFormat)formats.C(i)).R, ((NumberFormat)formats.C(i)).q }));
 		}
 		return output.ToString();
 	}

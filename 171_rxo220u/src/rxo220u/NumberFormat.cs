@@ -1,11 +1,11 @@
 namespace rxo220u {
-internal sealed class WWp
+internal sealed class NumberFormat
 {
 	public string R = "";
 
 	public string q = "";
 
-	public WWp(string id, string code)
+	public NumberFormat(string id, string code)
 	{
 		R = id;
 		q = code;
