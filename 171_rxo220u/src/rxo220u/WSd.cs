@@ -1732,7 +1732,7 @@ namespace rxo220u
          bool date = false;
          format = pO.YT(format);
          WWG tokenizer;
-         WWO token;
+         FormatToken token;
          try
          {
             tokenizer = new WWG(format);

@@ -11,27 +11,27 @@ namespace rxo220u
 	internal sealed class WWG {
 		private string text;
 		private int position = 0;
-		private WWO current;
+		private FormatToken current;
 		public WWG(string format) {
 			this.text = format;
 			position = 0;
-			current = WWO.G;
+			current = FormatToken.G;
 		}
 		/// <summary>
 		/// Kinds: 1 bracketed text, 2 literal text, 3 format characters, 4 empty.
 		/// </summary>
-		public WWO R() {
+		public FormatToken R() {
 			if (w()) {
-				current = WWO.G;
-				return WWO.G;
+				current = FormatToken.G;
+				return FormatToken.G;
 			}
 			char rc = n();
-			current = WWO.G;
+			current = FormatToken.G;
 			// A trailing backslash yields the empty token.
 			if (rc == '\\') {
 				A();
 				if (!w()) {
-					current = new WWO(2, "" + A());
+					current = new FormatToken(2, "" + A());
 				}
 			}
 			else if (rc == '\"') {
@@ -46,13 +46,13 @@ namespace rxo220u
 				A();
 				if (!w()) {
 					A();
-					current = new WWO(2, " ");
+					current = new FormatToken(2, " ");
 				}
 			}
 			else if (rc == '*') {
 				A();
 				if (!w())
-					current = new WWO(3, "" + rc + A());
+					current = new FormatToken(3, "" + rc + A());
 			}
 			else if (char.IsDigit(rc))
 				current = C();
@@ -64,28 +64,28 @@ namespace rxo220u
 					position = position + current.k.Length;
 				else {
 					A();
-					current = new WWO(3, "" + rc);
+					current = new FormatToken(3, "" + rc);
 				}
 			}
 			return current;
 		}
 		private static string[] meridiemTokens;
-		public WWO x() {
+		public FormatToken x() {
 			// Longer forms come first so "AM/PM" wins over "A/P" and "E+" over "E".
 			for (int index = 0;index < meridiemTokens.Length; index++) {
 				string token = meridiemTokens[index];
 				if (position < this.text.Length && cuZ.l(this.text, position).StartsWith(token))
-					return new WWO(3, token);
+					return new FormatToken(3, token);
 			}
 			string[] tokens = exponentTokens;
 			for (int index = 0;index < tokens.Length; index++) {
 				string token = tokens[index];
 				if (position < this.text.Length && cuZ.l(this.text, position).StartsWith(token))
-					return new WWO(3, token);
+					return new FormatToken(3, token);
 			}
-			return WWO.G;
+			return FormatToken.G;
 		}
-		public WWO G() {
+		public FormatToken G() {
 			ckS builder = new ckS();
 			while (!w()) {
 				char ch = A();
@@ -94,9 +94,9 @@ namespace rxo220u
 				builder.Mg(ch);
 			}
 			// An empty quoted section "" gives the empty token.
-			return builder.Y() > 0?new WWO(2, builder.ToString()) : WWO.G;
+			return builder.Y() > 0?new FormatToken(2, builder.ToString()) : FormatToken.G;
 		}
-		public WWO j() {
+		public FormatToken j() {
 			ckS builder = new ckS();
 			while (!w()) {
 				char ch = A();
@@ -104,9 +104,9 @@ namespace rxo220u
 					break;
 				builder.Mg(ch);
 			}
-			return builder.Y() > 0?new WWO(1, builder.ToString()) : WWO.G;
+			return builder.Y() > 0?new FormatToken(1, builder.ToString()) : FormatToken.G;
 		}
-		public WWO C() {
+		public FormatToken C() {
 			ckS builder = new ckS();
 			while (!w()) {
 				char ch = A();
@@ -119,7 +119,7 @@ namespace rxo220u
 					break;
 				}
 			}
-			return builder.Y() > 0?new WWO(3, builder.ToString()) : WWO.G;
+			return builder.Y() > 0?new FormatToken(3, builder.ToString()) : FormatToken.G;
 		}
 		private char A() {
 			if (w())

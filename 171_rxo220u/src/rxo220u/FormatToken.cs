@@ -7,16 +7,16 @@ namespace rxo220u
 	/// <summary>
 	/// A token produced by the format tokenizer.
 	/// </summary>
-	internal class WWO {
+	internal class FormatToken {
 		public int R;
 		public string k = "";
-		public WWO(int kind, string text) {
+		public FormatToken(int kind, string text) {
 			this.R = kind;
 			k = text;
 		}
 		/// <summary>
 		/// Shared empty token of kind 4, returned at end of input and when nothing matched.
 		/// </summary>
-		public static WWO G = new WWO(4, "");
+		public static FormatToken G = new FormatToken(4, "");
 	}
 }
