@@ -21,7 +21,7 @@ namespace rxo200P
         private WXF styles;
         private WXA rowHandler;
         private object[] currentRow;
-        private WXV dimension;
+        private SheetDimension dimension;
         private iii<string, string> formatTypes;
         private int lastRow;
         private WAi options;
@@ -91,7 +91,7 @@ namespace rxo200P
             if (!empty)
             {
                 bounds = WAe.k(range);
-                dimension = new WXV(bounds[0], bounds[1], bounds[2], bounds[3]);
+                dimension = new SheetDimension(bounds[0], bounds[1], bounds[2], bounds[3]);
             }
         }
 
@@ -181,7 +181,7 @@ namespace rxo200P
         {
             if (dimension == null)
             {
-                this.dimension = new WXV(firstColumn, lastColumn, firstRow, lastRowIndex);
+                this.dimension = new SheetDimension(firstColumn, lastColumn, firstRow, lastRowIndex);
                 ApplyDimension(dimension);
             }
         }
@@ -194,7 +194,7 @@ namespace rxo200P
         {
             if (dimension == null)
             {
-                dimension = WXV.B;
+                dimension = SheetDimension.B;
                 ApplyDimension(dimension);
             }
 
@@ -333,7 +333,7 @@ namespace rxo200P
             string format;
             if (dimension == null)
             {
-                dimension = WXV.B;
+                dimension = SheetDimension.B;
                 ApplyDimension(dimension);
             }
 
@@ -398,7 +398,7 @@ namespace rxo200P
         /// The consumer receives the bounds, and lastRow starts at the first row so that gap
         /// filling counts from there.
         /// </summary>
-        private void ApplyDimension(WXV range)
+        private void ApplyDimension(SheetDimension range)
         {
             if (range != null)
             {

@@ -61,7 +61,7 @@ namespace rxo200P
 
         }
 
-        public override WXV vu()
+        public override SheetDimension vu()
         {
             return this.inner.vu();
         }

@@ -10,7 +10,7 @@ namespace rxo200P
 
         protected readonly string SheetName;
 
-        protected WXV Dimension;
+        protected SheetDimension Dimension;
 
         protected XlsxColumn[] Columns;
 
@@ -32,7 +32,7 @@ namespace rxo200P
 
         public void wy(int firstColumn, int lastColumn, int firstRow, int lastRow)
         {
-            this.Dimension = new WXV(firstColumn, lastColumn, firstRow, lastRow);
+            this.Dimension = new SheetDimension(firstColumn, lastColumn, firstRow, lastRow);
             this.Columns = new XlsxColumn[lastColumn + 1];
             for (int i = 0; i <= lastColumn; i++)
             {
@@ -64,7 +64,7 @@ namespace rxo200P
             return this.Columns;
         }
 
-        public virtual WXV vu()
+        public virtual SheetDimension vu()
         {
             return this.Dimension;
         }
