@@ -46,10 +46,10 @@ namespace rxo200P
 			pattern = expression;
 		}
 
-		public WAP Y(string input)
+		public RegexMatcher Y(string input)
 		{
 			// A null input makes Regex.Matches throw ArgumentNullException.
-			WAP result = new WAP(input, Regex.Matches(input, pattern, options));
+			RegexMatcher result = new RegexMatcher(input, Regex.Matches(input, pattern, options));
 			return result;
 		}
 	}

@@ -7,7 +7,7 @@ namespace rxo200P
 	/// A cursor over a MatchCollection. The constructor already moves it onto the first match, if
 	/// there is one.
 	/// </summary>
-	internal sealed class WAP
+	internal sealed class RegexMatcher
 	{
 		private MatchCollection matches = null;
 
@@ -25,7 +25,7 @@ namespace rxo200P
 
 		private string input = "";
 
-		public WAP(string text, MatchCollection matchCollection)
+		public RegexMatcher(string text, MatchCollection matchCollection)
 		{
 			input = text;
 			matches = matchCollection;
