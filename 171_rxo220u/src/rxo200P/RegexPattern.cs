@@ -5,9 +5,9 @@ namespace rxo200P
 	/// <summary>
 	/// Holds a pattern and its options. Every call to Y runs a fresh match over the whole input.
 	/// </summary>
-	internal sealed class WAT
+	internal sealed class RegexPattern
 	{
-		public WAT(string expression)
+		public RegexPattern(string expression)
 			: this(expression, 0)
 		{
 		}
@@ -16,7 +16,7 @@ namespace rxo200P
 
 		private string pattern = "";
 
-		public WAT(string expression, int flags)
+		public RegexPattern(string expression, int flags)
 		{
 			options = RegexOptions.None;
 			// Bit 1 selects Singleline and wins over bit 2. Multiline is checked only when bit 1
