@@ -13,7 +13,7 @@ namespace dds220b
         private long loadedAt;
         private CBH states;
         private fU provider;
-        private CBv catalogs;
+        private SynchronizedOrderedDictionary catalogs;
         public CBC bru;
 
         public CBB(fU provider, CBH states)
@@ -24,7 +24,7 @@ namespace dds220b
             // A negative timestamp means nothing has been stored yet, so the cache never counts as
             // expired.
             loadedAt = -1L;
-            catalogs = new CBv();
+            catalogs = new SynchronizedOrderedDictionary();
         }
 
         /// <summary>
@@ -40,7 +40,7 @@ namespace dds220b
                     // A null catalog drops everything, including the shared state object, so
                     // existing child entries no longer share state with new ones.
                     states = new CBH();
-                    catalogs = new CBv();
+                    catalogs = new SynchronizedOrderedDictionary();
                     bru = CBC.P;
                 }
                 else
@@ -51,7 +51,7 @@ namespace dds220b
                         // The catalog is removed from a copy and then the copy is swapped in, so a
                         // reader already enumerating the old dictionary never sees it change
                         // underneath.
-                        CBv copy = catalogs.D();
+                        SynchronizedOrderedDictionary copy = catalogs.D();
                         copy.i(key);
                         catalogs = copy;
                         bru = CBC.W;
@@ -112,7 +112,7 @@ namespace dds220b
         /// </summary>
         public CER<CBJ> l()
         {
-            CBv locked = default(CBv);
+            SynchronizedOrderedDictionary locked = default(SynchronizedOrderedDictionary);
             CER<CBJ> result = new CER<CBJ>();
             bool taken = false;
             try

@@ -14,7 +14,7 @@ namespace dds220b
         private CBH states;
         private CYR catalog;
         private fU provider;
-        private CBv schemas;
+        private SynchronizedOrderedDictionary schemas;
 
         public CBJ(CYR catalog, fU provider, CBH states)
         {
@@ -22,7 +22,7 @@ namespace dds220b
             this.states = states;
             this.provider = provider;
             S = CBC.P;
-            schemas = new CBv();
+            schemas = new SynchronizedOrderedDictionary();
         }
 
         public CYR c()
@@ -40,7 +40,7 @@ namespace dds220b
             {
                 if (schema == null)
                 {
-                    schemas = new CBv();
+                    schemas = new SynchronizedOrderedDictionary();
                     S = CBC.P;
                 }
                 else
@@ -48,7 +48,7 @@ namespace dds220b
                     string key = CBO.P(schema);
                     if (schemas.y(key))
                     {
-                        CBv copy = schemas.D();
+                        SynchronizedOrderedDictionary copy = schemas.D();
                         copy.i(key);
                         schemas = copy;
                         S = CBC.W;
@@ -99,7 +99,7 @@ namespace dds220b
 
         private CER<CBU> GetSchemas()
         {
-            CBv locked = default(CBv);
+            SynchronizedOrderedDictionary locked = default(SynchronizedOrderedDictionary);
             CER<CBU> result = new CER<CBU>();
             bool taken = false;
             try

@@ -11,12 +11,12 @@ namespace dds220b
         public CBC bsd;
         private string typeName;
         private CBH states;
-        private CBv items;
+        private SynchronizedOrderedDictionary items;
 
         public CBL(string typeName, CBH states)
         {
             this.typeName = typeName;
-            items = new CBv();
+            items = new SynchronizedOrderedDictionary();
             this.states = states;
             bsd = CBC.P;
         }
@@ -28,7 +28,7 @@ namespace dds220b
         public void S(string name, object item)
         {
             string key = CBO.P(name);
-            CBv locked = items;
+            SynchronizedOrderedDictionary locked = items;
             lock (locked)
             {
                 if (locked.y(key))
@@ -45,7 +45,7 @@ namespace dds220b
 
         public CER<object> S(string name)
         {
-            CBv locked = default(CBv);
+            SynchronizedOrderedDictionary locked = default(SynchronizedOrderedDictionary);
             CER<object> found = new CER<object>();
             if (name == null)
             {
@@ -105,14 +105,14 @@ namespace dds220b
             if (name != null)
             {
                 string key = CBO.P(name);
-                CBv copy = items.D();
+                SynchronizedOrderedDictionary copy = items.D();
                 copy.i(key);
                 items = copy;
                 bsd = CBC.W;
             }
             else
             {
-                items = new CBv();
+                items = new SynchronizedOrderedDictionary();
                 bsd = CBC.P;
             }
         }

@@ -13,8 +13,8 @@ namespace dds220b
         private CBC procedureState;
         private CaE schema;
         private CBH states;
-        private CBv procedures;
-        private CBv tableTypes;
+        private SynchronizedOrderedDictionary procedures;
+        private SynchronizedOrderedDictionary tableTypes;
         private fU provider;
         internal static char[] mH;
 
@@ -23,8 +23,8 @@ namespace dds220b
             this.schema = schema;
             this.states = states;
             procedureState = CBC.P;
-            procedures = new CBv();
-            tableTypes = new CBv();
+            procedures = new SynchronizedOrderedDictionary();
+            tableTypes = new SynchronizedOrderedDictionary();
             this.provider = provider;
             CEM info = provider.dW();
             string[] types = info.km();
@@ -41,12 +41,12 @@ namespace dds220b
             }
         }
 
-        private static CER<object> Select(CBC state, string name, CBv source)
+        private static CER<object> Select(CBC state, string name, SynchronizedOrderedDictionary source)
         {
             CER<object> found = new CER<object>();
             if (name == null)
             {
-                CBv locked = default(CBv);
+                SynchronizedOrderedDictionary locked = default(SynchronizedOrderedDictionary);
                 bool taken = false;
                 try
                 {
@@ -129,14 +129,14 @@ namespace dds220b
                     string key = CBO.P(name);
                     // Copy-on-write removal, as in the other levels, so an enumeration in progress
                     // keeps its own dictionary.
-                    CBv copy = procedures.D();
+                    SynchronizedOrderedDictionary copy = procedures.D();
                     copy.i(key);
                     procedures = copy;
                     procedureState = CBC.W;
                 }
                 else
                 {
-                    procedures = new CBv();
+                    procedures = new SynchronizedOrderedDictionary();
                     procedureState = CBC.P;
                 }
             }
@@ -230,7 +230,7 @@ namespace dds220b
 
         private CER<CBL> GetTableTypes(string[] types)
         {
-            CBv locked = default(CBv);
+            SynchronizedOrderedDictionary locked = default(SynchronizedOrderedDictionary);
             CER<CBL> result = new CER<CBL>();
             // Only the first element is checked: a non-null array beginning with null means all
             // types.
@@ -275,7 +275,7 @@ namespace dds220b
 
         private CER<object> GetTables(string name, string[] types)
         {
-            CBv locked = default(CBv);
+            SynchronizedOrderedDictionary locked = default(SynchronizedOrderedDictionary);
             CER<object> result = new CER<object>();
             CER<string> keys = new CER<string>();
             if (types == null || (types.Length > 0 && types[0] == null))

@@ -8,16 +8,16 @@ namespace dds220b
     /// A thread-safe wrapper around OrderedDictionary; each single operation locks the wrapper
     /// object.
     /// </summary>
-    internal sealed class CBv
+    internal sealed class SynchronizedOrderedDictionary
     {
         private OrderedDictionary entries;
 
-        public CBv()
+        public SynchronizedOrderedDictionary()
         {
             entries = new OrderedDictionary();
         }
 
-        public CBv(OrderedDictionary entries)
+        public SynchronizedOrderedDictionary(OrderedDictionary entries)
         {
             this.entries = entries;
         }
@@ -95,7 +95,7 @@ namespace dds220b
         }
 
         /// <summary>
-        /// Takes no lock. Callers lock the CBv object, which y/i also lock, so writes are blocked
+        /// Takes no lock. Callers lock the SynchronizedOrderedDictionary object, which y/i also lock, so writes are blocked
         /// while enumerating.
         /// </summary>
         public IDictionaryEnumerator y()
@@ -108,7 +108,7 @@ namespace dds220b
         /// The shallow copy is made under the lock and is the basis of copy-on-write removal;
         /// values are shared with the original.
         /// </summary>
-        public CBv D()
+        public SynchronizedOrderedDictionary D()
         {
             lock (this)
             {
@@ -118,7 +118,7 @@ namespace dds220b
                 {
                     copy.Add(enumerator.Key, enumerator.Value);
                 }
-                CBv result = new CBv(copy);
+                SynchronizedOrderedDictionary result = new SynchronizedOrderedDictionary(copy);
                 return result;
             }
         }
