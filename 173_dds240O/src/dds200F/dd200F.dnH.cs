@@ -125,13 +125,13 @@ namespace dds200F {
 						dAi hide = new dAi();
 						hide.k = columnname;
 						hide.v = cur.Sa("xpath");
-						hide.E = dAt.p(dynamotype);
+						hide.E = AttributeTypeMapper.p(dynamotype);
 						hide.s = cur.Sa("type");
 						hide.y = nb.Mq(cur.Sa("ishidden"), false);
 						colhash.H(columnname, hide);
 						columns.Add(columnname);
 					} else {
-						int newdt = dAt.p(dynamotype);
+						int newdt = AttributeTypeMapper.p(dynamotype);
 						dAi hide = colhash.O(columnname);
 						// When samples disagree on an attribute's type the lower type code is
 						// kept.
@@ -218,7 +218,7 @@ namespace dds200F {
 			for (int i = 0; i < columns.n(); i++) {
 				string putname = columns.T(i);
 				dAi dynenum = colhash.O(putname);
-				string dynamotype = dAt.g(dynenum.E);
+				string dynamotype = AttributeTypeMapper.g(dynenum.E);
 				// Simple column names
 				if (flatarr)
 					putname = nb.bZ(putname);
@@ -240,7 +240,7 @@ namespace dds200F {
 		// Adds the Column to the plan for visibility
 		private void AddColumn(joK context, dAi column, String name, jHW names, String dynamoType, String path) {
 			name = this.MakeUnique(names, name);
-			String dataType = dAt.J(dynamoType.ToUpper());
+			String dataType = AttributeTypeMapper.J(dynamoType.ToUpper());
 			// A string column takes its sampled type unless that type is "unknown".
 			if (dynamoType.Equals("S") && !nb.Ms(column.s, "unknown")) {
 				dataType = column.s;

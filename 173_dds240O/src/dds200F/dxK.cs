@@ -103,7 +103,7 @@ namespace dds200F
 			{	dAi column = this.columns.O((string)keys.Gb());
 				request.wd("columnname", column.k);
 				request.wd("xpath", column.v);
-				request.wd("dynamodbtype", dAt.g(column.E));
+				request.wd("dynamodbtype", AttributeTypeMapper.g(column.E));
 				request.wd("type", column.s);
 				request.wd("ishidden", column.y+"");
 				request.VQ();
@@ -213,7 +213,7 @@ namespace dds200F
 		{	this.PutColumn(path, type, value, false);
 		}
 		/// <summary>
-		/// When a path is seen again its type is merged through dAt.x. A new column is created only
+		/// When a path is seen again its type is merged through AttributeTypeMapper.x. A new column is created only
 		/// for a known type, that is, not -1.
 		/// </summary>
 		private void PutColumn(string path, int type, string value, bool hidden)
@@ -222,7 +222,7 @@ namespace dds200F
 				this.columns.ContainsKey(path) == true )
 			{	previousType = this.columns.O(path).E;
 				dAi column = this.columns.O(path);
-				column.E = dAt.x(previousType, type);
+				column.E = AttributeTypeMapper.x(previousType, type);
 				if ( type != 9 &&
 					nb.bF(value) == false )
 				{	column.s = column.f.J(value);
@@ -237,7 +237,7 @@ namespace dds200F
 				string columnName = path.Replace(this.pathSeparator, this.columnSeparator);
 				column.k = columnName;
 				column.v = path;
-				column.E = dAt.x(previousType, type);
+				column.E = AttributeTypeMapper.x(previousType, type);
 				nA options = new nA();
 				options.K = false;
 				options.S = false;
@@ -424,14 +424,14 @@ namespace dds200F
 					}
 					if (
 						parentType == 0 )
-					{	type = dAt.p(token);
+					{	type = AttributeTypeMapper.p(token);
 						this.typeStack.Add(type);
 						this.parity = 1-this.parity;
 					}
 					else
 					{	if (
 							this.depth%2 == this.parity )
-						{	type = dAt.p(token);
+						{	type = AttributeTypeMapper.p(token);
 							this.typeStack.Add(type);
 						}
 					}

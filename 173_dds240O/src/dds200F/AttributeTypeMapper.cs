@@ -7,7 +7,7 @@ namespace dds200F
     /// Maps attribute type codes such as S, N, SS, L and M to numeric type ids and back, and maps
     /// those ids to the column data types.
     /// </summary>
-    class dAt
+    class AttributeTypeMapper
     {
         /// <summary>
         /// Returns -1 for an unknown code. Note that N maps to 8 and L maps to 0, so the ids do not
