@@ -343,7 +343,7 @@ namespace dgp220H {
             return mCommandDoc.T();
         }
 
-        public static lmF o(byte[] bSrc, int offset) {
+        public static MessageHeader o(byte[] bSrc, int offset) {
             try {
                 //read a standard message header
                 int messageLength = lyu.D(bSrc, offset);
@@ -353,7 +353,7 @@ namespace dgp220H {
                 int responseID = lyu.D(bSrc, offset);
                 offset += 4;
                 int opCode = lyu.D(bSrc, offset);
-                lmF ewMHeader = new lmF(messageLength, requestID, responseID, opCode);
+                MessageHeader ewMHeader = new MessageHeader(messageLength, requestID, responseID, opCode);
                 return ewMHeader;
             } catch (System.Exception e) {
                 throw new jq("readHeader", yh.FM(e));

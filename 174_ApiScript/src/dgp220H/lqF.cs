@@ -10,12 +10,12 @@ namespace dgp220H
         /// <summary>
         /// The MongoDB message header information.
         /// </summary>
-        protected internal readonly lmF W;
+        protected internal readonly MessageHeader W;
 
         /// <summary>
         /// Initializes a new instance of the <see cref="lqF"/> class.
         /// </summary>
-        protected internal lqF(lmF header)
+        protected internal lqF(MessageHeader header)
         {
             this.W = header;
         }
@@ -24,9 +24,9 @@ namespace dgp220H
         /// Returns the header information on the reply message.
         /// </summary>
         /// <returns>the header information on the reply message.</returns>
-        public lmF w()
+        public MessageHeader w()
         {
-            lmF header = this.W;
+            MessageHeader header = this.W;
             return header;
         }
 
@@ -47,7 +47,7 @@ namespace dgp220H
             {
                 throw lNg.X("readHeader", "Unable to read the header of reply message response to {0}.", originRequestId);
             }
-            lmF ordinaryHeader = lND.o(header, 0);
+            MessageHeader ordinaryHeader = lND.o(header, 0);
 
             // Retrieves the content of the response after the default header.
             lqF replyHeader = null;

@@ -8,9 +8,9 @@ namespace dgp220H
         /// <summary>
         /// Initializes a new instance of the <see cref="lqP"/> class.
         /// </summary>
-        /// <param name="replyHead">the <see cref="lmF"/> instance with the header information received as the response.</param>
+        /// <param name="replyHead">the <see cref="MessageHeader"/> instance with the header information received as the response.</param>
         /// <param name="cursorID">the cursor ID received as the reply message.</param>
-        public lqP(lmF replyHead, int cursorID)
+        public lqP(MessageHeader replyHead, int cursorID)
             : base(replyHead)
         {
         }

@@ -2,12 +2,12 @@ namespace dgp220H {
     /// <summary>
     /// Holds four ints given at construction, each returned unchanged by its own getter.
     /// </summary>
-    internal class lmF {
+    internal class MessageHeader {
         private int firstValue;
         private int secondValue;
         private int thirdValue;
         private int fourthValue;
-        public lmF(int b, int c, int d, int f) {
+        public MessageHeader(int b, int c, int d, int f) {
             firstValue = b;
             secondValue = c;
             thirdValue = d;
