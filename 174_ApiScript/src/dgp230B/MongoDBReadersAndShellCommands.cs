@@ -584,7 +584,7 @@ namespace dgp230B {
 	internal class ResponseDispatcher : vNc {
 		private int remainingBytes;
 		private jsG<string, vHM> pendingResponses = new jsG<string, vHM>();
-		private vHL header = null;
+		private MessageHeader header = null;
 		private vkI pendingBuffer = new vkI();
 		private vHM currentResponse = null;
 		public ResponseDispatcher() {

@@ -11,7 +11,7 @@ namespace dgp230B {
     /// </summary>
     /// <param name="m">the message</param>
     /// <param name="items">the items</param>
-    public vND(vHL m, int items)
+    public vND(MessageHeader m, int items)
         : base(m) {
     }
   }

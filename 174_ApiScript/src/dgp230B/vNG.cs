@@ -14,7 +14,7 @@ namespace dgp230B {
     /// <summary>
     /// The header.
     /// </summary>
-    private vHL header;
+    private MessageHeader header;
 
     /// <summary>
     /// The response flags.
@@ -59,7 +59,7 @@ namespace dgp230B {
     /// <param name="cursorId">the cursor id</param>
     /// <param name="startingFrom">the starting cursor</param>
     /// <param name="numberReturned">the number returned</param>
-    public vNG(vHL header, int responseFlags, long cursorId, int startingFrom, int numberReturned)
+    public vNG(MessageHeader header, int responseFlags, long cursorId, int startingFrom, int numberReturned)
         : base(header) {
       this.header = header;
       this.responseFlags = responseFlags;

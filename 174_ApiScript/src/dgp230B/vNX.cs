@@ -13,13 +13,13 @@ namespace dgp230B {
     /// <summary>
     /// The header of the response.
     /// </summary>
-    protected internal readonly vHL T;
+    protected internal readonly MessageHeader T;
 
     /// <summary>
     /// A protected constructor.
     /// </summary>
     /// <param name="header">the header</param>
-    protected internal vNX(vHL header) {
+    protected internal vNX(MessageHeader header) {
       this.T = header;
     }
 
@@ -27,8 +27,8 @@ namespace dgp230B {
     /// Gets the header of the response.
     /// </summary>
     /// <returns>the header</returns>
-    public vHL L() {
-      vHL header = T;
+    public MessageHeader L() {
+      MessageHeader header = T;
       return header;
     }
 
@@ -41,7 +41,7 @@ namespace dgp230B {
       // header.
       byte[] hb = new byte[16];
       s.gA(hb);
-      vHL series = vTM.y(hb, 0);
+      MessageHeader series = vTM.y(hb, 0);
       vNX rlt = null;
       try {
         // Opcode 2013 reads 5 more bytes; any other opcode reads the 20-byte reply block of flags,

@@ -3,8 +3,8 @@ namespace dgp230B {
     /// Immutable holder of four integers, each exposed through its own single-letter accessor in
     /// constructor order.
     /// </summary>
-    internal class vHL {
-        public vHL(int first, int second, int third, int fourth) {
+    internal class MessageHeader {
+        public MessageHeader(int first, int second, int third, int fourth) {
             this.first = first;
             this.second = second;
             this.third = third;
