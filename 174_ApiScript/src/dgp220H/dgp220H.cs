@@ -468,7 +468,7 @@ namespace dgp220H {
 		    var column = sample.v(path);
 
 		    if (null == column) {
-			column = new lNm(path, false);
+			column = new BsonTypeStatistics(path, false);
 			sample.I.Add(column);
 		    }
 
@@ -495,7 +495,7 @@ namespace dgp220H {
 		{
 		    // Only a field named _id is created as a primary column; this flag is fixed when the
 		    // column is first seen.
-		    column = new lNm(path, "_id".Equals(item.h));
+		    column = new BsonTypeStatistics(path, "_id".Equals(item.h));
 		    sample.I.Add(column);
 		}
 
@@ -553,7 +553,7 @@ namespace dgp220H {
 		var column = sample.v(path);
 
 		if (null == column) {
-		    column = new lNm(path, false);
+		    column = new BsonTypeStatistics(path, false);
 		    sample.I.Add(column);
 		}
 
@@ -583,7 +583,7 @@ namespace dgp220H {
 		        var column = sample.v(path);
 
 		        if (null == column) {
-			    column = new lNm(path, false);
+			    column = new BsonTypeStatistics(path, false);
 			    sample.I.Add(column);
 		        }
 
@@ -677,7 +677,7 @@ namespace dgp220H {
 	    while (i < fields.X()) {
 		Xqj field = fields.K(i);
 		string path = field.B();
-		lNm info;
+		BsonTypeStatistics info;
 
 		// Reference fields are looked up by their full path, other fields by their name.
 		if (field is XqZ) {
@@ -690,7 +690,7 @@ namespace dgp220H {
 		// Fields absent from the sample get a column counted once as string so they still produce
 		// a definition.
 		if (null == info) {
-		    info = new lNm(field.K(), false);
+		    info = new BsonTypeStatistics(field.K(), false);
 		    info.O[2]++;
 		}
 
@@ -714,7 +714,7 @@ namespace dgp220H {
 	    int i = 0;
 
 	    while (i < sample.I.bc()) {
-		lNm info = sample.I.Ay(i);
+		BsonTypeStatistics info = sample.I.Ay(i);
 
 		columns.Add(Mw.Y(
 		    i,
@@ -743,7 +743,7 @@ namespace dgp220H {
 		string schema,
 		string table,
 		string columnName,
-		lNm info,
+		BsonTypeStatistics info,
 		lmK driver) {
 
 		// When the all-string option is on, every column is reported as type 16 whatever the
@@ -854,7 +854,7 @@ namespace dgp220H {
 		string table,
 		Xqj field,
 		XgD source,
-		lNm info,
+		BsonTypeStatistics info,
 		lmK driver) {
 
 		int bsonType = info.v();

@@ -4,17 +4,17 @@ namespace dgp220H {
     /// </summary>
     internal sealed class lNb {
         public readonly string A;
-        public readonly Xma<lNm> I;
+        public readonly Xma<BsonTypeStatistics> I;
 
         protected internal lNb(string s) {
             A = s;
-            I = new Xma<lNm>();
+            I = new Xma<BsonTypeStatistics>();
         }
 
-        public lNm v(string s) {
-            using (aPO<lNm> it = I.n()) {
+        public BsonTypeStatistics v(string s) {
+            using (aPO<BsonTypeStatistics> it = I.n()) {
                 while (it.MoveNext()) {
-                    lNm view = it.Current;
+                    BsonTypeStatistics view = it.Current;
                     if (s.Equals(view.a)) {
                         return view;
                     }

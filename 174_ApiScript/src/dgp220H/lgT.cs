@@ -34,7 +34,7 @@ namespace dgp220H
 			}
 			lNb sample = Sample(reader, fields, query);
 			Xma<XFN> columns = lrZ.Y(sample, dib, table, dhz);
-			lNm indexColumn = new lNm(lrZ.X("_index", dia.x), true);
+			BsonTypeStatistics indexColumn = new BsonTypeStatistics(lrZ.X("_index", dia.x), true);
 			indexColumn.O[16]++;
 			XFN item = lrZ.Mw.Y(columns.bc(), dib, table, query, indexColumn, dhz);
 			columns.Add(item);
@@ -132,7 +132,7 @@ namespace dgp220H
 				if (!idAdded)
 				{
 					lrw idValue = document.o("_id");
-					lNm idColumn = new lNm(lrZ.X("P_id", dia.x), true);
+					BsonTypeStatistics idColumn = new BsonTypeStatistics(lrZ.X("P_id", dia.x), true);
 					idColumn.O[idValue.E & 255]++;
 					if (dia.m)
 					{

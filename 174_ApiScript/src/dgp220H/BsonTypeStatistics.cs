@@ -1,5 +1,5 @@
 namespace dgp220H {
-    internal sealed class lNm {
+    internal sealed class BsonTypeStatistics {
         public readonly string a;
         public readonly bool djr;
 
@@ -9,7 +9,7 @@ namespace dgp220H {
 
         private int detectedType = -1;
 
-        public lNm(string name, bool option) {
+        public BsonTypeStatistics(string name, bool option) {
             this.a = name;
             this.djr = option;
         }
