@@ -58,8 +58,8 @@ namespace dgp220H {
                 case 16:
                 case 18:
                 case 19:
-                    // These values are passed to lNN for further resolution.
-                    result = (new lNN(counts, mostFrequent)).Y();
+                    // These values are passed to TypeCodeResolver for further resolution.
+                    result = (new TypeCodeResolver(counts, mostFrequent)).Y();
                     break;
             }
 

@@ -2,7 +2,7 @@ namespace dgp220H {
     /// <summary>
     /// Works out the number of documents to return from a set of counters.
     /// </summary>
-    internal sealed class lNN {
+    internal sealed class TypeCodeResolver {
         private readonly int[] counts;
         private readonly int defaultNumber;
 
@@ -11,7 +11,7 @@ namespace dgp220H {
         /// </summary>
         /// <param name="counters"></param>
         /// <param name="defaultNum"></param>
-        public lNN(int[] counters, int defaultNum) {
+        public TypeCodeResolver(int[] counters, int defaultNum) {
             counts = counters;
             defaultNumber = defaultNum;
         }
