@@ -544,7 +544,7 @@ namespace dgp220H {
 		return;
 	    }
 
-	    lNv settings = arraySettings.o(array.h);
+	    FlattenArraysEntry settings = arraySettings.o(array.h);
 
 	    // With no settings, a limit of 0, or an unlimited setting (-1) on an empty array, the
 	    // array is recorded as one column of code 4 instead of being expanded.

@@ -3,7 +3,7 @@ using System;
 namespace dgp220H {
     internal sealed class lNr {
         public readonly bool L;
-        public readonly Xma<lNv> S;
+        public readonly Xma<FlattenArraysEntry> S;
 
         /// <summary>
         /// Format "name=depth,..."; an entry without "=" becomes the wildcard "*". Example: "a=2,3"
@@ -12,12 +12,12 @@ namespace dgp220H {
         public lNr(bool enabled, string flattenArrays) {
             this.L = enabled;
 
-            this.S = new Xma<lNv>();
+            this.S = new Xma<FlattenArraysEntry>();
             try {
                 string[] groups = yh.gV(flattenArrays, ",");
                 foreach (string group in groups) {
                     string[] parts = yh.gV(group, "=");
-                    lNv setting = new lNv();
+                    FlattenArraysEntry setting = new FlattenArraysEntry();
                     if (1 < parts.Length) {
                         setting.F = parts[0];
                         setting.D = yh.oV(parts[1], 0);
@@ -40,10 +40,10 @@ namespace dgp220H {
         /// <summary>
         /// The first match in list order wins, so a wildcard before a named entry hides it.
         /// </summary>
-        public lNv o(string name) {
-            aPO<lNv> iterator = S.n();
+        public FlattenArraysEntry o(string name) {
+            aPO<FlattenArraysEntry> iterator = S.n();
             while (iterator.MoveNext()) {
-                lNv setting = iterator.get_Current();
+                FlattenArraysEntry setting = iterator.get_Current();
                 if ("*".Equals(setting.F)) {
                     return setting; //Wildcard group.
                 }
