@@ -19,22 +19,22 @@ namespace owo230N {
 
             dos = TimeZoneInfo.Local;
 
-            x = new hZh[] {
-                new hZh("YY", "yy", "yy"),
-                new hZh("YYYY", "yyyy", "yyyy"),
-                new hZh("MON", "MMM", "MMM"),
-                new hZh("DD", "dd", "dd"),
-                new hZh("DY", "EEE", "ddd"),
-                new hZh("HH24", "HH", "HH"),
-                new hZh("HH12", "hh", "hh"),
-                new hZh("AM", "a", "tt"),
-                new hZh("PM", "a", "tt"),
-                new hZh("MI", "mm", "mm"),
-                new hZh("SS", "ss", "ss"),
-                new hZh("TZH:TZM", "XXX", "zzz"),
-                new hZh("TZHTZM", "XX", "zzz"),
-                new hZh("TZH", "X", "zz"),
-                new hZh("TZD", "z", "zzz")
+            x = new DateFormatElement[] {
+                new DateFormatElement("YY", "yy", "yy"),
+                new DateFormatElement("YYYY", "yyyy", "yyyy"),
+                new DateFormatElement("MON", "MMM", "MMM"),
+                new DateFormatElement("DD", "dd", "dd"),
+                new DateFormatElement("DY", "EEE", "ddd"),
+                new DateFormatElement("HH24", "HH", "HH"),
+                new DateFormatElement("HH12", "hh", "hh"),
+                new DateFormatElement("AM", "a", "tt"),
+                new DateFormatElement("PM", "a", "tt"),
+                new DateFormatElement("MI", "mm", "mm"),
+                new DateFormatElement("SS", "ss", "ss"),
+                new DateFormatElement("TZH:TZM", "XXX", "zzz"),
+                new DateFormatElement("TZHTZM", "XX", "zzz"),
+                new DateFormatElement("TZH", "X", "zz"),
+                new DateFormatElement("TZD", "z", "zzz")
             };
         }
 
@@ -166,7 +166,7 @@ namespace owo230N {
 
         public abstract object rE(int index, hST reader);
 
-        public static hZh[] x;
+        public static DateFormatElement[] x;
 
         protected internal static string i(string format, hlO info) {
             string result = format;

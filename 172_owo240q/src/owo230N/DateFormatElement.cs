@@ -1,9 +1,9 @@
 namespace owo230N {
-    internal sealed class hZh {
+    internal sealed class DateFormatElement {
         public string n;
         public string K;
         public string V;
-        public hZh(string name, string pattern, string netPattern) {
+        public DateFormatElement(string name, string pattern, string netPattern) {
             n = name;
             K = pattern;
             V = netPattern;
