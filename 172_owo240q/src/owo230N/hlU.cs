@@ -3,7 +3,7 @@ using System;
 namespace owo230N {
     internal abstract class hlU {
         protected internal hCe U;
-        protected internal hlO h;
+        protected internal ArrowColumnMetadata h;
         protected internal Af v;
 
         protected static readonly DateTime I;
@@ -168,7 +168,7 @@ namespace owo230N {
 
         public static DateFormatElement[] x;
 
-        protected internal static string i(string format, hlO info) {
+        protected internal static string i(string format, ArrowColumnMetadata info) {
             string result = format;
 
             {
@@ -213,8 +213,8 @@ namespace owo230N {
             return converted;
         }
 
-        hlO ReadProperties(hCe column) {
-            hlO info = new hlO();
+        ArrowColumnMetadata ReadProperties(hCe column) {
+            ArrowColumnMetadata info = new ArrowColumnMetadata();
 
             var count = column.e();
 
@@ -239,7 +239,7 @@ namespace owo230N {
                 }
             }
 
-            hlO result = info;
+            ArrowColumnMetadata result = info;
             return result;
         }
     }

@@ -1,5 +1,5 @@
 namespace owo230N {
-internal class hlO {
+internal class ArrowColumnMetadata {
 	public int W;
 
 	public int A;
@@ -10,7 +10,7 @@ internal class hlO {
 
 	public int p;
 
-	public hlO() {
+	public ArrowColumnMetadata() {
 	}
 }
 }
