@@ -5,7 +5,7 @@ namespace owo240q
     internal abstract class ArrowResultChunkConverter
     {
         protected internal RTm chunk;
-        protected internal Nes precisionAndScale;
+        protected internal ArrowColumnMetadata precisionAndScale;
         protected internal vc session;
         protected static readonly DateTime UnixEpoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
         protected static readonly TimeZoneInfo UtcZone = TimeZoneInfo.Utc;
@@ -163,7 +163,7 @@ namespace owo240q
             return b;
         }
 
-        protected internal static string ToDotNetFormat(string sourceFormat, Nes scaleInfo)
+        protected internal static string ToDotNetFormat(string sourceFormat, ArrowColumnMetadata scaleInfo)
         {
             string format = sourceFormat;
             for (int idx = 0; idx < FormatMappings.Length; ++idx)
@@ -204,9 +204,9 @@ namespace owo240q
             return format;
         }
 
-        private Nes ReadPrecisionAndScale(RTm resultChunk)
+        private ArrowColumnMetadata ReadPrecisionAndScale(RTm resultChunk)
         {
-            Nes sfArrowResultChunkIteratorPrecisionAndScale = new Nes();
+            ArrowColumnMetadata sfArrowResultChunkIteratorPrecisionAndScale = new ArrowColumnMetadata();
             int columnCount = resultChunk.E();
             for (int columnOffset = 0; columnOffset < columnCount; ++columnOffset)
             {

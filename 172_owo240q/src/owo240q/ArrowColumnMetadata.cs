@@ -3,7 +3,7 @@ namespace owo240q
     /// <summary>
     /// Plain data holder with public fields and no behavior of its own.
     /// </summary>
-    internal class Nes
+    internal class ArrowColumnMetadata
     {
         public int v;
         public int n;
@@ -11,7 +11,7 @@ namespace owo240q
         public string k;
         public int D;
 
-        public Nes()
+        public ArrowColumnMetadata()
         {
         }
     }
