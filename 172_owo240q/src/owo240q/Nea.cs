@@ -8,7 +8,7 @@ namespace owo240q
     internal sealed class Nea : Neu, Xf, iz
     {
         private Neu current;
-        private epX<NeT> queries = new epX<NeT>();
+        private epX<QueryIdInfo> queries = new epX<QueryIdInfo>();
 
         /// <summary>
         /// Each query id is paired with the type at the same index; ids without a type get "0".
@@ -24,11 +24,11 @@ namespace owo240q
                 bool noType = index >= types.Length;
                 if (!noType)
                 {
-                    this.queries.Add(new NeT(ids[index], types[index]));
+                    this.queries.Add(new QueryIdInfo(ids[index], types[index]));
                 }
                 else
                 {
-                    this.queries.Add(new NeT(ids[index], "0"));
+                    this.queries.Add(new QueryIdInfo(ids[index], "0"));
                 }
                 index++;
             }
@@ -42,7 +42,7 @@ namespace owo240q
         public bool dZ()
         {
             // Takes and removes the head of the list; an empty list fails in tC.
-            NeT query = this.queries.tC(0);
+            QueryIdInfo query = this.queries.tC(0);
             this.queries.v(0);
             this.current = this.FetchResult(query, this.eob);
             bool opened = !(this.current == null);
@@ -153,7 +153,7 @@ namespace owo240q
         {
         }
 
-        private Neu FetchResult(NeT query, vc connection)
+        private Neu FetchResult(QueryIdInfo query, vc connection)
         {
             // A new request id is made for every fetch.
             string requestId = System.Guid.NewGuid().ToString();

@@ -5,13 +5,13 @@ namespace owo240q
     /// <summary>
     /// The data structure of each query id with metadata.
     /// </summary>
-    internal sealed class NeT
+    internal sealed class QueryIdInfo
     {
         private string queryId;
         private string typeId;
         private bool retrievable;
 
-        public NeT(string queryId, string typeId)
+        public QueryIdInfo(string queryId, string typeId)
         {
             this.queryId = queryId;
             this.typeId = typeId;
