@@ -598,7 +598,7 @@ internal sealed class GFG
         builder.AT(",");
     }
     builder.AT("]");
-    GdC arrayValue = new GdC(builder.ToString());
+    RawJsonValue arrayValue = new RawJsonValue(builder.ToString());
     return arrayValue;
   }
 

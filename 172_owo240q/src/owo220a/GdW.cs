@@ -38,11 +38,11 @@ namespace owo220a
 						.AT(":")
 						.AT("null");
 				}
-				else if (value is GdC)
+				else if (value is RawJsonValue)
 				{
 					json.AT("\"").AT(key).AT("\"")
 						.AT(":")
-						.AT(((GdC)value).h());
+						.AT(((RawJsonValue)value).h());
 				}
 				else
 				{

@@ -4,12 +4,12 @@ using System.Windows.Forms;
 
 namespace owo220a
 {
-	internal sealed class GdC
+	internal sealed class RawJsonValue
 	{
 		/// <summary>
 		/// Holds a single string that h returns unchanged.
 		/// </summary>
-		public GdC(string value)
+		public RawJsonValue(string value)
 		{
 			this.value = value;
 		}
