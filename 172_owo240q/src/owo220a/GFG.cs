@@ -465,7 +465,7 @@ internal sealed class GFG
         object value = null;
         VCL values = parameterValues[index];
         if (values == null)
-          value = new Gds();
+          value = new JsonNull();
         else
           value = BuildArrayValue(bindingTypes[index], values);
         VCL binding = new VCL();

@@ -32,7 +32,7 @@ namespace owo220a
 						.AT(":")
 						.AT(flag ? "true" : "false");
 				}
-				else if (value is Gds)
+				else if (value is JsonNull)
 				{
 					json.AT("\"").AT(key).AT("\"")
 						.AT(":")
@@ -454,7 +454,7 @@ namespace owo220a
 			request.Add("bindings");
 			if (bindings == null)
 			{
-				request.Add(new Gds());
+				request.Add(new JsonNull());
 			}
 			else
 			{
@@ -465,7 +465,7 @@ namespace owo220a
 			request.Add("describedJobId");
 			if (IF.Uq(describedJobId))
 			{
-				request.Add(new Gds());
+				request.Add(new JsonNull());
 			}
 			else
 			{

@@ -8,7 +8,7 @@ namespace owo220a
 	/// <summary>
 	/// Holds no state and no members; the type itself is all that is used.
 	/// </summary>
-	internal sealed class Gds
+	internal sealed class JsonNull
 	{
 	}
 }
