@@ -31,9 +31,9 @@ namespace owo240q
                 {
                     json.xe("null");
                 }
-                else if (value is NBa)
+                else if (value is RawJsonValue)
                 {
-                    json.xe(((NBa)value).w());
+                    json.xe(((RawJsonValue)value).w());
                 }
                 else
                 {

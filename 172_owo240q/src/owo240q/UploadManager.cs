@@ -497,7 +497,7 @@ namespace owo240q
 						buffer.xe("[");
 						this.AppendValue(aintColumnTypes[j], values, rowIndex, buffer);
 						buffer.xe("]");
-						l = new NBa(buffer.ToString());
+						l = new RawJsonValue(buffer.ToString());
 					}
 
 					Ruu gQ = new Ruu();
@@ -581,7 +581,7 @@ namespace owo240q
 			}
 
 			finalBuilder.xe("]");
-			object ret = new NBa(finalBuilder.ToString());
+			object ret = new RawJsonValue(finalBuilder.ToString());
 			return ret;
 		}
 

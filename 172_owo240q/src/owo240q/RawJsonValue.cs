@@ -3,11 +3,11 @@ namespace owo240q
     /// <summary>
     /// Immutable wrapper that hands back the string it was built with.
     /// </summary>
-    internal sealed class NBa
+    internal sealed class RawJsonValue
     {
         private string text;
 
-        public NBa(string value)
+        public RawJsonValue(string value)
         {
             text = value;
         }
