@@ -27,7 +27,7 @@ namespace owo240q
                 {
                     json.xe((bool)value ? "true" : "false");
                 }
-                else if (value is NBk)
+                else if (value is JsonNull)
                 {
                     json.xe("null");
                 }
@@ -392,7 +392,7 @@ namespace owo240q
             request.Add("bindings");
             if (bindings == null)
             {
-                request.Add(new NBk());
+                request.Add(new JsonNull());
             }
             else
             {
@@ -403,7 +403,7 @@ namespace owo240q
             request.Add("describedJobId");
             if (JQ.Wx(describedJobId))
             {
-                request.Add(new NBk());
+                request.Add(new JsonNull());
             }
             else
             {

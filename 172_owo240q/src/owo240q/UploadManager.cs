@@ -465,7 +465,7 @@ namespace owo240q
 					object l = null;
 					Ruu values = this.bindingValueLists[j];
 					if (values == null) {
-						l = new NBk();
+						l = new JsonNull();
 					} else {
 						l = BuildValueArray(aintColumnTypes[j], values);
 					}
@@ -491,7 +491,7 @@ namespace owo240q
 					object l = null;
 					Ruu values = this.bindingValueLists[j];
 					if (values == null) {
-						l = new NBk();
+						l = new JsonNull();
 					} else {
 						Ruv buffer = new Ruv();
 						buffer.xe("[");

@@ -569,7 +569,7 @@ namespace owo240q {
 					u.Add((object)v);
 					u.Add((object)"value");
 					if (par.S() == null) {
-						u.Add((object)new NBk());
+						u.Add((object)new JsonNull());
 					}
 					else {
 						u.Add((object)NBJ.h(par.b(), par, n));
@@ -605,7 +605,7 @@ namespace owo240q {
 					u.Add((object)v);
 					u.Add((object)"value");
 					if (mrs.S() == null) {
-						u.Add((object)new NBk());
+						u.Add((object)new JsonNull());
 					}
 					else {
 						u.Add((object)NBJ.h(mrs.b(), mrs, n));
@@ -638,7 +638,7 @@ namespace owo240q {
 				u.Add((object)v);
 				u.Add((object)"value");
 				if (mrs.S() == null) {
-					u.Add((object)new NBk());
+					u.Add((object)new JsonNull());
 				}
 				else {
 					u.Add((object)NBJ.h(mrs.b(), mrs, n));
@@ -681,7 +681,7 @@ namespace owo240q {
 				u.Add((object)"ANY");
 				u.Add((object)"value");
 				if (mrs.S() == null) {
-					u.Add((object)new NBk());
+					u.Add((object)new JsonNull());
 				}
 				else {
 					string v = NBJ.h(mrs.b(), mrs, n);
