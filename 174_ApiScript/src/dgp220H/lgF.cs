@@ -37,7 +37,7 @@ namespace dgp220H
 		/// <param name="length">the length of the user provided data.</param>
 		/// <param name="mechanism">the GSSAPI mechanism.</param>
 		/// <param name="encryption">Encrypt information.</param>
-		public lgF(int tokenLength, byte[] data, int offset, int length, lgs mechanism, lgD encryption) : base(tokenLength, mechanism, encryption)
+		public lgF(int tokenLength, byte[] data, int offset, int length, lgs mechanism, GssMessageProperties encryption) : base(tokenLength, mechanism, encryption)
 		{
 			H = re.a(8);
 			G = GetPadding(length);
@@ -56,7 +56,7 @@ namespace dgp220H
 		/// <param name="token">Wire protocol format of GSS-API Wrap token to parse.</param>
 		/// <param name="mechanism">the GSSAPI mechanism.</param>
 		/// <param name="encryption">Encrypt information.</param>
-		public lgF(byte[] token, lgs mechanism, lgD encryption) : base(token, mechanism, encryption)
+		public lgF(byte[] token, lgs mechanism, GssMessageProperties encryption) : base(token, mechanism, encryption)
 		{
 			dmi = mechanism;
 			E = encryption;

@@ -9,7 +9,7 @@ namespace dgp220H
 		private byte[] confounder = null;
 
 		/// <summary>Initializes this class.</summary>
-		public lgK(int tokenId, byte[] data, int offset, int length, lgs mechanism, lgD encryption) : base(tokenId, mechanism, encryption)
+		public lgK(int tokenId, byte[] data, int offset, int length, lgs mechanism, GssMessageProperties encryption) : base(tokenId, mechanism, encryption)
 		{
 			confounder = re.a(16);
 			if (!mechanism.m())
@@ -28,7 +28,7 @@ namespace dgp220H
 		}
 
 		/// <summary>Initializes this class from a received token.</summary>
-		public lgK(byte[] token, lgs mechanism, lgD encryption) : base(token, mechanism, encryption)
+		public lgK(byte[] token, lgs mechanism, GssMessageProperties encryption) : base(token, mechanism, encryption)
 		{
 		}
 

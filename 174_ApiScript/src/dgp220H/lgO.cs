@@ -15,7 +15,7 @@ namespace dgp220H
 		public lgu l;
 
 		/// <summary>Encrypt information</summary>
-		public lgD E;
+		public GssMessageProperties E;
 
 		/// <summary>Gets the length of the fields specific to the derived token.</summary>
 		/// <returns> the total length of the data needed to encode the specific fields of the object which extends this abstract class to be passed as a GSS-API MIC token to the server in an wire format</returns>
@@ -47,7 +47,7 @@ namespace dgp220H
 		/// <param name="length">the length of the data needed to encode the specific fields of the object which extends this abstract class to be passed as a GSS-API MIC token in an wire format.</param>
 		/// <param name="mechanism">the GSSAPI mechanism.</param>
 		/// <param name="encryption">Encrypt information.</param>
-		protected lgO(int length, lgs mechanism, lgD encryption)
+		protected lgO(int length, lgs mechanism, GssMessageProperties encryption)
 		{
 			this.w = length;
 			E = encryption;
@@ -61,7 +61,7 @@ namespace dgp220H
 		/// <param name="token">Wire protocol format of GSS-API MIC token to parse.</param>
 		/// <param name="mechanism">the GSSAPI mechanism.</param>
 		/// <param name="encryption">Encrypt information.</param>
-		protected lgO(byte[] token, lgs mechanism, lgD encryption)
+		protected lgO(byte[] token, lgs mechanism, GssMessageProperties encryption)
 		{
 			E = encryption;
 			encryptionRequired = mechanism.m();

@@ -27,7 +27,7 @@ namespace dgp220H
 		public byte[] U;
 
 		/// <summary>Encryption information.</summary>
-		public lgD V = null;
+		public GssMessageProperties V = null;
 
 		/// <summary>The token header.</summary>
 		protected lgc dmm = null;
@@ -44,7 +44,7 @@ namespace dgp220H
 		public int H = 0;
 
 		/// <summary>Initializes this class.</summary>
-		public lgP(int tokenId, lgs mechanism, lgD encryption)
+		public lgP(int tokenId, lgs mechanism, GssMessageProperties encryption)
 		{
 			dmn = tokenId;
 			s = mechanism;
@@ -54,7 +54,7 @@ namespace dgp220H
 		}
 
 		/// <summary>Initializes this class.</summary>
-		public lgP(byte[] token, lgs mechanism, lgD encryption)
+		public lgP(byte[] token, lgs mechanism, GssMessageProperties encryption)
 		{
 			s = mechanism;
 			V = encryption;
@@ -120,7 +120,7 @@ namespace dgp220H
 		/// begins.</param>
 		/// <param name="length">the length of the data following offset.</param>
 		/// <param name="encryption">Encryption information.</param>
-		protected void K(byte[] data, int offset, int length, lgD encryption)
+		protected void K(byte[] data, int offset, int length, GssMessageProperties encryption)
 		{
 			V.U(0);
 			dmm = new lgc(dmn, encryption.Y(), this);

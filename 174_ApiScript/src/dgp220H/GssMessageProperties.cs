@@ -1,6 +1,6 @@
 namespace dgp220H
 {
-	internal class lgD
+	internal class GssMessageProperties
 	{
 		/// <summary>Request Id to set in the GSS-API packet.</summary>
 		private int requestId;
@@ -13,14 +13,14 @@ namespace dgp220H
 
 		/// <summary>Initializes this class.</summary>
 		/// <param name="encrypted">Flag indicating that the GSSAPI message is encrypted.</param>
-		public lgD(bool encrypted) : this(0, encrypted)
+		public GssMessageProperties(bool encrypted) : this(0, encrypted)
 		{
 		}
 
 		/// <summary>Initializes this class.</summary>
 		/// <param name="messageId">Request Id to set in the GSS-API packet.</param>
 		/// <param name="encrypted">Flag indicating that the GSSAPI message is encrypted.</param>
-		public lgD(int messageId, bool encrypted)
+		public GssMessageProperties(int messageId, bool encrypted)
 		{
 			requestId = messageId;
 			this.encrypted = encrypted;
