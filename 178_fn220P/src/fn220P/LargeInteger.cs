@@ -1,7 +1,7 @@
 using System;
 using System.Globalization;
 namespace fn220P {
-    internal class Ifw {
+    internal class LargeInteger {
         public override string ToString() {
             string text = Format(this);
             return text;
@@ -25,7 +25,7 @@ namespace fn220P {
         /// Formats an arbitrary-size integer in decimal by repeatedly converting base-2^32 words
         /// into base-10^9 chunks; a null bits array means the value fits in sign alone.
         /// </summary>
-        private string Format(Ifw value) {
+        private string Format(LargeInteger value) {
             string result;
             if (value.bits == null) {
                 result = value.sign.ToString("D", System.Globalization.NumberFormatInfo.CurrentInfo);
