@@ -161,7 +161,7 @@ internal class WSI{
     String text = U(row,col);
     if(1 == type){
       String formatCode = "0";
-      WSY style = (WSY) this.cellStyles.@or(row,col);
+      CellFont style = (CellFont) this.cellStyles.@or(row,col);
       if(null != style){
         formatCode = style.z();
       }
@@ -177,7 +177,7 @@ internal class WSI{
   }
   public String b(WcI cell){
     String category = "General";
-    WSY style = (WSY) this.cellStyles.@or(cell.H,cell.J);
+    CellFont style = (CellFont) this.cellStyles.@or(cell.H,cell.J);
     if(null != style){
       String formatCode = style.z();
       if("0".Equals(formatCode)){
@@ -522,7 +522,7 @@ internal class WSI{
     keepDataValidations = value;
   }
   public Wcf n(int row,int col){
-    WSY style = (WSY) this.cellStyles.@or(row,col);
+    CellFont style = (CellFont) this.cellStyles.@or(row,col);
     Wct border = (Wct) cellBorders.@or(row,col);
     if(null == style && null == border){
       return null;
@@ -542,7 +542,7 @@ internal class WSI{
       object[] found = new object[1];
       this.cellStyles.V(new WcI(0,col - 1,1048575,col - 1));
       while(this.cellStyles.Hy(rows,cols,found)){
-        WSY style = (WSY) found[0];
+        CellFont style = (CellFont) found[0];
         if(null != style){
           for(int i = 0;i < count;++i){
             this.cellStyles.O(rows[0],col + i,style.Y());
@@ -571,7 +571,7 @@ internal class WSI{
           rowColumnInfo.U(col + i,mergedColumn.n());
         }
       }
-      WSY leftStyle = rowColumnInfo.uj(col - 1);
+      CellFont leftStyle = rowColumnInfo.uj(col - 1);
       if(null != leftStyle){
         for(int i = 0;i < count;++i){
           rowColumnInfo.b(col + i,leftStyle.Y());
@@ -614,7 +614,7 @@ internal class WSI{
       object[] found = new object[1];
       this.cellStyles.V(new WcI(row - 1,0,row - 1,16383));
       while(this.cellStyles.Hy(rows,cols,found)){
-        WSY style = (WSY) found[0];
+        CellFont style = (CellFont) found[0];
         if(null != style){
           for(int i = 0;i < count;++i){
             this.cellStyles.O(row + i,cols[0],style.Y());
@@ -643,7 +643,7 @@ internal class WSI{
           rowColumnInfo.p(row + i,mergedRow.n());
         }
       }
-      WSY upperStyle = rowColumnInfo.G(row - 1);
+      CellFont upperStyle = rowColumnInfo.G(row - 1);
       if(null != upperStyle){
         for(int i = 0;i < count;++i){
           rowColumnInfo.w(row + i,upperStyle.Y());
@@ -753,7 +753,7 @@ internal class WSI{
       values.V(new WcI(0,col,1048575,col));
       while(values.Hy(rows,cols,found)){
         String text = A(rows[0],cols[0]);
-        WSY style = this.ResolveStyle(rows[0],cols[0]);
+        CellFont style = this.ResolveStyle(rows[0],cols[0]);
         if(text.Length > 0){
           int needed = WSd.T(style.T(),((int) style.U()),dpi,text);
           if(needed > width){
@@ -774,7 +774,7 @@ internal class WSI{
       values.V(new WcI(row,0,row,16383));
       while(values.Hy(rows,cols,found)){
         String text = A(rows[0],cols[0]);
-        WSY style = this.ResolveStyle(rows[0],cols[0]);
+        CellFont style = this.ResolveStyle(rows[0],cols[0]);
         if(text.Length > 0){
           int needed = WSd.q(style.T(),((int) style.U()),dpi,text);
           if(needed > height){
@@ -1021,7 +1021,7 @@ internal class WSI{
       double[] number = new double[1];
       if(WSd.h(text,number,formulas.dvo)){
         values.O(row,col,((Object) ("" + number[0])));
-        WSY style = this.ResolveStyle(row,col);
+        CellFont style = this.ResolveStyle(row,col);
         String category = WSG.C(style.z());
         if(!category.Equals("Date&Time")){
           style = style.Y();
@@ -1045,8 +1045,8 @@ internal class WSI{
     }
     return border;
   }
-  private WSY ResolveStyle(int row,int col){
-    WSY style = (WSY) cellStyles.@or(row,col);
+  private CellFont ResolveStyle(int row,int col){
+    CellFont style = (CellFont) cellStyles.@or(row,col);
     if(null == style){
       style = rowColumnInfo.G(row);
       if(null == style){
@@ -1054,10 +1054,10 @@ internal class WSI{
       }
     }
     if(null == style && null != workbook.ll().O()){
-      style = ((WSY) workbook.ll().O().n());
+      style = ((CellFont) workbook.ll().O().n());
     }
     if(null == style){
-      style = WSY.dtx;
+      style = CellFont.dtx;
     }
     return style;
   }
@@ -1146,7 +1146,7 @@ internal sealed class Dw{
     }
     return new Wcf(info.D,info.d);
   }
-  public WSY G(int row){
+  public CellFont G(int row){
     if(row >= rows.O()){
       return null;
     }
@@ -1188,7 +1188,7 @@ internal sealed class Dw{
     }
     return new Wcf(info.j,info.G);
   }
-  public WSY uj(int col){
+  public CellFont uj(int col){
     if(col >= columns.O()){
       return null;
     }
@@ -1231,7 +1231,7 @@ internal sealed class Dw{
     info.d = format.V();
     info.D = format.n();
   }
-  public void w(int row,WSY style){
+  public void w(int row,CellFont style){
     WSd.T(rows,row);
     DA info = (DA) rows.C(row);
     if(null == info){
@@ -1278,7 +1278,7 @@ internal sealed class Dw{
     info.G = format.V();
     info.j = format.n();
   }
-  public void b(int col,WSY style){
+  public void b(int col,CellFont style){
     WSd.T(columns,col);
     DH info = (DH) columns.C(col);
     if(null == info){
@@ -1431,7 +1431,7 @@ public sealed class DA{
   public bool n = false;
   public bool w = false;
   public Wct d = null;
-  public WSY D = null;
+  public CellFont D = null;
   public int l = 0;
   public DA(){
   }
@@ -1441,7 +1441,7 @@ public sealed class DH{
   public bool u = false;
   public bool n = false;
   public Wct G = null;
-  public WSY j = null;
+  public CellFont j = null;
   public int dwy = 0;
   public DH(){
   }

@@ -6,19 +6,19 @@ namespace rxo220u
 	/// </summary>
 	internal class Wcf
 	{
-		private WSY coreFormat;
+		private CellFont coreFormat;
 		private Wct extraFormat;
 
 		public Wcf()
 		{
-			coreFormat = new WSY();
+			coreFormat = new CellFont();
 			extraFormat = new Wct();
 		}
 
-		public Wcf(WSY core, Wct extra)
+		public Wcf(CellFont core, Wct extra)
 		{
 			// Missing parts are replaced with fresh defaults, so neither field is ever null.
-			coreFormat = core == null ? new WSY() : core;
+			coreFormat = core == null ? new CellFont() : core;
 			extraFormat = extra == null ? new Wct() : extra;
 
 			if (extra != null) {
@@ -27,9 +27,9 @@ namespace rxo220u
 			}
 		}
 
-		public WSY n()
+		public CellFont n()
 		{
-			WSY result = coreFormat;
+			CellFont result = coreFormat;
 			return result;
 		}
 

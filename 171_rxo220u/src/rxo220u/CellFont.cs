@@ -6,11 +6,11 @@ using System;
 /// Font and style record. Each setter also sets a bit in duh, for example the font size sets 32, so
 /// callers can tell which fields were set explicitly.
 /// </summary>
-class WSY
+class CellFont
 {
-	public WSY Y()
+	public CellFont Y()
 	{
-		WSY def = new WSY();
+		CellFont def = new CellFont();
 		def.valueOne = valueOne;
 		def.valueTwo = valueTwo;
 		def.formatCode = formatCode;
@@ -27,14 +27,14 @@ class WSY
 		def.duh = duh;
 		def.valueSix = valueSix;
 		def.extra = extra;
-		WSY res = def;
+		CellFont res = def;
 		return res;
 	}
 	/// <summary>
 	/// Compares every field except duh, so two records with the same values are equal even if they
 	/// were set by different setters.
 	/// </summary>
-	public bool b(WSY other)
+	public bool b(CellFont other)
 	{
 		bool ret = valueOne == other.valueOne && valueTwo == other.valueTwo && formatCode.Equals(other.formatCode) && valueThree == other.valueThree && valueFour == other.valueFour && fontSize == other.fontSize && this.colorThree.Equals(other.colorThree) && fontName.Equals(other.fontName) && colorTwo.Equals(other.colorTwo) && extra.Equals(other.extra) && colorOne.Equals(other.colorOne) && enabled == other.enabled && valueFive == other.valueFive && valueSix == other.valueSix && underline.Equals(other.underline);
 		return ret;
@@ -213,6 +213,6 @@ class WSY
 	/// <summary>
 	/// Shared default instance; changing it affects every caller that reads it.
 	/// </summary>
-	public static WSY dtx = new WSY();
+	public static CellFont dtx = new CellFont();
 }
 }
