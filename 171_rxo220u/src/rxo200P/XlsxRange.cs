@@ -53,7 +53,7 @@ namespace rxo200P
                 {
                     end = XlsxUtils.ParseCellReference(parts[endPart]);
                 }
-                return new XlsxRange(sheetName, new WXR(start[columnIndex], end[columnIndex], start[rowIndex], end[rowIndex]));
+                return new XlsxRange(sheetName, new CellRange(start[columnIndex], end[columnIndex], start[rowIndex], end[rowIndex]));
             }
             catch (Exception)
             {
@@ -61,7 +61,7 @@ namespace rxo200P
             }
         }
 
-        public readonly WXR Bounds;
+        public readonly CellRange Bounds;
 
         public readonly string SheetName;
 
@@ -72,7 +72,7 @@ namespace rxo200P
             return (reference != null) && ((reference.IndexOf("#") != -1) || (reference.IndexOf("!") != -1));
         }
 
-        private XlsxRange(string sheetName, WXR bounds)
+        private XlsxRange(string sheetName, CellRange bounds)
         {
             this.SheetName = sheetName;
             this.Bounds = bounds;
