@@ -29,13 +29,13 @@ namespace ur190W {
         }
 
         public override string yy(string value) {
-            // The value first passes through Drr.WP, then Dry.B with the password; yh applies the
+            // The value first passes through Drr.WP, then AesEcbCipher.B with the password; yh applies the
             // inverse steps in reverse order, so the two orders must stay mirrored.
-            return Dry.B(this.password, Drr.WP(value));
+            return AesEcbCipher.B(this.password, Drr.WP(value));
         }
 
         public override string yh(string value) {
-            return Drr.WV(Dry.t(this.password, value));
+            return Drr.WV(AesEcbCipher.t(this.password, value));
         }
 
         /// <summary>

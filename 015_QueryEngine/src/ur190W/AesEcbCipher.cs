@@ -7,7 +7,7 @@ using System.Text;
 
 namespace ur190W
 {
-    class Dry
+    class AesEcbCipher
     {
         public static string Encrypt(string str, byte[] key)
         {
