@@ -13,7 +13,7 @@ namespace ZenraRa
             // The exception is returned rather than thrown, so the caller decides where to throw
             // it; the rejected keyword is placed in quotes in the message to show the exact name
             // given.
-            return new ArgumentException(rvp220H.eSQ.
+            return new ArgumentException(rvp220H.MessageFormatter.
                                                    F("Keyword not supported: '{0}'", new object[] { keyword }));
         }
 

@@ -67,7 +67,7 @@ namespace rvp220H {
                     fileUri = (baseUri + this.ivY(context));
                 }
                 else if (!(tableExists)) {
-                    throw eSQ.u("ListTables", "A table could not be found that matches {0}.", new object[] {
+                    throw MessageFormatter.u("ListTables", "A table could not be found that matches {0}.", new object[] {
                                 tableName});
                 }
                 // A location without an extension gets the subclass's default extension.

@@ -80,13 +80,13 @@ namespace rvp220H {
         protected internal override void Yj(){
             base.Yj();
             if (this.w && !this.efe.Yx(eSX.C)) {
-                throw eSQ.u("CacheQueryStatement", "The provider does not allow the \"{0}\" operation.", new object[]{"CACHE QUERY"});
+                throw MessageFormatter.u("CacheQueryStatement", "The provider does not allow the \"{0}\" operation.", new object[]{"CACHE QUERY"});
             }
             if (base.k == null) {
-                throw eSQ.u("ExecutionException", "Invalid query [{0}].", new object[]{"<NULL>"});
+                throw MessageFormatter.u("ExecutionException", "Invalid query [{0}].", new object[]{"<NULL>"});
             }
             if (base.k.W() == (eub)1 && base.k.D() == null) {
-                throw eSQ.u("ExecutionException", "Invalid query [{0}].", new object[]{base.k.b()});
+                throw MessageFormatter.u("ExecutionException", "Invalid query [{0}].", new object[]{base.k.b()});
             }
         }
 
@@ -136,7 +136,7 @@ namespace rvp220H {
             // execution.
             this.Xv();
             if (this.cachedColumns == null || this.cachedColumns.r() == 0) {
-                throw eSQ.u("ExecutionException", "Unable to get schema.", new object[]{});
+                throw MessageFormatter.u("ExecutionException", "Unable to get schema.", new object[]{});
             }
             this.rewritten = SoP.F(base.k, this.cachedColumns, null);
             this.XU(this.rewritten);

@@ -113,7 +113,7 @@ namespace rvp220H {
                 this.YE();
                 SdX result = this.YZ();
                 if (result == null) {
-                    throw eSQ.u("ExecuteException", "The query cannot be executed: {0} is not supported.", new object[]{this.k.W()});
+                    throw MessageFormatter.u("ExecuteException", "The query cannot be executed: {0} is not supported.", new object[]{this.k.W()});
                 }
                 // If wrapping fails, the raw result is closed so it does not stay open. Errors
                 // from closing are swallowed so the first exception is the one rethrown.
@@ -267,7 +267,7 @@ namespace rvp220H {
                                 parameter.W(text);
                             }
                             catch (Exception ex) {
-                                throw new SFC("Error", eSQ.F("Error parsing date value in parameter [{0}]", new object[]{parameter.u()}), ex);
+                                throw new SFC("Error", MessageFormatter.F("Error parsing date value in parameter [{0}]", new object[]{parameter.u()}), ex);
                             }
                         }
                     }
@@ -596,7 +596,7 @@ namespace rvp220H {
             bool readOnly = columns.I(column.F()) && columns.uu(column.F());
             bool updatable = !readOnly || allowReadOnly;
             if (!updatable) {
-                throw eSQ.u("ReadOnlyException", "Column [{0}] could not be updated. This column is read-only.", new object[]{column.F()});
+                throw MessageFormatter.u("ReadOnlyException", "Column [{0}] could not be updated. This column is read-only.", new object[]{column.F()});
             }
         }
 
@@ -662,7 +662,7 @@ namespace rvp220H {
                     {
                         if (!this.n.fX("AllowUserVariables", false))
                         {
-                            throw new SFC("EvdeFenStatement", eSQ.F("Unable to bind the parameter: {0}.", new object[]{variable.D()}));
+                            throw new SFC("EvdeFenStatement", MessageFormatter.F("Unable to bind the parameter: {0}.", new object[]{variable.D()}));
                         }
                     }
                     else {
@@ -766,12 +766,12 @@ namespace rvp220H {
                     return;
                 }
                 if (this.verifyCatalog && table.u() != null && !this.NamesEqual(this.CatalogName(), table.u())) {
-                    throw eSQ.u("Verification", eSQ.F("The catalog name '{0}' is invalid.", new object[]{table.u()}), new object[0]);
+                    throw MessageFormatter.u("Verification", MessageFormatter.F("The catalog name '{0}' is invalid.", new object[]{table.u()}), new object[0]);
                 }
                 // The schema passes if it matches the connection schema or the user-views schema;
                 // a blank UserViewsSchemaName falls back to "UserViews".
                 if (this.verifySchema && table.n() != null && this.NamesEqual(this.SchemaName(), table.n()) == false  && this.NamesEqual(this.UserViewsSchema(), table.n()) == false) {
-                    throw eSQ.u("Verification", eSQ.F("The schema name '{0}' is invalid.", new object[]{table.n()}), new object[0]);
+                    throw MessageFormatter.u("Verification", MessageFormatter.F("The schema name '{0}' is invalid.", new object[]{table.n()}), new object[0]);
                 }
             }
 
