@@ -1,6 +1,6 @@
 namespace sx220t
 {
-    internal class NPc
+    internal class AssertHelper
     {
         /// <summary>
         /// W has an empty body, so q returns whatever condition is.
