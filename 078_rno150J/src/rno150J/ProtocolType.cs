@@ -3,7 +3,7 @@ namespace rno150J
     /// <summary>
     /// Values of ODBCRemotingConfig.PROTOCOL_TYPE other than the MySQL default (1).
     /// </summary>
-    internal static class pbj
+    internal static class ProtocolType
     {
         public const int THRIFT_BINARY = 2;
     }

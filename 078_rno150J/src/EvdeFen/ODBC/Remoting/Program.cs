@@ -38,7 +38,7 @@ namespace EvdeFen.ODBC.Remoting
         // configured default.
         if (dvo160b.DaemonCommandLine.ProtocolTds.Equals(protocol, StringComparison.InvariantCultureIgnoreCase))
         {
-          ODBCRemotingConfig.PROTOCOL_TYPE = rno150J.pbj.THRIFT_BINARY;
+          ODBCRemotingConfig.PROTOCOL_TYPE = rno150J.ProtocolType.THRIFT_BINARY;
         }
       }
       else if (cmd.HasOption(dvo160b.DaemonCommandLine.VersionLong))
@@ -91,7 +91,7 @@ namespace EvdeFen.ODBC.Remoting
 
           if (dvo160b.DaemonCommandLine.ProtocolTds.Equals(protocol, StringComparison.InvariantCultureIgnoreCase))
           {
-            ODBCRemotingConfig.PROTOCOL_TYPE = rno150J.pbj.THRIFT_BINARY;
+            ODBCRemotingConfig.PROTOCOL_TYPE = rno150J.ProtocolType.THRIFT_BINARY;
             aargs = new string[] { "-" + dvo160b.DaemonCommandLine.ProtocolShort, dvo160b.DaemonCommandLine.ProtocolTds };
           }
         }
@@ -108,7 +108,7 @@ namespace EvdeFen.ODBC.Remoting
           string protocol = cmd.GetOptionValue(dvo160b.DaemonCommandLine.ProtocolShort);
           if (dvo160b.DaemonCommandLine.ProtocolTds.Equals(protocol, StringComparison.InvariantCultureIgnoreCase))
           {
-            ODBCRemotingConfig.PROTOCOL_TYPE = rno150J.pbj.THRIFT_BINARY;
+            ODBCRemotingConfig.PROTOCOL_TYPE = rno150J.ProtocolType.THRIFT_BINARY;
           }
         }
         rno150J.ServiceManager.H();
