@@ -2,10 +2,10 @@ using System;
 
 namespace cos160A
 {
-    class MEM
+    class UriParts
     {
         private Uri u;
-		public MEM(String url)
+		public UriParts(String url)
 		{
 			// Throws UriFormatException on a malformed or relative address and
 			// ArgumentNullException on null, so a bad address fails here rather than in later
