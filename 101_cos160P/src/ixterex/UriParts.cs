@@ -2,9 +2,9 @@ using System;
 
 namespace ixterex
 {
-    class MTT
+    class UriParts
     {
-        public MTT(string gt)
+        public UriParts(string gt)
         {
             // Throws UriFormatException for a relative or malformed address and
             // ArgumentNullException for null, so an invalid string fails here rather than in the
