@@ -57,7 +57,7 @@ namespace cos160A {
 			int index;
 			MiR pending;
 			Mib entityType;
-			MiE property;
+			PropertyInfo property;
 			bool usePrimaryKeys;
 			MiF entitySet;
 			MiQ functionImport;
@@ -89,7 +89,7 @@ namespace cos160A {
 				for (index = 0; index < this.pendingComplexProperties.WA(); index++) {
 					pending = (MiR)this.pendingComplexProperties.H(index);
 					entityType = (Mib)this.entityTypes.H(pending.w);
-					property = (MiE)entityType.j.H(pending.V);
+					property = (PropertyInfo)entityType.j.H(pending.V);
 					// A pending type name that never appeared as a complex or enum type is skipped.
 					test = this.complexTypeLookup.ContainsKey(pending.g);
 					if (test == true) {
@@ -172,7 +172,7 @@ namespace cos160A {
 			int baseIndex, keyIndex;
 			string key;
 			int index;
-			MiE property;
+			PropertyInfo property;
 			Mis navigation;
 			MiC association;
 			string referencedProperties, constraintProperties, targetType, multiplicity;
@@ -198,7 +198,7 @@ namespace cos160A {
 				// below, so it is not written again.
 				if (keysFirst == true) {
 					for (index = 0; index < entityType.j.WA(); index++) {
-						property = (MiE)entityType.j.H(index);
+						property = (PropertyInfo)entityType.j.H(index);
 
 						// Key names are stored as namespace plus property name, so the property
 						// name is qualified the same way before comparing.
@@ -219,7 +219,7 @@ namespace cos160A {
 				}}}}
 			
 			for (index = 0; index < entityType.j.WA(); index++) {
-				property = (MiE)entityType.j.H(index);
+				property = (PropertyInfo)entityType.j.H(index);
 				test = keysFirst == true && entityType.B.Contains(entityType.x + "." + property.b) == true;
 				if (test == true) {
 					continue;
@@ -489,16 +489,16 @@ namespace cos160A {
 			return sorted;
 		}
 		
-		// sort the provided array of MiE objects by name
+		// sort the provided array of PropertyInfo objects by name
 		private Myp SortProperties(Myp items){
 			Myp sorted = new Myp();
 			int itemIndex;
 			for (itemIndex = 0; itemIndex < items.WA(); itemIndex++) {
-				MiE item = (MiE)items.G(itemIndex);
+				PropertyInfo item = (PropertyInfo)items.G(itemIndex);
 				bool inserted = false;
 				int position;
 				for (position = 0; position < sorted.WA(); position++) {
-					MiE other = (MiE)sorted.G(position);
+					PropertyInfo other = (PropertyInfo)sorted.G(position);
 					bool test = item.b.CompareTo(other.b) >= 0;
 					
 					if (test == false) {
@@ -566,7 +566,7 @@ namespace cos160A {
 				Mii parameter;
 				MiC association;
 				MiG end;
-				MiE property;
+				PropertyInfo property;
 				int attrIndex;
 				string typeName, typeNamespace, typeShortName;
 				int complexIndex;
@@ -775,7 +775,7 @@ namespace cos160A {
 																				} else {
 																					test = true == elementName.Equals("Property") && true == this.currentPath.ToLower().Equals("/edmx/dataservices/schema/entitytype/property");
 																					if (test == true) {
-																						property = new MiE();
+																						property = new PropertyInfo();
 																						property.b = this.cew.EE("Name");
 																						property.r = this.cew.EE("Type");
 																						property.t = this.cew.EE("Nullable");
@@ -936,7 +936,7 @@ namespace cos160A {
 																									} else {
 																										test = true == elementName.Equals("Property") && true == this.currentPath.ToLower().Equals("/edmx/dataservices/schema/complextype/property");
 																										if (test == true) {
-																											property = new MiE();
+																											property = new PropertyInfo();
 																											property.b = this.cew.EE("Name");
 																											property.r = this.cew.EE("Type");
 																											property.t = this.cew.EE("Nullable");
@@ -972,12 +972,12 @@ namespace cos160A {
 		}
 		
 		// Adds the properties of a complex type and of its base types to an entity type, prefixed with the property name
-		private void ExpandComplexType(int complexIndex, MiE property, int entityIndex) {
+		private void ExpandComplexType(int complexIndex, PropertyInfo property, int entityIndex) {
 			Mid complexType = (Mid)this.complexTypes.H(complexIndex);
 			int memberIndex;
 			for (memberIndex = 0; memberIndex < complexType.w.WA(); memberIndex++) {
-				MiE member = (MiE)complexType.w.H(memberIndex);
-				MiE copy = new MiE();
+				PropertyInfo member = (PropertyInfo)complexType.w.H(memberIndex);
+				PropertyInfo copy = new PropertyInfo();
 				// Expanded columns are named "property.member", for example "Address.City", and
 				// the member type is prefixed with the property's type.
 				copy.b = property.b + "." + member.b;

@@ -1,7 +1,7 @@
 namespace cos160A {
 	
 	// A property of an entity type or complex type
-	internal sealed class MiE {
+	internal sealed class PropertyInfo {
 
 		public string b = ""; // name
 		public string r = ""; // type
