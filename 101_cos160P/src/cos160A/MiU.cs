@@ -55,7 +55,7 @@ namespace cos160A {
 				
 			bool sortColumns;
 			int index;
-			MiR pending;
+			PendingComplexProperty pending;
 			Mib entityType;
 			PropertyInfo property;
 			bool usePrimaryKeys;
@@ -87,7 +87,7 @@ namespace cos160A {
 				// Complex types declared after the entity type that uses them are only known now,
 				// so those properties are expanded here once the whole document has been read.
 				for (index = 0; index < this.pendingComplexProperties.WA(); index++) {
-					pending = (MiR)this.pendingComplexProperties.H(index);
+					pending = (PendingComplexProperty)this.pendingComplexProperties.H(index);
 					entityType = (Mib)this.entityTypes.H(pending.w);
 					property = (PropertyInfo)entityType.j.H(pending.V);
 					// A pending type name that never appeared as a complex or enum type is skipped.
@@ -570,7 +570,7 @@ namespace cos160A {
 				int attrIndex;
 				string typeName, typeNamespace, typeShortName;
 				int complexIndex;
-				MiR pending;
+				PendingComplexProperty pending;
 				Mis navigation;
 				Mip constraint;
 				Mid complexType;
@@ -844,7 +844,7 @@ namespace cos160A {
 																								// Type not seen yet: the entity type index and the
 																								// property's position are stored so it can be
 																								// expanded after parsing.
-																								pending = new MiR();
+																								pending = new PendingComplexProperty();
 																								pending.w = this.entityTypeIndex;
 																								// The property was just added, so its index is the
 																								// last one in the list.

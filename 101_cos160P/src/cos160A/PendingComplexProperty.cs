@@ -1,6 +1,6 @@
 namespace cos160A {
 	// A property whose complex type is expanded once the whole document is read
-	internal sealed class MiR {
+	internal sealed class PendingComplexProperty {
 		public int w = 0; // index of the entity type
 		/// <summary>
 		/// Refers to the position at the time the property was added, before any sorting.
