@@ -2,11 +2,11 @@ using System;
 
 namespace meltevik
 {
-    class XDM
+    class UriParts
     {
         Uri DataAccessURL;
 
-        public XDM(string szUri)
+        public UriParts(string szUri)
         {
             // new Uri throws on null or a relative string; the address must be absolute, so a
             // failed parse stops construction rather than leaving an object without a URL.
