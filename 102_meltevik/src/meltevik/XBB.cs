@@ -72,9 +72,9 @@ internal class XBB : XBL, QL, tc
         entries = SortByName(entries);
         for(index = 0;index < entries.w();index++)
         {
-            WriteValue("href", ((XBc)entries.R(index)).I);
-            WriteValue("name", ((XBc)entries.R(index)).D);
-            WriteValue("kind", ((XBc)entries.R(index)).S);
+            WriteValue("href", ((WorkspaceItem)entries.R(index)).I);
+            WriteValue("name", ((WorkspaceItem)entries.R(index)).D);
+            WriteValue("kind", ((WorkspaceItem)entries.R(index)).S);
             EndRow();
         }
         flag = error == null;
@@ -156,7 +156,7 @@ internal class XBB : XBL, QL, tc
         try
         {
             string lowerPath, href;
-            XBc entry;
+            WorkspaceItem entry;
             bool flag = !(error == null);
             if(!flag)
             {
@@ -174,7 +174,7 @@ internal class XBB : XBL, QL, tc
                     {
                         href = cmb + href;
                     }
-                    entry = new XBc();
+                    entry = new WorkspaceItem();
                     entry.I = href;
                     flag = !qualifiedName.ToLower().Equals("collection");
                     if(!flag)
@@ -216,11 +216,11 @@ internal class XBB : XBL, QL, tc
         try
         {
             string lowerPath = currentPath.ToLower();
-            XBc entry;
+            WorkspaceItem entry;
             bool flag = !lowerPath.Equals("/service/workspace/collection/title") && !lowerPath.Equals("/service/workspace/singleton/title") && !lowerPath.Equals("/service/workspace/function-import/title");
             if(!flag)
             {
-                entry = (XBc)entries.v();
+                entry = (WorkspaceItem)entries.v();
                 entry.D = textBuffer;
             }
             flag = !(error == null);
@@ -245,7 +245,7 @@ internal class XBB : XBL, QL, tc
     {
         try
         {
-            XBc entry;
+            WorkspaceItem entry;
             bool flag = !(error == null);
             if(!flag)
             {
@@ -257,7 +257,7 @@ internal class XBB : XBL, QL, tc
                 flag = !currentPath.ToLower().Equals("/json/value") && !currentPath.ToLower().Equals("/json/d/entitysets") || !name.Equals("");
                 if(!flag)
                 {
-                    entry = new XBc();
+                    entry = new WorkspaceItem();
                     entries.Add(entry);
                 }
             }
@@ -272,7 +272,7 @@ internal class XBB : XBL, QL, tc
     {
         try
         {
-            XBc entry;
+            WorkspaceItem entry;
             string url;
             // Under /json/value/, the name, kind and url values fill in the latest entry. In
             // /json/d/EntitySets each unnamed string is a set name, and its href is cmb plus that
@@ -280,7 +280,7 @@ internal class XBB : XBL, QL, tc
             bool flag = !currentPath.ToLower().StartsWith("/json/value/");
             if(!flag)
             {
-                entry = (XBc)entries.v();
+                entry = (WorkspaceItem)entries.v();
                 flag = !currentPath.ToLower().Equals("/json/value/name");
                 if(!flag)
                 {
@@ -314,7 +314,7 @@ internal class XBB : XBL, QL, tc
                 flag = !currentPath.ToLower().Equals("/json/d/entitysets") || !name.Equals("");
                 if(!flag)
                 {
-                    entry = (XBc)entries.v();
+                    entry = (WorkspaceItem)entries.v();
                     entry.D = C(XDz.Wj(textBuffer));
                     entry.I = cmb + entry.D;
                 }
@@ -409,12 +409,12 @@ internal class XBB : XBL, QL, tc
         sourceIndex = 0;
         while(sourceIndex < source.w())
         {
-            XBc entry = (XBc)source.R(sourceIndex);
+            WorkspaceItem entry = (WorkspaceItem)source.R(sourceIndex);
             string name = entry.D;
             bool inserted = false;
             for(targetIndex = 0;targetIndex < sorted.w();targetIndex++)
             {
-                XBc other = (XBc)sorted.R(targetIndex);
+                WorkspaceItem other = (WorkspaceItem)sorted.R(targetIndex);
                 if(name.CompareTo(other.D) < 0)
                 {
                     sorted.P(entry, targetIndex);

@@ -10,13 +10,13 @@ namespace meltevik {
 /// One data set entry. The kind defaults to "EntitySet" so that JSON entries with no kind value
 /// still have one.
 /// </summary>
-internal sealed class XBc
+internal sealed class WorkspaceItem
 {
     public string S = "EntitySet";
     public string I = "";
     public string D = "";
 
-    public XBc()
+    public WorkspaceItem()
     {
     }
 }
