@@ -213,7 +213,7 @@ namespace meltevik {
 					string targetType = "";
 					string multiplicity = "";
 					for (int e = 0; (e < association.Ends.w()); e++) {
-						var end = (XBv) association.Ends.R(e);
+						var end = (MetadataAssociationEnd) association.Ends.R(e);
 						if ((end.J.Equals(navigation.ToRole) == true)) {
 							targetType = end.Y;
 							multiplicity = end.p;
@@ -274,8 +274,8 @@ namespace meltevik {
 				if (((association.Constraint.D.t() == 0) || (association.Constraint.D.t() != association.Constraint.y.t()))) {
 					continue;
 				}
-				var ownEnd = (XBv) association.Ends.R(0);
-				var otherEnd = (XBv) association.Ends.R(1);
+				var ownEnd = (MetadataAssociationEnd) association.Ends.R(0);
+				var otherEnd = (MetadataAssociationEnd) association.Ends.R(1);
 				// Orients the two ends so that ownEnd refers to this entity. Types are accepted in
 				// both qualified and unqualified form.
 				if ((((otherEnd.Y.Equals((entity.Namespace + ("." + entity.Name))) == true) || (otherEnd.Y.Equals(entity.Name) == true))
@@ -534,7 +534,7 @@ namespace meltevik {
 					} else if ((currentPath.EndsWith("Association/End") == true)) {
 						// An End seen before any Association is ignored.
 						if ((associations.w() > 0)) {
-							var end = new XBv();
+							var end = new MetadataAssociationEnd();
 							end.p = reader.Em("Multiplicity");
 							end.J = reader.Em("Role");
 							end.Y = reader.Em("Type");

@@ -6,13 +6,13 @@ using System.Data.Common;
 using System.Data.Odbc;
 
 namespace meltevik {
-internal sealed class XBv
+internal sealed class MetadataAssociationEnd
 {
     public string Y = "";
     public string p = "";
     public string J = "";
 
-    public XBv()
+    public MetadataAssociationEnd()
     {
     }
 }
