@@ -37,7 +37,7 @@ namespace rro150C {
                 bool remote = feed.StartsWith("http://") || feed.StartsWith("https://");
 
                 if (!remote) {
-                    throw new WWW("feed:access_to_local_feed_denied", "Access to operations is restricted. Only remote feeds over HTTP/S may be accessed.");
+                    throw new CodedException("feed:access_to_local_feed_denied", "Access to operations is restricted. Only remote feeds over HTTP/S may be accessed.");
                 }
             }
         }

@@ -78,7 +78,7 @@ namespace rro150C {
                     ConcatFeedFetcher fetcher = fetchers[index];
                     skip = fetcher.Error == null;
                     if (!skip) {
-                        throw new WWW("feed:concat", WSH.r(fetcher.Error));
+                        throw new CodedException("feed:concat", WSH.r(fetcher.Error));
                     }
                 }
             }

@@ -63,7 +63,7 @@ namespace rro150C {
 
             skip = !parallel || baseFetcher.Error == null;
             if (!skip) {
-                throw new WWW("feed:diff", WSH.r(baseFetcher.Error));
+                throw new CodedException("feed:diff", WSH.r(baseFetcher.Error));
             }
 
             this.itemIndex = 0;

@@ -25,7 +25,7 @@ namespace rro150C {
             bool skip = !WIS.dl(connection.GetAttr("url"));
 
             if (!skip) {
-                throw new WWW("GetFeed", "A Url must be specified");
+                throw new CodedException("GetFeed", "A Url must be specified");
             }
 
             request.bgr = connection.GetAttr("url");
@@ -51,7 +51,7 @@ namespace rro150C {
                             request.K = 4;
                         }
                         else {
-                            throw new WWW("proxy:auth", "Only 'basic', 'ntlm', and 'digest' authentication schemes are supported in this version.");
+                            throw new CodedException("proxy:auth", "Only 'basic', 'ntlm', and 'digest' authentication schemes are supported in this version.");
                         }
                     }
                 }
@@ -94,7 +94,7 @@ namespace rro150C {
                 skip = WIS.dl(connection.GetAttr("proxyauthscheme")) && WIS.dl(connection.GetAttr("proxypassword")) && WIS.dl(connection.GetAttr("proxyport")) && WIS.dl(connection.GetAttr("proxyserver")) && WIS.dl(connection.GetAttr("proxyssltype")) && WIS.dl(connection.GetAttr("proxyuser"));
 
                 if (!skip) {
-                    throw new WWW("GetFeed", "Values found for proxy settings although firewall type is set.  Setting both firewall and proxy is not currently supported.");
+                    throw new CodedException("GetFeed", "Values found for proxy settings although firewall type is set.  Setting both firewall and proxy is not currently supported.");
                 }
 
                 engine.bll.d = connection.GetAttr("firewalltype");
@@ -126,7 +126,7 @@ namespace rro150C {
                 skip = WIS.dl(connection.GetAttr("firewallpassword")) && WIS.dl(connection.GetAttr("firewalluser")) && WIS.dl(connection.GetAttr("firewallserver")) && WIS.dl(connection.GetAttr("firewallport"));
 
                 if (!skip) {
-                    throw new WWW("GetFeed", "Values found for firewall found. Setting both firewall and proxy is not currently supported.");
+                    throw new CodedException("GetFeed", "Values found for firewall found. Setting both firewall and proxy is not currently supported.");
                 }
 
                 engine.bll.d = "http";

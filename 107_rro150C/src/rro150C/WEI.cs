@@ -15,7 +15,7 @@ namespace rro150C {
     }
     public override String OB(String value, String[] args) {
       if (args.Length < 2) {
-        throw new WWW(WIS.Px(this), "You must set two paramters.");
+        throw new CodedException(WIS.Px(this), "You must set two paramters.");
       }
       int index = WIS.r(args[1], 1);
       // Index 0 or an empty value gives an empty string.

@@ -16,7 +16,7 @@ namespace rro150C {
     }
     public override String OB(String value, String[] args) {
       if (args.Length < 2) {
-        throw new WWW(WIS.Px(this), "You must provide both the search string and the replacement text to regexreplace.");
+        throw new CodedException(WIS.Px(this), "You must provide both the search string and the replacement text to regexreplace.");
       }
       // An empty value is returned unchanged, before the pattern is ever compiled.
       if (WIS.dl(value)) {

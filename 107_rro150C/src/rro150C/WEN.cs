@@ -13,7 +13,7 @@ namespace rro150C {
 
     public override String OB(String value, String[] args) {
       if (args.Length < 4) {
-        throw new WWW("missingparameters", "You must provide at least a sharedkey, accesskey, bucket, and path in order to retrieve a link");
+        throw new CodedException("missingparameters", "You must provide at least a sharedkey, accesskey, bucket, and path in order to retrieve a link");
       }
       // The arguments are joined as given, with no URL encoding.
       return "s3://" + args[2] + ".s3.amazonaws.com/" + args[3] + "?SharedKey=" + args[0] + "&AccessKey=" + args[1];

@@ -15,7 +15,7 @@ namespace rro150C {
     }
     public override String OB(String value, String[] args) {
       if (args.Length < 1) {
-        throw new WWW(WIS.Px(this), "You must set one parameter.");
+        throw new CodedException(WIS.Px(this), "You must set one parameter.");
       }
       int index = WIS.r(args[0], 0);
       int length = args.Length > 1 ? WIS.r(args[1], -1) : -1;

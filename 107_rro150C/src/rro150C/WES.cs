@@ -15,7 +15,7 @@ namespace rro150C {
     }
     public override String OB(String value, String[] args) {
       if (args.Length < 1) {
-        throw new WWW(WIS.Px(this), "You must set at least one parameter.");
+        throw new CodedException(WIS.Px(this), "You must set at least one parameter.");
       }
       Char fillChar = ' ';
       if (args.Length > 1) {

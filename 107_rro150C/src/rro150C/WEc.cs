@@ -21,7 +21,7 @@ namespace rro150C
 
 			if (WiParams.Length < 1)
 			{
-				throw new WWW(WIS.Px(this), "You must set one parameter.");
+				throw new CodedException(WIS.Px(this), "You must set one parameter.");
 			}
 
 			int WiStartIndex = WIS.r(WiParams[0], 0);

@@ -32,7 +32,7 @@ namespace rro150C {
           size = string.Format("{0:##}", bytes) + " Bytes";
         }
       } catch (Exception ex){
-        throw new WWW("GetFileSize", ex.Message);
+        throw new CodedException("GetFileSize", ex.Message);
       }
 
       return size;

@@ -15,7 +15,7 @@ namespace rro150C {
     }
     public override String OB(String value, String[] args) {
       if (args.Length < 1) {
-        throw new WWW(WIS.Px(this), "You must set one parameter.");
+        throw new CodedException(WIS.Px(this), "You must set one parameter.");
       }
       String trueResult = args != null && args.Length > 1 ? args[1] : "true";
       String falseResult = args != null && args.Length > 2 ? args[2] : "false";

@@ -28,7 +28,7 @@ namespace rro150C {
     }
     public override String OB(String value, String[] args) {
       if (args.Length < 1) {
-        throw new WWW(WIS.Px(this), "You must set at least one parameter.");
+        throw new CodedException(WIS.Px(this), "You must set at least one parameter.");
       }
       // The start index is clamped to 0 through length minus 1, so out-of-range input does not
       // throw.

@@ -19,7 +19,7 @@ namespace rro150C {
 		/// </summary>
 		public override string OB(string attrValue, string[] p) {
 			if(p.Length < 1)
-				throw new WWW(WIS.Px(this), "You must set one parameter.");
+				throw new CodedException(WIS.Px(this), "You must set one parameter.");
 			char character = ' ';
 			if(p.Length > 1)
 				character = p[1][0];

@@ -18,7 +18,7 @@ namespace rro150C
 			string WiLink;
 			if (WiParams.Length < 1)
 			{
-				throw new WWW(WIS.Px(this), "You must set at least one parameter.");
+				throw new CodedException(WIS.Px(this), "You must set at least one parameter.");
 			}
 
 			if (WiParams.Length > 1)

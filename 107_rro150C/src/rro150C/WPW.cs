@@ -19,7 +19,7 @@ namespace rro150C
 
 			if (WiParams.Length < 1)
 			{
-				throw new WWW(WIS.Px(this), "You must set one parameter.");
+				throw new CodedException(WIS.Px(this), "You must set one parameter.");
 			}
 
 			string WiLink = "<a href=\"" + WiParams[0] + "\">" + WiString + "</a>";

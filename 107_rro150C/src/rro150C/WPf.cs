@@ -24,7 +24,7 @@ namespace rro150C
 
 			if (WiParams.Length < 1)
 			{
-				throw new WWW(WIS.Px(this), "YuiSplitButton Formatter requires an Id parameter.");
+				throw new CodedException(WIS.Px(this), "YuiSplitButton Formatter requires an Id parameter.");
 			}
 
 			if (WiParams.Length > 0)
@@ -32,7 +32,7 @@ namespace rro150C
 				WiId = WiParams[0];
 				if (!System.Text.RegularExpressions.Regex.IsMatch(WiId ?? "", @"^[\p{L}\p{Nd}_$]*\z"))
 				{
-					throw new WWW(WIS.Px(this), "YuiSplitButton Formatter requires a valid Id parameter.");
+					throw new CodedException(WIS.Px(this), "YuiSplitButton Formatter requires a valid Id parameter.");
 				}
 			}
 

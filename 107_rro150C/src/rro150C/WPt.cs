@@ -46,7 +46,7 @@ namespace rro150C
 			}
 			catch (Exception e)
 			{
-				throw new WWW(WIS.Px(this), WIS.Pl(e));
+				throw new CodedException(WIS.Px(this), WIS.Pl(e));
 			}
 		}
 	}

@@ -14,8 +14,8 @@ namespace rro150C {
 		/// Only the first character of each parameter is used.
 		/// </summary>
 		public override string OB(string attrValue, string[] p) {
-			if(p.Length < 2) throw new WWW(WIS.Px(this), "You passed an incorrect number of arguments to " + WIS.Px(this));
-			if(p[0].Length <= 0 || p[1].Length <= 0) throw new WWW(WIS.Px(this), "You passed incorrect arguments to " + WIS.Px(this));
+			if(p.Length < 2) throw new CodedException(WIS.Px(this), "You passed an incorrect number of arguments to " + WIS.Px(this));
+			if(p[0].Length <= 0 || p[1].Length <= 0) throw new CodedException(WIS.Px(this), "You passed incorrect arguments to " + WIS.Px(this));
 			String ret = "";
 
 			char toescape = p[0][0];

@@ -23,7 +23,7 @@ namespace rro150C {
 				WIB attrWRBDate = WIS.c(attrValue, WIB.h(), inputFormat);
 				return WIS.dm(attrWRBDate.d());
 			} catch(Exception e) {
-				throw new WWW(WIS.Px(this), WIS.Pl(e));
+				throw new CodedException(WIS.Px(this), WIS.Pl(e));
 			} // end try
 		} // end OB
 	} // end class

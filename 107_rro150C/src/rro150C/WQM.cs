@@ -15,7 +15,7 @@ namespace rro150C {
 		/// </summary>
 		public override string OB(string attrValue, string[] p) {
 			if(p.Length < 1)
-				throw new WWW(WIS.Px(this), "You must set at least one parameter.");
+				throw new CodedException(WIS.Px(this), "You must set at least one parameter.");
 			string count = p[0];
 			int i = 0;
 			int j = 0;

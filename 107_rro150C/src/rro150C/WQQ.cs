@@ -40,10 +40,10 @@ namespace rro150C {
 					case 6:
 						return "Sunday";
 					default:
-						throw new WWW(WIS.Px(this), "Unknown day of week.");
+						throw new CodedException(WIS.Px(this), "Unknown day of week.");
 				} // end switch
 			} catch(Exception e) {
-				throw new WWW(WIS.Px(this), WIS.Pl(e));
+				throw new CodedException(WIS.Px(this), WIS.Pl(e));
 			} // end try
 		} // end OB
 	} // end class

@@ -54,11 +54,11 @@ namespace rro150C {
 				} else if(interval.Equals("millisecond")) {
 					wRBDate.o(value);
 				} else {
-					throw new WWW(WIS.Px(this), "Wrong interval specified.");
+					throw new CodedException(WIS.Px(this), "Wrong interval specified.");
 				} // end if
 				return wRBDate.xC(outFormat);
 			} catch(Exception e) {
-				throw new WWW(WIS.Px(this), WIS.Pl(e));
+				throw new CodedException(WIS.Px(this), WIS.Pl(e));
 			} // end try
 		} // end OB
 	} // end class

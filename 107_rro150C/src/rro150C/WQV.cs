@@ -16,7 +16,7 @@ namespace rro150C {
 		/// </summary>
 		public string OB(string[] av, string[] p) {
 			if(p.Length < 1)
-				throw new WWW(WIS.Px(this), "You must set one parameter.");
+				throw new CodedException(WIS.Px(this), "You must set one parameter.");
 			string expr = p[0];
 			if(WIS.dl(expr))
 				return expr;

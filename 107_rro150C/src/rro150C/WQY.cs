@@ -17,7 +17,7 @@ namespace rro150C {
 			string iftrue = "true";
 			string iffalse = "false";
 			if(p.Length < 1)
-				throw new WWW(WIS.Px(this), "You must set at least one parameter.");
+				throw new CodedException(WIS.Px(this), "You must set at least one parameter.");
 			if(p.Length > 1)
 				iftrue = p[1];
 			if(p.Length > 2)

@@ -31,7 +31,7 @@ namespace rro150C {
 				WIB attrWRBDate = WIS.c(attrValue, WIB.h(), fmt);
 				return WIS.dm(attrWRBDate.J(wRBDate));
 			} catch(Exception e) {
-				throw new WWW(WIS.Px(this), WIS.Pl(e));
+				throw new CodedException(WIS.Px(this), WIS.Pl(e));
 			} // end try
 		} // end OB
 	} // end class

@@ -16,7 +16,7 @@ namespace rro150C {
 		/// </summary>
 		public override string OB(string attrValue, string[] p) {
 			if(p.Length < 1)
-				throw new WWW(WIS.Px(this), "You must set one parameter.");
+				throw new CodedException(WIS.Px(this), "You must set one parameter.");
 			return (attrValue.Length <= 0 ? p[0] : attrValue);
 		} // end OB
 	} // end class

@@ -16,7 +16,7 @@ namespace rro150C {
 		/// </summary>
 		public override string OB(string attrValue, string[] p) {
 			if(p.Length < 1)
-				throw new WWW(WIS.Px(this), "You must set at least one parameter.");
+				throw new CodedException(WIS.Px(this), "You must set at least one parameter.");
 			string iftrue = p != null && p.Length > 1 ? p[1] : "true";
 			string iffalse = p != null && p.Length > 2 ? p[2] : "false";
 			// The match is case-sensitive.

@@ -46,7 +46,7 @@ namespace rro150C {
 				WIB attrWRBDate = WIS.c(attrValue, WIB.h(), inputFormat);
 				return WIS.@do(attrWRBDate.s(importDate, interval));
 			} catch(Exception e) {
-				throw new WWW(WIS.Px(this), WIS.Pl(e));
+				throw new CodedException(WIS.Px(this), WIS.Pl(e));
 			} // end try
 		} // end OB
 	} // end class

@@ -2,7 +2,7 @@ namespace rro150C{
 	/// <summary>
 	/// Summary description for WWB.
 	/// </summary>
-	class WWB : WWW{
+	class WWB : CodedException{
 		private static string Location(Wux item){
 			string m = "";
 			if(item != null && item.r != null && item.r.t != null){
@@ -33,13 +33,13 @@ namespace rro150C{
 		}
 	}
 	
-	sealed class WWg : WWW{
+	sealed class WWg : CodedException{
 		internal WWg() : base("rsb:item", "This item cannot be modified.") {
 		}
 	}
 
-	sealed class WWt : WWW{
-		internal WWt(WWW e) : base(e.o(), e.s(), e.i()) {
+	sealed class WWt : CodedException{
+		internal WWt(CodedException e) : base(e.o(), e.s(), e.i()) {
 		}
 	}
 }

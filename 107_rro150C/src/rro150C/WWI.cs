@@ -9,7 +9,7 @@ namespace rro150C
 	{
 		public override void  HB(WWu source, bool flag)
 		{
-			throw new WWW("rsb:item", "CopyFrom operation is not supported by " + T);
+			throw new CodedException("rsb:item", "CopyFrom operation is not supported by " + T);
 		}
 		
 		public override string Kq(string name, bool flag, int index)
@@ -18,7 +18,7 @@ namespace rro150C
 			{
 				return He(name, flag);
 			}
-			throw new WWW("rsb:item", "Invalid index, there is only a single value for the attribute " + name + " in item " + T);
+			throw new CodedException("rsb:item", "Invalid index, there is only a single value for the attribute " + name + " in item " + T);
 		}
 		
 		public override int HG(string name, bool flag)
@@ -33,7 +33,7 @@ namespace rro150C
 		
 		public override string He(string name, bool flag)
 		{
-			throw new WWW("rsb:item", "getAttr operation is not supported by " + T);
+			throw new CodedException("rsb:item", "getAttr operation is not supported by " + T);
 		}
 		
 		public override WgM Ht(string name, bool flag)
@@ -112,12 +112,12 @@ namespace rro150C
 		
 		public override void  HR(string name, string value)
 		{
-			throw new WWW("rsb:item", "setAttr operation is not supported by " + T);
+			throw new CodedException("rsb:item", "setAttr operation is not supported by " + T);
 		}
 		
 		public override void  Hq(string name, string value)
 		{
-			throw new WWW("rsb:item", "AppendAttr operation is not supported by " + T);
+			throw new CodedException("rsb:item", "AppendAttr operation is not supported by " + T);
 		}
 		
 		public override string mF(string name)
@@ -127,7 +127,7 @@ namespace rro150C
 		
 		public override void  mA(string name)
 		{
-			throw new WWW("rsb:item", "ClearAttr operation is not supported by " + T);
+			throw new CodedException("rsb:item", "ClearAttr operation is not supported by " + T);
 		}
 
         public override WgQ mm()

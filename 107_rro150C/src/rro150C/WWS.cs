@@ -144,7 +144,7 @@ namespace rro150C
 			}
 			catch(Exception e)
 			{
-				throw new WWW("rsb:console_repsonse", "Unable to write csv/tsv to the response.The write failed because of the following error." + WSH.r(e));
+				throw new CodedException("rsb:console_repsonse", "Unable to write csv/tsv to the response.The write failed because of the following error." + WSH.r(e));
 			}
 		}
 		
@@ -166,7 +166,7 @@ namespace rro150C
 			return l;
 		}
 		
-		public void  OP(WBK context, WWW e)
+		public void  OP(WBK context, CodedException e)
 		{
 			if(rowCount != 0)
 			   buffer.LD(lineBreak);

@@ -23,8 +23,8 @@ namespace rro150C {
         WIB date = WIS.c(value, WIB.h(), inputFormat);
         return WIS.dm(date.p());
       } catch (Exception ex) {
-        // Any failure is rethrown as WWW tagged with this formatter's name.
-        throw new WWW(WIS.Px(this), WIS.Pl(ex));
+        // Any failure is rethrown as CodedException tagged with this formatter's name.
+        throw new CodedException(WIS.Px(this), WIS.Pl(ex));
       }
     }
   }

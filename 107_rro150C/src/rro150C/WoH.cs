@@ -16,7 +16,7 @@ namespace rro150C {
     public String OB(String[] values, String[] args) {
       // Null or empty input is an error, not an empty string.
       if (values == null || (values.Length < 1)) {
-        throw new WWW(WIS.Px(this), "Attribute value is required.");
+        throw new CodedException(WIS.Px(this), "Attribute value is required.");
       }
       String delimiter = ",";
       if (args != null && args.Length > 0) {

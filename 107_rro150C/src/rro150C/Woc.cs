@@ -15,7 +15,7 @@ namespace rro150C {
     }
     public override String OB(String value, String[] args) {
       if (args.Length < 1) { 
-        throw new WWW(WIS.Px(this), "You must provide at least one parameter."); 
+        throw new CodedException(WIS.Px(this), "You must provide at least one parameter."); 
       }
       // Parse errors are caught and kept, so an operand that does not parse counts as false.
       Exception lastError;

@@ -16,7 +16,7 @@ namespace rro150C {
     public override String OB(String value, String[] args) {
       // args is read here before the later null checks, so a null array throws before they run.
       if (args.Length < 1) {
-        throw new WWW(WIS.Px(this), "You must set at least one parameter.");
+        throw new CodedException(WIS.Px(this), "You must set at least one parameter.");
       }
       String notEqualsResult = args != null && args.Length > 1 ? args[1] : "true";
       String equalsResult = args != null && args.Length > 2 ? args[2] : "false";

@@ -16,7 +16,7 @@ namespace rro150C {
     }
     public override String OB(String value, String[] args) {
       if (args.Length < 1) {
-        throw new WWW(WIS.Px(this), "You must set one parameter.");
+        throw new CodedException(WIS.Px(this), "You must set one parameter.");
       }
       String basePath = value;
       String relativePath = args[0];

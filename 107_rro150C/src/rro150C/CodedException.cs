@@ -3,22 +3,22 @@ using System;
 namespace rro150C{
 	
 	/// <summary>
-	/// Summary description for WWW.
+	/// Summary description for CodedException.
 	/// </summary>
-	class WWW : Exception{
+	class CodedException : Exception{
 
 		private string		code;
 		private string		detail = null;
 		
-		public WWW(string code,string message) : base(message){
+		public CodedException(string code,string message) : base(message){
 			this.code = code;
 			detail = (code == null ? "" : code) + " -- " + message;
 		}
-		public WWW(string code,string message,Exception inner) : base(message,inner){
+		public CodedException(string code,string message,Exception inner) : base(message,inner){
 			this.code = code;
 			detail = (code == null ? "" : code) + " -- " + message;
 		}
-		public WWW(string code,string message,string detail) : base(message){
+		public CodedException(string code,string message,string detail) : base(message){
 			this.code = code;
 			this.detail = detail;
 		}
