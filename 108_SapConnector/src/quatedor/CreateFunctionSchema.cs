@@ -101,7 +101,7 @@ namespace quatedor
 			ParseInterface(rows);
 
 			Tip tableNames = new Tip();
-			TiF keys = imports.T();
+			ListEnumerator keys = imports.T();
 			while (keys.GU())
 			{
 				string key = (string)keys.Gn();

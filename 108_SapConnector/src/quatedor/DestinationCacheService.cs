@@ -269,7 +269,7 @@ namespace quatedor {
 						Tim<ColumnDef> ordered = new Tim<ColumnDef>();
 						TOT keyIndex = new TOT();
 						TOT rowKeyIndex = (TOT)row.GetKeyIndex();
-						TiF keys = Tam.vf(rowKeyIndex);
+						ListEnumerator keys = Tam.vf(rowKeyIndex);
 						while(keys.GU()) {
 							string name = (string)keys.Gn();
 							bool hasSlash = name.IndexOf('/') != -1;

@@ -220,7 +220,7 @@ namespace quatedor {
                 string insert = TaF.j("namespace", columns);
                 connection.k(insert);
                 TOT namespaces = item.Go();
-                TiF keys = TCs.sH(namespaces);
+                ListEnumerator keys = TCs.sH(namespaces);
                 while (keys.GU()) {
                     string prefix = (string)keys.Gn();
                     string ns = (string)namespaces.j(prefix);

@@ -74,8 +74,8 @@ namespace quatedor {
         internal virtual void r(int index) {
             base.RemoveAt(index);
         }
-        public TiF q() {
-            TiF enumerator = new TiF(this);
+        public ListEnumerator q() {
+            ListEnumerator enumerator = new ListEnumerator(this);
             return enumerator;
         }
         public override string ToString() {

@@ -1,6 +1,6 @@
 namespace quatedor {
     using System;
-    internal sealed class Tiz : TiF {
+    internal sealed class Tiz : ListEnumerator {
         private int position;
         private int nextStart;
         private int length;

@@ -133,7 +133,7 @@ namespace quatedor
 			{
 				// Adornments go through IX, so the copy applies the same name conversion and
 				// filtering again.
-				TiF keys = TCs.sH(source.adornments);
+				ListEnumerator keys = TCs.sH(source.adornments);
 				while(keys.GU()) 
 				{
 					string key  = (string)keys.Gn();
@@ -884,7 +884,7 @@ namespace quatedor
 			
 			CollectValues(attrName, found, includeChildren);
 			Tip names = new Tip();
-			TiF keys = TCs.sH(found);
+			ListEnumerator keys = TCs.sH(found);
 			while(keys.GU()) 
 			{
 				names.Add(keys.Gn());

@@ -13,7 +13,7 @@ namespace quatedor {
                 return null;
             }
             TrE copy = new TrE(source.e());
-            TiF names = TCs.sH(source.attributes);
+            ListEnumerator names = TCs.sH(source.attributes);
             while (names.GU()) {
                 string name = (string)names.Gn();
                 Tip list = new Tip((ICollection)((Tip)source.attributes.j(name)));
@@ -25,7 +25,7 @@ namespace quatedor {
             if (other == null) {
                 return;
             }
-            TiF names = TCs.sH(other.attributes);
+            ListEnumerator names = TCs.sH(other.attributes);
             while (names.GU()) {
                 string name = (string)names.Gn();
                 Tip list = new Tip((ICollection)((Tip)other.attributes.j(name)));
@@ -66,7 +66,7 @@ namespace quatedor {
             prefixes = list;
         }
         public void S(TCL filter, TOT result, bool flag) {
-            TiF names = TCs.sH(attributes);
+            ListEnumerator names = TCs.sH(attributes);
             while (names.GU()) {
                 bool prefixMatches = false;
                 bool nameMatches = false;
@@ -259,7 +259,7 @@ namespace quatedor {
         }
         public override string ToString() {
             TOE builder = new TOE();
-            TiF names = TCs.sH(attributes);
+            ListEnumerator names = TCs.sH(attributes);
             while (names.GU()) {
                 string name = (string)names.Gn();
                 builder.Yb(name).Yb("=");

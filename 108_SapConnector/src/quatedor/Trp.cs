@@ -95,7 +95,7 @@ namespace quatedor {
             prefixes = list;
         }
         public void w(TCL filter, TOT result, bool flag) {
-            TiF names = TCs.sH(keyIndex);
+            ListEnumerator names = TCs.sH(keyIndex);
             while (names.GU()) {
                 bool prefixMatches = false;
                 bool nameMatches = false;
@@ -254,7 +254,7 @@ namespace quatedor {
             }
             Trp copy = new Trp(source.q());
             TOT copyIndex = copy.y();
-            TiF names = TCs.sH(source.keyIndex);
+            ListEnumerator names = TCs.sH(source.keyIndex);
             while (names.GU()) {
                 string name = (string)names.Gn();
                 int index = (int)source.keyIndex.j(name);
@@ -274,7 +274,7 @@ namespace quatedor {
             if (other == null) {
                 return;
             }
-            TiF names = TCs.sH(other.keyIndex);
+            ListEnumerator names = TCs.sH(other.keyIndex);
             while (names.GU()) {
                 string name = (string)names.Gn();
                 int index = (int)other.keyIndex.j(name);

@@ -1,14 +1,14 @@
 namespace quatedor {
     using System;
     using System.Collections;
-    internal class TiF {
+    internal class ListEnumerator {
         private int position;
         private System.Collections.ArrayList list;
-        internal TiF() {
+        internal ListEnumerator() {
             this.position = 0;
             this.list = null;
         }
-        internal TiF(System.Collections.ArrayList list) {
+        internal ListEnumerator(System.Collections.ArrayList list) {
             this.position = 0;
             this.list = list;
         }
