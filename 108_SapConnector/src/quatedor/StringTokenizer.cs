@@ -1,6 +1,6 @@
 namespace quatedor {
     using System;
-    internal sealed class Tiz : ListEnumerator {
+    internal sealed class StringTokenizer : ListEnumerator {
         private int position;
         private int nextStart;
         private int length;
@@ -23,7 +23,7 @@ namespace quatedor {
                 maxDelimiter = max;
             }
         }
-        internal Tiz(string text, string delimiters, bool returnDelimiters) {
+        internal StringTokenizer(string text, string delimiters, bool returnDelimiters) {
             this.position = 0;
             this.nextStart = -1;
             this.delimitersChanged = false;
@@ -36,7 +36,7 @@ namespace quatedor {
             this.returnDelimiters = returnDelimiters;
             this.ComputeMaxDelimiter();
         }
-        internal Tiz(string text, string delimiters) : this(text, delimiters, false) {
+        internal StringTokenizer(string text, string delimiters) : this(text, delimiters, false) {
         }
         private int SkipDelimiters(int start) {
             int index;
