@@ -266,7 +266,7 @@ namespace quatedor {
 					// yet, so it is built once from the first row's key index and kept for later
 					// rows.
 					if (first.Index == 0 && second.Index == 0) {
-						Tim<ColumnDef> ordered = new Tim<ColumnDef>();
+						TypedList<ColumnDef> ordered = new TypedList<ColumnDef>();
 						TOT keyIndex = new TOT();
 						TOT rowKeyIndex = (TOT)row.GetKeyIndex();
 						ListEnumerator keys = Tam.vf(rowKeyIndex);
@@ -413,7 +413,7 @@ namespace quatedor {
 		private int rowNumber = 1;
 		private bool sapCount = false;
 		private Trm[] columnInfos = null;
-		private Tim<ColumnDef> columnDefs = new Tim<ColumnDef>();
+		private TypedList<ColumnDef> columnDefs = new TypedList<ColumnDef>();
 		private Tip rowValues = new Tip();
 		private Trm connection = null;
 		private Trm resultItem = null;

@@ -9,7 +9,7 @@ namespace quatedor {
         private Tip values = new Tip();
         private Tip prefixes = new Tip();
         private bool caseSensitive = false;
-        internal Tim<int> byl = new Tim<int>();
+        internal TypedList<int> byl = new TypedList<int>();
         public Trp(bool caseSensitive) {
             this.caseSensitive = caseSensitive;
         }

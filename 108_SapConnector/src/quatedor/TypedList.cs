@@ -2,12 +2,12 @@ namespace quatedor {
     using System;
     using System.Text;
     using System.Collections;
-    internal class Tim<Tij> : System.Collections.ArrayList {
-        public Tim() {
+    internal class TypedList<Tij> : System.Collections.ArrayList {
+        public TypedList() {
         }
-        public Tim(System.Collections.ICollection c) : base(c) {
+        public TypedList(System.Collections.ICollection c) : base(c) {
         }
-        public Tim(int c) : base(c) {
+        public TypedList(int c) : base(c) {
         }
         internal int a() {
             int count = base.Count;
@@ -64,7 +64,7 @@ namespace quatedor {
             return result;
         }
         public override object Clone() {
-            object copy = new Tim<Tij>(this);
+            object copy = new TypedList<Tij>(this);
             return copy;
         }
 
