@@ -39,13 +39,13 @@ namespace quatedor
 		};
 
 		private TdV context;
-		private Tip tableInputs = new Tip();
-		private Tip outputs = new Tip();
+		private ObjectList tableInputs = new ObjectList();
+		private ObjectList outputs = new ObjectList();
 		private TOT tableToColumns = new TOT();
 		private TOT imports = new TOT();
 		private TOT importTables = new TOT();
-		private Tip returnTables = new Tip();
-		private Tip rows = new Tip();
+		private ObjectList returnTables = new ObjectList();
+		private ObjectList rows = new ObjectList();
 		private string schemaType = "View";
 
 		public string IX() {
@@ -74,7 +74,7 @@ namespace quatedor
 			item.SetAttr("Function", "RFC_GET_FUNCTION_INTERFACE");
 			item.SetAttr("param:FUNCNAME", functionName);
 			item.SetAttr("param:NONE_UNICODE_LENGTH", "X");
-			outputs = new Tip();
+			outputs = new ObjectList();
 
 			string schemaFilePath = TpF.D(context);
 			if (Tam.QR(schemaFilePath))
@@ -100,7 +100,7 @@ namespace quatedor
 			}
 			ParseInterface(rows);
 
-			Tip tableNames = new Tip();
+			ObjectList tableNames = new ObjectList();
 			ListEnumerator keys = imports.T();
 			while (keys.GU())
 			{
@@ -126,7 +126,7 @@ namespace quatedor
 			while (keys.GU())
 			{
 				string table = (string)keys.Gn();
-				Tip columns = (Tip)tableToColumns.j(table);
+				ObjectList columns = (ObjectList)tableToColumns.j(table);
 				for (int i = 0; i < columns.x(); ++i)
 				{
 					Tmx.OE field = (Tmx.OE)columns.T(i);
@@ -299,7 +299,7 @@ namespace quatedor
 			rows.Add(row);
 		}
 
-		private void ParseInterface(Tip parameters) {
+		private void ParseInterface(ObjectList parameters) {
 			for (int i = 0; i < parameters.x(); ++i)
 			{
 				Trm row = (Trm)parameters.T(i);
@@ -349,10 +349,10 @@ namespace quatedor
 					}
 					else if (field.Q.Equals("u"))
 					{
-						Tip fields = new Tip();
+						ObjectList fields = new ObjectList();
 						if (importTables.ContainsKey(field.t))
 						{
-							fields = (Tip)importTables.j(field.t);
+							fields = (ObjectList)importTables.j(field.t);
 						}
 						else
 						{
@@ -372,10 +372,10 @@ namespace quatedor
 						|| returnTables.Contains(field.s))
 						&& (field.Q.Equals("u") || field.Q.Equals("v") || field.Q.Equals("h")))
 					{
-						Tip fields = new Tip();
+						ObjectList fields = new ObjectList();
 						if (tableToColumns.ContainsKey(field.t))
 						{
-							fields = (Tip)tableToColumns.j(field.t);
+							fields = (ObjectList)tableToColumns.j(field.t);
 						}
 						else
 						{
@@ -387,7 +387,7 @@ namespace quatedor
 			}
 		}
 
-		private void ParseFields(Tip fieldRows)
+		private void ParseFields(ObjectList fieldRows)
 		{
 			for (int i = 0; i < fieldRows.x(); ++i)
 			{
@@ -448,7 +448,7 @@ namespace quatedor
 				}
 				if (!Tam.QR(field.s) && importTables.ContainsKey(field.t))
 				{
-					Tip tableFields = (Tip)importTables.j(field.t);
+					ObjectList tableFields = (ObjectList)importTables.j(field.t);
 					for (int n = 0; n < tableFields.x(); ++n)
 					{
 						Tmx.OE tableField = (Tmx.OE)tableFields.S(n);
@@ -460,7 +460,7 @@ namespace quatedor
 				}
 				if (!Tam.QR(field.s) && tableToColumns.ContainsKey(field.t))
 				{
-					Tip tableFields = (Tip)tableToColumns.j(field.t);
+					ObjectList tableFields = (ObjectList)tableToColumns.j(field.t);
 					for (int n = 0; n < tableFields.x(); ++n)
 					{
 						Tmx.OE tableField = (Tmx.OE)tableFields.S(n);
@@ -473,9 +473,9 @@ namespace quatedor
 			}
 		}
 
-		private Tip SortFields(Tip fields)
+		private ObjectList SortFields(ObjectList fields)
 		{
-			Tip sorted = new Tip();
+			ObjectList sorted = new ObjectList();
 			for (int i = 0; i < fields.x(); ++i)
 			{
 				Tmx.OE field = (Tmx.OE)fields.T(i);

@@ -87,12 +87,12 @@ namespace quatedor {
 			}
 
 			string columns = query.GetAttr("SelectColumns");
-			Tip includedColumnNames = new Tip();
+			ObjectList includedColumnNames = new ObjectList();
 			string[] columnNames = columns.Split(',');
 			for (int i = 0; i < columnNames.Length; i++) {
 				columnNames[i] = columnNames[i].Trim();
 				if (columnNames[i].Equals("*")) {
-					includedColumnNames = new Tip();
+					includedColumnNames = new ObjectList();
 					break;
 				} else
 					includedColumnNames.Add(columnNames[i].ToUpper());
@@ -102,8 +102,8 @@ namespace quatedor {
 			MetaQuery.SetAttr(Ej.c, connection.GetAttr(Ej.c));
 			MetaQuery.SetAttr("query:table", query.GetAttr("Table"));
 			this.columnInfos = ((Tdw)writer).KP(new wk(), MetaQuery);
-			rowValues = new Tip(this.columnInfos.Length + 1);
-			Tip propertyColumns = new Tip();
+			rowValues = new ObjectList(this.columnInfos.Length + 1);
+			ObjectList propertyColumns = new ObjectList();
 
 			TOT columnsWithLengths = new TOT();
 
@@ -258,7 +258,7 @@ namespace quatedor {
 				context.GY();
 			} else {
 				TOE logBuffer = new TOE();
-				Tip values = (Tip)row.GetValues();
+				ObjectList values = (ObjectList)row.GetValues();
 				if (columnDefs.a() > 1) {
 					ColumnDef first = columnDefs.j(0);
 					ColumnDef second = columnDefs.j(1);
@@ -306,7 +306,7 @@ namespace quatedor {
 					resultItem.SetKeyIndex(keyIndex);
 				}
 
-				rowValues = new Tip(rowValues.x());
+				rowValues = new ObjectList(rowValues.x());
 				for (int i = 0; i < columnDefs.a(); i++) {
 					ColumnDef col = columnDefs.j(i);
 					string cellValue = "";
@@ -414,7 +414,7 @@ namespace quatedor {
 		private bool sapCount = false;
 		private Trm[] columnInfos = null;
 		private TypedList<ColumnDef> columnDefs = new TypedList<ColumnDef>();
-		private Tip rowValues = new Tip();
+		private ObjectList rowValues = new ObjectList();
 		private Trm connection = null;
 		private Trm resultItem = null;
 		/// <summary>

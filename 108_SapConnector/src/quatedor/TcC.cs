@@ -1,7 +1,7 @@
 namespace quatedor {
     using System;
     internal sealed class Tis : TYV, TYL {
-        private Tip items = new Tip();
+        private ObjectList items = new ObjectList();
         private TOE output = new TOE();
         private TCh handler = new TCh();
         private TOT table = new TOT();
@@ -58,7 +58,7 @@ namespace quatedor {
         }
         private void WriteItem(TqC item) {
             this.output.Yb("<Item>");
-            Tip names = item.tR("*");
+            ObjectList names = item.tR("*");
             if (names.x() > 0) {
                 names.Sort();
             }
@@ -111,7 +111,7 @@ namespace quatedor {
                 TaF.S(connection);
             }
         }
-        public static void M(TrV context, Tip items, string cachePath, string tableName) {
+        public static void M(TrV context, ObjectList items, string cachePath, string tableName) {
             if (cachePath == null || cachePath.Length <= 0 || items == null || items.x() < 1) {
                 return;
             }
@@ -209,7 +209,7 @@ namespace quatedor {
             }
         }
         private static void WriteNamespaces(Tan connection, TqC item, string type) {
-            Tip columns = Tih.NamespaceColumns();
+            ObjectList columns = Tih.NamespaceColumns();
             if (columns == null || columns.x() <= 0) {
                 return;
             }
@@ -233,13 +233,13 @@ namespace quatedor {
                 throw new Tdm("mirorel:cache", ex.Message);
             }
         }
-        private static void WriteItems(Tan connection, Tip items, string tableName) {
+        private static void WriteItems(Tan connection, ObjectList items, string tableName) {
             string table = tableName == null || tableName.Length == 0 ? "data" : tableName;
             if (items == null || items.x() < 2) {
                 return;
             }
             TqC first = (TqC)items.T(1);
-            Tip columns = Tih.a(first);
+            ObjectList columns = Tih.a(first);
             if (columns == null || columns.x() <= 0) {
                 return;
             }
@@ -259,7 +259,7 @@ namespace quatedor {
             }
         }
         private static void WriteMeta(Tan connection, TqC meta) {
-            Tip columns = Tih.a(meta);
+            ObjectList columns = Tih.a(meta);
             if (columns == null || columns.x() <= 0) {
                 return;
             }
@@ -277,20 +277,20 @@ namespace quatedor {
                 throw new Tdm("mirorel:cache", ex.Message);
             }
         }
-        private static Tip NamespaceColumns() {
-            Tip columns = new Tip();
+        private static ObjectList NamespaceColumns() {
+            ObjectList columns = new ObjectList();
             columns.Add((object)"type");
             columns.Add((object)"prefix");
             columns.Add((object)"xnamespace");
-            Tip result = columns;
+            ObjectList result = columns;
             return result;
         }
-        public static Tip a(TqC item) {
-            Tip result = Tih.k(item, true);
+        public static ObjectList a(TqC item) {
+            ObjectList result = Tih.k(item, true);
             return result;
         }
-        public static Tip k(TqC item, bool expand) {
-            Tip names = item.tR(null);
+        public static ObjectList k(TqC item, bool expand) {
+            ObjectList names = item.tR(null);
             for (int index = 0; index < names.x() && expand; index++) {
                 try {
                     string name = (string)names.S(index);
@@ -306,13 +306,13 @@ namespace quatedor {
                 } catch (System.Exception) {
                 }
             }
-            Tip result = names;
+            ObjectList result = names;
             return result;
         }
-        public static void j(Tan connection, TqC item, Tip columns) {
+        public static void j(Tan connection, TqC item, ObjectList columns) {
             Tih.q(connection, item, columns, ",");
         }
-        public static void q(Tan connection, TqC item, Tip columns, string separator) {
+        public static void q(Tan connection, TqC item, ObjectList columns, string separator) {
             for (int index = 0; index < columns.x(); index++) {
                 string name = (string)columns.T(index);
                 int count = item.tK(name);
@@ -390,7 +390,7 @@ namespace quatedor {
         private void WritePortType(TOE c, string e, string g, string l) {
             c.Yb("<portType name='").Yb(e).Yb("PortType'>\r\n").Yb("<operation name='").Yb(e).Yb("'>\r\n").Yb("<input message='").Yb("tns").Yb(':').Yb(g).Yb("'/>\r\n").Yb("<output message='").Yb("tns").Yb(':').Yb(l).Yb("'/>\r\n").Yb("</operation>\r\n").Yb("</portType>\r\n");
         }
-        private void WriteSchema(TOE c, string e, string g, Tip l, TqC n) {
+        private void WriteSchema(TOE c, string e, string g, ObjectList l, TqC n) {
             bool onlyUsed = this.HasMultipleAttributes(n);
             c.Yb("<schema targetNamespace='").Yb("http://www.melmetro.com/ns?MirorelOps/v2/anonymous/").Yb("' ").Yb("").Yb("http://www.w3.org/2001/XMLSchema").Yb("' ").Yb("elementFormDefault='qualified'>\r\n").Yb("<complexType name='MIRORELAttr'>\r\n").Yb("<sequence>\r\n").Yb("<element name='Name' type='string' />\r\n").Yb("<element name='Value' type='string' minOccurs='0' maxOccurs='unbounded' />\r\n").Yb("</sequence>\r\n").Yb("</complexType>\r\n").Yb("<complexType name='MIRORELItem'>\r\n").Yb("<sequence>\r\n").Yb("<element name='Attr' type='tns:MIRORELAttr' minOccurs='0' maxOccurs='unbounded' />\r\n").Yb("</sequence>\r\n").Yb("</complexType>\r\n").Yb("<element name='").Yb(e).Yb("'>\r\n").Yb("<complexType><sequence>\r\n");
             for (int index = 0; index < l.x(); index++) {

@@ -31,7 +31,7 @@ namespace quatedor
 		/// <summary>
 		/// the child items
 		/// </summary>
-		private Tip children = null;
+		private ObjectList children = null;
 
 		/// <summary>
 		/// the name of this item
@@ -119,7 +119,7 @@ namespace quatedor
 
 			if(withChildren && source.children != null)
 			{
-				copy.children = new Tip();
+				copy.children = new ObjectList();
 				for(int index = 0; index < source.children.x(); index++)
 				{
 					TqC child = (TqC)source.children.T(index);
@@ -204,14 +204,14 @@ namespace quatedor
 			}
 
 			TqC copy = new TqC(K, asVector);
-			Tip names = Kb(pattern, includeChildren);
+			ObjectList names = Kb(pattern, includeChildren);
 			
 			for(int index = 0; index < names.x(); index++)
 			{
 				string name = (string)names.T(index);
 				if(useHashParams)
 				{
-					copy.Is(name, new Tip(Kd(name, includeChildren)));
+					copy.Is(name, new ObjectList(Kd(name, includeChildren)));
 				} 
 				else 
 				{
@@ -262,7 +262,7 @@ namespace quatedor
 		{
 			if(children == null)
 			{
-				children = new Tip();
+				children = new ObjectList();
 			}
 
 			// Children are compared by reference, so an equal but distinct item is still added.
@@ -281,11 +281,11 @@ namespace quatedor
 		/// <summary>
 		/// returns the children, creating the list if needed.
 		/// </summary>
-		public virtual Tip T()
+		public virtual ObjectList T()
 		{
 			if(children == null)
 			{
-				children = new Tip();
+				children = new ObjectList();
 			}
 
 			return children;
@@ -294,7 +294,7 @@ namespace quatedor
 		/// <summary>
 		/// sets the children.
 		/// </summary>
-		public virtual void x(Tip newChildren)
+		public virtual void x(ObjectList newChildren)
 		{
 			children = newChildren;
 		}
@@ -330,7 +330,7 @@ namespace quatedor
 		/// </summary>
 		public virtual void YQ(string name)
 		{
-			Tip names = null;
+			ObjectList names = null;
 			// For null, "*" and "*:*", no name matching is done, and null is passed down in place
 			// of a name list.
 			if(name != null && !name.Equals("*") && !name.Equals("*:*"))
@@ -372,9 +372,9 @@ namespace quatedor
 		/// <summary>
 		/// returns the attribute names.
 		/// </summary>
-		public Tip q()
+		public ObjectList q()
 		{
-			Tip names;
+			ObjectList names;
 			if(useHashParams)
 			{		
 				names = hashParams.k();
@@ -393,14 +393,14 @@ namespace quatedor
 		/// <param name="name"></param>
 		public void S(string name)
 		{
-			Tip names = q();
+			ObjectList names = q();
 			names.Add(name);
 		}
 
 		/// <summary>
 		/// sets the attribute names.
 		/// </summary>
-		public void l(Tip names)
+		public void l(ObjectList names)
 		{
 			if(useHashParams)
 			{
@@ -435,7 +435,7 @@ namespace quatedor
 			{
 				if(children == null)
 				{
-					children = new Tip();
+					children = new ObjectList();
 				}
 	
 				for(int index = 0; index < source.children.x(); index++)
@@ -508,7 +508,7 @@ namespace quatedor
 		public virtual string KA(TCL attrName, bool includeChildren)
 		{
 			string value = null;
-			Tip values = null;
+			ObjectList values = null;
 			// A name with V set is a pattern. Every match in this item, and in the children if
 			// asked, is gathered before joining.
 			if(attrName.V) 
@@ -583,7 +583,7 @@ namespace quatedor
 			}
 			
 			string value = null;
-			Tip values = null;
+			ObjectList values = null;
 			bool asVector = useHashParams ? hashParams.e() : vectorParams.q();
 			TCL attrName = TCs.T(name, asVector);
 			if(useHashParams)
@@ -632,7 +632,7 @@ namespace quatedor
 			}
 
 			// A multi-valued position must be read with KA(index, valueIndex).
-			if(vectorParams.C(index) is Tip)
+			if(vectorParams.C(index) is ObjectList)
 			{
 				throw new Tdm("mirorel:item", "More than one value is available for the attribute at index '" + index + "'. Please be explicit by using the " +  "getAttr(index, arrayIndex) method.");
 			}
@@ -674,7 +674,7 @@ namespace quatedor
 		public virtual int KE(string name, bool includeChildren)
 		{
 			int count = 0;
-			Tip values = null;
+			ObjectList values = null;
 			bool asVector = useHashParams ? hashParams.e() : vectorParams.q();
 			TCL attrName = TCs.T(name, asVector);
 
@@ -724,9 +724,9 @@ namespace quatedor
 				return 0;
 			}
 			
-			if(vectorParams.C(index) is Tip)
+			if(vectorParams.C(index) is ObjectList)
 			{				
-				count = ((Tip)vectorParams.C(index)).x();
+				count = ((ObjectList)vectorParams.C(index)).x();
 			} 
 			else if(vectorParams.C(index) is string)
 			{
@@ -745,9 +745,9 @@ namespace quatedor
 		}
 		
 		/// returns the list of values of an attribute.
-		public virtual Tip Kd(string name, bool includeChildren)
+		public virtual ObjectList Kd(string name, bool includeChildren)
 		{
-			Tip values = null;
+			ObjectList values = null;
 			// The flag stops endless recursion when an item is reached again while its own lookup
 			// is still running, for example through a cycle among children. That re-entry returns
 			// null instead of recursing.
@@ -788,7 +788,7 @@ namespace quatedor
 		/// returns the first value of an attribute.
 		public virtual string Kv(string name, bool includeChildren)
 		{
-			Tip values = Kd(name, includeChildren);
+			ObjectList values = Kd(name, includeChildren);
 			
 			// A missing attribute and an empty value list both give null.
 			if(values == null || values.x() < 1)
@@ -804,20 +804,20 @@ namespace quatedor
 		/// <summary>
 		/// returns the children, creating the list if needed.
 		/// </summary>
-		public virtual Tip Gc()
+		public virtual ObjectList Gc()
 		{
 			if(children == null)
 			{
-				children = new Tip();
+				children = new ObjectList();
 			}
 			
 			return children;
 		}
 	
 		/// returns the names of the attributes matching the given pattern, also looking in the children.
-		public Tip tR(string pattern)
+		public ObjectList tR(string pattern)
 		{
-			Tip names = Kb(pattern, true);
+			ObjectList names = Kb(pattern, true);
 			return names;
 		}
 
@@ -863,7 +863,7 @@ namespace quatedor
 		/// <summary>
 		/// returns the names of the attributes matching the given pattern.
 		/// </summary>
-		public virtual Tip Kb(string pattern, bool includeChildren)
+		public virtual ObjectList Kb(string pattern, bool includeChildren)
 		{
 			// A null pattern means every name.
 			if(pattern == null)
@@ -879,11 +879,11 @@ namespace quatedor
 			if(attrName == null)
 			{
 				// no attributes
-				return new Tip();
+				return new ObjectList();
 			} 
 			
 			CollectValues(attrName, found, includeChildren);
-			Tip names = new Tip();
+			ObjectList names = new ObjectList();
 			ListEnumerator keys = TCs.sH(found);
 			while(keys.GU()) 
 			{
@@ -916,7 +916,7 @@ namespace quatedor
 		}
 
 		/// sets the values of an attribute.
-		public void a(string name, Tip values)
+		public void a(string name, ObjectList values)
 		{
 			if(useHashParams)
 			{
@@ -954,7 +954,7 @@ namespace quatedor
 		}
 
 		/// sets the children.
-		public virtual void Yc(Tip newChildren)
+		public virtual void Yc(ObjectList newChildren)
 		{
 			children = newChildren;
 		}
@@ -982,7 +982,7 @@ namespace quatedor
 		}
 
 		/// sets the values of an attribute.
-		public virtual void Is(string name, Tip values)
+		public virtual void Is(string name, ObjectList values)
 		{
 			if(useHashParams)
 			{
@@ -1078,9 +1078,9 @@ namespace quatedor
 		}
 	
 		/// returns the values.
-		public Tip i()
+		public ObjectList i()
 		{
-			Tip values;
+			ObjectList values;
 			if(useHashParams)
 			{
 				throw new Tdm("mirorelHashItem", "Getting values is not applicable for a hashtable based item.");
@@ -1091,7 +1091,7 @@ namespace quatedor
 		}
 	
 		/// sets the values.
-		public void tn(Tip values)
+		public void tn(ObjectList values)
 		{
 			if(useHashParams)
 			{

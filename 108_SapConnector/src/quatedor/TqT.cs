@@ -18,7 +18,7 @@ namespace quatedor
 		{
 			if(columns == null)
 			{
-				columns = new Tip();
+				columns = new ObjectList();
 				if(columnNames == null)
 				{
 					columnNames = item.Kb(null, false);
@@ -105,7 +105,7 @@ namespace quatedor
 				throw new Tdm("rsb:console_repsonse", "Unable to write csv/tsv to the response." + "The write failed because of the following error." +  TUU.V(ex));
 			}
 		}
-		private string JoinValues(Tip values)
+		private string JoinValues(ObjectList values)
 		{
 			string joined = "";
 			if(values != null)
@@ -195,7 +195,7 @@ namespace quatedor
 			string columnList = context.S().a("prov:columnnames");
 			if(Tam.QR(columnList) == false)
 			{
-				columnNames = new Tip();
+				columnNames = new ObjectList();
 				string[] parts = Tam.r(columnList, true, ',');
 				for(int i = 0; i < parts.Length; i++)
 				{
@@ -223,10 +223,10 @@ namespace quatedor
 		private TOE buffer = new TOE();
 		private bool RSSMode = false;
 		private string header = "";
-		private Tip columns = null;
+		private ObjectList columns = null;
 		private string newLine = "\r\n";
 		private int rowCount = 0;
-		private Tip columnNames;
+		private ObjectList columnNames;
 		public TqT(){}
 	}
 }

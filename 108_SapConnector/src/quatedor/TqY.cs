@@ -32,15 +32,15 @@ namespace quatedor
 		{
 			throw new Tdm("rsb:item", "getAttr operation is not supported by " + V);
 		}
-		public override Tip Kd(string name, bool flag)
+		public override ObjectList Kd(string name, bool flag)
 		{
-			Tip values = new Tip();
+			ObjectList values = new ObjectList();
 			string value = null;
 			try
 			{
 				value = KA(name, flag);
 			}catch(System.Exception){}
-			Tip result;
+			ObjectList result;
 			if(value != null)
 			{
 				values.Add(value);
@@ -50,7 +50,7 @@ namespace quatedor
 			result = values;
 			return result;
 		}
-		public override void Is(string name, Tip values)
+		public override void Is(string name, ObjectList values)
 		{
 			if(values != null && values.x() > 0)
 			{
@@ -67,10 +67,10 @@ namespace quatedor
 				Kz(name, value);
 			}catch(System.Exception){}
 		}
-		public override Tip Kb(string pattern, bool flag)
+		public override ObjectList Kb(string pattern, bool flag)
 		{
-			Tip names = new Tip();
-			Tip result = names;
+			ObjectList names = new ObjectList();
+			ObjectList result = names;
 			return result;
 		}
 		public override void IX(string name, string value)

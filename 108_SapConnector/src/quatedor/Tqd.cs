@@ -30,14 +30,14 @@ namespace quatedor
 			}
 			return value;
 		}
-		public override Tip Kb(string pattern, bool flag)
+		public override ObjectList Kb(string pattern, bool flag)
 		{
-			Tip names;
+			ObjectList names;
 			if(pattern == null)
 			{
 				pattern = "*";
 			}
-			names = new Tip();
+			names = new ObjectList();
 			if(context != null)
 			{
 				string[] headerNames = context.Q().n();
@@ -50,7 +50,7 @@ namespace quatedor
 					}
 				}
 			}
-			Tip result = names;
+			ObjectList result = names;
 			return result;
 		}
 		public override void Kz(string name, string value)

@@ -4,7 +4,7 @@ namespace quatedor
 	{
 		private TrV request = null;
 		public string R = "*";
-		internal Tip K = new Tip();
+		internal ObjectList K = new ObjectList();
 		public Tqq(TrV owner)
 		{
 			V = "_about";
@@ -49,9 +49,9 @@ namespace quatedor
 			}
 			return value;
 		}
-		public override Tip Kb(string pattern, bool flag)
+		public override ObjectList Kb(string pattern, bool flag)
 		{
-			Tip names;
+			ObjectList names;
 			if(pattern == null)
 			{
 				pattern = "*";

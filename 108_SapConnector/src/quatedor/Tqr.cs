@@ -40,15 +40,15 @@ namespace quatedor
 			string result = value;
 			return result;
 		}
-		public override Tip Kb(string pattern, bool flag)
+		public override ObjectList Kb(string pattern, bool flag)
 		{
-			Tip names;
+			ObjectList names;
 			if(pattern == null)
 			{
 				pattern = "*";
 			}
-			names = new Tip();
-			Tip result = names;
+			names = new ObjectList();
+			ObjectList result = names;
 			return result;
 		}
 		public override void Kz(string name, string value)

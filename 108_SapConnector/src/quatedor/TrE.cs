@@ -3,7 +3,7 @@ using System.Collections;
 namespace quatedor {
     internal sealed class TrE {
         private TOT attributes = new TOT();
-        private Tip prefixes = null;
+        private ObjectList prefixes = null;
         private bool caseSensitive = false;
         public TrE(bool caseSensitive) {
             this.caseSensitive = caseSensitive;
@@ -16,7 +16,7 @@ namespace quatedor {
             ListEnumerator names = TCs.sH(source.attributes);
             while (names.GU()) {
                 string name = (string)names.Gn();
-                Tip list = new Tip((ICollection)((Tip)source.attributes.j(name)));
+                ObjectList list = new ObjectList((ICollection)((ObjectList)source.attributes.j(name)));
                 copy.IK(name, list);
             }
             return copy;
@@ -28,7 +28,7 @@ namespace quatedor {
             ListEnumerator names = TCs.sH(other.attributes);
             while (names.GU()) {
                 string name = (string)names.Gn();
-                Tip list = new Tip((ICollection)((Tip)other.attributes.j(name)));
+                ObjectList list = new ObjectList((ICollection)((ObjectList)other.attributes.j(name)));
                 if (other.e() == e()) {
                     IK(name, list);
                 } else {
@@ -56,13 +56,13 @@ namespace quatedor {
         public void a(TOT table) {
             attributes = table;
         }
-        public Tip k() {
+        public ObjectList k() {
             if (prefixes == null) {
-                prefixes = new Tip();
+                prefixes = new ObjectList();
             }
             return prefixes;
         }
-        public void O(Tip list) {
+        public void O(ObjectList list) {
             prefixes = list;
         }
         public void S(TCL filter, TOT result, bool flag) {
@@ -110,7 +110,7 @@ namespace quatedor {
                     }
                 }
                 if (prefixMatches && nameMatches) {
-                    Tip list = (Tip)attributes.j(key);
+                    ObjectList list = (ObjectList)attributes.j(key);
                     if (filter.A && filter.b == -1) {
                         int i = 0;
                         while (i < list.x()) {
@@ -123,13 +123,13 @@ namespace quatedor {
                 }
             }
         }
-        public Tip V(string name) {
-            Tip list = (Tip)attributes.j(name);
+        public ObjectList V(string name) {
+            ObjectList list = (ObjectList)attributes.j(name);
             if (list == null && prefixes != null && name.IndexOf(':') == -1) {
                 int i = 0;
                 while (i < prefixes.x()) {
                     string prefix = (string)prefixes.T(i);
-                    list = (Tip)attributes.j(prefix + ":" + name);
+                    list = (ObjectList)attributes.j(prefix + ":" + name);
                     if (list != null) {
                         break;
                     }
@@ -158,12 +158,12 @@ namespace quatedor {
                 name = parsed.U + ":" + parsed.h;
             }
             if (parsed.A) {
-                Tip list = (Tip)attributes.j(name);
+                ObjectList list = (ObjectList)attributes.j(name);
                 if (list == null) {
                     if (value == null) {
                         return false;
                     }
-                    list = new Tip();
+                    list = new ObjectList();
                 }
                 if (value != null) {
                     if (parsed.b == -1) {
@@ -198,14 +198,14 @@ namespace quatedor {
         }
         public void IK(string name, string value) {
             if (value != null) {
-                Tip list = new Tip();
+                ObjectList list = new ObjectList();
                 list.e(value, 0);
                 attributes.M(name, list);
             } else {
                 attributes.r(name);
             }
         }
-        public void IK(string name, Tip list) {
+        public void IK(string name, ObjectList list) {
             if (list != null) {
                 attributes.M(name, list);
             } else {
@@ -228,24 +228,24 @@ namespace quatedor {
             } else {
                 name = parsed.U + ":" + parsed.h;
             }
-            Tip list = (Tip)attributes.j(name);
+            ObjectList list = (ObjectList)attributes.j(name);
             if (list == null) {
-                list = new Tip();
+                list = new ObjectList();
             }
             list.Add(value);
             attributes.M(name, list);
         }
         public void p(string name, string value) {
             if (value != null) {
-                Tip list = (Tip)attributes.j(name);
+                ObjectList list = (ObjectList)attributes.j(name);
                 if (list == null) {
-                    list = new Tip();
+                    list = new ObjectList();
                 }
                 list.Add(value);
                 attributes.M(name, list);
             }
         }
-        public void H(Tip names) {
+        public void H(ObjectList names) {
             if (names == null) {
                 attributes = new TOT();
             } else {
@@ -263,7 +263,7 @@ namespace quatedor {
             while (names.GU()) {
                 string name = (string)names.Gn();
                 builder.Yb(name).Yb("=");
-                Tip list = this.V(name);
+                ObjectList list = this.V(name);
                 int i = 0;
 				while (i < list.x())
 				{

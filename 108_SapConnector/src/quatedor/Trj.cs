@@ -28,7 +28,7 @@ namespace quatedor {
             }
             item.Kn(name, value);
         }
-        public void l(string name, Tip list) {
+        public void l(string name, ObjectList list) {
             if (!writable) {
                 throw new Tdz();
             }
@@ -41,11 +41,11 @@ namespace quatedor {
             if (list == null) {
 				return;
 			}
-            Tip converted = null;
-            if (list is Tip) {
-                converted = (Tip)list;
+            ObjectList converted = null;
+            if (list is ObjectList) {
+                converted = (ObjectList)list;
             } else {
-                converted = new Tip((ICollection)list);
+                converted = new ObjectList((ICollection)list);
             }
             l(name, converted);
         }
@@ -72,8 +72,8 @@ namespace quatedor {
             if (sourceItem.k()) {
                 item.tW(sourceItem.r());
                 item.tn(sourceItem.i());
-                Tip children = item.Gc();
-                Tip sourceChildren = sourceItem.Gc();
+                ObjectList children = item.Gc();
+                ObjectList sourceChildren = sourceItem.Gc();
                 if (children != sourceChildren) {
                     int i = 0;
                     while (i < sourceChildren.x()) {
@@ -84,8 +84,8 @@ namespace quatedor {
                 }
             } else {
                 item.tC(sourceItem.C());
-                Tip children = item.Gc();
-                Tip sourceChildren = sourceItem.Gc();
+                ObjectList children = item.Gc();
+                ObjectList sourceChildren = sourceItem.Gc();
                 if (children != sourceChildren) {
                     int i = 0;
                     while (i < sourceChildren.x()) {
@@ -130,7 +130,7 @@ namespace quatedor {
             return ListAttrs(null);
         }
         public string[] ListAttrs(string namespaceName) {
-            Tip names = item.Kb(namespaceName, lookupOption);
+            ObjectList names = item.Kb(namespaceName, lookupOption);
             string[] result = new string[names.x()];
             int i = 0;
 			while (i < names.x())
@@ -227,11 +227,11 @@ namespace quatedor {
             return item.i();
         }
         public void SetValues(ArrayList list) {
-            Tip converted = null;
-            if (list is Tip) {
-                converted = (Tip)list;
+            ObjectList converted = null;
+            if (list is ObjectList) {
+                converted = (ObjectList)list;
             } else {
-                converted = new Tip((ICollection)list);
+                converted = new ObjectList((ICollection)list);
             }
             item.tn(converted);
         }

@@ -8,7 +8,7 @@ namespace quatedor {
         private string separator = "";
         protected internal TOE S = new TOE();
         private void e(TqC item) {
-            Tip names = item.Kb(null, false);
+            ObjectList names = item.Kb(null, false);
             if (names.x() > 0) {
 				names.Sort();
 			}
@@ -24,7 +24,7 @@ namespace quatedor {
 					}
 					first = false;
 					S.Yb("\"" + this.k(name) + "\":");
-					Tip list = item.Kd(name, true);
+					ObjectList list = item.Kd(name, true);
 					if (list.x() == 1) {
 						S.Yb("\"" + this.k((string)list.T(0)) + "\"");
 					} else {

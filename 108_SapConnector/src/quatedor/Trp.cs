@@ -6,8 +6,8 @@ namespace quatedor {
 	/// </summary>
     internal sealed class Trp {
         private TOT keyIndex = new TOT();
-        private Tip values = new Tip();
-        private Tip prefixes = new Tip();
+        private ObjectList values = new ObjectList();
+        private ObjectList prefixes = new ObjectList();
         private bool caseSensitive = false;
         internal TypedList<int> byl = new TypedList<int>();
         public Trp(bool caseSensitive) {
@@ -37,7 +37,7 @@ namespace quatedor {
             }
             return result;
         }
-        public Tip C() {
+        public ObjectList C() {
             return values;
         }
         public void S(Object value, int index) {
@@ -67,31 +67,31 @@ namespace quatedor {
             object stored = values.S(index);
             if (stored is string && position == 0) {
                 result = (string)stored;
-            } else if (stored is Tip) {
-                if (((Tip)stored).x() > position) {
-                    result = (string)((Tip)stored).S(position);
+            } else if (stored is ObjectList) {
+                if (((ObjectList)stored).x() > position) {
+                    result = (string)((ObjectList)stored).S(position);
                 }
             }
             return result;
         }
-        public Tip e(string name) {
-            Tip result = null;
+        public ObjectList e(string name) {
+            ObjectList result = null;
             object stored = H(name);
             if (stored is string) {
-                result = new Tip();
+                result = new ObjectList();
                 result.Add(stored);
-            } else if (stored is Tip) {
-                result = (Tip)stored;
+            } else if (stored is ObjectList) {
+                result = (ObjectList)stored;
             }
             return result;
         }
-        public void T(Tip list) {
+        public void T(ObjectList list) {
             values = list;
         }
-        public Tip M() {
+        public ObjectList M() {
             return prefixes;
         }
-        public void u(Tip list) {
+        public void u(ObjectList list) {
             prefixes = list;
         }
         public void w(TCL filter, TOT result, bool flag) {
@@ -182,7 +182,7 @@ namespace quatedor {
                 if (existing == null) {
                     int nullPosition = byl.IndexOf((object)index);
                     if (nullPosition >= 0) {
-                        Tip list = new Tip();
+                        ObjectList list = new ObjectList();
                         list.Add((object)null);
                         list.Add(value);
                         this.S(list, index);
@@ -195,12 +195,12 @@ namespace quatedor {
                     }
                 } else {
                     if (existing is string) {
-                        Tip list = new Tip();
+                        ObjectList list = new ObjectList();
                         list.Add(existing);
                         list.Add(value);
                         this.S(list, index);
-                    } else if (existing is Tip) {
-                        ((Tip)existing).Add(value);
+                    } else if (existing is ObjectList) {
+                        ((ObjectList)existing).Add(value);
                     }
                 }
             }
@@ -216,9 +216,9 @@ namespace quatedor {
             }
             this.S(value, index);
         }
-        public void q(Tip names) {
+        public void q(ObjectList names) {
             if (names == null) {
-                values = new Tip();
+                values = new ObjectList();
             } else {
                 int i = 0;
 				while (i < names.x())
@@ -260,7 +260,7 @@ namespace quatedor {
                 int index = (int)source.keyIndex.j(name);
                 copyIndex.M(name, index);
             }
-            Tip copyValues = copy.C();
+            ObjectList copyValues = copy.C();
             copyValues.e(source.values.x());
             int i = 0;
 			while (i < source.values.x())

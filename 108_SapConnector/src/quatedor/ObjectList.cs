@@ -2,12 +2,12 @@ namespace quatedor {
     using System;
     using System.Text;
     using System.Collections;
-    internal class Tip : System.Collections.ArrayList {
-        public Tip() {
+    internal class ObjectList : System.Collections.ArrayList {
+        public ObjectList() {
         }
-        public Tip(System.Collections.ICollection c) : base(c) {
+        public ObjectList(System.Collections.ICollection c) : base(c) {
         }
-        public Tip(int c) : base(c) {
+        public ObjectList(int c) : base(c) {
         }
         internal int x() {
             int count = base.Count;
@@ -93,7 +93,7 @@ namespace quatedor {
             return result;
         }
         public override object Clone() {
-            object copy = new Tip(this);
+            object copy = new ObjectList(this);
             return copy;
         }
     }
