@@ -75,7 +75,7 @@ namespace quatedor {
             }
         }
         internal long N() {
-            long result = Tiw.p(this.fileInfo.LastWriteTime.Ticks);
+            long result = EpochTime.p(this.fileInfo.LastWriteTime.Ticks);
             return result;
         }
         public static string S() {

@@ -1,8 +1,8 @@
 namespace quatedor {
     using System;
-    internal sealed class Tiw {
+    internal sealed class EpochTime {
         private static long epochMillis;
-        static Tiw() {
+        static EpochTime() {
             System.DateTime epoch = new System.DateTime(1970, 1, 1);
             System.DateTime start = new System.DateTime(1, 1, 1);
             epochMillis = (epoch - start).Ticks / 10000L;
