@@ -618,8 +618,8 @@ namespace dxo220r {
     }
 
 
-    public static DDS L(LX c) {
-      DDS settings = new DDS();
+    public static MetadataCacheSettings L(LX c) {
+      MetadataCacheSettings settings = new MetadataCacheSettings();
       // Catalogs and schemas share one setting, and so do G and m. Tables set both U and f.
       settings.G = settings.m = isMetadataCached(DXA.Schemas, c);
       settings.U = settings.f = isMetadataCached(DXA.Tables, c);
@@ -795,7 +795,7 @@ namespace dxo220r {
 
     private int schemaCacheDuration;
     private iO next;
-    private DDS cacheSettings;
+    private MetadataCacheSettings cacheSettings;
     protected internal string X;
     protected internal LX bfr;
     private string lastTableKey;

@@ -3,7 +3,7 @@ namespace dxo220r {
   /// <summary>
   /// Flags telling which kinds of metadata are cached
   /// </summary>
-  internal class DDS {
+  internal class MetadataCacheSettings {
     /// <summary>
     /// Catalogs are cached when G is set.
     /// </summary>
