@@ -6,9 +6,9 @@ namespace dxo200P
 	/// Wildcard matcher: '*' any run, '?' one char, '[..]' sets and ranges, '\\' escapes the next
 	/// char.
 	/// </summary>
-	sealed class MvM
+	sealed class WildcardMatcher
 	{
-        public MvM()
+        public WildcardMatcher()
         {
         }
 		
