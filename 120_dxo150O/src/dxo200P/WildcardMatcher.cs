@@ -16,23 +16,23 @@ namespace dxo200P
 		public static bool p(string text, string mask)
 		{
 			// Null text or mask throws, since ToCharArray is called on both.
-			return Rw(text.ToCharArray(), 0, mask.ToCharArray(), 0);
+			return MatchesChars(text.ToCharArray(), 0, mask.ToCharArray(), 0);
 		}
 		
 		/// <summary> Returns true if a string matches a given mask (e.g. *.c) or false if it does not match. </summary>
-		public static bool Mk(string text, string mask, bool ignoreCase)
+		public static bool MatchesWithCase(string text, string mask, bool ignoreCase)
 		{
-			return Oc(text.ToCharArray(), 0, mask.ToCharArray(), 0, ignoreCase);
+			return MatchAt(text.ToCharArray(), 0, mask.ToCharArray(), 0, ignoreCase);
 		}
 		
 		/// <summary> Returns true if a string matches a given mask (e.g. *.c) or false if it does not match. </summary>
-		public static bool Rw(char[] text, int textIndex, char[] mask, int maskIndex)
+		public static bool MatchesChars(char[] text, int textIndex, char[] mask, int maskIndex)
 		{
-			return Oc(text, textIndex, mask, maskIndex, false);
+			return MatchAt(text, textIndex, mask, maskIndex, false);
 		}
 		
 		/// <summary> Returns true if a string matches a given mask (e.g. *.c) or false if it does not match. </summary>
-		public static bool Oc(char[] text, int textIndex, char[] mask, int maskIndex, bool ignoreCase)
+		public static bool MatchAt(char[] text, int textIndex, char[] mask, int maskIndex, bool ignoreCase)
 		{
 			while (true)
 			{
@@ -54,7 +54,7 @@ namespace dxo200P
 					// the rest of the mask.
 					for (; true; textIndex++)
 					{
-						if (Oc(text, textIndex, mask, maskIndex, ignoreCase))
+						if (MatchAt(text, textIndex, mask, maskIndex, ignoreCase))
 							return true;
 						if (text.Length == textIndex)
 							return false;
