@@ -13,7 +13,7 @@ using Microsoft.Win32;
 
 namespace dzo150j
 {
-	internal static class DuR
+	internal static class OdbcRegistry
 	{
 		public static readonly string REG_KEY_ODBC_DSN = "ODBC Data Sources";
 		public static readonly string REG_KEY_ODBC_INI = "ODBC.INI";
