@@ -3,7 +3,7 @@ namespace dvo160b {
 	/// <summary>
 	/// Normalizes command-line tokens.
 	/// </summary>
-	internal sealed class IlU
+	internal sealed class OptionUtil
 	{
 		/// <summary>
 		/// Strips a leading "--" or "-", so that "--port", "-P" and "port" are matched against
