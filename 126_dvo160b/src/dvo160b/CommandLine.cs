@@ -74,7 +74,7 @@ namespace dvo160b {
 		{
 			// The name is normalized before matching, presumably to accept input with a leading
 			// dash as well as a bare name.
-			name = OptionUtil.p(name);
+			name = OptionUtil.StripLeadingHyphens(name);
 			foreach (CommandOption option in options)
 			{
 				if (name.Equals(option.GetShortName()) || name.Equals(option.GetLongName()))

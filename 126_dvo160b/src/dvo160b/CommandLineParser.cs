@@ -59,7 +59,7 @@ namespace dvo160b {
 						bool isValue = next != null && (!next.StartsWith("--") && !next.StartsWith("-") || !definitions.HasOption(next));
 						if (isValue)
 						{
-							option.AddValue(OptionUtil.C(next));
+							option.AddValue(OptionUtil.StripLeadingAndTrailingQuotes(next));
 							index++;
 						} else if (!option.HasOptionalArg())
 						{

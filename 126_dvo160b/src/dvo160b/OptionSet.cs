@@ -38,7 +38,7 @@ namespace dvo160b {
 		{
 			// Lookup checks short names and long names together, so a short name that equals
 			// another option's long name would be ambiguous, and the first option added wins.
-			name = OptionUtil.p(name);
+			name = OptionUtil.StripLeadingHyphens(name);
 			foreach (CommandOption option in options)
 			{
 				if (name.Equals(option.GetShortName()) || name.Equals(option.GetLongName()))
@@ -56,7 +56,7 @@ namespace dvo160b {
 		/// <returns> Corresponding option object </returns>
 		public CommandOption GetOption(string name)
 		{
-			name = OptionUtil.p(name);
+			name = OptionUtil.StripLeadingHyphens(name);
 			foreach (CommandOption option in options)
 			{
 				if (name.Equals(option.GetShortName()) || name.Equals(option.GetLongName()))

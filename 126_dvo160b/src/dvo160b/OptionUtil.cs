@@ -9,7 +9,7 @@ namespace dvo160b {
 		/// Strips a leading "--" or "-", so that "--port", "-P" and "port" are matched against
 		/// the stored option names.
 		/// </summary>
-		internal static string p(string name)
+		internal static string StripLeadingHyphens(string name)
 		{
 			string result = name;
 			if (name != null)
@@ -28,7 +28,7 @@ namespace dvo160b {
 		/// <summary>
 		/// Strips one leading and one trailing double quote from an argument value.
 		/// </summary>
-		internal static string C(string value)
+		internal static string StripLeadingAndTrailingQuotes(string value)
 		{
 			string result = value;
 			if (result.StartsWith("\""))
