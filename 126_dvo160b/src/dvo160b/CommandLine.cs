@@ -11,7 +11,7 @@ namespace dvo160b {
 	internal class CommandLine
 	{
 		/** the processed options */
-		private KRN<CommandOption> options = new KRN<CommandOption>();
+		private TypedList<CommandOption> options = new TypedList<CommandOption>();
 
 		/// <summary>
 		/// Query to see if an option has been set.
@@ -41,7 +41,7 @@ namespace dvo160b {
 		{
 			// Values from every matching entry are gathered. An option seen twice is added twice,
 			// so its values appear twice.
-			KRN<string> values = new KRN<string>();
+			TypedList<string> values = new TypedList<string>();
 			foreach (CommandOption option in options)
 			{
 				if (name.Equals(option.GetShortName()) || name.Equals(option.GetLongName()))

@@ -26,7 +26,7 @@ namespace dvo160b {
 		{
 			// Option definitions are shared objects, so values from an earlier parse are cleared
 			// first to stop them piling up.
-			KRN<CommandOption> all = definitions.GetOptions();
+			TypedList<CommandOption> all = definitions.GetOptions();
 			foreach (CommandOption definition in all)
 			{
 				definition.ClearValues();

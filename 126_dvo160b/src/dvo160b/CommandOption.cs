@@ -62,7 +62,7 @@ namespace dvo160b {
 		/// the list of argument values
 		/// 
 		/// </summary>
-		private KRN<string> values = new KRN<string>();
+		private TypedList<string> values = new TypedList<string>();
 
 		/// <summary>
 		/// Creates an Option from its names, number of argument values and description.
@@ -158,9 +158,9 @@ namespace dvo160b {
 		/// </summary>
 		/// <returns> the list of argument values associated with the
 		///         Option </returns>
-		public KRN<string> GetValues()
+		public TypedList<string> GetValues()
 		{
-			KRN<string> result = this.values;
+			TypedList<string> result = this.values;
 			return result;
 		}
 

@@ -76,9 +76,9 @@ namespace dvo160b {
 				string configFile = DefaultConfigFileName;
 				Ill config = null;
 				KRE<string, string> databaseConnections = new KRE<string, string>();
-				KRN<string> databases = null;
-				KRN<string> users = null;
-				KRN<string> aclEntries = null;
+				TypedList<string> databases = null;
+				TypedList<string> users = null;
+				TypedList<string> aclEntries = null;
 				string sslCertificate = "";
 				string sslSubject = "";
 				string sslPassword = "";
@@ -209,7 +209,7 @@ namespace dvo160b {
 
 						if (config.C(MySqlVarsSection))
 						{
-							KRN<string> variables = config.f(MySqlVarsSection);
+							TypedList<string> variables = config.f(MySqlVarsSection);
 							if (variables != null)
 							{
 								foreach (string name in variables)
@@ -224,7 +224,7 @@ namespace dvo160b {
 						// under TDS.
 						if (KXY.g(protocol, ProtocolTds) && config.C(ConfigSection))
 						{
-							KRN<string> settings = config.f(ConfigSection);
+							TypedList<string> settings = config.f(ConfigSection);
 							if (settings != null)
 							{
 								foreach (string name in settings)

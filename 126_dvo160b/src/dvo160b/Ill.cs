@@ -9,7 +9,7 @@ namespace dvo160b {
 	/// </summary>
 	internal sealed class Ill
 	{
-		private Dictionary<string, KRN<string>> keys = new Dictionary<string, KRN<string>>(StringComparer.OrdinalIgnoreCase);
+		private Dictionary<string, TypedList<string>> keys = new Dictionary<string, TypedList<string>>(StringComparer.OrdinalIgnoreCase);
 		private Dictionary<string, string> values = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
 		/// <summary>
@@ -31,7 +31,7 @@ namespace dvo160b {
 					section = line.Substring(1, line.Length - 2).Trim();
 					if (!ini.keys.ContainsKey(section))
 					{
-						ini.keys[section] = new KRN<string>();
+						ini.keys[section] = new TypedList<string>();
 					}
 					continue;
 				}
@@ -72,10 +72,10 @@ namespace dvo160b {
 		/// <summary>
 		/// Returns the keys of a section in file order, or null when there is no such section.
 		/// </summary>
-		internal KRN<string> f(string section)
+		internal TypedList<string> f(string section)
 		{
-			KRN<string> sectionKeys;
-			KRN<string> result = keys.TryGetValue(section, out sectionKeys) ? sectionKeys : null;
+			TypedList<string> sectionKeys;
+			TypedList<string> result = keys.TryGetValue(section, out sectionKeys) ? sectionKeys : null;
 			return result;
 		}
 	}

@@ -24,9 +24,9 @@ namespace dvo160b {
 		/// 
 		/// </summary>
 		/// <returns> the options </returns>
-		public KRN<CommandOption> GetOptions()
+		public TypedList<CommandOption> GetOptions()
 		{
-			KRN<CommandOption> result = options;
+			TypedList<CommandOption> result = options;
 			return result;
 		}
 
@@ -69,7 +69,7 @@ namespace dvo160b {
 
 		/// <summary>
 		/// The list of known options </summary>
-		private KRN<CommandOption> options = new KRN<CommandOption>();
+		private TypedList<CommandOption> options = new TypedList<CommandOption>();
 	}
 
 }

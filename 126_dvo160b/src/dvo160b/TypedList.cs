@@ -4,7 +4,7 @@ namespace dvo160b {
 	/// <summary>
 	/// A typed list over ArrayList, used for option lists and option values.
 	/// </summary>
-	internal class KRN<T> : ArrayList
+	internal class TypedList<T> : ArrayList
 	{
 		/// <summary>
 		/// Appends every element of the given collection.
