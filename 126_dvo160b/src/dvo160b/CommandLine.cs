@@ -46,10 +46,10 @@ namespace dvo160b {
 			{
 				if (name.Equals(option.GetShortName()) || name.Equals(option.GetLongName()))
 				{
-					values.g(option.GetValues());
+					values.AddAll(option.GetValues());
 				}
 			}
-			string[] result = values.k() ? null : (string[])values.ToArray(typeof(string));
+			string[] result = values.IsEmpty() ? null : (string[])values.ToArray(typeof(string));
 			return result;
 		}
 

@@ -9,7 +9,7 @@ namespace dvo160b {
 		/// <summary>
 		/// Appends every element of the given collection.
 		/// </summary>
-		internal virtual void g(ICollection values)
+		internal virtual void AddAll(ICollection values)
 		{
 			AddRange(values);
 		}
@@ -17,7 +17,7 @@ namespace dvo160b {
 		/// <summary>
 		/// Returns whether the list holds no elements.
 		/// </summary>
-		internal bool k()
+		internal bool IsEmpty()
 		{
 			bool result = Count == 0;
 			return result;
