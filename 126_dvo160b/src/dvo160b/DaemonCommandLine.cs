@@ -74,7 +74,7 @@ namespace dvo160b {
 				int logTarget = 1;
 				string logFile = null;
 				string configFile = DefaultConfigFileName;
-				Ill config = null;
+				IniFile config = null;
 				KRE<string, string> databaseConnections = new KRE<string, string>();
 				TypedList<string> databases = null;
 				TypedList<string> users = null;
@@ -109,7 +109,7 @@ namespace dvo160b {
 
 				if (!KlH.sb(configFile) && KlH.o(configFile))
 				{
-					config = Ill.T(configFile);
+					config = IniFile.T(configFile);
 					if (config != null)
 					{
 						// A protocol in the [common] section overrides one given with -t, because

@@ -7,7 +7,7 @@ namespace dvo160b {
 	/// The daemon's INI file: [section] lines, then key=value lines; lines starting with ';' or '#'
 	/// are comments. Section and key names are matched case aside.
 	/// </summary>
-	internal sealed class Ill
+	internal sealed class IniFile
 	{
 		private Dictionary<string, TypedList<string>> keys = new Dictionary<string, TypedList<string>>(StringComparer.OrdinalIgnoreCase);
 		private Dictionary<string, string> values = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
@@ -15,9 +15,9 @@ namespace dvo160b {
 		/// <summary>
 		/// Reads the file; lines before the first section are ignored.
 		/// </summary>
-		internal static Ill T(string fileName)
+		internal static IniFile T(string fileName)
 		{
-			Ill ini = new Ill();
+			IniFile ini = new IniFile();
 			string section = null;
 			foreach (string rawLine in File.ReadAllLines(fileName))
 			{
