@@ -109,14 +109,14 @@ namespace dvo160b {
 
 				if (!KlH.sb(configFile) && KlH.o(configFile))
 				{
-					config = IniFile.T(configFile);
+					config = IniFile.Load(configFile);
 					if (config != null)
 					{
 						// A protocol in the [common] section overrides one given with -t, because
 						// the file is read after the command line's protocol is applied.
-						if (config.C(CommonSection) && !KlH.sb(config.q(CommonSection, ProtocolLong)))
+						if (config.HasSection(CommonSection) && !KlH.sb(config.GetValue(CommonSection, ProtocolLong)))
 						{
-							protocol = config.q(CommonSection, ProtocolLong);
+							protocol = config.GetValue(CommonSection, ProtocolLong);
 							if (protocol != null)
 							{
 								server.M(KXY.g(protocol, ProtocolTds) ? 2 : 1);
@@ -130,63 +130,63 @@ namespace dvo160b {
 						{
 							section = TdsSection;
 						}
-						if (config.C(section))
+						if (config.HasSection(section))
 						{
-							if (!KlH.sb(config.q(section, PortLong)))
+							if (!KlH.sb(config.GetValue(section, PortLong)))
 							{
 								// int.Parse throws on a non-numeric value, and the outer catch
 								// turns that into a startup failure.
-								port = int.Parse(config.q(section, PortLong));
+								port = int.Parse(config.GetValue(section, PortLong));
 							}
-							if (!KlH.sb(config.q(section, MaxConnectionsLong)))
+							if (!KlH.sb(config.GetValue(section, MaxConnectionsLong)))
 							{
-								maxConnections = int.Parse(config.q(section, MaxConnectionsLong));
+								maxConnections = int.Parse(config.GetValue(section, MaxConnectionsLong));
 							}
-							if (!KlH.sb(config.q(section, SessionTimeoutLong)))
+							if (!KlH.sb(config.GetValue(section, SessionTimeoutLong)))
 							{
-								sessionTimeout = int.Parse(config.q(section, SessionTimeoutLong));
+								sessionTimeout = int.Parse(config.GetValue(section, SessionTimeoutLong));
 							}
-							if (!KlH.sb(config.q(section, VerbosityLong)))
+							if (!KlH.sb(config.GetValue(section, VerbosityLong)))
 							{
-								verbosity = int.Parse(config.q(section, VerbosityLong));
+								verbosity = int.Parse(config.GetValue(section, VerbosityLong));
 							}
 							// The file's log path is assigned even when it is empty, unlike the
 							// other settings, which keep their defaults when blank.
-							logFile = config.q(section, LogFileLong);
-							if (!KlH.sb(config.q(section, SslCert)))
+							logFile = config.GetValue(section, LogFileLong);
+							if (!KlH.sb(config.GetValue(section, SslCert)))
 							{
-								sslCertificate = config.q(section, SslCert);
+								sslCertificate = config.GetValue(section, SslCert);
 							}
-							if (!KlH.sb(config.q(section, SslSubject)))
+							if (!KlH.sb(config.GetValue(section, SslSubject)))
 							{
-								sslSubject = config.q(section, SslSubject);
+								sslSubject = config.GetValue(section, SslSubject);
 							}
-							if (!KlH.sb(config.q(section, SslPassword)))
+							if (!KlH.sb(config.GetValue(section, SslPassword)))
 							{
-								sslPassword = config.q(section, SslPassword);
+								sslPassword = config.GetValue(section, SslPassword);
 							}
 						}
 
-						if (config.C(UsersSection))
+						if (config.HasSection(UsersSection))
 						{
-							users = config.f(UsersSection);
+							users = config.GetKeys(UsersSection);
 						}
-						if (config.C(DatabasesSection))
+						if (config.HasSection(DatabasesSection))
 						{
-							databases = config.f(DatabasesSection);
+							databases = config.GetKeys(DatabasesSection);
 						}
 						// An [acl] section replaces the default grant in which every listed user
 						// may reach every listed database. Each ACL key is a database, and its
 						// value is a comma-separated list of users, e.g. "sales=alice, bob" grants
 						// two users.
-						if (config.C(AclSection))
+						if (config.HasSection(AclSection))
 						{
-							aclEntries = config.f(AclSection);
+							aclEntries = config.GetKeys(AclSection);
 							if (aclEntries != null)
 							{
 								foreach (string aclDatabase in aclEntries)
 								{
-									string[] allowedUsers = KlH.Kj(config.q(AclSection, aclDatabase), ",");
+									string[] allowedUsers = KlH.Kj(config.GetValue(AclSection, aclDatabase), ",");
 									if (allowedUsers != null)
 									{
 										foreach (string allowedUser in allowedUsers)
@@ -207,14 +207,14 @@ namespace dvo160b {
 							}
 						}
 
-						if (config.C(MySqlVarsSection))
+						if (config.HasSection(MySqlVarsSection))
 						{
-							TypedList<string> variables = config.f(MySqlVarsSection);
+							TypedList<string> variables = config.GetKeys(MySqlVarsSection);
 							if (variables != null)
 							{
 								foreach (string name in variables)
 								{
-									string value = config.q(MySqlVarsSection, name);
+									string value = config.GetValue(MySqlVarsSection, name);
 									server.s(name.Trim(), value.Trim());
 								}
 							}
@@ -222,14 +222,14 @@ namespace dvo160b {
 
 						// The [config] entries are forwarded as "name=value" strings, and only
 						// under TDS.
-						if (KXY.g(protocol, ProtocolTds) && config.C(ConfigSection))
+						if (KXY.g(protocol, ProtocolTds) && config.HasSection(ConfigSection))
 						{
-							TypedList<string> settings = config.f(ConfigSection);
+							TypedList<string> settings = config.GetKeys(ConfigSection);
 							if (settings != null)
 							{
 								foreach (string name in settings)
 								{
-									string value = config.q(ConfigSection, name);
+									string value = config.GetValue(ConfigSection, name);
 									server.C(name.Trim() + "=" + value.Trim());
 								}
 							}
@@ -300,7 +300,7 @@ namespace dvo160b {
 					{
 						foreach (string userName in users)
 						{
-							server.e(userName.Trim(), config.q(UsersSection, userName));
+							server.e(userName.Trim(), config.GetValue(UsersSection, userName));
 						}
 					}
 				} else if (!KlH.sb(password))
@@ -312,7 +312,7 @@ namespace dvo160b {
 					{
 						if (KlH.Z(userName.Trim(), user.Trim()))
 						{
-							server.e(userName.Trim(), config.q(UsersSection, userName));
+							server.e(userName.Trim(), config.GetValue(UsersSection, userName));
 						}
 					}
 				}
@@ -327,7 +327,7 @@ namespace dvo160b {
 						string commandLineConnection = connectionString;
 						foreach (string databaseName in databases)
 						{
-							string databaseConnection = KlH.sb(commandLineConnection) ? config.q(DatabasesSection, databaseName) : commandLineConnection;
+							string databaseConnection = KlH.sb(commandLineConnection) ? config.GetValue(DatabasesSection, databaseName) : commandLineConnection;
 							databaseConnection = IsY.f(databaseConnection);
 							server.V(databaseName.Trim(), databaseConnection.Trim());
 							databaseConnections.C(databaseName.Trim().ToUpper(), databaseConnection.Trim());
@@ -350,7 +350,7 @@ namespace dvo160b {
 					{
 						foreach (string databaseName in databases)
 						{
-							connectionString = config.q(DatabasesSection, databaseName);
+							connectionString = config.GetValue(DatabasesSection, databaseName);
 							connectionString = IsY.f(connectionString);
 							if (KlH.Z(databaseName.Trim(), database.Trim()))
 							{

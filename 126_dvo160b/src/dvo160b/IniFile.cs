@@ -15,7 +15,7 @@ namespace dvo160b {
 		/// <summary>
 		/// Reads the file; lines before the first section are ignored.
 		/// </summary>
-		internal static IniFile T(string fileName)
+		internal static IniFile Load(string fileName)
 		{
 			IniFile ini = new IniFile();
 			string section = null;
@@ -53,7 +53,7 @@ namespace dvo160b {
 		/// <summary>
 		/// Returns whether the file has the section.
 		/// </summary>
-		internal bool C(string section)
+		internal bool HasSection(string section)
 		{
 			bool result = keys.ContainsKey(section);
 			return result;
@@ -62,7 +62,7 @@ namespace dvo160b {
 		/// <summary>
 		/// Returns the value of a key of a section, or null when it is not set.
 		/// </summary>
-		internal string q(string section, string key)
+		internal string GetValue(string section, string key)
 		{
 			string value;
 			string result = values.TryGetValue(section + "\n" + key, out value) ? value : null;
@@ -72,7 +72,7 @@ namespace dvo160b {
 		/// <summary>
 		/// Returns the keys of a section in file order, or null when there is no such section.
 		/// </summary>
-		internal TypedList<string> f(string section)
+		internal TypedList<string> GetKeys(string section)
 		{
 			TypedList<string> sectionKeys;
 			TypedList<string> result = keys.TryGetValue(section, out sectionKeys) ? sectionKeys : null;
