@@ -211,12 +211,12 @@ namespace dvo160b {
 
 		private void Write(string message)
 		{
-			if (KlH.sb(logFile))
+			if (KlH.IsNullOrEmpty(logFile))
 			{
 				Console.WriteLine(message);
 			} else
 			{
-				KlH.o(message, logFile);
+				KlH.AppendToLog(message, logFile);
 			}
 		}
 	}

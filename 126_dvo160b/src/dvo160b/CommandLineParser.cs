@@ -47,7 +47,7 @@ namespace dvo160b {
 					string name = arg;
 					if (!definitions.HasOption(name))
 					{
-						throw new CommandLineException("CommandLineParser", KlH.Kf(rno150J.ErrorMessages.UnrecognizedOption, new string[] { name }));
+						throw new CommandLineException("CommandLineParser", KlH.Format(rno150J.ErrorMessages.UnrecognizedOption, new string[] { name }));
 					}
 					CommandOption option = options.GetOption(name);
 					if (option.HasArg())
@@ -65,7 +65,7 @@ namespace dvo160b {
 						{
 							// A required argument that is missing throws, but an optional one
 							// leaves the option present with no values.
-							throw new CommandLineException("CommandLineParser", KlH.Kf(rno150J.ErrorMessages.MissingArgument, new string[] { name }));
+							throw new CommandLineException("CommandLineParser", KlH.Format(rno150J.ErrorMessages.MissingArgument, new string[] { name }));
 						}
 					}
 					commandLine.AddOption(option);

@@ -107,14 +107,14 @@ namespace dvo160b {
 					configFile = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\" + configFile;
 				}
 
-				if (!KlH.sb(configFile) && KlH.o(configFile))
+				if (!KlH.IsNullOrEmpty(configFile) && KlH.FileExists(configFile))
 				{
 					config = IniFile.Load(configFile);
 					if (config != null)
 					{
 						// A protocol in the [common] section overrides one given with -t, because
 						// the file is read after the command line's protocol is applied.
-						if (config.HasSection(CommonSection) && !KlH.sb(config.GetValue(CommonSection, ProtocolLong)))
+						if (config.HasSection(CommonSection) && !KlH.IsNullOrEmpty(config.GetValue(CommonSection, ProtocolLong)))
 						{
 							protocol = config.GetValue(CommonSection, ProtocolLong);
 							if (protocol != null)
@@ -132,36 +132,36 @@ namespace dvo160b {
 						}
 						if (config.HasSection(section))
 						{
-							if (!KlH.sb(config.GetValue(section, PortLong)))
+							if (!KlH.IsNullOrEmpty(config.GetValue(section, PortLong)))
 							{
 								// int.Parse throws on a non-numeric value, and the outer catch
 								// turns that into a startup failure.
 								port = int.Parse(config.GetValue(section, PortLong));
 							}
-							if (!KlH.sb(config.GetValue(section, MaxConnectionsLong)))
+							if (!KlH.IsNullOrEmpty(config.GetValue(section, MaxConnectionsLong)))
 							{
 								maxConnections = int.Parse(config.GetValue(section, MaxConnectionsLong));
 							}
-							if (!KlH.sb(config.GetValue(section, SessionTimeoutLong)))
+							if (!KlH.IsNullOrEmpty(config.GetValue(section, SessionTimeoutLong)))
 							{
 								sessionTimeout = int.Parse(config.GetValue(section, SessionTimeoutLong));
 							}
-							if (!KlH.sb(config.GetValue(section, VerbosityLong)))
+							if (!KlH.IsNullOrEmpty(config.GetValue(section, VerbosityLong)))
 							{
 								verbosity = int.Parse(config.GetValue(section, VerbosityLong));
 							}
 							// The file's log path is assigned even when it is empty, unlike the
 							// other settings, which keep their defaults when blank.
 							logFile = config.GetValue(section, LogFileLong);
-							if (!KlH.sb(config.GetValue(section, SslCert)))
+							if (!KlH.IsNullOrEmpty(config.GetValue(section, SslCert)))
 							{
 								sslCertificate = config.GetValue(section, SslCert);
 							}
-							if (!KlH.sb(config.GetValue(section, SslSubject)))
+							if (!KlH.IsNullOrEmpty(config.GetValue(section, SslSubject)))
 							{
 								sslSubject = config.GetValue(section, SslSubject);
 							}
-							if (!KlH.sb(config.GetValue(section, SslPassword)))
+							if (!KlH.IsNullOrEmpty(config.GetValue(section, SslPassword)))
 							{
 								sslPassword = config.GetValue(section, SslPassword);
 							}
@@ -186,7 +186,7 @@ namespace dvo160b {
 							{
 								foreach (string aclDatabase in aclEntries)
 								{
-									string[] allowedUsers = KlH.Kj(config.GetValue(AclSection, aclDatabase), ",");
+									string[] allowedUsers = KlH.Split(config.GetValue(AclSection, aclDatabase), ",");
 									if (allowedUsers != null)
 									{
 										foreach (string allowedUser in allowedUsers)
@@ -278,13 +278,13 @@ namespace dvo160b {
 				// below are written.
 				server.f(verbosity, logFile, logTarget);
 
-				if (!KlH.sb(sslCertificate) && KlH.o(sslCertificate))
+				if (!KlH.IsNullOrEmpty(sslCertificate) && KlH.FileExists(sslCertificate))
 				{
 					// A .pfx file extension selects store type 2, and any other file selects 6.
 					// Certificate loading is skipped when the path is empty or the file test
 					// fails.
 					int storeType = 6;
-					if (KlH.Z(".pfx", KlH.a(sslCertificate)))
+					if (KlH.EqualsIgnoreCase(".pfx", KlH.GetExtension(sslCertificate)))
 					{
 						storeType = 2;
 					}
@@ -294,7 +294,7 @@ namespace dvo160b {
 				// Without -u, every user in [users] is registered. With -u and -p, only that pair
 				// is registered. With -u alone, the password for that user is taken from [users],
 				// and if the user is not listed, nobody is registered.
-				if (KlH.sb(user))
+				if (KlH.IsNullOrEmpty(user))
 				{
 					if (config != null && users != null)
 					{
@@ -303,14 +303,14 @@ namespace dvo160b {
 							server.e(userName.Trim(), config.GetValue(UsersSection, userName));
 						}
 					}
-				} else if (!KlH.sb(password))
+				} else if (!KlH.IsNullOrEmpty(password))
 				{
 					server.e(user.Trim(), password);
 				} else if (config != null && users != null)
 				{
 					foreach (string userName in users)
 					{
-						if (KlH.Z(userName.Trim(), user.Trim()))
+						if (KlH.EqualsIgnoreCase(userName.Trim(), user.Trim()))
 						{
 							server.e(userName.Trim(), config.GetValue(UsersSection, userName));
 						}
@@ -320,18 +320,18 @@ namespace dvo160b {
 				// Without -d, every database in [databases] is registered. When -c is given, that
 				// one connection string is used for all of them. Otherwise, the last database's
 				// string becomes the default connection string.
-				if (KlH.sb(database))
+				if (KlH.IsNullOrEmpty(database))
 				{
 					if (config != null && databases != null)
 					{
 						string commandLineConnection = connectionString;
 						foreach (string databaseName in databases)
 						{
-							string databaseConnection = KlH.sb(commandLineConnection) ? config.GetValue(DatabasesSection, databaseName) : commandLineConnection;
+							string databaseConnection = KlH.IsNullOrEmpty(commandLineConnection) ? config.GetValue(DatabasesSection, databaseName) : commandLineConnection;
 							databaseConnection = IsY.f(databaseConnection);
 							server.V(databaseName.Trim(), databaseConnection.Trim());
 							databaseConnections.C(databaseName.Trim().ToUpper(), databaseConnection.Trim());
-							if (KlH.sb(connectionString) || !KlH.sb(commandLineConnection))
+							if (KlH.IsNullOrEmpty(connectionString) || !KlH.IsNullOrEmpty(commandLineConnection))
 							{
 								connectionString = databaseConnection;
 							}
@@ -342,7 +342,7 @@ namespace dvo160b {
 					// With -d, a -c connection string wins. Otherwise the loop stops at the
 					// matching [databases] entry, but connectionString is left as the last entry
 					// read, even if nothing matched.
-					if (!KlH.sb(connectionString))
+					if (!KlH.IsNullOrEmpty(connectionString))
 					{
 						connectionString = IsY.f(connectionString);
 						server.V(database.Trim(), connectionString.Trim());
@@ -352,7 +352,7 @@ namespace dvo160b {
 						{
 							connectionString = config.GetValue(DatabasesSection, databaseName);
 							connectionString = IsY.f(connectionString);
-							if (KlH.Z(databaseName.Trim(), database.Trim()))
+							if (KlH.EqualsIgnoreCase(databaseName.Trim(), database.Trim()))
 							{
 								server.V(databaseName.Trim(), connectionString.Trim());
 								break;
@@ -373,12 +373,12 @@ namespace dvo160b {
 
 				try
 				{
-					KlH.o(DaemonMessages.Format("{0} remoting server is starting.", new object[] { serverName }), server.w());
+					KlH.AppendToLog(DaemonMessages.Format("{0} remoting server is starting.", new object[] { serverName }), server.w());
 				} catch (CommandLineException logError)
 				{
 					server.Py(DaemonMessages.Format("The remoting server can't write to the log file at '{0}'. Error: {1}.", new object[] { server.w(), logError.g() }));
 				}
-				if (KlH.sb(connectionString))
+				if (KlH.IsNullOrEmpty(connectionString))
 				{
 					throw DaemonMessages.CreateException("", "The connection string cannot be empty.", new object[0]);
 				}
@@ -390,7 +390,7 @@ namespace dvo160b {
 				if (commandLine.HasOption(TestLong))
 				{
 					string testDatabase = commandLine.GetOptionValue(TestLong);
-					if (!KlH.sb(testDatabase) && databaseConnections.ContainsKey(testDatabase.ToUpper()))
+					if (!KlH.IsNullOrEmpty(testDatabase) && databaseConnections.ContainsKey(testDatabase.ToUpper()))
 					{
 						server.x(databaseConnections.L(testDatabase.ToUpper()));
 					} else
@@ -412,7 +412,7 @@ namespace dvo160b {
 				server.q(DaemonMessages.Format("Local port: {0}.", new object[] { Convert.ToString((object)port) }));
 			} catch (System.Exception error)
 			{
-				server.Py(DaemonMessages.Format("Error: {0}", new object[] { KlH.xq(error) }));
+				server.Py(DaemonMessages.Format("Error: {0}", new object[] { KlH.GetMessage(error) }));
 				helpPrinter.k(serverName, options);
 				if (server != null)
 				{

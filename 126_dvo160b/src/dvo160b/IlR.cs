@@ -13,7 +13,7 @@ namespace dvo160b {
 			foreach (CommandOption option in options.GetOptions())
 			{
 				StringBuilder line = new StringBuilder(" ");
-				if (!KlH.sb(option.GetShortName()))
+				if (!KlH.IsNullOrEmpty(option.GetShortName()))
 				{
 					line.Append("-").Append(option.GetShortName());
 					if (option.HasLongName())

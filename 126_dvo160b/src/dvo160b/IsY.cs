@@ -33,7 +33,7 @@ namespace dvo160b {
 				{
 					string key = names[0].DisplayName.ToLower();
 					string value = defaults[0].Value == null ? "" : defaults[0].Value.ToString();
-					if (!settings.ContainsKey(key) && !KlH.sb(value))
+					if (!settings.ContainsKey(key) && !KlH.IsNullOrEmpty(value))
 					{
 						settings[key] = value;
 					}

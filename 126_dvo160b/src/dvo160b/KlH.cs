@@ -9,7 +9,7 @@ namespace dvo160b {
 		/// <summary>
 		/// Fills the {0}, {1}, ... placeholders of a message with the given values.
 		/// </summary>
-		internal static string Kf(string format, string[] values)
+		internal static string Format(string format, string[] values)
 		{
 			string result = String.Format(format, values);
 			return result;
@@ -18,7 +18,7 @@ namespace dvo160b {
 		/// <summary>
 		/// Returns whether the text is null or empty.
 		/// </summary>
-		internal static bool sb(string text)
+		internal static bool IsNullOrEmpty(string text)
 		{
 			bool result = text == null || text.Length == 0;
 			return result;
@@ -27,7 +27,7 @@ namespace dvo160b {
 		/// <summary>
 		/// Returns whether a file exists at the path.
 		/// </summary>
-		internal static bool o(string path)
+		internal static bool FileExists(string path)
 		{
 			bool result = System.IO.File.Exists(path);
 			return result;
@@ -36,9 +36,9 @@ namespace dvo160b {
 		/// <summary>
 		/// Appends a line to the log file; nothing is written when no log file is set.
 		/// </summary>
-		internal static void o(string message, string logFile)
+		internal static void AppendToLog(string message, string logFile)
 		{
-			if (sb(logFile))
+			if (IsNullOrEmpty(logFile))
 			{
 				return;
 			}
@@ -54,7 +54,7 @@ namespace dvo160b {
 		/// <summary>
 		/// Returns whether both texts are equal, case aside.
 		/// </summary>
-		internal static bool Z(string first, string second)
+		internal static bool EqualsIgnoreCase(string first, string second)
 		{
 			bool result = String.Equals(first, second, StringComparison.OrdinalIgnoreCase);
 			return result;
@@ -63,7 +63,7 @@ namespace dvo160b {
 		/// <summary>
 		/// Returns the extension of a file name, with its dot.
 		/// </summary>
-		internal static string a(string path)
+		internal static string GetExtension(string path)
 		{
 			string result = System.IO.Path.GetExtension(path);
 			return result;
@@ -72,7 +72,7 @@ namespace dvo160b {
 		/// <summary>
 		/// Splits a text at each separator.
 		/// </summary>
-		internal static string[] Kj(string text, string separator)
+		internal static string[] Split(string text, string separator)
 		{
 			string[] result = text == null ? null : text.Split(new string[] { separator }, StringSplitOptions.None);
 			return result;
@@ -81,7 +81,7 @@ namespace dvo160b {
 		/// <summary>
 		/// Returns the message of an error.
 		/// </summary>
-		internal static string xq(Exception error)
+		internal static string GetMessage(Exception error)
 		{
 			string result = error.Message;
 			return result;

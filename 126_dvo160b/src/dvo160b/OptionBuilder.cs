@@ -102,7 +102,7 @@ namespace dvo160b {
 			CommandOption option = null;
 			// At least one non-empty name is needed. Passing an empty short name still stores ""
 			// rather than null.
-			bool hasName = !KlH.sb(shortName) || !KlH.sb(this.longName);
+			bool hasName = !KlH.IsNullOrEmpty(shortName) || !KlH.IsNullOrEmpty(this.longName);
 			if (!hasName)
 			{
 				throw new CommandLineException("OptionBuilder", rno150J.ErrorMessages.OptionMissing);
