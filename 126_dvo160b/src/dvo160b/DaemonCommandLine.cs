@@ -53,7 +53,7 @@ namespace dvo160b {
 		public static void Start(Isd server, CommandLine commandLine, string serverName)
 		{
 			OptionSet options = CreateOptions();
-			IlR helpPrinter = new IlR();
+			HelpPrinter helpPrinter = new HelpPrinter();
 			try
 			{
 				if (commandLine.HasOption("h"))

@@ -5,7 +5,7 @@ namespace dvo160b {
 	/// <summary>
 	/// Prints the daemon's usage: one line per option with its names, argument and description.
 	/// </summary>
-	internal sealed class IlR
+	internal sealed class HelpPrinter
 	{
 		internal void k(string serverName, OptionSet options)
 		{
