@@ -58,7 +58,7 @@ namespace dvo160b {
 			{
 				if (commandLine.HasOption("h"))
 				{
-					helpPrinter.k(serverName, options);
+					helpPrinter.PrintHelp(serverName, options);
 					return;
 				}
 
@@ -413,7 +413,7 @@ namespace dvo160b {
 			} catch (System.Exception error)
 			{
 				server.Py(DaemonMessages.Format("Error: {0}", new object[] { KlH.GetMessage(error) }));
-				helpPrinter.k(serverName, options);
+				helpPrinter.PrintHelp(serverName, options);
 				if (server != null)
 				{
 					try

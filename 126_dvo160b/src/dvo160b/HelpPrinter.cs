@@ -7,7 +7,7 @@ namespace dvo160b {
 	/// </summary>
 	internal sealed class HelpPrinter
 	{
-		internal void k(string serverName, OptionSet options)
+		internal void PrintHelp(string serverName, OptionSet options)
 		{
 			Console.WriteLine("usage: " + serverName + " [options]");
 			foreach (CommandOption option in options.GetOptions())
