@@ -75,7 +75,7 @@ namespace dvo160b {
 				string logFile = null;
 				string configFile = DefaultConfigFileName;
 				IniFile config = null;
-				KRE<string, string> databaseConnections = new KRE<string, string>();
+				TypedDictionary<string, string> databaseConnections = new TypedDictionary<string, string>();
 				TypedList<string> databases = null;
 				TypedList<string> users = null;
 				TypedList<string> aclEntries = null;

@@ -4,7 +4,7 @@ namespace dvo160b {
 	/// <summary>
 	/// A typed map, used for the daemon's database connection strings.
 	/// </summary>
-	internal class KRE<TKey, TValue> : Dictionary<TKey, TValue>
+	internal class TypedDictionary<TKey, TValue> : Dictionary<TKey, TValue>
 	{
 		/// <summary>
 		/// Sets the value of a key, replacing an earlier one.
