@@ -330,7 +330,7 @@ namespace dvo160b {
 							string databaseConnection = KlH.IsNullOrEmpty(commandLineConnection) ? config.GetValue(DatabasesSection, databaseName) : commandLineConnection;
 							databaseConnection = IsY.f(databaseConnection);
 							server.V(databaseName.Trim(), databaseConnection.Trim());
-							databaseConnections.C(databaseName.Trim().ToUpper(), databaseConnection.Trim());
+							databaseConnections.Put(databaseName.Trim().ToUpper(), databaseConnection.Trim());
 							if (KlH.IsNullOrEmpty(connectionString) || !KlH.IsNullOrEmpty(commandLineConnection))
 							{
 								connectionString = databaseConnection;
@@ -361,7 +361,7 @@ namespace dvo160b {
 					}
 					// Keys are stored upper-cased so that the later test-database lookup is
 					// case-insensitive.
-					databaseConnections.C(database.Trim().ToUpper(), connectionString.Trim());
+					databaseConnections.Put(database.Trim().ToUpper(), connectionString.Trim());
 				}
 
 				// Without an [acl] section, the command-line database and user are also granted to
@@ -392,7 +392,7 @@ namespace dvo160b {
 					string testDatabase = commandLine.GetOptionValue(TestLong);
 					if (!KlH.IsNullOrEmpty(testDatabase) && databaseConnections.ContainsKey(testDatabase.ToUpper()))
 					{
-						server.x(databaseConnections.L(testDatabase.ToUpper()));
+						server.x(databaseConnections.Get(testDatabase.ToUpper()));
 					} else
 					{
 						server.x(connectionString);

@@ -9,7 +9,7 @@ namespace dvo160b {
 		/// <summary>
 		/// Sets the value of a key, replacing an earlier one.
 		/// </summary>
-		internal void C(TKey key, TValue value)
+		internal void Put(TKey key, TValue value)
 		{
 			this[key] = value;
 		}
@@ -17,7 +17,7 @@ namespace dvo160b {
 		/// <summary>
 		/// Returns the value of a key.
 		/// </summary>
-		internal TValue L(TKey key)
+		internal TValue Get(TKey key)
 		{
 			TValue result = this[key];
 			return result;
