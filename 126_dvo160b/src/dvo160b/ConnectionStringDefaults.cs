@@ -9,7 +9,7 @@ namespace dvo160b {
 	/// <summary>
 	/// Connection strings of the databases the daemon surfaces.
 	/// </summary>
-	internal sealed class IsY
+	internal sealed class ConnectionStringDefaults
 	{
 		/// <summary>
 		/// Completes a connection string with the driver's defaults: keys come out in lower case,
