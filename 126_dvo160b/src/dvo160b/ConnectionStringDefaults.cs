@@ -16,7 +16,7 @@ namespace dvo160b {
 		/// quoted where needed, the given values first, then each setting of the driver's connection-string builder
 		/// that is not given and has a non-empty default.
 		/// </summary>
-		internal static string f(string connectionString)
+		internal static string AddDefaults(string connectionString)
 		{
 			DbConnectionStringBuilder given = new DbConnectionStringBuilder();
 			given.ConnectionString = connectionString;

@@ -328,7 +328,7 @@ namespace dvo160b {
 						foreach (string databaseName in databases)
 						{
 							string databaseConnection = KlH.IsNullOrEmpty(commandLineConnection) ? config.GetValue(DatabasesSection, databaseName) : commandLineConnection;
-							databaseConnection = ConnectionStringDefaults.f(databaseConnection);
+							databaseConnection = ConnectionStringDefaults.AddDefaults(databaseConnection);
 							server.V(databaseName.Trim(), databaseConnection.Trim());
 							databaseConnections.Put(databaseName.Trim().ToUpper(), databaseConnection.Trim());
 							if (KlH.IsNullOrEmpty(connectionString) || !KlH.IsNullOrEmpty(commandLineConnection))
@@ -344,14 +344,14 @@ namespace dvo160b {
 					// read, even if nothing matched.
 					if (!KlH.IsNullOrEmpty(connectionString))
 					{
-						connectionString = ConnectionStringDefaults.f(connectionString);
+						connectionString = ConnectionStringDefaults.AddDefaults(connectionString);
 						server.V(database.Trim(), connectionString.Trim());
 					} else if (config != null && databases != null)
 					{
 						foreach (string databaseName in databases)
 						{
 							connectionString = config.GetValue(DatabasesSection, databaseName);
-							connectionString = ConnectionStringDefaults.f(connectionString);
+							connectionString = ConnectionStringDefaults.AddDefaults(connectionString);
 							if (KlH.EqualsIgnoreCase(databaseName.Trim(), database.Trim()))
 							{
 								server.V(databaseName.Trim(), connectionString.Trim());
