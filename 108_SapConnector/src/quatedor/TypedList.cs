@@ -2,7 +2,7 @@ namespace quatedor {
     using System;
     using System.Text;
     using System.Collections;
-    internal class TypedList<Tij> : System.Collections.ArrayList {
+    internal class TypedList<T> : System.Collections.ArrayList {
         public TypedList() {
         }
         public TypedList(System.Collections.ICollection c) : base(c) {
@@ -13,30 +13,30 @@ namespace quatedor {
             int count = base.Count;
             return count;
         }
-        internal virtual void w(Tij value, int index) {
+        internal virtual void w(T value, int index) {
             base.Insert(index, value);
         }
-        internal virtual void w(Tij value) {
+        internal virtual void w(T value) {
             base.Add(value);
         }
         internal virtual void D(System.Collections.ICollection values) {
             base.AddRange(values);
         }
-        internal virtual void D(int index, Tij value) {
+        internal virtual void D(int index, T value) {
             this.w(value, index);
         }
-        internal virtual void j(Tij value, int index) {
+        internal virtual void j(T value, int index) {
             base[index] = value;
         }
-        internal Tij j(int index) {
-            Tij value = (Tij) base[index];
+        internal T j(int index) {
+            T value = (T) base[index];
             return value;
         }
-        internal Tij x(int index) {
-            Tij value = (Tij) base[index];
+        internal T x(int index) {
+            T value = (T) base[index];
             return value;
         }
-        internal virtual bool y(Tij value) {
+        internal virtual bool y(T value) {
             int index = base.IndexOf(value);
             bool found = index != -1;
             bool result;
@@ -64,14 +64,14 @@ namespace quatedor {
             return result;
         }
         public override object Clone() {
-            object copy = new TypedList<Tij>(this);
+            object copy = new TypedList<T>(this);
             return copy;
         }
 
-        public Tij l(int index) {
-            Tij value = this.x(index);
+        public T l(int index) {
+            T value = this.x(index);
             this.V(index);
-            Tij result = value;
+            T result = value;
             return result;
         }
     }
