@@ -87,7 +87,7 @@ namespace App.Records
                 this.context.cv("mtime", entries[num].s);
                 this.context.cv("attributes", entries[num].F);
                 // Directories always report a size of "0", whatever the listing holds.
-                this.context.cv("size", entries[num].C.Equals("file") ? string.Concat((object)entries[num].g) : "0");
+                this.context.cv("size", entries[num].C.Equals("file") ? string.Concat(entries[num].g) : "0");
                 this.context.cv("isdir", entries[num].C.Equals("dir") ? "true" : "false");
                 // The guid joins the full path and another entry field with a dash, so it differs
                 // for entries sharing a path.
