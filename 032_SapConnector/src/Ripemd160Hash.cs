@@ -129,7 +129,7 @@ namespace SapConnector
             if (lengthLow + count > uint.MaxValue)
             {
                 lengthHigh++;
-                lengthLow = lengthLow + (long)count - uint.MaxValue - 1;
+                lengthLow = lengthLow + count - uint.MaxValue - 1;
             }
             else
             {
