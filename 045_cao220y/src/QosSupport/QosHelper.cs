@@ -12,7 +12,7 @@ namespace QosSupport
             // QoS is applied only when a traffic type or a rate is set; with both zero the call is
             // skipped and the handle and flow id stay as passed in.
             if (!((trafficType == 0) && (rate == 0)))
-                NSSystem.UpdateQOS(socket, connectedSocket, (System.Net.EndPoint)null, ref qosHandle, trafficType, ref flowId, rate);
+                NSSystem.UpdateQOS(socket, connectedSocket, null, ref qosHandle, trafficType, ref flowId, rate);
         }
 
         public static void CloseQosHandle(ref IntPtr qosHandle)
