@@ -18,7 +18,7 @@ namespace ExcelOnline.Settings {
                 nsoftware.Sys.Internal.Public.NSSystem.UpdateQOS(
                     socket,
                     socket2,
-                    ((System.Net.EndPoint)null),
+                    null,
                     ref QOS_handle,
                     DSCPValue,
                     ref flowId,
