@@ -88,7 +88,7 @@ namespace QueryEngine
                         uint temp = digits[i];
                         for (int j = 0; j < 9; j++)
                         {
-                            result[--l] = (char) ((char) (48 + (temp % 10))); // UInt32 is unsigned so can't have a sign
+                            result[--l] = (char)(48 + (temp % 10)); // UInt32 is unsigned so can't have a sign
                             temp /= 10;
                         }
                     }
@@ -96,7 +96,7 @@ namespace QueryEngine
                     uint index = digits[count - 1];
                     while ((index != 0))
                     {
-                        result[--l] = (char) ((char) (48 + (index % 10))); // UInt32 is unsigned so can't have a sign
+                        result[--l] = (char)(48 + (index % 10)); // UInt32 is unsigned so can't have a sign
                         index /= 10;
                     }
 
