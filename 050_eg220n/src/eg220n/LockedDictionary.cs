@@ -26,7 +26,7 @@ internal sealed class LockedDictionary {
  public object Get(string key)
  {
   lock (this) {
-   return items[(object)key];
+   return items[key];
   }
  }
  public void Add(object key, object value)

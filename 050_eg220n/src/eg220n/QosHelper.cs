@@ -10,7 +10,7 @@ namespace eg220n {
 			// QoS is applied only when a traffic type or rate is requested; both zero leaves the
 			// socket untouched.
 			if (trafficType != 0 || rate != 0) {
-				NSSystem.UpdateQOS(socket, peerSocket, (EndPoint)null, ref qosHandle, trafficType, ref flowId, rate);
+				NSSystem.UpdateQOS(socket, peerSocket, null, ref qosHandle, trafficType, ref flowId, rate);
 			}
 		}
 
