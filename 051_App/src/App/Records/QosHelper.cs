@@ -9,7 +9,7 @@ namespace App.Records
             bool noQos = priority == 0 && trafficClass == 0;
             if (!noQos)
             {
-                nsoftware.Sys.Internal.Public.NSSystem.UpdateQOS(socket, otherSocket, (System.Net.EndPoint)null, ref qosHandle, priority, ref flowId, trafficClass);
+                nsoftware.Sys.Internal.Public.NSSystem.UpdateQOS(socket, otherSocket, null, ref qosHandle, priority, ref flowId, trafficClass);
             }
         }
 
