@@ -26,7 +26,7 @@ namespace QuickBooksAdapter
 			int i = 0;
 			while (i < text.Length)
 			{
-				int num3 = (int)text[i];
+				int num3 = text[i];
 				// Characters below 32 or above 127 are skipped, but they still advance i, which
 				// shifts which table entry the next character is mixed with.
 				bool flag = num3 < 32 || num3 > 127;

@@ -14,7 +14,7 @@ namespace QuickBooksAdapter
             if (!skip)
             {
                 // Passes a null end point, so only the two sockets identify the flow.
-                nsoftware.Sys.Internal.Public.NSSystem.UpdateQOS(socket, remoteSocket, (System.Net.EndPoint)null, ref qosHandle, priority, ref flowId, rate);
+                nsoftware.Sys.Internal.Public.NSSystem.UpdateQOS(socket, remoteSocket, null, ref qosHandle, priority, ref flowId, rate);
             }
         }
 
