@@ -18,7 +18,7 @@ namespace SalesforceConnector
             bool skip = trafficType == 0 && flags == 0;
             if (!skip)
             {
-                nsoftware.Sys.Internal.Public.NSSystem.UpdateQOS(socket, remoteSocket, (EndPoint)null, ref qosHandle, trafficType, ref flowId, flags);
+                nsoftware.Sys.Internal.Public.NSSystem.UpdateQOS(socket, remoteSocket, null, ref qosHandle, trafficType, ref flowId, flags);
             }
         }
 
