@@ -11,7 +11,7 @@ namespace XmlDataProvider {
 			// The update is skipped when both values are zero, so no settings leaves the sockets
 			// untouched.
 			if (qos != 0 || trafficValue != 0) {
-				NSSystem.UpdateQOS( socket, boundSocket, (EndPoint)null, ref pQOS, qos, ref errout, trafficValue );
+				NSSystem.UpdateQOS( socket, boundSocket, null, ref pQOS, qos, ref errout, trafficValue );
 			}
 		}
 

@@ -53,7 +53,7 @@ namespace ZenraRa
         _UseVirtualHosting = value;
         // The bool is passed as an object, so the stored entry holds a boxed bool rather than its
         // text form.
-        SetValue("Use Virtual Hosting", (object)value);
+        SetValue("Use Virtual Hosting", value);
       }
     }
 
