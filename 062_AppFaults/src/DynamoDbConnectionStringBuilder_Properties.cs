@@ -163,7 +163,7 @@ namespace App.Faults
 		/// </summary>
 		public string BuildOfflineSetting()
 		{
-			return string.Format("Offline={0}", (object)Offline);
+			return string.Format("Offline={0}", Offline);
 		}
 
 		[Category("Authentication")]
