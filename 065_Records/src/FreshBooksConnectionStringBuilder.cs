@@ -994,9 +994,9 @@ namespace Records
                     knownKeys.Add("Verbosity"); 
 					// The list is copied to an array and wrapped read-only, so callers cannot
 					// change the cached key set.
-					knownKeysValue = new System.Collections.ObjectModel.ReadOnlyCollection<string>((IList<string>)knownKeys.ToArray()); 
+					knownKeysValue = new System.Collections.ObjectModel.ReadOnlyCollection<string>(knownKeys.ToArray()); 
 				}
-				return (ICollection)knownKeysValue;
+				return knownKeysValue;
 			}
 		}
 
