@@ -64,7 +64,7 @@ namespace djo160V
 				values=attribute.Values;
 				// Splits on commas only and does not trim, so "A, B" gives "A" and " B" with a
 				// leading space.
-				result=new System.ComponentModel.TypeConverter.StandardValuesCollection(((System.Collections.ICollection)(values.Split(','))));
+				result=new System.ComponentModel.TypeConverter.StandardValuesCollection(values.Split(','));
 			}
 			else
 			{
