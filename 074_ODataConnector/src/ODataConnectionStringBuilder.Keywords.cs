@@ -23,7 +23,7 @@ continue;
 foreach (PropertyDescriptor property in TypeDescriptor.GetProperties(typeof(ODataConnectionStringBuilder))) {
 if (property.DisplayName == key) {
 // Booleans take "True"/"false" in any case; other text throws FormatException.
-property.SetValue(this, property.PropertyType == typeof(bool) ? (object)Convert.ToBoolean(value) : Convert.ToString(value));
+property.SetValue(this, property.PropertyType == typeof(bool) ? Convert.ToBoolean(value) : Convert.ToString(value));
 return true;
 }
 }
