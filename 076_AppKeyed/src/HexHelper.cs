@@ -30,7 +30,7 @@ namespace App.Keyed {
     public HexHelper()
     {
       this.count = 0;
-      this.text = (string) null;
+      this.text = null;
     }
   }
 }

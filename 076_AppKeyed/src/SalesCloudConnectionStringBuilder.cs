@@ -1081,7 +1081,7 @@ namespace App.Keyed {
             keywords.Add(@"Verbosity");
             // The list is copied into an array first, so the cached collection does not depend on
             // the temporary list built above.
-            this.keywords = new System.Collections.ObjectModel.ReadOnlyCollection<string>((string[])keywords.ToArray());
+            this.keywords = new System.Collections.ObjectModel.ReadOnlyCollection<string>(keywords.ToArray());
         }
         return this.keywords;
       }
