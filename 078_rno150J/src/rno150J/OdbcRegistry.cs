@@ -145,7 +145,7 @@ namespace rno150J
 
             // When the mode cannot be read, 1 is returned in place of the value.
             if (SafeNativeMethods.SQLGetConfigMode(ref nConfigMode))
-                return (short)nConfigMode;
+                return nConfigMode;
             else
                 return 1;
         }

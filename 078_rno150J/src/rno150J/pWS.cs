@@ -6,11 +6,11 @@ namespace rno150J
 	internal class pWS
 	{
 		public long c = 0;
-		public short b = (short) 0;
+		public short b = 0;
 		public byte k = 0;
 		public string t = "";
-		public int R = (int) 0;
-		public byte d = (byte) 0;
+		public int R = 0;
+		public byte d = 0;
 		public byte[] w = new byte[16];
 		public byte[] N = new byte[20];
 		public byte n = 0;
