@@ -217,7 +217,7 @@ namespace App.Records
         /// Gets or sets the Auto Cache value.
         /// </summary>
         [
-        DefaultValue((bool)false), 
+        DefaultValue(false), 
         Category("Caching"), 
         Description("The AutoCache property controls automatic caching of data."), 
         DisplayName("Auto Cache"), 
@@ -285,7 +285,7 @@ namespace App.Records
         /// Gets or sets the Cache Metadata value.
         /// </summary>
         [
-        DefaultValue((bool)false), 
+        DefaultValue(false), 
         Description("Whether or not to cache the table metadata. The cache will be stored in memory unless CacheConnection or CacheLocation are set."), 
         DisplayName("Cache Metadata"), 
         Category("Caching"), 
@@ -614,7 +614,7 @@ namespace App.Records
         /// Gets or sets the Include Dual Table value.
         /// </summary>
         [
-        DefaultValue((bool)false), 
+        DefaultValue(false), 
         Description("Set this property to mock the Oracle DUAL table for better compatibility with Oracle database."), 
         DisplayName("Include Dual Table"), 
         Category(""), 
@@ -744,7 +744,7 @@ namespace App.Records
         /// Gets or sets the Map To Int value.
         /// </summary>
         [
-        DefaultValue((bool)false), 
+        DefaultValue(false), 
         Description("This property controls whether or not the long type maps to SQL_INTEGER instead of SQL_BIGINT. It is false by default."), 
         DisplayName("Map To Int"), 
         Category(""), 
@@ -786,7 +786,7 @@ namespace App.Records
         /// Gets or sets the Map To WVarchar value.
         /// </summary>
         [
-        DefaultValue((bool)true), 
+        DefaultValue(true), 
         Description("This property controls whether or not string types map to SQL_WVARCHAR instead of SQL_VARCHAR. It is set by default."), 
         DisplayName("Map To WVarchar"), 
         Category(""), 
@@ -895,7 +895,7 @@ namespace App.Records
         /// Gets or sets the Offline value.
         /// </summary>
         [
-        DefaultValue((bool)false), 
+        DefaultValue(false), 
         Description("Use offline mode to get the data from the cache instead of the live source."), 
         DisplayName("Offline"), 
         Category("Caching"), 
@@ -1006,7 +1006,7 @@ namespace App.Records
         /// Gets or sets the Proxy Auto Detect value.
         /// </summary>
         [
-        DefaultValue((bool)true), 
+        DefaultValue(true), 
         Description("This indicates whether to use the default system proxy settings or not. Set ProxyAutoDetect to FALSE to use custom proxy settings. This  takes precedence over other proxy settings."), 
         DisplayName("Proxy Auto Detect"), 
         Category("Proxy"), 
@@ -1177,7 +1177,7 @@ namespace App.Records
         /// Gets or sets the Readonly value.
         /// </summary>
         [
-        DefaultValue((bool)false), 
+        DefaultValue(false), 
         Description("You can use this property to enforce read-only access to SAP from the provider."), 
         DisplayName("Readonly"), 
         Category(""), 
@@ -1288,7 +1288,7 @@ namespace App.Records
         /// Gets or sets the SNC Mode value.
         /// </summary>
         [
-        DefaultValue((bool)false), 
+        DefaultValue(false), 
         Description("A boolean determining if you are using SNC. Set this to true to use SNC."), 
         DisplayName("SNC Mode"), 
         Category("Security"), 
@@ -1482,7 +1482,7 @@ namespace App.Records
         /// Gets or sets the Upper Case Identifiers value.
         /// </summary>
         [
-        DefaultValue((bool)false), 
+        DefaultValue(false), 
         Description("Report all identifiers in uppercase. This is the default for Oracle databases and thus allows better integration with Oracle tools such as the Oracle Database Gateway."), 
         DisplayName("Upper Case Identifiers"), 
         Category(""), 
@@ -1526,7 +1526,7 @@ namespace App.Records
         /// Gets or sets the Use Unicode RFC value.
         /// </summary>
         [
-        DefaultValue((bool)true), 
+        DefaultValue(true), 
         Description("A boolean indicating if you want to use RFC_GET_UNICODE_STRUCTURE to get structure information."), 
         DisplayName("Use Unicode RFC"), 
         Category(""), 
