@@ -34,7 +34,7 @@ namespace App.Identity
 					if (property.DisplayName == key)
 					{
 						// Booleans take "True"/"false" in any case; other text throws FormatException.
-						property.SetValue(this, property.PropertyType == typeof(bool) ? (object)Convert.ToBoolean(value) : Convert.ToString(value));
+						property.SetValue(this, property.PropertyType == typeof(bool) ? Convert.ToBoolean(value) : Convert.ToString(value));
 						return true;
 					}
 				}
