@@ -46,7 +46,7 @@ namespace FileWriters {
             int i = 0;
             foreach (string item in keys)
             {
-                result[i++] = (string)item;
+                result[i++] = item;
             }
 
             return result;

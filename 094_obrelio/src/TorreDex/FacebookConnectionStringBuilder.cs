@@ -197,7 +197,7 @@ namespace TorreDex {
         // A bool is boxed and stored as "True" or "False" through Convert.ToString.
         set {
           _AutoCache = value;
-          SetValue("Auto Cache", (object)value);
+          SetValue("Auto Cache", value);
         }
       }
 
@@ -251,7 +251,7 @@ namespace TorreDex {
         }
         set {
           _CacheMetadata = value;
-          SetValue("Cache Metadata", (object)value);
+          SetValue("Cache Metadata", value);
         }
       }
 
@@ -366,7 +366,7 @@ namespace TorreDex {
         }
         set {
           _IncludeDualTable = value;
-          SetValue("Include Dual Table", (object)value);
+          SetValue("Include Dual Table", value);
         }
       }
 
@@ -443,7 +443,7 @@ namespace TorreDex {
         }
         set {
           _MapToInt = value;
-          SetValue("Map To Int", (object)value);
+          SetValue("Map To Int", value);
         }
       }
 
@@ -487,7 +487,7 @@ namespace TorreDex {
         }
         set {
           _MapToWVarchar = value;
-          SetValue("Map To WVarchar", (object)value);
+          SetValue("Map To WVarchar", value);
         }
       }
 
@@ -595,7 +595,7 @@ namespace TorreDex {
         }
         set {
           _Offline = value;
-          SetValue("Offline", (object)value);
+          SetValue("Offline", value);
         }
       }
 
@@ -672,7 +672,7 @@ namespace TorreDex {
         }
         set {
           _ProxyAutoDetect = value;
-          SetValue("Proxy Auto Detect", (object)value);
+          SetValue("Proxy Auto Detect", value);
         }
       }
 
@@ -819,7 +819,7 @@ namespace TorreDex {
         }
         set {
           _Readonly = value;
-          SetValue("Readonly", (object)value);
+          SetValue("Readonly", value);
         }
       }
 
@@ -950,7 +950,7 @@ namespace TorreDex {
         }
         set {
           _UpperCaseIdentifiers = value;
-          SetValue("Upper Case Identifiers", (object)value);
+          SetValue("Upper Case Identifiers", value);
         }
       }
 
@@ -1120,7 +1120,7 @@ namespace TorreDex {
                     temp.Add("Version");
             // A ReadOnlyCollection stops callers from editing the cached list through the returned
             // ICollection.
-            _validKeyWords = new ReadOnlyCollection<String>((string[])temp.ToArray());
+            _validKeyWords = new ReadOnlyCollection<String>(temp.ToArray());
           }
           ICollection collection = _validKeyWords;
           return collection;
