@@ -206,7 +206,7 @@ namespace TorreDex
 					keywords.Add("Verbosity");
 					// The collection is read-only, so callers cannot add or remove keywords
 					// through Keys.
-					_validKeyWords = new ReadOnlyCollection<string>((string[])keywords.ToArray());
+					_validKeyWords = new ReadOnlyCollection<string>(keywords.ToArray());
 				}
 				return _validKeyWords;
 			}
