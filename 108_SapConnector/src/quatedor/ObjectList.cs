@@ -18,7 +18,7 @@ namespace quatedor {
                 base.RemoveRange(size, base.Count - size);
             } else {
                 while (size > base.Count) {
-                    base.Add((object) null);
+                    base.Add(null);
                 }
             }
         }
