@@ -58,7 +58,7 @@ namespace DataProvider
                 {
                     lThis = iter.Current;
 
-                    lThis2 = (object)lThis;
+                    lThis2 = lThis;
 
                     if (lThis2 is IBoxedValue)
                     {
@@ -338,7 +338,7 @@ namespace DataProvider
         {
             get
             {
-                object lRetVal = (object)this.Current;
+                object lRetVal = this.Current;
 
                 return lRetVal;
             }
