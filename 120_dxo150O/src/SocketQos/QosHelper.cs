@@ -12,7 +12,7 @@ namespace SocketQos
 			// skipped and the handle and flow id stay unchanged.
 			if (trafficType != 0 || qosValue != 0)
 			{
-				nsoftware.Sys.Internal.Public.NSSystem.UpdateQOS(socket, otherSocket, null as EndPoint, ref qosHandle, trafficType, ref flowId, qosValue);
+				nsoftware.Sys.Internal.Public.NSSystem.UpdateQOS(socket, otherSocket, null, ref qosHandle, trafficType, ref flowId, qosValue);
 			}
 		}
 
