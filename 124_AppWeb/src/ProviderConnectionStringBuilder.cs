@@ -1040,7 +1040,7 @@ names.Add("Use Sandbox");
 names.Add("Verbosity");
 // The cast works because an array implements IList<string>. Wrapping a copied array means later
 // changes to the names list cannot reach the cache.
-keys=new ReadOnlyCollection<string>((IList<string>)names.ToArray());
+keys=new ReadOnlyCollection<string>(names.ToArray());
 }return keys;
 } }
 
