@@ -88,7 +88,7 @@ namespace dvo160b {
 			{
 				throw new CommandLineException("OptionBuilder", rno150J.ErrorMessages.LongOptionMissing);
 			}
-			option = this.Create((string)null);
+			option = this.Create(null);
 			return option;
 		}
 
