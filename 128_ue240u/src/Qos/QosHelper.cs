@@ -14,7 +14,7 @@ namespace Qos
             bool flag = trafficType != 0 || flags != 0;
             if (flag)
             {
-                NSSystem.UpdateQOS(localSocket, remoteSocket, (EndPoint)null, ref qosHandle, trafficType, ref flowId, flags);
+                NSSystem.UpdateQOS(localSocket, remoteSocket, null, ref qosHandle, trafficType, ref flowId, flags);
             }
         }
 

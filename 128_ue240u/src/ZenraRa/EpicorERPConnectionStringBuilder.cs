@@ -1773,7 +1773,7 @@ namespace ZenraRa
                 if (_validKeyWords == null)
                 {
                     List<string> _desciptors = PropertyManagerInternal.GetKeywords();
-                    _validKeyWords = new System.Collections.ObjectModel.ReadOnlyCollection<string>((string[])_desciptors.ToArray());
+                    _validKeyWords = new System.Collections.ObjectModel.ReadOnlyCollection<string>(_desciptors.ToArray());
                 }
                 return _validKeyWords;
             }
@@ -1877,7 +1877,7 @@ namespace ZenraRa
         {
             // null stays null in the base dictionary. Every other value is turned into a string
             // with the current culture.
-            base[key] = value == null ? (string)null : System.Convert.ToString(value);
+            base[key] = value == null ? null : System.Convert.ToString(value);
             // The user-input record uses the same whitespace-free, lower-case form of the key as
             // lookups do.
             UserInputProperties.Set(regex.Replace(key, string.Empty).ToLowerInvariant(), value);
