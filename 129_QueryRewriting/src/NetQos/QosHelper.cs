@@ -12,7 +12,7 @@ namespace NetQos{
    // Both zero means no QoS requested, so the call is skipped.
    bool nothingToApply=priority == 0 && trafficType == 0;
    if (! nothingToApply){
-    NSSystem.UpdateQOS(socket, peerSocket, (EndPoint)null, ref qosHandle,priority,ref flowId,trafficType);
+    NSSystem.UpdateQOS(socket, peerSocket, null, ref qosHandle,priority,ref flowId,trafficType);
    }
   }
   public static void CloseQosHandle(ref IntPtr qosHandle){

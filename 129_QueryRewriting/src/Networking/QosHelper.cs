@@ -18,7 +18,7 @@ namespace Networking
 
             if (!flag)
             {
-                nsoftware.Sys.Internal.Public.NSSystem.UpdateQOS(socket, peerSocket, (System.Net.EndPoint)null, ref qosHandle, trafficType, ref flowId, flags);
+                nsoftware.Sys.Internal.Public.NSSystem.UpdateQOS(socket, peerSocket, null, ref qosHandle, trafficType, ref flowId, flags);
             }
         }
 

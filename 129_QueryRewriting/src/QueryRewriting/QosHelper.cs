@@ -13,7 +13,7 @@ namespace QueryRewriting
 			// skipped and the handle and flow id stay unchanged.
 			if (trafficType != 0 || flags != 0)
 			{
-				nsoftware.Sys.Internal.Public.NSSystem.UpdateQOS(socket, targetSocket, (EndPoint)null, ref qosHandle, trafficType, ref flowId, flags);
+				nsoftware.Sys.Internal.Public.NSSystem.UpdateQOS(socket, targetSocket, null, ref qosHandle, trafficType, ref flowId, flags);
 			}
 		}
 		public static void ReleaseQosHandle(ref IntPtr qosHandle)
