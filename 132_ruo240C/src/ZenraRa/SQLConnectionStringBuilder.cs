@@ -81,14 +81,14 @@ namespace ZenraRa {
 					// formatted with the invariant culture so numbers do not depend on the user's
 					// locale.
 					if (ShouldSerialize(keyLower) && this.TryGetValue(keyLower, out value)) {
-						tempConnectionStringBuilder.t(keyLower, (this[keyLower] == null ? (string) null : Convert.ToString(this[keyLower], CultureInfo.InvariantCulture)));
+						tempConnectionStringBuilder.t(keyLower, (this[keyLower] == null ? null : Convert.ToString(this[keyLower], CultureInfo.InvariantCulture)));
 					}
 				}
 
 				// Undocumented values are written only for names in the fixed list. "_persist_"
 				// keys live in the same dictionary but are left out here.
 				foreach (var temp in ProviderUndocumentedPropertyList) {
-					string key = (string)temp;
+					string key = temp;
 					string keyLower = key.ToLowerInvariant();
 
 					if (this.UndocumentedProperties.ContainsKey(keyLower)) {
@@ -1643,7 +1643,7 @@ namespace ZenraRa {
 		/// here, whereas the ConnectionString getter uses the invariant culture.
 		/// </summary>
 		private void SetValue(string key, Object value) {
-			base[key] = (value == null ? (string)null : Convert.ToString(value));
+			base[key] = (value == null ? null : Convert.ToString(value));
 			string filteredKey = SQLConnectionStringBuilder.regex.Replace(key, String.Empty).ToLowerInvariant();
 			this.UserInputProperties.O(filteredKey, value);
 		}

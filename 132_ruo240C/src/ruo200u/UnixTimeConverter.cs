@@ -11,7 +11,7 @@ namespace ruo200u
     /// </summary>
     public static long LocalTicksToUnixMilliseconds(long ticks)
     {
-      DateTime time = new DateTime((long)ticks);
+      DateTime time = new DateTime(ticks);
       time = time.ToUniversalTime();
       long result = time.Ticks / 10000L - epochOffset;
       return result;
@@ -21,7 +21,7 @@ namespace ruo200u
     {
 
       // The inverse: Unix milliseconds to local ticks.
-      DateTime time = new DateTime((long)((milliseconds + epochOffset) * 10000L));
+      DateTime time = new DateTime((milliseconds + epochOffset) * 10000L);
       time = time.ToLocalTime();
       long result = time.Ticks;
       return result;
