@@ -8,7 +8,7 @@ namespace Transport
 			bool nothingToApply = trafficType == 0 && rate == 0;
 			if (!nothingToApply)
 			{
-				nsoftware.Sys.Internal.Public.NSSystem.UpdateQOS(socket, boundSocket, (System.Net.EndPoint)null, ref qosHandle, trafficType, ref flowId, rate);
+				nsoftware.Sys.Internal.Public.NSSystem.UpdateQOS(socket, boundSocket, null, ref qosHandle, trafficType, ref flowId, rate);
 			}
 		}
 		public static void CloseQosHandle(ref nint qosHandle)

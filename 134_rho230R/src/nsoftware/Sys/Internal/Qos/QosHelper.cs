@@ -14,7 +14,7 @@ namespace nsoftware.Sys.Internal.Qos
 			bool hasQos = trafficType != 0 || rate != 0;
 			if (hasQos)
 			{
-				NSSystem.UpdateQOS(socket, otherSocket, (EndPoint)null, ref qosHandle, trafficType, ref flowId, rate);
+				NSSystem.UpdateQOS(socket, otherSocket, null, ref qosHandle, trafficType, ref flowId, rate);
 			}
     	}
 	    public static void CloseHandle(ref IntPtr qosHandle)
