@@ -158,7 +158,7 @@ namespace NetSuiteConnector
       if(streamEnded)
       {
         // Near end of stream, limit is cut so the comparison never reads past the data.
-        if((long)Position + index + limit > Available)
+        if(Position + index + limit > Available)
         {
           limit = Available - (uint)(Position + index);
         }
