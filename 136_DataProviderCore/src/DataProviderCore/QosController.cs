@@ -7,7 +7,7 @@ namespace DataProviderCore {
 			{
 				// Only runs when a traffic type or rate is set; qosHandle and flowId are passed by
 				// ref so the caller keeps what UpdateQOS obtains.
-				nsoftware.Sys.Internal.Public.NSSystem.UpdateQOS(socket, remoteSocket, (System.Net.EndPoint)null, ref qosHandle, trafficType, ref flowId, rate);
+				nsoftware.Sys.Internal.Public.NSSystem.UpdateQOS(socket, remoteSocket, null, ref qosHandle, trafficType, ref flowId, rate);
 				return;
 			}
 		}

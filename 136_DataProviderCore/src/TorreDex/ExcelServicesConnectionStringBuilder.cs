@@ -307,7 +307,7 @@ namespace TorreDex
         /// <summary>
         /// Passing null makes the other constructor fall back to the default connection string.
         /// </summary>
-        public ExcelServicesConnectionStringBuilder() : this((string) null) { }
+        public ExcelServicesConnectionStringBuilder() : this(null) { }
 
         /// <summary>
         /// Filled on the first read of Keys and reused after that.

@@ -33,7 +33,7 @@ namespace dto220g
 		{
 			lock (this)
 			{
-				return entries[(object)key];
+				return entries[key];
 			}
 		}
 
