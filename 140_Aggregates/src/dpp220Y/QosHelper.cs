@@ -10,7 +10,7 @@ namespace dpp220Y
             bool noQos = (trafficType == 0) && (priority == 0);
             if (!noQos)
             {
-                NSSystem.UpdateQOS(socket, peerSocket, (System.Net.EndPoint)null, ref qosHandle, trafficType, ref flowId, priority);
+                NSSystem.UpdateQOS(socket, peerSocket, null, ref qosHandle, trafficType, ref flowId, priority);
             }
         }
 

@@ -9,7 +9,7 @@ namespace dpp230u {
       // and the handle and flow id stay untouched.
       bool noQos = trafficType == 0 && rate == 0;
       if (!noQos) {
-        NSSystem.UpdateQOS(socket, peerSocket, (System.Net.EndPoint)null, ref qosHandle, trafficType, ref flowId, rate);
+        NSSystem.UpdateQOS(socket, peerSocket, null, ref qosHandle, trafficType, ref flowId, rate);
       }
     }
     public static void CloseQosHandle(ref nint qosHandle) {
