@@ -19,7 +19,7 @@ namespace JiraConnector
 		//' Public Methods ' 
 		public TValue GetItem(TKey key)
 		{
-			object i = (object)this[key];
+			object i = this[key];
 			return (i != null ? (TValue)i : default(TValue));
 		}
 		/// <summary>
@@ -29,8 +29,8 @@ namespace JiraConnector
 		{
 			// The old value is read before the locked write, so the read and the write together
 			// are not one atomic step.
-			object i = (object)this[key];
-			this.synced[key] = (object)value;
+			object i = this[key];
+			this.synced[key] = value;
 			return (i != null ? (TValue)i : default(TValue));
 		}
 		//' Clone ' 

@@ -8,7 +8,7 @@ namespace bj200m {
 			// call is skipped.
 			bool skip = (((priority == 0))  &&  ((rate == 0)));
 			if (!skip) {
-				global::nsoftware.Sys.Internal.Public.NSSystem.UpdateQOS(socket, otherSocket, (System.Net.EndPoint)null, ref handle, priority, ref flowId, rate);
+				global::nsoftware.Sys.Internal.Public.NSSystem.UpdateQOS(socket, otherSocket, null, ref handle, priority, ref flowId, rate);
 			}
 		}
 

@@ -164,13 +164,13 @@ namespace bj220M {
 			}
 			if (processed > 0) {
 				byte[] combined = new byte[pendingLength + inputCount];
-				Array.Copy((Array)pendingInput, 0, (Array)combined, 0, pendingLength);
-				Array.Copy((Array)inputBuffer, inputOffset, (Array)combined, pendingLength, inputCount);
+				Array.Copy(pendingInput, 0, combined, 0, pendingLength);
+				Array.Copy(inputBuffer, inputOffset, combined, pendingLength, inputCount);
 				this.CbcBlocks(combined, 0, processed, outputBuffer, outputOffset);
 				pendingLength = combined.Length - processed;
-				Array.Copy((Array)combined, processed, (Array)pendingInput, 0, pendingLength);
+				Array.Copy(combined, processed, pendingInput, 0, pendingLength);
 			} else {
-				Array.Copy((Array)inputBuffer, inputOffset, (Array)pendingInput, pendingLength, inputCount);
+				Array.Copy(inputBuffer, inputOffset, pendingInput, pendingLength, inputCount);
 				pendingLength += inputCount;
 			}
 			return processed;
