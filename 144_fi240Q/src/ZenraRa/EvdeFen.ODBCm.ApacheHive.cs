@@ -124,7 +124,7 @@ namespace ZenraRa {
       // A getter therefore never reads the base dictionary, only the manager.
       set {
         PropertyManagerInternal.K = value;
-        SetValue("Async Query Timeout", (int)value);
+        SetValue("Async Query Timeout", value);
       }
     }
     #endregion
@@ -145,7 +145,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.l = value;
-        SetValue("Auth Scheme", (string)value);
+        SetValue("Auth Scheme", value);
       }
     }
     #endregion
@@ -164,7 +164,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.C = value;
-        SetValue("Auto Cache", (bool)value);
+        SetValue("Auto Cache", value);
       }
     }
     #endregion
@@ -186,7 +186,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.qh = value;
-        SetValue("Batch Size", (int)value);
+        SetValue("Batch Size", value);
       }
     }
     #endregion
@@ -204,7 +204,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.e = value;
-        SetValue("Browsable Schemas", (string)value);
+        SetValue("Browsable Schemas", value);
       }
     }
     #endregion
@@ -222,7 +222,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.R = value;
-        SetValue("Cache Connection", (string)value);
+        SetValue("Cache Connection", value);
       }
     }
     #endregion
@@ -241,7 +241,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.j = value;
-        SetValue("Cache Driver", (string)value);
+        SetValue("Cache Driver", value);
       }
     }
     #endregion
@@ -261,7 +261,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.u = value;
-        SetValue("Cache Location", (string)value);
+        SetValue("Cache Location", value);
       }
     }
     #endregion
@@ -279,7 +279,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.qj = value;
-        SetValue("Cache Metadata", (bool)value);
+        SetValue("Cache Metadata", value);
       }
     }
     #endregion
@@ -298,7 +298,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.i = value;
-        SetValue("Cache Provider", (string)value);
+        SetValue("Cache Provider", value);
       }
     }
     #endregion
@@ -316,7 +316,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.qm = value;
-        SetValue("Cache Tolerance", (int)value);
+        SetValue("Cache Tolerance", value);
       }
     }
     #endregion
@@ -334,7 +334,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.D = value;
-        SetValue("Database", (string)value);
+        SetValue("Database", value);
       }
     }
     #endregion
@@ -352,7 +352,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.G = value;
-        SetValue("Default Domain", (string)value);
+        SetValue("Default Domain", value);
       }
     }
     #endregion
@@ -370,7 +370,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.N = value;
-        SetValue("Enable Foreign Key Detection", (bool)value);
+        SetValue("Enable Foreign Key Detection", value);
       }
     }
     #endregion
@@ -388,7 +388,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.P = value;
-        SetValue("Enable XSRF", (bool)value);
+        SetValue("Enable XSRF", value);
       }
     }
     #endregion
@@ -406,7 +406,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.s = value;
-        SetValue("Failover Hosts", (string)value);
+        SetValue("Failover Hosts", value);
       }
     }
     #endregion
@@ -425,7 +425,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.qn = value;
-        SetValue("Firewall Password", (string)value);
+        SetValue("Firewall Password", value);
       }
     }
     #endregion
@@ -444,7 +444,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.U = value;
-        SetValue("Firewall Port", (int)value);
+        SetValue("Firewall Port", value);
       }
     }
     #endregion
@@ -462,7 +462,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.qs = value;
-        SetValue("Firewall Server", (string)value);
+        SetValue("Firewall Server", value);
       }
     }
     #endregion
@@ -483,7 +483,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.a = value;
-        SetValue("Firewall Type", (string)value);
+        SetValue("Firewall Type", value);
       }
     }
     #endregion
@@ -501,7 +501,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.x = value;
-        SetValue("Firewall User", (string)value);
+        SetValue("Firewall User", value);
       }
     }
     #endregion
@@ -519,7 +519,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.n = value;
-        SetValue("HTTP Path", (string)value);
+        SetValue("HTTP Path", value);
       }
     }
     #endregion
@@ -538,7 +538,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.B = value;
-        SetValue("Impersonation Proxy User", (string)value);
+        SetValue("Impersonation Proxy User", value);
       }
     }
     #endregion
@@ -556,7 +556,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.L = value;
-        SetValue("Include Dual Table", (bool)value);
+        SetValue("Include Dual Table", value);
       }
     }
     #endregion
@@ -574,7 +574,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.qu = value;
-        SetValue("JGSS Principal As DB User", (bool)value);
+        SetValue("JGSS Principal As DB User", value);
       }
     }
     #endregion
@@ -592,7 +592,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.h = value;
-        SetValue("Kerberos KDC", (string)value);
+        SetValue("Kerberos KDC", value);
       }
     }
     #endregion
@@ -610,7 +610,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.m = value;
-        SetValue("Kerberos Keytab File", (string)value);
+        SetValue("Kerberos Keytab File", value);
       }
     }
     #endregion
@@ -628,7 +628,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.Q = value;
-        SetValue("Kerberos Realm", (string)value);
+        SetValue("Kerberos Realm", value);
       }
     }
     #endregion
@@ -647,7 +647,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.qx = value;
-        SetValue("Kerberos Service KDC", (string)value);
+        SetValue("Kerberos Service KDC", value);
       }
     }
     #endregion
@@ -666,7 +666,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.V = value;
-        SetValue("Kerberos Service Realm", (string)value);
+        SetValue("Kerberos Service Realm", value);
       }
     }
     #endregion
@@ -684,7 +684,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.qz = value;
-        SetValue("Kerberos SPN", (string)value);
+        SetValue("Kerberos SPN", value);
       }
     }
     #endregion
@@ -703,7 +703,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.Y = value;
-        SetValue("Kerberos Ticket Cache", (string)value);
+        SetValue("Kerberos Ticket Cache", value);
       }
     }
     #endregion
@@ -722,7 +722,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.w = value;
-        SetValue("Kerberos User", (string)value);
+        SetValue("Kerberos User", value);
       }
     }
     #endregion
@@ -740,7 +740,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.M = value;
-        SetValue("Limit Key Size", (int)value);
+        SetValue("Limit Key Size", value);
       }
     }
     #endregion
@@ -760,7 +760,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.T = value;
-        SetValue("Location", (string)value);
+        SetValue("Location", value);
       }
     }
     #endregion
@@ -780,7 +780,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.o = value;
-        SetValue("Logfile", (string)value);
+        SetValue("Logfile", value);
       }
     }
     #endregion
@@ -798,7 +798,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.z = value;
-        SetValue("Log Modules", (string)value);
+        SetValue("Log Modules", value);
       }
     }
     #endregion
@@ -816,7 +816,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.rf = value;
-        SetValue("Map Bigint To Varchar", (bool)value);
+        SetValue("Map Bigint To Varchar", value);
       }
     }
     #endregion
@@ -834,7 +834,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.A = value;
-        SetValue("Map To Int", (bool)value);
+        SetValue("Map To Int", value);
       }
     }
     #endregion
@@ -856,7 +856,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.el = value;
-        SetValue("Map To Long Varchar", (string)value);
+        SetValue("Map To Long Varchar", value);
       }
     }
     #endregion
@@ -874,7 +874,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.rq = value;
-        SetValue("Map To WVarchar", (bool)value);
+        SetValue("Map To WVarchar", value);
       }
     }
     #endregion
@@ -892,7 +892,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.rs = value;
-        SetValue("Maximum Column Size", (int)value);
+        SetValue("Maximum Column Size", value);
       }
     }
     #endregion
@@ -913,7 +913,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.sk = value;
-        SetValue("Max Log File Count", (int)value);
+        SetValue("Max Log File Count", value);
       }
     }
     #endregion
@@ -931,7 +931,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.ee = value;
-        SetValue("Max Log File Size", (string)value);
+        SetValue("Max Log File Size", value);
       }
     }
     #endregion
@@ -949,7 +949,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.sz = value;
-        SetValue("Max Rows", (int)value);
+        SetValue("Max Rows", value);
       }
     }
     #endregion
@@ -968,7 +968,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.vc = value;
-        SetValue("Offline", (bool)value);
+        SetValue("Offline", value);
       }
     }
     #endregion
@@ -987,7 +987,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.eR = value;
-        SetValue("Other", (string)value);
+        SetValue("Other", value);
       }
     }
     #endregion
@@ -1005,7 +1005,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.vs = value;
-        SetValue("Pagesize", (int)value);
+        SetValue("Pagesize", value);
       }
     }
     #endregion
@@ -1024,7 +1024,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.ej = value;
-        SetValue("Password", (string)value);
+        SetValue("Password", value);
       }
     }
     #endregion
@@ -1047,7 +1047,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.eu = value;
-        SetValue("Port", (string)value);
+        SetValue("Port", value);
       }
     }
     #endregion
@@ -1067,7 +1067,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.ei = value;
-        SetValue("Protocol Version", (string)value);
+        SetValue("Protocol Version", value);
       }
     }
     #endregion
@@ -1087,7 +1087,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.eD = value;
-        SetValue("Proxy Auth Scheme", (string)value);
+        SetValue("Proxy Auth Scheme", value);
       }
     }
     #endregion
@@ -1105,7 +1105,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.vx = value;
-        SetValue("Proxy Auto Detect", (bool)value);
+        SetValue("Proxy Auto Detect", value);
       }
     }
     #endregion
@@ -1123,7 +1123,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.eG = value;
-        SetValue("Proxy Exceptions", (string)value);
+        SetValue("Proxy Exceptions", value);
       }
     }
     #endregion
@@ -1142,7 +1142,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.es = value;
-        SetValue("Proxy Password", (string)value);
+        SetValue("Proxy Password", value);
       }
     }
     #endregion
@@ -1160,7 +1160,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.wi = value;
-        SetValue("Proxy Port", (int)value);
+        SetValue("Proxy Port", value);
       }
     }
     #endregion
@@ -1178,7 +1178,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.eK = value;
-        SetValue("Proxy Server", (string)value);
+        SetValue("Proxy Server", value);
       }
     }
     #endregion
@@ -1198,7 +1198,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.eP = value;
-        SetValue("Proxy SSL Type", (string)value);
+        SetValue("Proxy SSL Type", value);
       }
     }
     #endregion
@@ -1216,7 +1216,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.ea = value;
-        SetValue("Proxy User", (string)value);
+        SetValue("Proxy User", value);
       }
     }
     #endregion
@@ -1234,7 +1234,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.ex = value;
-        SetValue("Pseudo Columns", (string)value);
+        SetValue("Pseudo Columns", value);
       }
     }
     #endregion
@@ -1253,7 +1253,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.f = value;
-        SetValue("Query Passthrough", (bool)value);
+        SetValue("Query Passthrough", value);
       }
     }
     #endregion
@@ -1272,7 +1272,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.xa = value;
-        SetValue("Readonly", (bool)value);
+        SetValue("Readonly", value);
       }
     }
     #endregion
@@ -1291,7 +1291,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.en = value;
-        SetValue("RTK", (string)value);
+        SetValue("RTK", value);
       }
     }
     #endregion
@@ -1311,7 +1311,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.eB = value;
-        SetValue("Sasl Qop", (string)value);
+        SetValue("Sasl Qop", value);
       }
     }
     #endregion
@@ -1331,7 +1331,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.eh = value;
-        SetValue("Server", (string)value);
+        SetValue("Server", value);
       }
     }
     #endregion
@@ -1349,7 +1349,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.em = value;
-        SetValue("Server Configurations", (string)value);
+        SetValue("Server Configurations", value);
       }
     }
     #endregion
@@ -1370,7 +1370,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.eQ = value;
-        SetValue("SSH Auth Mode", (string)value);
+        SetValue("SSH Auth Mode", value);
       }
     }
     #endregion
@@ -1390,7 +1390,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.eC = value;
-        SetValue("SSH Client Cert", (string)value);
+        SetValue("SSH Client Cert", value);
       }
     }
     #endregion
@@ -1409,7 +1409,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.eV = value;
-        SetValue("SSH Client Cert Password", (string)value);
+        SetValue("SSH Client Cert Password", value);
       }
     }
     #endregion
@@ -1428,7 +1428,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.eF = value;
-        SetValue("SSH Client Cert Subject", (string)value);
+        SetValue("SSH Client Cert Subject", value);
       }
     }
     #endregion
@@ -1448,7 +1448,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.eY = value;
-        SetValue("SSH Client Cert Type", (string)value);
+        SetValue("SSH Client Cert Type", value);
       }
     }
     #endregion
@@ -1468,7 +1468,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.ew = value;
-        SetValue("SSH Password", (string)value);
+        SetValue("SSH Password", value);
       }
     }
     #endregion
@@ -1487,7 +1487,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.eT = value;
-        SetValue("SSH Port", (string)value);
+        SetValue("SSH Port", value);
       }
     }
     #endregion
@@ -1506,7 +1506,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.eo = value;
-        SetValue("SSH Server", (string)value);
+        SetValue("SSH Server", value);
       }
     }
     #endregion
@@ -1524,7 +1524,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.ez = value;
-        SetValue("SSH Server Fingerprint", (string)value);
+        SetValue("SSH Server Fingerprint", value);
       }
     }
     #endregion
@@ -1543,7 +1543,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.Rl = value;
-        SetValue("SSH User", (string)value);
+        SetValue("SSH User", value);
       }
     }
     #endregion
@@ -1562,7 +1562,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.Re = value;
-        SetValue("SSL Client Cert", (string)value);
+        SetValue("SSL Client Cert", value);
       }
     }
     #endregion
@@ -1582,7 +1582,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.RR = value;
-        SetValue("SSL Client Cert Password", (string)value);
+        SetValue("SSL Client Cert Password", value);
       }
     }
     #endregion
@@ -1601,7 +1601,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.Rj = value;
-        SetValue("SSL Client Cert Subject", (string)value);
+        SetValue("SSL Client Cert Subject", value);
       }
     }
     #endregion
@@ -1621,7 +1621,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.Ru = value;
-        SetValue("SSL Client Cert Type", (string)value);
+        SetValue("SSL Client Cert Type", value);
       }
     }
     #endregion
@@ -1640,7 +1640,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.Ri = value;
-        SetValue("SSL Server Cert", (string)value);
+        SetValue("SSL Server Cert", value);
       }
     }
     #endregion
@@ -1658,7 +1658,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.RD = value;
-        SetValue("Tables", (string)value);
+        SetValue("Tables", value);
       }
     }
     #endregion
@@ -1680,7 +1680,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.xb = value;
-        SetValue("Timeout", (int)value);
+        SetValue("Timeout", value);
       }
     }
     #endregion
@@ -1702,7 +1702,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.RG = value;
-        SetValue("Transport Mode", (string)value);
+        SetValue("Transport Mode", value);
       }
     }
     #endregion
@@ -1720,7 +1720,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.k = value;
-        SetValue("Upper Case Identifiers", (bool)value);
+        SetValue("Upper Case Identifiers", value);
       }
     }
     #endregion
@@ -1739,7 +1739,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.xc = value;
-        SetValue("Use Desc Table Query", (bool)value);
+        SetValue("Use Desc Table Query", value);
       }
     }
     #endregion
@@ -1758,7 +1758,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.xf = value;
-        SetValue("Use JGSS", (bool)value);
+        SetValue("Use JGSS", value);
       }
     }
     #endregion
@@ -1776,7 +1776,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.Rs = value;
-        SetValue("User", (string)value);
+        SetValue("User", value);
       }
     }
     #endregion
@@ -1794,7 +1794,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.RK = value;
-        SetValue("User Defined Views", (string)value);
+        SetValue("User Defined Views", value);
       }
     }
     #endregion
@@ -1813,7 +1813,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.xg = value;
-        SetValue("Use Show Databases Query", (bool)value);
+        SetValue("Use Show Databases Query", value);
       }
     }
     #endregion
@@ -1832,7 +1832,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.xi = value;
-        SetValue("Use Show Tables Query", (bool)value);
+        SetValue("Use Show Tables Query", value);
       }
     }
     #endregion
@@ -1850,7 +1850,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.X = value;
-        SetValue("Use SSH", (bool)value);
+        SetValue("Use SSH", value);
       }
     }
     #endregion
@@ -1868,7 +1868,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.xk = value;
-        SetValue("Use SSL", (bool)value);
+        SetValue("Use SSL", value);
       }
     }
     #endregion
@@ -1887,7 +1887,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.xl = value;
-        SetValue("Use Zookeeper Discovery", (bool)value);
+        SetValue("Use Zookeeper Discovery", value);
       }
     }
     #endregion
@@ -1908,7 +1908,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.RP = value;
-        SetValue("Verbosity", (string)value);
+        SetValue("Verbosity", value);
       }
     }
     #endregion
@@ -1926,7 +1926,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.Ra = value;
-        SetValue("Views", (string)value);
+        SetValue("Views", value);
       }
     }
     #endregion
@@ -1944,7 +1944,7 @@ namespace ZenraRa {
       }
       set {
         PropertyManagerInternal.Rx = value;
-        SetValue("Zookeeper Namespace", (string)value);
+        SetValue("Zookeeper Namespace", value);
       }
     }
     #endregion

@@ -110,7 +110,7 @@ namespace fi240Q
 
 		public byte u(int index)
 		{
-			byte result = this.ebq[(long)(this.V + this.ebt) + index];
+			byte result = this.ebq[this.V + this.ebt + index];
 			return result;
 		}
 
@@ -119,10 +119,10 @@ namespace fi240Q
 			bool flag = this.streamEndReached;
 			if (flag)
 			{
-				flag = (long)this.ebt + index + (long)limit > (long)this.I;
+				flag = this.ebt + index + limit > this.I;
 				if (flag)
 				{
-					limit = this.I - (uint)((long)this.ebt + index);
+					limit = this.I - (uint)(this.ebt + index);
 				}
 			}
 			distance += 1U;

@@ -6,7 +6,7 @@ namespace fi240Q {
         /// Converts a day count from 1970-01-01 UTC to a date; for example, 1 gives 1970-01-02.
         /// </summary>
         public static object I(int days) {
-            object date = Chj.Epoch.AddDays((double) days);
+            object date = Chj.Epoch.AddDays(days);
             return date;
         }
         public Chj() {

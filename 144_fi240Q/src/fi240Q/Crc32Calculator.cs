@@ -41,9 +41,9 @@ namespace fi240Q
 		public void Update(byte[] data, int offset, int count)
 		{
 			uint index = 0U;
-			while ((long)index < (long)count)
+			while (index < count)
 			{
-				this.crc = Crc32Calculator.Table[(byte)this.crc ^ data[(long)offset + (long)index]] ^ this.crc >> 8;
+				this.crc = Crc32Calculator.Table[(byte)this.crc ^ data[offset + index]] ^ this.crc >> 8;
 				index += 1U;
 			}
 		}
