@@ -8,7 +8,7 @@ namespace DataProviderSettings {
             // The native call is skipped only when both rate and delay are zero; a nonzero value
             // in either one still applies the flow, and hQOS and fRateThreshold are left unchanged
             // on a skip.
-            if (!(fRate == 0 && fDelay == 0)) nsoftware.Sys.Internal.Public.NSSystem.UpdateQOS(iSocket, sSocket, (System.Net.EndPoint)null, ref hQOS, fRate, ref fRateThreshold, fDelay);
+            if (!(fRate == 0 && fDelay == 0)) nsoftware.Sys.Internal.Public.NSSystem.UpdateQOS(iSocket, sSocket, null, ref hQOS, fRate, ref fRateThreshold, fDelay);
         }
 
         public static void CloseQosHandle(ref IntPtr hQOS) {

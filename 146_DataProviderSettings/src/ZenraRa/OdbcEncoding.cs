@@ -103,7 +103,7 @@ namespace ZenraRa
                 byte b2 = *ptr3;
                 // The bound is checked only at sequence starts, so a multi-byte sequence may end
                 // past length.
-                while (b2 != 0 && (long)(ptr3 - ptr) < (long)length)
+                while (b2 != 0 && ptr3 - ptr < length)
                 {
                     if (b2 < 128)
                     {
@@ -249,14 +249,14 @@ namespace ZenraRa
                 char c2 = *(char*)((byte*)ptrUtf16Data + 2);
                 if (c2 >= '\udc00' && c2 <= '\udfff')
                 {
-                    *ptrUtf32Data = (uint)((int)(c2 & '\u03ff') + 65536 + (((int)c & 1023) << 10));
+                    *ptrUtf32Data = (uint)((c2 & '\u03ff') + 65536 + ((c & 1023) << 10));
                     return 2;
                 }
                 return 0;
             }
             else
             {
-                *ptrUtf32Data = (uint)c;
+                *ptrUtf32Data = c;
                 return 1;
             }
         }
@@ -308,7 +308,7 @@ namespace ZenraRa
                 lpcUTF8[num2] = (byte)(num & 63u | 128u);
                 num >>= 6;
             }
-            *lpcUTF8 = (byte)(num | (uint)b);
+            *lpcUTF8 = (byte)(num | b);
             return result;
         }
     }
