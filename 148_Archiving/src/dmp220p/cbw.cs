@@ -11,9 +11,9 @@ internal sealed class CBW {
 			
 		// A zero DSCP value with a zero bandwidth size means nothing was requested, so the QOS
 		// call is skipped and both ref arguments stay unchanged.
-		bool shouldReturn = DSCPValue == (short) 0 && bSize == 0;
+		bool shouldReturn = DSCPValue == 0 && bSize == 0;
 		if (!shouldReturn) {
-			NSSystem.UpdateQOS(tmpLocal, tmpRemote, (EndPoint) null, ref tmpQOSHandle, DSCPValue, ref flowId, bSize);
+			NSSystem.UpdateQOS(tmpLocal, tmpRemote, null, ref tmpQOSHandle, DSCPValue, ref flowId, bSize);
 		}
 	}
 		
