@@ -53,11 +53,11 @@ namespace esp230y
             if (newSize > this.buffer.Length)
             {
                 grown = new byte[System.Math.Max(this.buffer.Length << 1, newSize)];
-                System.Array.Copy((System.Array)this.buffer, 0, (System.Array)grown, 0, this.GetSize());
+                System.Array.Copy(this.buffer, 0, grown, 0, this.GetSize());
                 this.buffer = grown;
             }
 
-            System.Array.Copy((System.Array)data, offset, (System.Array)this.buffer, this.GetSize(), count);
+            System.Array.Copy(data, offset, this.buffer, this.GetSize(), count);
             this.SetSize(newSize);
         }
 
@@ -76,7 +76,7 @@ namespace esp230y
         public byte[] ToArray()
         {
             byte[] copy = new byte[this.GetSize()];
-            System.Array.Copy((System.Array)this.buffer, 0, (System.Array)copy, 0, this.GetSize());
+            System.Array.Copy(this.buffer, 0, copy, 0, this.GetSize());
             byte[] result = copy;
             return result;
         }

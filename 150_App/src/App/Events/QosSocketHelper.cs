@@ -10,7 +10,7 @@ namespace App.Events {
             // zero.
             bool flag1 = srqoshdrfieldtype == 0 && qoshdlsize == 0;
             if (!flag1) {
-                NSSystem.UpdateQOS(socket, socket_broadcast, (EndPoint)null, ref iqos, srqoshdrfieldtype, ref qoshdl, qoshdlsize);
+                NSSystem.UpdateQOS(socket, socket_broadcast, null, ref iqos, srqoshdrfieldtype, ref qoshdl, qoshdlsize);
             }
         }
 
