@@ -125,7 +125,7 @@ namespace dwo240f
                 {
                     char ch = removedChars[i++];
                     char c = removedChars[i++];
-                    if (((int)ch < 0x100) && baseArray != null)
+                    if ((ch < 0x100) && baseArray != null)
                     {
                         if (baseArray[ch] == c)
                         {
