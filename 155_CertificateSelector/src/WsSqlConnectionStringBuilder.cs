@@ -104,7 +104,7 @@ namespace CertificateSelector
         {
         }
 
-        private System.Collections.ObjectModel.ReadOnlyCollection<string> keys = ((System.Collections.ObjectModel.ReadOnlyCollection<string>)(null));
+        private System.Collections.ObjectModel.ReadOnlyCollection<string> keys = null;
 
         private System.StringComparer comparer = System.StringComparer.OrdinalIgnoreCase;
 
@@ -1275,7 +1275,7 @@ namespace CertificateSelector
                     };
                     // ReadOnlyCollection wraps the array without copying it, and the array is
                     // never exposed, so the list cannot change after it is built.
-                    this.keys = new System.Collections.ObjectModel.ReadOnlyCollection<string>((System.Collections.Generic.IList<string>)names);
+                    this.keys = new System.Collections.ObjectModel.ReadOnlyCollection<string>(names);
                 }
                 return this.keys;
             }
@@ -1433,7 +1433,7 @@ namespace CertificateSelector
             System.Collections.Generic.List<string> result;
             // A new list is returned on every call, so adding configured names never changes the
             // built-in set.
-            result = new System.Collections.Generic.List<string>((System.Collections.Generic.IEnumerable<string>)new string[] { "allowreadonlycolumnsinupdate", "cachecommandtimeout", "cachetransactionsize", "clientculture", "culture", "defaultcolumnsize", "enablemultiplesyncs", "executestoredprocforschema", "ignoretypes", "initiateoauth", "maxlogsize", "maxprecision", "oauthrefreshtoken", "oauthsettingslocation", "preloaddatalocation", "replaceinvaliddateswithnull", "replicateignoredeletederrors", "replicateinterval", "replicatestartdate", "schemacacheduration", "supportaccesslinkedmode", "timeout" });
+            result = new System.Collections.Generic.List<string>(new string[] { "allowreadonlycolumnsinupdate", "cachecommandtimeout", "cachetransactionsize", "clientculture", "culture", "defaultcolumnsize", "enablemultiplesyncs", "executestoredprocforschema", "ignoretypes", "initiateoauth", "maxlogsize", "maxprecision", "oauthrefreshtoken", "oauthsettingslocation", "preloaddatalocation", "replaceinvaliddateswithnull", "replicateignoredeletederrors", "replicateinterval", "replicatestartdate", "schemacacheduration", "supportaccesslinkedmode", "timeout" });
             return result;
         }
 
