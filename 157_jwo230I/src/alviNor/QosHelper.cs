@@ -18,7 +18,7 @@ namespace alviNor
             {
                 NSSystem.UpdateQOS(socket,
                     peer,
-                    (EndPoint)null,
+                    null,
                     ref qosHandle,
                     dscp,
                     ref flowId,

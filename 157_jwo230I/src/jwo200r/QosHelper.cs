@@ -15,7 +15,7 @@ namespace jwo200r
 		{
 			bool nothingToApply = trafficType == 0 && qosValue == 0;
 			if (!nothingToApply) {
-				nsoftware.Sys.Internal.Public.NSSystem.UpdateQOS(socket, otherSocket, (System.Net.EndPoint)null, ref qosHandle, trafficType, ref flowId, qosValue);
+				nsoftware.Sys.Internal.Public.NSSystem.UpdateQOS(socket, otherSocket, null, ref qosHandle, trafficType, ref flowId, qosValue);
 			}
 		}
 

@@ -54,7 +54,7 @@ namespace jwo230I
       try
       {
         System.Threading.Monitor.Enter(this, ref lockTaken);
-        obj = this.collection[(object)key];
+        obj = this.collection[key];
       }
       finally
       {
