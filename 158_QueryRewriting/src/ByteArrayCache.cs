@@ -16,7 +16,7 @@ namespace QueryRewriting {
         /// <param name="key">The key.</param>
         /// <param name="data">The data.</param>
         public void Store(string key, byte[] data) {
-            this.entries.Add((object)key, (object)data);
+            this.entries.Add(key, data);
         }
 
         /// <summary>
@@ -26,9 +26,9 @@ namespace QueryRewriting {
         /// <returns>The byte array value, or <c>null</c> if none is stored.</returns>
         public byte[] Load(string key) {
             byte[] result;
-            bool missing = !this.entries.ContainsKey((object)key);
+            bool missing = !this.entries.ContainsKey(key);
             if (!missing) {
-                result = (byte[])this.entries[(object)key];
+                result = (byte[])this.entries[key];
             }
             else {
                 result = null;

@@ -49,7 +49,7 @@ namespace garroDex
       {
         result = false;
       }
-      else if (other == (object) this)
+      else if (other == this)
       {
         result = true;
       }

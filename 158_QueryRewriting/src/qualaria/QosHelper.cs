@@ -14,7 +14,7 @@ namespace qualaria
 			bool skip = trafficType == 0 && rate == 0;
 			if (!skip)
 			{
-				UpdateQOS(socket, remoteSocket, (EndPoint)null, ref qosHandle, trafficType, ref flowId, rate);
+				UpdateQOS(socket, remoteSocket, null, ref qosHandle, trafficType, ref flowId, rate);
 			}
 		}
 

@@ -43,7 +43,7 @@ namespace qualaria
             {
                 return false;
             }
-            if (a == (object) this)
+            if (a == this)
             {
                 return true;
             }
