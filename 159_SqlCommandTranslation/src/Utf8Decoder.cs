@@ -11,7 +11,7 @@ namespace SqlCommandTranslation {
         private string charset = "utf-8";
         private bool finished = false;
         public static byte[] EmptyBytes = new byte[0];
-        private static byte leadByteMask = (byte) 0xc0;
+        private static byte leadByteMask = 0xc0;
         private static byte[] leadByteMasks = new byte[] {0xc0, 0xe0, 0xf0, 0xf8, 0xfc};
     }
 }
