@@ -11,10 +11,10 @@ namespace DriverInternals
         {
             // The update is skipped only when both traffic type and flags are zero; either one
             // nonzero still applies the settings.
-            bool skip = (int)trafficType == 0 && flags == 0;
+            bool skip = trafficType == 0 && flags == 0;
             if (!skip)
             {
-                NSSystem.UpdateQOS(socket, otherSocket, (EndPoint)null, ref handle, trafficType, ref flowId, flags);
+                NSSystem.UpdateQOS(socket, otherSocket, null, ref handle, trafficType, ref flowId, flags);
             }
         }
 

@@ -10,7 +10,7 @@ namespace rcp240Y {
 			// skipped and the handle and flow id stay untouched.
 			bool skip = (trafficType == 0 && dscpValue == 0);
 			if (!skip) {
-				NSSystem.UpdateQOS(socket, partnerSocket, (EndPoint)null, ref qosHandle, trafficType, ref flowId, dscpValue);
+				NSSystem.UpdateQOS(socket, partnerSocket, null, ref qosHandle, trafficType, ref flowId, dscpValue);
 			}
 		}
 		

@@ -20,7 +20,7 @@ namespace nsoftware.SysSocket.Internal.Public
             // update only if user is trying to change QOS
 			if (DSCP != 0 || priority != 0)
 				// don't pass an endpoint, we use this function to set QOS before connecting, not after
-				NSSystem.UpdateQOS(IPv4Soc, IPv6Soc, (EndPoint)null, ref qosHandle, DSCP, ref flowID, priority);
+				NSSystem.UpdateQOS(IPv4Soc, IPv6Soc, null, ref qosHandle, DSCP, ref flowID, priority);
         }
 
 		public static void CloseQOSHandle(ref IntPtr qosHandle)
