@@ -9,7 +9,7 @@ namespace ixberia {
                                 // When both rate and variance are zero, the call is skipped and
                                 // qosHandle and errorCode stay as they are.
                                 if (rate != 0 || variance != 0) {
-                        nsoftware.Sys.Internal.Public.NSSystem.UpdateQOS(socket, peerSocket, (EndPoint)null, ref qosHandle, rate, ref errorCode, variance);
+                        nsoftware.Sys.Internal.Public.NSSystem.UpdateQOS(socket, peerSocket, null, ref qosHandle, rate, ref errorCode, variance);
                         }
         }
 

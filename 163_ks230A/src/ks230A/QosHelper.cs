@@ -18,7 +18,7 @@ namespace ks230A
 			if (!((pDSCP == 0 && pFlow == 0)))
 			{
 				// The destination endpoint is passed as null.
-				nsoftware.Sys.Internal.Public.NSSystem.UpdateQOS(pSendingSocket, pReceivingSocket , (EndPoint)null , ref hQOS, pDSCP, ref pPeakBandwidth, pFlow );
+				nsoftware.Sys.Internal.Public.NSSystem.UpdateQOS(pSendingSocket, pReceivingSocket , null, ref hQOS, pDSCP, ref pPeakBandwidth, pFlow );
 			}
 		}
 
