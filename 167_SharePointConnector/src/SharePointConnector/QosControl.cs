@@ -14,7 +14,7 @@ namespace SharePointConnector {
             // qosHandle and flowId stay untouched; either value alone being nonzero applies QoS.
             bool nothingRequested = (0 == trafficType && 0 == rateLimit);
             if (!nothingRequested) {
-                NSSystem.UpdateQOS(socket, peerSocket, (EndPoint)null, ref qosHandle, trafficType, ref flowId, rateLimit);
+                NSSystem.UpdateQOS(socket, peerSocket, null, ref qosHandle, trafficType, ref flowId, rateLimit);
             }
         }
         

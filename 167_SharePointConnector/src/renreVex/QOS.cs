@@ -13,7 +13,7 @@ namespace renreVex {
 		public static void Update(Socket socket, Socket boundSocket, ref IntPtr handle, short trafficType, ref int flowId, int dscpValue) {
 			// Skips the update when both traffic type and DSCP are zero.
 			if (trafficType != 0 || dscpValue != 0) {
-				NSSystem.UpdateQOS(socket, boundSocket, (EndPoint)null, ref handle, trafficType, ref flowId, dscpValue);
+				NSSystem.UpdateQOS(socket, boundSocket, null, ref handle, trafficType, ref flowId, dscpValue);
 			}
 		}
 
