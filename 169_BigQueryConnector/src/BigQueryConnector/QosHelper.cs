@@ -16,7 +16,7 @@ namespace BigQueryConnector {
       bool nothingToApply = ((trafficType == 0) && (qosValue == 0));
       if (!nothingToApply)
       {
-        NSSystem.UpdateQOS(socket, peerSocket, (EndPoint) null, ref qosHandle, trafficType, ref flowId, qosValue);
+        NSSystem.UpdateQOS(socket, peerSocket, null, ref qosHandle, trafficType, ref flowId, qosValue);
       }
     }
 

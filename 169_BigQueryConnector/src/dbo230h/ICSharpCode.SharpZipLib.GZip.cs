@@ -37,14 +37,14 @@ internal sealed class Crc32
 	{
 		for (uint i = 0u; i < count; i += 1u)
 		{
-			this.crc = (Crc32.Table[(int)((byte)this.crc ^ data[(int)(offset + i)])] ^ this.crc >> 8);
+			this.crc = (Crc32.Table[(byte)this.crc ^ data[(int)(offset + i)]] ^ this.crc >> 8);
 		}
 	}
 	public void UpdateBlock(byte[] data, int offset, int count)
 	{
 		for (uint i = 0u; i < count; i += 1u)
 		{
-			this.crc = (Crc32.Table[(int)((byte)this.crc ^ data[(int)(offset + (long)(ulong)i)])] ^ this.crc >> 8);
+			this.crc = (Crc32.Table[(byte)this.crc ^ data[(int)(offset + (long)(ulong)i)]] ^ this.crc >> 8);
 		}
 	}
 	public uint Value()
@@ -157,7 +157,7 @@ internal class InputWindow
 	}
 	public byte GetIndexByte(int index)
 	{
-		byte b = this.buffer[(long)(this.bufferOffset + this.pos) + index];
+		byte b = this.buffer[this.bufferOffset + this.pos + index];
 		return b;
 	}
 	public uint GetMatchLen(int index, uint distance, uint limit)
