@@ -119,7 +119,7 @@ namespace reo150R {
       }
       set {
         this.autoCache = value;
-        SetValue("Auto Cache",(object)value);
+        SetValue("Auto Cache", value);
       }
     }
 
@@ -135,7 +135,7 @@ namespace reo150R {
       }
       set {
         cacheConnection = value;
-        SetValue("Cache Connection",(object)value);
+        SetValue("Cache Connection", value);
       }
     }
 
@@ -151,7 +151,7 @@ namespace reo150R {
       }
       set {
         cacheLocation = value;
-        SetValue("Cache Location",(object)value);
+        SetValue("Cache Location", value);
       }
     }
 
@@ -167,7 +167,7 @@ namespace reo150R {
       }
       set {
         cacheMetadata = value;
-        SetValue("Cache Metadata",(object)value);
+        SetValue("Cache Metadata", value);
       }
     }
 
@@ -183,7 +183,7 @@ namespace reo150R {
       }
       set {
         emailService = value;
-        SetValue("Email Service",(object)value);
+        SetValue("Email Service", value);
       }
     }
 
@@ -200,7 +200,7 @@ namespace reo150R {
       }
       set {
         firewallPassword = value;
-        SetValue("Firewall Password",(object)value);
+        SetValue("Firewall Password", value);
       }
     }
 
@@ -216,7 +216,7 @@ namespace reo150R {
       }
       set {
         firewallPort = value;
-        SetValue("Firewall Port",(object)value);
+        SetValue("Firewall Port", value);
       }
     }
 
@@ -232,7 +232,7 @@ namespace reo150R {
       }
       set {
         this.firewallServer = value;
-        SetValue("Firewall Server",(object)value);
+        SetValue("Firewall Server", value);
       }
     }
 
@@ -254,7 +254,7 @@ namespace reo150R {
       }
       set {
         firewallType = value;
-        SetValue("Firewall Type",(object)value);
+        SetValue("Firewall Type", value);
       }
     }
 
@@ -270,7 +270,7 @@ namespace reo150R {
       }
       set {
         firewallUser = value;
-        SetValue("Firewall User",(object)value);
+        SetValue("Firewall User", value);
       }
     }
 
@@ -286,7 +286,7 @@ namespace reo150R {
       }
       set {
         includeDualTable = value;
-        SetValue("Include Dual Table",(object)value);
+        SetValue("Include Dual Table", value);
       }
     }
 
@@ -302,7 +302,7 @@ namespace reo150R {
       }
       set {
         keepAlive = value;
-        SetValue("Keep Alive",(object)value);
+        SetValue("Keep Alive", value);
       }
     }
 
@@ -318,7 +318,7 @@ namespace reo150R {
       }
       set {
         limitKeySize = value;
-        SetValue("Limit Key Size",(object)value);
+        SetValue("Limit Key Size", value);
       }
     }
 
@@ -336,7 +336,7 @@ namespace reo150R {
       }
       set {
         listMailboxes = value;
-        SetValue("List Mailboxes",(object)value);
+        SetValue("List Mailboxes", value);
       }
     }
 
@@ -353,7 +353,7 @@ namespace reo150R {
       }
       set {
         location = value;
-        SetValue("Location",(object)value);
+        SetValue("Location", value);
       }
     }
 
@@ -370,7 +370,7 @@ namespace reo150R {
       }
       set {
         logfile = value;
-        SetValue("Logfile",(object)value);
+        SetValue("Logfile", value);
       }
     }
 
@@ -386,7 +386,7 @@ namespace reo150R {
       }
       set {
         mapToInt = value;
-        SetValue("Map To Int",(object)value);
+        SetValue("Map To Int", value);
       }
     }
 
@@ -402,7 +402,7 @@ namespace reo150R {
       }
       set {
         mapToLongVarchar = value;
-        SetValue("Map To Long Varchar",(object)value);
+        SetValue("Map To Long Varchar", value);
       }
     }
 
@@ -418,7 +418,7 @@ namespace reo150R {
       }
       set {
         mapToWVarchar = value;
-        SetValue("Map To WVarchar",(object)value);
+        SetValue("Map To WVarchar", value);
       }
     }
 
@@ -434,7 +434,7 @@ namespace reo150R {
       }
       set {
         maximumColumnSize = value;
-        SetValue("Maximum Column Size",(object)value);
+        SetValue("Maximum Column Size", value);
       }
     }
 
@@ -450,7 +450,7 @@ namespace reo150R {
       }
       set {
         maxLogFileSize = value;
-        SetValue("Max Log File Size",(object)value);
+        SetValue("Max Log File Size", value);
       }
     }
 
@@ -466,7 +466,7 @@ namespace reo150R {
       }
       set {
         offline = value;
-        SetValue("Offline",(object)value);
+        SetValue("Offline", value);
       }
     }
 
@@ -482,7 +482,7 @@ namespace reo150R {
       }
       set {
         other = value;
-        SetValue("Other",(object)value);
+        SetValue("Other", value);
       }
     }
 
@@ -504,7 +504,7 @@ namespace reo150R {
       }
       set {
         password = value;
-        SetValue("Password",(object)value);
+        SetValue("Password", value);
       }
     }
 
@@ -521,7 +521,7 @@ namespace reo150R {
       }
       set {
         port = value;
-        SetValue("Port",(object)value);
+        SetValue("Port", value);
       }
     }
 
@@ -540,7 +540,7 @@ namespace reo150R {
       }
       set {
         protocol = value;
-        SetValue("Protocol",(object)value);
+        SetValue("Protocol", value);
       }
     }
 
@@ -558,7 +558,7 @@ namespace reo150R {
       }
       set {
         proxyAuthScheme = value;
-        SetValue("Proxy Auth Scheme",(object)value);
+        SetValue("Proxy Auth Scheme", value);
       }
     }
 
@@ -578,7 +578,7 @@ namespace reo150R {
       }
       set {
         proxyAutoDetect = value;
-        SetValue("Proxy Auto Detect",(object)value);
+        SetValue("Proxy Auto Detect", value);
       }
     }
 
@@ -595,7 +595,7 @@ namespace reo150R {
       }
       set {
         proxyPassword = value;
-        SetValue("Proxy Password",(object)value);
+        SetValue("Proxy Password", value);
       }
     }
 
@@ -611,7 +611,7 @@ namespace reo150R {
       }
       set {
         proxyPort = value;
-        SetValue("Proxy Port",(object)value);
+        SetValue("Proxy Port", value);
       }
     }
 
@@ -627,7 +627,7 @@ namespace reo150R {
       }
       set {
         proxyServer = value;
-        SetValue("Proxy Server",(object)value);
+        SetValue("Proxy Server", value);
       }
     }
 
@@ -645,7 +645,7 @@ namespace reo150R {
       }
       set {
         proxySslType = value;
-        SetValue("Proxy SSL Type",(object)value);
+        SetValue("Proxy SSL Type", value);
       }
     }
 
@@ -661,7 +661,7 @@ namespace reo150R {
       }
       set {
         proxyUser = value;
-        SetValue("Proxy User",(object)value);
+        SetValue("Proxy User", value);
       }
     }
 
@@ -677,7 +677,7 @@ namespace reo150R {
       }
       set {
         pseudoColumns = value;
-        SetValue("Pseudo Columns",(object)value);
+        SetValue("Pseudo Columns", value);
       }
     }
 
@@ -693,7 +693,7 @@ namespace reo150R {
       }
       set {
         queryCache = value;
-        SetValue("Query Cache",(object)value);
+        SetValue("Query Cache", value);
       }
     }
 
@@ -709,7 +709,7 @@ namespace reo150R {
       }
       set {
         isReadonly = value;
-        SetValue("Readonly",(object)value);
+        SetValue("Readonly", value);
       }
     }
 
@@ -725,7 +725,7 @@ namespace reo150R {
       }
       set {
         rtk = value;
-        SetValue("RTK",(object)value);
+        SetValue("RTK", value);
       }
     }
 
@@ -742,7 +742,7 @@ namespace reo150R {
       }
       set {
         server = value;
-        SetValue("Server",(object)value);
+        SetValue("Server", value);
       }
     }
 
@@ -759,7 +759,7 @@ namespace reo150R {
       }
       set {
         smtpPort = value;
-        SetValue("SMTP Port",(object)value);
+        SetValue("SMTP Port", value);
       }
     }
 
@@ -776,7 +776,7 @@ namespace reo150R {
       }
       set {
         smtpServer = value;
-        SetValue("SMTP Server",(object)value);
+        SetValue("SMTP Server", value);
       }
     }
 
@@ -793,7 +793,7 @@ namespace reo150R {
       }
       set {
         sslCert = value;
-        SetValue("SSL Cert",(object)value);
+        SetValue("SSL Cert", value);
       }
     }
 
@@ -809,7 +809,7 @@ namespace reo150R {
       }
       set {
         tables = value;
-        SetValue("Tables",(object)value);
+        SetValue("Tables", value);
       }
     }
 
@@ -825,7 +825,7 @@ namespace reo150R {
       }
       set {
         timeout = value;
-        SetValue("Timeout",(object)value);
+        SetValue("Timeout", value);
       }
     }
 
@@ -841,7 +841,7 @@ namespace reo150R {
       }
       set {
         uidMode = value;
-        SetValue("UID Mode",(object)value);
+        SetValue("UID Mode", value);
       }
     }
 
@@ -857,7 +857,7 @@ namespace reo150R {
       }
       set {
         upperCaseIdentifiers = value;
-        SetValue("Upper Case Identifiers",(object)value);
+        SetValue("Upper Case Identifiers", value);
       }
     }
 
@@ -874,7 +874,7 @@ namespace reo150R {
       }
       set {
         user = value;
-        SetValue("User",(object)value);
+        SetValue("User", value);
       }
     }
 
@@ -890,7 +890,7 @@ namespace reo150R {
       }
       set {
         verbosity = value;
-        SetValue("Verbosity",(object)value);
+        SetValue("Verbosity", value);
       }
     }
 
