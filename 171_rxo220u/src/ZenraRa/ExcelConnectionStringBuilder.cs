@@ -287,7 +287,7 @@ namespace ZenraRa {
         // The bool is boxed to object on purpose so the object overload of SetValue receives it.
         // ConnectionString later renders the value with the invariant culture, producing "True" or
         // "False".
-        SetValue("Allow Formula", (object)value);
+        SetValue("Allow Formula", value);
       }
     }
 
@@ -358,7 +358,7 @@ namespace ZenraRa {
       }
       set {
         _AutoCache = value;
-        SetValue("Auto Cache", (object)value);
+        SetValue("Auto Cache", value);
       }
     }
 
@@ -567,7 +567,7 @@ namespace ZenraRa {
       }
       set {
         _BatchSize = value;
-        SetValue("Batch Size", (object)value);
+        SetValue("Batch Size", value);
       }
     }
 
@@ -599,7 +599,7 @@ namespace ZenraRa {
       }
       set {
         _BufferChanges = value;
-        SetValue("Buffer Changes", (object)value);
+        SetValue("Buffer Changes", value);
       }
     }
 
@@ -664,7 +664,7 @@ namespace ZenraRa {
       }
       set {
         _CacheMetadata = value;
-        SetValue("Cache Metadata", (object)value);
+        SetValue("Cache Metadata", value);
       }
     }
 
@@ -696,7 +696,7 @@ namespace ZenraRa {
       }
       set {
         _CacheTolerance = value;
-        SetValue("Cache Tolerance", (object)value);
+        SetValue("Cache Tolerance", value);
       }
     }
 
@@ -877,7 +877,7 @@ namespace ZenraRa {
       }
       set {
         _EnableForeignKeyDetection = value;
-        SetValue("Enable Foreign Key Detection", (object)value);
+        SetValue("Enable Foreign Key Detection", value);
       }
     }
 
@@ -893,7 +893,7 @@ namespace ZenraRa {
       }
       set {
         _EnableOleDbCompatibility = value;
-        SetValue("Enable Ole Db Compatibility", (object)value);
+        SetValue("Enable Ole Db Compatibility", value);
       }
     }
   }

@@ -21,7 +21,7 @@ namespace rxo220u {
     public CodedException(System.Exception inner, int code, string message) : base(message, inner) {
       errorCode = code;
     }
-    public CodedException(int code, string message) : this((System.Exception)null, code, message) {
+    public CodedException(int code, string message) : this(null, code, message) {
     }
     public CodedException(string message) : this(0, message) {
     }

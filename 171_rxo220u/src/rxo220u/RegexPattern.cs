@@ -51,7 +51,7 @@ namespace rxo220u
 	    
 		public RegexMatcher Matcher(string input)
 		{
-			RegexMatcher matcher = new RegexMatcher(input, Regex.Matches(input, (string) pattern, (RegexOptions) options));
+			RegexMatcher matcher = new RegexMatcher(input, Regex.Matches(input, pattern, options));
 			return matcher;
 		}
 	}
