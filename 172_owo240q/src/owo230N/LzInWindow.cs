@@ -11,7 +11,7 @@ namespace owo230N {
         uint keepSizeAfter;
         public uint J;
         public void G() {
-            uint offset = S + D - (uint)keepSizeBefore;
+            uint offset = S + D - keepSizeBefore;
 
             if (offset != 0) {
                 offset--;
@@ -124,8 +124,8 @@ namespace owo230N {
 
         public uint XL(int index, uint distance, uint limit) {
             if (streamEndReached) {
-                if (((uint)D + index + limit) > J) {
-                    limit = (uint)(J - ((uint)D + index));
+                if ((D + index + limit) > J) {
+                    limit = (uint)(J - (D + index));
                 }
             }
 
