@@ -17,7 +17,7 @@ namespace dds220b
             {
                 // The handle and flow id are passed by ref so values set by this call reach the
                 // caller.
-                NSSystem.UpdateQOS(socket, peerSocket, (EndPoint)null, ref qosHandle, trafficType, ref flowId, qosValue);
+                NSSystem.UpdateQOS(socket, peerSocket, null, ref qosHandle, trafficType, ref flowId, qosValue);
             }
         }
 

@@ -5,7 +5,7 @@ namespace dds230x {
 		// Only calls through when an operation or template flag is set; both zero leaves qos and
 		// errorCode untouched.
 		if (op != 0 || qosTemplateFlag != 0) {
-			nsoftware.Sys.Internal.Public.NSSystem.UpdateQOS(socket, socket2, (System.Net.EndPoint)null, ref qos, op, ref errorCode, qosTemplateFlag);
+			nsoftware.Sys.Internal.Public.NSSystem.UpdateQOS(socket, socket2, null, ref qos, op, ref errorCode, qosTemplateFlag);
 		}
 	}
 	/// <summary>

@@ -9,7 +9,7 @@ namespace dds240O {
         public static void UpdateQos(global::System.Net.Sockets.Socket socket, global::System.Net.Sockets.Socket socket2, ref IntPtr dwFlow, short statusFlags, ref int bufferSize, int bufferPointer) {
             bool q = ((statusFlags != 0) || (bufferPointer != 0));
             if (q) {
-                global::nsoftware.Sys.Internal.Public.NSSystem.UpdateQOS(socket, socket2, (global::System.Net.EndPoint)null, ref dwFlow, statusFlags, ref bufferSize, bufferPointer);
+                global::nsoftware.Sys.Internal.Public.NSSystem.UpdateQOS(socket, socket2, null, ref dwFlow, statusFlags, ref bufferSize, bufferPointer);
             }
         }
 
