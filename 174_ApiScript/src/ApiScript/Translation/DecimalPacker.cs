@@ -20,7 +20,7 @@ namespace ApiScript.Translation
             bool m = !j;
             if (!m)
             {
-                d |= (long)DecimalPacker.SignBit;
+                d |= SignBit;
             }
             long[] n = new long[2];
             n[0] = e;
