@@ -1374,7 +1374,7 @@ namespace ZenraRa {
                 object value = null;
                 // TryGetValue normalizes the key, so lookups ignore case and whitespace.
                 if (TryGetValue(key, out value)) { 
-                    return (object) value;
+                    return value;
                 }
                 else { 
                     throw InvalidKeyword(key);

@@ -5,7 +5,7 @@ namespace fn230e {
             // skipped and qosHandle and flowId stay as passed in.
             System.Boolean skip = trafficType == 0 && flags == 0;
             if(!skip) {
-                nsoftware.Sys.Internal.Public.NSSystem.UpdateQOS(socket, peerSocket, (System.Net.EndPoint)null, ref qosHandle, trafficType, ref flowId, flags);
+                nsoftware.Sys.Internal.Public.NSSystem.UpdateQOS(socket, peerSocket, null, ref qosHandle, trafficType, ref flowId, flags);
             }
             
         }

@@ -11,7 +11,7 @@ namespace fn240G {
       // Zero traffic type and zero flow rate mean no setting was requested, so the call is
       // skipped.
       if (trafficType != 0 || flowRate != 0)
-        NSSystem.UpdateQOS(socket, peerSocket, (EndPoint)null, ref qosHandle, trafficType, ref flowId, flowRate);
+        NSSystem.UpdateQOS(socket, peerSocket, null, ref qosHandle, trafficType, ref flowId, flowRate);
     }
     // QOSCloseHandle
     public static void CloseQosHandle(ref IntPtr qosHandle) {
