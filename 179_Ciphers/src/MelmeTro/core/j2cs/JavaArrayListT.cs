@@ -45,7 +45,7 @@ namespace MelmeTro.core.j2cs
     /// </summary>
     public static implicit operator List<T>(JavaArrayList<T> x)
     {
-      return (List<T>) x.GetBaseList();
+      return x.GetBaseList();
     }
 
     #endregion
@@ -97,13 +97,13 @@ namespace MelmeTro.core.j2cs
     System.Collections.Generic.IEnumerator<T> System.Collections.Generic.IEnumerable<T>.GetEnumerator()
     {
       // The cast works because JavaArrayListEnum<T> implements IEnumerator<T>.
-      return (System.Collections.Generic.IEnumerator<T>)this.GetEnumerator();
+      return this.GetEnumerator();
     }
 
     // this method is the real GetEnumerator, which should be used internally
     public JavaArrayListEnum<T> GetEnumerator()
     {
-      return new JavaArrayListEnum<T>(this) as JavaArrayListEnum<T>;
+      return new JavaArrayListEnum<T>(this);
     }
     #endregion
 
@@ -118,7 +118,7 @@ namespace MelmeTro.core.j2cs
     }
     public List<T> GetBaseList()
     {
-      return this.items as List<T>;
+      return this.items;
     }
 
     #endregion
@@ -154,7 +154,7 @@ namespace MelmeTro.core.j2cs
       T[] retVal = new T[this.Size()];
       for (int i = 0; i < this.Size(); i++)
         retVal[i] = this.Get(i);
-      return retVal as T[];
+      return retVal;
     }
 
     public bool Contains(T item)
