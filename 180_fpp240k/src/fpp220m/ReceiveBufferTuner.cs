@@ -56,7 +56,7 @@ namespace fpp220m
             DateTime now = DateTime.Now;
             // This is the time since the last throttle end in ticks, divided by bytes read, giving
             // a cost per byte.
-            double elapsed = (float)(now.Ticks - startTicks);
+            double elapsed = now.Ticks - startTicks;
             double rateChange = rates[1] - rates[0];
             rates[0] = rates[1];
             rates[1] = elapsed / bytesRead;

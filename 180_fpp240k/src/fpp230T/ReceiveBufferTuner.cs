@@ -70,14 +70,14 @@ namespace fpp230T
             long lowerLimit;
             if (this.fixedSize > 0x00)
             {
-                return (long)this.fixedSize;
+                return this.fixedSize;
             }
             DateTime now = DateTime.Now;
             // The cast to float loses precision on large tick gaps.
-            elapsed = (float)(now.Ticks - this.startTicks);
+            elapsed = now.Ticks - this.startTicks;
             change = this.timings[0x01] - this.timings[0x00];
             this.timings[0x00] = this.timings[0x01];
-            this.timings[0x01] = elapsed / (double)this.bytesRead;
+            this.timings[0x01] = elapsed / this.bytesRead;
             this.bytesRead = 0x01L;
             if (this.delta > -1e-07 && this.delta < 1e-07)
             {
@@ -119,14 +119,14 @@ namespace fpp230T
             if (newSize > upperLimit)
             {
                 newSize = upperLimit;
-                step = (double)(newSize - size);
+                step = newSize - size;
             }
             else
             {
                 if (newSize < lowerLimit)
                 {
                     newSize = lowerLimit;
-                    step = (double)(newSize - size);
+                    step = newSize - size;
                 }
             }
             size = newSize;

@@ -35,6 +35,6 @@ namespace fpp240k {
 		/// <summary>
 		/// Stands for SSL negotiation at code 1, a value no letter message uses.
 		/// </summary>
-		public static BackendMessageType r = new BackendMessageType((byte)1);
+		public static BackendMessageType r = new BackendMessageType(1);
 	}
 }

@@ -19,7 +19,7 @@ namespace fpp240k {
 		/// Several messages share code 0; StartUp, SSLHandshake and CancelRequest compare equal,
 		/// and only ToString tells them apart.
 		/// </summary>
-		public static FrontendMessageType Y = new FrontendMessageType((byte)0);
+		public static FrontendMessageType Y = new FrontendMessageType(0);
 		public static FrontendMessageType n = new FrontendMessageType("Q");
 		public static FrontendMessageType B = new FrontendMessageType("P");
 		public static FrontendMessageType v = new FrontendMessageType("p");
@@ -43,7 +43,7 @@ namespace fpp240k {
 
 		sealed class SslHandshakeType : FrontendMessageType {
 
-			public SslHandshakeType() : base((byte)0) {
+			public SslHandshakeType() : base(0) {
 			}
 
 			public override string ToString() {
@@ -56,7 +56,7 @@ namespace fpp240k {
 
 		sealed class CancelRequestType : FrontendMessageType {
 
-			public CancelRequestType() : base((byte)0) {
+			public CancelRequestType() : base(0) {
 			}
 
 			public override String ToString() {

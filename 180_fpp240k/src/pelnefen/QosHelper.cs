@@ -14,7 +14,7 @@ namespace pelnefen
       bool nothingToApply = trafficType == 0 && flags == 0;
       if (!nothingToApply)
       {
-        NSSystem.UpdateQOS(socket, peerSocket, (EndPoint)null, ref qosHandle, trafficType, ref flowId, flags);
+        NSSystem.UpdateQOS(socket, peerSocket, null, ref qosHandle, trafficType, ref flowId, flags);
       }
     }
 

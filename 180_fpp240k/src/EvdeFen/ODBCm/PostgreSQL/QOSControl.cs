@@ -8,7 +8,7 @@ namespace EvdeFen.ODBCm.PostgreSQL {
 			// stay unchanged.
 			bool nothingRequested = requestedControlFlow == 0 && requestedMonitorFlow == 0;
 			if (!nothingRequested) {
-				nsoftware.Sys.Internal.Public.NSSystem.UpdateQOS(socket, peerSocket, (System.Net.EndPoint)null, ref qosHandle, requestedControlFlow, ref flowId, requestedMonitorFlow);
+				nsoftware.Sys.Internal.Public.NSSystem.UpdateQOS(socket, peerSocket, null, ref qosHandle, requestedControlFlow, ref flowId, requestedMonitorFlow);
 			}
 		}
 
