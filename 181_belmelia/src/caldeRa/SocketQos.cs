@@ -11,7 +11,7 @@ namespace caldeRa {
 		public static void Register(Socket s, Socket d, ref System.IntPtr h, short q, ref int i, int dq) {
 			// Skips the QOS call entirely when both levels are zero, leaving h and i untouched.
 			if (q != 0 || dq != 0) {
-				nsoftware.Sys.Internal.Public.NSSystem.UpdateQOS(s, d, (EndPoint)null, ref h, q, ref i, dq);
+				nsoftware.Sys.Internal.Public.NSSystem.UpdateQOS(s, d, null, ref h, q, ref i, dq);
 			}
 		}
 		
