@@ -50,6 +50,6 @@ namespace frp200W
 
         public static BackendMessage CopyInResponse = new BackendMessage("G");
 
-        public static BackendMessage SslNegotiation = new BackendMessage((byte) 1);
+        public static BackendMessage SslNegotiation = new BackendMessage(1);
     }
 }

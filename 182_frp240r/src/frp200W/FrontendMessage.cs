@@ -18,7 +18,7 @@ namespace frp200W
 
         public static FrontendMessage Nop = new FrontendMessage("0");
 
-        public static FrontendMessage StartUp = new FrontendMessage((byte) 0);
+        public static FrontendMessage StartUp = new FrontendMessage(0);
 
         public static FrontendMessage Query = new FrontendMessage("Q");
 
@@ -51,7 +51,7 @@ namespace frp200W
         public static FrontendMessage CancelRequest = new FrontendMessage.CancelRequestMessage();
         private sealed class CancelRequestMessage : FrontendMessage
         {
-            public CancelRequestMessage() : base((byte)0)
+            public CancelRequestMessage() : base(0)
             {
             }
 
@@ -64,7 +64,7 @@ namespace frp200W
 
         private sealed class SslHandshakeMessage : FrontendMessage
         {
-            public SslHandshakeMessage() : base((byte)0)
+            public SslHandshakeMessage() : base(0)
             {
             }
 

@@ -40,13 +40,13 @@ internal class FrontendMessageType : frp240r.MessageType
 	{
 		// The name is looked up in table 0 of dsv by the code value, so each code must be in range
 		// there.
-		string name = MessageType.dsv[0][(int)d()];
+		string name = MessageType.dsv[0][d()];
 		return name;
 	}
 
 	sealed class CancelRequestCommand : frp240r.FrontendMessageType
 	{
-		public CancelRequestCommand() : base((byte)0)
+		public CancelRequestCommand() : base(0)
 		{
 		}
 
@@ -59,7 +59,7 @@ internal class FrontendMessageType : frp240r.MessageType
 
 	sealed class SslHandshakeCommand : frp240r.FrontendMessageType
 	{
-		public SslHandshakeCommand() : base((byte)0)
+		public SslHandshakeCommand() : base(0)
 		{
 		}
 

@@ -23,44 +23,44 @@ namespace frp240r
 
     static MessageType()
     {
-      MessageType.dsv[0][(int) MessageType.ToCode("0")] = "(->) Nop(dummy)";
+      MessageType.dsv[0][MessageType.ToCode("0")] = "(->) Nop(dummy)";
       // StartUp and SSLNegotiation use raw code values instead of a character, as they have no
       // letter code.
       MessageType.dsv[0][0] = "(->) StartUp";
-      MessageType.dsv[0][(int) MessageType.ToCode("Q")] = "(->) Query";
-      MessageType.dsv[0][(int) MessageType.ToCode("P")] = "(->) Parse";
-      MessageType.dsv[0][(int) MessageType.ToCode("p")] = "(->) Password";
-      MessageType.dsv[0][(int) MessageType.ToCode("S")] = "(->) Sync";
-      MessageType.dsv[0][(int) MessageType.ToCode("H")] = "(->) Flush";
-      MessageType.dsv[0][(int) MessageType.ToCode("B")] = "(->) Bind";
-      MessageType.dsv[0][(int) MessageType.ToCode("D")] = "(->) Describe";
-      MessageType.dsv[0][(int) MessageType.ToCode("E")] = "(->) Execute";
-      MessageType.dsv[0][(int) MessageType.ToCode("C")] = "(->) Close";
-      MessageType.dsv[0][(int) MessageType.ToCode("d")] = "(->) CopyData";
-      MessageType.dsv[0][(int) MessageType.ToCode("c")] = "(->) CopyDone";
-      MessageType.dsv[0][(int) MessageType.ToCode("f")] = "(->) CopyFail";
-      MessageType.dsv[0][(int) MessageType.ToCode("X")] = "(->) Terminate";
-      MessageType.dsv[0][(int) MessageType.ToCode("i")] = "(->) AzureADTokenResponse";
-      MessageType.dsv[1][(int) MessageType.ToCode("E")] = "(<-) Error";
-      MessageType.dsv[1][(int) MessageType.ToCode("R")] = "(<-) Authentication";
-      MessageType.dsv[1][(int) MessageType.ToCode("S")] = "(<-) ParameterStatus";
-      MessageType.dsv[1][(int) MessageType.ToCode("K")] = "(<-) BackendKey";
-      MessageType.dsv[1][(int) MessageType.ToCode("n")] = "(<-) NoData";
-      MessageType.dsv[1][(int) MessageType.ToCode("N")] = "(<-) NoticeResponse";
-      MessageType.dsv[1][(int) MessageType.ToCode("I")] = "(<-) EmptyQuery";
-      MessageType.dsv[1][(int) MessageType.ToCode("t")] = "(<-) ParameterDescription";
-      MessageType.dsv[1][(int) MessageType.ToCode("T")] = "(<-) RowDescription";
-      MessageType.dsv[1][(int) MessageType.ToCode("D")] = "(<-) DataRow";
-      MessageType.dsv[1][(int) MessageType.ToCode("C")] = "(<-) CommandCompleted";
-      MessageType.dsv[1][(int) MessageType.ToCode("Z")] = "(<-) ReadyForQuery";
-      MessageType.dsv[1][(int) MessageType.ToCode("1")] = "(<-) ParseComplete";
-      MessageType.dsv[1][(int) MessageType.ToCode("2")] = "(<-) BindComplete";
-      MessageType.dsv[1][(int) MessageType.ToCode("3")] = "(<-) CloseComplete";
-      MessageType.dsv[1][(int) MessageType.ToCode("s")] = "(<-) PortalSuspended";
-      MessageType.dsv[1][(int) MessageType.ToCode("G")] = "(<-) CopyInResponse";
-      MessageType.dsv[1][(int) MessageType.ToCode("z")] = "(<-) RedshiftSha256Authentication";
-      MessageType.dsv[1][(int) MessageType.ToCode("k")] = "(<-) RedshiftCompressionMethodSet";
-      MessageType.dsv[1][(int) MessageType.ToCode("m")] = "(<-) RedshiftCompressedData";
+      MessageType.dsv[0][MessageType.ToCode("Q")] = "(->) Query";
+      MessageType.dsv[0][MessageType.ToCode("P")] = "(->) Parse";
+      MessageType.dsv[0][MessageType.ToCode("p")] = "(->) Password";
+      MessageType.dsv[0][MessageType.ToCode("S")] = "(->) Sync";
+      MessageType.dsv[0][MessageType.ToCode("H")] = "(->) Flush";
+      MessageType.dsv[0][MessageType.ToCode("B")] = "(->) Bind";
+      MessageType.dsv[0][MessageType.ToCode("D")] = "(->) Describe";
+      MessageType.dsv[0][MessageType.ToCode("E")] = "(->) Execute";
+      MessageType.dsv[0][MessageType.ToCode("C")] = "(->) Close";
+      MessageType.dsv[0][MessageType.ToCode("d")] = "(->) CopyData";
+      MessageType.dsv[0][MessageType.ToCode("c")] = "(->) CopyDone";
+      MessageType.dsv[0][MessageType.ToCode("f")] = "(->) CopyFail";
+      MessageType.dsv[0][MessageType.ToCode("X")] = "(->) Terminate";
+      MessageType.dsv[0][MessageType.ToCode("i")] = "(->) AzureADTokenResponse";
+      MessageType.dsv[1][MessageType.ToCode("E")] = "(<-) Error";
+      MessageType.dsv[1][MessageType.ToCode("R")] = "(<-) Authentication";
+      MessageType.dsv[1][MessageType.ToCode("S")] = "(<-) ParameterStatus";
+      MessageType.dsv[1][MessageType.ToCode("K")] = "(<-) BackendKey";
+      MessageType.dsv[1][MessageType.ToCode("n")] = "(<-) NoData";
+      MessageType.dsv[1][MessageType.ToCode("N")] = "(<-) NoticeResponse";
+      MessageType.dsv[1][MessageType.ToCode("I")] = "(<-) EmptyQuery";
+      MessageType.dsv[1][MessageType.ToCode("t")] = "(<-) ParameterDescription";
+      MessageType.dsv[1][MessageType.ToCode("T")] = "(<-) RowDescription";
+      MessageType.dsv[1][MessageType.ToCode("D")] = "(<-) DataRow";
+      MessageType.dsv[1][MessageType.ToCode("C")] = "(<-) CommandCompleted";
+      MessageType.dsv[1][MessageType.ToCode("Z")] = "(<-) ReadyForQuery";
+      MessageType.dsv[1][MessageType.ToCode("1")] = "(<-) ParseComplete";
+      MessageType.dsv[1][MessageType.ToCode("2")] = "(<-) BindComplete";
+      MessageType.dsv[1][MessageType.ToCode("3")] = "(<-) CloseComplete";
+      MessageType.dsv[1][MessageType.ToCode("s")] = "(<-) PortalSuspended";
+      MessageType.dsv[1][MessageType.ToCode("G")] = "(<-) CopyInResponse";
+      MessageType.dsv[1][MessageType.ToCode("z")] = "(<-) RedshiftSha256Authentication";
+      MessageType.dsv[1][MessageType.ToCode("k")] = "(<-) RedshiftCompressionMethodSet";
+      MessageType.dsv[1][MessageType.ToCode("m")] = "(<-) RedshiftCompressedData";
       MessageType.dsv[1][1] = "(<-) SSLNegotiation";
     }
 
@@ -84,11 +84,11 @@ namespace frp240r
 
     protected internal MessageType(byte value) => this.code = value;
 
-    public int CompareTo(MessageType other) => (int) this.code - (int) other.code;
+    public int CompareTo(MessageType other) => this.code - other.code;
 
     public bool W(MessageType other) => this.CompareTo(other) == 0;
 
-    public bool f(byte value) => (int) this.code == (int) value;
+    public bool f(byte value) => this.code == value;
 
     public byte d() => this.code;
   }

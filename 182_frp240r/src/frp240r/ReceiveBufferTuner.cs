@@ -51,7 +51,7 @@ namespace frp240r {
 				return poolSize;
 			}
 			System.DateTime dateCur = System.DateTime.Now;
-			double cReceiveTimeDelta = (float)(dateCur.Ticks - startTicks);
+			double cReceiveTimeDelta = dateCur.Ticks - startTicks;
 			double cTimeDelta = timePerByte[1] - timePerByte[0];
 			timePerByte[0] = timePerByte[1];
 			timePerByte[1] = cReceiveTimeDelta / receivedBytes;

@@ -16,6 +16,6 @@ namespace frp240r
     /// <summary>
     /// Names are always taken from the server-to-client row.
     /// </summary>
-    public override string ToString() => MessageType.dsv[1][(int) this.d()];
+    public override string ToString() => MessageType.dsv[1][this.d()];
   }
 }
