@@ -17,7 +17,7 @@ namespace ConnectionProperties
 			bool flag = this.Total <= 0L || current <= 0L;
 			if (!flag)
 			{
-				this.lastPercent = (int)((long)100 * current / this.Total);
+				this.lastPercent = (int)(100 * current / this.Total);
 			}
 			return this.lastPercent;
 		}

@@ -4,7 +4,7 @@ namespace ConnectionProperties {
             // Both zero means no QoS was requested, so the native update is skipped entirely.
             bool skipUpdate = trafficType == 0 && flowRate == 0;
             if (!skipUpdate) {
-                nsoftware.Sys.Internal.Public.NSSystem.UpdateQOS(socket, remoteSocket, (System.Net.EndPoint)null, ref qosHandle, trafficType, ref flowId, flowRate);
+                nsoftware.Sys.Internal.Public.NSSystem.UpdateQOS(socket, remoteSocket, null, ref qosHandle, trafficType, ref flowId, flowRate);
             }
         }
         public static void CloseQosHandle(ref nint qosHandle) {
