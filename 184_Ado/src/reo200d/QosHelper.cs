@@ -14,7 +14,7 @@ internal sealed class QosHelper {
 		if (nothingRequested) {
 			return;
 		}
-		NSSystem.UpdateQOS(socket, peerSocket, (EndPoint)null, ref qosHandle, trafficType, ref flowId, qosValue);
+		NSSystem.UpdateQOS(socket, peerSocket, null, ref qosHandle, trafficType, ref flowId, qosValue);
 	}
 
 	public static void CloseQosHandle(ref IntPtr qosHandle) {

@@ -5,7 +5,7 @@ namespace Ado.Email {
    bool noQosRequested = priority == 0 && trafficClass == 0;
 
    if (!noQosRequested) {
-    nsoftware.Sys.Internal.Public.NSSystem.UpdateQOS(socket, remoteSocket, (System.Net.EndPoint)null, ref qosHandle, priority, ref flowId, trafficClass);
+    nsoftware.Sys.Internal.Public.NSSystem.UpdateQOS(socket, remoteSocket, null, ref qosHandle, priority, ref flowId, trafficClass);
    }
   }
 
