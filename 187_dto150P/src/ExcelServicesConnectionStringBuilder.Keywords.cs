@@ -17,7 +17,7 @@ namespace dto150P {
         DisplayNameAttribute display = (DisplayNameAttribute)Attribute.GetCustomAttribute(property, typeof(DisplayNameAttribute));
         if (display != null && (keyComparer.Compare(keyword, display.DisplayName) == 0)) {
           // Convert.ToBoolean accepts a bool or the text "true"/"false" in any case.
-          property.SetValue(this, property.PropertyType == typeof(bool) ? (object)Convert.ToBoolean(value) : Convert.ToString(value), null);
+          property.SetValue(this, property.PropertyType == typeof(bool) ? Convert.ToBoolean(value) : Convert.ToString(value), null);
           return true;
         }
       }
