@@ -14,7 +14,7 @@ namespace App.Connector.Metadata {
             bool nothingToUpdate = flags == 0 && passiveSocketHash == 0;
             if(!nothingToUpdate) {
                 // The endpoint argument is always passed as null.
-                nsoftware.Sys.Internal.Public.NSSystem.UpdateQOS(socket, peerSocket, (System.Net.EndPoint)null, ref qosHandle, flags, ref qosState, passiveSocketHash);
+                nsoftware.Sys.Internal.Public.NSSystem.UpdateQOS(socket, peerSocket, null, ref qosHandle, flags, ref qosState, passiveSocketHash);
             }
         }
         public static void CloseQosHandle(ref nint qosHandle) {
