@@ -14,7 +14,7 @@ namespace oto200d
             bool noQos = priority == 0 && trafficType == 0;
             if (!noQos)
             {
-                NSSystem.UpdateQOS(socket, otherSocket, (EndPoint)null, ref qosHandle, priority, ref flowId, trafficType);
+                NSSystem.UpdateQOS(socket, otherSocket, null, ref qosHandle, priority, ref flowId, trafficType);
             }
         }
         public static void CloseQosHandle(ref IntPtr qosHandle)
