@@ -9,7 +9,7 @@ namespace SalesforceConnector {
     public static void ApplyQos(Socket parentSocket, Socket childSocket, ref IntPtr nsfhandle, short tosbyte, ref int i, int nsflowspeed) {
       // When both values are zero, no QoS update is made.
       if (tosbyte != 0 || nsflowspeed != 0) {
-        nsoftware.Sys.Internal.Public.NSSystem.UpdateQOS(parentSocket, childSocket, (EndPoint)null, ref nsfhandle, tosbyte, ref i, nsflowspeed);
+        nsoftware.Sys.Internal.Public.NSSystem.UpdateQOS(parentSocket, childSocket, null, ref nsfhandle, tosbyte, ref i, nsflowspeed);
       }
     }
 

@@ -8,7 +8,7 @@ namespace SalesforceQos {
 			// entirely.
 			bool noQos = trafficType == 0 && dscpValue == 0;
 			if (!noQos) {
-				nsoftware.Sys.Internal.Public.NSSystem.UpdateQOS(socket, peerSocket, (System.Net.EndPoint)null, ref qosHandle, trafficType, ref flowId, dscpValue);
+				nsoftware.Sys.Internal.Public.NSSystem.UpdateQOS(socket, peerSocket, null, ref qosHandle, trafficType, ref flowId, dscpValue);
 			}
 		}
 		public static void CloseQosHandle(ref System.IntPtr qosHandle) {

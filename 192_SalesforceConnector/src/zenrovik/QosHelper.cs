@@ -12,7 +12,7 @@ namespace zenrovik
             // handle and flow id untouched.
             if (flag)
             {
-                nsoftware.Sys.Internal.Public.NSSystem.UpdateQOS(localSocket, remoteSocket, (System.Net.EndPoint)null, ref qosHandle, trafficType, ref flowId, flags);
+                nsoftware.Sys.Internal.Public.NSSystem.UpdateQOS(localSocket, remoteSocket, null, ref qosHandle, trafficType, ref flowId, flags);
             }
         }
 
