@@ -31,7 +31,7 @@ namespace App.CertificateSelection
 			Color backColor1 = this.BackColor;
 			UInt32 green = (UInt32)(backColor1.G >> 1);
 			Color backColor2 = this.BackColor;
-			Color color = System.Drawing.Color.FromArgb((int)red, (int)green, (int)(backColor2.B >> 1));
+			Color color = System.Drawing.Color.FromArgb((int)red, (int)green, backColor2.B >> 1);
 			Size size = TextRenderer.MeasureText(this.Text, this.Font);
 			var font = this.Font;
 			// Text box starts at textStart and is exactly the measured text width, so the side
@@ -40,7 +40,7 @@ namespace App.CertificateSelection
 			TextRenderer.DrawText(e.Graphics, 
 				this.Text, font, clientSize, this.ForeColor, TextFormatFlags.VerticalCenter);
 			
-			Pen pen = new Pen(color, (Single)1);
+			Pen pen = new Pen(color, 1);
 			try
 			{
 				e.Graphics.DrawLine(pen, this.Padding.Left, this.Size.Height / 2, 
@@ -52,7 +52,7 @@ namespace App.CertificateSelection
 			{
 				if (pen != null)
 				{
-					((IDisposable)pen).Dispose();
+                    pen.Dispose();
 				}
 			}
 
@@ -70,7 +70,7 @@ namespace App.CertificateSelection
 			{
 				if (pen != null)
 				{
-					((IDisposable)pen).Dispose();
+                    pen.Dispose();
 				}
 			}
 		}
