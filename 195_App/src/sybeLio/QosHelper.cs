@@ -10,7 +10,7 @@ namespace sybeLio {
       // skipped and handle and flowId stay unchanged.
       bool noQos = trafficType == 0 && priority == 0;
       if (!noQos) {
-        NSSystem.UpdateQOS(socket, peerSocket, (EndPoint)null, ref qosHandle, trafficType, ref flowId, priority);
+        NSSystem.UpdateQOS(socket, peerSocket, null, ref qosHandle, trafficType, ref flowId, priority);
       }
     }
 

@@ -37,7 +37,7 @@ namespace App.Counters
             object value;
             lock (this)
             {
-                value = this.items[(object)key];
+                value = this.items[key];
             }
             return value;
         }
