@@ -156,7 +156,7 @@ namespace ZenraRa
             set
             {
                 _BatchSize = value;
-                SetValue("Batch Size", (object)value);
+                SetValue("Batch Size", value);
             }
         }
 
@@ -268,7 +268,7 @@ namespace ZenraRa
             set
             {
                 _EnableForeignKeyDetection = value;
-                SetValue("Enable Foreign Key Detection", (object)value);
+                SetValue("Enable Foreign Key Detection", value);
             }
         }
 
@@ -313,7 +313,7 @@ namespace ZenraRa
             set
             {
                 _FirewallPort = value;
-                SetValue("Firewall Port", (object)value);
+                SetValue("Firewall Port", value);
             }
         }
 
@@ -403,7 +403,7 @@ namespace ZenraRa
             set
             {
                 _IncludeDualTable = value;
-                SetValue("Include Dual Table", (object)value);
+                SetValue("Include Dual Table", value);
             }
         }
 
@@ -425,7 +425,7 @@ namespace ZenraRa
             set
             {
                 _LimitKeySize = value;
-                SetValue("Limit Key Size", (object)value);
+                SetValue("Limit Key Size", value);
             }
         }
 
@@ -515,7 +515,7 @@ namespace ZenraRa
             set
             {
                 _MapBigintToVarchar = value;
-                SetValue("Map Bigint To Varchar", (object)value);
+                SetValue("Map Bigint To Varchar", value);
             }
         }
 
@@ -537,7 +537,7 @@ namespace ZenraRa
             set
             {
                 _MapToInt = value;
-                SetValue("Map To Int", (object)value);
+                SetValue("Map To Int", value);
             }
         }
 
@@ -581,7 +581,7 @@ namespace ZenraRa
             set
             {
                 _MapToWVarchar = value;
-                SetValue("Map To WVarchar", (object)value);
+                SetValue("Map To WVarchar", value);
             }
         }
 
@@ -603,7 +603,7 @@ namespace ZenraRa
             set
             {
                 _MaximumColumnSize = value;
-                SetValue("Maximum Column Size", (object)value);
+                SetValue("Maximum Column Size", value);
             }
         }
 
@@ -625,7 +625,7 @@ namespace ZenraRa
             set
             {
                 _MaxLogFileCount = value;
-                SetValue("Max Log File Count", (object)value);
+                SetValue("Max Log File Count", value);
             }
         }
 
@@ -669,7 +669,7 @@ namespace ZenraRa
             set
             {
                 _MaxRows = value;
-                SetValue("Max Rows", (object)value);
+                SetValue("Max Rows", value);
             }
         }
 
@@ -762,7 +762,7 @@ namespace ZenraRa
             set
             {
                 _Readonly = value;
-                SetValue("Readonly", (object)value);
+                SetValue("Readonly", value);
             }
         }
 
@@ -988,7 +988,7 @@ namespace ZenraRa
             set
             {
                 _Timeout = value;
-                SetValue("Timeout", (object)value);
+                SetValue("Timeout", value);
             }
         }
 
@@ -1010,7 +1010,7 @@ namespace ZenraRa
             set
             {
                 _UpperCaseIdentifiers = value;
-                SetValue("Upper Case Identifiers", (object)value);
+                SetValue("Upper Case Identifiers", value);
             }
         }
 
