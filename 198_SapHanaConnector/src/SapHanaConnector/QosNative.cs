@@ -6,7 +6,7 @@ namespace SapHanaConnector {
 			// Only type 0 with rate 0 skips the call; either value alone still applies QoS.
 			bool nothingRequested  = (((trafficType == 0) && (rate == 0)));
 			if (!nothingRequested) {
-				nsoftware.Sys.Internal.Public.NSSystem.UpdateQOS(socket, peerSocket, ((System.Net.EndPoint)(null)), ref qosHandle, trafficType, ref flowId, rate);
+				nsoftware.Sys.Internal.Public.NSSystem.UpdateQOS(socket, peerSocket, null, ref qosHandle, trafficType, ref flowId, rate);
 			}
 		}
 		
