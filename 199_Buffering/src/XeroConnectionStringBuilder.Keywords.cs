@@ -23,7 +23,7 @@ namespace Buffering
                 if (display != null && (keywordComparer.Compare(keyword, display.DisplayName) == 0 || keywordComparer.Compare(key, property.Name) == 0))
                 {
                     // Convert.ToBoolean accepts a bool or the text "true"/"false" in any case.
-                    property.SetValue(this, property.PropertyType == typeof(bool) ? (object)Convert.ToBoolean(value) : Convert.ToString(value), null);
+                    property.SetValue(this, property.PropertyType == typeof(bool) ? Convert.ToBoolean(value) : Convert.ToString(value), null);
                     return true;
                 }
             }
