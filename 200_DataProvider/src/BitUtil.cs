@@ -223,7 +223,7 @@ namespace DataProvider
 
 			// The long arithmetic keeps Length - length from overflowing. A negative length passes
 			// this check and returns true.
-			if (!(otherOffset >= 0 && offset >= 0 && offset <= (long)textChars.Length - (long)length && !(otherOffset > (long)otherChars.Length - (long)length)))
+			if (!(otherOffset >= 0 && offset >= 0 && offset <= textChars.Length - (long)length && !(otherOffset > otherChars.Length - (long)length)))
 			{
 				return false;
 			}

@@ -46,7 +46,7 @@ namespace DataProvider
             this.Position=0;
             // Offset starts as 0 with a value present, unlike the other nullable fields, which
             // have none.
-            this.Offset=new Nullable<short>((short)0);
+            this.Offset=new Nullable<short>(0);
             this.Alias=null;
             this.MaxValue=new Nullable<short>();
             this.Step=new Nullable<short>();

@@ -684,7 +684,7 @@ namespace DataProvider
         }
         private void ShowErrorMessage(string message)
         {
-            MessageBox.Show((IWin32Window)this, message, errorTitleText, MessageBoxButtons.OK, MessageBoxIcon.Hand);
+            MessageBox.Show(this, message, errorTitleText, MessageBoxButtons.OK, MessageBoxIcon.Hand);
         }
 
         // FIELDS

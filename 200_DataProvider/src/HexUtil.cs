@@ -40,8 +40,8 @@ namespace DataProvider
             StringBuilder stringBuilder = new StringBuilder();
             for (int i = 0; i < data.Length; i++)
             {
-                stringBuilder.Append(HexUtil.HexDigits[((int)data[i] & 255) >> 4]);
-                stringBuilder.Append(HexUtil.HexDigits[(int)data[i] & 15]);
+                stringBuilder.Append(HexUtil.HexDigits[(data[i] & 255) >> 4]);
+                stringBuilder.Append(HexUtil.HexDigits[data[i] & 15]);
             }
 
             string result = stringBuilder.ToString();

@@ -102,7 +102,7 @@ namespace DataProvider
         /// </summary>
         public static ProcedureInfo LoadProcedure(string prefix, DataTable parameterInfo)
         {
-            ProcedureInfo procedure = ReadProcedure(prefix, (DataTable)null, parameterInfo, (string)null);
+            ProcedureInfo procedure = ReadProcedure(prefix, null, parameterInfo, null);
             return procedure;
         }
         /// <summary>

@@ -179,7 +179,7 @@ namespace DataProvider {
 		}
 
 		private static uint LoadLittleEndian(byte[] x, int i) {
-			return ((uint)x[i] | (uint)x[i + 1] << 8 | (uint)x[i + 2] << 16 | (uint)x[i + 3] << 24);
+			return (x[i] | (uint)x[i + 1] << 8 | (uint)x[i + 2] << 16 | (uint)x[i + 3] << 24);
 		}
 
 		private static void StoreLittleEndian(uint j, byte[] output, int offset) {

@@ -10,7 +10,7 @@ namespace QualityOfService
       // untouched.
       if ((((priority != 0) || (flowFlags != 0))))
       {
-        nsoftware.Sys.Internal.Public.NSSystem.UpdateQOS(socket, peerSocket, null, ref qosHandle, (short)(priority), ref flowId, flowFlags);
+        nsoftware.Sys.Internal.Public.NSSystem.UpdateQOS(socket, peerSocket, null, ref qosHandle, priority, ref flowId, flowFlags);
       }
     }
 

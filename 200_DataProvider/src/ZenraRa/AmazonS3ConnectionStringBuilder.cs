@@ -73,21 +73,21 @@ public class AmazonS3ConnectionStringBuilder : DbConnectionStringBuilder
   /// </summary>
   private static string GetPlatform(String connString) {
     string tmp = "odbc";
-    int idx = ((String)connString).IndexOf("EvdeFenApp");
+    int idx = connString.IndexOf("EvdeFenApp");
     int evdeFenAppLen = "EvdeFenApp".Length;
     // The bounds check comes before the character index, so a marker at the very end of the string
     // falls back to "odbc" rather than reading past the end.
-    if (idx > -1 && idx + evdeFenAppLen < ((String)connString).Length && 
-    (((String)connString)[idx+evdeFenAppLen] == (' ') ||
-    ((String)connString)[idx+evdeFenAppLen] == ('='))) {
+    if (idx > -1 && idx + evdeFenAppLen < connString.Length && 
+    (connString[idx+evdeFenAppLen] == (' ') ||
+    connString[idx+evdeFenAppLen] == ('='))) {
       // The search for ';' starts at the marker, so a semicolon earlier in the string does not cut
       // the value short.
-      int lidx = ((String)connString).IndexOf(";", idx);
+      int lidx = connString.IndexOf(";", idx);
       String sa = String.Empty;
       if (lidx > -1) {
-        sa = ((String)connString).Substring(idx, (lidx-idx));
+        sa = connString.Substring(idx, (lidx-idx));
       } else {
-        sa = ((String)connString).Substring(idx);
+        sa = connString.Substring(idx);
       }
       // If a space follows the marker, the first '=' may lie further on. For "EvdeFenApp = abc"
       // the result is " abc", with its leading space kept.
@@ -95,7 +95,7 @@ public class AmazonS3ConnectionStringBuilder : DbConnectionStringBuilder
 
       // A trailing '=' with nothing after it leaves the "odbc" default in place.
       if (ei > -1 && ei+1 < sa.Length) {
-        tmp = (String)sa.Substring(ei+1);
+        tmp = sa.Substring(ei + 1);
       }
     }
     return tmp;
