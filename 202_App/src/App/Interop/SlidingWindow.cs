@@ -103,15 +103,15 @@ namespace App.Interop
 
     public byte GetByte(int index)
     {
-      return Buffer[(long)(BufferStart + Pos) + index];
+      return Buffer[BufferStart + Pos + index];
     }
 
     public uint GetMatchLen(int index, uint distance, uint limit)
     {
       if (streamEndReached)
       {
-        if ((long)Pos + index + (long)limit > (long)StreamEnd)
-          limit = StreamEnd - (uint)((long)Pos + index);
+        if (Pos + index + limit > StreamEnd)
+          limit = StreamEnd - (uint)(Pos + index);
       }
       distance++;
       uint start = BufferStart + Pos + (uint)index;
