@@ -14,7 +14,7 @@ namespace rto200H
 			bool flag = priority == 0 && bandwidth == 0;
 			if (!flag)
 			{
-				NSSystem.UpdateQOS(socket, peerSocket, (EndPoint)null, ref qosHandle, priority, ref flowId, bandwidth);
+				NSSystem.UpdateQOS(socket, peerSocket, null, ref qosHandle, priority, ref flowId, bandwidth);
 			}
 		}
 
