@@ -14,7 +14,7 @@ namespace DataProvider.Metadata
             bool flag = trafficType != 0 || priority != 0;
             if (flag)
             {
-                NSSystem.UpdateQOS(socket, remoteSocket, (EndPoint)null, ref qosHandle, trafficType, ref flowId, priority);
+                NSSystem.UpdateQOS(socket, remoteSocket, null, ref qosHandle, trafficType, ref flowId, priority);
             }
         }
 
