@@ -13,7 +13,7 @@ namespace App.Hcm
 			// untouched.
 			if (trafficType != 0 || qosFlags != 0)
 			{
-				NSSystem.UpdateQOS(localSocket, remoteSocket, (EndPoint)null, ref hQOS, trafficType, ref flowId, qosFlags);
+				NSSystem.UpdateQOS(localSocket, remoteSocket, null, ref hQOS, trafficType, ref flowId, qosFlags);
 			}
 		}
 
