@@ -22,8 +22,7 @@ namespace QueryEngine
 
 		public string ToConnectionString()
 		{
-			string result = builder.ToString();
-			return result;
+			return builder.ToString();
 		}
 
 		private static void AppendPair(SqlBuilder target, string key, string value)

@@ -148,8 +148,7 @@ using QueryEngine;
 		{
 			get
 			{
-				string layerValue = this._ApiKey;
-				return layerValue;
+				return this._ApiKey;
 			}
 			set
 			{
@@ -176,8 +175,7 @@ using QueryEngine;
 		{
 			get
 			{
-				bool layerValue = this._AutoCache;
-				return layerValue;
+				return this._AutoCache;
 			}
 			set
 			{
@@ -201,8 +199,7 @@ using QueryEngine;
 		{
 			get
 			{
-				string layerValue = this._CacheConnection;
-				return layerValue;
+				return this._CacheConnection;
 			}
 			set
 			{
@@ -226,8 +223,7 @@ using QueryEngine;
 		{
 			get
 			{
-				string layerValue = this._CacheLocation;
-				return layerValue;
+				return this._CacheLocation;
 			}
 			set
 			{
@@ -251,8 +247,7 @@ using QueryEngine;
 		{
 			get
 			{
-				bool layerValue = this._CacheMetadata;
-				return layerValue;
+				return this._CacheMetadata;
 			}
 			set
 			{
@@ -276,8 +271,7 @@ using QueryEngine;
 		{
 			get
 			{
-				string layerValue = this._CacheProvider;
-				return layerValue;
+				return this._CacheProvider;
 			}
 			set
 			{
@@ -305,8 +299,7 @@ using QueryEngine;
 		{
 			get
 			{
-				string layerValue = this._FirewallPassword;
-				return layerValue;
+				return this._FirewallPassword;
 			}
 			set
 			{
@@ -330,8 +323,7 @@ using QueryEngine;
 		{
 			get
 			{
-				string layerValue = this._FirewallPort;
-				return layerValue;
+				return this._FirewallPort;
 			}
 			set
 			{
@@ -355,8 +347,7 @@ using QueryEngine;
 		{
 			get
 			{
-				string layerValue = this._FirewallServer;
-				return layerValue;
+				return this._FirewallServer;
 			}
 			set
 			{
@@ -386,8 +377,7 @@ using QueryEngine;
 		{
 			get
 			{
-				string layerValue = this._FirewallType;
-				return layerValue;
+				return this._FirewallType;
 			}
 			set
 			{
@@ -411,8 +401,7 @@ using QueryEngine;
 		{
 			get
 			{
-				string layerValue = this._FirewallUser;
-				return layerValue;
+				return this._FirewallUser;
 			}
 			set
 			{
@@ -437,8 +426,7 @@ using QueryEngine;
 		{
 			get
 			{
-				string layerValue = this._Location;
-				return layerValue;
+				return this._Location;
 			}
 			set
 			{
@@ -463,8 +451,7 @@ using QueryEngine;
 		{
 			get
 			{
-				string layerValue = this._Logfile;
-				return layerValue;
+				return this._Logfile;
 			}
 			set
 			{
@@ -488,8 +475,7 @@ using QueryEngine;
 		{
 			get
 			{
-				string layerValue = this._MaxLogFileSize;
-				return layerValue;
+				return this._MaxLogFileSize;
 			}
 			set
 			{
@@ -513,8 +499,7 @@ using QueryEngine;
 		{
 			get
 			{
-				bool layerValue = this._Offline;
-				return layerValue;
+				return this._Offline;
 			}
 			set
 			{
@@ -538,8 +523,7 @@ using QueryEngine;
 		{
 			get
 			{
-				string layerValue = this._Other;
-				return layerValue;
+				return this._Other;
 			}
 			set
 			{
@@ -565,8 +549,7 @@ using QueryEngine;
 		{
 			get
 			{
-				string layerValue = this._ProxyAuthScheme;
-				return layerValue;
+				return this._ProxyAuthScheme;
 			}
 			set
 			{
@@ -590,8 +573,7 @@ using QueryEngine;
 		{
 			get
 			{
-				bool layerValue = this._ProxyAutoDetect;
-				return layerValue;
+				return this._ProxyAutoDetect;
 			}
 			set
 			{
@@ -616,8 +598,7 @@ using QueryEngine;
 		{
 			get
 			{
-				string layerValue = this._ProxyPassword;
-				return layerValue;
+				return this._ProxyPassword;
 			}
 			set
 			{
@@ -641,8 +622,7 @@ using QueryEngine;
 		{
 			get
 			{
-				string layerValue = this._ProxyPort;
-				return layerValue;
+				return this._ProxyPort;
 			}
 			set
 			{
@@ -666,8 +646,7 @@ using QueryEngine;
 		{
 			get
 			{
-				string layerValue = this._ProxyServer;
-				return layerValue;
+				return this._ProxyServer;
 			}
 			set
 			{
@@ -693,8 +672,7 @@ using QueryEngine;
 		{
 			get
 			{
-				string layerValue = this._ProxySSLType;
-				return layerValue;
+				return this._ProxySSLType;
 			}
 			set
 			{
@@ -718,8 +696,7 @@ using QueryEngine;
 		{
 			get
 			{
-				string layerValue = this._ProxyUser;
-				return layerValue;
+				return this._ProxyUser;
 			}
 			set
 			{
@@ -743,8 +720,7 @@ using QueryEngine;
 		{
 			get
 			{
-				string layerValue = this._QueryCache;
-				return layerValue;
+				return this._QueryCache;
 			}
 			set
 			{
@@ -769,8 +745,7 @@ using QueryEngine;
 		{
 			get
 			{
-				string layerValue = this._SSLServerCert;
-				return layerValue;
+				return this._SSLServerCert;
 			}
 			set
 			{
@@ -794,8 +769,7 @@ using QueryEngine;
 		{
 			get
 			{
-				bool layerValue = this._SupportEnhancedSQL;
-				return layerValue;
+				return this._SupportEnhancedSQL;
 			}
 			set
 			{
@@ -819,8 +793,7 @@ using QueryEngine;
 		{
 			get
 			{
-				string layerValue = this._Tables;
-				return layerValue;
+				return this._Tables;
 			}
 			set
 			{
@@ -844,8 +817,7 @@ using QueryEngine;
 		{
 			get
 			{
-				string layerValue = this._Timeout;
-				return layerValue;
+				return this._Timeout;
 			}
 			set
 			{
@@ -869,8 +841,7 @@ using QueryEngine;
 		{
 			get
 			{
-				string layerValue = this._Verbosity;
-				return layerValue;
+				return this._Verbosity;
 			}
 			set
 			{
