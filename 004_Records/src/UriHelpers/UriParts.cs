@@ -16,18 +16,15 @@ namespace UriHelpers
 
         public String GetHost()
         {
-            String host = uri.Host;
-            return host;
+            return uri.Host;
         }
         public String GetAbsolutePath()
         {
-            String absolutePath = uri.AbsolutePath;
-            return absolutePath;
+            return uri.AbsolutePath;
         }
         public String GetLocalPath()
         {
-            String localPath = uri.LocalPath;
-            return localPath;
+            return uri.LocalPath;
         }
 
         /// <summary>
@@ -36,18 +33,15 @@ namespace UriHelpers
         /// </summary>
         public int GetPort()
         {
-            int port = uri.Port;
-            return port;
+            return uri.Port;
         }
         public String GetScheme()
         {
-            String scheme = uri.Scheme;
-            return scheme;
+            return uri.Scheme;
         }
         public bool IsDefaultPort()
         {
-            bool isDefaultPort = uri.IsDefaultPort;
-            return isDefaultPort;
+            return uri.IsDefaultPort;
         }
     }
 }
