@@ -1456,8 +1456,7 @@ namespace SelneVio.DynamicsNAV {
             get {
                 // Reads the base dictionary, which holds only the values written through SetValue,
                 // stored under their spaced display names.
-                string _sc = base.ConnectionString;
-                return _sc;
+                return base.ConnectionString;
             }
             set {
                 // Null and empty strings both fall back to the default. Because that string is
