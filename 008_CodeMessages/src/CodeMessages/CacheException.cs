@@ -91,8 +91,7 @@ namespace CodeMessages
         public string GetBaseMessage()
         {
             // Returns only the detail passed to the base exception, without the cache name.
-            string result = Message;
-            return result;
+            return Message;
         }
         ///
         ///<summary>
@@ -105,8 +104,7 @@ namespace CodeMessages
         ///
         public string GetFullMessage()
         {
-            string result = this.fullMessage;
-            return result;
+            return this.fullMessage;
         }
         ///
         ///<summary>
@@ -132,8 +130,7 @@ namespace CodeMessages
         ///
         public string GetCacheName()
         {
-            string result =cacheName;
-            return result;
+            return cacheName;
         }
     }
 }

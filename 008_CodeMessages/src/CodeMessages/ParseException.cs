@@ -43,8 +43,7 @@ namespace CodeMessages
         ///
         public int GetPosition()
         {
-            int result=position;
-            return result;
+            return position;
         }
 
         ///

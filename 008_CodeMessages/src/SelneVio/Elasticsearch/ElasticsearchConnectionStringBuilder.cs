@@ -145,8 +145,7 @@ namespace SelneVio.Elasticsearch {
     [Description("Persists the results of SELECT queries, allowing real-time reporting while online and offline use.")]
     [DisplayName("Auto Cache")]
     public bool AutoCache {
-      get {bool value = _AutoCache;
-        return value; }
+      get {return _AutoCache; }
       // SetValue also stores the key in the base dictionary, so after any assignment, even to the
       // default, the option is serialized.
       set {_AutoCache = value;SetValue("Auto Cache", value);
@@ -160,9 +159,7 @@ namespace SelneVio.Elasticsearch {
     [DefaultValue("")]
     [Description("The connection string for the cache database.")]
     public string CacheConnection {
-      get {string value = _CacheConnection;
-        
-        return value; }
+      get {return _CacheConnection; }
       set {_CacheConnection = value;SetValue("Cache Connection", value);
         }
     }
@@ -174,8 +171,7 @@ namespace SelneVio.Elasticsearch {
     [Description("Specifies the path to the cache when caching to a file.")]
     [Category("Caching")]
     public string CacheLocation {
-      get {string value = _CacheLocation;
-        return value; }
+      get {return _CacheLocation; }
       set {_CacheLocation = value;SetValue("Cache Location", value);
         }
     }
@@ -187,8 +183,7 @@ namespace SelneVio.Elasticsearch {
             [RefreshPropertiesAttribute(RefreshProperties.All)]
     [Category("Caching")]
     public bool CacheMetadata {
-      get {bool value = _CacheMetadata;
-        return value; }
+      get {return _CacheMetadata; }
       set {_CacheMetadata = value;SetValue("Cache Metadata", value);
         }
     }
@@ -200,8 +195,7 @@ namespace SelneVio.Elasticsearch {
     [Category("Caching")]
     [DisplayName("Cache Provider")]
     public string CacheProvider {
-      get {string value = _CacheProvider;
-        return value; }
+      get {return _CacheProvider; }
       set {_CacheProvider = value;SetValue("Cache Provider", value);
         }
     }
@@ -214,9 +208,7 @@ namespace SelneVio.Elasticsearch {
     [Category("Firewall")]
     [DisplayName("Firewall Password")]
     public string FirewallPassword {
-      get {string value = _FirewallPassword;
-        
-        return value; }
+      get {return _FirewallPassword; }
       set {_FirewallPassword = value;SetValue("Firewall Password", value);
         }
     }
@@ -228,8 +220,7 @@ namespace SelneVio.Elasticsearch {
     [Description("The TCP port for the firewall FirewallServer -- see the description of the FirewallServer option for details.")]
     [DefaultValue("")]
     public string FirewallPort {
-      get {string value = _FirewallPort;
-        return value; }
+      get {return _FirewallPort; }
       set {_FirewallPort = value;SetValue("Firewall Port", value);
         }
     }
@@ -241,8 +232,7 @@ namespace SelneVio.Elasticsearch {
     [Category("Firewall")]
             [DefaultValue("")]
     public string FirewallServer {
-      get {string value = _FirewallServer;
-        return value; }
+      get {return _FirewallServer; }
       set {_FirewallServer = value;SetValue("Firewall Server", value);
         }
     }
@@ -261,8 +251,7 @@ namespace SelneVio.Elasticsearch {
     [CandidateValue("NONE,TUNNEL,SOCKS4,SOCKS5")]
             [DefaultValue("NONE")]
     public string FirewallType {
-      get {string value = _FirewallType;
-        return value; }
+      get {return _FirewallType; }
       set {_FirewallType = value;SetValue("Firewall Type", value);
         }
     }
@@ -274,8 +263,7 @@ namespace SelneVio.Elasticsearch {
     [DisplayName("Firewall User")]
     [DefaultValue("")]
     public string FirewallUser {
-      get {string value = _FirewallUser;
-        return value; }
+      get {return _FirewallUser; }
       set {_FirewallUser = value;SetValue("Firewall User", value);
         }
     }
@@ -290,8 +278,7 @@ namespace SelneVio.Elasticsearch {
     [Category("")]
     [Description("By default, nested arrays are returned as strings of JSON. The FlattenArrays property can be used to flatten the elements of nested arrays into columns of their own. Set FlattenArrays to the number of elements you want to return from nested arrays.")]
     public string FlattenArrays {
-      get {string value = _FlattenArrays;
-        return value; }
+      get {return _FlattenArrays; }
       set {_FlattenArrays = value;SetValue("Flatten Arrays", value);
         }
     }
@@ -303,8 +290,7 @@ namespace SelneVio.Elasticsearch {
     [Description("By default, nested objects are returned as strings of JSON. When FlattenObjects is set to true, object properties are flattened into columns of their own.")]
     [DefaultValue(true)]
     public bool FlattenObjects {
-      get {bool value = _FlattenObjects;
-        return value; }
+      get {return _FlattenObjects; }
       set {_FlattenObjects = value;SetValue("Flatten Objects", value);
         }
     }
@@ -320,8 +306,7 @@ namespace SelneVio.Elasticsearch {
             [RefreshPropertiesAttribute(RefreshProperties.All)]
     [DisplayName("Location")]
     public string Location {
-      get {string value = _Location;
-        return value; }
+      get {return _Location; }
       set {_Location = value;SetValue("Location", value);
         }
     }
@@ -334,8 +319,7 @@ namespace SelneVio.Elasticsearch {
     [Editor(typeof(FileSelector), typeof(System.Drawing.Design.UITypeEditor))]
             [DisplayName("Logfile")]
     public string Logfile {
-      get {string value = _Logfile;
-        return value; }
+      get {return _Logfile; }
       set {_Logfile = value;SetValue("Logfile", value);
         }
     }
@@ -347,8 +331,7 @@ namespace SelneVio.Elasticsearch {
     [Description("A string specifying the maximum size in bytes for a log file (ex: 10MB).  When the limit is hit, a new log is created in the same folder with the date and time appended to the end.")]
     [DisplayName("Max Log File Size")]
     public string MaxLogFileSize {
-      get {string value = _MaxLogFileSize;
-        return value; }
+      get {return _MaxLogFileSize; }
       set {_MaxLogFileSize = value;SetValue("Max Log File Size", value);
         }
     }
@@ -360,8 +343,7 @@ namespace SelneVio.Elasticsearch {
           [RefreshPropertiesAttribute(RefreshProperties.All)]
     [Category("")]
         public string MaxResults {
-      get {string value = _MaxResults;
-        return value; }
+      get {return _MaxResults; }
       set {_MaxResults = value;SetValue("Max Results", value);
         }
     }
@@ -373,8 +355,7 @@ namespace SelneVio.Elasticsearch {
     [DisplayName("Offline")]
             [DefaultValue(false)]
     public bool Offline {
-      get {bool value = _Offline;
-        return value; }
+      get {return _Offline; }
       set {_Offline = value;SetValue("Offline", value);
         }
     }
@@ -386,8 +367,7 @@ namespace SelneVio.Elasticsearch {
             [RefreshPropertiesAttribute(RefreshProperties.All)]
     [Description("The other parameters necessary to connect to a data source, such as username and password, when applicable.")]
     public string Other {
-      get {string value = _Other;
-        return value; }
+      get {return _Other; }
       set {_Other = value;SetValue("Other", value);
         }
     }
@@ -399,8 +379,7 @@ namespace SelneVio.Elasticsearch {
     [Category("")]
     [DisplayName("Page Size")]
     public string PageSize {
-      get {string value = _PageSize;
-        return value; }
+      get {return _PageSize; }
       set {_PageSize = value;SetValue("Page Size", value);
         }
     }
@@ -413,9 +392,7 @@ namespace SelneVio.Elasticsearch {
     [DisplayName("Password")]
     [PasswordPropertyText(true)]
     public string Password {
-      get {string value = _Password;
-        
-        return value; }
+      get {return _Password; }
       set {_Password = value;SetValue("Password", value);
         }
     }
@@ -432,9 +409,7 @@ namespace SelneVio.Elasticsearch {
             [DefaultValue("9200")]
             [RefreshPropertiesAttribute(RefreshProperties.All)]
     public string Port {
-      get {string value = _Port;
-        
-        return value; }
+      get {return _Port; }
       set {_Port = value;SetValue("Port", value);
         }
     }
@@ -448,8 +423,7 @@ namespace SelneVio.Elasticsearch {
     [DefaultValue("BASIC")]
     [Description("The proxy server authorization scheme (default: BASIC).")]
     public string ProxyAuthScheme {
-      get {string value = _ProxyAuthScheme;
-        return value; }
+      get {return _ProxyAuthScheme; }
       set {_ProxyAuthScheme = value;SetValue("Proxy Auth Scheme", value);
         }
     }
@@ -461,8 +435,7 @@ namespace SelneVio.Elasticsearch {
     [DisplayName("Proxy Auto Detect")]
     [DefaultValue(true)]
     public bool ProxyAutoDetect {
-      get {bool value = _ProxyAutoDetect;
-        return value; }
+      get {return _ProxyAutoDetect; }
       set {_ProxyAutoDetect = value;SetValue("Proxy Auto Detect", value);
         }
     }
@@ -475,9 +448,7 @@ namespace SelneVio.Elasticsearch {
             [DefaultValue("")]
             [PasswordPropertyText(true)]
     public string ProxyPassword {
-      get {string value = _ProxyPassword;
-        
-        return value; }
+      get {return _ProxyPassword; }
       set {_ProxyPassword = value;SetValue("Proxy Password", value);
         }
     }
@@ -489,8 +460,7 @@ namespace SelneVio.Elasticsearch {
             [Category("Proxy")]
     [Description("The TCP port for the proxy ProxyServer (default: 80).")]
     public string ProxyPort {
-      get {string value = _ProxyPort;
-        return value; }
+      get {return _ProxyPort; }
       set {_ProxyPort = value;SetValue("Proxy Port", value);
         }
     }
@@ -502,8 +472,7 @@ namespace SelneVio.Elasticsearch {
     [Description("If a proxy server is given, then the HTTP request is sent to the proxy instead of the specified server.")]
             [Category("Proxy")]
     public string ProxyServer {
-      get {string value = _ProxyServer;
-        return value; }
+      get {return _ProxyServer; }
       set {_ProxyServer = value;SetValue("Proxy Server", value);
         }
     }
@@ -517,8 +486,7 @@ namespace SelneVio.Elasticsearch {
     [Description("The SSL type to use when connecting to the proxy server (default: AUTO).")]
             [DisplayName("Proxy SSL Type")]
     public string ProxySSLType {
-      get {string value = _ProxySSLType;
-        return value; }
+      get {return _ProxySSLType; }
       set {_ProxySSLType = value;SetValue("Proxy SSL Type", value);
         }
     }
@@ -530,8 +498,7 @@ namespace SelneVio.Elasticsearch {
     [Description("A user name, if authentication is to be used for the proxy.")]
             [DisplayName("Proxy User")]
     public string ProxyUser {
-      get {string value = _ProxyUser;
-        return value; }
+      get {return _ProxyUser; }
       set {_ProxyUser = value;SetValue("Proxy User", value);
         }
     }
@@ -543,9 +510,7 @@ namespace SelneVio.Elasticsearch {
     [Description("The time duration, in seconds, for which the in-memory cached data is reused.")]
     [DefaultValue("")]
     public string QueryCache {
-      get {string value = _QueryCache;
-        
-        return value; }
+      get {return _QueryCache; }
       set {_QueryCache = value;SetValue("Query Cache", value);
         }
     }
@@ -557,8 +522,7 @@ namespace SelneVio.Elasticsearch {
     [DisplayName("Query Passthrough")]
     [DefaultValue(false)]
     public bool QueryPassthrough {
-      get {bool value = _QueryPassthrough;
-        return value; }
+      get {return _QueryPassthrough; }
       set {_QueryPassthrough = value;SetValue("Query Passthrough", value);
         }
     }
@@ -570,8 +534,7 @@ namespace SelneVio.Elasticsearch {
     [Description("You can use this property to enforce read-only access to Elasticsearch from the provider.")]
     [RefreshPropertiesAttribute(RefreshProperties.All)]
     public bool Readonly {
-      get {bool value = _Readonly;
-        return value; }
+      get {return _Readonly; }
       set {_Readonly = value;SetValue("Readonly", value);
         }
     }
@@ -583,8 +546,7 @@ namespace SelneVio.Elasticsearch {
             [RefreshPropertiesAttribute(RefreshProperties.All)]
     [DefaultValue("100")]
     public string RowScanDepth {
-      get {string value = _RowScanDepth;
-        return value; }
+      get {return _RowScanDepth; }
       set {_RowScanDepth = value;SetValue("Row Scan Depth", value);
         }
     }
@@ -596,8 +558,7 @@ namespace SelneVio.Elasticsearch {
     [DisplayName("Scroll Duration")]
             [RefreshPropertiesAttribute(RefreshProperties.All)]
     public string ScrollDuration {
-      get {string value = _ScrollDuration;
-        return value; }
+      get {return _ScrollDuration; }
       set {_ScrollDuration = value;SetValue("Scroll Duration", value);
         }
     }
@@ -610,9 +571,7 @@ namespace SelneVio.Elasticsearch {
     [Description("The host name or IP address of the Elasticsearch REST server.")]
     [DisplayName("Server")]
     public string Server {
-      get {string value = _Server;
-        
-        return value; }
+      get {return _Server; }
       set {_Server = value;SetValue("Server", value);
         }
     }
@@ -625,8 +584,7 @@ namespace SelneVio.Elasticsearch {
             [DefaultValue("")]
             [Category("SSL")]
     public string SSLClientCert {
-      get {string value = _SSLClientCert;
-        return value; }
+      get {return _SSLClientCert; }
       set {_SSLClientCert = value;SetValue("SSL Client Cert", value);
         }
     }
@@ -643,9 +601,7 @@ namespace SelneVio.Elasticsearch {
             [DefaultValue("")]
     [RefreshPropertiesAttribute(RefreshProperties.All)]
     public string SSLClientCertPassword {
-      get {string value = _SSLClientCertPassword;
-        
-        return value; }
+      get {return _SSLClientCertPassword; }
       set {_SSLClientCertPassword = value;SetValue("SSL Client Cert Password", value);
         }
     }
@@ -657,8 +613,7 @@ namespace SelneVio.Elasticsearch {
             [Category("SSL")]
             [Description("The subject of the TLS/SSL client certificate.")]
     public string SSLClientCertSubject {
-      get {string value = _SSLClientCertSubject;
-        return value; }
+      get {return _SSLClientCertSubject; }
       set {_SSLClientCertSubject = value;SetValue("SSL Client Cert Subject", value);
         }
     }
@@ -672,8 +627,7 @@ namespace SelneVio.Elasticsearch {
             [DefaultValue("")]
     [Description("The type of key store containing the TLS/SSL client certificate.")]
     public string SSLClientCertType {
-      get {string value = _SSLClientCertType;
-        return value; }
+      get {return _SSLClientCertType; }
       set {_SSLClientCertType = value;SetValue("SSL Client Cert Type", value);
         }
     }
@@ -686,8 +640,7 @@ namespace SelneVio.Elasticsearch {
     [Category("")]
             [Editor(typeof(System.ComponentModel.Design.MultilineStringEditor), typeof(System.Drawing.Design.UITypeEditor))]
     public string SSLServerCert {
-      get {string value = _SSLServerCert;
-        return value; }
+      get {return _SSLServerCert; }
       set {_SSLServerCert = value;SetValue("SSL Server Cert", value);
         }
     }
@@ -699,8 +652,7 @@ namespace SelneVio.Elasticsearch {
             [DefaultValue(true)]
             [RefreshPropertiesAttribute(RefreshProperties.All)]
     public bool SupportEnhancedSQL {
-      get {bool value = _SupportEnhancedSQL;
-        return value; }
+      get {return _SupportEnhancedSQL; }
       set {_SupportEnhancedSQL = value;SetValue("Support Enhanced SQL", value);
         }
     }
@@ -712,8 +664,7 @@ namespace SelneVio.Elasticsearch {
     [DisplayName("Tables")]
     [DefaultValue("")]
     public string Tables {
-      get {string value = _Tables;
-        return value; }
+      get {return _Tables; }
       set {_Tables = value;SetValue("Tables", value);
         }
     }
@@ -725,8 +676,7 @@ namespace SelneVio.Elasticsearch {
     [Description("The value in seconds until the timeout error is thrown, canceling the operation.")]
             [RefreshPropertiesAttribute(RefreshProperties.All)]
     public string Timeout {
-      get {string value = _Timeout;
-        return value; }
+      get {return _Timeout; }
       set {_Timeout = value;SetValue("Timeout", value);
         }
     }
@@ -738,8 +688,7 @@ namespace SelneVio.Elasticsearch {
     [DefaultValue("")]
             [Category("Authentication")]
     public string User {
-      get {string value = _User;
-        return value; }
+      get {return _User; }
       set {_User = value;SetValue("User", value);
         }
     }
@@ -751,8 +700,7 @@ namespace SelneVio.Elasticsearch {
             [RefreshPropertiesAttribute(RefreshProperties.All)]
     [DefaultValue("1")]
     public string Verbosity {
-      get {string value = _Verbosity;
-        return value; }
+      get {return _Verbosity; }
       set {_Verbosity = value;SetValue("Verbosity", value);
         }
     }
