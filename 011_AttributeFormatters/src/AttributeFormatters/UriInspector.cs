@@ -18,36 +18,30 @@ namespace AttributeFormatters
         }
         public string GetHost()
         {
-            string host = this.uri.Host;
-            return host;
+            return this.uri.Host;
         }
         public string GetAbsolutePath()
         {
-            string absolutePath = this.uri.AbsolutePath;
-            return absolutePath;
+            return this.uri.AbsolutePath;
         }
         public string GetLocalPath()
         {
-            string localPath = this.uri.LocalPath;
-            return localPath;
+            return this.uri.LocalPath;
         }
         public int GetPort()
         {
-            int port = this.uri.Port;
-            return port;
+            return this.uri.Port;
         }
         public string GetScheme()
         {
-            string scheme = this.uri.Scheme;
-            return scheme;
+            return this.uri.Scheme;
         }
         /// <summary>
         /// True when the port was omitted or equals the scheme's default, e.g. 443 for https.
         /// </summary>
         public bool HasDefaultPort()
         {
-            bool isDefaultPort = this.uri.IsDefaultPort;
-            return isDefaultPort;
+            return this.uri.IsDefaultPort;
         }
     }
 }
