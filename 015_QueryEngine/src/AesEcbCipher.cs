@@ -52,8 +52,7 @@ namespace QueryEngine
                 rijndael.Padding = PaddingMode.PKCS7;
                 ICryptoTransform ictD = rijndael.CreateDecryptor();
                 byte[] encrypted = Convert.FromBase64String(encryptedText);
-                byte[] outB = ictD.TransformFinalBlock(encrypted, 0, encrypted.Length);
-                return outB;
+                return ictD.TransformFinalBlock(encrypted, 0, encrypted.Length);
             }
             catch (Exception ex)
             {

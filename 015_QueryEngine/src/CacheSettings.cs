@@ -8,8 +8,7 @@ namespace QueryEngine
         }
         public bool IsEnabled()
         {
-            bool result = enabled;
-            return result;
+            return enabled;
         }
         public void SetPageSize(int value)
         {
@@ -21,8 +20,7 @@ namespace QueryEngine
         }
         public int GetPageSize()
         {
-            int result = pageSize;
-            return result;
+            return pageSize;
         }
         private bool enabled = false;
         private int pageSize = 150000;

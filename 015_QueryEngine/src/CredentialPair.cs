@@ -32,20 +32,17 @@ namespace QueryEngine
 
         public string GetName()
         {
-            string result = this.name;
-            return result;
+            return this.name;
         }
 
         public string GetValue()
         {
-            string result = value;
-            return result;
+            return value;
         }
 
         public bool IsEnabled()
         {
-            bool result = enabled;
-            return result;
+            return enabled;
         }
 
         public void SetValue(string newValue)

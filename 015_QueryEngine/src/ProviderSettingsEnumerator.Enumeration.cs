@@ -33,58 +33,47 @@ namespace QueryEngine {
 		}
 
 		public string ReadField1() {
-			string value = fields[position + 1];
-			return value;
+			return fields[position + 1];
 		}
 
 		public string ReadField2() {
-			string value = fields[position + 2];
-			return value;
+			return fields[position + 2];
 		}
 
 		public string ReadField3() {
-			string value = fields[position + 3];
-			return value;
+			return fields[position + 3];
 		}
 
 		public string ReadField4() {
-			string value = fields[position + 4];
-			return value;
+			return fields[position + 4];
 		}
 
 		public string ReadField5() {
-			string value = fields[position + 5];
-			return value;
+			return fields[position + 5];
 		}
 
 		public string ReadField6() {
-			string value = fields[position + 6];
-			return value;
+			return fields[position + 6];
 		}
 
 		public string ReadField7() {
-			string value = fields[position + 7];
-			return value;
+			return fields[position + 7];
 		}
 
 		public string ReadField8() {
-			string value = fields[position + 8];
-			return value;
+			return fields[position + 8];
 		}
 
 		public string ReadField9() {
-			string value = fields[position + 9];
-			return value;
+			return fields[position + 9];
 		}
 
 		public string ReadField10() {
-			string value = fields[position + 10];
-			return value;
+			return fields[position + 10];
 		}
 
 		public string ReadField11() {
-			string value = fields[position + 11];
-			return value;
+			return fields[position + 11];
 		}
 
 	private bool includeAll;

@@ -29,16 +29,13 @@ internal sealed class AtomicCounter {
 	}
 	public int Read()
 	{
-		int current = value;
-		return current;
+		return value;
 	}
 	public int GetAndIncrement()
 	{
 		// Increment returns the new value, so subtracting one gives the value held before: 5
 		// becomes 6, returning 5.
-		int previous = System.Threading.Interlocked.Increment(ref value) - 1;
-		return 
-		previous  ;
+		return System.Threading.Interlocked.Increment(ref value) - 1;
 	}
 	public void SetValue(int newValue)
 	{

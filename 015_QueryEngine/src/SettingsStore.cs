@@ -14,8 +14,7 @@ namespace QueryEngine {
         private CultureInfo storageCulture;
 
         public string GetText() {
-            string result = this.text;
-            return result;
+            return this.text;
         }
 
         public void SetText(string value) {
@@ -23,13 +22,11 @@ namespace QueryEngine {
         }
 
         public Type GetSourceType() {
-            Type result = this.sourceType;
-            return result;
+            return this.sourceType;
         }
 
         public Type GetTargetType() {
-            Type result = this.targetType;
-            return result;
+            return this.targetType;
         }
 
         /// <summary>
@@ -38,11 +35,9 @@ namespace QueryEngine {
         public CultureInfo GetCulture() {
             bool hasValue = !(this.culture == null);
             if (!hasValue) {
-                CultureInfo result = CultureInfo.CurrentCulture;
-                return result;
+                return CultureInfo.CurrentCulture;
             } else {
-                CultureInfo result = this.culture;
-                return result;
+                return this.culture;
             }
         }
 
@@ -57,11 +52,9 @@ namespace QueryEngine {
         public CultureInfo GetStorageCulture() {
             bool hasValue = !(this.storageCulture == null);
             if (!hasValue) {
-                CultureInfo result = CultureInfo.InvariantCulture;
-                return result;
+                return CultureInfo.InvariantCulture;
             } else {
-                CultureInfo result = this.storageCulture;
-                return result;
+                return this.storageCulture;
             }
         }
 
