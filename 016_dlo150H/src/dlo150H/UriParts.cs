@@ -9,36 +9,30 @@ namespace dlo150H {
 		}
 
 		public string GetHost() {
-			string result = uri.Host;
-			return result;
+			return uri.Host;
 		}
 
 		public string GetAbsolutePath() {
-			string result = uri.AbsolutePath;
-			return result;
+			return uri.AbsolutePath;
 		}
 
 		public string GetLocalPath() {
-			string result = uri.LocalPath;
-			return result;
+			return uri.LocalPath;
 		}
 
 		/// <summary>
 		/// When the address has no explicit port, the scheme's default port is returned.
 		/// </summary>
 		public int GetPort() {
-			int result = uri.Port;
-			return result;
+			return uri.Port;
 		}
 
 		public string GetScheme() {
-			string result = uri.Scheme;
-			return result;
+			return uri.Scheme;
 		}
 
 		public bool IsDefaultPort() {
-			bool result = uri.IsDefaultPort;
-			return result;
+			return uri.IsDefaultPort;
 		}
 	}
 }

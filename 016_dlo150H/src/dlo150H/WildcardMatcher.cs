@@ -15,8 +15,7 @@ namespace dlo150H {
 		/// <returns>true - 一致する / false - 一致しない</returns>
 		public static bool MatchIgnoreCase(string text, string pattern) {
 			// Both text and pattern are lowercased with the current culture before matching.
-			bool result = Match(text.ToLower(),pattern.ToLower());
-			return result;
+			return Match(text.ToLower(),pattern.ToLower());
 		}
 
 		/// <summary>
