@@ -21,36 +21,30 @@ namespace App.Models
         }
         public string GetHost()
         {
-            string host = uri.Host;
-            return host;
+            return uri.Host;
         }
         public string GetAbsolutePath()
         {
-            string absolutePath = uri.AbsolutePath;
-            return absolutePath;
+            return uri.AbsolutePath;
         }
         public string GetLocalPath()
         {
-            string localPath = uri.LocalPath;
-            return localPath;
+            return uri.LocalPath;
         }
         public int GetPort()
         {
-            int port = uri.Port;
-            return port;
+            return uri.Port;
         }
         public string GetScheme()
         {
-            string scheme = uri.Scheme;
-            return scheme;
+            return uri.Scheme;
         }
         /// <summary>
         /// True when no port is written or it matches the scheme's default, such as 80 for http.
         /// </summary>
         public bool IsDefaultPort()
         {
-            bool isDefaultPort = uri.IsDefaultPort;
-            return isDefaultPort;
+            return uri.IsDefaultPort;
         }
     }
 }
