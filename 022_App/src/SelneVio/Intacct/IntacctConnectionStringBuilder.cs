@@ -75,8 +75,7 @@ namespace SelneVio.Intacct {
       /// </summary>
       public string GetDefaultConnectionString() {
       
-        string connectionString = string.Format("Offline={0}",Offline);
-        return connectionString;
+        return string.Format("Offline={0}",Offline);
 
       }
       #endregion
