@@ -13,40 +13,34 @@ internal class UriDescriptor
 
     public string GetHost()
     {
-        String host = uri.Host;
-        return host;
+        return uri.Host;
     }
 
     public string GetAbsolutePath()
     {
-        string absolutePath = uri.AbsolutePath;
-        return absolutePath;
+        return uri.AbsolutePath;
     }
 
     public string GetLocalPath()
     {
         // For a file address this gives the platform path, while for web addresses it matches the
         // unescaped path.
-        String localPath = uri.LocalPath;
-        return localPath;
+        return uri.LocalPath;
     }
 
     public int GetPort()
     {
         // With no explicit port, this returns the scheme's default, e.g. 443 for https.
-        int port = uri.Port;
-        return port;
+        return uri.Port;
     }
 
     public String GetScheme()
     {
-        String scheme = uri.Scheme;
-        return scheme;
+        return uri.Scheme;
     }
 
     public bool IsUsingDefaultPort()
     {
-        bool isDefaultPort = uri.IsDefaultPort;
-        return isDefaultPort;
+        return uri.IsDefaultPort;
     }
 }
