@@ -28,14 +28,12 @@ namespace elremex
 
 		public string u()
 		{
-			string message = Message;
-			return message;
+			return Message;
 		}
 
 		public string T()
 		{
-			string detail = details;
-			return detail;
+			return details;
 		}
 
 		public void Q(string detail)
@@ -45,8 +43,7 @@ namespace elremex
 
 		public string P()
 		{
-			string code = errorCode;
-			return code;
+			return errorCode;
 		}
 	}
 }

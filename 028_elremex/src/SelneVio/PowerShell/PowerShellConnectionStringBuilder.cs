@@ -101,8 +101,7 @@ namespace SelneVio.PowerShell
     {
       get
       {
-        string text1 = base.ConnectionString;
-        return text1;
+        return base.ConnectionString;
       }
       // A null or empty value is never stored as is. It is replaced by a string that carries only
       // the Offline flag, so the base string is never left empty.
@@ -128,8 +127,7 @@ namespace SelneVio.PowerShell
     /// </summary>
     public string GetDefaultConnectionString()
     {
-      string text1 = string.Format("Offline={0}", Offline);
-      return text1;
+      return string.Format("Offline={0}", Offline);
     }
 
     [DisplayName("ASP Net Impersonation")]
@@ -141,8 +139,7 @@ namespace SelneVio.PowerShell
     {
       get
       {
-        bool flag1 = _ASPNetImpersonation;
-        return flag1;
+        return _ASPNetImpersonation;
       }
       // The base dictionary entry is keyed by the spaced name "ASP Net Impersonation". The indexer
       // also accepts "aspnetimpersonation", because lookups strip whitespace first.
@@ -164,8 +161,7 @@ namespace SelneVio.PowerShell
     {
       get
       {
-        bool flag1 = _AutoCache;
-        return flag1;
+        return _AutoCache;
       }
       set
       {
@@ -183,8 +179,7 @@ namespace SelneVio.PowerShell
     {
       get
       {
-        string text1 = _CacheConnection;
-        return text1;
+        return _CacheConnection;
       }
       set
       {
@@ -202,8 +197,7 @@ namespace SelneVio.PowerShell
     {
       get
       {
-        string text1 = _CacheLocation;
-        return text1;
+        return _CacheLocation;
       }
       set
       {
@@ -221,8 +215,7 @@ namespace SelneVio.PowerShell
     {
       get
       {
-        bool flag1 = _CacheMetadata;
-        return flag1;
+        return _CacheMetadata;
       }
       set
       {
@@ -240,8 +233,7 @@ namespace SelneVio.PowerShell
     {
       get
       {
-        bool flag1 = _ExecuteQuery;
-        return flag1;
+        return _ExecuteQuery;
       }
       set
       {
@@ -263,8 +255,7 @@ namespace SelneVio.PowerShell
     {
       get
       {
-        string text1 = _FirewallAutoDetect;
-        return text1;
+        return _FirewallAutoDetect;
       }
       set
       {
@@ -282,8 +273,7 @@ namespace SelneVio.PowerShell
     {
       get
       {
-        string text1 = _FirewallHost;
-        return text1;
+        return _FirewallHost;
       }
       set
       {
@@ -306,8 +296,7 @@ namespace SelneVio.PowerShell
     {
       get
       {
-        string text1 = _FireWallPassword;
-        return text1;
+        return _FireWallPassword;
       }
       set
       {
@@ -327,8 +316,7 @@ namespace SelneVio.PowerShell
     {
       get
       {
-        string text1 = _FirewallPort;
-        return text1;
+        return _FirewallPort;
       }
       set
       {
@@ -351,8 +339,7 @@ namespace SelneVio.PowerShell
     {
       get
       {
-        string text1 = _FirewallType;
-        return text1;
+        return _FirewallType;
       }
       set
       {
@@ -374,8 +361,7 @@ namespace SelneVio.PowerShell
     {
       get
       {
-        string text1 = _FireWallUser;
-        return text1;
+        return _FireWallUser;
       }
       set
       {
@@ -396,8 +382,7 @@ namespace SelneVio.PowerShell
     {
       get
       {
-        string text1 = _Host;
-        return text1;
+        return _Host;
       }
       set
       {
@@ -416,8 +401,7 @@ namespace SelneVio.PowerShell
     {
       get
       {
-        string text1 = _Location;
-        return text1;
+        return _Location;
       }
       set
       {
@@ -436,8 +420,7 @@ namespace SelneVio.PowerShell
     {
       get
       {
-        string text1 = _Logfile;
-        return text1;
+        return _Logfile;
       }
       set
       {
@@ -455,8 +438,7 @@ namespace SelneVio.PowerShell
     {
       get
       {
-        string text1 = _MaxLogFileSize;
-        return text1;
+        return _MaxLogFileSize;
       }
       set
       {
@@ -474,8 +456,7 @@ namespace SelneVio.PowerShell
     {
       get
       {
-        bool flag1 = _Offline;
-        return flag1;
+        return _Offline;
       }
       set
       {
@@ -493,8 +474,7 @@ namespace SelneVio.PowerShell
     {
       get
       {
-        string text1 = _Other;
-        return text1;
+        return _Other;
       }
       set
       {
@@ -513,8 +493,7 @@ namespace SelneVio.PowerShell
     {
       get
       {
-        string text1 = _Password;
-        return text1;
+        return _Password;
       }
       set
       {
@@ -536,8 +515,7 @@ namespace SelneVio.PowerShell
     {
       get
       {
-        string text1 = _Port;
-        return text1;
+        return _Port;
       }
       set
       {
@@ -561,8 +539,7 @@ namespace SelneVio.PowerShell
     {
       get
       {
-        string text1 = _Protocol;
-        return text1;
+        return _Protocol;
       }
       set
       {
@@ -580,8 +557,7 @@ namespace SelneVio.PowerShell
     {
       get
       {
-        string text1 = _QueryCache;
-        return text1;
+        return _QueryCache;
       }
       set
       {
@@ -599,8 +575,7 @@ namespace SelneVio.PowerShell
     {
       get
       {
-        bool flag1 = _Readonly;
-        return flag1;
+        return _Readonly;
       }
       set
       {
@@ -623,8 +598,7 @@ namespace SelneVio.PowerShell
     {
       get
       {
-        string text1 = _ScriptLocation;
-        return text1;
+        return _ScriptLocation;
       }
       set
       {
@@ -642,8 +616,7 @@ namespace SelneVio.PowerShell
     {
       get
       {
-        string text1 = _SSHAcceptServerKey;
-        return text1;
+        return _SSHAcceptServerKey;
       }
       set
       {
@@ -661,8 +634,7 @@ namespace SelneVio.PowerShell
     {
       get
       {
-        string text1 = _SSHAuthMode;
-        return text1;
+        return _SSHAuthMode;
       }
       set
       {
@@ -680,8 +652,7 @@ namespace SelneVio.PowerShell
     {
       get
       {
-        string text1 = _SSHCertStore;
-        return text1;
+        return _SSHCertStore;
       }
       set
       {
@@ -700,8 +671,7 @@ namespace SelneVio.PowerShell
     {
       get
       {
-        string text1 = _SSHCertStorePassword;
-        return text1;
+        return _SSHCertStorePassword;
       }
       set
       {
@@ -719,8 +689,7 @@ namespace SelneVio.PowerShell
     {
       get
       {
-        string text1 = _SSHCertStoreType;
-        return text1;
+        return _SSHCertStoreType;
       }
       set
       {
@@ -738,8 +707,7 @@ namespace SelneVio.PowerShell
     {
       get
       {
-        string text1 = _SSHCertSubject;
-        return text1;
+        return _SSHCertSubject;
       }
       set
       {
@@ -760,8 +728,7 @@ namespace SelneVio.PowerShell
     {
       get
       {
-        string text1 = _SSHCompressionAlgorithms;
-        return text1;
+        return _SSHCompressionAlgorithms;
       }
       set
       {
@@ -779,8 +746,7 @@ namespace SelneVio.PowerShell
     {
       get
       {
-        string text1 = _Tables;
-        return text1;
+        return _Tables;
       }
       set
       {
@@ -802,8 +768,7 @@ namespace SelneVio.PowerShell
     {
       get
       {
-        string text1 = _Timeout;
-        return text1;
+        return _Timeout;
       }
       set
       {
@@ -821,8 +786,7 @@ namespace SelneVio.PowerShell
     {
       get
       {
-        string text1 = _User;
-        return text1;
+        return _User;
       }
       set
       {
@@ -840,8 +804,7 @@ namespace SelneVio.PowerShell
     {
       get
       {
-        string text1 = _Verbosity;
-        return text1;
+        return _Verbosity;
       }
       set
       {
@@ -1696,8 +1659,7 @@ namespace SelneVio.PowerShell
         {
           _undocumentedProperties = new Dictionary<string, string>();
         }
-        Dictionary<string, string> result = _undocumentedProperties;
-        return result;
+        return _undocumentedProperties;
       }
     }
 
@@ -1731,8 +1693,7 @@ namespace SelneVio.PowerShell
             }
           }
         }
-        List<string> result = _providerUndocumentedPropertyList;
-        return result;
+        return _providerUndocumentedPropertyList;
       }
     }
 
@@ -1742,8 +1703,7 @@ namespace SelneVio.PowerShell
     /// </summary>
     private static List<string> GetDefaultUndocumentedPropertyList()
     {
-      List<string> result = new List<string>(new[]{ "allowreadonlycolumnsinupdate", "cachecommandtimeout", "cachetransactionsize", "clientculture", "culture", "defaultcolumnsize", "enablemultiplesyncs", "executestoredprocforschema", "ignoretypes", "initiateoauth", "maxlogsize", "maxprecision", "oauthrefreshtoken", "oauthsettingslocation", "preloaddatalocation", "replaceinvaliddateswithnull", "replicateignoredeletederrors", "replicateinterval", "replicatestartdate", "schemacacheduration", "supportaccesslinkedmode", "timeout" });
-      return result;
+      return new List<string>(new[]{ "allowreadonlycolumnsinupdate", "cachecommandtimeout", "cachetransactionsize", "clientculture", "culture", "defaultcolumnsize", "enablemultiplesyncs", "executestoredprocforschema", "ignoretypes", "initiateoauth", "maxlogsize", "maxprecision", "oauthrefreshtoken", "oauthsettingslocation", "preloaddatalocation", "replaceinvaliddateswithnull", "replicateignoredeletederrors", "replicateinterval", "replicatestartdate", "schemacacheduration", "supportaccesslinkedmode", "timeout" });
     }
 
     /// <summary>
