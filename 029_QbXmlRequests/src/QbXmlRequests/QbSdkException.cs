@@ -9,14 +9,12 @@ namespace QbXmlRequests
 
 		public static string MessageOf(Exception exception)
 		{
-			string message = exception.Message;
-			return message;
+			return exception.Message;
 		}
 
 		public static int CodeOf(Exception exception)
 		{
-			int code = QbSdkException.ResolveCode(exception);
-			return code;
+			return QbSdkException.ResolveCode(exception);
 		}
 
 		/// <summary>
@@ -97,14 +95,12 @@ namespace QbXmlRequests
 
 		public virtual int GetCode()
 		{
-			int result = this.code;
-			return result;
+			return this.code;
 		}
 
 		public virtual string GetMessage()
 		{
-			string result = base.Message;
-			return result;
+			return base.Message;
 		}
 	}
 }

@@ -30,14 +30,12 @@ namespace QbXmlRequests
 		/// </summary>
 		public object Clone()
 		{
-			object clone = base.MemberwiseClone();
-			return clone;
+			return base.MemberwiseClone();
 		}
 
 		public string GetLabel()
 		{
-			string result = this.label;
-			return result;
+			return this.label;
 		}
 	}
 }
