@@ -7,8 +7,7 @@ namespace rfo150q
 
 		public int p()
 		{
-			int result = columnIndex ;
-			return result ;
+			return columnIndex;
 		}
 
 		public bool U()
