@@ -692,8 +692,7 @@ namespace SapConnector
         /// </summary>
         private static uint ReadWord(byte[] data, int offset)
         {
-            uint result = (uint)((data[offset + 3] << 24) & 0xFF000000u) | (uint)((data[offset + 2] << 16) & 0xFF0000) | (uint)((data[offset + 1] << 8) & 65280) | (uint)(data[offset] & 0xFF);
-            return result;
+            return (uint)((data[offset + 3] << 24) & 0xFF000000u) | (uint)((data[offset + 2] << 16) & 0xFF0000) | (uint)((data[offset + 1] << 8) & 65280) | (uint)(data[offset] & 0xFF);
         }
 
         /// <summary>

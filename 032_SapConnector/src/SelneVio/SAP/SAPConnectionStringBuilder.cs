@@ -114,8 +114,7 @@ namespace SelneVio.SAP {
     /// </summary>
     public string ConnectionString {
       get {
-        string output = base.ConnectionString;
-        return output;
+        return base.ConnectionString;
       }
 
       set {
@@ -134,8 +133,7 @@ namespace SelneVio.SAP {
     /// "Offline=True".
     /// </summary>
     public string GetDefaultConnectionString() {
-      string default_connection_string = string.Format("Offline={0}", Offline);
-      return default_connection_string;
+      return string.Format("Offline={0}", Offline);
     }
 
 /// <summary>
@@ -148,8 +146,7 @@ namespace SelneVio.SAP {
 [DisplayName("Auto Cache")]
 public bool AutoCache {
   get {
-    bool val = _AutoCache;
-    return val;
+    return _AutoCache;
   }
 
   // The field is set first and then mirrored into the base string. Every option setter follows
@@ -169,8 +166,7 @@ public bool AutoCache {
 [DefaultValue("")]
 public string CacheConnection {
   get {
-    string val = _CacheConnection;
-    return val;
+    return _CacheConnection;
   }
 
   set {
@@ -188,8 +184,7 @@ public string CacheConnection {
 [RefreshProperties(RefreshProperties.All)]
 public string CacheLocation {
   get {
-    string val = _CacheLocation;
-    return val;
+    return _CacheLocation;
   }
 
   set {
@@ -207,8 +202,7 @@ public string CacheLocation {
 [RefreshProperties(RefreshProperties.All)]
 public bool CacheMetadata {
   get {
-    bool val = _CacheMetadata;
-    return val;
+    return _CacheMetadata;
   }
 
   set {
@@ -226,8 +220,7 @@ public bool CacheMetadata {
 [DefaultValue("DEFAULT")]
 public string Charset {
   get {
-    string val = _Charset;
-    return val;
+    return _Charset;
   }
 
   set {
@@ -246,8 +239,7 @@ public string Charset {
 [MyBrowsable]
 public string Client {
   get {
-    string val = _Client;
-    return val;
+    return _Client;
   }
 
   set {
@@ -268,8 +260,7 @@ public string Client {
 [Description("The type of connection you are making.")]
 public string ConnectionType {
   get {
-    string val = _ConnectionType;
-    return val;
+    return _ConnectionType;
   }
 
   set {
@@ -287,8 +278,7 @@ public string ConnectionType {
 [RefreshProperties(RefreshProperties.All)]
 public string Destination {
   get {
-    string val = _Destination;
-    return val;
+    return _Destination;
   }
 
   set {
@@ -308,8 +298,7 @@ public string Destination {
 [Description("The endian type for the SAP server. Enter either Big or Little.")]
 public string EndianType {
   get {
-    string val = _EndianType;
-    return val;
+    return _EndianType;
   }
 
   set {
@@ -328,8 +317,7 @@ public string EndianType {
 [RefreshProperties(RefreshProperties.All)]
 public string FirewallPassword {
   get {
-    string val = _FirewallPassword;
-    return val;
+    return _FirewallPassword;
   }
 
   set {
@@ -347,8 +335,7 @@ public string FirewallPassword {
 [Category("Firewall")]
 public string FirewallPort {
   get {
-    string val = _FirewallPort;
-    return val;
+    return _FirewallPort;
   }
 
   set {
@@ -366,8 +353,7 @@ public string FirewallPort {
 [DefaultValue("")]
 public string FirewallServer {
   get {
-    string val = _FirewallServer;
-    return val;
+    return _FirewallServer;
   }
 
   set {
@@ -387,8 +373,7 @@ public string FirewallServer {
 [DisplayName("Firewall Type")]
 public string FirewallType {
   get {
-    string val = _FirewallType;
-    return val;
+    return _FirewallType;
   }
 
   set {
@@ -406,8 +391,7 @@ public string FirewallType {
 [RefreshProperties(RefreshProperties.All)]
 public string FirewallUser {
   get {
-    string val = _FirewallUser;
-    return val;
+    return _FirewallUser;
   }
 
   set {
@@ -425,8 +409,7 @@ public string FirewallUser {
 [DisplayName("Gateway Host")]
 public string GatewayHost {
   get {
-    string val = _GatewayHost;
-    return val;
+    return _GatewayHost;
   }
 
   set {
@@ -444,8 +427,7 @@ public string GatewayHost {
 [DefaultValue("")]
 public string GatewayService {
   get {
-    string val = _GatewayService;
-    return val;
+    return _GatewayService;
   }
 
   set {
@@ -463,8 +445,7 @@ public string GatewayService {
 [RefreshProperties(RefreshProperties.All)]
 public string Group {
   get {
-    string val = _Group;
-    return val;
+    return _Group;
   }
 
   set {
@@ -483,8 +464,7 @@ public string Group {
 [MyBrowsable]
 public string Host {
   get {
-    string val = _Host;
-    return val;
+    return _Host;
   }
 
   set {
@@ -504,8 +484,7 @@ public string Host {
 [DefaultValue("Null")]
 public string InitialValueMode {
   get {
-    string val = _InitialValueMode;
-    return val;
+    return _InitialValueMode;
   }
 
   set {
@@ -523,8 +502,7 @@ public string InitialValueMode {
 [DefaultValue("EN")]
 public string Language {
   get {
-    string val = _Language;
-    return val;
+    return _Language;
   }
 
   set {
@@ -543,8 +521,7 @@ public string Language {
 [System.ComponentModel.Editor(typeof(FolderSelector), typeof(System.Drawing.Design.UITypeEditor))]
 public string Location {
   get {
-    string val = _Location;
-    return val;
+    return _Location;
   }
 
   set {
@@ -563,8 +540,7 @@ public string Location {
 [DefaultValue("")]
 public string Logfile {
   get {
-    string val = _Logfile;
-    return val;
+    return _Logfile;
   }
 
   set {
@@ -582,8 +558,7 @@ public string Logfile {
 [Description("A string specifying the maximum size in bytes for a log file (ex: 10MB).  When the limit is hit, a new log is created in the same folder with the date and time appended to the end.")]
 public string MaxLogFileSize {
   get {
-    string val = _MaxLogFileSize;
-    return val;
+    return _MaxLogFileSize;
   }
 
   set {
@@ -601,8 +576,7 @@ public string MaxLogFileSize {
 [RefreshProperties(RefreshProperties.All)]
 public string MaxRows {
   get {
-    string val = _MaxRows;
-    return val;
+    return _MaxRows;
   }
 
   set {
@@ -620,8 +594,7 @@ public string MaxRows {
 [Category("Authentication")]
 public string MessageServer {
   get {
-    string val = _MessageServer;
-    return val;
+    return _MessageServer;
   }
 
   set {
@@ -639,8 +612,7 @@ public string MessageServer {
 [Category("Caching")]
 public bool Offline {
   get {
-    bool val = _Offline;
-    return val;
+    return _Offline;
   }
 
   set {
@@ -658,8 +630,7 @@ public bool Offline {
 [DefaultValue("")]
 public string Other {
   get {
-    string val = _Other;
-    return val;
+    return _Other;
   }
 
   set {
@@ -677,8 +648,7 @@ public string Other {
 [DefaultValue("")]
 public string Pagesize {
   get {
-    string val = _Pagesize;
-    return val;
+    return _Pagesize;
   }
 
   set {
@@ -698,8 +668,7 @@ public string Pagesize {
 [DefaultValue("")]
 public string Password {
   get {
-    string val = _Password;
-    return val;
+    return _Password;
   }
 
   set {
@@ -719,8 +688,7 @@ public string Password {
 [DisplayName("Proxy Auth Scheme")]
 public string ProxyAuthScheme {
   get {
-    string val = _ProxyAuthScheme;
-    return val;
+    return _ProxyAuthScheme;
   }
 
   set {
@@ -738,8 +706,7 @@ public string ProxyAuthScheme {
 [Category("Proxy")]
 public bool ProxyAutoDetect {
   get {
-    bool val = _ProxyAutoDetect;
-    return val;
+    return _ProxyAutoDetect;
   }
 
   set {
@@ -758,8 +725,7 @@ public bool ProxyAutoDetect {
 [PasswordPropertyText(true)]
 public string ProxyPassword {
   get {
-    string val = _ProxyPassword;
-    return val;
+    return _ProxyPassword;
   }
 
   set {
@@ -777,8 +743,7 @@ public string ProxyPassword {
 [DisplayName("Proxy Port")]
 public string ProxyPort {
   get {
-    string val = _ProxyPort;
-    return val;
+    return _ProxyPort;
   }
 
   set {
@@ -796,8 +761,7 @@ public string ProxyPort {
 [Category("Proxy")]
 public string ProxyServer {
   get {
-    string val = _ProxyServer;
-    return val;
+    return _ProxyServer;
   }
 
   set {
@@ -817,8 +781,7 @@ public string ProxyServer {
 [DisplayName("Proxy SSL Type")]
 public string ProxySSLType {
   get {
-    string val = _ProxySSLType;
-    return val;
+    return _ProxySSLType;
   }
 
   set {
@@ -836,8 +799,7 @@ public string ProxySSLType {
 [DefaultValue("")]
 public string ProxyUser {
   get {
-    string val = _ProxyUser;
-    return val;
+    return _ProxyUser;
   }
 
   set {
@@ -855,8 +817,7 @@ public string ProxyUser {
 [RefreshProperties(RefreshProperties.All)]
 public string QueryCache {
   get {
-    string val = _QueryCache;
-    return val;
+    return _QueryCache;
   }
 
   set {
@@ -874,8 +835,7 @@ public string QueryCache {
 [DefaultValue(false)]
 public bool Readonly {
   get {
-    bool val = _Readonly;
-    return val;
+    return _Readonly;
   }
 
   set {
@@ -893,8 +853,7 @@ public bool Readonly {
 [RefreshProperties(RefreshProperties.All)]
 public string ReadTableFunction {
   get {
-    string val = _ReadTableFunction;
-    return val;
+    return _ReadTableFunction;
   }
 
   set {
@@ -913,8 +872,7 @@ public string ReadTableFunction {
 [DefaultValue("")]
 public string RFCUrl {
   get {
-    string val = _RFCUrl;
-    return val;
+    return _RFCUrl;
   }
 
   set {
@@ -933,8 +891,7 @@ public string RFCUrl {
 [DisplayName("SNC Lib Path")]
 public string SNCLibPath {
   get {
-    string val = _SNCLibPath;
-    return val;
+    return _SNCLibPath;
   }
 
   set {
@@ -952,8 +909,7 @@ public string SNCLibPath {
 [Description("A boolean determining if you are using SNC. Set this to true to use SNC.")]
 public bool SNCMode {
   get {
-    bool val = _SNCMode;
-    return val;
+    return _SNCMode;
   }
 
   set {
@@ -971,8 +927,7 @@ public bool SNCMode {
 [DisplayName("SNC Name")]
 public string SNCName {
   get {
-    string val = _SNCName;
-    return val;
+    return _SNCName;
   }
 
   set {
@@ -990,8 +945,7 @@ public string SNCName {
 [Description("The application server's SNC name. This is a required input when using SNC.")]
 public string SNCPartnerName {
   get {
-    string val = _SNCPartnerName;
-    return val;
+    return _SNCPartnerName;
   }
 
   set {
@@ -1009,8 +963,7 @@ public string SNCPartnerName {
 [DisplayName("SNC Qop")]
 public string SNCQop {
   get {
-    string val = _SNCQop;
-    return val;
+    return _SNCQop;
   }
 
   set {
@@ -1029,8 +982,7 @@ public string SNCQop {
 [Category("")]
 public string SSLCert {
   get {
-    string val = _SSLCert;
-    return val;
+    return _SSLCert;
   }
 
   set {
@@ -1048,8 +1000,7 @@ public string SSLCert {
 [Category("Authentication")]
 public string SystemId {
   get {
-    string val = _SystemId;
-    return val;
+    return _SystemId;
   }
 
   set {
@@ -1068,8 +1019,7 @@ public string SystemId {
 [RefreshProperties(RefreshProperties.All)]
 public string SystemNumber {
   get {
-    string val = _SystemNumber;
-    return val;
+    return _SystemNumber;
   }
 
   set {
@@ -1087,8 +1037,7 @@ public string SystemNumber {
 [RefreshProperties(RefreshProperties.All)]
 public string Tables {
   get {
-    string val = _Tables;
-    return val;
+    return _Tables;
   }
 
   set {
@@ -1106,8 +1055,7 @@ public string Tables {
 [RefreshProperties(RefreshProperties.All)]
 public string Timeout {
   get {
-    string val = _Timeout;
-    return val;
+    return _Timeout;
   }
 
   set {
@@ -1126,8 +1074,7 @@ public string Timeout {
 [RefreshProperties(RefreshProperties.All)]
 public string User {
   get {
-    string val = _User;
-    return val;
+    return _User;
   }
 
   set {
@@ -1145,8 +1092,7 @@ public string User {
 [DisplayName("Use Unicode RFC")]
 public bool UseUnicodeRFC {
   get {
-    bool val = _UseUnicodeRFC;
-    return val;
+    return _UseUnicodeRFC;
   }
 
   set {
@@ -1164,8 +1110,7 @@ public bool UseUnicodeRFC {
 [DisplayName("Verbosity")]
     public string Verbosity {
       get {
-        string val = _Verbosity;
-        return val;
+        return _Verbosity;
       }
 
       set {
