@@ -33,8 +33,7 @@ namespace TwitterConnector
                 rDel.Padding = System.Security.Cryptography.PaddingMode.PKCS7;
                 System.Security.Cryptography.ICryptoTransform cTransform = rDel.CreateDecryptor();
                 byte[] inputByteArray = Convert.FromBase64String(cipherText);
-                byte[] decrypted = cTransform.TransformFinalBlock(inputByteArray, 0, inputByteArray.Length);
-                return decrypted;
+                return cTransform.TransformFinalBlock(inputByteArray, 0, inputByteArray.Length);
             }
             catch (Exception ex)
             {

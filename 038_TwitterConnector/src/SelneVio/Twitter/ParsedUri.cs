@@ -19,40 +19,34 @@ namespace SelneVio.Twitter
 
         public bool IsDefaultPort()
         {
-            bool isDefaultPort = this.uri.IsDefaultPort;
-            return isDefaultPort;
+            return this.uri.IsDefaultPort;
         }
 
         public int GetPort()
         {
-            int port = this.uri.Port;
-            return port;
+            return this.uri.Port;
         }
 
         public string GetScheme()
         {
-            string scheme = this.uri.Scheme;
-            return scheme;
+            return this.uri.Scheme;
         }
 
         public string GetHost()
         {
-            string host = this.uri.Host;
-            return host;
+            return this.uri.Host;
         }
 
         public string GetAbsolutePath()
         {
-            string absolutePath = this.uri.AbsolutePath;
-            return absolutePath;
+            return this.uri.AbsolutePath;
         }
 
         public string GetLocalPath()
         {
             // Unlike AbsolutePath, this gives an unescaped path, and for file addresses a local
             // file system path.
-            string localPath = this.uri.LocalPath;
-            return localPath;
+            return this.uri.LocalPath;
         }
     }
 }

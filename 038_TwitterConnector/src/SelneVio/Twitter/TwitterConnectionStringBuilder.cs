@@ -63,8 +63,7 @@ namespace SelneVio.Twitter {
 						writer.Append(keyLower, this.UndocumentedProperties[keyLower]);
 					}
 				}
-				string connectionString = writer.GetConnectionString();
-				return connectionString;
+				return writer.GetConnectionString();
 			}
 			set {
 				// Null or empty text goes straight to the base setter, which empties the builder.
