@@ -50,8 +50,7 @@ namespace dvo160T
         {
             // The pattern is only parsed here, so an invalid pattern throws ArgumentException on
             // Parse, not in the constructor.
-            ParseResult result = new ParseResult(data, Regex.Matches(data, expression, regexOptions));
-            return result;
+            return new ParseResult(data, Regex.Matches(data, expression, regexOptions));
         }
     }
 }
