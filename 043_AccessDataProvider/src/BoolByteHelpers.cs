@@ -8,16 +8,14 @@ namespace AccessDataProvider
         internal static byte ToZeroOrMax(bool a)
         {
             // true gives 0 and false gives 255.
-            byte b = a ? (byte)0 : (byte)255;
-            return b;
+            return a ? (byte)0 : (byte)255;
         }
 
         internal static byte ToSignedBoundary(bool a)
         {
             // true gives 127 and false gives 128, the two bytes on either side of the signed
             // boundary.
-            byte b = a ? (byte)127 : (byte)128;
-            return b;
+            return a ? (byte)127 : (byte)128;
         }
     }
 }

@@ -89,8 +89,7 @@ public class AccessConnectionStringBuilder : DbConnectionStringBuilder
 					sB.Add(lcKeyword, this.UndocumentedProperties[lcKeyword]);
 				}
 			}
-			string uc = sB.Build();
-			return uc;
+			return sB.Build();
 		} 
 		set
 		{
@@ -125,8 +124,7 @@ public class AccessConnectionStringBuilder : DbConnectionStringBuilder
 	public string BrowsableSchemas
 	{
 		get { 
-			string d = _BrowsableSchemas; 
-			return d; 
+			return _BrowsableSchemas; 
 		}
 		set { 
 			_BrowsableSchemas = value;
@@ -143,8 +141,7 @@ public class AccessConnectionStringBuilder : DbConnectionStringBuilder
 	public string DataSource
 	{
 		get { 
-			string d = _DataSource; 
-			return d; 
+			return _DataSource; 
 		}
 		set { 
 			_DataSource = value;
@@ -159,8 +156,7 @@ public class AccessConnectionStringBuilder : DbConnectionStringBuilder
 	public bool IncludeMSysTables
 	{
 		get { 
-			bool d = _IncludeMSysTables; 
-			return d; 
+			return _IncludeMSysTables; 
 		}
 		set { 
 			_IncludeMSysTables = value;
@@ -176,8 +172,7 @@ public class AccessConnectionStringBuilder : DbConnectionStringBuilder
 	public string Location
 	{
 		get { 
-			string d = _Location; 
-			return d; 
+			return _Location; 
 		}
 		set { 
 			_Location = value;
@@ -193,8 +188,7 @@ public class AccessConnectionStringBuilder : DbConnectionStringBuilder
 	public string Logfile
 	{
 		get { 
-			string d = _Logfile; 
-			return d; 
+			return _Logfile; 
 		}
 		set { 
 			_Logfile = value;
@@ -209,8 +203,7 @@ public class AccessConnectionStringBuilder : DbConnectionStringBuilder
 	public string LogModules
 	{
 		get { 
-			string d = _LogModules; 
-			return d; 
+			return _LogModules; 
 		}
 		set { 
 			_LogModules = value;
@@ -225,8 +218,7 @@ public class AccessConnectionStringBuilder : DbConnectionStringBuilder
 	public int MaximumColumnSize
 	{
 		get { 
-			int d = _MaximumColumnSize; 
-			return d; 
+			return _MaximumColumnSize; 
 		}
 		set { 
 			_MaximumColumnSize = value;
@@ -241,8 +233,7 @@ public class AccessConnectionStringBuilder : DbConnectionStringBuilder
 	public int MaxLogFileCount
 	{
 		get { 
-			int d = _MaxLogFileCount; 
-			return d; 
+			return _MaxLogFileCount; 
 		}
 		set { 
 			_MaxLogFileCount = value;
@@ -257,8 +248,7 @@ public class AccessConnectionStringBuilder : DbConnectionStringBuilder
 	public string MaxLogFileSize
 	{
 		get { 
-			string d = _MaxLogFileSize; 
-			return d; 
+			return _MaxLogFileSize; 
 		}
 		set { 
 			_MaxLogFileSize = value;
@@ -273,8 +263,7 @@ public class AccessConnectionStringBuilder : DbConnectionStringBuilder
 	public int MaxRows
 	{
 		get { 
-			int d = _MaxRows; 
-			return d; 
+			return _MaxRows; 
 		}
 		set { 
 			_MaxRows = value;
@@ -289,8 +278,7 @@ public class AccessConnectionStringBuilder : DbConnectionStringBuilder
 	public string Other
 	{
 		get { 
-			string d = _Other; 
-			return d; 
+			return _Other; 
 		}
 		set { 
 			_Other = value;
@@ -305,8 +293,7 @@ public class AccessConnectionStringBuilder : DbConnectionStringBuilder
 	public bool Readonly
 	{
 		get { 
-			bool d = _Readonly; 
-			return d; 
+			return _Readonly; 
 		}
 		set { 
 			_Readonly = value;
@@ -337,8 +324,7 @@ public class AccessConnectionStringBuilder : DbConnectionStringBuilder
 	public string Tables
 	{
 		get { 
-			string d = _Tables; 
-			return d; 
+			return _Tables; 
 		}
 		set { 
 			_Tables = value;
@@ -353,8 +339,7 @@ public class AccessConnectionStringBuilder : DbConnectionStringBuilder
 	public string Verbosity
 	{
 		get { 
-			string d = _Verbosity; 
-			return d; 
+			return _Verbosity; 
 		}
 		set { 
 			_Verbosity = value;
@@ -369,8 +354,7 @@ public class AccessConnectionStringBuilder : DbConnectionStringBuilder
 	public string Views
 	{
 		get { 
-			string d = _Views; 
-			return d; 
+			return _Views; 
 		}
 		set { 
 			_Views = value;
