@@ -191,8 +191,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = _AccessKey;
-				return value;
+				return _AccessKey;
 			}
 			// Writing the field and the base dictionary together keeps the typed value and the
 			// serialized text from drifting apart. The same pattern is used by every option below.
@@ -216,8 +215,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = _Account;
-				return value;
+				return _Account;
 			}
 			set
 			{
@@ -240,8 +238,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = _AuthScheme;
-				return value;
+				return _AuthScheme;
 			}
 			set
 			{
@@ -262,8 +259,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				bool value = _AutoCache;
-				return value;
+				return _AutoCache;
 			}
 			set
 			{
@@ -286,8 +282,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = _Backend;
-				return value;
+				return _Backend;
 			}
 			set
 			{
@@ -308,8 +303,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = _BrowsableSchemas;
-				return value;
+				return _BrowsableSchemas;
 			}
 			set
 			{
@@ -330,8 +324,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = _CacheConnection;
-				return value;
+				return _CacheConnection;
 			}
 			set
 			{
@@ -353,8 +346,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = _CacheLocation;
-				return value;
+				return _CacheLocation;
 			}
 			set
 			{
@@ -375,8 +367,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				bool value = _CacheMetadata;
-				return value;
+				return _CacheMetadata;
 			}
 			set
 			{
@@ -397,8 +388,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = _CacheProvider;
-				return value;
+				return _CacheProvider;
 			}
 			set
 			{
@@ -419,8 +409,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				int value = _CacheTolerance;
-				return value;
+				return _CacheTolerance;
 			}
 			set
 			{
@@ -442,8 +431,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = _FirewallPassword;
-				return value;
+				return _FirewallPassword;
 			}
 			set
 			{
@@ -464,8 +452,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				int value = _FirewallPort;
-				return value;
+				return _FirewallPort;
 			}
 			set
 			{
@@ -486,8 +473,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = _FirewallServer;
-				return value;
+				return _FirewallServer;
 			}
 			set
 			{
@@ -510,8 +496,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = _FirewallType;
-				return value;
+				return _FirewallType;
 			}
 			set
 			{
@@ -532,8 +517,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = _FirewallUser;
-				return value;
+				return _FirewallUser;
 			}
 			set
 			{
@@ -556,8 +540,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = _GenerateSchemaFiles;
-				return value;
+				return _GenerateSchemaFiles;
 			}
 			set
 			{
@@ -579,8 +562,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = _Location;
-				return value;
+				return _Location;
 			}
 			set
 			{
@@ -602,8 +584,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = _Logfile;
-				return value;
+				return _Logfile;
 			}
 			set
 			{
@@ -624,8 +605,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = _LogModules;
-				return value;
+				return _LogModules;
 			}
 			set
 			{
@@ -646,8 +626,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				int value = _MaximumColumnSize;
-				return value;
+				return _MaximumColumnSize;
 			}
 			set
 			{
@@ -668,8 +647,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				int value = _MaxLogFileCount;
-				return value;
+				return _MaxLogFileCount;
 			}
 			set
 			{
@@ -690,8 +668,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = _MaxLogFileSize;
-				return value;
+				return _MaxLogFileSize;
 			}
 			set
 			{
@@ -712,8 +689,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				int value = _MaxRows;
-				return value;
+				return _MaxRows;
 			}
 			set
 			{
@@ -734,8 +710,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				bool value = _Offline;
-				return value;
+				return _Offline;
 			}
 			set
 			{
@@ -756,8 +731,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = _Other;
-				return value;
+				return _Other;
 			}
 			set
 			{
@@ -780,8 +754,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = _ProxyAuthScheme;
-				return value;
+				return _ProxyAuthScheme;
 			}
 			set
 			{
@@ -802,8 +775,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				bool value = _ProxyAutoDetect;
-				return value;
+				return _ProxyAutoDetect;
 			}
 			set
 			{
@@ -824,8 +796,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = _ProxyExceptions;
-				return value;
+				return _ProxyExceptions;
 			}
 			set
 			{
@@ -847,8 +818,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = _ProxyPassword;
-				return value;
+				return _ProxyPassword;
 			}
 			set
 			{
@@ -869,8 +839,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				int value = _ProxyPort;
-				return value;
+				return _ProxyPort;
 			}
 			set
 			{
@@ -891,8 +860,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = _ProxyServer;
-				return value;
+				return _ProxyServer;
 			}
 			set
 			{
@@ -915,8 +883,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = _ProxySSLType;
-				return value;
+				return _ProxySSLType;
 			}
 			set
 			{
@@ -937,8 +904,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = _ProxyUser;
-				return value;
+				return _ProxyUser;
 			}
 			set
 			{
@@ -959,8 +925,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = _PseudoColumns;
-				return value;
+				return _PseudoColumns;
 			}
 			set
 			{
@@ -981,8 +946,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				bool value = _Readonly;
-				return value;
+				return _Readonly;
 			}
 			set
 			{
@@ -1003,8 +967,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				int value = _RowScanDepth;
-				return value;
+				return _RowScanDepth;
 			}
 			set
 			{
@@ -1048,8 +1011,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = _SharedAccessSignature;
-				return value;
+				return _SharedAccessSignature;
 			}
 			set
 			{
@@ -1071,8 +1033,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = _SSLServerCert;
-				return value;
+				return _SSLServerCert;
 			}
 			set
 			{
@@ -1093,8 +1054,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = _Tables;
-				return value;
+				return _Tables;
 			}
 			set
 			{
@@ -1115,8 +1075,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				int value = _Timeout;
-				return value;
+				return _Timeout;
 			}
 			set
 			{
@@ -1139,8 +1098,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = _TypeDetectionScheme;
-				return value;
+				return _TypeDetectionScheme;
 			}
 			set
 			{
@@ -1161,8 +1119,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = _UserDefinedViews;
-				return value;
+				return _UserDefinedViews;
 			}
 			set
 			{
@@ -1183,8 +1140,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				bool value = _UseSSL;
-				return value;
+				return _UseSSL;
 			}
 			set
 			{
@@ -1205,8 +1161,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = _Verbosity;
-				return value;
+				return _Verbosity;
 			}
 			set
 			{
@@ -1227,8 +1182,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = _Views;
-				return value;
+				return _Views;
 			}
 			set
 			{
