@@ -25,8 +25,7 @@ namespace ZenraRa
       // field.
       get
       {
-        var value  = _DirectoryRetrievalDepth;
-        return value;
+        return _DirectoryRetrievalDepth;
       }
       set
       {
@@ -55,8 +54,7 @@ namespace ZenraRa
     {
       get
       {
-        var value  = _ExcludeFileExtensions;
-        return value;
+        return _ExcludeFileExtensions;
       }
       set
       {
@@ -82,8 +80,7 @@ namespace ZenraRa
     {
       get
       {
-        var value  = _ExcludeFiles;
-        return value;
+        return _ExcludeFiles;
       }
       set
       {
@@ -109,8 +106,7 @@ namespace ZenraRa
     {
       get
       {
-        var value  = _ExtendedProperties;
-        return value;
+        return _ExtendedProperties;
       }
       set
       {
@@ -137,8 +133,7 @@ namespace ZenraRa
     {
       get
       {
-        var value  = _FirewallPassword;
-        return value;
+        return _FirewallPassword;
       }
       set
       {
@@ -164,8 +159,7 @@ namespace ZenraRa
     {
       get
       {
-        var value  = _FirewallPort;
-        return value;
+        return _FirewallPort;
       }
       set
       {
@@ -187,8 +181,7 @@ namespace ZenraRa
     {
       get
       {
-        var value  = _FirewallServer;
-        return value;
+        return _FirewallServer;
       }
       set
       {
@@ -217,8 +210,7 @@ namespace ZenraRa
     {
       get
       {
-        var value  = _FirewallType;
-        return value;
+        return _FirewallType;
       }
       set
       {
@@ -240,8 +232,7 @@ namespace ZenraRa
     {
       get
       {
-        var value  = _FirewallUser;
-        return value;
+        return _FirewallUser;
       }
       set
       {
@@ -266,8 +257,7 @@ namespace ZenraRa
     {
       get
       {
-        var value  = _FMT;
-        return value;
+        return _FMT;
       }
       set
       {
@@ -295,8 +285,7 @@ namespace ZenraRa
     {
       get
       {
-        var value  = _GenerateSchemaFiles;
-        return value;
+        return _GenerateSchemaFiles;
       }
       set
       {
@@ -318,8 +307,7 @@ namespace ZenraRa
     {
       get
       {
-        var value  = _IgnoreBlankRows;
-        return value;
+        return _IgnoreBlankRows;
       }
       set
       {
@@ -341,8 +329,7 @@ namespace ZenraRa
     {
       get
       {
-        var value  = _IgnoreIncompleteRows;
-        return value;
+        return _IgnoreIncompleteRows;
       }
       set
       {
@@ -368,8 +355,7 @@ namespace ZenraRa
     {
       get
       {
-        var value  = _IncludeColumnHeaders;
-        return value;
+        return _IncludeColumnHeaders;
       }
       set
       {
@@ -391,8 +377,7 @@ namespace ZenraRa
     {
       get
       {
-        var value  = _IncludeDropboxTeamResources;
-        return value;
+        return _IncludeDropboxTeamResources;
       }
       set
       {
@@ -414,8 +399,7 @@ namespace ZenraRa
     {
       get
       {
-        var value  = _IncludeEmptyHeaders;
-        return value;
+        return _IncludeEmptyHeaders;
       }
       set
       {
@@ -441,8 +425,7 @@ namespace ZenraRa
     {
       get
       {
-        var value  = _IncludeFiles;
-        return value;
+        return _IncludeFiles;
       }
       set
       {
@@ -464,8 +447,7 @@ namespace ZenraRa
     {
       get
       {
-        var value  = _IncludeSubdirectories;
-        return value;
+        return _IncludeSubdirectories;
       }
       set
       {
@@ -493,8 +475,7 @@ namespace ZenraRa
     {
       get
       {
-        var value  = _InitiateOAuth;
-        return value;
+        return _InitiateOAuth;
       }
       set
       {
@@ -522,8 +503,7 @@ namespace ZenraRa
     {
       get
       {
-        var value  = _InsertMode;
-        return value;
+        return _InsertMode;
       }
       set
       {
@@ -545,8 +525,7 @@ namespace ZenraRa
     {
       get
       {
-        var value  = _KerberosKDC;
-        return value;
+        return _KerberosKDC;
       }
       set
       {
@@ -568,8 +547,7 @@ namespace ZenraRa
     {
       get
       {
-        var value  = _KerberosKeytabFile;
-        return value;
+        return _KerberosKeytabFile;
       }
       set
       {
@@ -591,8 +569,7 @@ namespace ZenraRa
     {
       get
       {
-        var value  = _KerberosRealm;
-        return value;
+        return _KerberosRealm;
       }
       set
       {
@@ -614,8 +591,7 @@ namespace ZenraRa
     {
       get
       {
-        var value  = _KerberosServiceKDC;
-        return value;
+        return _KerberosServiceKDC;
       }
       set
       {
@@ -637,8 +613,7 @@ namespace ZenraRa
     {
       get
       {
-        var value  = _KerberosServiceRealm;
-        return value;
+        return _KerberosServiceRealm;
       }
       set
       {
@@ -660,8 +635,7 @@ namespace ZenraRa
     {
       get
       {
-        var value  = _KerberosSPN;
-        return value;
+        return _KerberosSPN;
       }
       set
       {
@@ -683,8 +657,7 @@ namespace ZenraRa
     {
       get
       {
-        var value  = _KerberosTicketCache;
-        return value;
+        return _KerberosTicketCache;
       }
       set
       {
@@ -711,8 +684,7 @@ namespace ZenraRa
     {
       get
       {
-        var value  = _Location;
-        return value;
+        return _Location;
       }
       set
       {
@@ -739,8 +711,7 @@ namespace ZenraRa
     {
       get
       {
-        var value  = _Logfile;
-        return value;
+        return _Logfile;
       }
       set
       {
@@ -762,8 +733,7 @@ namespace ZenraRa
     {
       get
       {
-        var value  = _LogModules;
-        return value;
+        return _LogModules;
       }
       set
       {
@@ -789,8 +759,7 @@ namespace ZenraRa
     {
       get
       {
-        var value  = _MaxCellLength;
-        return value;
+        return _MaxCellLength;
       }
       set
       {
@@ -815,8 +784,7 @@ namespace ZenraRa
     {
       get
       {
-        var value  = _MaximumColumnSize;
-        return value;
+        return _MaximumColumnSize;
       }
       set
       {
@@ -841,8 +809,7 @@ namespace ZenraRa
     {
       get
       {
-        var value  = _MaxLogFileCount;
-        return value;
+        return _MaxLogFileCount;
       }
       set
       {
@@ -868,8 +835,7 @@ namespace ZenraRa
     {
       get
       {
-        var value  = _MaxLogFileSize;
-        return value;
+        return _MaxLogFileSize;
       }
       set
       {
@@ -894,8 +860,7 @@ namespace ZenraRa
     {
       get
       {
-        var value  = _MaxRows;
-        return value;
+        return _MaxRows;
       }
       set
       {
@@ -921,8 +886,7 @@ namespace ZenraRa
     {
       get
       {
-        var value  = _MetadataDiscoveryURI;
-        return value;
+        return _MetadataDiscoveryURI;
       }
       set
       {
@@ -945,8 +909,7 @@ namespace ZenraRa
     {
       get
       {
-        var value  = _MFASerialNumber;
-        return value;
+        return _MFASerialNumber;
       }
       set
       {
@@ -969,8 +932,7 @@ namespace ZenraRa
     {
       get
       {
-        var value  = _MFAToken;
-        return value;
+        return _MFAToken;
       }
       set
       {
@@ -996,8 +958,7 @@ namespace ZenraRa
     {
       get
       {
-        var value  = _NullValues;
-        return value;
+        return _NullValues;
       }
       set
       {
@@ -1019,8 +980,7 @@ namespace ZenraRa
     {
       get
       {
-        var value  = _OAuthAccessToken;
-        return value;
+        return _OAuthAccessToken;
       }
       set
       {
@@ -1044,8 +1004,7 @@ namespace ZenraRa
     {
       get
       {
-        var value  = _OAuthAccessTokenSecret;
-        return value;
+        return _OAuthAccessTokenSecret;
       }
       set
       {
@@ -1067,8 +1026,7 @@ namespace ZenraRa
     {
       get
       {
-        var value  = _OAuthAccessTokenURL;
-        return value;
+        return _OAuthAccessTokenURL;
       }
       set
       {
@@ -1090,8 +1048,7 @@ namespace ZenraRa
     {
       get
       {
-        var value  = _OAuthAuthorizationURL;
-        return value;
+        return _OAuthAuthorizationURL;
       }
       set
       {
@@ -1113,8 +1070,7 @@ namespace ZenraRa
     {
       get
       {
-        var value  = _OAuthClientId;
-        return value;
+        return _OAuthClientId;
       }
       set
       {
@@ -1140,8 +1096,7 @@ namespace ZenraRa
     {
       get
       {
-        var value  = _OAuthClientSecret;
-        return value;
+        return _OAuthClientSecret;
       }
       set
       {
@@ -1223,8 +1178,7 @@ namespace ZenraRa
     {
       get
       {
-        var value  = _OAuthIncludeCallbackURL;
-        return value;
+        return _OAuthIncludeCallbackURL;
       }
       set
       {
@@ -1251,8 +1205,7 @@ namespace ZenraRa
     {
       get
       {
-        var value  = _OAuthJWTCert;
-        return value;
+        return _OAuthJWTCert;
       }
       set
       {
@@ -1279,8 +1232,7 @@ namespace ZenraRa
     {
       get
       {
-        var value  = _OAuthJWTCertPassword;
-        return value;
+        return _OAuthJWTCertPassword;
       }
       set
       {
@@ -1306,8 +1258,7 @@ namespace ZenraRa
     {
       get
       {
-        var value  = _OAuthJWTCertSubject;
-        return value;
+        return _OAuthJWTCertSubject;
       }
       set
       {

@@ -243,8 +243,7 @@ namespace ZenraRa
 						builder.Append(keyLwr, UndocumentedProperties[keyLwr]);
 					}
 				}
-				string connectionString = builder.ToConnectionString();
-				return connectionString;
+				return builder.ToConnectionString();
 			}
 			set {
 				// A non-empty string is first re-read entry by entry and rebuilt with
