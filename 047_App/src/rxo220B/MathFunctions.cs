@@ -74,8 +74,7 @@ namespace rxo220B {
 			// instead of ±1.
 			double d0 = Math.Pow(Math.E, value);
 			double d1 = Math.Pow(Math.E, -value);
-			double result = (d0 - d1) / (d0 + d1);
-			return result;
+			return (d0 - d1) / (d0 + d1);
 		}
 
 		///

@@ -15,23 +15,19 @@ namespace App.Failures
         }
         public int GetFirstColumn()
         {
-            int a = firstColumn;
-            return a;
+            return firstColumn;
         }
         public int GetLastRow()
         {
-            int a = lastRow;
-            return a;
+            return lastRow;
         }
         public int GetLastColumn()
         {
-            int a = lastColumn;
-            return a;
+            return lastColumn;
         }
         public int GetFirstRow()
         {
-            int a = firstRow;
-            return a;
+            return firstRow;
         }
     }
 }
