@@ -23,8 +23,7 @@ namespace QueryEngine
 				{
 					if (name.Equals(Entries[index].Algorithm))
 					{
-						string oid = Entries[index].Oid;
-						return oid;
+						return Entries[index].Oid;
 					}
 				}
 			}

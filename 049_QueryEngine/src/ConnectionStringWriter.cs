@@ -19,8 +19,7 @@ namespace QueryEngine
 
     public string ToConnectionString()
     {
-      string str = csb.ToString();
-      return str;      
+      return csb.ToString();      
     }
 
     private static void appendPair(TextBuilder stringBuilder, string str, string str2)

@@ -507,8 +507,7 @@ namespace QueryEngine
                 _Query = a_oQue;
                 // ShowDialog blocks until the dialog closes. OnLoad starts the worker thread, so
                 // the request runs while the modal dialog is up.
-                System.Windows.Forms.DialogResult oDialog = this.ShowDialog();
-                return oDialog;
+                return this.ShowDialog();
             }
             protected override void OnLoad(EventArgs e)
             {
@@ -764,8 +763,7 @@ namespace QueryEngine
             [System.Runtime.CompilerServices.SpecialName]
             public string Name()
             {
-                string rtnStr = propName;
-                return rtnStr;
+                return propName;
             }
             [System.Runtime.CompilerServices.SpecialName]
             public string DisplayName3()
@@ -782,21 +780,18 @@ namespace QueryEngine
             [System.Runtime.CompilerServices.SpecialName]
             public string Description3()
             {
-                string rtnStr = description;
-                return rtnStr;
+                return description;
             }
             private Type dataType = typeof(string);
             [System.Runtime.CompilerServices.SpecialName]
             public System.Type PropertyType2()
             {
-                System.Type rtnType = dataType;
-                return rtnType;
+                return dataType;
             }
             [System.Runtime.CompilerServices.SpecialName]
             public string ValueList()
             {
-                string rtnStr = availVals;
-                return rtnStr;
+                return availVals;
             }
             public ParameterItem(string PropName, string LabelName, string description, System.Type DataType, string availVals, Object defVal, bool  IsRequired)
             {
@@ -823,8 +818,7 @@ namespace QueryEngine
             [System.Runtime.CompilerServices.SpecialName]
             public Object DefaultValue()
             {
-                Object rtnObj = defVal;
-                return rtnObj;
+                return defVal;
             }
             [System.Runtime.CompilerServices.SpecialName]
             public Object Value()
@@ -833,8 +827,7 @@ namespace QueryEngine
                 // null goes back to the default on the next read whenever a default exists.
                 if(value == null && defVal != null)
                     value = defVal;
-                Object rtnObj = value;
-                return rtnObj;
+                return value;
             }
             [System.Runtime.CompilerServices.SpecialName]
             public void SetValue2(Object arg)
@@ -845,22 +838,19 @@ namespace QueryEngine
             [System.Runtime.CompilerServices.SpecialName]
             public bool IsRequired()
             {
-                bool rtnBool = _IsRequired;
-                return rtnBool;
+                return _IsRequired;
             }
             private bool _isReadOnly = false;
             [System.Runtime.CompilerServices.SpecialName]
             public bool IsReadOnly2()
             {
-                bool rtnBool = this._isReadOnly;
-                return rtnBool;
+                return this._isReadOnly;
             }
             private List< System.Attribute> attributes = new List<System.Attribute>();
             [System.Runtime.CompilerServices.SpecialName]
             public List< System.Attribute> Attributes()
             {
-                List< System.Attribute> rtnVal = attributes;
-                return rtnVal;
+                return attributes;
             }
         }
 
@@ -901,8 +891,7 @@ namespace QueryEngine
             {
                 get
                 {
-                    System.Type rtnType = m_objP.GetType();
-                    return rtnType;
+                    return m_objP.GetType();
                 }
             }
 
@@ -910,8 +899,7 @@ namespace QueryEngine
             {
                 get
                 {
-                    bool rtnBool = m_objP.IsReadOnly2();
-                    return rtnBool;
+                    return m_objP.IsReadOnly2();
                 }
             }
 
@@ -919,8 +907,7 @@ namespace QueryEngine
             {
                 get
                 {
-                    System.Type rtnVal = this.m_objP.PropertyType2();
-                    return rtnVal;
+                    return this.m_objP.PropertyType2();
                 }
             }
 
@@ -938,8 +925,7 @@ namespace QueryEngine
 
             public override object GetValue(object component)
             {
-                object rtnVal = this.m_objP.Value();
-                return rtnVal;
+                return this.m_objP.Value();
             }
 
             public override void ResetValue(object component)
@@ -996,14 +982,12 @@ namespace QueryEngine
             [System.Runtime.CompilerServices.SpecialName]
             public ParameterItem GetParameter(int i)
             {
-                ParameterItem rtnQP = (ParameterItem)(List[i]);
-                return rtnQP;
+                return (ParameterItem)(List[i]);
             }
             [System.Runtime.CompilerServices.SpecialName]
             public int ParameterCount()
             {
-                int rtnCount = List.Count;
-                return rtnCount;
+                return List.Count;
             }
             public System.Collections.Generic.List<ParameterItem> ToList()
             {
@@ -1017,69 +1001,58 @@ namespace QueryEngine
                         rtnLst.Add(listQP);
                     }
                 }
-                System.Collections.Generic.List<ParameterItem>  rtnVal = rtnLst;
-                return rtnVal;
+                return rtnLst;
             }
             AttributeCollection ICustomTypeDescriptor.GetAttributes()
             {
-                AttributeCollection attrs = TypeDescriptor.GetAttributes(this, true);
-                return attrs;
+                return TypeDescriptor.GetAttributes(this, true);
             }
 
             string ICustomTypeDescriptor.GetClassName()
             {
-                string str = TypeDescriptor.GetClassName(this, true);
-                return str;
+                return TypeDescriptor.GetClassName(this, true);
             }
 
             string ICustomTypeDescriptor.GetComponentName()
             {
-                string str = TypeDescriptor.GetComponentName(this, true);
-                return str;
+                return TypeDescriptor.GetComponentName(this, true);
             }
 
             TypeConverter ICustomTypeDescriptor.GetConverter()
             {
-                TypeConverter converter = TypeDescriptor.GetConverter(this, true);
-                return converter;
+                return TypeDescriptor.GetConverter(this, true);
             }
 
             EventDescriptor ICustomTypeDescriptor.GetDefaultEvent()
             {
-                EventDescriptor ed = TypeDescriptor.GetDefaultEvent(this, true);
-                return ed;
+                return TypeDescriptor.GetDefaultEvent(this, true);
             }
 
             PropertyDescriptor ICustomTypeDescriptor.GetDefaultProperty()
             {
-                PropertyDescriptor pd = TypeDescriptor.GetDefaultProperty(this, true);
-                return pd;
+                return TypeDescriptor.GetDefaultProperty(this, true);
             }
 
             object ICustomTypeDescriptor.GetEditor(System.Type editorBaseType)
             {
-                object obj = TypeDescriptor.GetEditor(this, editorBaseType, true);
-                return obj;
+                return TypeDescriptor.GetEditor(this, editorBaseType, true);
             }
 
             EventDescriptorCollection ICustomTypeDescriptor.GetEvents()
             {
-                EventDescriptorCollection edcoll = TypeDescriptor.GetEvents(this, true);
-                return edcoll;
+                return TypeDescriptor.GetEvents(this, true);
             }
 
             EventDescriptorCollection ICustomTypeDescriptor.GetEvents(System.Attribute[] attributes)
             {
-                EventDescriptorCollection edcoll = TypeDescriptor.GetEvents(this, attributes, true);
-                return edcoll;
+                return TypeDescriptor.GetEvents(this, attributes, true);
             }
 
             PropertyDescriptorCollection ICustomTypeDescriptor.GetProperties()
             {
                 // This overload uses the default reflected properties of the collection, not the
                 // parameter list built below.
-                PropertyDescriptorCollection pdcoll = TypeDescriptor.GetProperties(this, new System.Attribute[] { }, true);
-                return pdcoll;
+                return TypeDescriptor.GetProperties(this, new System.Attribute[] { }, true);
             }
 
             PropertyDescriptorCollection ICustomTypeDescriptor.GetProperties(System.Attribute[] attributes)
@@ -1094,8 +1067,7 @@ namespace QueryEngine
                         ParameterPropertyDescriptor oqPropD = new ParameterPropertyDescriptor(pbTemp, pbTemp.Attributes().ToArray());
                         rtnObj.Add(oqPropD);
                     }
-                    PropertyDescriptorCollection rtnVal = rtnObj;
-                    return rtnVal;
+                    return rtnObj;
                 }
             }
 
@@ -1119,8 +1091,7 @@ namespace QueryEngine
             [System.Runtime.CompilerServices.SpecialName]
             public string GetValues()
             {
-                string rtnStr = this.name;
-                return rtnStr;
+                return this.name;
             }
             #endregion
         }
@@ -1129,8 +1100,7 @@ namespace QueryEngine
         {
             public override bool GetStandardValuesSupported(System.ComponentModel.ITypeDescriptorContext context)
             {
-                bool rtnVal = true;
-                return rtnVal;
+                return true;
             }
             public override bool GetStandardValuesExclusive(System.ComponentModel.ITypeDescriptorContext context)
             {

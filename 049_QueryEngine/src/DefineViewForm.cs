@@ -63,8 +63,7 @@ internal class DefineViewForm : Form
 		public DialogResult RunDialog(ViewRequestEventArgs viewRequest)
 		{
 			request = viewRequest;
-			DialogResult result = ShowDialog();
-			return result;
+			return ShowDialog();
 		}
 
 		protected override void OnLoad(EventArgs e)

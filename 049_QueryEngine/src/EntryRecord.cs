@@ -16,43 +16,37 @@ namespace QueryEngine
 		[System.Runtime.CompilerServices.SpecialName]
 		public override string Text()
 		{
-			string result = this.title;
-			return result;
+			return this.title;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
 		public string Name()
 		{
-			string result = this.name;
-			return result;
+			return this.name;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
 		public string Path()
 		{
-			string result = this.path;
-			return result;
+			return this.path;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
 		public string Title()
 		{
-			string result = this.title;
-			return result;
+			return this.title;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
 		public string Caption()
 		{
-			string result = this.caption;
-			return result;
+			return this.caption;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
 		public IList<ItemDetail> Items()
 		{
-			IList<ItemDetail> result = this.items;
-			return result;
+			return this.items;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]

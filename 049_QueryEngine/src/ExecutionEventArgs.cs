@@ -22,8 +22,7 @@ internal class ExecutionEventArgs : EventArgs
 
 	public bool Succeeded()
 	{
-		bool result = succeeded;
-		return result;
+		return succeeded;
 	}
 
 	/// <summary>
@@ -31,7 +30,6 @@ internal class ExecutionEventArgs : EventArgs
 	/// </summary>
 	public string Message()
 	{
-		string result = ((message == null) ? "" : message);
-		return result;
+		return ((message == null) ? "" : message);
 	}
 }

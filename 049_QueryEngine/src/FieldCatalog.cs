@@ -62,20 +62,17 @@ internal class FieldCatalog
 
 	public string Title()
 	{
-		string result = title;
-		return result;
+		return title;
 	}
 
 	public string Description()
 	{
-		string result = description;
-		return result;
+		return description;
 	}
 
 	public int Count()
 	{
-		int result = entries.Count;
-		return result;
+		return entries.Count;
 	}
 
 	public string GetName(int index)
@@ -205,7 +202,6 @@ internal class FieldCatalog
 
 	public override string ToString()
 	{
-		string result = SplitCamelCase(title);
-		return result;
+		return SplitCamelCase(title);
 	}
 }

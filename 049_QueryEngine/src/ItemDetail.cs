@@ -16,43 +16,37 @@ namespace QueryEngine
 		[System.Runtime.CompilerServices.SpecialName]
 		public string Code()
 		{
-			string result = this.code;
-			return result;
+			return this.code;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
 		public string Description()
 		{
-			string result = this.description;
-			return result;
+			return this.description;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
 		public string Category()
 		{
-			string result = this.category;
-			return result;
+			return this.category;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
 		public string Kind()
 		{
-			string result = this.kind;
-			return result;
+			return this.kind;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
 		public string Status()
 		{
-			string result = this.status;
-			return result;
+			return this.status;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
 		public string Owner()
 		{
-			string result = this.owner;
-			return result;
+			return this.owner;
 		}
 	}
 }

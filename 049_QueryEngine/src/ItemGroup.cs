@@ -14,15 +14,13 @@ namespace QueryEngine
 		[System.Runtime.CompilerServices.SpecialName]
 		public string Label()
 		{
-			string result = this.label;
-			return result;
+			return this.label;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
 		public IList<ItemDetail> Items()
 		{
-			IList<ItemDetail> result = this.items;
-			return result;
+			return this.items;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
@@ -34,8 +32,7 @@ namespace QueryEngine
 		[System.Runtime.CompilerServices.SpecialName]
 		public override string Text()
 		{
-			string result = this.label;
-			return result;
+			return this.label;
 		}
 	}
 }

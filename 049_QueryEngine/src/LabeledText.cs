@@ -10,8 +10,7 @@ namespace QueryEngine
 		[System.Runtime.CompilerServices.SpecialName]
 		public override string Text()
 		{
-			string result = this.text;
-			return result;
+			return this.text;
 		}
 
 		public LabeledText(string text) : base()

@@ -10,8 +10,7 @@ namespace QueryEngine
 
         public override string ToString()
         {
-            string toReturn = this.FormatValue(this);
-            return toReturn;
+            return this.FormatValue(this);
         }
 
         // Trim off the unnecessary uints in the big number
@@ -117,8 +116,7 @@ namespace QueryEngine
 
         public static ulong CombineToLong(uint high, uint low)
         {
-            ulong toReturn = ((ulong) high << 0x20 | low);
-            return toReturn;
+            return ((ulong) high << 0x20 | low);
         }
     }
 }

@@ -19,24 +19,21 @@ namespace QueryEngine
         /// </summary>
         public override int GetPrivateProfileString(IntPtr section, IntPtr key, IntPtr defaultValue, IntPtr buffer, int bufferSize, IntPtr fileName)
         {
-            int num = NativeGetPrivateProfileString(section, key, defaultValue, buffer, bufferSize, fileName);
-            return num;
+            return NativeGetPrivateProfileString(section, key, defaultValue, buffer, bufferSize, fileName);
         }
 
         [DllImport("ODBCCP32.DLL", EntryPoint = "SQLWritePrivateProfileStringW")]
         private static extern bool NativeWritePrivateProfileString(IntPtr p0, IntPtr p1, IntPtr p2, IntPtr p3);
         public override bool WritePrivateProfileString(IntPtr section, IntPtr key, IntPtr value, IntPtr fileName)
         {
-            bool flag = NativeWritePrivateProfileString(section, key, value, fileName);
-            return flag;
+            return NativeWritePrivateProfileString(section, key, value, fileName);
         }
 
         [DllImport("ODBCCP32.DLL", EntryPoint = "SQLReadFileDSNW")]
         private static extern bool NativeReadFileDsn(IntPtr p0, IntPtr p1, IntPtr p2, IntPtr p3, int p4, IntPtr p5);
         public override bool ReadFileDsn(IntPtr fileName, IntPtr appName, IntPtr keyName, IntPtr buffer, int bufferSize, IntPtr length)
         {
-            bool flag = NativeReadFileDsn(fileName, appName, keyName, buffer, bufferSize, length);
-            return flag;
+            return NativeReadFileDsn(fileName, appName, keyName, buffer, bufferSize, length);
         }
 
         /// <summary>
@@ -47,48 +44,42 @@ namespace QueryEngine
         private static extern bool NativeSetConfigMode(short p0);
         public override bool SetConfigMode(short configMode)
         {
-            bool flag = NativeSetConfigMode(configMode);
-            return flag;
+            return NativeSetConfigMode(configMode);
         }
 
         [DllImport("ODBCCP32.DLL", EntryPoint = "SQLGetConfigMode")]
         private static extern bool NativeGetConfigMode(ref short p0);
         public override bool GetConfigMode(ref short configMode)
         {
-            bool flag = NativeGetConfigMode(ref configMode);
-            return flag;
+            return NativeGetConfigMode(ref configMode);
         }
 
         [DllImport("ODBCCP32.DLL", EntryPoint = "SQLWriteDSNToIniW")]
         private static extern bool NativeWriteDsnToIni(IntPtr p0, IntPtr p1);
         public override bool WriteDsnToIni(IntPtr dsn, IntPtr driver)
         {
-            bool flag = NativeWriteDsnToIni(dsn, driver);
-            return flag;
+            return NativeWriteDsnToIni(dsn, driver);
         }
 
         [DllImport("ODBCCP32.DLL", EntryPoint = "SQLWriteFileDSNW")]
         private static extern bool NativeWriteFileDsn(IntPtr p0, IntPtr p1, IntPtr p2, IntPtr p3);
         public override bool WriteFileDsn(IntPtr fileName, IntPtr appName, IntPtr keyName, IntPtr value)
         {
-            bool flag = NativeWriteFileDsn(fileName, appName, keyName, value);
-            return flag;
+            return NativeWriteFileDsn(fileName, appName, keyName, value);
         }
 
         [DllImport("ODBCCP32.DLL", EntryPoint = "SQLValidDSNW")]
         private static extern bool NativeValidDsn(IntPtr p0);
         public override bool ValidDsn(IntPtr dsn)
         {
-            bool flag = NativeValidDsn(dsn);
-            return flag;
+            return NativeValidDsn(dsn);
         }
 
         [DllImport("ODBCCP32.DLL", EntryPoint = "SQLRemoveDSNFromIniW")]
         private static extern bool NativeRemoveDsnFromIni(IntPtr p0);
         public override bool RemoveDsnFromIni(IntPtr dsn)
         {
-            bool flag = NativeRemoveDsnFromIni(dsn);
-            return flag;
+            return NativeRemoveDsnFromIni(dsn);
         }
 
         [DllImport("ODBCCP32.DLL", EntryPoint = "SQLInstallerErrorW")]
@@ -99,8 +90,7 @@ namespace QueryEngine
         /// </summary>
         public override int InstallerError(int errorIndex, ref int errorCode, IntPtr message, int messageMax, ref int messageLength)
         {
-            int num = NativeInstallerError(errorIndex, ref errorCode, message, messageMax, ref messageLength);
-            return num;
+            return NativeInstallerError(errorIndex, ref errorCode, message, messageMax, ref messageLength);
         }
     }
 }

@@ -51,9 +51,7 @@ namespace QueryEngine {
         }
 
         public static int Compare(OrderedEntry r1, OrderedEntry r2) {
-            int ret = r1.CompareTo(r2);
-
-            return ret;
+            return r1.CompareTo(r2);
         }
     }
 }

@@ -9,13 +9,11 @@ namespace QueryEngine {
 		}
 
 		public string GetName() {
-			string result = name;
-			return result;
+			return name;
 		}
 
 		public string[] GetAliases() {
-			string[] result = aliases;
-			return result;
+			return aliases;
 		}
 
 		private string name;

@@ -18,8 +18,7 @@ namespace QueryEngine
 		[System.Runtime.CompilerServices.SpecialName]
 		public TResult Result()
 		{
-			TResult result = this.result;
-			return result;
+			return this.result;
 		}
 	}
 }

@@ -21,15 +21,13 @@ namespace QueryEngine
 		[System.Runtime.CompilerServices.SpecialName]
 		public IList<TItem> Selected()
 		{
-			IList<TItem> result = this.selected;
-			return result;
+			return this.selected;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
 		public string Message()
 		{
-			string result = this.message;
-			return result;
+			return this.message;
 		}
 	}
 }

@@ -13,8 +13,7 @@ namespace QueryEngine
 		[System.Runtime.CompilerServices.SpecialName]
 		public virtual string Text()
 		{
-			string result = this.text;
-			return result;
+			return this.text;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]

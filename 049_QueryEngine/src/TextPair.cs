@@ -12,15 +12,13 @@ namespace QueryEngine
 		[System.Runtime.CompilerServices.SpecialName]
 		public string First()
 		{
-			string result = this.first;
-			return result;
+			return this.first;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
 		public string Second()
 		{
-			string result = this.second;
-			return result;
+			return this.second;
 		}
 
 		public TextPair(string first, string second) : base()
@@ -32,8 +30,7 @@ namespace QueryEngine
 		[System.Runtime.CompilerServices.SpecialName]
 		public override string Text()
 		{
-			string result = this.second;
-			return result;
+			return this.second;
 		}
 	}
 }

@@ -10,8 +10,7 @@ namespace QueryEngine
 		[System.Runtime.CompilerServices.SpecialName]
 		public bool Enabled()
 		{
-			bool result = this.enabled;
-			return result;
+			return this.enabled;
 		}
 
 		public Toggle()

@@ -15,8 +15,7 @@ namespace QueryEngine
 
 		// For debug and log.
 		public override string ToString() {
-			string kS = "" + this.Seconds + "." + this.Milliseconds;
-			return kS;
+			return "" + this.Seconds + "." + this.Milliseconds;
 		}
 	}
 }

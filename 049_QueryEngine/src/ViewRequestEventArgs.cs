@@ -24,8 +24,7 @@ internal class ViewRequestEventArgs : EventArgs
 
 	public bool Accepted()
 	{
-		bool result = accepted;
-		return result;
+		return accepted;
 	}
 
 	/// <summary>
@@ -34,7 +33,6 @@ internal class ViewRequestEventArgs : EventArgs
 	/// </summary>
 	public string ErrorMessage()
 	{
-		string result = ((errorMessage == null) ? "" : errorMessage);
-		return result;
+		return ((errorMessage == null) ? "" : errorMessage);
 	}
 }

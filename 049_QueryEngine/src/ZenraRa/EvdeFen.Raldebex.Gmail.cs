@@ -210,8 +210,7 @@ namespace ZenraRa {
     [DisplayName("Auth Scheme")]
     public string AuthScheme {
       get {
-        var value = _AuthScheme;
-      return value;
+        return _AuthScheme;
 }
       // Every property setter follows this pattern. It writes the typed field and then records the
       // value in the base dictionary under the spaced display name. The recorded key is what puts
@@ -230,8 +229,7 @@ namespace ZenraRa {
     [DisplayName("Auto Cache")]
     public bool AutoCache {
       get {
-        var value = _AutoCache;
-      return value;
+        return _AutoCache;
 }
       set {
       _AutoCache = value;
@@ -246,8 +244,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public string BrowsableSchemas {
       get {
-        var value = _BrowsableSchemas;
-      return value;
+        return _BrowsableSchemas;
 }
       set {
       _BrowsableSchemas = value;
@@ -262,8 +259,7 @@ namespace ZenraRa {
     [DefaultValue("")]
     public string CacheConnection {
       get {
-        var value = _CacheConnection;
-      return value;
+        return _CacheConnection;
 }
       set {
       _CacheConnection = value;
@@ -283,8 +279,7 @@ namespace ZenraRa {
     [Category("Caching")]
     public string CacheLocation {
       get {
-        var value = _CacheLocation;
-      return value;
+        return _CacheLocation;
 }
       set {
       _CacheLocation = value;
@@ -299,8 +294,7 @@ namespace ZenraRa {
     [Category("Caching")]
     public bool CacheMetadata {
       get {
-        var value = _CacheMetadata;
-      return value;
+        return _CacheMetadata;
 }
       set {
       _CacheMetadata = value;
@@ -315,8 +309,7 @@ namespace ZenraRa {
     [Description("The name of the provider to be used to cache data.")]
     public string CacheProvider {
       get {
-        var value = _CacheProvider;
-      return value;
+        return _CacheProvider;
 }
       set {
       _CacheProvider = value;
@@ -335,8 +328,7 @@ namespace ZenraRa {
     [Category("Caching")]
     public int CacheTolerance {
       get {
-        var value = _CacheTolerance;
-      return value;
+        return _CacheTolerance;
 }
       set {
       _CacheTolerance = value;
@@ -351,8 +343,7 @@ namespace ZenraRa {
     [DefaultValue("")]
     public string CallbackURL {
       get {
-        var value = _CallbackURL;
-      return value;
+        return _CallbackURL;
 }
       set {
       _CallbackURL = value;
@@ -372,8 +363,7 @@ namespace ZenraRa {
     [Description("A password used to authenticate to a proxy-based firewall.")]
     public string FirewallPassword {
       get {
-        var value = _FirewallPassword;
-      return value;
+        return _FirewallPassword;
 }
       set {
       _FirewallPassword = value;
@@ -391,8 +381,7 @@ namespace ZenraRa {
     [DefaultValue(0)]
     public int FirewallPort {
       get {
-        var value = _FirewallPort;
-      return value;
+        return _FirewallPort;
 }
       set {
       _FirewallPort = value;
@@ -407,8 +396,7 @@ namespace ZenraRa {
     [DisplayName("Firewall Server")]
     public string FirewallServer {
       get {
-        var value = _FirewallServer;
-      return value;
+        return _FirewallServer;
 }
       set {
       _FirewallServer = value;
@@ -425,8 +413,7 @@ namespace ZenraRa {
     [Description("The protocol used by a proxy-based firewall.")]
     public string FirewallType {
       get {
-        var value = _FirewallType;
-      return value;
+        return _FirewallType;
 }
       set {
       _FirewallType = value;
@@ -441,8 +428,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public string FirewallUser {
       get {
-        var value = _FirewallUser;
-      return value;
+        return _FirewallUser;
 }
       set {
       _FirewallUser = value;
@@ -461,8 +447,7 @@ namespace ZenraRa {
     [DefaultValue(false)]
     public bool IncludeMessage {
       get {
-        var value = _IncludeMessage;
-      return value;
+        return _IncludeMessage;
 }
       set {
       _IncludeMessage = value;
@@ -479,8 +464,7 @@ namespace ZenraRa {
     [Category("OAuth")]
     public string InitiateOAuth {
       get {
-        var value = _InitiateOAuth;
-      return value;
+        return _InitiateOAuth;
 }
       set {
       _InitiateOAuth = value;
@@ -500,8 +484,7 @@ namespace ZenraRa {
     [Description("Determines whether the MesssageBody is HTML or plain-text.")]
     public bool IsHTML {
       get {
-        var value = _IsHTML;
-      return value;
+        return _IsHTML;
 }
       set {
       _IsHTML = value;
@@ -516,8 +499,7 @@ namespace ZenraRa {
     [DisplayName("Keep Alive")]
     public bool KeepAlive {
       get {
-        var value = _KeepAlive;
-      return value;
+        return _KeepAlive;
 }
       set {
       _KeepAlive = value;
@@ -534,8 +516,7 @@ namespace ZenraRa {
     [Description("Whether to list all mailboxes or just the subscribed IMAP mailboxes.")]
     public string ListMailboxes {
       get {
-        var value = _ListMailboxes;
-      return value;
+        return _ListMailboxes;
 }
       set {
       _ListMailboxes = value;
@@ -551,8 +532,7 @@ namespace ZenraRa {
     [Category("Schema")]
     public string Location {
       get {
-        var value = _Location;
-      return value;
+        return _Location;
 }
       set {
       _Location = value;
@@ -568,8 +548,7 @@ namespace ZenraRa {
     [DisplayName("Logfile")]
     public string Logfile {
       get {
-        var value = _Logfile;
-      return value;
+        return _Logfile;
 }
       set {
       _Logfile = value;
@@ -584,8 +563,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public string LogModules {
       get {
-        var value = _LogModules;
-      return value;
+        return _LogModules;
 }
       set {
       _LogModules = value;
@@ -605,8 +583,7 @@ namespace ZenraRa {
     [DefaultValue(16000)]
     public int MaximumColumnSize {
       get {
-        var value = _MaximumColumnSize;
-      return value;
+        return _MaximumColumnSize;
 }
       set {
       _MaximumColumnSize = value;
@@ -625,8 +602,7 @@ namespace ZenraRa {
     [DisplayName("Max Items")]
     public string MaxItems {
       get {
-        var value = _MaxItems;
-      return value;
+        return _MaxItems;
 }
       set {
       _MaxItems = value;
@@ -644,8 +620,7 @@ namespace ZenraRa {
     [Category("Logging")]
     public int MaxLogFileCount {
       get {
-        var value = _MaxLogFileCount;
-      return value;
+        return _MaxLogFileCount;
 }
       set {
       _MaxLogFileCount = value;
@@ -663,8 +638,7 @@ namespace ZenraRa {
     [Category("Logging")]
     public string MaxLogFileSize {
       get {
-        var value = _MaxLogFileSize;
-      return value;
+        return _MaxLogFileSize;
 }
       set {
       _MaxLogFileSize = value;
@@ -683,8 +657,7 @@ namespace ZenraRa {
     [DefaultValue(-1)]
     public int MaxRows {
       get {
-        var value = _MaxRows;
-      return value;
+        return _MaxRows;
 }
       set {
       _MaxRows = value;
@@ -699,8 +672,7 @@ namespace ZenraRa {
     [Description("Specifies the session character set for decoding character data transferred from the IMAP server.")]
     public string MessageCharset {
       get {
-        var value = _MessageCharset;
-      return value;
+        return _MessageCharset;
 }
       set {
       _MessageCharset = value;
@@ -715,8 +687,7 @@ namespace ZenraRa {
     [Category("OAuth")]
     public string OAuthAccessToken {
       get {
-        var value = _OAuthAccessToken;
-      return value;
+        return _OAuthAccessToken;
 }
       set {
       _OAuthAccessToken = value;
@@ -731,8 +702,7 @@ namespace ZenraRa {
     [Description("The client Id assigned when you register your application with an OAuth authorization server.")]
     public string OAuthClientId {
       get {
-        var value = _OAuthClientId;
-      return value;
+        return _OAuthClientId;
 }
       set {
       _OAuthClientId = value;
@@ -747,8 +717,7 @@ namespace ZenraRa {
     [Description("The client secret assigned when you register your application with an OAuth authorization server.")]
     public string OAuthClientSecret {
       get {
-        var value = _OAuthClientSecret;
-      return value;
+        return _OAuthClientSecret;
 }
       set {
       _OAuthClientSecret = value;
@@ -784,8 +753,7 @@ namespace ZenraRa {
     [Description("The JWT Certificate store.")]
     public string OAuthJWTCert {
       get {
-        var value = _OAuthJWTCert;
-      return value;
+        return _OAuthJWTCert;
 }
       set {
       _OAuthJWTCert = value;
@@ -801,8 +769,7 @@ namespace ZenraRa {
     [Category("JWT OAuth")]
     public string OAuthJWTCertPassword {
       get {
-        var value = _OAuthJWTCertPassword;
-      return value;
+        return _OAuthJWTCertPassword;
 }
       set {
       _OAuthJWTCertPassword = value;
@@ -817,8 +784,7 @@ namespace ZenraRa {
     [Description("The subject of the OAuth JWT certificate.")]
     public string OAuthJWTCertSubject {
       get {
-        var value = _OAuthJWTCertSubject;
-      return value;
+        return _OAuthJWTCertSubject;
 }
       set {
       _OAuthJWTCertSubject = value;
@@ -835,8 +801,7 @@ namespace ZenraRa {
     [Category("JWT OAuth")]
     public string OAuthJWTCertType {
       get {
-        var value = _OAuthJWTCertType;
-      return value;
+        return _OAuthJWTCertType;
 }
       set {
       _OAuthJWTCertType = value;
@@ -851,8 +816,7 @@ namespace ZenraRa {
     [DefaultValue("")]
     public string OAuthJWTIssuer {
       get {
-        var value = _OAuthJWTIssuer;
-      return value;
+        return _OAuthJWTIssuer;
 }
       set {
       _OAuthJWTIssuer = value;
@@ -867,8 +831,7 @@ namespace ZenraRa {
     [Description("The user subject for which the application is requesting delegated access.")]
     public string OAuthJWTSubject {
       get {
-        var value = _OAuthJWTSubject;
-      return value;
+        return _OAuthJWTSubject;
 }
       set {
       _OAuthJWTSubject = value;
@@ -883,8 +846,7 @@ namespace ZenraRa {
     [Description("The OAuth refresh token for the corresponding OAuth access token.")]
     public string OAuthRefreshToken {
       get {
-        var value = _OAuthRefreshToken;
-      return value;
+        return _OAuthRefreshToken;
 }
       set {
       _OAuthRefreshToken = value;
@@ -900,8 +862,7 @@ namespace ZenraRa {
     [Description("The location of the settings file where OAuth values are saved when InitiateOAuth is set to GETANDREFRESH or REFRESH. Alternatively, this can be held in memory by specifying a value starting with memory://.")]
     public string OAuthSettingsLocation {
       get {
-        var value = _OAuthSettingsLocation;
-      return value;
+        return _OAuthSettingsLocation;
 }
       set {
       _OAuthSettingsLocation = value;
@@ -916,8 +877,7 @@ namespace ZenraRa {
     [DefaultValue("")]
     public string OAuthTokenTimestamp {
       get {
-        var value = _OAuthTokenTimestamp;
-      return value;
+        return _OAuthTokenTimestamp;
 }
       set {
       _OAuthTokenTimestamp = value;
@@ -932,8 +892,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public string OAuthVerifier {
       get {
-        var value = _OAuthVerifier;
-      return value;
+        return _OAuthVerifier;
 }
       set {
       _OAuthVerifier = value;
@@ -948,8 +907,7 @@ namespace ZenraRa {
     [Description("Use offline mode to get the data from the cache instead of the live source.")]
     public bool Offline {
       get {
-        var value = _Offline;
-      return value;
+        return _Offline;
 }
       set {
       _Offline = value;
@@ -968,8 +926,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public string Other {
       get {
-        var value = _Other;
-      return value;
+        return _Other;
 }
       set {
       _Other = value;
@@ -990,8 +947,7 @@ namespace ZenraRa {
     [Description("The password used to authenticate the user.")]
     public string Password {
       get {
-        var value = _Password;
-      return value;
+        return _Password;
 }
       set {
       _Password = value;
@@ -1006,8 +962,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public bool PeekMode {
       get {
-        var value = _PeekMode;
-      return value;
+        return _PeekMode;
 }
       set {
       _PeekMode = value;
@@ -1024,8 +979,7 @@ namespace ZenraRa {
     [CandidateValue("BASIC,DIGEST,NONE,NEGOTIATE,NTLM,PROPRIETARY")]
     public string ProxyAuthScheme {
       get {
-        var value = _ProxyAuthScheme;
-      return value;
+        return _ProxyAuthScheme;
 }
       set {
       _ProxyAuthScheme = value;
@@ -1040,8 +994,7 @@ namespace ZenraRa {
     [DefaultValue(true)]
     public bool ProxyAutoDetect {
       get {
-        var value = _ProxyAutoDetect;
-      return value;
+        return _ProxyAutoDetect;
 }
       set {
       _ProxyAutoDetect = value;
@@ -1056,8 +1009,7 @@ namespace ZenraRa {
     [Description("A semicolon separated list of destination hostnames or IPs that are exempt from connecting through the ProxyServer .")]
     public string ProxyExceptions {
       get {
-        var value = _ProxyExceptions;
-      return value;
+        return _ProxyExceptions;
 }
       set {
       _ProxyExceptions = value;
@@ -1073,8 +1025,7 @@ namespace ZenraRa {
     [DefaultValue("")]
     public string ProxyPassword {
       get {
-        var value = _ProxyPassword;
-      return value;
+        return _ProxyPassword;
 }
       set {
       _ProxyPassword = value;
@@ -1089,8 +1040,7 @@ namespace ZenraRa {
     [DisplayName("Proxy Port")]
     public int ProxyPort {
       get {
-        var value = _ProxyPort;
-      return value;
+        return _ProxyPort;
 }
       set {
       _ProxyPort = value;
@@ -1105,8 +1055,7 @@ namespace ZenraRa {
     [Description("The hostname or IP address of a proxy to route HTTP traffic through.")]
     public string ProxyServer {
       get {
-        var value = _ProxyServer;
-      return value;
+        return _ProxyServer;
 }
       set {
       _ProxyServer = value;
@@ -1123,8 +1072,7 @@ namespace ZenraRa {
     [Category("Proxy")]
     public string ProxySSLType {
       get {
-        var value = _ProxySSLType;
-      return value;
+        return _ProxySSLType;
 }
       set {
       _ProxySSLType = value;
@@ -1139,8 +1087,7 @@ namespace ZenraRa {
     [DisplayName("Proxy User")]
     public string ProxyUser {
       get {
-        var value = _ProxyUser;
-      return value;
+        return _ProxyUser;
 }
       set {
       _ProxyUser = value;
@@ -1155,8 +1102,7 @@ namespace ZenraRa {
     [DisplayName("Pseudo Columns")]
     public string PseudoColumns {
       get {
-        var value = _PseudoColumns;
-      return value;
+        return _PseudoColumns;
 }
       set {
       _PseudoColumns = value;
@@ -1171,8 +1117,7 @@ namespace ZenraRa {
     [Description("Determines whether to include full details of messages.")]
     public bool QueryFullDetails {
       get {
-        var value = _QueryFullDetails;
-      return value;
+        return _QueryFullDetails;
 }
       set {
       _QueryFullDetails = value;
@@ -1187,8 +1132,7 @@ namespace ZenraRa {
     [DefaultValue(false)]
     public bool Readonly {
       get {
-        var value = _Readonly;
-      return value;
+        return _Readonly;
 }
       set {
       _Readonly = value;
@@ -1226,8 +1170,7 @@ namespace ZenraRa {
     [DefaultValue("REST")]
     public string Schema {
       get {
-        var value = _Schema;
-      return value;
+        return _Schema;
 }
       set {
       _Schema = value;
@@ -1243,8 +1186,7 @@ namespace ZenraRa {
     [Category("OAuth")]
     public string Scope {
       get {
-        var value = _Scope;
-      return value;
+        return _Scope;
 }
       set {
       _Scope = value;
@@ -1260,8 +1202,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public string SSLServerCert {
       get {
-        var value = _SSLServerCert;
-      return value;
+        return _SSLServerCert;
 }
       set {
       _SSLServerCert = value;
@@ -1276,8 +1217,7 @@ namespace ZenraRa {
     [DefaultValue("")]
     public string Tables {
       get {
-        var value = _Tables;
-      return value;
+        return _Tables;
 }
       set {
       _Tables = value;
@@ -1295,8 +1235,7 @@ namespace ZenraRa {
     [Category("")]
     public int Timeout {
       get {
-        var value = _Timeout;
-      return value;
+        return _Timeout;
 }
       set {
       _Timeout = value;
@@ -1311,8 +1250,7 @@ namespace ZenraRa {
     [Category("")]
     public bool UIDMode {
       get {
-        var value = _UIDMode;
-      return value;
+        return _UIDMode;
 }
       set {
       _UIDMode = value;
@@ -1328,8 +1266,7 @@ namespace ZenraRa {
     [Description("The Gmail user account used to authenticate.")]
     public string User {
       get {
-        var value = _User;
-      return value;
+        return _User;
 }
       set {
       _User = value;
@@ -1344,8 +1281,7 @@ namespace ZenraRa {
     [DisplayName("User Defined Views")]
     public string UserDefinedViews {
       get {
-        var value = _UserDefinedViews;
-      return value;
+        return _UserDefinedViews;
 }
       set {
       _UserDefinedViews = value;
@@ -1360,8 +1296,7 @@ namespace ZenraRa {
     [DefaultValue("1")]
     public string Verbosity {
       get {
-        var value = _Verbosity;
-      return value;
+        return _Verbosity;
 }
       set {
       _Verbosity = value;
@@ -1376,8 +1311,7 @@ namespace ZenraRa {
     [DisplayName("Views")]
     public string Views {
       get {
-        var value = _Views;
-      return value;
+        return _Views;
 }
       set {
       _Views = value;
