@@ -488,8 +488,7 @@ namespace App.Records
 
         public Boolean HasScript(String sn)
         {
-            Boolean result = FindScript(sn) != null;
-            return result;
+            return FindScript(sn) != null;
         }
 
         public String [] ScriptNames()
@@ -504,8 +503,7 @@ namespace App.Records
 
         public static ScriptRegistry ForGoogleSheets()
         {
-            ScriptRegistry o = ForProvider("GoogleSheets");
-            return o;
+            return ForProvider("GoogleSheets");
         }
 
 
