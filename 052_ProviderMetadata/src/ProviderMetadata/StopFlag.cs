@@ -5,8 +5,7 @@ namespace ProviderMetadata
     #region public functions
     public bool IsStopRequested()
     {
-      bool requested = this.stopRequested;
-      return requested;
+      return this.stopRequested;
     }
     public void RequestStop()
     {

@@ -34,7 +34,7 @@ namespace ZenraRa {
     [MyBrowsable]
     [RefreshProperties(RefreshProperties.All)]
 		public string User {
-			get { string ret = _User; return ret; }
+			get { return _User; }
 			// As with the other setters, the field and the base dictionary entry are written
 			// together; changing one without the other lets the getter and the connection string
 			// disagree.
@@ -49,7 +49,7 @@ namespace ZenraRa {
 		[DisplayName("User Defined Views")]
 		[RefreshProperties(RefreshProperties.All)]
 		public string UserDefinedViews {
-			get { string ret = _UserDefinedViews; return ret; }
+			get { return _UserDefinedViews; }
 			set { _UserDefinedViews = value; SetValue("User Defined Views", value);  }
 		}
 		/// <summary>
@@ -61,7 +61,7 @@ namespace ZenraRa {
 		[DisplayName("Use Virtual Hosting")]
 		[RefreshProperties(RefreshProperties.All)]
 		public bool UseVirtualHosting {
-			get { bool ret = _UseVirtualHosting; return ret; }
+			get { return _UseVirtualHosting; }
 			// A bool is passed to SetValue here, so the dictionary entry holds a boolean rather
 			// than text.
 			set { _UseVirtualHosting = value; SetValue("Use Virtual Hosting", value);  }
@@ -75,7 +75,7 @@ namespace ZenraRa {
 		[DisplayName("Verbosity")]
 		[RefreshProperties(RefreshProperties.All)]
 		public string Verbosity {
-			get { string ret = _Verbosity; return ret; }
+			get { return _Verbosity; }
 			set { _Verbosity = value; SetValue("Verbosity", value);  }
 		}
 		/// <summary>
@@ -87,7 +87,7 @@ namespace ZenraRa {
 		[DisplayName("Views")]
 		[RefreshProperties(RefreshProperties.All)]
 		public string Views {
-			get { string ret = _Views; return ret; }
+			get { return _Views; }
 			set { _Views = value; SetValue("Views", value);  }
 		}
 		/// <summary>

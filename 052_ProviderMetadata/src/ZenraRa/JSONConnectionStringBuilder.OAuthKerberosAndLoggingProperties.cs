@@ -22,8 +22,7 @@ namespace ZenraRa {
       // The getter returns the backing field, not the connection-string entry. A value that
       // reaches the builder only through its key is not seen here unless the field is updated too.
       get {
-        var value = _FirewallType;
-        return value;
+        return _FirewallType;
       }
       // The field is assigned before SetValue, so the getter already returns the new value even if
       // SetValue throws.
@@ -46,8 +45,7 @@ namespace ZenraRa {
     [Category("Firewall")]
     public string FirewallUser {
       get {
-        var value = _FirewallUser;
-        return value;
+        return _FirewallUser;
       }
       set {
         _FirewallUser = value;
@@ -67,8 +65,7 @@ namespace ZenraRa {
     [DisplayName("Flatten Arrays")]
     public string FlattenArrays {
       get {
-        var value = _FlattenArrays;
-        return value;
+        return _FlattenArrays;
       }
       // The string is stored as given, and no number check happens here.
       set {
@@ -88,8 +85,7 @@ namespace ZenraRa {
     [DefaultValue(true)]
     public bool FlattenObjects {
       get {
-        var value = _FlattenObjects;
-        return value;
+        return _FlattenObjects;
       }
       set {
         _FlattenObjects = value;
@@ -109,8 +105,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public int FlattenRowLimit {
       get {
-        var value = _FlattenRowLimit;
-        return value;
+        return _FlattenRowLimit;
       }
       set {
         _FlattenRowLimit = value;
@@ -132,8 +127,7 @@ namespace ZenraRa {
     [Description("Indicates the user preference as to when schemas should be generated and saved.")]
     public string GenerateSchemaFiles {
       get {
-        var value = _GenerateSchemaFiles;
-        return value;
+        return _GenerateSchemaFiles;
       }
       set {
         _GenerateSchemaFiles = value;
@@ -148,8 +142,7 @@ namespace ZenraRa {
     [Description("Indicates if you want to include Dropbox team files and folders.")]
     public bool IncludeDropboxTeamResources {
       get {
-        var value = _IncludeDropboxTeamResources;
-        return value;
+        return _IncludeDropboxTeamResources;
       }
       set {
         _IncludeDropboxTeamResources = value;
@@ -164,8 +157,7 @@ namespace ZenraRa {
     [Category("")]
     public string IncludeFiles {
       get {
-        var value = _IncludeFiles;
-        return value;
+        return _IncludeFiles;
       }
       set {
         _IncludeFiles = value;
@@ -186,8 +178,7 @@ namespace ZenraRa {
     [Description("Set this property to initiate the process to obtain or refresh the OAuth access token when you connect.")]
     public string InitiateOAuth {
       get {
-        var value = _InitiateOAuth;
-        return value;
+        return _InitiateOAuth;
       }
       set {
         _InitiateOAuth = value;
@@ -208,8 +199,7 @@ namespace ZenraRa {
     [DefaultValue("JSON")]
     public string JSONFormat {
       get {
-        var value = _JSONFormat;
-        return value;
+        return _JSONFormat;
       }
       set {
         _JSONFormat = value;
@@ -224,8 +214,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public string JSONPath {
       get {
-        var value = _JSONPath;
-        return value;
+        return _JSONPath;
       }
       set {
         _JSONPath = value;
@@ -240,8 +229,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public string KerberosKDC {
       get {
-        var value = _KerberosKDC;
-        return value;
+        return _KerberosKDC;
       }
       set {
         _KerberosKDC = value;
@@ -256,8 +244,7 @@ namespace ZenraRa {
     [DisplayName("Kerberos Keytab File")]
     public string KerberosKeytabFile {
       get {
-        var value = _KerberosKeytabFile;
-        return value;
+        return _KerberosKeytabFile;
       }
       set {
         _KerberosKeytabFile = value;
@@ -272,8 +259,7 @@ namespace ZenraRa {
     [DefaultValue("")]
     public string KerberosRealm {
       get {
-        var value = _KerberosRealm;
-        return value;
+        return _KerberosRealm;
       }
       set {
         _KerberosRealm = value;
@@ -288,8 +274,7 @@ namespace ZenraRa {
     [Category("Kerberos")]
     public string KerberosServiceKDC {
       get {
-        var value = _KerberosServiceKDC;
-        return value;
+        return _KerberosServiceKDC;
       }
       set {
         _KerberosServiceKDC = value;
@@ -304,8 +289,7 @@ namespace ZenraRa {
     [Description("The Kerberos realm of the service.")]
     public string KerberosServiceRealm {
       get {
-        var value = _KerberosServiceRealm;
-        return value;
+        return _KerberosServiceRealm;
       }
       set {
         _KerberosServiceRealm = value;
@@ -320,8 +304,7 @@ namespace ZenraRa {
     [DisplayName("Kerberos SPN")]
     public string KerberosSPN {
       get {
-        var value = _KerberosSPN;
-        return value;
+        return _KerberosSPN;
       }
       set {
         _KerberosSPN = value;
@@ -336,8 +319,7 @@ namespace ZenraRa {
     [Category("Kerberos")]
     public string KerberosTicketCache {
       get {
-        var value = _KerberosTicketCache;
-        return value;
+        return _KerberosTicketCache;
       }
       set {
         _KerberosTicketCache = value;
@@ -357,8 +339,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public string Location {
       get {
-        var value = _Location;
-        return value;
+        return _Location;
       }
       set {
         _Location = value;
@@ -378,8 +359,7 @@ namespace ZenraRa {
     [Editor(typeof(FileSelector), typeof(System.Drawing.Design.UITypeEditor))]
     public string Logfile {
       get {
-        var value = _Logfile;
-        return value;
+        return _Logfile;
       }
       set {
         _Logfile = value;
@@ -394,8 +374,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public string LogModules {
       get {
-        var value = _LogModules;
-        return value;
+        return _LogModules;
       }
       set {
         _LogModules = value;
@@ -410,8 +389,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public int MaximumColumnSize {
       get {
-        var value = _MaximumColumnSize;
-        return value;
+        return _MaximumColumnSize;
       }
       set {
         _MaximumColumnSize = value;
@@ -430,8 +408,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public int MaxLogFileCount {
       get {
-        var value = _MaxLogFileCount;
-        return value;
+        return _MaxLogFileCount;
       }
       set {
         _MaxLogFileCount = value;
@@ -450,8 +427,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public string MaxLogFileSize {
       get {
-        var value = _MaxLogFileSize;
-        return value;
+        return _MaxLogFileSize;
       }
       set {
         _MaxLogFileSize = value;
@@ -470,8 +446,7 @@ namespace ZenraRa {
     [DefaultValue(-1)]
     public int MaxRows {
       get {
-        var value = _MaxRows;
-        return value;
+        return _MaxRows;
       }
       set {
         _MaxRows = value;
@@ -486,8 +461,7 @@ namespace ZenraRa {
     [Description("Used when aggregating multiple files into one table, this property specifies a specific file to read to determined the aggregated table schema.")]
     public string MetadataDiscoveryURI {
       get {
-        var value = _MetadataDiscoveryURI;
-        return value;
+        return _MetadataDiscoveryURI;
       }
       set {
         _MetadataDiscoveryURI = value;
@@ -507,8 +481,7 @@ namespace ZenraRa {
     [DefaultValue("")]
     public string MFASerialNumber {
       get {
-        var value = _MFASerialNumber;
-        return value;
+        return _MFASerialNumber;
       }
       set {
         _MFASerialNumber = value;
@@ -528,8 +501,7 @@ namespace ZenraRa {
     [DefaultValue("")]
     public string MFAToken {
       get {
-        var value = _MFAToken;
-        return value;
+        return _MFAToken;
       }
       set {
         _MFAToken = value;
@@ -548,8 +520,7 @@ namespace ZenraRa {
     [DefaultValue("")]
     public string OAuthAccessToken {
       get {
-        var value = _OAuthAccessToken;
-        return value;
+        return _OAuthAccessToken;
       }
       set {
         _OAuthAccessToken = value;
@@ -564,8 +535,7 @@ namespace ZenraRa {
     [Category("OAuth")]
     public string OAuthAccessTokenSecret {
       get {
-        var value = _OAuthAccessTokenSecret;
-        return value;
+        return _OAuthAccessTokenSecret;
       }
       set {
         _OAuthAccessTokenSecret = value;
@@ -580,8 +550,7 @@ namespace ZenraRa {
     [DefaultValue("")]
     public string OAuthAccessTokenURL {
       get {
-        var value = _OAuthAccessTokenURL;
-        return value;
+        return _OAuthAccessTokenURL;
       }
       set {
         _OAuthAccessTokenURL = value;
@@ -596,8 +565,7 @@ namespace ZenraRa {
     [Description("The authorization URL for the OAuth service.")]
     public string OAuthAuthorizationURL {
       get {
-        var value = _OAuthAuthorizationURL;
-        return value;
+        return _OAuthAuthorizationURL;
       }
       set {
         _OAuthAuthorizationURL = value;
@@ -612,8 +580,7 @@ namespace ZenraRa {
     [Description("The client Id assigned when you register your application with an OAuth authorization server.")]
     public string OAuthClientId {
       get {
-        var value = _OAuthClientId;
-        return value;
+        return _OAuthClientId;
       }
       set {
         _OAuthClientId = value;
@@ -628,8 +595,7 @@ namespace ZenraRa {
     [DisplayName("OAuth Client Secret")]
     public string OAuthClientSecret {
       get {
-        var value = _OAuthClientSecret;
-        return value;
+        return _OAuthClientSecret;
       }
       set {
         _OAuthClientSecret = value;
@@ -669,8 +635,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public string OAuthGrantType {
       get {
-        var value = _OAuthGrantType;
-        return value;
+        return _OAuthGrantType;
       }
       set {
         _OAuthGrantType = value;
@@ -685,8 +650,7 @@ namespace ZenraRa {
     [DefaultValue(true)]
     public bool OAuthIncludeCallbackURL {
       get {
-        var value = _OAuthIncludeCallbackURL;
-        return value;
+        return _OAuthIncludeCallbackURL;
       }
       set {
         _OAuthIncludeCallbackURL = value;
@@ -701,8 +665,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public string OAuthJWTAudience {
       get {
-        var value = _OAuthJWTAudience;
-        return value;
+        return _OAuthJWTAudience;
       }
       set {
         _OAuthJWTAudience = value;
@@ -722,8 +685,7 @@ namespace ZenraRa {
     [DisplayName("OAuth JWT Cert")]
     public string OAuthJWTCert {
       get {
-        var value = _OAuthJWTCert;
-        return value;
+        return _OAuthJWTCert;
       }
       set {
         _OAuthJWTCert = value;
@@ -743,8 +705,7 @@ namespace ZenraRa {
     [DisplayName("OAuth JWT Cert Password")]
     public string OAuthJWTCertPassword {
       get {
-        var value = _OAuthJWTCertPassword;
-        return value;
+        return _OAuthJWTCertPassword;
       }
       set {
         _OAuthJWTCertPassword = value;
@@ -763,8 +724,7 @@ namespace ZenraRa {
     [DefaultValue("*")]
     public string OAuthJWTCertSubject {
       get {
-        var value = _OAuthJWTCertSubject;
-        return value;
+        return _OAuthJWTCertSubject;
       }
       set {
         _OAuthJWTCertSubject = value;
@@ -785,8 +745,7 @@ namespace ZenraRa {
     [CandidateValue("USER,MACHINE,PFXFILE,PFXBLOB,JKSFILE,JKSBLOB,PEMKEY_FILE,PEMKEY_BLOB,PUBLIC_KEY_FILE,PUBLIC_KEY_BLOB,SSHPUBLIC_KEY_FILE,SSHPUBLIC_KEY_BLOB,P7BFILE,PPKFILE,XMLFILE,XMLBLOB,GOOGLEJSON,GOOGLEJSONBLOB")]
     public string OAuthJWTCertType {
       get {
-        var value = _OAuthJWTCertType;
-        return value;
+        return _OAuthJWTCertType;
       }
       set {
         _OAuthJWTCertType = value;
@@ -801,8 +760,7 @@ namespace ZenraRa {
     [Category("JWT OAuth")]
     public string OAuthJWTIssuer {
       get {
-        var value = _OAuthJWTIssuer;
-        return value;
+        return _OAuthJWTIssuer;
       }
       set {
         _OAuthJWTIssuer = value;
@@ -817,8 +775,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public string OAuthJWTSubject {
       get {
-        var value = _OAuthJWTSubject;
-        return value;
+        return _OAuthJWTSubject;
       }
       set {
         _OAuthJWTSubject = value;
@@ -837,8 +794,7 @@ namespace ZenraRa {
     [Description("How long the JWT should remain valid, in seconds.")]
     public int OAuthJWTValidityTime {
       get {
-        var value = _OAuthJWTValidityTime;
-        return value;
+        return _OAuthJWTValidityTime;
       }
       set {
         _OAuthJWTValidityTime = value;
@@ -853,8 +809,7 @@ namespace ZenraRa {
     [DisplayName("OAuth Params")]
     public string OAuthParams {
       get {
-        var value = _OAuthParams;
-        return value;
+        return _OAuthParams;
       }
       set {
         _OAuthParams = value;
@@ -875,8 +830,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public string OAuthPasswordGrantMode {
       get {
-        var value = _OAuthPasswordGrantMode;
-        return value;
+        return _OAuthPasswordGrantMode;
       }
       set {
         _OAuthPasswordGrantMode = value;
@@ -891,8 +845,7 @@ namespace ZenraRa {
     [Category("OAuth")]
     public string OAuthRefreshToken {
       get {
-        var value = _OAuthRefreshToken;
-        return value;
+        return _OAuthRefreshToken;
       }
       set {
         _OAuthRefreshToken = value;
@@ -907,8 +860,7 @@ namespace ZenraRa {
     [DefaultValue("")]
     public string OAuthRefreshTokenURL {
       get {
-        var value = _OAuthRefreshTokenURL;
-        return value;
+        return _OAuthRefreshTokenURL;
       }
       set {
         _OAuthRefreshTokenURL = value;
@@ -923,8 +875,7 @@ namespace ZenraRa {
     [Category("OAuth")]
     public string OAuthRequestTokenURL {
       get {
-        var value = _OAuthRequestTokenURL;
-        return value;
+        return _OAuthRequestTokenURL;
       }
       set {
         _OAuthRequestTokenURL = value;

@@ -228,8 +228,7 @@ namespace ZenraRa {
 						builder.Append(lowerKey, this.UndocumentedProperties[lowerKey]);
 					}
 				}
-				string retValue = builder.Build();
-				return retValue;
+				return builder.Build();
 			}
 			set {
 				// A null or empty string goes straight to the base property, which clears it, and
@@ -262,8 +261,7 @@ namespace ZenraRa {
         [DisplayName("Access Key")]
         public string AccessKey {
 			get {
-				string retValue = _AccessKey;
-				return retValue;
+				return _AccessKey;
 			}
 			set {
 				_AccessKey = value;
@@ -281,8 +279,7 @@ namespace ZenraRa {
 		[Description("The API Key used to identify the user to IBM Cloud.")]
         public string ApiKey {
 			get {
-				string retValue = _ApiKey;
-				return retValue;
+				return _ApiKey;
 			}
 			set {
 				_ApiKey = value;
@@ -298,8 +295,7 @@ namespace ZenraRa {
 		[RefreshProperties(RefreshProperties.All)]
         public string AuthKey {
 			get {
-				string retValue = _AuthKey;
-				return retValue;
+				return _AuthKey;
 			}
 			set {
 				_AuthKey = value;
@@ -317,8 +313,7 @@ namespace ZenraRa {
 		[CandidateValue("OneLogin,AwsRootKeys,SFTP,AwsEC2Roles,Negotiate,None,AwsIAMRoles,GCPInstanceAccount,ADFS,Digest,Okta,OAuthPassword,PingFederate,OAuthClient,AwsMFA,OAuthPKCE,AwsTempCredentials,Azure,AwsCredentialsFile,AzureAD,AzureMSI,AzureServicePrincipal,HMAC,OAuth,OAuthJWT,SharepointOAuth,Basic")]
         public string AuthScheme {
 			get {
-				string retValue = _AuthScheme;
-				return retValue;
+				return _AuthScheme;
 			}
 			set {
 				// The field is assigned before SetValue is called. The candidate list and
@@ -337,8 +332,7 @@ namespace ZenraRa {
 		[RefreshProperties(RefreshProperties.All)]
         public string AuthToken {
 			get {
-				string retValue = _AuthToken;
-				return retValue;
+				return _AuthToken;
 			}
 			set {
 				_AuthToken = value;
@@ -354,8 +348,7 @@ namespace ZenraRa {
 		[DefaultValue(false)]
         public bool AutoCache {
 			get {
-				bool retValue = _AutoCache;
-				return retValue;
+				return _AutoCache;
 			}
 			set {
 				_AutoCache = value;
@@ -374,8 +367,7 @@ namespace ZenraRa {
 		[DisplayName("AWS Access Key")]
         public string AWSAccessKey {
 			get {
-				string retValue = _AWSAccessKey;
-				return retValue;
+				return _AWSAccessKey;
 			}
 			set {
 				_AWSAccessKey = value;
@@ -392,8 +384,7 @@ namespace ZenraRa {
 		[DefaultValue("")]
         public string AWSCredentialsFile {
 			get {
-				string retValue = _AWSCredentialsFile;
-				return retValue;
+				return _AWSCredentialsFile;
 			}
 			set {
 				_AWSCredentialsFile = value;
@@ -409,8 +400,7 @@ namespace ZenraRa {
 		[RefreshProperties(RefreshProperties.All)]
         public string AWSCredentialsFileProfile {
 			get {
-				string retValue = _AWSCredentialsFileProfile;
-				return retValue;
+				return _AWSCredentialsFileProfile;
 			}
 			set {
 				_AWSCredentialsFileProfile = value;
@@ -426,8 +416,7 @@ namespace ZenraRa {
 		[Category("AWS Authentication")]
         public string AWSPrincipalARN {
 			get {
-				string retValue = _AWSPrincipalARN;
-				return retValue;
+				return _AWSPrincipalARN;
 			}
 			set {
 				_AWSPrincipalARN = value;
@@ -446,8 +435,7 @@ namespace ZenraRa {
 		[CandidateValue("OHIO,NORTHERNVIRGINIA,NORTHERNCALIFORNIA,OREGON,CAPETOWN,HONGKONG,JAKARTA,MUMBAI,OSAKA,SEOUL,SINGAPORE,SYDNEY,TOKYO,CENTRAL,BEIJING,NINGXIA,FRANKFURT,IRELAND,LONDON,MILAN,PARIS,STOCKHOLM,ZURICH,BAHRAIN,UAE,SAOPAULO,GOVCLOUDEAST,GOVCLOUDWEST")]
         public string AWSRegion {
 			get {
-				string retValue = _AWSRegion;
-				return retValue;
+				return _AWSRegion;
 			}
 			set {
 				_AWSRegion = value;
@@ -464,8 +452,7 @@ namespace ZenraRa {
 		[Description("The Amazon Resource Name of the role to use when authenticating.")]
         public string AWSRoleARN {
 			get {
-				string retValue = _AWSRoleARN;
-				return retValue;
+				return _AWSRoleARN;
 			}
 			set {
 				_AWSRoleARN = value;
@@ -482,8 +469,7 @@ namespace ZenraRa {
 		[RefreshProperties(RefreshProperties.All)]
         public string AWSSecretKey {
 			get {
-				string retValue = _AWSSecretKey;
-				return retValue;
+				return _AWSSecretKey;
 			}
 			set {
 				_AWSSecretKey = value;
@@ -499,8 +485,7 @@ namespace ZenraRa {
 		[DefaultValue("")]
         public string AWSSessionToken {
 			get {
-				string retValue = _AWSSessionToken;
-				return retValue;
+				return _AWSSessionToken;
 			}
 			set {
 				_AWSSessionToken = value;
@@ -517,8 +502,7 @@ namespace ZenraRa {
         [MyBrowsable]
         public string AzureAccessKey {
 			get {
-				string retValue = _AzureAccessKey;
-				return retValue;
+				return _AzureAccessKey;
 			}
 			set {
 				_AzureAccessKey = value;
@@ -536,8 +520,7 @@ namespace ZenraRa {
 		[DefaultValue("GLOBAL")]
         public string AzureEnvironment {
 			get {
-				string retValue = _AzureEnvironment;
-				return retValue;
+				return _AzureEnvironment;
 			}
 			set {
 				// The value is not checked against the GLOBAL, CHINA, USGOVT and USGOVTDOD list
@@ -556,8 +539,7 @@ namespace ZenraRa {
 		[DisplayName("Azure Shared Access Signature")]
         public string AzureSharedAccessSignature {
 			get {
-				string retValue = _AzureSharedAccessSignature;
-				return retValue;
+				return _AzureSharedAccessSignature;
 			}
 			set {
 				_AzureSharedAccessSignature = value;
@@ -574,8 +556,7 @@ namespace ZenraRa {
         [Description("The name of your Azure storage account.")]
         public string AzureStorageAccount {
 			get {
-				string retValue = _AzureStorageAccount;
-				return retValue;
+				return _AzureStorageAccount;
 			}
 			set {
 				_AzureStorageAccount = value;
@@ -592,8 +573,7 @@ namespace ZenraRa {
 		[DisplayName("Azure Tenant")]
         public string AzureTenant {
 			get {
-				string retValue = _AzureTenant;
-				return retValue;
+				return _AzureTenant;
 			}
 			set {
 				_AzureTenant = value;
@@ -609,8 +589,7 @@ namespace ZenraRa {
 		[DisplayName("Backwards Compatibility Mode")]
         public bool BackwardsCompatibilityMode {
 			get {
-				bool retValue = _BackwardsCompatibilityMode;
-				return retValue;
+				return _BackwardsCompatibilityMode;
 			}
 			set {
 				// This property has an empty Category, so the property grid files it under a blank
@@ -628,8 +607,7 @@ namespace ZenraRa {
 		[Category("Schema")]
         public string BrowsableSchemas {
 			get {
-				string retValue = _BrowsableSchemas;
-				return retValue;
+				return _BrowsableSchemas;
 			}
 			set {
 				_BrowsableSchemas = value;
@@ -645,8 +623,7 @@ namespace ZenraRa {
 		[Description("The connection string for the cache database. This property is always used in conjunction with CacheProvider . Setting both properties will override the value set for CacheLocation for caching data.")]
         public string CacheConnection {
 			get {
-				string retValue = _CacheConnection;
-				return retValue;
+				return _CacheConnection;
 			}
 			set {
 				_CacheConnection = value;
@@ -663,8 +640,7 @@ namespace ZenraRa {
 		[DefaultValue("%APPDATA%\\EvdeFen\\JSON Data Provider")]
         public string CacheLocation {
 			get {
-				string retValue = _CacheLocation;
-				return retValue;
+				return _CacheLocation;
 			}
 			set {
 				// The default path contains an environment variable token. Nothing shown here
@@ -682,8 +658,7 @@ namespace ZenraRa {
 		[DisplayName("Cache Metadata")]
         public bool CacheMetadata {
 			get {
-				bool retValue = _CacheMetadata;
-				return retValue;
+				return _CacheMetadata;
 			}
 			set {
 				_CacheMetadata = value;
@@ -699,8 +674,7 @@ namespace ZenraRa {
         [Description("The name of the provider to be used to cache data.")]
         public string CacheProvider {
 			get {
-				string retValue = _CacheProvider;
-				return retValue;
+				return _CacheProvider;
 			}
 			set {
 				_CacheProvider = value;
@@ -716,8 +690,7 @@ namespace ZenraRa {
 		[DefaultValue(600)]
         public int CacheTolerance {
 			get {
-				int retValue = _CacheTolerance;
-				return retValue;
+				return _CacheTolerance;
 			}
 			set {
 				// The value is in seconds and is not range-checked here. A negative or zero value
@@ -735,8 +708,7 @@ namespace ZenraRa {
 		[Description("The OAuth callback URL to return to when authenticating. This value must match the callback URL you specify in your app settings.")]
         public string CallbackURL {
 			get {
-				string retValue = _CallbackURL;
-				return retValue;
+				return _CallbackURL;
 			}
 			set {
 				_CallbackURL = value;
@@ -752,8 +724,7 @@ namespace ZenraRa {
 		[DisplayName("Charset")]
         public string Charset {
 			get {
-				string retValue = _Charset;
-				return retValue;
+				return _Charset;
 			}
 			set {
 				_Charset = value;
@@ -771,8 +742,7 @@ namespace ZenraRa {
 		[Description("The type of connection to use.")]
         public string ConnectionType {
 			get {
-				string retValue = _ConnectionType;
-				return retValue;
+				return _ConnectionType;
 			}
 			set {
 				// The value is not validated against the candidate list in this setter. The list
@@ -790,8 +760,7 @@ namespace ZenraRa {
 		[RefreshProperties(RefreshProperties.All)]
         public string Culture {
 			get {
-				string retValue = _Culture;
-				return retValue;
+				return _Culture;
 			}
 			set {
 				// A culture name such as "de-DE" is stored as text. It is not parsed or validated
@@ -810,8 +779,7 @@ namespace ZenraRa {
 		[Category("")]
         public string CustomHeaders {
 			get {
-				string retValue = _CustomHeaders;
-				return retValue;
+				return _CustomHeaders;
 			}
 			set {
 				// The multiline editor lets the grid accept line breaks, and those line breaks are
@@ -829,8 +797,7 @@ namespace ZenraRa {
 		[DisplayName("Custom Url Params")]
         public string CustomUrlParams {
 			get {
-				string retValue = _CustomUrlParams;
-				return retValue;
+				return _CustomUrlParams;
 			}
 			set {
 				_CustomUrlParams = value;
@@ -848,8 +815,7 @@ namespace ZenraRa {
 		[DisplayName("Data Model")]
         public string DataModel {
 			get {
-				string retValue = _DataModel;
-				return retValue;
+				return _DataModel;
 			}
 			set {
 				// The DefaultValue of "Document" must stay one of the three candidate values
@@ -867,8 +833,7 @@ namespace ZenraRa {
 		[DefaultValue("")]
         public string ExcludeFiles {
 			get {
-				string retValue = _ExcludeFiles;
-				return retValue;
+				return _ExcludeFiles;
 			}
 			set {
 				_ExcludeFiles = value;
@@ -885,8 +850,7 @@ namespace ZenraRa {
 		[DisplayName("Firewall Password")]
         public string FirewallPassword {
 			get {
-				string retValue = _FirewallPassword;
-				return retValue;
+				return _FirewallPassword;
 			}
 			set {
 				// PasswordPropertyText only masks the value in the property grid. The
@@ -904,8 +868,7 @@ namespace ZenraRa {
 		[Description("The TCP port for a proxy-based firewall.")]
         public int FirewallPort {
 			get {
-				int retValue = _FirewallPort;
-				return retValue;
+				return _FirewallPort;
 			}
 			set {
 				// A port of 0 equals the DefaultValue and is stored like any other value. No range
@@ -923,8 +886,7 @@ namespace ZenraRa {
 		[Category("Firewall")]
         public string FirewallServer {
 			get {
-				string retValue = _FirewallServer;
-				return retValue;
+				return _FirewallServer;
 			}
 			set {
 				// A host name or IP address is stored as text, with no parsing or validation.
