@@ -67,7 +67,7 @@ namespace QuickBooksAdapter
 
     /// <summary>Returns the QBFC error code associated with the given Exception.</summary>
     public static int ExtractErrorCode(Exception e) {
-      int result = DetermineErrorCode(e); return result;
+      return DetermineErrorCode(e);
     }
 
     /// <summary>
@@ -151,11 +151,11 @@ namespace QuickBooksAdapter
 
     /// <summary>Always returns the QBFC error code associated with this Exception.</summary>
     public virtual int GetErrorCode() {
-      int result = errorCode; return result;
+      return errorCode;
     }
 
     public virtual String GetErrorMessage() {
-      String result = Message; return result;
+      return Message;
     }
 
     #endregion Methods

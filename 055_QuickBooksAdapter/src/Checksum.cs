@@ -41,8 +41,7 @@ namespace QuickBooksAdapter
 			}
 			// Result is num shifted left 12 plus num2; for "A" (65 XOR 23 = 86) num is 87 and num2
 			// is 87, giving 87*4096+87 = 356439.
-			int num4 = (num << 12) + num2;
-			return num4;
+			return (num << 12) + num2;
 		}
 	}
 }

@@ -9,8 +9,7 @@ namespace QuickBooksAdapter
 	{
 		public object Clone()
 		{
-			object copy = base.MemberwiseClone();
-			return copy;
+			return base.MemberwiseClone();
 		}
 
 		public ResponseMessage() : this("", "")

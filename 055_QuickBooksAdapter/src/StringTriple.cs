@@ -37,14 +37,14 @@ namespace QuickBooksAdapter
     public Object Clone () {
       // MemberwiseClone copies the three string references, which is enough here because strings
       // are immutable.
-      Object result = this.MemberwiseClone(); return result;
+      return this.MemberwiseClone();
     }
 
     /// <summary>Get the third string.</summary>
     public String GetThirdText() {
       // Only the third string has a getter; the first and second are written by the constructor
       // and never read in this class.
-      String result = third; return result;
+      return third;
     }
     #endregion Methods
   }

@@ -16,29 +16,25 @@ namespace QuickBooksAdapter
 
 		public object Clone() 
 		{
-			object vN1 = this.MemberwiseClone();
-			return vN1;
+			return this.MemberwiseClone();
 		}	
 
 
 		public string GetDomain()
 		{
-			string vN1 = this.domain;
-			return vN1;
+			return this.domain;
 		}	
 
 
 		public string GetServiceStatus()
 		{
-			string vN1 = this.serviceStatus;
-			return vN1;
+			return this.serviceStatus;
 		}	
 
 
 		public string GetName()
 		{
-			string vN1 = this.name;
-			return vN1;
+			return this.name;
 		}	
 
 
