@@ -1,8 +1,7 @@
 namespace XmlDataProvider {
 internal class DomGetOperation  : ICommand {
 public string GetDescription(){
-  string description= @"";
-  return description;
+  return @"";
 }
 public void Execute(IExecutionContext context){
   IXmlDocument document= XmlHandleRegistry.GetReaderHandle(context, context.Ys("handle"));

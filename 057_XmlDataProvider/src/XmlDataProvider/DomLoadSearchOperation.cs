@@ -1,8 +1,7 @@
 namespace XmlDataProvider {
 internal class DomLoadSearchOperation  : ICommand {
 public string GetDescription(){
-  string description= @"";
-  return description;
+  return @"";
 }
 public void Execute(IExecutionContext context){
   string xpath= context.Ys("xpath");

@@ -1,8 +1,7 @@
 namespace XmlDataProvider {
 internal class DomSearchOperation  : ICommand {
 public string GetDescription(){
-  string description= @"";
-  return description;
+  return @"";
 }
 public void Execute(IExecutionContext context){
   bool recurse= StringHelper.bF(context.Ys("recursenodes"), false);

@@ -1,8 +1,7 @@
 namespace XmlDataProvider {
 	internal class CloseOperation : ICommand {
 		public string GetBody() {
-			string body = "";
-			return body;
+			return "";
 		}
 		public void Execute(IExecutionContext context) {
 			// The handle input is required; an empty or missing value throws before any close is

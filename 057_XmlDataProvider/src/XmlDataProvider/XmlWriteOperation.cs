@@ -1,8 +1,7 @@
 namespace XmlDataProvider {
 internal class XmlWriteOperation  : ICommand {
 public string GetDescription(){
-  string description= @"";
-  return description;
+  return @"";
 }
 public void Execute(IExecutionContext context){
   XmlWriterHandle writer= XmlHandleRegistry.GetWriterHandle(context, context.Ys("handle"));

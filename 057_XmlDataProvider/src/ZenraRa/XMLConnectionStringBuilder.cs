@@ -290,8 +290,7 @@ namespace ZenraRa {
             // under its display name; the getter reads only the field, while the connection string
             // is built from the key set.
             get { 
-                string value = _AccessKey;
-                return value;
+                return _AccessKey;
             }
             set {
                 _AccessKey = value;
@@ -308,8 +307,7 @@ namespace ZenraRa {
         [RefreshProperties(RefreshProperties.All)]
         public string ApiKey { 
             get { 
-                string value = _ApiKey;
-                return value;
+                return _ApiKey;
             }
             set {
                 _ApiKey = value;
@@ -324,8 +322,7 @@ namespace ZenraRa {
         [RefreshProperties(RefreshProperties.All)]
         public string AuthKey { 
             get { 
-                string value = _AuthKey;
-                return value;
+                return _AuthKey;
             }
             set {
                 _AuthKey = value;
@@ -346,8 +343,7 @@ namespace ZenraRa {
         [TypeConverter(typeof(XMLConnectionStringBuilderConverter))]
         public string AuthScheme { 
             get { 
-                string value = _AuthScheme;
-                return value;
+                return _AuthScheme;
             }
             set {
                 _AuthScheme = value;
@@ -363,8 +359,7 @@ namespace ZenraRa {
         [RefreshProperties(RefreshProperties.All)]
         public string AuthToken { 
             get { 
-                string value = _AuthToken;
-                return value;
+                return _AuthToken;
             }
             set {
                 _AuthToken = value;
@@ -381,8 +376,7 @@ namespace ZenraRa {
             // Boolean values pass through SetValue as booleans and are written as text only when
             // the connection string is composed.
             get { 
-                bool value = _AutoCache;
-                return value;
+                return _AutoCache;
             }
             set {
                 _AutoCache = value;
@@ -398,8 +392,7 @@ namespace ZenraRa {
         [RefreshProperties(RefreshProperties.All)]
         public string AWSAccessKey { 
             get { 
-                string value = _AWSAccessKey;
-                return value;
+                return _AWSAccessKey;
             }
             set {
                 _AWSAccessKey = value;
@@ -415,8 +408,7 @@ namespace ZenraRa {
         [Editor(typeof(FileSelector), typeof(UITypeEditor))]
         public string AWSCredentialsFile { 
             get { 
-                string value = _AWSCredentialsFile;
-                return value;
+                return _AWSCredentialsFile;
             }
             set {
                 _AWSCredentialsFile = value;
@@ -434,8 +426,7 @@ namespace ZenraRa {
         [RefreshProperties(RefreshProperties.All)]
         public string AWSCredentialsFileProfile { 
             get { 
-                string value = _AWSCredentialsFileProfile;
-                return value;
+                return _AWSCredentialsFileProfile;
             }
             set {
                 _AWSCredentialsFileProfile = value;
@@ -450,8 +441,7 @@ namespace ZenraRa {
         [RefreshProperties(RefreshProperties.All)]
         public string AWSPrincipalARN { 
             get { 
-                string value = _AWSPrincipalARN;
-                return value;
+                return _AWSPrincipalARN;
             }
             set {
                 _AWSPrincipalARN = value;
@@ -469,8 +459,7 @@ namespace ZenraRa {
         [TypeConverter(typeof(XMLConnectionStringBuilderConverter))]
         public string AWSRegion { 
             get { 
-                string value = _AWSRegion;
-                return value;
+                return _AWSRegion;
             }
             set {
                 _AWSRegion = value;
@@ -486,8 +475,7 @@ namespace ZenraRa {
         [RefreshProperties(RefreshProperties.All)]
         public string AWSRoleARN { 
             get { 
-                string value = _AWSRoleARN;
-                return value;
+                return _AWSRoleARN;
             }
             set {
                 _AWSRoleARN = value;
@@ -503,8 +491,7 @@ namespace ZenraRa {
         [RefreshProperties(RefreshProperties.All)]
         public string AWSSecretKey { 
             get { 
-                string value = _AWSSecretKey;
-                return value;
+                return _AWSSecretKey;
             }
             set {
                 _AWSSecretKey = value;
@@ -519,8 +506,7 @@ namespace ZenraRa {
         [RefreshProperties(RefreshProperties.All)]
         public string AWSSessionToken { 
             get { 
-                string value = _AWSSessionToken;
-                return value;
+                return _AWSSessionToken;
             }
             set {
                 _AWSSessionToken = value;
@@ -536,8 +522,7 @@ namespace ZenraRa {
         [RefreshProperties(RefreshProperties.All)]
         public string AzureAccessKey { 
             get { 
-                string value = _AzureAccessKey;
-                return value;
+                return _AzureAccessKey;
             }
             set {
                 _AzureAccessKey = value;
@@ -554,8 +539,7 @@ namespace ZenraRa {
         [TypeConverter(typeof(XMLConnectionStringBuilderConverter))]
         public string AzureEnvironment { 
             get { 
-                string value = _AzureEnvironment;
-                return value;
+                return _AzureEnvironment;
             }
             set {
                 _AzureEnvironment = value;
@@ -571,8 +555,7 @@ namespace ZenraRa {
         [RefreshProperties(RefreshProperties.All)]
         public string AzureSharedAccessSignature { 
             get { 
-                string value = _AzureSharedAccessSignature;
-                return value;
+                return _AzureSharedAccessSignature;
             }
             set {
                 _AzureSharedAccessSignature = value;
@@ -588,8 +571,7 @@ namespace ZenraRa {
         [RefreshProperties(RefreshProperties.All)]
         public string AzureStorageAccount { 
             get { 
-                string value = _AzureStorageAccount;
-                return value;
+                return _AzureStorageAccount;
             }
             set {
                 _AzureStorageAccount = value;
@@ -605,8 +587,7 @@ namespace ZenraRa {
         [RefreshProperties(RefreshProperties.All)]
         public string AzureTenant { 
             get { 
-                string value = _AzureTenant;
-                return value;
+                return _AzureTenant;
             }
             set {
                 _AzureTenant = value;
@@ -624,8 +605,7 @@ namespace ZenraRa {
         [RefreshProperties(RefreshProperties.All)]
         public bool BackwardsCompatibilityMode { 
             get { 
-                bool value = _BackwardsCompatibilityMode;
-                return value;
+                return _BackwardsCompatibilityMode;
             }
             set {
                 _BackwardsCompatibilityMode = value;
@@ -643,8 +623,7 @@ namespace ZenraRa {
         [RefreshProperties(RefreshProperties.All)]
         public string BrowsableSchemas { 
             get { 
-                string value = _BrowsableSchemas;
-                return value;
+                return _BrowsableSchemas;
             }
             set {
                 _BrowsableSchemas = value;
@@ -663,8 +642,7 @@ namespace ZenraRa {
         [RefreshProperties(RefreshProperties.All)]
         public string CacheConnection { 
             get { 
-                string value = _CacheConnection;
-                return value;
+                return _CacheConnection;
             }
             set {
                 _CacheConnection = value;
@@ -684,8 +662,7 @@ namespace ZenraRa {
         [Editor(typeof(FolderSelector), typeof(UITypeEditor))]
         public string CacheLocation { 
             get { 
-                string value = _CacheLocation;
-                return value;
+                return _CacheLocation;
             }
             set {
                 _CacheLocation = value;
@@ -700,8 +677,7 @@ namespace ZenraRa {
         [RefreshProperties(RefreshProperties.All)]
         public bool CacheMetadata { 
             get { 
-                bool value = _CacheMetadata;
-                return value;
+                return _CacheMetadata;
             }
             set {
                 _CacheMetadata = value;
@@ -716,8 +692,7 @@ namespace ZenraRa {
         [RefreshProperties(RefreshProperties.All)]
         public string CacheProvider { 
             get { 
-                string value = _CacheProvider;
-                return value;
+                return _CacheProvider;
             }
             set {
                 _CacheProvider = value;
@@ -736,8 +711,7 @@ namespace ZenraRa {
         [RefreshProperties(RefreshProperties.All)]
         public int CacheTolerance { 
             get { 
-                int value = _CacheTolerance;
-                return value;
+                return _CacheTolerance;
             }
             set {
                 _CacheTolerance = value;
@@ -752,8 +726,7 @@ namespace ZenraRa {
         [RefreshProperties(RefreshProperties.All)]
         public string CallbackURL { 
             get { 
-                string value = _CallbackURL;
-                return value;
+                return _CallbackURL;
             }
             set {
                 _CallbackURL = value;
@@ -771,8 +744,7 @@ namespace ZenraRa {
         [RefreshProperties(RefreshProperties.All)]
         public string Charset { 
             get { 
-                string value = _Charset;
-                return value;
+                return _Charset;
             }
             set {
                 _Charset = value;
@@ -790,8 +762,7 @@ namespace ZenraRa {
         [RefreshProperties(RefreshProperties.All)]
         public string ClientCulture { 
             get { 
-                string value = _ClientCulture;
-                return value;
+                return _ClientCulture;
             }
             set {
                 _ClientCulture = value;
@@ -808,8 +779,7 @@ namespace ZenraRa {
         [TypeConverter(typeof(XMLConnectionStringBuilderConverter))]
         public string ConnectionType { 
             get { 
-                string value = _ConnectionType;
-                return value;
+                return _ConnectionType;
             }
             set {
                 _ConnectionType = value;
@@ -827,8 +797,7 @@ namespace ZenraRa {
         [RefreshProperties(RefreshProperties.All)]
         public string Culture { 
             get { 
-                string value = _Culture;
-                return value;
+                return _Culture;
             }
             set {
                 _Culture = value;
@@ -844,8 +813,7 @@ namespace ZenraRa {
         [RefreshProperties(RefreshProperties.All)]
         public string CustomHeaders { 
             get { 
-                string value = _CustomHeaders;
-                return value;
+                return _CustomHeaders;
             }
             set {
                 _CustomHeaders = value;
@@ -860,8 +828,7 @@ namespace ZenraRa {
         [RefreshProperties(RefreshProperties.All)]
         public string CustomUrlParams { 
             get { 
-                string value = _CustomUrlParams;
-                return value;
+                return _CustomUrlParams;
             }
             set {
                 _CustomUrlParams = value;
@@ -878,8 +845,7 @@ namespace ZenraRa {
         [TypeConverter(typeof(XMLConnectionStringBuilderConverter))]
         public string DataModel { 
             get { 
-                string value = _DataModel;
-                return value;
+                return _DataModel;
             }
             set {
                 _DataModel = value;
@@ -897,8 +863,7 @@ namespace ZenraRa {
         [RefreshProperties(RefreshProperties.All)]
         public string ExcludeFiles { 
             get { 
-                string value = _ExcludeFiles;
-                return value;
+                return _ExcludeFiles;
             }
             set {
                 _ExcludeFiles = value;
@@ -914,8 +879,7 @@ namespace ZenraRa {
         [PasswordPropertyText(true)]
         public string FirewallPassword { 
             get { 
-                string value = _FirewallPassword;
-                return value;
+                return _FirewallPassword;
             }
             set {
                 _FirewallPassword = value;
@@ -933,8 +897,7 @@ namespace ZenraRa {
         [RefreshProperties(RefreshProperties.All)]
         public int FirewallPort { 
             get { 
-                int value = _FirewallPort;
-                return value;
+                return _FirewallPort;
             }
             set {
                 _FirewallPort = value;
@@ -950,8 +913,7 @@ namespace ZenraRa {
         [RefreshProperties(RefreshProperties.All)]
         public string FirewallServer { 
             get { 
-                string value = _FirewallServer;
-                return value;
+                return _FirewallServer;
             }
             set {
                 _FirewallServer = value;
