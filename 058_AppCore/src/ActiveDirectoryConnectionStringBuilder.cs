@@ -118,8 +118,7 @@ namespace App.Core {
         [AuthenticationSetting]
         public string AuthMechanism {
             get {
-                string value = this._AuthMechanism;
-                return value;
+                return this._AuthMechanism;
             }
             set {
                 this._AuthMechanism = value;
@@ -134,8 +133,7 @@ namespace App.Core {
         [DisplayName("Auto Cache")]
         public bool AutoCache {
             get {
-                bool value = this._AutoCache;
-                return value;
+                return this._AutoCache;
             }
             set {
                 this._AutoCache = value;
@@ -151,8 +149,7 @@ namespace App.Core {
         [AuthenticationSetting]
         public string BaseDn {
             get {
-                string value = this._BaseDN;
-                return value;
+                return this._BaseDN;
             }
             set {
                 this._BaseDN = value;
@@ -167,8 +164,7 @@ namespace App.Core {
         [DisplayName("Cache Connection")]
         public string CacheConnection {
             get {
-                string value = this._CacheConnection;
-                return value;
+                return this._CacheConnection;
             }
             set {
                 this._CacheConnection = value;
@@ -183,8 +179,7 @@ namespace App.Core {
         [DisplayName("Cache Location")]
         public string CacheLocation {
             get {
-                string value = this._CacheLocation;
-                return value;
+                return this._CacheLocation;
             }
             set {
                 this._CacheLocation = value;
@@ -199,8 +194,7 @@ namespace App.Core {
         [DisplayName("Cache Metadata")]
         public bool CacheMetadata {
             get {
-                bool value = this._CacheMetadata;
-                return value;
+                return this._CacheMetadata;
             }
             set {
                 this._CacheMetadata = value;
@@ -220,8 +214,7 @@ namespace App.Core {
         [PasswordPropertyText(true)]
         public string FirewallPassword {
             get {
-                string value = this._FWPassword;
-                return value;
+                return this._FWPassword;
             }
             set {
                 this._FWPassword = value;
@@ -236,8 +229,7 @@ namespace App.Core {
         [DisplayName("Firewall Port")]
         public string FirewallPort {
             get {
-                string value = this._FWPort;
-                return value;
+                return this._FWPort;
             }
             set {
                 this._FWPort = value;
@@ -252,8 +244,7 @@ namespace App.Core {
         [DisplayName("Firewall Server")]
         public string FirewallServer {
             get {
-                string value = this._FWServer;
-                return value;
+                return this._FWServer;
             }
             set {
                 this._FWServer = value;
@@ -270,8 +261,7 @@ namespace App.Core {
         [DisplayName("Firewall Type")]
         public string FirewallType {
             get {
-                string value = this._FWType;
-                return value;
+                return this._FWType;
             }
             set {
                 this._FWType = value;
@@ -286,8 +276,7 @@ namespace App.Core {
         [DisplayName("Firewall User")]
         public string FirewallUser {
             get {
-                string value = this._FWUser;
-                return value;
+                return this._FWUser;
             }
             set {
                 this._FWUser = value;
@@ -305,8 +294,7 @@ namespace App.Core {
         [DisplayName("Follow Referrals")]
         public bool FollowReferrals {
             get {
-                bool value = this._FollowReferrals;
-                return value;
+                return this._FollowReferrals;
             }
             set {
                 this._FollowReferrals = value;
@@ -321,8 +309,7 @@ namespace App.Core {
         [DisplayName("Include Dual Table")]
         public bool IncludeDualTable {
             get {
-                bool value = this._IncludeDualTable;
-                return value;
+                return this._IncludeDualTable;
             }
             set {
                 this._IncludeDualTable = value;
@@ -341,8 +328,7 @@ namespace App.Core {
         [AuthenticationSetting]
         public string LdapVersion {
             get {
-                string value = this._LdapVersion;
-                return value;
+                return this._LdapVersion;
             }
             set {
                 this._LdapVersion = value;
@@ -357,8 +343,7 @@ namespace App.Core {
         [DisplayName("Limit Key Size")]
         public string LimitKeySize {
             get {
-                string value = this._LimitKeySize;
-                return value;
+                return this._LimitKeySize;
             }
             set {
                 this._LimitKeySize = value;
@@ -377,8 +362,7 @@ namespace App.Core {
         [Editor(typeof(FolderPathEditor), typeof(UITypeEditor))]
         public string Location {
             get {
-                string value = this._Location;
-                return value;
+                return this._Location;
             }
             set {
                 this._Location = value;
@@ -397,8 +381,7 @@ namespace App.Core {
         [Editor(typeof(FilePathEditor), typeof(UITypeEditor))]
         public string Logfile {
             get {
-                string value = this._Logfile;
-                return value;
+                return this._Logfile;
             }
             set {
                 this._Logfile = value;
@@ -413,8 +396,7 @@ namespace App.Core {
         [DisplayName("Map To Int")]
         public bool MapToInt {
             get {
-                bool value = this._MapToInt;
-                return value;
+                return this._MapToInt;
             }
             set {
                 this._MapToInt = value;
@@ -433,8 +415,7 @@ namespace App.Core {
         [DisplayName("Map To Long Varchar")]
         public string MapToLongVarchar {
             get {
-                string value = this._MapToLongVarchar;
-                return value;
+                return this._MapToLongVarchar;
             }
             set {
                 this._MapToLongVarchar = value;
@@ -453,8 +434,7 @@ namespace App.Core {
         [DisplayName("Map To WVarchar")]
         public bool MapToWVarchar {
             get {
-                bool value = this._MapToWVarchar;
-                return value;
+                return this._MapToWVarchar;
             }
             set {
                 this._MapToWVarchar = value;
@@ -473,8 +453,7 @@ namespace App.Core {
         [DisplayName("Maximum Column Size")]
         public string MaximumColumnSize {
             get {
-                string value = this._MaxColumnSize;
-                return value;
+                return this._MaxColumnSize;
             }
             set {
                 this._MaxColumnSize = value;
@@ -492,8 +471,7 @@ namespace App.Core {
         [DisplayName("Max Log File Size")]
         public string MaxLogFileSize {
             get {
-                string value = this._MaxLogFileSize;
-                return value;
+                return this._MaxLogFileSize;
             }
             set {
                 this._MaxLogFileSize = value;
@@ -512,8 +490,7 @@ namespace App.Core {
         [DisplayName("Offline")]
         public bool Offline {
             get {
-                bool value = this.m_Offline;
-                return value;
+                return this.m_Offline;
             }
             set {
                 this.m_Offline = value;
@@ -532,8 +509,7 @@ namespace App.Core {
         [DisplayName("Other")]
         public string Other {
             get {
-                string value = this._Other;
-                return value;
+                return this._Other;
             }
             set {
                 this._Other = value;
@@ -553,8 +529,7 @@ namespace App.Core {
         [AuthenticationSetting]
         public string Password {
             get {
-                string value = this._Password;
-                return value;
+                return this._Password;
             }
             set {
                 this._Password = value;
@@ -573,8 +548,7 @@ namespace App.Core {
         [AuthenticationSetting]
         public string Port {
             get {
-                string value = this._Port;
-                return value;
+                return this._Port;
             }
             set {
                 this._Port = value;
@@ -595,8 +569,7 @@ namespace App.Core {
         [AllowedValues("BASIC,DIGEST,NONE,NEGOTIATE,NTLM,PROPRIETARY")]
         public string ProxyAuthScheme {
             get {
-                string value = this._ProxyAuthScheme;
-                return value;
+                return this._ProxyAuthScheme;
             }
             set {
                 this._ProxyAuthScheme = value;
@@ -615,8 +588,7 @@ namespace App.Core {
         [DisplayName("Proxy Auto Detect")]
         public bool ProxyAutoDetect {
             get {
-                bool value = this._ProxyAutoDetect;
-                return value;
+                return this._ProxyAutoDetect;
             }
             set {
                 this._ProxyAutoDetect = value;
@@ -635,8 +607,7 @@ namespace App.Core {
         [PasswordPropertyText(true)]
         public string ProxyPassword {
             get {
-                string value = this._ProxyPassword;
-                return value;
+                return this._ProxyPassword;
             }
             set {
                 this._ProxyPassword = value;
@@ -651,8 +622,7 @@ namespace App.Core {
         [DisplayName("Proxy Port")]
         public string ProxyPort {
             get {
-                string value = this._ProxyPort;
-                return value;
+                return this._ProxyPort;
             }
             set {
                 this._ProxyPort = value;
@@ -667,8 +637,7 @@ namespace App.Core {
         [DisplayName("Proxy Server")]
         public string ProxyServer {
             get {
-                string value = this._ProxyServer;
-                return value;
+                return this._ProxyServer;
             }
             set {
                 this._ProxyServer = value;
@@ -685,8 +654,7 @@ namespace App.Core {
         [AllowedValues("AUTO,ALWAYS,NEVER,TUNNEL")]
         public string ProxySslType {
             get {
-                string value = this._ProxySSLType;
-                return value;
+                return this._ProxySSLType;
             }
             set {
                 this._ProxySSLType = value;
@@ -701,8 +669,7 @@ namespace App.Core {
         [DisplayName("Proxy User")]
         public string ProxyUser {
             get {
-                string value = this._ProxyUser;
-                return value;
+                return this._ProxyUser;
             }
             set {
                 this._ProxyUser = value;
@@ -717,8 +684,7 @@ namespace App.Core {
         [DisplayName("Pseudo Columns")]
         public string PseudoColumns {
             get {
-                string value = this._PseudoColumns;
-                return value;
+                return this._PseudoColumns;
             }
             set {
                 this._PseudoColumns = value;
@@ -733,8 +699,7 @@ namespace App.Core {
         [DisplayName("Query Cache")]
         public string QueryCache {
             get {
-                string value = this._QueryCache;
-                return value;
+                return this._QueryCache;
             }
             set {
                 this._QueryCache = value;
@@ -752,8 +717,7 @@ namespace App.Core {
         [DisplayName("Readonly")]
         public bool ReadOnly {
             get {
-                bool value = this._ReadOnly;
-                return value;
+                return this._ReadOnly;
             }
             set {
                 this._ReadOnly = value;
@@ -794,8 +758,7 @@ namespace App.Core {
         [AuthenticationSetting]
         public string Scope {
             get {
-                string value = this._SearchScope;
-                return value;
+                return this._SearchScope;
             }
             set {
                 this._SearchScope = value;
@@ -811,8 +774,7 @@ namespace App.Core {
         [AuthenticationSetting]
         public string Server {
             get {
-                string value = this._Server;
-                return value;
+                return this._Server;
             }
             set {
                 this._Server = value;
@@ -832,8 +794,7 @@ namespace App.Core {
         [Editor(typeof(MultilineStringEditor), typeof(UITypeEditor))]
         public string SslCert {
             get {
-                string value = this._SSLCert;
-                return value;
+                return this._SSLCert;
             }
             set {
                 this._SSLCert = value;
@@ -852,8 +813,7 @@ namespace App.Core {
         [DisplayName("Tables")]
         public string Tables {
             get {
-                string value = this._Tables;
-                return value;
+                return this._Tables;
             }
             set {
                 this._Tables = value;
@@ -872,8 +832,7 @@ namespace App.Core {
         [DisplayName("Timeout")]
         public string Timeout {
             get {
-                string value = this._Timeout;
-                return value;
+                return this._Timeout;
             }
             set {
                 this._Timeout = value;
@@ -888,8 +847,7 @@ namespace App.Core {
         [DisplayName("Upper Case Identifiers")]
         public bool UpperCaseIdentifiers {
             get {
-                bool value = this._UpperCaseIdentifiers;
-                return value;
+                return this._UpperCaseIdentifiers;
             }
             set {
                 this._UpperCaseIdentifiers = value;
@@ -905,8 +863,7 @@ namespace App.Core {
         [AuthenticationSetting]
         public string User {
             get {
-                string value = this._User;
-                return value;
+                return this._User;
             }
             set {
                 this._User = value;
@@ -921,8 +878,7 @@ namespace App.Core {
         [DisplayName("Verbosity")]
         public string Verbosity {
             get {
-                string value = this._Verbosity;
-                return value;
+                return this._Verbosity;
             }
             set {
                 this._Verbosity = value;
