@@ -15,38 +15,32 @@ namespace EvdeFen.ODBC.Common
 
         public string GetHost()
         {
-            string host = _uri.Host;
-            return host;
+            return _uri.Host;
         }
 
         public string GetAbsolutePath()
         {
-            string absolutePath = _uri.AbsolutePath;
-            return absolutePath;
+            return _uri.AbsolutePath;
         }
 
         public string GetLocalPath()
         {
-            string localPath = _uri.LocalPath;
-            return localPath;
+            return _uri.LocalPath;
         }
 
         public int GetPort()
         {
-            int port = _uri.Port;
-            return port;
+            return _uri.Port;
         }
 
         public string GetScheme()
         {
-            string scheme = _uri.Scheme;
-            return scheme;
+            return _uri.Scheme;
         }
 
         public bool IsDefaultPort()
         {
-            bool isDefaultPort = _uri.IsDefaultPort;
-            return isDefaultPort;
+            return _uri.IsDefaultPort;
         }
     }
 }
