@@ -12,11 +12,11 @@ namespace calneRen {
         /// Uri.
         /// </summary>
         public UriInfo(string url) { uri = new Uri(url); }
-        public string GetHost() { var r = uri.Host; return r; }
-        public string GetAbsolutePath() { var r = uri.AbsolutePath; return r; }
-        public string GetLocalPath() { var r = uri.LocalPath; return r; }
-        public int GetPort() { var r = uri.Port; return r; }
-        public string GetScheme() { var r = uri.Scheme; return r; }
-        public bool IsDefaultPort() { var r = uri.IsDefaultPort; return r; }
+        public string GetHost() { return uri.Host; }
+        public string GetAbsolutePath() { return uri.AbsolutePath; }
+        public string GetLocalPath() { return uri.LocalPath; }
+        public int GetPort() { return uri.Port; }
+        public string GetScheme() { return uri.Scheme; }
+        public bool IsDefaultPort() { return uri.IsDefaultPort; }
     }
 }
