@@ -61,8 +61,7 @@ namespace Records
 		///</summary>
 		public string BuildOfflineSetting() {
 			// The bool is formatted with its ToString, which gives "True" or "False" as text.
-			var connectionString = string.Format("Offline={0}", Offline);
-			return connectionString;
+			return string.Format("Offline={0}", Offline);
 		}
 
 		/// <summary>
