@@ -89,8 +89,7 @@ private bool autoCache = false;
 
     public string BuildOfflineSetting() 
     {
-      string setting = string.Format("Offline={0}", this.Offline  );
-      return setting;
+      return string.Format("Offline={0}", this.Offline  );
     }
     /// <summary>
     /// RefreshProperties.All makes a property grid re-read every property after this one changes,
@@ -971,8 +970,7 @@ return false;
     {
       // Names here are already lowercase with no spaces, the same form that configured names are
       // normalized to.
-      List<string> defaultProperties = new List<string>(new string[] { "culture", "ignoretypes", "maxprecision", "initiateoauth", "timeout" });
-      return defaultProperties;
+      return new List<string>(new string[] { "culture", "ignoretypes", "maxprecision", "initiateoauth", "timeout" });
     }
   }
 }
