@@ -61,8 +61,7 @@ namespace App.Results
         public string DefaultConnectionString()
         {
             // Uses the current field value. Right after Clear this gives "Offline=False".
-            string connectionString = string.Format("Offline={0}", this.Offline);
-            return connectionString;
+            return string.Format("Offline={0}", this.Offline);
         }
 
         [Category("Caching")]
@@ -74,8 +73,7 @@ namespace App.Results
         {
             get
             {
-                bool autoCache = this.autoCache;
-                return autoCache;
+                return this.autoCache;
             }
 
             set
@@ -97,8 +95,7 @@ namespace App.Results
         {
             get
             {
-                string cacheConnection = this.cacheConnection;
-                return cacheConnection;
+                return this.cacheConnection;
             }
 
             set
@@ -117,8 +114,7 @@ namespace App.Results
         {
             get
             {
-                string cacheLocation = this.cacheLocation;
-                return cacheLocation;
+                return this.cacheLocation;
             }
 
             set
@@ -137,8 +133,7 @@ namespace App.Results
         {
             get
             {
-                bool cacheMetadata = this.cacheMetadata;
-                return cacheMetadata;
+                return this.cacheMetadata;
             }
 
             set
@@ -158,8 +153,7 @@ namespace App.Results
         {
             get
             {
-                string firewallPassword = this.firewallPassword;
-                return firewallPassword;
+                return this.firewallPassword;
             }
 
             set
@@ -178,8 +172,7 @@ namespace App.Results
         {
             get
             {
-                string firewallPort = this.firewallPort;
-                return firewallPort;
+                return this.firewallPort;
             }
 
             set
@@ -198,8 +191,7 @@ namespace App.Results
         {
             get
             {
-                string firewallServer = this.firewallServer;
-                return firewallServer;
+                return this.firewallServer;
             }
 
             set
@@ -224,8 +216,7 @@ namespace App.Results
         {
             get
             {
-                string firewallType = this.firewallType;
-                return firewallType;
+                return this.firewallType;
             }
 
             set
@@ -244,8 +235,7 @@ namespace App.Results
         {
             get
             {
-                string firewallUser = this.firewallUser;
-                return firewallUser;
+                return this.firewallUser;
             }
 
             set
@@ -264,8 +254,7 @@ namespace App.Results
         {
             get
             {
-                string hubId = this.hubId;
-                return hubId;
+                return this.hubId;
             }
 
             set
@@ -287,8 +276,7 @@ namespace App.Results
         {
             get
             {
-                bool includeDualTable = this.includeDualTable;
-                return includeDualTable;
+                return this.includeDualTable;
             }
 
             set
@@ -311,8 +299,7 @@ namespace App.Results
         {
             get
             {
-                string limitKeySize = this.limitKeySize;
-                return limitKeySize;
+                return this.limitKeySize;
             }
 
             set
@@ -332,8 +319,7 @@ namespace App.Results
         {
             get
             {
-                string location = this.location;
-                return location;
+                return this.location;
             }
 
             set
@@ -353,8 +339,7 @@ namespace App.Results
         {
             get
             {
-                string logfile = this.logfile;
-                return logfile;
+                return this.logfile;
             }
 
             set
@@ -373,8 +358,7 @@ namespace App.Results
         {
             get
             {
-                bool mapToInt = this.mapToInt;
-                return mapToInt;
+                return this.mapToInt;
             }
 
             set
@@ -396,8 +380,7 @@ namespace App.Results
         {
             get
             {
-                string mapToLongVarchar = this.mapToLongVarchar;
-                return mapToLongVarchar;
+                return this.mapToLongVarchar;
             }
 
             set
@@ -416,8 +399,7 @@ namespace App.Results
         {
             get
             {
-                bool mapToWVarchar = this.mapToWVarchar;
-                return mapToWVarchar;
+                return this.mapToWVarchar;
             }
 
             set
@@ -436,8 +418,7 @@ namespace App.Results
         {
             get
             {
-                string maximumColumnSize = this.maximumColumnSize;
-                return maximumColumnSize;
+                return this.maximumColumnSize;
             }
 
             set
@@ -459,8 +440,7 @@ namespace App.Results
         {
             get
             {
-                string maxLogFileSize = this.maxLogFileSize;
-                return maxLogFileSize;
+                return this.maxLogFileSize;
             }
 
             set
@@ -479,8 +459,7 @@ namespace App.Results
         {
             get
             {
-                string oauthClientId = this.oauthClientId;
-                return oauthClientId;
+                return this.oauthClientId;
             }
 
             set
@@ -499,8 +478,7 @@ namespace App.Results
         {
             get
             {
-                string oauthClientSecret = this.oauthClientSecret;
-                return oauthClientSecret;
+                return this.oauthClientSecret;
             }
 
             set
@@ -519,8 +497,7 @@ namespace App.Results
         {
             get
             {
-                bool offline = this.offline;
-                return offline;
+                return this.offline;
             }
 
             set
@@ -539,8 +516,7 @@ namespace App.Results
         {
             get
             {
-                string other = this.other;
-                return other;
+                return this.other;
             }
 
             set
@@ -565,8 +541,7 @@ namespace App.Results
         {
             get
             {
-                string proxyAuthScheme = this.proxyAuthScheme;
-                return proxyAuthScheme;
+                return this.proxyAuthScheme;
             }
 
             set
@@ -588,8 +563,7 @@ namespace App.Results
         {
             get
             {
-                bool proxyAutoDetect = this.proxyAutoDetect;
-                return proxyAutoDetect;
+                return this.proxyAutoDetect;
             }
 
             set
@@ -613,8 +587,7 @@ namespace App.Results
         {
             get
             {
-                string proxyPassword = this.proxyPassword;
-                return proxyPassword;
+                return this.proxyPassword;
             }
 
             set
@@ -633,8 +606,7 @@ namespace App.Results
         {
             get
             {
-                string proxyPort = this.proxyPort;
-                return proxyPort;
+                return this.proxyPort;
             }
 
             set
@@ -653,8 +625,7 @@ namespace App.Results
         {
             get
             {
-                string proxyServer = this.proxyServer;
-                return proxyServer;
+                return this.proxyServer;
             }
 
             set
@@ -678,8 +649,7 @@ namespace App.Results
         {
             get
             {
-                string proxySslType = this.proxySslType;
-                return proxySslType;
+                return this.proxySslType;
             }
 
             set
@@ -698,8 +668,7 @@ namespace App.Results
         {
             get
             {
-                string proxyUser = this.proxyUser;
-                return proxyUser;
+                return this.proxyUser;
             }
 
             set
@@ -718,8 +687,7 @@ namespace App.Results
         {
             get
             {
-                string pseudoColumns = this.pseudoColumns;
-                return pseudoColumns;
+                return this.pseudoColumns;
             }
 
             set
@@ -738,8 +706,7 @@ namespace App.Results
         {
             get
             {
-                string queryCache = this.queryCache;
-                return queryCache;
+                return this.queryCache;
             }
 
             set
@@ -758,8 +725,7 @@ namespace App.Results
         {
             get
             {
-                bool readOnly = this.readOnly;
-                return readOnly;
+                return this.readOnly;
             }
 
             set
@@ -801,8 +767,7 @@ namespace App.Results
         {
             get
             {
-                string sslCert = this.sslCert;
-                return sslCert;
+                return this.sslCert;
             }
 
             set
@@ -821,8 +786,7 @@ namespace App.Results
         {
             get
             {
-                string tables = this.tables;
-                return tables;
+                return this.tables;
             }
 
             set
@@ -844,8 +808,7 @@ namespace App.Results
         {
             get
             {
-                string timeout = this.timeout;
-                return timeout;
+                return this.timeout;
             }
 
             set
@@ -864,8 +827,7 @@ namespace App.Results
         {
             get
             {
-                bool upperCaseIdentifiers = this.upperCaseIdentifiers;
-                return upperCaseIdentifiers;
+                return this.upperCaseIdentifiers;
             }
 
             set
@@ -884,8 +846,7 @@ namespace App.Results
         {
             get
             {
-                string verbosity = this.verbosity;
-                return verbosity;
+                return this.verbosity;
             }
 
             set
@@ -1292,8 +1253,7 @@ namespace App.Results
                 this.customValues = new Dictionary<string, string>();
             }
 
-            Dictionary<string, string> result = this.customValues;
-            return result;
+            return this.customValues;
         }
 
         private List<string> GetUndocumentedProperties()
@@ -1332,8 +1292,7 @@ namespace App.Results
                 }
             }
 
-            List<string> result = this.undocumentedProperties;
-            return result;
+            return this.undocumentedProperties;
         }
 
         static private List<string> GetDefaultUndocumentedProperties()
