@@ -15,16 +15,12 @@ namespace djo160V
 	{
 		public override Boolean CanConvertTo(ITypeDescriptorContext context, Type destinationType)
 		{
-			Boolean result=true;
-			
-			return result;
+			return true;
 		}
 		
 		public override Boolean CanConvertFrom(ITypeDescriptorContext context, Type sourceType)
 		{
-			Boolean result=true;
-			
-			return result;
+			return true;
 		}
 		
 		/// <summary>
@@ -46,9 +42,7 @@ namespace djo160V
 		
 		public override Boolean GetStandardValuesSupported(ITypeDescriptorContext context)
 		{
-			Boolean result=true;
-			
-			return result;
+			return true;
 		}
 		
 		public override System.ComponentModel.TypeConverter.StandardValuesCollection GetStandardValues(ITypeDescriptorContext context)
@@ -82,9 +76,7 @@ namespace djo160V
 	{
 		public override Boolean GetPropertiesSupported(ITypeDescriptorContext context)
 		{
-			Boolean result=true;
-			
-			return result;
+			return true;
 		}
 		
 		public override PropertyDescriptorCollection GetProperties(ITypeDescriptorContext context, System.Object value, System.Attribute[] attributes)
@@ -119,9 +111,7 @@ namespace djo160V
 	{
 		public override UITypeEditorEditStyle GetEditStyle(ITypeDescriptorContext context)
 		{
-			UITypeEditorEditStyle result=UITypeEditorEditStyle.Modal;
-			
-			return result;
+			return UITypeEditorEditStyle.Modal;
 		}
 		
 		public override System.Object EditValue(ITypeDescriptorContext context, IServiceProvider provider, System.Object value)
@@ -151,9 +141,7 @@ namespace djo160V
 	{
 		public override UITypeEditorEditStyle GetEditStyle(ITypeDescriptorContext context)
 		{
-			UITypeEditorEditStyle result=UITypeEditorEditStyle.Modal;
-			
-			return result;
+			return UITypeEditorEditStyle.Modal;
 		}
 		
 		public override System.Object EditValue(ITypeDescriptorContext context, IServiceProvider provider, System.Object value)

@@ -119,14 +119,12 @@ namespace djo160V
 		{
 			short mode = -1;
 			// Returns 1 when the native query fails.
-			short result = (NativeMethods.SQLGetConfigMode(ref mode) ? mode : ((short)1));
-			return result;
+			return (NativeMethods.SQLGetConfigMode(ref mode) ? mode : ((short)1));
 		}
 
 		public static bool SetConfigMode(short mode)
 		{
-			bool result = NativeMethods.SQLSetConfigMode(mode);
-			return result;
+			return NativeMethods.SQLSetConfigMode(mode);
 		}
 	}
 }

@@ -22,8 +22,7 @@ namespace djo160V
         /// </summary>
         public bool IsNullable()
         {
-            bool nullable = (TypeInfo.Flags & 0x01) > 0;
-            return nullable;
+            return (TypeInfo.Flags & 0x01) > 0;
         }
     }
 }
