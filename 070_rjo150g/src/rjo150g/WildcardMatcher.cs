@@ -9,8 +9,7 @@ namespace rjo150g
 	{
 		public static bool IsMatch(string text, string pattern, bool ignoreCase)
 		{
-			bool result = WildcardMatcher.Match(text.ToCharArray(), 0, pattern.ToCharArray(), 0, ignoreCase);
-			return result;
+			return WildcardMatcher.Match(text.ToCharArray(), 0, pattern.ToCharArray(), 0, ignoreCase);
 		}
 
 		/// <summary>
