@@ -134,8 +134,7 @@ namespace NetSuiteConnector
     /// </summary>
     public string GetOfflineSetting()
     {
-	    string _DefaultConnectionString = string.Format("Offline={0}",m_Offline);
-	    return _DefaultConnectionString;
+	    return string.Format("Offline={0}",m_Offline);
     }
     
     [Description("The company account your username is associated with on NetSuite.")]
@@ -151,8 +150,7 @@ namespace NetSuiteConnector
 	    // string or through the indexer is not reflected here.
 	    get
 	    {
-		    string _AccountId = m_AccountId;
-		    return _AccountId;
+		    return m_AccountId;
 	    }
 	    // The setters write the field first and then the base dictionary under the keyword, which
 	    // is the property's display name. Both must be kept in step, or the typed value and the
@@ -177,8 +175,7 @@ namespace NetSuiteConnector
     {
 	    get
 	    {
-		    string _AggregateColumnMode = m_AggregateColumnMode;
-		    return _AggregateColumnMode;
+		    return m_AggregateColumnMode;
 	    }
 	    set
 	    {
@@ -196,8 +193,7 @@ namespace NetSuiteConnector
     {
 	    get
 	    {
-		    bool _AutoCache = m_AutoCache;
-		    return _AutoCache;
+		    return m_AutoCache;
 	    }
 	    set
 	    {
@@ -217,8 +213,7 @@ namespace NetSuiteConnector
     {
 	    get
 	    {
-		    string _CacheConnection = m_CacheConnection;
-		    return _CacheConnection;
+		    return m_CacheConnection;
 	    }
 	    set
 	    {
@@ -236,8 +231,7 @@ namespace NetSuiteConnector
     {
 	    get
 	    {
-		    string _CacheLocation = m_CacheLocation;
-		    return _CacheLocation;
+		    return m_CacheLocation;
 	    }
 	    set
 	    {
@@ -255,8 +249,7 @@ namespace NetSuiteConnector
     {
 	    get
 	    {
-		    bool _CacheMetadata = m_CacheMetadata;
-		    return _CacheMetadata;
+		    return m_CacheMetadata;
 	    }
 	    set
 	    {
@@ -275,8 +268,7 @@ namespace NetSuiteConnector
     {
 	    get
 	    {
-		    string _FirewallPassword = m_FirewallPassword;
-		    return _FirewallPassword;
+		    return m_FirewallPassword;
 	    }
 	    set
 	    {
@@ -294,8 +286,7 @@ namespace NetSuiteConnector
     {
 	    get
 	    {
-		    string _FirewallPort = m_FirewallPort;
-		    return _FirewallPort;
+		    return m_FirewallPort;
 	    }
 	    set
 	    {
@@ -313,8 +304,7 @@ namespace NetSuiteConnector
     {
 	    get
 	    {
-		    string _FirewallServer = m_FirewallServer;
-		    return _FirewallServer;
+		    return m_FirewallServer;
 	    }
 	    set
 	    {
@@ -334,8 +324,7 @@ namespace NetSuiteConnector
     {
 	    get
 	    {
-		    string _FirewallType = m_FirewallType;
-		    return _FirewallType;
+		    return m_FirewallType;
 	    }
 	    set
 	    {
@@ -353,8 +342,7 @@ namespace NetSuiteConnector
     {
 	    get
 	    {
-		    string _FirewallUser = m_FirewallUser;
-		    return _FirewallUser;
+		    return m_FirewallUser;
 	    }
 	    set
 	    {
@@ -372,8 +360,7 @@ namespace NetSuiteConnector
     {
 	    get
 	    {
-		    bool _IncludeChildTables = m_IncludeChildTables;
-		    return _IncludeChildTables;
+		    return m_IncludeChildTables;
 	    }
 	    set
 	    {
@@ -395,8 +382,7 @@ namespace NetSuiteConnector
     {
 	    get
 	    {
-		    bool _IncludeCustomFieldColumns = m_IncludeCustomFieldColumns;
-		    return _IncludeCustomFieldColumns;
+		    return m_IncludeCustomFieldColumns;
 	    }
 	    set
 	    {
@@ -414,8 +400,7 @@ namespace NetSuiteConnector
     {
 	    get
 	    {
-		    bool _IncludeCustomListTables = m_IncludeCustomListTables;
-		    return _IncludeCustomListTables;
+		    return m_IncludeCustomListTables;
 	    }
 	    set
 	    {
@@ -433,8 +418,7 @@ namespace NetSuiteConnector
     {
 	    get
 	    {
-		    bool _IncludeCustomRecordTables = m_IncludeCustomRecordTables;
-		    return _IncludeCustomRecordTables;
+		    return m_IncludeCustomRecordTables;
 	    }
 	    set
 	    {
@@ -452,8 +436,7 @@ namespace NetSuiteConnector
     {
 	    get
 	    {
-		    bool _IncludeDualTable = m_IncludeDualTable;
-		    return _IncludeDualTable;
+		    return m_IncludeDualTable;
 	    }
 	    set
 	    {
@@ -475,8 +458,7 @@ namespace NetSuiteConnector
     {
 	    get
 	    {
-		    string _IncludeReferenceColumns = m_IncludeReferenceColumns;
-		    return _IncludeReferenceColumns;
+		    return m_IncludeReferenceColumns;
 	    }
 	    set
 	    {
@@ -494,8 +476,7 @@ namespace NetSuiteConnector
     {
 	    get
 	    {
-		    string _LimitKeySize = m_LimitKeySize;
-		    return _LimitKeySize;
+		    return m_LimitKeySize;
 	    }
 	    set
 	    {
@@ -514,8 +495,7 @@ namespace NetSuiteConnector
     {
 	    get
 	    {
-		    string _Location = m_Location;
-		    return _Location;
+		    return m_Location;
 	    }
 	    set
 	    {
@@ -534,8 +514,7 @@ namespace NetSuiteConnector
     {
 	    get
 	    {
-		    string _Logfile = m_Logfile;
-		    return _Logfile;
+		    return m_Logfile;
 	    }
 	    set
 	    {
@@ -553,8 +532,7 @@ namespace NetSuiteConnector
     {
 	    get
 	    {
-		    bool _LogoutUnknownSessions = m_LogoutUnknownSessions;
-		    return _LogoutUnknownSessions;
+		    return m_LogoutUnknownSessions;
 	    }
 	    set
 	    {
@@ -572,8 +550,7 @@ namespace NetSuiteConnector
     {
 	    get
 	    {
-		    bool _MapToInt = m_MapToInt;
-		    return _MapToInt;
+		    return m_MapToInt;
 	    }
 	    set
 	    {
@@ -594,8 +571,7 @@ namespace NetSuiteConnector
     {
 	    get
 	    {
-		    string _MapToLongvarchar = m_MapToLongvarchar;
-		    return _MapToLongvarchar;
+		    return m_MapToLongvarchar;
 	    }
 	    set
 	    {
@@ -617,8 +593,7 @@ namespace NetSuiteConnector
     {
 	    get
 	    {
-		    bool _MapToWvarchar = m_MapToWvarchar;
-		    return _MapToWvarchar;
+		    return m_MapToWvarchar;
 	    }
 	    set
 	    {
@@ -636,8 +611,7 @@ namespace NetSuiteConnector
     {
 	    get
 	    {
-		    string _MaximumColumnSize = m_MaximumColumnSize;
-		    return _MaximumColumnSize;
+		    return m_MaximumColumnSize;
 	    }
 	    set
 	    {
@@ -658,8 +632,7 @@ namespace NetSuiteConnector
     {
 	    get
 	    {
-		    string _MaximumConcurrentSessions = m_MaximumConcurrentSessions;
-		    return _MaximumConcurrentSessions;
+		    return m_MaximumConcurrentSessions;
 	    }
 	    set
 	    {
@@ -677,8 +650,7 @@ namespace NetSuiteConnector
     {
 	    get
 	    {
-		    string _MaxLogFileSize = m_MaxLogFileSize;
-		    return _MaxLogFileSize;
+		    return m_MaxLogFileSize;
 	    }
 	    set
 	    {
@@ -697,8 +669,7 @@ namespace NetSuiteConnector
     {
 	    get
 	    {
-		    string _NetsuiteMetadataFolder = m_NetsuiteMetadataFolder;
-		    return _NetsuiteMetadataFolder;
+		    return m_NetsuiteMetadataFolder;
 	    }
 	    set
 	    {
@@ -716,8 +687,7 @@ namespace NetSuiteConnector
     {
 	    get
 	    {
-		    bool _Offline = m_Offline;
-		    return _Offline;
+		    return m_Offline;
 	    }
 	    set
 	    {
@@ -735,8 +705,7 @@ namespace NetSuiteConnector
     {
 	    get
 	    {
-		    string _Other = m_Other;
-		    return _Other;
+		    return m_Other;
 	    }
 	    set
 	    {
@@ -758,8 +727,7 @@ namespace NetSuiteConnector
     {
 	    get
 	    {
-		    string _Pagesize = m_Pagesize;
-		    return _Pagesize;
+		    return m_Pagesize;
 	    }
 	    set
 	    {
@@ -779,8 +747,7 @@ namespace NetSuiteConnector
     {
 	    get
 	    {
-		    string _Password = m_Password;
-		    return _Password;
+		    return m_Password;
 	    }
 	    set
 	    {
@@ -804,8 +771,7 @@ namespace NetSuiteConnector
     {
 	    get
 	    {
-		    string _ProxyAuthScheme = m_ProxyAuthScheme;
-		    return _ProxyAuthScheme;
+		    return m_ProxyAuthScheme;
 	    }
 	    set
 	    {
@@ -827,8 +793,7 @@ namespace NetSuiteConnector
     {
 	    get
 	    {
-		    bool _ProxyAutoDetect = m_ProxyAutoDetect;
-		    return _ProxyAutoDetect;
+		    return m_ProxyAutoDetect;
 	    }
 	    set
 	    {
@@ -847,8 +812,7 @@ namespace NetSuiteConnector
     {
 	    get
 	    {
-		    string _ProxyPassword = m_ProxyPassword;
-		    return _ProxyPassword;
+		    return m_ProxyPassword;
 	    }
 	    set
 	    {
@@ -866,8 +830,7 @@ namespace NetSuiteConnector
     {
 	    get
 	    {
-		    string _ProxyPort = m_ProxyPort;
-		    return _ProxyPort;
+		    return m_ProxyPort;
 	    }
 	    set
 	    {
@@ -885,8 +848,7 @@ namespace NetSuiteConnector
     {
 	    get
 	    {
-		    string _ProxyServer = m_ProxyServer;
-		    return _ProxyServer;
+		    return m_ProxyServer;
 	    }
 	    set
 	    {
@@ -909,8 +871,7 @@ namespace NetSuiteConnector
     {
 	    get
 	    {
-		    string _ProxySSLType = m_ProxySSLType;
-		    return _ProxySSLType;
+		    return m_ProxySSLType;
 	    }
 	    set
 	    {
@@ -928,8 +889,7 @@ namespace NetSuiteConnector
     {
 	    get
 	    {
-		    string _ProxyUser = m_ProxyUser;
-		    return _ProxyUser;
+		    return m_ProxyUser;
 	    }
 	    set
 	    {
@@ -947,8 +907,7 @@ namespace NetSuiteConnector
     {
 	    get
 	    {
-		    string _PseudoColumns = m_PseudoColumns;
-		    return _PseudoColumns;
+		    return m_PseudoColumns;
 	    }
 	    set
 	    {
@@ -966,8 +925,7 @@ namespace NetSuiteConnector
     {
 	    get
 	    {
-		    string _QueryCache = m_QueryCache;
-		    return _QueryCache;
+		    return m_QueryCache;
 	    }
 	    set
 	    {
@@ -988,8 +946,7 @@ namespace NetSuiteConnector
     {
 	    get
 	    {
-		    bool __Readonly = m_Readonly;
-		    return __Readonly;
+		    return m_Readonly;
 	    }
 	    set
 	    {
@@ -1007,8 +964,7 @@ namespace NetSuiteConnector
     {
 	    get
 	    {
-		    bool _RequestMemorizedTransactions = m_RequestMemorizedTransactions;
-		    return _RequestMemorizedTransactions;
+		    return m_RequestMemorizedTransactions;
 	    }
 	    set
 	    {
@@ -1026,8 +982,7 @@ namespace NetSuiteConnector
     {
 	    get
 	    {
-		    string _RoleId = m_RoleId;
-		    return _RoleId;
+		    return m_RoleId;
 	    }
 	    set
 	    {
@@ -1068,8 +1023,7 @@ namespace NetSuiteConnector
     {
 	    get
 	    {
-		    string _SSLCert = m_SSLCert;
-		    return _SSLCert;
+		    return m_SSLCert;
 	    }
 	    set
 	    {
@@ -1087,8 +1041,7 @@ namespace NetSuiteConnector
     {
 	    get
 	    {
-		    string _Tables = m_Tables;
-		    return _Tables;
+		    return m_Tables;
 	    }
 	    set
 	    {
@@ -1109,8 +1062,7 @@ namespace NetSuiteConnector
     {
 	    get
 	    {
-		    string _Timeout = m_Timeout;
-		    return _Timeout;
+		    return m_Timeout;
 	    }
 	    set
 	    {
@@ -1128,8 +1080,7 @@ namespace NetSuiteConnector
     {
 	    get
 	    {
-		    bool _UpperCaseIdentifiers = m_UpperCaseIdentifiers;
-		    return _UpperCaseIdentifiers;
+		    return m_UpperCaseIdentifiers;
 	    }
 	    set
 	    {
@@ -1147,8 +1098,7 @@ namespace NetSuiteConnector
     {
 	    get
 	    {
-		    bool _UseAsyncServices = m_UseAsyncServices;
-		    return _UseAsyncServices;
+		    return m_UseAsyncServices;
 	    }
 	    set
 	    {
@@ -1167,8 +1117,7 @@ namespace NetSuiteConnector
     {
 	    get
 	    {
-		    string _User = m_User;
-		    return _User;
+		    return m_User;
 	    }
 	    set
 	    {
@@ -1187,8 +1136,7 @@ namespace NetSuiteConnector
     {
 	    get
 	    {
-		    bool _UseSandbox = m_UseSandbox;
-		    return _UseSandbox;
+		    return m_UseSandbox;
 	    }
 	    set
 	    {
@@ -1206,8 +1154,7 @@ namespace NetSuiteConnector
     {
 	    get
 	    {
-		    bool _UseSessions = m_UseSessions;
-		    return _UseSessions;
+		    return m_UseSessions;
 	    }
 	    set
 	    {
@@ -1225,8 +1172,7 @@ namespace NetSuiteConnector
     {
 	    get
 	    {
-		    bool _UseUpserts = m_UseUpserts;
-		    return _UseUpserts;
+		    return m_UseUpserts;
 	    }
 	    set
 	    {
@@ -1244,8 +1190,7 @@ namespace NetSuiteConnector
     {
 	    get
 	    {
-		    string _Verbosity = m_Verbosity;
-		    return _Verbosity;
+		    return m_Verbosity;
 	    }
 	    set
 	    {
@@ -1266,8 +1211,7 @@ namespace NetSuiteConnector
     {
 	    get
 	    {
-		    string _Version = m_Version;
-		    return _Version;
+		    return m_Version;
 	    }
 	    set
 	    {
@@ -1285,8 +1229,7 @@ namespace NetSuiteConnector
     {
 	    get
 	    {
-		    string _WebServiceHost = m_WebServiceHost;
-		    return _WebServiceHost;
+		    return m_WebServiceHost;
 	    }
 	    set
 	    {

@@ -22,12 +22,12 @@ namespace NetSuiteConnector
 
         public string GetHost() // Host
         {
-            var host = uri.Host; return host;
+            return uri.Host;
         }
 
         public string GetAbsolutePath() // AbsolutePath
         {
-            var absolutePath = uri.AbsolutePath; return absolutePath;
+            return uri.AbsolutePath;
         }
 
         /// <summary>
@@ -36,7 +36,7 @@ namespace NetSuiteConnector
         /// </summary>
         public string GetLocalPath() // LocalPath
         {
-            var localPath = uri.LocalPath; return localPath;
+            return uri.LocalPath;
         }
 
         /// <summary>
@@ -44,17 +44,17 @@ namespace NetSuiteConnector
         /// </summary>
         public int GetPort() // Port
         {
-            int port = uri.Port; return port;
+            return uri.Port;
         }
 
         public string GetScheme() // Scheme
         {
-            var scheme = uri.Scheme; return scheme;
+            return uri.Scheme;
         }
 
         public bool IsDefaultPort() // IsDefaultPort
         {
-            bool isDefaultPort = uri.IsDefaultPort; return isDefaultPort;
+            return uri.IsDefaultPort;
         }
 
 
