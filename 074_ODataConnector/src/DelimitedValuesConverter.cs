@@ -16,14 +16,12 @@ namespace ODataConnector
     {
         public override bool CanConvertTo(ITypeDescriptorContext context, Type destinationType)
         {
-            bool result = true;
-            return result;
+            return true;
         }
 
         public override bool CanConvertFrom(ITypeDescriptorContext context, Type sourceType)
         {
-            bool result = true;
-            return result;
+            return true;
         }
 
         /// <summary>
@@ -46,8 +44,7 @@ namespace ODataConnector
 
         public override bool GetStandardValuesSupported(ITypeDescriptorContext context)
         {
-            bool supported = true;
-            return supported;
+            return true;
         }
 
         /// <summary>

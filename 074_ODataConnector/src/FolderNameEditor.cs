@@ -12,8 +12,7 @@ namespace ODataConnector
     {
         public override UITypeEditorEditStyle GetEditStyle(ITypeDescriptorContext context)
         {
-            UITypeEditorEditStyle style = UITypeEditorEditStyle.Modal;
-            return style;
+            return UITypeEditorEditStyle.Modal;
         }
 
         public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value)
@@ -46,8 +45,7 @@ namespace ODataConnector
 
         public string GetValue()
         {
-            string result = this.values;
-            return result;
+            return this.values;
         }
 
         public ValueListAttribute(string values)

@@ -106,8 +106,7 @@ namespace ODataConnector {
         }
 
         public static bool SetConfigMode(short mode) {
-            bool result = NativeMethods.SQLSetConfigMode(mode);
-            return result;
+            return NativeMethods.SQLSetConfigMode(mode);
         }
         private sealed class NativeMethods {
             [DllImport("ODBCCP32.DLL", EntryPoint = "SQLWritePrivateProfileStringW")]

@@ -11,8 +11,7 @@ namespace ODataConnector
     {
         public override bool GetPropertiesSupported(ITypeDescriptorContext context)
         {
-            bool supported = true;
-            return supported;
+            return true;
         }
 
         public override PropertyDescriptorCollection GetProperties(ITypeDescriptorContext context, object value, Attribute[] attributes)
