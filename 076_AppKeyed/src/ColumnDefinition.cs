@@ -59,62 +59,52 @@ namespace App.Keyed
 
         public string GetLabel()
         {
-            string result = label;
-            return result;
+            return label;
         }
 
         public string GetName()
         {
-            string result = this.name;
-            return result;
+            return this.name;
         }
 
         public string GetTable()
         {
-            string result = table;
-            return result;
+            return table;
         }
 
         public string GetOriginalName()
         {
-            string result = originalName;
-            return result;
+            return originalName;
         }
 
         public string GetOriginalTable()
         {
-            string result = originalTable;
-            return result;
+            return originalTable;
         }
 
         public int GetColumnType()
         {
-            int result = this.columnType;
-            return result;
+            return this.columnType;
         }
 
         public int GetLength()
         {
-            int result = length;
-            return result;
+            return length;
         }
 
         public int GetDecimals()
         {
-            int result = decimals;
-            return result;
+            return decimals;
         }
 
         public int GetFlags()
         {
-            int result = this.flags;
-            return result;
+            return this.flags;
         }
 
         public int GetCharset()
         {
-            int result = charset;
-            return result;
+            return charset;
         }
     }
 }

@@ -16,14 +16,12 @@ namespace App.Keyed
 
         public int GetStart()
         {
-            int result = start;
-            return result;
+            return start;
         }
 
         public int GetEnd()
         {
-            int result = end;
-            return result;
+            return end;
         }
     }
 }

@@ -4,8 +4,7 @@ namespace App.Keyed
 	{
 		public static string BuildInvalidSizeMessage(int expected, int actual)
 		{
-			string result = "Invalid packet size, expects '" + expected + "' but it's '" + actual + "'.";
-			return result;
+			return "Invalid packet size, expects '" + expected + "' but it's '" + actual + "'.";
 		}
 
 		public static string ExpectsSynMessage = "Expects SYN packet.";

@@ -117,12 +117,10 @@ namespace App.Keyed {
 
 	class DelimitedValuesConverter : TypeConverter {
 		public override bool CanConvertTo(ITypeDescriptorContext context, Type destType) {
-			bool r = true;
-			return r;
+			return true;
 		}
 		public override bool CanConvertFrom(ITypeDescriptorContext context, Type srcType) {
-			bool r = true;
-			return r;
+			return true;
 		}
 		public override Object ConvertTo(ITypeDescriptorContext context, System.Globalization.CultureInfo culture, Object value, Type destType) {
 
@@ -134,8 +132,7 @@ namespace App.Keyed {
 		}
 
 		public override bool GetStandardValuesSupported(ITypeDescriptorContext context) {
-			bool r = true;
-			return r;
+			return true;
 		}
 
 		public override StandardValuesCollection GetStandardValues(ITypeDescriptorContext context) {

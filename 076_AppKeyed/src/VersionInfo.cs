@@ -29,26 +29,22 @@ namespace App.Keyed
 
         public int GetMajor()
         {
-            int result = this.major;
-            return result;
+            return this.major;
         }
 
         public int GetMinor()
         {
-            int result = minor;
-            return result;
+            return minor;
         }
 
         public int GetBuild()
         {
-            int result = this.build;
-            return result;
+            return this.build;
         }
 
         public string GetLabel()
         {
-            string result = label;
-            return result;
+            return label;
         }
     }
 }
