@@ -61,8 +61,7 @@ private bool aspNetImpersonation;
 [DisplayName("ASP Net Impersonation")]
 public bool AspNetImpersonation {
   get {
-    bool result = aspNetImpersonation;
-    return result;
+    return aspNetImpersonation;
   }
   // Each setter writes the typed field and the string entry under the keyword, so the property
   // value and ConnectionString stay in step. Numeric settings are kept as strings and are not
@@ -81,8 +80,7 @@ private bool autoCache;
 [RefreshProperties(RefreshProperties.All)]
 public bool AutoCache {
   get {
-    bool result = autoCache;
-    return result;
+    return autoCache;
   }
   set {
     autoCache = value;
@@ -98,8 +96,7 @@ private string cacheConnection;
 [Description("The connection string for the cache database.")]
 public string CacheConnection {
   get {
-    string result = cacheConnection;
-    return result;
+    return cacheConnection;
   }
   set {
     cacheConnection = value;
@@ -115,8 +112,7 @@ private string cacheLocation;
 [RefreshProperties(RefreshProperties.All)]
 public string CacheLocation {
   get {
-    string result = cacheLocation;
-    return result;
+    return cacheLocation;
   }
   set {
     cacheLocation = value;
@@ -132,8 +128,7 @@ private bool cacheMetadata;
 [DefaultValue(false)]
 public bool CacheMetadata {
   get {
-    bool result = cacheMetadata;
-    return result;
+    return cacheMetadata;
   }
   set {
     cacheMetadata = value;
@@ -149,8 +144,7 @@ private bool executeQuery;
 [DisplayName("Execute Query")]
 public bool ExecuteQuery {
   get {
-    bool result = executeQuery;
-    return result;
+    return executeQuery;
   }
   set {
     executeQuery = value;
@@ -166,8 +160,7 @@ private string firewallAutoDetect;
 [Category("SSH and Firewall")]
 public string FirewallAutoDetect {
   get {
-    string result = firewallAutoDetect;
-    return result;
+    return firewallAutoDetect;
   }
   set {
     firewallAutoDetect = value;
@@ -183,8 +176,7 @@ private string firewallHost;
 [RefreshProperties(RefreshProperties.All)]
 public string FirewallHost {
   get {
-    string result = firewallHost;
-    return result;
+    return firewallHost;
   }
   set {
     firewallHost = value;
@@ -201,8 +193,7 @@ private string firewallPassword;
 [RefreshProperties(RefreshProperties.All)]
 public string FirewallPassword {
   get {
-    string result = firewallPassword;
-    return result;
+    return firewallPassword;
   }
   set {
     firewallPassword = value;
@@ -218,8 +209,7 @@ private string firewallPort;
 [RefreshProperties(RefreshProperties.All)]
 public string FirewallPort {
   get {
-    string result = firewallPort;
-    return result;
+    return firewallPort;
   }
   set {
     firewallPort = value;
@@ -241,8 +231,7 @@ private string firewallType;
 [Category("SSH and Firewall")]
 public string FirewallType {
   get {
-    string result = firewallType;
-    return result;
+    return firewallType;
   }
   set {
     firewallType = value;
@@ -258,8 +247,7 @@ private string firewallUser;
 [RefreshProperties(RefreshProperties.All)]
 public string FirewallUser {
   get {
-    string result = firewallUser;
-    return result;
+    return firewallUser;
   }
   set {
     firewallUser = value;
@@ -275,8 +263,7 @@ private string host;
 [RefreshProperties(RefreshProperties.All)]
 public string Host {
   get {
-    string result = host;
-    return result;
+    return host;
   }
   set {
     host = value;
@@ -292,8 +279,7 @@ private bool includeDualTable;
 [DefaultValue(false)]
 public bool IncludeDualTable {
   get {
-    bool result = includeDualTable;
-    return result;
+    return includeDualTable;
   }
   set {
     includeDualTable = value;
@@ -309,8 +295,7 @@ private string limitKeySize;
 [RefreshProperties(RefreshProperties.All)]
 public string LimitKeySize {
   get {
-    string result = limitKeySize;
-    return result;
+    return limitKeySize;
   }
   set {
     limitKeySize = value;
@@ -327,8 +312,7 @@ private string location;
 [Description("A path to the directory that contains the schema files defining tables, views, and stored procedures.")]
 public string Location {
   get {
-    string result = location;
-    return result;
+    return location;
   }
   set {
     location = value;
@@ -345,8 +329,7 @@ private string logFile;
 [Description("A path to the log file.")]
 public string LogFile {
   get {
-    string result = logFile;
-    return result;
+    return logFile;
   }
   set {
     logFile = value;
@@ -362,8 +345,7 @@ private bool mapToInt;
 [Description("This property controls whether or not the long type maps to SQL_INTEGER instead of SQL_BIGINT. It is false by default.")]
 public bool MapToInt {
   get {
-    bool result = mapToInt;
-    return result;
+    return mapToInt;
   }
   set {
     mapToInt = value;
@@ -379,8 +361,7 @@ private string mapToLongVarchar;
 [DefaultValue("-1")]
 public string MapToLongVarchar {
   get {
-    string result = mapToLongVarchar;
-    return result;
+    return mapToLongVarchar;
   }
   set {
     mapToLongVarchar = value;
@@ -396,8 +377,7 @@ private bool mapToWVarchar;
 [DefaultValue(true)]
 public bool MapToWVarchar {
   get {
-    bool result = mapToWVarchar;
-    return result;
+    return mapToWVarchar;
   }
   set {
     mapToWVarchar = value;
@@ -413,8 +393,7 @@ private string maximumColumnSize;
 [Description("The maximum column size.")]
 public string MaximumColumnSize {
   get {
-    string result = maximumColumnSize;
-    return result;
+    return maximumColumnSize;
   }
   set {
     maximumColumnSize = value;
@@ -430,8 +409,7 @@ private string maxLogFileSize;
 [DisplayName("Max Log File Size")]
 public string MaxLogFileSize {
   get {
-    string result = maxLogFileSize;
-    return result;
+    return maxLogFileSize;
   }
   set {
     maxLogFileSize = value;
@@ -447,8 +425,7 @@ private bool offline;
 [RefreshProperties(RefreshProperties.All)]
 public bool Offline {
   get {
-    bool result = offline;
-    return result;
+    return offline;
   }
   set {
     offline = value;
@@ -464,8 +441,7 @@ private string other;
 [Description("The other parameters necessary to connect to a data source, such as username and password, when applicable.")]
 public string Other {
   get {
-    string result = other;
-    return result;
+    return other;
   }
   set {
     other = value;
@@ -482,8 +458,7 @@ private string password;
 [Category("Authentication")]
 public string Password {
   get {
-    string result = password;
-    return result;
+    return password;
   }
   set {
     password = value;
@@ -499,8 +474,7 @@ private string port;
 [Category("Remoting")]
 public string Port {
   get {
-    string result = port;
-    return result;
+    return port;
   }
   set {
     port = value;
@@ -521,8 +495,7 @@ private string protocol;
 [AllowedValues("None,SSH")]
 public string Protocol {
   get {
-    string result = protocol;
-    return result;
+    return protocol;
   }
   set {
     protocol = value;
@@ -538,8 +511,7 @@ private string pseudoColumns;
 [DisplayName("Pseudo Columns")]
 public string PseudoColumns {
   get {
-    string result = pseudoColumns;
-    return result;
+    return pseudoColumns;
   }
   set {
     pseudoColumns = value;
@@ -555,8 +527,7 @@ private string queryCache;
 [Description("The time duration, in seconds, for which the in-memory cached data is reused.")]
 public string QueryCache {
   get {
-    string result = queryCache;
-    return result;
+    return queryCache;
   }
   set {
     queryCache = value;
@@ -572,8 +543,7 @@ private bool isReadonly;
 [RefreshProperties(RefreshProperties.All)]
 public bool Readonly {
   get {
-    bool result = isReadonly;
-    return result;
+    return isReadonly;
   }
   set {
     isReadonly = value;
@@ -610,8 +580,7 @@ private string scriptLocation;
 [ScriptLocation]
 public string ScriptLocation {
   get {
-    string result = scriptLocation;
-    return result;
+    return scriptLocation;
   }
   set {
     scriptLocation = value;
@@ -627,8 +596,7 @@ private string sshAcceptServerKey;
 [DefaultValue("ANY")]
 public string SshAcceptServerKey {
   get {
-    string result = sshAcceptServerKey;
-    return result;
+    return sshAcceptServerKey;
   }
   set {
     sshAcceptServerKey = value;
@@ -644,8 +612,7 @@ private string sshAuthMode;
 [Category("SSH and Firewall")]
 public string SshAuthMode {
   get {
-    string result = sshAuthMode;
-    return result;
+    return sshAuthMode;
   }
   set {
     sshAuthMode = value;
@@ -661,8 +628,7 @@ private string sshCertStore;
 [RefreshProperties(RefreshProperties.All)]
 public string SshCertStore {
   get {
-    string result = sshCertStore;
-    return result;
+    return sshCertStore;
   }
   set {
     sshCertStore = value;
@@ -679,8 +645,7 @@ private string sshCertStorePassword;
 [DefaultValue("")]
 public string SshCertStorePassword {
   get {
-    string result = sshCertStorePassword;
-    return result;
+    return sshCertStorePassword;
   }
   set {
     sshCertStorePassword = value;
@@ -696,8 +661,7 @@ private string sshCertStoreType;
 [DefaultValue("User")]
 public string SshCertStoreType {
   get {
-    string result = sshCertStoreType;
-    return result;
+    return sshCertStoreType;
   }
   set {
     sshCertStoreType = value;
@@ -713,8 +677,7 @@ private string sshCertSubject;
 [DisplayName("SSH Cert Subject")]
 public string SshCertSubject {
   get {
-    string result = sshCertSubject;
-    return result;
+    return sshCertSubject;
   }
   set {
     sshCertSubject = value;
@@ -730,8 +693,7 @@ private string sshCompressionAlgorithms;
 [Description("A comma-separated list containing all allowable compression algorithms.")]
 public string SshCompressionAlgorithms {
   get {
-    string result = sshCompressionAlgorithms;
-    return result;
+    return sshCompressionAlgorithms;
   }
   set {
     sshCompressionAlgorithms = value;
@@ -747,8 +709,7 @@ private string tables;
 [DisplayName("Tables")]
 public string Tables {
   get {
-    string result = tables;
-    return result;
+    return tables;
   }
   set {
     tables = value;
@@ -764,8 +725,7 @@ private string timeout;
 [DefaultValue("15")]
 public string Timeout {
   get {
-    string result = timeout;
-    return result;
+    return timeout;
   }
   set {
     timeout = value;
@@ -781,8 +741,7 @@ private bool upperCaseIdentifiers;
 [DisplayName("Upper Case Identifiers")]
 public bool UpperCaseIdentifiers {
   get {
-    bool result = upperCaseIdentifiers;
-    return result;
+    return upperCaseIdentifiers;
   }
   set {
     upperCaseIdentifiers = value;
@@ -798,8 +757,7 @@ private string user;
 [DisplayName("User")]
 public string User {
   get {
-    string result = user;
-    return result;
+    return user;
   }
   set {
     user = value;
@@ -815,8 +773,7 @@ private string verbosity;
 [DisplayName("Verbosity")]
 public string Verbosity {
   get {
-    string result = verbosity;
-    return result;
+    return verbosity;
   }
   set {
     verbosity = value;
