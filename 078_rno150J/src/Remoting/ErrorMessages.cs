@@ -143,16 +143,14 @@ namespace Remoting
 		{
 			// The byte is printed as a decimal number, so token 255 gives "Unknown PL_OPTION_TOKEN
 			// '255'".
-			string message = "Unknown PL_OPTION_TOKEN '" + token + "'";
-			return message;
+			return "Unknown PL_OPTION_TOKEN '" + token + "'";
 		}
 
 		public static string UnexpectedPacketType(short expected, short actual)
 		{
 			// The actual type comes first in the text and the expected type second, which is the
 			// reverse of the parameter order. Callers must pass expected first.
-			string text = "Unexpected TDS Packet Type '" + actual + "'. It expects a '" + expected + "' packet.";
-			return text;
+			return "Unexpected TDS Packet Type '" + actual + "'. It expects a '" + expected + "' packet.";
 		}
 
 		public static string FeatureNotSupported(string feature, string version)
@@ -189,52 +187,44 @@ namespace Remoting
 		{
 			// Only the number is shown. A null typeName leaves the quotes empty, because string
 			// concatenation treats null as empty text.
-			string text = "The length '" + length + "' is invalid for type '" + typeName + "'.";
-			return text;
+			return "The length '" + length + "' is invalid for type '" + typeName + "'.";
 		}
 
 		public static string UnknownPacketType(short packetType)
 		{
-			string message = "Unknown TDS Packet Type '" + packetType + "'";
-			return message;
+			return "Unknown TDS Packet Type '" + packetType + "'";
 		}
 
 		public static string InvalidPacket(string packetName)
 		{
-			string message = "Invalid '" + packetName + "' packet.";
-			return message;
+			return "Invalid '" + packetName + "' packet.";
 		}
 
 		public static string DatabaseExists(string database)
 		{
 			// A null name is swapped for empty text so the quotes still close, giving "The
 			// database '' already exists.".
-			string message = "The database '" + ((database == null) ? "" : database) + "' already exists.";
-			return message;
+			return "The database '" + ((database == null) ? "" : database) + "' already exists.";
 		}
 
 		public static string PacketNotSupported(string packetName)
 		{
-			string message = "The packet '" + ((packetName == null) ? "" : packetName) + "' is not supported.";
-			return message;
+			return "The packet '" + ((packetName == null) ? "" : packetName) + "' is not supported.";
 		}
 
 		public static string StatementNotSupported(string sql)
 		{
-			string message = "The SQL statement '" + ((sql == null) ? "" : sql) + "' is not supported.";
-			return message;
+			return "The SQL statement '" + ((sql == null) ? "" : sql) + "' is not supported.";
 		}
 
 		public static string RequestTypeNotSupported(int requestType)
 		{
-			string message = "The Request Type '" + requestType + "' is not supported.";
-			return message;
+			return "The Request Type '" + requestType + "' is not supported.";
 		}
 
 		public static string DataTypeNotSupported(int dataType)
 		{
-			string message = "The data type '" + dataType + "' is not supported.";
-			return message;
+			return "The data type '" + dataType + "' is not supported.";
 		}
 
 		/// <summary>
@@ -243,54 +233,46 @@ namespace Remoting
 		/// </summary>
 		public static string DataTypeNotSupported(string dataType)
 		{
-			string message = "The data type '" + dataType + "' is not supported.";
-			return message;
+			return "The data type '" + dataType + "' is not supported.";
 		}
 
 		public static string NullNotSupported(string typeName)
 		{
-			string message = "The null value is not supported for type '" + typeName + "'.";
-			return message;
+			return "The null value is not supported for type '" + typeName + "'.";
 		}
 
 		public static string VariableNotFound(string variable)
 		{
-			string message = "The variable '" + ((variable == null) ? "" : variable) + "' cannot be found.";
-			return message;
+			return "The variable '" + ((variable == null) ? "" : variable) + "' cannot be found.";
 		}
 
 		public static string TableNotFound(string table)
 		{
-			string message = "The table '" + ((table == null) ? "" : table) + "' cannot be found.";
-			return message;
+			return "The table '" + ((table == null) ? "" : table) + "' cannot be found.";
 		}
 
 		public static string ProcedureNotFound(string procedure)
 		{
-			string message = "The stored procedure '" + ((procedure == null) ? "" : procedure) + "' cannot be found.";
-			return message;
+			return "The stored procedure '" + ((procedure == null) ? "" : procedure) + "' cannot be found.";
 		}
 
 		public static string VariableAlreadyDeclared(string variable)
 		{
-			string message = "The variable name '" + ((variable == null) ? "" : variable) + "' has already been declared. Variable names must be unique within a query batch or stored procedure.";
-			return message;
+			return "The variable name '" + ((variable == null) ? "" : variable) + "' has already been declared. Variable names must be unique within a query batch or stored procedure.";
 		}
 
 		public static string ColumnNotFound(string column)
 		{
 			// A space follows the opening quote, so column "id" gives "The column ' id' cannot be
 			// found in result.".
-			string message = "The column ' " + ((column == null) ? "" : column) + "' cannot be found in result.";
-			return message;
+			return "The column ' " + ((column == null) ? "" : column) + "' cannot be found in result.";
 		}
 
 		public static string SqlSyntaxError(string sql)
 		{
 			// A null statement gives empty quotes. Otherwise the whole SQL text is placed in the
 			// message unchanged.
-			string message = "There is an error in the SQL syntax; check the manual that corresponds to your server for the right syntax for SQL '" + ((sql == null) ? "" : sql) + "'.";
-			return message;
+			return "There is an error in the SQL syntax; check the manual that corresponds to your server for the right syntax for SQL '" + ((sql == null) ? "" : sql) + "'.";
 		}
 
 		public static string MissingParameter(string procedure, string parameter)
@@ -313,27 +295,23 @@ namespace Remoting
 			// Built from LoginFailedPrefix, which already opens the quote, so this only closes it.
 			// For user "sa" the result is "Login failed for user 'sa'.". Reassigning
 			// LoginFailedPrefix changes this text too.
-			string message = ErrorMessages.LoginFailedPrefix + user + "'.";
-			return message;
+			return ErrorMessages.LoginFailedPrefix + user + "'.";
 		}
 
 		public static string TransactionAlreadyStarted()
 		{
 			// This method takes no arguments and always returns the same text.
-			string message = "Invalid transaction begin operation, there is a started transaction for current connection.";
-			return message;
+			return "Invalid transaction begin operation, there is a started transaction for current connection.";
 		}
 
 		public static string InvalidDescriptor(long descriptor)
 		{
-			string message = "The descriptor '" + descriptor + "' is invalid.";
-			return message;
+			return "The descriptor '" + descriptor + "' is invalid.";
 		}
 
 		public static string FunctionNotSupported(string function)
 		{
-			string message = "The function '" + function + "' is not supported.";
-			return message;
+			return "The function '" + function + "' is not supported.";
 		}
 	}
 }

@@ -74,8 +74,7 @@ namespace rno150J
 
         public static ColumnDefinition Copy(ColumnDefinition source)
         {
-            ColumnDefinition copy = new ColumnDefinition(source);
-            return copy;
+            return new ColumnDefinition(source);
         }
 
         /// <summary>
@@ -87,68 +86,57 @@ namespace rno150J
             ColumnDefinition copy = new ColumnDefinition(source);
             copy.name = name;
             copy.label = label;
-            ColumnDefinition result = copy;
-            return result;
+            return copy;
         }
 
         public string GetName()
         {
-            string result = name;
-            return result;
+            return name;
         }
 
         public string GetTable()
         {
-            string result = table;
-            return result;
+            return table;
         }
 
         public string GetOriginalTable()
         {
-            string result = originalTable;
-            return result;
+            return originalTable;
         }
 
         public string GetLabel()
         {
-            string result = label;
-            return result;
+            return label;
         }
 
         public string GetOriginalName()
         {
-            string result = originalName;
-            return result;
+            return originalName;
         }
 
         public int GetCharset()
         {
-            int result = charset;
-            return result;
+            return charset;
         }
 
         public int GetLength()
         {
-            int result = length;
-            return result;
+            return length;
         }
 
         public int GetDataType()
         {
-            int result = dataType;
-            return result;
+            return dataType;
         }
 
         public int GetFlags()
         {
-            int result = flags;
-            return result;
+            return flags;
         }
 
         public int GetDecimals()
         {
-            int result = decimals;
-            return result;
+            return decimals;
         }
     }
 }

@@ -96,9 +96,7 @@ namespace rno150J
             }
 
             // Returns the UTF-16 byte count of the result, for example 6 for "abc".
-            int nBytes = System.Text.Encoding.Unicode.GetByteCount(output);
-
-            return nBytes;
+            return System.Text.Encoding.Unicode.GetByteCount(output);
         }
 
         /// <summary>

@@ -32,26 +32,22 @@ namespace rno150J
 
         public int GetAffectedRows()
         {
-            int result = affectedRows;
-            return result;
+            return affectedRows;
         }
 
         public int GetLastInsertId()
         {
-            int result = lastInsertId;
-            return result;
+            return lastInsertId;
         }
 
         public int GetWarningCount()
         {
-            int result = warningCount;
-            return result;
+            return warningCount;
         }
 
         public string GetInfo()
         {
-            string result = info;
-            return result;
+            return info;
         }
     }
 }

@@ -20,20 +20,17 @@ namespace rno150J
 
         public int GetCode()
         {
-            int result = code;
-            return result;
+            return code;
         }
 
         public string GetSqlState()
         {
-            string result = sqlState;
-            return result;
+            return sqlState;
         }
 
         public string GetMessage()
         {
-            string result = message;
-            return result;
+            return message;
         }
 
         /// <summary>
@@ -41,14 +38,12 @@ namespace rno150J
         /// </summary>
         public ServerError WithMessage(string message)
         {
-            ServerError result = new ServerError(code, sqlState, message);
-            return result;
+            return new ServerError(code, sqlState, message);
         }
 
         public static string GetExceptionMessage(System.Exception error)
         {
-            string result = error.Message;
-            return result;
+            return error.Message;
         }
 
         /// <summary>

@@ -12,37 +12,31 @@ namespace rno150J {
         }
         public string GetHost()
         {
-            string r = this.uri.Host;
-            return r;
+            return this.uri.Host;
         }
         public string GetAbsolutePath()
         {
-            string r = this.uri.AbsolutePath;
-            return r;
+            return this.uri.AbsolutePath;
 
         }
         public string GetLocalPath()
         {
-            string r = this.uri.LocalPath;
-            return r;
+            return this.uri.LocalPath;
         }
         /// <summary>
         /// Returns the scheme's default port when none is written, or -1 if the scheme has none.
         /// </summary>
         public int GetPort()
         {
-            int r = this.uri.Port;
-            return r;
+            return this.uri.Port;
         }
         public string GetScheme()
         {
-            string r = this.uri.Scheme;
-            return r;
+            return this.uri.Scheme;
         }
         public bool IsDefaultPort()
         {
-            bool r = this.uri.IsDefaultPort;
-            return r;
+            return this.uri.IsDefaultPort;
         }
             }
  }

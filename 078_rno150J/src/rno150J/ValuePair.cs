@@ -16,14 +16,12 @@ namespace rno150J
 
         public int GetFirst()
         {
-            int result = first;
-            return result;
+            return first;
         }
 
         public int GetSecond()
         {
-            int result = second;
-            return result;
+            return second;
         }
     }
 }

@@ -15,8 +15,7 @@ namespace rno150J
 
 		public int o()
 		{
-			int retVal = m_severity;
-			return retVal;
+			return m_severity;
 		}
 	}
 }

@@ -46,20 +46,17 @@ namespace rno150J
         public bool RP()
         {
             // Set only by this instance's own start and stop calls, not by querying the listeners.
-            bool isRunning = this.isRunning;
-            return isRunning;
+            return this.isRunning;
         }
 
         public bool RY()
         {
-            bool flag = Start(false);
-            return flag;
+            return Start(false);
         }
 
         public bool Rd()
         {
-            bool flag = Start(true);
-            return flag;
+            return Start(true);
         }
 
         /// <summary>

@@ -24,15 +24,13 @@ namespace rno150J
         [System.Runtime.CompilerServices.SpecialName]
         public bool RZ()
         {
-            bool result = true;
-            return result;
+            return true;
         }
 
         [System.Runtime.CompilerServices.SpecialName]
         public bool MI()
         {
-            bool result = isEnable;
-            return result;
+            return isEnable;
         }
 
         /// <summary>

@@ -98,8 +98,7 @@ namespace EvdeFen.QuickBooksOnline.Remoting {
     /// </summary>
     public string GetDefaultConnectionString() {
 			// The field is formatted directly, so no dictionary entry is needed for this to work.
-			string connectionStr = string.Format("Offline={0}", offline);
-      return connectionStr;
+			return string.Format("Offline={0}", offline);
     }
     /// <summary>
     /// The AutoCache property controls automatic caching of data.
