@@ -11,14 +11,14 @@ namespace App.Reporting
         /// for null, so every getter can assume an absolute Uri.
         /// </summary>
         public UriInspector(string url) { uri = new Uri(url); }
-        public string GetHost() { string host = uri.Host; return host ; }
-        public string GetAbsolutePath() { string path = uri.AbsolutePath; return path ; }
-        public string GetLocalPath() { string path = uri.LocalPath; return path ; }
-        public int GetPort() { int port = uri.Port; return port ; }
-        public string GetScheme() { string scheme = uri.Scheme; return scheme ; }
+        public string GetHost() { return uri.Host; }
+        public string GetAbsolutePath() { return uri.AbsolutePath; }
+        public string GetLocalPath() { return uri.LocalPath; }
+        public int GetPort() { return uri.Port; }
+        public string GetScheme() { return uri.Scheme; }
         /// <summary>
         /// Port is -1 when the scheme has no known default and none is given.
         /// </summary>
-        public bool IsDefaultPort() { bool isDefault = uri.IsDefaultPort; return isDefault ; }
+        public bool IsDefaultPort() { return uri.IsDefaultPort; }
     };
 }
