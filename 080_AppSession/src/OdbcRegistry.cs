@@ -116,8 +116,7 @@ namespace App.Session
             }
 
             // Returns the length of text in UTF-16 bytes, not characters: "A\0\0" gives 6.
-            int result = Encoding.Unicode.GetByteCount(text);
-            return result;
+            return Encoding.Unicode.GetByteCount(text);
         }
 
         public static readonly string DataSourcesSection = "ODBC Data Sources";
