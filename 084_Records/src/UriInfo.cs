@@ -18,39 +18,33 @@ namespace Records
 
 		public string GetHost()
 		{
-			string host = this.uri.Host;
-			return host;
+			return this.uri.Host;
 		}
 
 		public string GetAbsolutePath()
 		{
-			string absolutePath = this.uri.AbsolutePath;
-			return absolutePath;
+			return this.uri.AbsolutePath;
 		}
 
 		public string GetLocalPath()
 		{
-			string localPath = this.uri.LocalPath;
-			return localPath;
+			return this.uri.LocalPath;
 		}
 
 		public int GetPort()
 		{
 			// Gives the scheme's default, such as 443 for https, when the address names no port.
-			int port = this.uri.Port;
-			return port;
+			return this.uri.Port;
 		}
 
 		public string GetScheme()
 		{
-			string scheme = this.uri.Scheme;
-			return scheme;
+			return this.uri.Scheme;
 		}
 
 		public bool IsDefaultPort()
 		{
-			bool isDefaultPort = this.uri.IsDefaultPort;
-			return isDefaultPort;
+			return this.uri.IsDefaultPort;
 		}
 	}
 }
