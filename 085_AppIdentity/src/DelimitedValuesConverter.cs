@@ -10,13 +10,11 @@ namespace App.Identity {
   internal class DelimitedValuesConverter : TypeConverter {
 
     public override bool CanConvertTo(ITypeDescriptorContext context, Type destinationType) {
-      bool result = true;
-      return result;
+      return true;
     }
 
     public override bool CanConvertFrom(ITypeDescriptorContext context, Type sourceType) {
-      bool result = true;
-      return result;
+      return true;
     }
 
     /// <summary>
@@ -33,8 +31,7 @@ namespace App.Identity {
     }
 
     public override bool GetStandardValuesSupported(ITypeDescriptorContext context) {
-      bool supported = true;
-      return supported;
+      return true;
     }
 
     /// <summary>

@@ -10,8 +10,7 @@ namespace App.Identity {
   internal class FilePathEditor : UITypeEditor {
 
     public override UITypeEditorEditStyle GetEditStyle(ITypeDescriptorContext context) {
-      UITypeEditorEditStyle style = UITypeEditorEditStyle.Modal;
-      return style;
+      return UITypeEditorEditStyle.Modal;
     }
 
     public override Object EditValue(ITypeDescriptorContext context, IServiceProvider provider, Object value) {

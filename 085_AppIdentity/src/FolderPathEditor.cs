@@ -10,7 +10,7 @@ namespace App.Identity {
   internal class FolderPathEditor : UITypeEditor {
 
     public override UITypeEditorEditStyle GetEditStyle(ITypeDescriptorContext context) {
-      UITypeEditorEditStyle style = UITypeEditorEditStyle.Modal; return style;
+      return UITypeEditorEditStyle.Modal;
     }
 
     public override Object EditValue(ITypeDescriptorContext context, IServiceProvider provider, Object value) {

@@ -10,8 +10,7 @@ namespace App.Identity {
   /// </summary>
   internal class PropertySortingConverter : System.ComponentModel.ExpandableObjectConverter {
     public override bool GetPropertiesSupported(ITypeDescriptorContext context) {
-      bool supported = true;
-      return supported;
+      return true;
     }
 
     public override PropertyDescriptorCollection GetProperties(ITypeDescriptorContext context, Object value, Attribute[] attributes) {

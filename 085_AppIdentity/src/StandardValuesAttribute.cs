@@ -9,8 +9,7 @@ namespace App.Identity {
     private String values;
 
     public String GetDelimitedValues() {
-      String result = this.values;
-      return result;
+      return this.values;
     }
 
     /// <summary>

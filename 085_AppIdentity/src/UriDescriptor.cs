@@ -18,14 +18,12 @@ namespace App.Identity
 
         public string GetHost()
         {
-            string result = this.uri.Host;
-            return result;
+            return this.uri.Host;
         }
 
         public string GetAbsolutePath()
         {
-            string result = this.uri.AbsolutePath;
-            return result;
+            return this.uri.AbsolutePath;
         }
 
         /// <summary>
@@ -33,8 +31,7 @@ namespace App.Identity
         /// </summary>
         public string GetLocalPath()
         {
-            string result = this.uri.LocalPath;
-            return result;
+            return this.uri.LocalPath;
         }
 
         /// <summary>
@@ -42,20 +39,17 @@ namespace App.Identity
         /// </summary>
         public int GetPort()
         {
-            int result = this.uri.Port;
-            return result;
+            return this.uri.Port;
         }
 
         public string GetScheme()
         {
-            string result = this.uri.Scheme;
-            return result;
+            return this.uri.Scheme;
         }
 
         public bool IsUsingDefaultPort()
         {
-            bool result = this.uri.IsDefaultPort;
-            return result;
+            return this.uri.IsDefaultPort;
         }
     }
 }
