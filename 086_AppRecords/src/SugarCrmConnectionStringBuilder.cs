@@ -52,7 +52,7 @@ namespace App.Records {
 		[Description("The location of the settings file where the authentication token is saved.")]
 		[Category("Authentication")]
 		public string AuthSettingsLocation {
-			get { string value = authSettingsLocation; return value; }
+			get { return authSettingsLocation; }
 			set {
 				authSettingsLocation = value; StoreValue("Auth Settings Location", value); }}
 		#endregion
@@ -66,7 +66,7 @@ namespace App.Records {
 		[Description("The AutoCache property controls automatic caching of data.")]
 		[RefreshProperties(RefreshProperties.All)]
 		public bool AutoCache {
-			get { bool value = autoCache; return value; }
+			get { return autoCache; }
 			set {
 				autoCache = value; StoreValue("Auto Cache", value); }}
 		#endregion
@@ -80,7 +80,7 @@ namespace App.Records {
 		[DisplayName("Cache Connection")]
 		[Description("The connection string for the cache database.")]
 		public string CacheConnection {
-			get { string value = cacheConnection; return value; }
+			get { return cacheConnection; }
 			set {
 				cacheConnection = value; StoreValue("Cache Connection", value); }}
 		#endregion
@@ -94,7 +94,7 @@ namespace App.Records {
 		[Description("Specifies the path to the cache when caching to a file.")]
 		[RefreshProperties(RefreshProperties.All)]
 		public string CacheLocation {
-			get { string value = cacheLocation; return value; }
+			get { return cacheLocation; }
 			set {
 				cacheLocation = value; StoreValue("Cache Location", value); }}
 		#endregion
@@ -108,7 +108,7 @@ namespace App.Records {
 		[RefreshProperties(RefreshProperties.All)]
 		[Category("Caching")]
 		public bool CacheMetadata {
-			get { bool value = cacheMetadata; return value; }
+			get { return cacheMetadata; }
 			set {
 				cacheMetadata = value; StoreValue("Cache Metadata", value); }}
 		#endregion
@@ -123,7 +123,7 @@ namespace App.Records {
 		[DisplayName("Firewall Password")]
 		[RefreshProperties(RefreshProperties.All)]
 		public string FirewallPassword {
-			get { string value = firewallPassword; return value; }
+			get { return firewallPassword; }
 			set {
 				firewallPassword = value; StoreValue("Firewall Password", value); }}
 		#endregion
@@ -137,7 +137,7 @@ namespace App.Records {
 		[Category("Firewall")]
 		[RefreshProperties(RefreshProperties.All)]
 		public string FirewallPort {
-			get { string value = firewallPort; return value; }
+			get { return firewallPort; }
 			set {
 				firewallPort = value; StoreValue("Firewall Port", value); }}
 		#endregion
@@ -151,7 +151,7 @@ namespace App.Records {
 		[Category("Firewall")]
 		[DisplayName("Firewall Server")]
 		public string FirewallServer {
-			get { string value = firewallServer; return value; }
+			get { return firewallServer; }
 			set {
 				firewallServer = value; StoreValue("Firewall Server", value); }}
 		#endregion
@@ -167,7 +167,7 @@ namespace App.Records {
 		[ValueList("NONE,TUNNEL,SOCKS4,SOCKS5")]
 		[RefreshProperties(RefreshProperties.All)]
 		public string FirewallType {
-			get { string value = this.firewallType; return value; }
+			get { return this.firewallType; }
 			set {
 				this.firewallType = value; StoreValue("Firewall Type", value); }}
 		#endregion
@@ -181,7 +181,7 @@ namespace App.Records {
 		[Description("The user name to authenticate with the firewall.")]
 		[Category("Firewall")]
 		public string FirewallUser {
-			get { string value = this.firewallUser; return value; }
+			get { return this.firewallUser; }
 			set {
 				this.firewallUser = value; StoreValue("Firewall User", value); }}
 		#endregion
@@ -195,7 +195,7 @@ namespace App.Records {
 		[DisplayName("Include Dual Table")]
 		[RefreshProperties(RefreshProperties.All)]
 		public bool IncludeDualTable {
-			get { bool value = includeDualTable; return value; }
+			get { return includeDualTable; }
 			set {
 				includeDualTable = value; StoreValue("Include Dual Table", value); }}
 		#endregion
@@ -209,7 +209,7 @@ namespace App.Records {
 		[RefreshProperties(RefreshProperties.All)]
 		[DefaultValue("255")]
 		public string LimitKeySize {
-			get { string value = limitKeySize; return value; }
+			get { return limitKeySize; }
 			set {
 				limitKeySize = value; StoreValue("Limit Key Size", value); }}
 		#endregion
@@ -224,7 +224,7 @@ namespace App.Records {
 		[DefaultValue("")]
 		[Editor(typeof(FolderPathEditor), typeof(UITypeEditor))]
 		public string Location {
-			get { string value = location; return value; }
+			get { return location; }
 			set {
 				location = value; StoreValue("Location", value); }}
 		#endregion
@@ -239,7 +239,7 @@ namespace App.Records {
 		[Category("Logging")]
 		[DisplayName("Logfile")]
 		public string Logfile {
-			get { string value = logfile; return value; }
+			get { return logfile; }
 			set {
 				logfile = value; StoreValue("Logfile", value); }}
 		#endregion
@@ -253,7 +253,7 @@ namespace App.Records {
 		[Description("This property controls whether or not the long type maps to SQL_INTEGER instead of SQL_BIGINT. It is false by default.")]
 		[DisplayName("Map To Int")]
 		public bool MapToInt {
-			get { bool value = mapToInt; return value; }
+			get { return mapToInt; }
 			set {
 				mapToInt = value; StoreValue("Map To Int", value); }}
 		#endregion
@@ -267,7 +267,7 @@ namespace App.Records {
 		[DisplayName("Map To Long Varchar")]
 		[Category("")]
 		public string MapToLongVarchar {
-			get { string value = mapToLongVarchar; return value; }
+			get { return mapToLongVarchar; }
 			set {
 				mapToLongVarchar = value; StoreValue("Map To Long Varchar", value); }}
 		#endregion
@@ -281,7 +281,7 @@ namespace App.Records {
 		[Category("")]
 		[RefreshProperties(RefreshProperties.All)]
 		public bool MapToWVarchar {
-			get { bool value = mapToWVarchar; return value; }
+			get { return mapToWVarchar; }
 			set {
 				mapToWVarchar = value; StoreValue("Map To WVarchar", value); }}
 		#endregion
@@ -295,7 +295,7 @@ namespace App.Records {
 		[Category("")]
 		[RefreshProperties(RefreshProperties.All)]
 		public string MaximumColumnSize {
-			get { string value = maximumColumnSize; return value; }
+			get { return maximumColumnSize; }
 			set {
 				maximumColumnSize = value; StoreValue("Maximum Column Size", value); }}
 		#endregion
@@ -309,7 +309,7 @@ namespace App.Records {
 		[DefaultValue("")]
 		[Category("Logging")]
 		public string MaxLogFileSize {
-			get { string value = maxLogFileSize; return value; }
+			get { return maxLogFileSize; }
 			set {
 				maxLogFileSize = value; StoreValue("Max Log File Size", value); }}
 		#endregion
@@ -323,7 +323,7 @@ namespace App.Records {
 		[Description("The consumer key obtained from the OAuth token settings.")]
 		[RefreshProperties(RefreshProperties.All)]
 		public string OAuthClientId {
-			get { string value = oauthClientId; return value; }
+			get { return oauthClientId; }
 			set {
 				oauthClientId = value; StoreValue("OAuth Client Id", value); }}
 		#endregion
@@ -337,7 +337,7 @@ namespace App.Records {
 		[Category("OAuth")]
 		[DefaultValue("")]
 		public string OAuthClientSecret {
-			get { string value = oauthClientSecret; return value; }
+			get { return oauthClientSecret; }
 			set {
 				oauthClientSecret = value; StoreValue("OAuth Client Secret", value); }}
 		#endregion
@@ -351,7 +351,7 @@ namespace App.Records {
 		[RefreshProperties(RefreshProperties.All)]
 		[DisplayName("Offline")]
 		public bool Offline {
-			get { bool value = offline; return value; }
+			get { return offline; }
 			set {
 				offline = value; StoreValue("Offline", value); }}
 		#endregion
@@ -365,7 +365,7 @@ namespace App.Records {
 		[DefaultValue("")]
 		[Description("The other parameters necessary to connect to a data source, such as username and password, when applicable.")]
 		public string Other {
-			get { string value = other; return value; }
+			get { return other; }
 			set {
 				other = value; StoreValue("Other", value); }}
 		#endregion
@@ -381,7 +381,7 @@ namespace App.Records {
 		[DisplayName("Password")]
 		[DefaultValue("")]
 		public string Password {
-			get { string value = this.password; return value; }
+			get { return this.password; }
 			set {
 				this.password = value; StoreValue("Password", value); }}
 		#endregion
@@ -397,7 +397,7 @@ namespace App.Records {
 		[Description("The proxy server authorization scheme (default: BASIC).")]
 		[RefreshProperties(RefreshProperties.All)]
 		public string ProxyAuthScheme {
-			get { string value = proxyAuthScheme; return value; }
+			get { return proxyAuthScheme; }
 			set {
 				proxyAuthScheme = value; StoreValue("Proxy Auth Scheme", value); }}
 		#endregion
@@ -411,7 +411,7 @@ namespace App.Records {
 		[DisplayName("Proxy Auto Detect")]
 		[RefreshProperties(RefreshProperties.All)]
 		public bool ProxyAutoDetect {
-			get { bool value = proxyAutoDetect; return value; }
+			get { return proxyAutoDetect; }
 			set {
 				proxyAutoDetect = value; StoreValue("Proxy Auto Detect", value); }}
 		#endregion
@@ -426,7 +426,7 @@ namespace App.Records {
 		[PasswordPropertyText(true)]
 		[DisplayName("Proxy Password")]
 		public string ProxyPassword {
-			get { string value = proxyPassword; return value; }
+			get { return proxyPassword; }
 			set {
 				proxyPassword = value; StoreValue("Proxy Password", value); }}
 		#endregion
@@ -440,7 +440,7 @@ namespace App.Records {
 		[DisplayName("Proxy Port")]
 		[Description("The TCP port for the proxy ProxyServer (default: 80).")]
 		public string ProxyPort {
-			get { string value = proxyPort; return value; }
+			get { return proxyPort; }
 			set {
 				proxyPort = value; StoreValue("Proxy Port", value); }}
 		#endregion
@@ -454,7 +454,7 @@ namespace App.Records {
 		[Category("Proxy")]
 		[DefaultValue("")]
 		public string ProxyServer {
-			get { string value = proxyServer; return value; }
+			get { return proxyServer; }
 			set {
 				proxyServer = value; StoreValue("Proxy Server", value); }}
 		#endregion
@@ -470,7 +470,7 @@ namespace App.Records {
 		[ValueList("AUTO,ALWAYS,NEVER,TUNNEL")]
 		[RefreshProperties(RefreshProperties.All)]
 		public string ProxySslType {
-			get { string value = proxySslType; return value; }
+			get { return proxySslType; }
 			set {
 				proxySslType = value; StoreValue("Proxy SSL Type", value); }}
 		#endregion
@@ -484,7 +484,7 @@ namespace App.Records {
 		[Description("A user name, if authentication is to be used for the proxy.")]
 		[DisplayName("Proxy User")]
 		public string ProxyUser {
-			get { string value = proxyUser; return value; }
+			get { return proxyUser; }
 			set {
 				proxyUser = value; StoreValue("Proxy User", value); }}
 		#endregion
@@ -498,7 +498,7 @@ namespace App.Records {
 		[Category("")]
 		[DisplayName("Pseudo Columns")]
 		public string PseudoColumns {
-			get { string value = pseudoColumns; return value; }
+			get { return pseudoColumns; }
 			set {
 				pseudoColumns = value; StoreValue("Pseudo Columns", value); }}
 		#endregion
@@ -512,7 +512,7 @@ namespace App.Records {
 		[Description("The time duration, in seconds, for which the in-memory cached data is reused.")]
 		[DefaultValue("")]
 		public string QueryCache {
-			get { string value = queryCache; return value; }
+			get { return queryCache; }
 			set {
 				queryCache = value; StoreValue("Query Cache", value); }}
 		#endregion
@@ -526,7 +526,7 @@ namespace App.Records {
 		[Category("")]
 		[DisplayName("Readonly")]
 		public bool Readonly {
-			get { bool value = readonlyAccess; return value; }
+			get { return readonlyAccess; }
 			set {
 				readonlyAccess = value; StoreValue("Readonly", value); }}
 		#endregion
@@ -555,7 +555,7 @@ namespace App.Records {
 		[Editor(typeof(MultilineStringEditor), typeof(UITypeEditor))]
 		[DefaultValue("")]
 		public string SslCert {
-			get { string value = sslCert; return value; }
+			get { return sslCert; }
 			set {
 				sslCert = value; StoreValue("SSL Cert", value); }}
 		#endregion
@@ -569,7 +569,7 @@ namespace App.Records {
 		[RefreshProperties(RefreshProperties.All)]
 		[Category("Schema")]
 		public string Tables {
-			get { string value = tables; return value; }
+			get { return tables; }
 			set {
 				tables = value; StoreValue("Tables", value); }}
 		#endregion
@@ -583,7 +583,7 @@ namespace App.Records {
 		[DefaultValue("60")]
 		[DisplayName("Timeout")]
 		public string Timeout {
-			get { string value = timeout; return value; }
+			get { return timeout; }
 			set {
 				timeout = value; StoreValue("Timeout", value); }}
 		#endregion
@@ -597,7 +597,7 @@ namespace App.Records {
 		[DisplayName("Upper Case Identifiers")]
 		[DefaultValue(false)]
 		public bool UpperCaseIdentifiers {
-			get { bool value = upperCaseIdentifiers; return value; }
+			get { return upperCaseIdentifiers; }
 			set {
 				upperCaseIdentifiers = value; StoreValue("Upper Case Identifiers", value); }}
 		#endregion
@@ -612,7 +612,7 @@ namespace App.Records {
 		[Description("The URL of the SugarCRM account.")]
 		[Category("Authentication")]
 		public string Url {
-			get { string value = url; return value; }
+			get { return url; }
 			set {
 				url = value; StoreValue("URL", value); }}
 		#endregion
@@ -627,7 +627,7 @@ namespace App.Records {
 		[CredentialField]
 		[DefaultValue("")]
 		public string User {
-			get { string value = user; return value; }
+			get { return user; }
 			set {
 				user = value; StoreValue("User", value); }}
 		#endregion
@@ -641,7 +641,7 @@ namespace App.Records {
 		[RefreshProperties(RefreshProperties.All)]
 		[DefaultValue("1")]
 		public string Verbosity {
-			get { string value = verbosity; return value; }
+			get { return verbosity; }
 			set {
 				verbosity = value; StoreValue("Verbosity", value); }}
 		#endregion

@@ -26,8 +26,7 @@ namespace App.Records {
         /// The Host of the current instance.
         /// </returns>
         public string GetHost() {
-            string host = this.uri.Host;
-            return host;
+            return this.uri.Host;
         }
         
         /// <summary>
@@ -37,8 +36,7 @@ namespace App.Records {
         /// The absolute path of this URI.
         /// </returns>
         public string GetAbsolutePath() {
-            string absolutePath = this.uri.AbsolutePath;
-            return absolutePath;
+            return this.uri.AbsolutePath;
         }
         
         /// <summary>
@@ -50,8 +48,7 @@ namespace App.Records {
         public string GetLocalPath() {
             // Only file URIs are unescaped into an operating-system path; for any other scheme
             // this gives the same text as the absolute path.
-            string localPath = this.uri.LocalPath;
-            return localPath;
+            return this.uri.LocalPath;
         }
         
         /// <summary>
@@ -63,8 +60,7 @@ namespace App.Records {
         public int GetPort() {
             // When the text names no port, this is the scheme's default, such as 443 for https, or
             // -1 if the scheme has none.
-            int port = this.uri.Port;
-            return port;
+            return this.uri.Port;
         }
         
         /// <summary>
@@ -74,8 +70,7 @@ namespace App.Records {
         /// The scheme for this URI.
         /// </returns>
         public string GetScheme() {
-            string scheme = this.uri.Scheme;
-            return scheme;
+            return this.uri.Scheme;
         }
         
         /// <summary>
@@ -85,8 +80,7 @@ namespace App.Records {
         /// true if the scheme-specific port for this URI is the default port; otherwise, false.
         /// </returns>
         public bool IsDefaultPort() {
-            bool isDefaultPort = this.uri.IsDefaultPort;
-            return isDefaultPort;
+            return this.uri.IsDefaultPort;
         }
     }
 }
