@@ -142,8 +142,7 @@ namespace App.Labels
 		/// Boolean properties.
 		/// </summary>
 		public string BuildDefaultConnectionString(){
-			string result = string.Format("Offline={0}", Offline);
-			return result;
+			return string.Format("Offline={0}", Offline);
 		}
 		
 		[Credential]
@@ -154,8 +153,7 @@ namespace App.Labels
 		[System.ComponentModel.Description("The Authentication Token of the account connecting to Evdeza CRM.")]
 		public string AuthToken {
 			get {
-				string value = authToken;
-				return value;
+				return authToken;
 			}
 			// Every setter writes the field first and then the base dictionary under the spaced
 			// display name. The ConnectionString text and the typed property therefore agree after
@@ -173,8 +171,7 @@ namespace App.Labels
 		[System.ComponentModel.RefreshPropertiesAttribute(System.ComponentModel.RefreshProperties.All)]
 		public bool AutoCache {
 			get {
-				bool value = autoCache;
-				return value;
+				return autoCache;
 			}
 			set {
 				autoCache = value;
@@ -189,8 +186,7 @@ namespace App.Labels
 		[System.ComponentModel.Category("Caching")]
 		public string CacheConnection {
 			get {
-				string value = cacheConnection;
-				return value;
+				return cacheConnection;
 			}
 			set {
 				cacheConnection = value;
@@ -205,8 +201,7 @@ namespace App.Labels
 		[System.ComponentModel.DisplayName("Cache Location")]
 		public string CacheLocation {
 			get {
-				string value = cacheLocation;
-				return value;
+				return cacheLocation;
 			}
 			set {
 				cacheLocation = value;
@@ -221,8 +216,7 @@ namespace App.Labels
 		[System.ComponentModel.RefreshPropertiesAttribute(System.ComponentModel.RefreshProperties.All)]
 		public bool CacheMetadata {
 			get {
-				bool value = cacheMetadata;
-				return value;
+				return cacheMetadata;
 			}
 			set {
 				cacheMetadata = value;
@@ -238,8 +232,7 @@ namespace App.Labels
 		[System.ComponentModel.DefaultValue("")]
 		public string FirewallPassword {
 			get {
-				string value = firewallPassword;
-				return value;
+				return firewallPassword;
 			}
 			set {
 				firewallPassword = value;
@@ -254,8 +247,7 @@ namespace App.Labels
 		[System.ComponentModel.RefreshPropertiesAttribute(System.ComponentModel.RefreshProperties.All)]
 		public string FirewallPort {
 			get {
-				string value = firewallPort;
-				return value;
+				return firewallPort;
 			}
 			set {
 				firewallPort = value;
@@ -270,8 +262,7 @@ namespace App.Labels
 		[System.ComponentModel.DefaultValue("")]
 		public string FirewallServer {
 			get {
-				string value = firewallServer;
-				return value;
+				return firewallServer;
 			}
 			set {
 				firewallServer = value;
@@ -292,8 +283,7 @@ namespace App.Labels
 		[System.ComponentModel.TypeConverterAttribute(typeof(ValueListConverter))]
 		public string FirewallType {
 			get {
-				string value = firewallType;
-				return value;
+				return firewallType;
 			}
 			set {
 				firewallType = value;
@@ -308,8 +298,7 @@ namespace App.Labels
 		[System.ComponentModel.Category("Firewall")]
 		public string FirewallUser {
 			get {
-				string value = firewallUser;
-				return value;
+				return firewallUser;
 			}
 			set {
 				firewallUser = value;
@@ -324,8 +313,7 @@ namespace App.Labels
 		[System.ComponentModel.DisplayName("Include Dual Table")]
 		public bool IncludeDualTable {
 			get {
-				bool value = includeDualTable;
-				return value;
+				return includeDualTable;
 			}
 			set {
 				includeDualTable = value;
@@ -340,8 +328,7 @@ namespace App.Labels
 		[System.ComponentModel.Description("The maximum length of a primary key column.")]
 		public string LimitKeySize {
 			get {
-				string value = limitKeySize;
-				return value;
+				return limitKeySize;
 			}
 			set {
 				limitKeySize = value;
@@ -357,8 +344,7 @@ namespace App.Labels
 		[System.ComponentModel.RefreshPropertiesAttribute(System.ComponentModel.RefreshProperties.All)]
 		public string Location {
 			get {
-				string value = location;
-				return value;
+				return location;
 			}
 			set {
 				location = value;
@@ -374,8 +360,7 @@ namespace App.Labels
 		[System.ComponentModel.DefaultValue("")]
 		public string Logfile {
 			get {
-				string value = logfile;
-				return value;
+				return logfile;
 			}
 			set {
 				logfile = value;
@@ -390,8 +375,7 @@ namespace App.Labels
 		[System.ComponentModel.Description("This property controls whether or not the long type maps to SQL_INTEGER instead of SQL_BIGINT. It is false by default.")]
 		public bool MapToInt {
 			get {
-				bool value = mapToInt;
-				return value;
+				return mapToInt;
 			}
 			set {
 				mapToInt = value;
@@ -406,8 +390,7 @@ namespace App.Labels
 		[System.ComponentModel.Category("")]
 		public string MapToLongVarchar {
 			get {
-				string value = mapToLongVarchar;
-				return value;
+				return mapToLongVarchar;
 			}
 			set {
 				mapToLongVarchar = value;
@@ -422,8 +405,7 @@ namespace App.Labels
 		[System.ComponentModel.RefreshPropertiesAttribute(System.ComponentModel.RefreshProperties.All)]
 		public bool MapToWVarchar {
 			get {
-				bool value = mapToWVarchar;
-				return value;
+				return mapToWVarchar;
 			}
 			set {
 				mapToWVarchar = value;
@@ -438,8 +420,7 @@ namespace App.Labels
 		[System.ComponentModel.Description("The maximum column size.")]
 		public string MaximumColumnSize {
 			get {
-				string value = maximumColumnSize;
-				return value;
+				return maximumColumnSize;
 			}
 			set {
 				maximumColumnSize = value;
@@ -454,8 +435,7 @@ namespace App.Labels
 		[System.ComponentModel.DefaultValue("")]
 		public string MaxLogFileSize {
 			get {
-				string value = maxLogFileSize;
-				return value;
+				return maxLogFileSize;
 			}
 			set {
 				maxLogFileSize = value;
@@ -470,8 +450,7 @@ namespace App.Labels
 		[System.ComponentModel.Category("Caching")]
 		public bool Offline {
 			get {
-				bool value = offline;
-				return value;
+				return offline;
 			}
 			set {
 				offline = value;
@@ -486,8 +465,7 @@ namespace App.Labels
 		[System.ComponentModel.Description("The other parameters necessary to connect to a data source, such as username and password, when applicable.")]
 		public string Other {
 			get {
-				string value = other;
-				return value;
+				return other;
 			}
 			set {
 				other = value;
@@ -502,8 +480,7 @@ namespace App.Labels
 		[System.ComponentModel.DefaultValue("200")]
 		public string PageSize {
 			get {
-				string value = pageSize;
-				return value;
+				return pageSize;
 			}
 			set {
 				pageSize = value;
@@ -520,8 +497,7 @@ namespace App.Labels
 		[System.ComponentModel.PasswordPropertyText(true)]
 		public string Password {
 			get {
-				string value = password;
-				return value;
+				return password;
 			}
 			set {
 				password = value;
@@ -541,8 +517,7 @@ namespace App.Labels
 		[System.ComponentModel.DisplayName("Proxy Auth Scheme")]
 		public string ProxyAuthScheme {
 			get {
-				string value = proxyAuthScheme;
-				return value;
+				return proxyAuthScheme;
 			}
 			set {
 				proxyAuthScheme = value;
@@ -557,8 +532,7 @@ namespace App.Labels
 		[System.ComponentModel.DefaultValue(true)]
 		public bool ProxyAutoDetect {
 			get {
-				bool value = proxyAutoDetect;
-				return value;
+				return proxyAutoDetect;
 			}
 			set {
 				proxyAutoDetect = value;
@@ -574,8 +548,7 @@ namespace App.Labels
 		[System.ComponentModel.RefreshPropertiesAttribute(System.ComponentModel.RefreshProperties.All)]
 		public string ProxyPassword {
 			get {
-				string value = proxyPassword;
-				return value;
+				return proxyPassword;
 			}
 			set {
 				proxyPassword = value;
@@ -590,8 +563,7 @@ namespace App.Labels
 		[System.ComponentModel.Description("The TCP port for the proxy ProxyServer (default: 80).")]
 		public string ProxyPort {
 			get {
-				string value = proxyPort;
-				return value;
+				return proxyPort;
 			}
 			set {
 				proxyPort = value;
@@ -606,8 +578,7 @@ namespace App.Labels
 		[System.ComponentModel.DisplayName("Proxy Server")]
 		public string ProxyServer {
 			get {
-				string value = proxyServer;
-				return value;
+				return proxyServer;
 			}
 			set {
 				proxyServer = value;
@@ -627,8 +598,7 @@ namespace App.Labels
 		[System.ComponentModel.TypeConverterAttribute(typeof(ValueListConverter))]
 		public string ProxySslType {
 			get {
-				string value = proxySslType;
-				return value;
+				return proxySslType;
 			}
 			set {
 				proxySslType = value;
@@ -643,8 +613,7 @@ namespace App.Labels
 		[System.ComponentModel.DefaultValue("")]
 		public string ProxyUser {
 			get {
-				string value = proxyUser;
-				return value;
+				return proxyUser;
 			}
 			set {
 				proxyUser = value;
@@ -659,8 +628,7 @@ namespace App.Labels
 		[System.ComponentModel.Description("Indicates whether or not to include pseudo columns as columns to the table.")]
 		public string PseudoColumns {
 			get {
-				string value = pseudoColumns;
-				return value;
+				return pseudoColumns;
 			}
 			set {
 				pseudoColumns = value;
@@ -675,8 +643,7 @@ namespace App.Labels
 		[System.ComponentModel.DefaultValue("")]
 		public string QueryCache {
 			get {
-				string value = queryCache;
-				return value;
+				return queryCache;
 			}
 			set {
 				queryCache = value;
@@ -691,8 +658,7 @@ namespace App.Labels
 		[System.ComponentModel.DisplayName("Readonly")]
 		public bool Readonly {
 			get {
-				bool value = readOnly;
-				return value;
+				return readOnly;
 			}
 			set {
 				readOnly = value;
@@ -727,8 +693,7 @@ namespace App.Labels
 		[System.ComponentModel.DisplayName("SSL Cert")]
 		public string SslCert {
 			get {
-				string value = sslCert;
-				return value;
+				return sslCert;
 			}
 			set {
 				sslCert = value;
@@ -743,8 +708,7 @@ namespace App.Labels
 		[System.ComponentModel.RefreshPropertiesAttribute(System.ComponentModel.RefreshProperties.All)]
 		public string Tables {
 			get {
-				string value = tables;
-				return value;
+				return tables;
 			}
 			set {
 				tables = value;
@@ -759,8 +723,7 @@ namespace App.Labels
 		[System.ComponentModel.Description("The value in seconds until the timeout error is thrown, canceling the operation.")]
 		public string Timeout {
 			get {
-				string value = timeout;
-				return value;
+				return timeout;
 			}
 			set {
 				timeout = value;
@@ -775,8 +738,7 @@ namespace App.Labels
 		[System.ComponentModel.DisplayName("Upper Case Identifiers")]
 		public bool UpperCaseIdentifiers {
 			get {
-				bool value = upperCaseIdentifiers;
-				return value;
+				return upperCaseIdentifiers;
 			}
 			set {
 				upperCaseIdentifiers = value;
@@ -792,8 +754,7 @@ namespace App.Labels
 		[System.ComponentModel.Description("The user who is authenticating to Evdeza CRM.")]
 		public string User {
 			get {
-				string value = user;
-				return value;
+				return user;
 			}
 			set {
 				user = value;
@@ -808,8 +769,7 @@ namespace App.Labels
 		[System.ComponentModel.DisplayName("Verbosity")]
 		public string Verbosity {
 			get {
-				string value = verbosity;
-				return value;
+				return verbosity;
 			}
 			set {
 				verbosity = value;
