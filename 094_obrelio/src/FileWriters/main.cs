@@ -13,8 +13,7 @@ namespace FileWriters {
 
         private static Dictionary<string, Dictionary<string, string>> CreateSettings()
         {
-            Dictionary<string, Dictionary<string, string>> result = new Dictionary<string, Dictionary<string, string>>();
-            return result;
+            return new Dictionary<string, Dictionary<string, string>>();
         }
 
         public string GetValue(string code)
@@ -34,9 +33,7 @@ namespace FileWriters {
 
         public bool HasValue(string code)
         {
-            bool result = (GetValue(code) != null);
-
-            return result;
+            return (GetValue(code) != null);
         }
 
         public string[] GetValues()
@@ -54,9 +51,7 @@ namespace FileWriters {
 
         public static ProviderSettings GetFacebookSettings()
         {
-            ProviderSettings result = ProviderSettings.GetSettings("Facebook");
-
-            return result;
+            return ProviderSettings.GetSettings("Facebook");
         }
 
         public static ProviderSettings GetSettings(string language)

@@ -111,8 +111,7 @@ namespace TorreDex {
       /// </summary>
       public string ConnectionString {
       	 get {
-          string compatibleConnectionString = base.ConnectionString;
-          return compatibleConnectionString;
+          return base.ConnectionString;
         }
         // A null or empty value is replaced by a minimal default string instead of leaving the
         // builder empty. The base setter parses the text and routes each key through the
@@ -134,8 +133,7 @@ namespace TorreDex {
       /// String.Format gives "Offline=False".
       /// </summary>
       public String GetDefaultConnectionString() {
-      	String connectionStringDefault = String.Format("Offline={0}", Offline);
-      	return connectionStringDefault;
+      	return String.Format("Offline={0}", Offline);
       }
 
       
@@ -153,8 +151,7 @@ namespace TorreDex {
       [DefaultValue("JSON")]
       public String AggregateFormat {
         get {
-          String value = _AggregateFormat;
-          return value;
+          return _AggregateFormat;
         }
         // Setting a property updates the typed field and the base dictionary together, so typed
         // reads and the rebuilt ConnectionString never disagree.
@@ -173,8 +170,7 @@ namespace TorreDex {
       [DisplayName("Authenticate As Page")]
       public String AuthenticateAsPage {
         get {
-          String value = _AuthenticateAsPage;
-          return value;
+          return _AuthenticateAsPage;
         }
         set {
           _AuthenticateAsPage = value;
@@ -191,8 +187,7 @@ namespace TorreDex {
       [Category("Caching")]
       public bool AutoCache {
         get {
-          bool value = _AutoCache;
-          return value;
+          return _AutoCache;
         }
         // A bool is boxed and stored as "True" or "False" through Convert.ToString.
         set {
@@ -210,8 +205,7 @@ namespace TorreDex {
       [RefreshProperties(RefreshProperties.All)]
       public String CacheConnection {
         get {
-          String value = _CacheConnection;
-          return value;
+          return _CacheConnection;
         }
         set {
           _CacheConnection = value;
@@ -228,8 +222,7 @@ namespace TorreDex {
       [Category("Caching")]
       public string CacheLocation {
         get {
-          string value = _CacheLocation;
-          return value;
+          return _CacheLocation;
         }
         set {
           _CacheLocation = value;
@@ -246,8 +239,7 @@ namespace TorreDex {
       [Description("Whether or not to cache the table metadata. The cache will be stored in memory unless CacheConnection or CacheLocation are set.")]
       public bool CacheMetadata {
         get {
-          bool value = _CacheMetadata;
-          return value;
+          return _CacheMetadata;
         }
         set {
           _CacheMetadata = value;
@@ -269,8 +261,7 @@ namespace TorreDex {
       [PasswordPropertyText(true)]
       public String FirewallPassword {
         get {
-          String value = _FirewallPassword;
-          return value;
+          return _FirewallPassword;
         }
         set {
           _FirewallPassword = value;
@@ -287,8 +278,7 @@ namespace TorreDex {
       [Description("The TCP port for the firewall FirewallServer -- see the description of the FirewallServer option for details.")]
       public String FirewallPort {
         get {
-          String value = _FirewallPort;
-          return value;
+          return _FirewallPort;
         }
         set {
           _FirewallPort = value;
@@ -305,8 +295,7 @@ namespace TorreDex {
       [Description("Specify a firewall name or IP address to authenticate requested connections, if necessary.")]
       public String FirewallServer {
         get {
-          String value = _FirewallServer;
-          return value;
+          return _FirewallServer;
         }
         set {
           _FirewallServer = value;
@@ -325,8 +314,7 @@ namespace TorreDex {
       [Category("Firewall")]
       public String FirewallType {
         get {
-          String value = _FirewallType;
-          return value;
+          return _FirewallType;
         }
         set {
           _FirewallType = value;
@@ -343,8 +331,7 @@ namespace TorreDex {
       [DisplayName("Firewall User")]
       public String FirewallUser {
         get {
-          String value = _FirewallUser;
-          return value;
+          return _FirewallUser;
         }
         set {
           _FirewallUser = value;
@@ -361,8 +348,7 @@ namespace TorreDex {
       [DisplayName("Include Dual Table")]
       public bool IncludeDualTable {
         get {
-          bool value = _IncludeDualTable;
-          return value;
+          return _IncludeDualTable;
         }
         set {
           _IncludeDualTable = value;
@@ -382,8 +368,7 @@ namespace TorreDex {
       [Category("")]
       public string LimitKeySize {
         get {
-          string value = _LimitKeySize;
-          return value;
+          return _LimitKeySize;
         }
         set {
           _LimitKeySize = value;
@@ -401,8 +386,7 @@ namespace TorreDex {
       [Description("A path to the directory that contains the schema files defining tables, views, and stored procedures.")]
       public String Location {
         get {
-          String value = _Location;
-          return value;
+          return _Location;
         }
         set {
           _Location = value;
@@ -420,8 +404,7 @@ namespace TorreDex {
       [DisplayName("Logfile")]
       public String Logfile {
         get {
-          String value = _Logfile;
-          return value;
+          return _Logfile;
         }
         set {
           _Logfile = value;
@@ -438,8 +421,7 @@ namespace TorreDex {
       [DisplayName("Map To Int")]
       public bool MapToInt {
         get {
-          bool value = _MapToInt;
-          return value;
+          return _MapToInt;
         }
         set {
           _MapToInt = value;
@@ -460,8 +442,7 @@ namespace TorreDex {
       [DefaultValue("-1")]
       public string MapToLongVarchar {
         get {
-          string value = _MapToLongVarchar;
-          return value;
+          return _MapToLongVarchar;
         }
         set {
           _MapToLongVarchar = value;
@@ -482,8 +463,7 @@ namespace TorreDex {
       [Category("")]
       public bool MapToWVarchar {
         get {
-          bool value = _MapToWVarchar;
-          return value;
+          return _MapToWVarchar;
         }
         set {
           _MapToWVarchar = value;
@@ -500,8 +480,7 @@ namespace TorreDex {
       [DisplayName("Maximum Column Size")]
       public string MaximumColumnSize {
         get {
-          string value = _MaximumColumnSize;
-          return value;
+          return _MaximumColumnSize;
         }
         set {
           _MaximumColumnSize = value;
@@ -518,8 +497,7 @@ namespace TorreDex {
       [Category("Logging")]
       public string MaxLogFileSize {
         get {
-          string value = _MaxLogFileSize;
-          return value;
+          return _MaxLogFileSize;
         }
         set {
           _MaxLogFileSize = value;
@@ -536,8 +514,7 @@ namespace TorreDex {
       [Category("OAuth")]
       public String OAuthCallbackURL {
         get {
-          String value = _OAuthCallbackURL;
-          return value;
+          return _OAuthCallbackURL;
         }
         set {
           _OAuthCallbackURL = value;
@@ -554,8 +531,7 @@ namespace TorreDex {
       [DefaultValue("")]
       public String OAuthClientId {
         get {
-          String value = _OAuthClientId;
-          return value;
+          return _OAuthClientId;
         }
         set {
           _OAuthClientId = value;
@@ -572,8 +548,7 @@ namespace TorreDex {
       [RefreshProperties(RefreshProperties.All)]
       public String OAuthClientSecret {
         get {
-          String value = _OAuthClientSecret;
-          return value;
+          return _OAuthClientSecret;
         }
         set {
           _OAuthClientSecret = value;
@@ -590,8 +565,7 @@ namespace TorreDex {
       [Category("Caching")]
       public bool Offline {
         get {
-          bool value = _Offline;
-          return value;
+          return _Offline;
         }
         set {
           _Offline = value;
@@ -607,8 +581,7 @@ namespace TorreDex {
       [DisplayName("Other")]
       public String Other {
         get {
-          String value = _Other;
-          return value;
+          return _Other;
         }
         set {
           _Other = value;
@@ -625,8 +598,7 @@ namespace TorreDex {
       [Category("Authentication")]
       public String Permissions {
         get {
-          String value = _Permissions;
-          return value;
+          return _Permissions;
         }
         set {
           _Permissions = value;
@@ -645,8 +617,7 @@ namespace TorreDex {
       [Description("The proxy server authorization scheme (default: BASIC).")]
       public String ProxyAuthScheme {
         get {
-          String value = _ProxyAuthScheme;
-          return value;
+          return _ProxyAuthScheme;
         }
         set {
           _ProxyAuthScheme = value;
@@ -667,8 +638,7 @@ namespace TorreDex {
       [Category("Proxy")]
       public bool ProxyAutoDetect {
         get {
-          bool value = _ProxyAutoDetect;
-          return value;
+          return _ProxyAutoDetect;
         }
         set {
           _ProxyAutoDetect = value;
@@ -686,8 +656,7 @@ namespace TorreDex {
       [PasswordPropertyText(true)]
       public String ProxyPassword {
         get {
-          String value = _ProxyPassword;
-          return value;
+          return _ProxyPassword;
         }
         set {
           _ProxyPassword = value;
@@ -704,8 +673,7 @@ namespace TorreDex {
       [Category("Proxy")]
       public String ProxyPort {
         get {
-          String value = _ProxyPort;
-          return value;
+          return _ProxyPort;
         }
         set {
           _ProxyPort = value;
@@ -722,8 +690,7 @@ namespace TorreDex {
       [DefaultValue("")]
       public String ProxyServer {
         get {
-          String value = _ProxyServer;
-          return value;
+          return _ProxyServer;
         }
         set {
           _ProxyServer = value;
@@ -742,8 +709,7 @@ namespace TorreDex {
       [RefreshProperties(RefreshProperties.All)]
       public String ProxySSLType {
         get {
-          String value = _ProxySSLType;
-          return value;
+          return _ProxySSLType;
         }
         set {
           _ProxySSLType = value;
@@ -760,8 +726,7 @@ namespace TorreDex {
       [Category("Proxy")]
       public String ProxyUser {
         get {
-          String value = _ProxyUser;
-          return value;
+          return _ProxyUser;
         }
         set {
           _ProxyUser = value;
@@ -778,8 +743,7 @@ namespace TorreDex {
       [DisplayName("Pseudo Columns")]
       public string PseudoColumns {
         get {
-          string value = _PseudoColumns;
-          return value;
+          return _PseudoColumns;
         }
         set {
           _PseudoColumns = value;
@@ -796,8 +760,7 @@ namespace TorreDex {
       [Description("The time duration, in seconds, for which the in-memory cached data is reused.")]
       public String QueryCache {
         get {
-          String value = _QueryCache;
-          return value;
+          return _QueryCache;
         }
         set {
           _QueryCache = value;
@@ -814,8 +777,7 @@ namespace TorreDex {
       [Description("You can use this property to enforce read-only access to Facebook from the provider.")]
       public bool Readonly {
         get {
-          bool value = _Readonly;
-          return value;
+          return _Readonly;
         }
         set {
           _Readonly = value;
@@ -850,8 +812,7 @@ namespace TorreDex {
       [RefreshProperties(RefreshProperties.All)]
       public String SearchTerms {
         get {
-          String value = _SearchTerms;
-          return value;
+          return _SearchTerms;
         }
         set {
           _SearchTerms = value;
@@ -869,8 +830,7 @@ namespace TorreDex {
       [RefreshProperties(RefreshProperties.All)]
       public String SSLCert {
         get {
-          String value = _SSLCert;
-          return value;
+          return _SSLCert;
         }
         set {
           _SSLCert = value;
@@ -887,8 +847,7 @@ namespace TorreDex {
       [Description("Comma-separated list of tables to be listed. For example: Tables=TableA,TableB,TableC.")]
       public string Tables {
         get {
-          string value = _Tables;
-          return value;
+          return _Tables;
         }
         set {
           _Tables = value;
@@ -905,8 +864,7 @@ namespace TorreDex {
       [RefreshProperties(RefreshProperties.All)]
       public String Target {
         get {
-          String value = _Target;
-          return value;
+          return _Target;
         }
         set {
           _Target = value;
@@ -927,8 +885,7 @@ namespace TorreDex {
       [Description("The value in seconds until the timeout error is thrown, canceling the operation.")]
       public String Timeout {
         get {
-          String value = _Timeout;
-          return value;
+          return _Timeout;
         }
         set {
           _Timeout = value;
@@ -945,8 +902,7 @@ namespace TorreDex {
       [Category("")]
       public bool UpperCaseIdentifiers {
         get {
-          bool value = _UpperCaseIdentifiers;
-          return value;
+          return _UpperCaseIdentifiers;
         }
         set {
           _UpperCaseIdentifiers = value;
@@ -963,8 +919,7 @@ namespace TorreDex {
       [Description("The verbosity level that determines the amount of detail included in the log file.")]
       public string Verbosity {
         get {
-          string value = _Verbosity;
-          return value;
+          return _Verbosity;
         }
         set {
           _Verbosity = value;
@@ -981,8 +936,7 @@ namespace TorreDex {
       [DisplayName("Version")]
       public String Version {
         get {
-          String value = _Version;
-          return value;
+          return _Version;
         }
         set {
           _Version = value;
