@@ -79,8 +79,7 @@ namespace TorreDex
 		/// </summary>
 		public string GetDefaultConnectionString()
 		{
-			string connString = string.Format("Offline={0}", Offline);	
-			return connString;
+			return string.Format("Offline={0}", Offline);
 		}
 		
 		#region declaration and mapping of members:

@@ -129,9 +129,7 @@ namespace TorreDex
 
             try
             {
-                bool success = OdbcInstallerNative.SQLWritePrivateProfileStringW(nsection, nentry, nstring, nfilename);
-
-                return success;
+                return OdbcInstallerNative.SQLWritePrivateProfileStringW(nsection, nentry, nstring, nfilename);
             }
             finally
             {
@@ -287,8 +285,7 @@ namespace TorreDex
 
         public static bool SQLSetConfigMode(short wConfigMode)
         {
-            bool basRet = OdbcInstallerNative.SQLSetConfigMode(wConfigMode);
-            return basRet;
+            return OdbcInstallerNative.SQLSetConfigMode(wConfigMode);
         }
 
         public static short SQLGetConfigMode()
