@@ -93,8 +93,7 @@ namespace App.Messaging {
 		/// is a literal, so a name that is present always counts as found.
 		/// </summary>
 		public bool HasScript(string name) {
-			bool found = GetScript(name) != null;
-			return found;
+			return GetScript(name) != null;
 		}
 		/// <summary>
 		/// Returns the stored keys, which are upper-cased and include their extensions. Dictionary
@@ -117,8 +116,7 @@ namespace App.Messaging {
 		/// match that registration after upper-casing.
 		/// </summary>
 		public static ScriptCatalog ForGoogleSheets() {
-			ScriptCatalog catalog = ForProvider("GoogleSheets");
-			return catalog;
+			return ForProvider("GoogleSheets");
 		}
 		/// <summary>
 		/// The provider name is matched without regard to case. A null provider throws
