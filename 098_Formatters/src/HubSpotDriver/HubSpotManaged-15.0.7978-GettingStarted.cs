@@ -15,38 +15,32 @@ namespace HubSpotDriver
 
 		public string Host()
 		{
-			string host = uri.Host;
-			return host;
+			return uri.Host;
 		}
 
 		public string AbsolutePath()
 		{
-			string path = uri.AbsolutePath;
-			return path;
+			return uri.AbsolutePath;
 		}
 
 		public string LocalPath()
 		{
-			string path = uri.LocalPath;
-			return path;
+			return uri.LocalPath;
 		}
 
 		public int Port()
 		{
-			int port = uri.Port;
-			return port;
+			return uri.Port;
 		}
 
 		public string Scheme()
 		{
-			string scheme = uri.Scheme;
-			return scheme;
+			return uri.Scheme;
 		}
 
 		public bool IsDefaultPort()
 		{
-			bool isDefault = uri.IsDefaultPort;
-			return isDefault;
+			return uri.IsDefaultPort;
 		}
 	}
 }

@@ -12,32 +12,27 @@ namespace ODBCm.HubSpot.Utilities
 
 		public string GetHost()
 		{
-			string host = this.uri.Host;
-			return host;
+			return this.uri.Host;
 		}
 
 		public string GetAbsolutePath()
 		{
-			string absolutePath = this.uri.AbsolutePath;
-			return absolutePath;
+			return this.uri.AbsolutePath;
 		}
 
 		public string GetLocalPath()
 		{
-			string localPath = this.uri.LocalPath;
-			return localPath;
+			return this.uri.LocalPath;
 		}
 
 		public int GetPort()
 		{
-			int port = this.uri.Port;
-			return port;
+			return this.uri.Port;
 		}
 
 		public string GetScheme()
 		{
-			string scheme = this.uri.Scheme;
-			return scheme;
+			return this.uri.Scheme;
 		}
 
 		/// <summary>
@@ -45,8 +40,7 @@ namespace ODBCm.HubSpot.Utilities
 		/// </summary>
 		public bool IsDefaultPort()
 		{
-			bool isDefaultPort = this.uri.IsDefaultPort;
-			return isDefaultPort;
+			return this.uri.IsDefaultPort;
 		}
 
 		private Uri uri;
