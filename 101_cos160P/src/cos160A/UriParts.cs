@@ -14,36 +14,30 @@ namespace cos160A
 		}
 
 	    public String GetHost() {
-		    String v = u.Host;
-		    return v;
+		    return u.Host;
 	    }
 
 	    public String GetAbsolutePath() {
-		    String v = u.AbsolutePath;
-		    return v;
+		    return u.AbsolutePath;
 	    }
 
 	    public String GetLocalPath() {
-		    String v = u.LocalPath;
-		    return v;
+		    return u.LocalPath;
 	    }
 
         public int GetPort()
         {
             // For a known scheme with no explicit port this is the scheme default, such as 443 for
             // https, and -1 if the scheme has none.
-            int v = u.Port;
-            return v;
+            return u.Port;
         }
 
 	    public string GetScheme() {
-		    string v = u.Scheme;
-		    return v;
+		    return u.Scheme;
 	    }
 
 	    public bool IsDefaultPort() {
-		    bool v = u.IsDefaultPort;
-		    return v;
+		    return u.IsDefaultPort;
 	    }
     }
 }

@@ -5,16 +5,14 @@ namespace cos160P
 	{
 		internal static System.Exception CreateException(System.Int32 code)
 		{
-			System.Exception result = new System.Exception(ErrorFactory.GetMessage(code));
-			return result;
+			return new System.Exception(ErrorFactory.GetMessage(code));
 		}
 		internal static System.Exception CreateException(System.Int32 code, System.String detail)
 		{
 			System.String text = ErrorFactory.GetMessage(code);
 			// An unknown code gives an empty message, so only the detail is used; otherwise the
 			// form is "message:detail".
-			System.Exception result = new System.Exception(text.Equals("") ? detail : (text + ":" + detail));
-			return result;
+			return new System.Exception(text.Equals("") ? detail : (text + ":" + detail));
 		}
 		/// <summary>
 		/// Codes not listed return an empty string, never null.
@@ -84,8 +82,7 @@ namespace cos160P
 		}
 		internal static System.Exception Unwrap(System.Exception exception)
 		{
-			System.Exception result = exception;
-			return result;
+			return exception;
 		}
 	}
 }

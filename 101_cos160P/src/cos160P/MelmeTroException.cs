@@ -38,8 +38,7 @@ internal class MelmeTroException : System.Exception
 	/// </summary>
 	public String GetMessage()
 	{
-		String message = this.Message;
-		return message;
+		return this.Message;
 	}
 
 	/// <summary>
@@ -47,8 +46,7 @@ internal class MelmeTroException : System.Exception
 	/// </summary>
 	public String GetDetails()
 	{ 
-		String result = this.details;
-		return result;
+		return this.details;
 	} 
 
 	/// <summary>
@@ -64,8 +62,7 @@ internal class MelmeTroException : System.Exception
 	/// </summary>
 	public String GetCode()
 	{
-		String result = this.code;
-		return result;
+		return this.code;
 	}
 }
 }

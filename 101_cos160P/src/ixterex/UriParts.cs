@@ -15,35 +15,29 @@ namespace ixterex
         Uri _gt;
         public string Host()
         {
-            var a = _gt.Host;
-            return a;
+            return _gt.Host;
         }
         public string Path()
         {
-            var a = _gt.AbsolutePath;
-            return a;
+            return _gt.AbsolutePath;
         }
         public string local()
         {
             // For a file address this gives the operating system path.
-            var a = _gt.LocalPath;
-            return a;
+            return _gt.LocalPath;
         }
         public int port()
         {
             // Holds the scheme's default port when the address names none.
-            var a = _gt.Port;
-            return a;
+            return _gt.Port;
         }
         public string GetProtocol()
         {
-            var a = _gt.Scheme;
-            return a;
+            return _gt.Scheme;
         }
         public bool default0()
         {
-            var a = _gt.IsDefaultPort;
-            return a;
+            return _gt.IsDefaultPort;
         }
     }
 }
