@@ -127,8 +127,7 @@ namespace TorreDex {
 		public string GetDefaultConnectionString() {
 			// Formatting a bool gives "False" or "True". This matches what SetValue stores for
 			// bool settings.
-			string s = string.Format("Offline={0}", Offline);
-			return s;
+			return string.Format("Offline={0}", Offline);
 		}
 		
 		/// <summary>

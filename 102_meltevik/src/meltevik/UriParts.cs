@@ -15,14 +15,12 @@ namespace meltevik
 
         public string GetHost()
         {
-            string host = this.DataAccessURL.Host;
-            return host;
+            return this.DataAccessURL.Host;
         }
 
         public string GetAbsolutePath()
         {
-            string szAbsolutePath = this.DataAccessURL.AbsolutePath;
-            return szAbsolutePath;
+            return this.DataAccessURL.AbsolutePath;
         }
 
         /// <summary>
@@ -30,21 +28,18 @@ namespace meltevik
         /// </summary>
         public string GetLocalPath()
         {
-            string szLocalPath = this.DataAccessURL.LocalPath;
-            return szLocalPath;
+            return this.DataAccessURL.LocalPath;
         }
 
         public int GetPort()
         {
-            int port = this.DataAccessURL.Port;
-            return port;
+            return this.DataAccessURL.Port;
 
         }
 
         public string GetScheme()
         {
-            string szScheme = this.DataAccessURL.Scheme;
-            return szScheme;
+            return this.DataAccessURL.Scheme;
         }
 
         public bool IsDefaultPort()
