@@ -19,39 +19,33 @@ namespace cx160D
 
         public string GetHost()
         {
-            string host = this.uri.Host;
-            return host;
+            return this.uri.Host;
         }
 
         public string GetAbsolutePath()
         {
-            string absolutePath = this.uri.AbsolutePath;
-            return absolutePath;
+            return this.uri.AbsolutePath;
         }
 
         public string GetLocalPath()
         {
-            string localPath = this.uri.LocalPath;
-            return localPath;
+            return this.uri.LocalPath;
         }
 
         public int GetPort()
         {
             // Returns -1 when the scheme has no known default port and none is given.
-            int port = this.uri.Port;
-            return port;
+            return this.uri.Port;
         }
 
         public string GetScheme()
         {
-            string scheme = this.uri.Scheme;
-            return scheme;
+            return this.uri.Scheme;
         }
 
         public bool IsDefaultPort()
         {
-            bool isDefaultPort = this.uri.IsDefaultPort;
-            return isDefaultPort;
+            return this.uri.IsDefaultPort;
         }
     }
 }
