@@ -15,40 +15,34 @@ namespace Addressing
 
         public string GetHost()
         {
-            String value = uri.Host;
-            return value;
+            return uri.Host;
         }
 
         public string GetAbsolutePath()
         {
-            String value = uri.AbsolutePath;
-            return value;
+            return uri.AbsolutePath;
         }
 
         public string GetLocalPath()
         {
             // Unlike the absolute path, this is unescaped, and for file addresses it is an
             // operating-system path.
-            String value = uri.LocalPath;
-            return value;
+            return uri.LocalPath;
         }
 
         public int GetPort()
         {
-            int value = uri.Port;
-            return value;
+            return uri.Port;
         }
 
         public string GetScheme()
         {
-          String value = uri.Scheme;
-          return value;
+          return uri.Scheme;
         }
 
         public bool IsDefaultPort()
         {
-          bool value = uri.IsDefaultPort;
-          return value;
+          return uri.IsDefaultPort;
         }
 
     }

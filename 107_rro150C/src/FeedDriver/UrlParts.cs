@@ -16,35 +16,29 @@ namespace FeedDriver
 
 		public string GetHost()
 		{
-			string host = uri.Host;
-			return host;
+			return uri.Host;
 		}
 		public string GetAbsolutePath()
 		{
-			string path = uri.AbsolutePath;
-			return path;
+			return uri.AbsolutePath;
 		}
 		public string GetLocalPath()
 		{
 			// For file addresses this gives an OS-style path with escapes decoded, while
 			// AbsolutePath keeps them escaped.
-			string path = uri.LocalPath;
-			return path;
+			return uri.LocalPath;
 		}
 		public int GetPort()
 		{
-			int port = uri.Port;
-			return port;
+			return uri.Port;
 		}
 		public string GetScheme()
 		{
-			string scheme = uri.Scheme;
-			return scheme;
+			return uri.Scheme;
 		}
 		public bool IsDefaultPort()
 		{
-			bool isDefault = uri.IsDefaultPort;
-			return isDefault;
+			return uri.IsDefaultPort;
 		}
 	}
 }

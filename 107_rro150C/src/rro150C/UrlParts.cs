@@ -14,36 +14,30 @@ namespace rro150C {
         }
 
         public string GetHost() {
-            string r = uri.Host;
-            return r;
+            return uri.Host;
         }
 
         public string GetAbsolutePath() {
-            string r = uri.AbsolutePath;
-            return r;
+            return uri.AbsolutePath;
         }
 
         /// <summary>
         /// Unlike AbsolutePath, this is unescaped: "/a%20b" becomes "/a b".
         /// </summary>
         public string GetLocalPath() {
-            string r = uri.LocalPath;
-            return r;
+            return uri.LocalPath;
         }
 
         public int GetPort() {
-            int r = uri.Port;
-            return r;
+            return uri.Port;
         }
 
         public string GetScheme() {
-            string r = uri.Scheme;
-            return r;
+            return uri.Scheme;
         }
 
         public bool IsDefaultPort() {
-            bool r = uri.IsDefaultPort;
-            return r;
+            return uri.IsDefaultPort;
         }
     }
 }

@@ -13,28 +13,22 @@ namespace rro150h
             uri = new System.Uri(address);
         }
         public string GetHost () {
-            string host = uri.Host;
-            return host;
+            return uri.Host;
         }
         public string GetAbsolutePath () {
-            string path = uri.AbsolutePath;
-            return path;
+            return uri.AbsolutePath;
         }
         public string GetLocalPath () {
-            string path = uri.LocalPath;
-            return path;
+            return uri.LocalPath;
         }
         public int GetPort () {
-            int port = uri.Port;
-            return port;
+            return uri.Port;
         }
         public string GetScheme () {
-            string scheme = uri.Scheme;
-            return scheme;
+            return uri.Scheme;
         }
         public bool IsDefaultPort () {
-            bool isDefault = uri.IsDefaultPort;
-            return isDefault;
+            return uri.IsDefaultPort;
         }
     }
 }
