@@ -10,8 +10,7 @@ namespace quatedor {
         public ObjectList(int c) : base(c) {
         }
         internal int x() {
-            int count = base.Count;
-            return count;
+            return base.Count;
         }
         internal void e(int size) {
             if (size < base.Count) {
@@ -50,16 +49,13 @@ namespace quatedor {
             return last;
         }
         internal bool C() {
-            bool empty = base.Count == 0;
-            return empty;
+            return base.Count == 0;
         }
         internal object T(int index) {
-            object value = base[index];
-            return value;
+            return base[index];
         }
         internal object S(int index) {
-            object value = base[index];
-            return value;
+            return base[index];
         }
         internal virtual bool C(object value) {
             int index = base.IndexOf(value);
@@ -75,8 +71,7 @@ namespace quatedor {
             base.RemoveAt(index);
         }
         public ListEnumerator q() {
-            ListEnumerator enumerator = new ListEnumerator(this);
-            return enumerator;
+            return new ListEnumerator(this);
         }
         public override string ToString() {
             System.Text.StringBuilder builder = new System.Text.StringBuilder();
@@ -89,8 +84,7 @@ namespace quatedor {
                 builder.Append(base[index].ToString());
             }
             builder.Append(']');
-            string result = builder.ToString();
-            return result;
+            return builder.ToString();
         }
         public override object Clone() {
             object copy = new ObjectList(this);

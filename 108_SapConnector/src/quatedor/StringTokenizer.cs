@@ -87,8 +87,7 @@ namespace quatedor {
             return token;
         }
         public override bool GU() {
-            bool hasMore = this.V();
-            return hasMore;
+            return this.V();
         }
         public override object Gn() {
             object token = this.N();

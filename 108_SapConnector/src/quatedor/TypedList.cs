@@ -10,8 +10,7 @@ namespace quatedor {
         public TypedList(int c) : base(c) {
         }
         internal int a() {
-            int count = base.Count;
-            return count;
+            return base.Count;
         }
         internal virtual void w(T value, int index) {
             base.Insert(index, value);
@@ -29,12 +28,10 @@ namespace quatedor {
             base[index] = value;
         }
         internal T j(int index) {
-            T value = (T) base[index];
-            return value;
+            return (T) base[index];
         }
         internal T x(int index) {
-            T value = (T) base[index];
-            return value;
+            return (T) base[index];
         }
         internal virtual bool y(T value) {
             int index = base.IndexOf(value);
@@ -60,8 +57,7 @@ namespace quatedor {
                 builder.Append(base[index].ToString());
             }
             builder.Append(']');
-            string result = builder.ToString();
-            return result;
+            return builder.ToString();
         }
         public override object Clone() {
             object copy = new TypedList<T>(this);
@@ -71,8 +67,7 @@ namespace quatedor {
         public T l(int index) {
             T value = this.x(index);
             this.V(index);
-            T result = value;
-            return result;
+            return value;
         }
     }
 }
