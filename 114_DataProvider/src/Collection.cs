@@ -31,9 +31,7 @@ namespace DataProvider
         /// </summary>
         public T GetAt(int i)
         {
-            T lRetVal = this[i];
-
-            return lRetVal;
+            return this[i];
         }
         public void SetAt(int i, T pValue)
         {
@@ -95,9 +93,7 @@ namespace DataProvider
         }
         public Enumerator2<T> Enumerate()
         {
-            Enumerator2<T> lRetVal = new Enumerator2<T>(this);
-
-            return lRetVal;
+            return new Enumerator2<T>(this);
         }
         /// <summary>Indexer into the collection.
         /// </summary>
@@ -105,9 +101,7 @@ namespace DataProvider
         {
             get
             {
-                T result = this.items[index];
-
-                return result;
+                return this.items[index];
             }
             set
             {
@@ -116,9 +110,7 @@ namespace DataProvider
         }
         public int GetCount()
         {
-            int lRetVal = this.items.Count;
-
-            return lRetVal;
+            return this.items.Count;
         }
         /// <summary>
         /// The type argument is not used. An empty list gives a zero-length array.
@@ -139,9 +131,7 @@ namespace DataProvider
         }
         public bool Contains(T value)
         {
-            bool lRetVal = this.items.Contains(value);
-
-            return lRetVal;
+            return this.items.Contains(value);
         }
         public virtual void Clear()
         {
@@ -149,17 +139,13 @@ namespace DataProvider
         }
         public int IndexOf(T value)
         {
-            int lRetVal = this.items.IndexOf(value);
-
-            return lRetVal;
+            return this.items.IndexOf(value);
         }
         public int Count
         {
             get
             {
-                int lRetVal = this.GetCount();
-
-                return lRetVal;
+                return this.GetCount();
             }
         }
         public void RemoveAt(int index)
@@ -174,26 +160,21 @@ namespace DataProvider
         {
             get
             {
-                bool lRetVal = ((System.Collections.IList)this.items).IsReadOnly;
-                return lRetVal;
+                return ((System.Collections.IList)this.items).IsReadOnly;
             }
         }
         bool System.Collections.IList.IsFixedSize
         {
             get
             {
-                bool lRetVal = ((System.Collections.IList)this.items).IsFixedSize;
-
-                return lRetVal;
+                return ((System.Collections.IList)this.items).IsFixedSize;
             }
         }
         object System.Collections.IList.this[int index]
         {
             get
             {
-                object lRetVal = ((System.Collections.IList)this.items)[index];
-
-                return lRetVal;
+                return ((System.Collections.IList)this.items)[index];
             }
             set
             {
@@ -210,21 +191,15 @@ namespace DataProvider
         }
         int System.Collections.IList.IndexOf(object value)
         {
-            int lRetVal = ((System.Collections.IList)this.items).IndexOf(value);
-
-            return lRetVal;
+            return ((System.Collections.IList)this.items).IndexOf(value);
         }
         bool System.Collections.IList.Contains(object value)
         {
-            bool lRetVal = ((System.Collections.IList)this.items).Contains(value);
-
-            return lRetVal;
+            return ((System.Collections.IList)this.items).Contains(value);
         }
         int System.Collections.IList.Add(object value)
         {
-            int lRetVal = ((System.Collections.IList)this.items).Add(value);
-
-            return lRetVal;
+            return ((System.Collections.IList)this.items).Add(value);
         }
 
         #endregion
@@ -237,18 +212,14 @@ namespace DataProvider
         {
             get
             {
-                bool lRetVal = ((System.Collections.ICollection)this.items).IsSynchronized;
-
-                return lRetVal;
+                return ((System.Collections.ICollection)this.items).IsSynchronized;
             }
         }
         object System.Collections.ICollection.SyncRoot
         {
             get
             {
-                object lRetVal = ((System.Collections.ICollection)this.items).SyncRoot;
-
-                return lRetVal;
+                return ((System.Collections.ICollection)this.items).SyncRoot;
             }
         }
         #endregion
@@ -257,8 +228,7 @@ namespace DataProvider
         {
             get
             {
-                bool lRetVal = ((ICollection<T>)this.items).IsReadOnly;
-                return lRetVal;
+                return ((ICollection<T>)this.items).IsReadOnly;
             }
         }
         public void Insert(int index, T value)
@@ -267,9 +237,7 @@ namespace DataProvider
         }
         public bool Remove(T value)
         {
-            bool lRetVal = this.items.Remove(value);
-
-            return lRetVal;
+            return this.items.Remove(value);
         }
         #endregion
     }
@@ -329,9 +297,7 @@ namespace DataProvider
         {
             get
             {
-                T lRetVal = this.current;
-
-                return lRetVal;
+                return this.current;
             }
         }
         object System.Collections.IEnumerator.Current

@@ -7,8 +7,7 @@ namespace DataProvider
 		/// </summary>
 		public static bool IsEnabled()
 		{
-			bool enabled = false;
-			return enabled;
+			return false;
 		}
 	}
 }
