@@ -21,18 +21,15 @@ namespace DbBatchProcessing {
 		public ProcessorOptions() {}
 		
 		public bool HasModeFlag(int flag) {
-			bool result = (this.ModeFlags & flag) > 0;
-			return result;
+			return (this.ModeFlags & flag) > 0;
 		}
 		
 		public bool HasExtraFlag(int flag) {
-			bool result = (this.ExtraFlags & flag) > 0;
-			return result;
+			return (this.ExtraFlags & flag) > 0;
 		}
 		
 		public bool HasOptionFlag(int flag) {
-			bool result = (this.OptionFlags & flag) > 0;
-			return result;
+			return (this.OptionFlags & flag) > 0;
 		}
 		
 		public ProcessorOptions Clone() {
@@ -52,8 +49,7 @@ namespace DbBatchProcessing {
 			copy.MaxLength = this.MaxLength;
 			copy.AllowNulls = this.AllowNulls;
 			copy.SkipValidation = this.SkipValidation;
-			ProcessorOptions result = copy;
-			return result;
+			return copy;
 		}
 	}
 }
