@@ -8,8 +8,7 @@ namespace App.Records
 	{
 		public virtual int GetKeySize()
 		{
-			int size = base.KeySize;
-			return size;
+			return base.KeySize;
 		}
 
 		public virtual void SetKeySize(int size)
@@ -19,8 +18,7 @@ namespace App.Records
 
 		public virtual int GetBlockSize()
 		{
-			int size = base.BlockSize;
-			return size;
+			return base.BlockSize;
 		}
 
 		public virtual void SetBlockSize(int size)
@@ -30,8 +28,7 @@ namespace App.Records
 
 		public virtual int GetFeedbackSize()
 		{
-			int size = base.FeedbackSize;
-			return size;
+			return base.FeedbackSize;
 		}
 
 		public virtual void SetFeedbackSize(int size)
@@ -41,8 +38,7 @@ namespace App.Records
 
 		public virtual byte[] GetIV()
 		{
-			byte[] iv = base.IV;
-			return iv;
+			return base.IV;
 		}
 
 		public virtual void SetIV(byte[] iv)
@@ -52,8 +48,7 @@ namespace App.Records
 
 		public virtual byte[] GetKey()
 		{
-			byte[] key = base.Key;
-			return key;
+			return base.Key;
 		}
 
 		public virtual void SetKey(byte[] key)
@@ -65,8 +60,7 @@ namespace App.Records
 		{
 			get
 			{
-				System.Security.Cryptography.CipherMode mode = base.Mode;
-				return mode;
+				return base.Mode;
 			}
 			set
 			{

@@ -41,34 +41,29 @@ namespace App.Records
 
 		public virtual bool IsReusable()
 		{
-			bool result = reusable;
-			return result;
+			return reusable;
 		}
 
 		public virtual bool IsMultiBlock()
 		{
-			bool result = multiBlock;
-			return result;
+			return multiBlock;
 		}
 
 		public virtual int GetInputBlockSize()
 		{
-			int size = inputBlockSize;
-			return size;
+			return inputBlockSize;
 		}
 
 		public virtual int GetOutputBlockSize()
 		{
-			int size = outputBlockSize;
-			return size;
+			return outputBlockSize;
 		}
 
 		public virtual bool CanReuseTransform
 		{
 			get
 			{
-				bool result = IsReusable();
-				return result;
+				return IsReusable();
 			}
 		}
 
@@ -76,8 +71,7 @@ namespace App.Records
 		{
 			get
 			{
-				bool result = IsMultiBlock();
-				return result;
+				return IsMultiBlock();
 			}
 		}
 
@@ -85,8 +79,7 @@ namespace App.Records
 		{
 			get
 			{
-				int size = GetInputBlockSize();
-				return size;
+				return GetInputBlockSize();
 			}
 		}
 
@@ -94,8 +87,7 @@ namespace App.Records
 		{
 			get
 			{
-				int size = GetOutputBlockSize();
-				return size;
+				return GetOutputBlockSize();
 			}
 		}
 
@@ -218,8 +210,7 @@ namespace App.Records
 				pendingCount += inputCount;
 			}
 
-			int result = processed;
-			return result;
+			return processed;
 		}
 
 		public abstract byte[] TransformFinalBlock(byte[] inputBuffer, int inputOffset, int inputCount);
