@@ -30,21 +30,18 @@ internal class CodedException : System.Exception
 
   public string N()
   {
-    string message = this.Message;
-    return message;
+    return this.Message;
   }
 
   public string R()
   {
-    string text = this.detail;
-    return text;
+    return this.detail;
   }
 
   public void U(string detail) => this.detail = detail;
 
   public string i()
   {
-    string text = this.code;
-    return text;
+    return this.code;
   }
 }

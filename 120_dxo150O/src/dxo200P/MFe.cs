@@ -4,8 +4,7 @@ namespace dxo200P {
         /// Always returns false, so callers never take the feature path.
         /// </summary>
         public static bool TR() {
-            bool result = false;
-            return result;
+            return false;
         }
     }
 }
