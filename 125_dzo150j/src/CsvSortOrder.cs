@@ -11,14 +11,12 @@ namespace dzo150j
 
 		public int GetColumn()
 		{
-			int b = column;
-			return b;
+			return column;
 		}
 
 		public bool IsAscending()
 		{
-			bool b = ascending;
-			return b;
+			return ascending;
 		}
 	}
 }

@@ -144,8 +144,7 @@ namespace dzo150j
 
 		public static bool SetConfigMode(short configMode)
 		{
-			bool theResult = SQLSetConfigMode(configMode);
-			return theResult;
+			return SQLSetConfigMode(configMode);
 		}
 		#endregion
 	}
