@@ -35,33 +35,27 @@ namespace Helpers{
         }
 
         public string GetHost() {
-            string value = _uri.Host;
-            return value;
+            return _uri.Host;
         }
 
         public string GetAbsolutePath() {
-            string value = _uri.AbsolutePath;
-            return value;
+            return _uri.AbsolutePath;
         }
 
         public string GetLocalPath() {
-            string value = _uri.LocalPath;
-            return value;
+            return _uri.LocalPath;
         }
 
         public int GetPort() {
-            int value = _uri.Port;
-            return value;
+            return _uri.Port;
         }
 
         public string GetScheme() {
-            string value = _uri.Scheme;
-            return value;
+            return _uri.Scheme;
         }
 
         public bool IsDefaultPort() {
-            bool value = _uri.IsDefaultPort;
-            return value;
+            return _uri.IsDefaultPort;
         }
     } 
 }

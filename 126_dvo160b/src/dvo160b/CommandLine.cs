@@ -24,8 +24,7 @@ namespace dvo160b {
 		{
 			// If no option matches, FindOption returns null, and the result is true only if a null
 			// entry was added.
-			bool result = options.Contains(FindOption(name));
-			return result;
+			return options.Contains(FindOption(name));
 		}
 
 		/// <summary>
@@ -49,8 +48,7 @@ namespace dvo160b {
 					values.AddAll(option.GetValues());
 				}
 			}
-			string[] result = values.IsEmpty() ? null : (string[])values.ToArray(typeof(string));
-			return result;
+			return values.IsEmpty() ? null : (string[])values.ToArray(typeof(string));
 		}
 
 		/// <summary>
@@ -66,8 +64,7 @@ namespace dvo160b {
 		{
 			string[] values = this.GetOptionValues(name);
 			// Only the first value is returned, so a repeated option keeps its earliest value.
-			string result = values == null ? null : values[0];
-			return result;
+			return values == null ? null : values[0];
 		}
 
 		private CommandOption FindOption(string name)

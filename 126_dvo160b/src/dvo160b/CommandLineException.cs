@@ -16,8 +16,7 @@ namespace dvo160b {
 		/// </summary>
 		internal string g()
 		{
-			string result = Message;
-			return result;
+			return Message;
 		}
 	}
 

@@ -71,8 +71,7 @@ namespace dvo160b {
 					commandLine.AddOption(option);
 				}
 			}
-			CommandLine result = commandLine;
-			return result;
+			return commandLine;
 		}
        
 	}

@@ -126,8 +126,7 @@ namespace dvo160b {
 		/// <returns> name of the argument for this Option </returns>
 		public string GetArgName()
 		{
-			string result = this.argName;
-			return result;
+			return this.argName;
 		}
 
 		/// <summary>
@@ -137,8 +136,7 @@ namespace dvo160b {
 		/// <returns> retrieve the short representation of the Option </returns>
 		public string GetShortName()
 		{
-			string result = shortName;
-			return result;
+			return shortName;
 		}
 
 		/// <summary>
@@ -148,8 +146,7 @@ namespace dvo160b {
 		/// <returns> retrieve the long representation of the Option, if any </returns>
 		public string GetLongName()
 		{
-			string result = longName;
-			return result;
+			return longName;
 		}
 
 		/// <summary>
@@ -160,8 +157,7 @@ namespace dvo160b {
 		///         Option </returns>
 		public TypedList<string> GetValues()
 		{
-			TypedList<string> result = this.values;
-			return result;
+			return this.values;
 		}
 
 		/// <summary>
@@ -171,8 +167,7 @@ namespace dvo160b {
 		/// <returns> the description </returns>
 		public string GetDescription()
 		{
-			string result = description;
-			return result;
+			return description;
 		}
 
 		/// <summary>
@@ -183,8 +178,7 @@ namespace dvo160b {
 		public bool HasArg()
 		{
 			// Both the default of -1 and 0 mean the option takes no argument.
-			bool result = argCount > 0;
-			return result;
+			return argCount > 0;
 		}
 
 		/// <summary>
@@ -194,8 +188,7 @@ namespace dvo160b {
 		/// <returns> whether the argument name is set. </returns>
 		public bool HasArgName()
 		{
-			bool result = this.argName != null && this.argName.Length > 0;
-			return result;
+			return this.argName != null && this.argName.Length > 0;
 		}
 
 		/// <summary>
@@ -205,8 +198,7 @@ namespace dvo160b {
 		/// <returns> flag indicating if a long name is set </returns>
 		public bool HasLongName()
 		{
-			bool result = !(longName == null);
-			return result;
+			return !(longName == null);
 		}
 
 		/// <summary>
@@ -216,8 +208,7 @@ namespace dvo160b {
 		/// <returns> boolean flag indicating if the argument is optional </returns>
 		public bool HasOptionalArg()
 		{
-			bool result = optionalArg;
-			return result;
+			return optionalArg;
 		}
 
 		/// <summary>

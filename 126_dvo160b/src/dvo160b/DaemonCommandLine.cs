@@ -477,8 +477,7 @@ namespace dvo160b {
 			AddOption(options, InstallServiceLong, null, DaemonMessages.Format("Install remoting service.", new object[0]), false);
 			AddOption(options, UninstallServiceLong, null, DaemonMessages.Format("Uninstall remoting service.", new object[0]), false);
 			AddFlag(options, VersionLong, null, DaemonMessages.Format("Displays the version of the driver.", new object[0]));
-			OptionSet result = options;
-			return result;
+			return options;
 		}
 
 		/// <summary>
@@ -487,8 +486,7 @@ namespace dvo160b {
 		public static CommandLine Parse(string[] args)
 		{
 			CommandLineParser parser = new CommandLineParser();
-			CommandLine commandLine = parser.Parse(CreateOptions(), args);
-			return commandLine;
+			return parser.Parse(CreateOptions(), args);
 		}
 
 		public static string ConnectionShort = "c";

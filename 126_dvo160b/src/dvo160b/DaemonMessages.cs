@@ -11,8 +11,7 @@ namespace dvo160b {
 		/// </summary>
 		internal static string Format(string format, object[] values)
 		{
-			string result = String.Format(format, values);
-			return result;
+			return String.Format(format, values);
 		}
 
 		/// <summary>

@@ -55,8 +55,7 @@ namespace dvo160b {
 		/// </summary>
 		internal bool HasSection(string section)
 		{
-			bool result = keys.ContainsKey(section);
-			return result;
+			return keys.ContainsKey(section);
 		}
 
 		/// <summary>
@@ -65,8 +64,7 @@ namespace dvo160b {
 		internal string GetValue(string section, string key)
 		{
 			string value;
-			string result = values.TryGetValue(section + "\n" + key, out value) ? value : null;
-			return result;
+			return values.TryGetValue(section + "\n" + key, out value) ? value : null;
 		}
 
 		/// <summary>
@@ -75,8 +73,7 @@ namespace dvo160b {
 		internal TypedList<string> GetKeys(string section)
 		{
 			TypedList<string> sectionKeys;
-			TypedList<string> result = keys.TryGetValue(section, out sectionKeys) ? sectionKeys : null;
-			return result;
+			return keys.TryGetValue(section, out sectionKeys) ? sectionKeys : null;
 		}
 	}
 

@@ -11,8 +11,7 @@ namespace dvo160b {
 		/// </summary>
 		internal static bool g(string first, string second)
 		{
-			bool result = String.Equals(first, second, StringComparison.OrdinalIgnoreCase);
-			return result;
+			return String.Equals(first, second, StringComparison.OrdinalIgnoreCase);
 		}
 	}
 

@@ -11,8 +11,7 @@ namespace dvo160b {
 		/// </summary>
 		internal static string Format(string format, string[] values)
 		{
-			string result = String.Format(format, values);
-			return result;
+			return String.Format(format, values);
 		}
 
 		/// <summary>
@@ -20,8 +19,7 @@ namespace dvo160b {
 		/// </summary>
 		internal static bool IsNullOrEmpty(string text)
 		{
-			bool result = text == null || text.Length == 0;
-			return result;
+			return text == null || text.Length == 0;
 		}
 
 		/// <summary>
@@ -29,8 +27,7 @@ namespace dvo160b {
 		/// </summary>
 		internal static bool FileExists(string path)
 		{
-			bool result = System.IO.File.Exists(path);
-			return result;
+			return System.IO.File.Exists(path);
 		}
 
 		/// <summary>
@@ -56,8 +53,7 @@ namespace dvo160b {
 		/// </summary>
 		internal static bool EqualsIgnoreCase(string first, string second)
 		{
-			bool result = String.Equals(first, second, StringComparison.OrdinalIgnoreCase);
-			return result;
+			return String.Equals(first, second, StringComparison.OrdinalIgnoreCase);
 		}
 
 		/// <summary>
@@ -65,8 +61,7 @@ namespace dvo160b {
 		/// </summary>
 		internal static string GetExtension(string path)
 		{
-			string result = System.IO.Path.GetExtension(path);
-			return result;
+			return System.IO.Path.GetExtension(path);
 		}
 
 		/// <summary>
@@ -74,8 +69,7 @@ namespace dvo160b {
 		/// </summary>
 		internal static string[] Split(string text, string separator)
 		{
-			string[] result = text == null ? null : text.Split(new string[] { separator }, StringSplitOptions.None);
-			return result;
+			return text == null ? null : text.Split(new string[] { separator }, StringSplitOptions.None);
 		}
 
 		/// <summary>
@@ -83,8 +77,7 @@ namespace dvo160b {
 		/// </summary>
 		internal static string GetMessage(Exception error)
 		{
-			string result = error.Message;
-			return result;
+			return error.Message;
 		}
 	}
 

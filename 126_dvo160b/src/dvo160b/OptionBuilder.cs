@@ -26,8 +26,7 @@ namespace dvo160b {
 		public OptionBuilder WithLongName(string name)
 		{
 			longName = name;
-			OptionBuilder builder = this;
-			return builder;
+			return this;
 		}
 
 		/// <summary>
@@ -36,8 +35,7 @@ namespace dvo160b {
 		public OptionBuilder HasArg()
 		{
 			this.argCount = 1;
-			OptionBuilder builder = this;
-			return builder;
+			return this;
 		}
 
 		/// <summary>
@@ -48,8 +46,7 @@ namespace dvo160b {
 		public OptionBuilder WithArgName(string name)
 		{
 			argName = name;
-			OptionBuilder builder = this;
-			return builder;
+			return this;
 		}
 
 		/// <summary>
@@ -61,8 +58,7 @@ namespace dvo160b {
 		{
 			this.argCount = 1;
 			optionalArg = true;
-			OptionBuilder builder = this;
-			return builder;
+			return this;
 		}
 
 		/// <summary>
@@ -74,8 +70,7 @@ namespace dvo160b {
 		public OptionBuilder WithDescription(string text)
 		{
 			description = text;
-			OptionBuilder builder = this;
-			return builder;
+			return this;
 		}
 
 		/// <returns> an Option instance without a short name. 
@@ -121,8 +116,7 @@ namespace dvo160b {
 			{
 				this.Reset();
 			}
-			CommandOption result = option;
-			return result;
+			return option;
 		}
 
 		/// <summary>

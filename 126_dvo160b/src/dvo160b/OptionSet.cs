@@ -15,8 +15,7 @@ namespace dvo160b {
 		public OptionSet AddOption(CommandOption option)
 		{
 			options.Add(option);
-			OptionSet result = this;
-			return result;
+			return this;
 		}
 
 		/// <summary>
@@ -26,8 +25,7 @@ namespace dvo160b {
 		/// <returns> the options </returns>
 		public TypedList<CommandOption> GetOptions()
 		{
-			TypedList<CommandOption> result = options;
-			return result;
+			return options;
 		}
 
 		/// <summary>

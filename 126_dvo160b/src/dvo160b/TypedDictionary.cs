@@ -19,8 +19,7 @@ namespace dvo160b {
 		/// </summary>
 		internal TValue Get(TKey key)
 		{
-			TValue result = this[key];
-			return result;
+			return this[key];
 		}
 	}
 

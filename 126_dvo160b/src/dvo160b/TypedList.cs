@@ -19,8 +19,7 @@ namespace dvo160b {
 		/// </summary>
 		internal bool IsEmpty()
 		{
-			bool result = Count == 0;
-			return result;
+			return Count == 0;
 		}
 	}
 
