@@ -53,8 +53,7 @@ namespace obritec {
             }
             // The return value is the UTF-16 byte count of the buffer, not its char count. For
             // example, "ab" returns 4.
-            int sz = Encoding.Unicode.GetByteCount(buffer);
-            return sz;
+            return Encoding.Unicode.GetByteCount(buffer);
         }
         public static bool WritePrivateProfileString(
             string section,

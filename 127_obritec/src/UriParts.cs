@@ -13,38 +13,32 @@ namespace obritec
 
 		public string GetHost()
 		{
-			string host = uri.Host;
-			return host;
+			return uri.Host;
 		}
 
 		public string GetAbsolutePath()
 		{
-			string absolutePath = uri.AbsolutePath;
-			return absolutePath;
+			return uri.AbsolutePath;
 		}
 
 		public string GetLocalPath()
 		{
-			string localPath = uri.LocalPath;
-			return localPath;
+			return uri.LocalPath;
 		}
 
 		public int GetPort()
 		{
-			int port = uri.Port;
-			return port;
+			return uri.Port;
 		}
 
 		public string GetScheme()
 		{
-			string scheme = uri.Scheme;
-			return scheme;
+			return uri.Scheme;
 		}
 
 		public bool IsDefaultPort()
 		{
-			bool isDefaultPort = uri.IsDefaultPort;
-			return isDefaultPort;
+			return uri.IsDefaultPort;
 		}
 	}
 }
