@@ -161,8 +161,7 @@ namespace ue200O
 
                 // An exact, case-sensitive match against the ODBC-defined states above; any other
                 // state, including null, is ISO 9075.
-                string origin = Array.IndexOf(states, this.sqlState) > -1 ? "ODBC 3.0": "ISO 9075";
-                return origin;
+                return Array.IndexOf(states, this.sqlState) > -1 ? "ODBC 3.0": "ISO 9075";
             }
         }
 
