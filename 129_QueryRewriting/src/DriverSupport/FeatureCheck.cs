@@ -9,8 +9,7 @@
             {
                 public static bool IsEnabled()
                 {
-                    bool result = false;
-                    return result;
+                    return false;
                 }
             }
         }

@@ -149,8 +149,7 @@ public class SplunkConnectionStringBuilder : DbConnectionStringBuilder
   [Description ("The Access Token used for accessing your Splunk account.")]
    public string AccessToken {
     get {
-      var value = PropertyManagerInternal.AccessToken;
-      return value;
+      return PropertyManagerInternal.AccessToken;
     }
     set {
       PropertyManagerInternal.AccessToken = value;
@@ -174,8 +173,7 @@ public class SplunkConnectionStringBuilder : DbConnectionStringBuilder
    [TypeConverter(typeof(SplunkConnectionStringBuilderConverter))]
   public string AuthScheme {
     get {
-      var value = PropertyManagerInternal.AuthScheme;
-      return value;
+      return PropertyManagerInternal.AuthScheme;
     }
     set {
       PropertyManagerInternal.AuthScheme = value;
@@ -190,8 +188,7 @@ public class SplunkConnectionStringBuilder : DbConnectionStringBuilder
   [Description ("Specifies whether the content of tables targeted by SELECT queries is automatically cached to the specified cache database.")]
    public bool AutoCache {
     get {
-      var value = PropertyManagerInternal.AutoCache;
-      return value;
+      return PropertyManagerInternal.AutoCache;
     }
     set {
       PropertyManagerInternal.AutoCache = value;
@@ -209,8 +206,7 @@ public class SplunkConnectionStringBuilder : DbConnectionStringBuilder
   [Category ("")]
    public int BatchSize {
     get {
-      var value = PropertyManagerInternal.BatchSize;
-      return value;
+      return PropertyManagerInternal.BatchSize;
     }
     set {
       PropertyManagerInternal.BatchSize = value;
@@ -225,8 +221,7 @@ public class SplunkConnectionStringBuilder : DbConnectionStringBuilder
   [Category ("Schema")]
    public string BrowsableSchemas {
     get {
-      var value = PropertyManagerInternal.BrowsableSchemas;
-      return value;
+      return PropertyManagerInternal.BrowsableSchemas;
     }
     set {
       PropertyManagerInternal.BrowsableSchemas = value;
@@ -241,8 +236,7 @@ public class SplunkConnectionStringBuilder : DbConnectionStringBuilder
   [RefreshProperties(RefreshProperties.All)]
    public string CacheConnection {
     get {
-      var value = PropertyManagerInternal.CacheConnection;
-      return value;
+      return PropertyManagerInternal.CacheConnection;
     }
     set {
       PropertyManagerInternal.CacheConnection = value;
@@ -257,8 +251,7 @@ public class SplunkConnectionStringBuilder : DbConnectionStringBuilder
   [Category ("Caching")]
    public string CacheDriver {
     get {
-      var value = PropertyManagerInternal.CacheDriver;
-      return value;
+      return PropertyManagerInternal.CacheDriver;
     }
     set {
       PropertyManagerInternal.CacheDriver = value;
@@ -278,8 +271,7 @@ public class SplunkConnectionStringBuilder : DbConnectionStringBuilder
   [RefreshProperties(RefreshProperties.All)]
    public string CacheLocation {
     get {
-      var value = PropertyManagerInternal.CacheLocation;
-      return value;
+      return PropertyManagerInternal.CacheLocation;
     }
     set {
       PropertyManagerInternal.CacheLocation = value;
@@ -294,8 +286,7 @@ public class SplunkConnectionStringBuilder : DbConnectionStringBuilder
   [RefreshProperties(RefreshProperties.All)]
    public bool CacheMetadata {
     get {
-      var value = PropertyManagerInternal.CacheMetadata;
-      return value;
+      return PropertyManagerInternal.CacheMetadata;
     }
     set {
       PropertyManagerInternal.CacheMetadata = value;
@@ -310,8 +301,7 @@ public class SplunkConnectionStringBuilder : DbConnectionStringBuilder
   [Description ("The namespace of an ADO.NET provider. The specified provider is used as the target database for all caching operations.")]
    public string CacheProvider {
     get {
-      var value = PropertyManagerInternal.CacheProvider;
-      return value;
+      return PropertyManagerInternal.CacheProvider;
     }
     set {
       PropertyManagerInternal.CacheProvider = value;
@@ -326,8 +316,7 @@ public class SplunkConnectionStringBuilder : DbConnectionStringBuilder
   [Description ("The tolerance, in seconds, for stale data in the specified cache database.")]
    public int CacheTolerance {
     get {
-      var value = PropertyManagerInternal.CacheTolerance;
-      return value;
+      return PropertyManagerInternal.CacheTolerance;
     }
     set {
       PropertyManagerInternal.CacheTolerance = value;
@@ -342,8 +331,7 @@ public class SplunkConnectionStringBuilder : DbConnectionStringBuilder
   [Category ("")]
    public string DefaultDomain {
     get {
-      var value = PropertyManagerInternal.DefaultDomain;
-      return value;
+      return PropertyManagerInternal.DefaultDomain;
     }
     set {
       PropertyManagerInternal.DefaultDomain = value;
@@ -358,8 +346,7 @@ public class SplunkConnectionStringBuilder : DbConnectionStringBuilder
   [DisplayName ("Enable Foreign Key Detection")]
    public bool EnableForeignKeyDetection {
     get {
-      var value = PropertyManagerInternal.EnableForeignKeyDetection;
-      return value;
+      return PropertyManagerInternal.EnableForeignKeyDetection;
     }
     set {
       PropertyManagerInternal.EnableForeignKeyDetection = value;
@@ -375,8 +362,7 @@ public class SplunkConnectionStringBuilder : DbConnectionStringBuilder
   [DisplayName ("Firewall Password")]
    public string FirewallPassword {
     get {
-      var value = PropertyManagerInternal.FirewallPassword;
-      return value;
+      return PropertyManagerInternal.FirewallPassword;
     }
     set {
       PropertyManagerInternal.FirewallPassword = value;
@@ -391,8 +377,7 @@ public class SplunkConnectionStringBuilder : DbConnectionStringBuilder
   [DefaultValue(0)]
    public int FirewallPort {
     get {
-      var value = PropertyManagerInternal.FirewallPort;
-      return value;
+      return PropertyManagerInternal.FirewallPort;
     }
     set {
       PropertyManagerInternal.FirewallPort = value;
@@ -407,8 +392,7 @@ public class SplunkConnectionStringBuilder : DbConnectionStringBuilder
   [Category ("Firewall")]
    public string FirewallServer {
     get {
-      var value = PropertyManagerInternal.FirewallServer;
-      return value;
+      return PropertyManagerInternal.FirewallServer;
     }
     set {
       PropertyManagerInternal.FirewallServer = value;
@@ -425,8 +409,7 @@ public class SplunkConnectionStringBuilder : DbConnectionStringBuilder
   [Category ("Firewall")]
    public string FirewallType {
     get {
-      var value = PropertyManagerInternal.FirewallType;
-      return value;
+      return PropertyManagerInternal.FirewallType;
     }
     set {
       PropertyManagerInternal.FirewallType = value;
@@ -441,8 +424,7 @@ public class SplunkConnectionStringBuilder : DbConnectionStringBuilder
   [DefaultValue("")]
    public string FirewallUser {
     get {
-      var value = PropertyManagerInternal.FirewallUser;
-      return value;
+      return PropertyManagerInternal.FirewallUser;
     }
     set {
       PropertyManagerInternal.FirewallUser = value;
@@ -457,8 +439,7 @@ public class SplunkConnectionStringBuilder : DbConnectionStringBuilder
   [DisplayName ("HTTP Event Collector Token")]
    public string HTTPEventCollectorToken {
     get {
-      var value = PropertyManagerInternal.HTTPEventCollectorToken;
-      return value;
+      return PropertyManagerInternal.HTTPEventCollectorToken;
     }
     set {
       PropertyManagerInternal.HTTPEventCollectorToken = value;
@@ -473,8 +454,7 @@ public class SplunkConnectionStringBuilder : DbConnectionStringBuilder
   [Description ("Set this property to mock the Oracle DUAL table for better compatibility with Oracle database.")]
    public bool IncludeDualTable {
     get {
-      var value = PropertyManagerInternal.IncludeDualTable;
-      return value;
+      return PropertyManagerInternal.IncludeDualTable;
     }
     set {
       PropertyManagerInternal.IncludeDualTable = value;
@@ -489,8 +469,7 @@ public class SplunkConnectionStringBuilder : DbConnectionStringBuilder
   [RefreshProperties(RefreshProperties.All)]
    public bool IncludeInternalFields {
     get {
-      var value = PropertyManagerInternal.IncludeInternalFields;
-      return value;
+      return PropertyManagerInternal.IncludeInternalFields;
     }
     set {
       PropertyManagerInternal.IncludeInternalFields = value;
@@ -505,8 +484,7 @@ public class SplunkConnectionStringBuilder : DbConnectionStringBuilder
   [Category ("")]
    public int LimitKeySize {
     get {
-      var value = PropertyManagerInternal.LimitKeySize;
-      return value;
+      return PropertyManagerInternal.LimitKeySize;
     }
     set {
       PropertyManagerInternal.LimitKeySize = value;
@@ -522,8 +500,7 @@ public class SplunkConnectionStringBuilder : DbConnectionStringBuilder
   [Editor (typeof(FolderSelector), typeof(UITypeEditor))]
    public string Location {
     get {
-      var value = PropertyManagerInternal.Location;
-      return value;
+      return PropertyManagerInternal.Location;
     }
     set {
       PropertyManagerInternal.Location = value;
@@ -539,8 +516,7 @@ public class SplunkConnectionStringBuilder : DbConnectionStringBuilder
   [DefaultValue("")]
    public string Logfile {
     get {
-      var value = PropertyManagerInternal.Logfile;
-      return value;
+      return PropertyManagerInternal.Logfile;
     }
     set {
       PropertyManagerInternal.Logfile = value;
@@ -555,8 +531,7 @@ public class SplunkConnectionStringBuilder : DbConnectionStringBuilder
   [Category ("Logging")]
    public string LogModules {
     get {
-      var value = PropertyManagerInternal.LogModules;
-      return value;
+      return PropertyManagerInternal.LogModules;
     }
     set {
       PropertyManagerInternal.LogModules = value;
@@ -571,8 +546,7 @@ public class SplunkConnectionStringBuilder : DbConnectionStringBuilder
   [Category ("")]
    public bool MapBigintToVarchar {
     get {
-      var value = PropertyManagerInternal.MapBigintToVarchar;
-      return value;
+      return PropertyManagerInternal.MapBigintToVarchar;
     }
     set {
       PropertyManagerInternal.MapBigintToVarchar = value;
@@ -587,8 +561,7 @@ public class SplunkConnectionStringBuilder : DbConnectionStringBuilder
   [DefaultValue(false)]
    public bool MapToInt {
     get {
-      var value = PropertyManagerInternal.MapToInt;
-      return value;
+      return PropertyManagerInternal.MapToInt;
     }
     set {
       PropertyManagerInternal.MapToInt = value;
@@ -608,8 +581,7 @@ public class SplunkConnectionStringBuilder : DbConnectionStringBuilder
   [Category ("")]
    public string MapToLongVarchar {
     get {
-      var value = PropertyManagerInternal.MapToLongVarchar;
-      return value;
+      return PropertyManagerInternal.MapToLongVarchar;
     }
     set {
       PropertyManagerInternal.MapToLongVarchar = value;
@@ -624,8 +596,7 @@ public class SplunkConnectionStringBuilder : DbConnectionStringBuilder
   [Category ("")]
    public bool MapToWVarchar {
     get {
-      var value = PropertyManagerInternal.MapToWVarchar;
-      return value;
+      return PropertyManagerInternal.MapToWVarchar;
     }
     set {
       PropertyManagerInternal.MapToWVarchar = value;
@@ -640,8 +611,7 @@ public class SplunkConnectionStringBuilder : DbConnectionStringBuilder
   [DefaultValue(16000)]
    public int MaximumColumnSize {
     get {
-      var value = PropertyManagerInternal.MaximumColumnSize;
-      return value;
+      return PropertyManagerInternal.MaximumColumnSize;
     }
     set {
       PropertyManagerInternal.MaximumColumnSize = value;
@@ -656,8 +626,7 @@ public class SplunkConnectionStringBuilder : DbConnectionStringBuilder
   [Category ("Logging")]
    public int MaxLogFileCount {
     get {
-      var value = PropertyManagerInternal.MaxLogFileCount;
-      return value;
+      return PropertyManagerInternal.MaxLogFileCount;
     }
     set {
       PropertyManagerInternal.MaxLogFileCount = value;
@@ -672,8 +641,7 @@ public class SplunkConnectionStringBuilder : DbConnectionStringBuilder
   [Category ("Logging")]
    public string MaxLogFileSize {
     get {
-      var value = PropertyManagerInternal.MaxLogFileSize;
-      return value;
+      return PropertyManagerInternal.MaxLogFileSize;
     }
     set {
       PropertyManagerInternal.MaxLogFileSize = value;
@@ -688,8 +656,7 @@ public class SplunkConnectionStringBuilder : DbConnectionStringBuilder
   [Description ("Specifies the maximum rows returned for queries without aggregation or GROUP BY.")]
    public int MaxRows {
     get {
-      var value = PropertyManagerInternal.MaxRows;
-      return value;
+      return PropertyManagerInternal.MaxRows;
     }
     set {
       PropertyManagerInternal.MaxRows = value;
@@ -704,8 +671,7 @@ public class SplunkConnectionStringBuilder : DbConnectionStringBuilder
   [RefreshProperties(RefreshProperties.All)]
    public string MaxThreads {
     get {
-      var value = PropertyManagerInternal.MaxThreads;
-      return value;
+      return PropertyManagerInternal.MaxThreads;
     }
     set {
       PropertyManagerInternal.MaxThreads = value;
@@ -720,8 +686,7 @@ public class SplunkConnectionStringBuilder : DbConnectionStringBuilder
   [Description ("Get the data from the specified cache database instead of live Splunk data.")]
    public bool Offline {
     get {
-      var value = PropertyManagerInternal.Offline;
-      return value;
+      return PropertyManagerInternal.Offline;
     }
     set {
       PropertyManagerInternal.Offline = value;
@@ -736,8 +701,7 @@ public class SplunkConnectionStringBuilder : DbConnectionStringBuilder
   [DefaultValue("")]
    public string Other {
     get {
-      var value = PropertyManagerInternal.Other;
-      return value;
+      return PropertyManagerInternal.Other;
     }
     set {
       PropertyManagerInternal.Other = value;
@@ -752,8 +716,7 @@ public class SplunkConnectionStringBuilder : DbConnectionStringBuilder
   [DefaultValue(10000)]
    public int Pagesize {
     get {
-      var value = PropertyManagerInternal.Pagesize;
-      return value;
+      return PropertyManagerInternal.Pagesize;
     }
     set {
       PropertyManagerInternal.Pagesize = value;
@@ -770,8 +733,7 @@ public class SplunkConnectionStringBuilder : DbConnectionStringBuilder
   [RefreshProperties(RefreshProperties.All)]
    public string Password {
     get {
-      var value = PropertyManagerInternal.Password;
-      return value;
+      return PropertyManagerInternal.Password;
     }
     set {
       PropertyManagerInternal.Password = value;
@@ -788,8 +750,7 @@ public class SplunkConnectionStringBuilder : DbConnectionStringBuilder
   [RefreshProperties(RefreshProperties.All)]
    public string ProxyAuthScheme {
     get {
-      var value = PropertyManagerInternal.ProxyAuthScheme;
-      return value;
+      return PropertyManagerInternal.ProxyAuthScheme;
     }
     set {
       PropertyManagerInternal.ProxyAuthScheme = value;
@@ -804,8 +765,7 @@ public class SplunkConnectionStringBuilder : DbConnectionStringBuilder
   [Description ("Specifies whether the provider checks your system proxy settings for existing proxy server configurations, rather than using a manually specified proxy server.")]
    public bool ProxyAutoDetect {
     get {
-      var value = PropertyManagerInternal.ProxyAutoDetect;
-      return value;
+      return PropertyManagerInternal.ProxyAutoDetect;
     }
     set {
       PropertyManagerInternal.ProxyAutoDetect = value;
@@ -820,8 +780,7 @@ public class SplunkConnectionStringBuilder : DbConnectionStringBuilder
   [Description ("A semicolon separated list of destination hostnames or IPs that are exempt from connecting through the proxy server set in the ProxyServer connection property.")]
    public string ProxyExceptions {
     get {
-      var value = PropertyManagerInternal.ProxyExceptions;
-      return value;
+      return PropertyManagerInternal.ProxyExceptions;
     }
     set {
       PropertyManagerInternal.ProxyExceptions = value;
@@ -837,8 +796,7 @@ public class SplunkConnectionStringBuilder : DbConnectionStringBuilder
   [PasswordPropertyText(true)]
    public string ProxyPassword {
     get {
-      var value = PropertyManagerInternal.ProxyPassword;
-      return value;
+      return PropertyManagerInternal.ProxyPassword;
     }
     set {
       PropertyManagerInternal.ProxyPassword = value;
@@ -853,8 +811,7 @@ public class SplunkConnectionStringBuilder : DbConnectionStringBuilder
   [DefaultValue(80)]
    public int ProxyPort {
     get {
-      var value = PropertyManagerInternal.ProxyPort;
-      return value;
+      return PropertyManagerInternal.ProxyPort;
     }
     set {
       PropertyManagerInternal.ProxyPort = value;
@@ -869,8 +826,7 @@ public class SplunkConnectionStringBuilder : DbConnectionStringBuilder
   [Description ("The hostname or IP address of the proxy server that you want to route HTTP traffic through.")]
    public string ProxyServer {
     get {
-      var value = PropertyManagerInternal.ProxyServer;
-      return value;
+      return PropertyManagerInternal.ProxyServer;
     }
     set {
       PropertyManagerInternal.ProxyServer = value;
@@ -887,8 +843,7 @@ public class SplunkConnectionStringBuilder : DbConnectionStringBuilder
   [CandidateValue ("AUTO,ALWAYS,NEVER,TUNNEL")]
    public string ProxySSLType {
     get {
-      var value = PropertyManagerInternal.ProxySSLType;
-      return value;
+      return PropertyManagerInternal.ProxySSLType;
     }
     set {
       PropertyManagerInternal.ProxySSLType = value;
@@ -903,8 +858,7 @@ public class SplunkConnectionStringBuilder : DbConnectionStringBuilder
   [RefreshProperties(RefreshProperties.All)]
    public string ProxyUser {
     get {
-      var value = PropertyManagerInternal.ProxyUser;
-      return value;
+      return PropertyManagerInternal.ProxyUser;
     }
     set {
       PropertyManagerInternal.ProxyUser = value;
@@ -919,8 +873,7 @@ public class SplunkConnectionStringBuilder : DbConnectionStringBuilder
   [DefaultValue("")]
    public string PseudoColumns {
     get {
-      var value = PropertyManagerInternal.PseudoColumns;
-      return value;
+      return PropertyManagerInternal.PseudoColumns;
     }
     set {
       PropertyManagerInternal.PseudoColumns = value;
@@ -935,8 +888,7 @@ public class SplunkConnectionStringBuilder : DbConnectionStringBuilder
   [DefaultValue(false)]
    public bool Readonly {
     get {
-      var value = PropertyManagerInternal.Readonly;
-      return value;
+      return PropertyManagerInternal.Readonly;
     }
     set {
       PropertyManagerInternal.Readonly = value;
@@ -951,8 +903,7 @@ public class SplunkConnectionStringBuilder : DbConnectionStringBuilder
   [RefreshProperties(RefreshProperties.All)]
    public string RowScanDepth {
     get {
-      var value = PropertyManagerInternal.RowScanDepth;
-      return value;
+      return PropertyManagerInternal.RowScanDepth;
     }
     set {
       PropertyManagerInternal.RowScanDepth = value;
@@ -984,8 +935,7 @@ public class SplunkConnectionStringBuilder : DbConnectionStringBuilder
   [DefaultValue("")]
    public string SSLServerCert {
     get {
-      var value = PropertyManagerInternal.SSLServerCert;
-      return value;
+      return PropertyManagerInternal.SSLServerCert;
     }
     set {
       PropertyManagerInternal.SSLServerCert = value;
@@ -1000,8 +950,7 @@ public class SplunkConnectionStringBuilder : DbConnectionStringBuilder
   [Description ("Optional setting that restricts the tables reported to a subset of all available tables. For example, Tables=TableA,TableB,TableC .")]
    public string Tables {
     get {
-      var value = PropertyManagerInternal.Tables;
-      return value;
+      return PropertyManagerInternal.Tables;
     }
     set {
       PropertyManagerInternal.Tables = value;
@@ -1016,8 +965,7 @@ public class SplunkConnectionStringBuilder : DbConnectionStringBuilder
   [DisplayName ("Timeout")]
    public int Timeout {
     get {
-      var value = PropertyManagerInternal.Timeout;
-      return value;
+      return PropertyManagerInternal.Timeout;
     }
     set {
       PropertyManagerInternal.Timeout = value;
@@ -1034,8 +982,7 @@ public class SplunkConnectionStringBuilder : DbConnectionStringBuilder
   [DisplayName ("Type Detection Scheme")]
    public string TypeDetectionScheme {
     get {
-      var value = PropertyManagerInternal.TypeDetectionScheme;
-      return value;
+      return PropertyManagerInternal.TypeDetectionScheme;
     }
     set {
       PropertyManagerInternal.TypeDetectionScheme = value;
@@ -1050,8 +997,7 @@ public class SplunkConnectionStringBuilder : DbConnectionStringBuilder
   [DisplayName ("Upper Case Identifiers")]
    public bool UpperCaseIdentifiers {
     get {
-      var value = PropertyManagerInternal.UpperCaseIdentifiers;
-      return value;
+      return PropertyManagerInternal.UpperCaseIdentifiers;
     }
     set {
       PropertyManagerInternal.UpperCaseIdentifiers = value;
@@ -1067,8 +1013,7 @@ public class SplunkConnectionStringBuilder : DbConnectionStringBuilder
   [MyBrowsable]
    public string URL {
     get {
-      var value = PropertyManagerInternal.URL;
-      return value;
+      return PropertyManagerInternal.URL;
     }
     set {
       PropertyManagerInternal.URL = value;
@@ -1083,8 +1028,7 @@ public class SplunkConnectionStringBuilder : DbConnectionStringBuilder
   [Description ("Specifies whether to use the jobs endpoint instead of the export endpoint.  If set to true, the maximum number of returned rows is configured Splunk's limit.conf file.")]
    public bool UseJobs {
     get {
-      var value = PropertyManagerInternal.UseJobs;
-      return value;
+      return PropertyManagerInternal.UseJobs;
     }
     set {
       PropertyManagerInternal.UseJobs = value;
@@ -1100,8 +1044,7 @@ public class SplunkConnectionStringBuilder : DbConnectionStringBuilder
   [Category ("Authentication")]
    public string User {
     get {
-      var value = PropertyManagerInternal.User;
-      return value;
+      return PropertyManagerInternal.User;
     }
     set {
       PropertyManagerInternal.User = value;
@@ -1116,8 +1059,7 @@ public class SplunkConnectionStringBuilder : DbConnectionStringBuilder
   [Category ("")]
    public string UserDefinedViews {
     get {
-      var value = PropertyManagerInternal.UserDefinedViews;
-      return value;
+      return PropertyManagerInternal.UserDefinedViews;
     }
     set {
       PropertyManagerInternal.UserDefinedViews = value;
@@ -1132,8 +1074,7 @@ public class SplunkConnectionStringBuilder : DbConnectionStringBuilder
   [Category ("Logging")]
    public string Verbosity {
     get {
-      var value = PropertyManagerInternal.Verbosity;
-      return value;
+      return PropertyManagerInternal.Verbosity;
     }
     set {
       PropertyManagerInternal.Verbosity = value;
@@ -1148,8 +1089,7 @@ public class SplunkConnectionStringBuilder : DbConnectionStringBuilder
   [Description ("Optional setting that restricts the views reported to a subset of the available tables. For example, Views=ViewA,ViewB,ViewC .")]
    public string Views {
     get {
-      var value = PropertyManagerInternal.Views;
-      return value;
+      return PropertyManagerInternal.Views;
     }
     set {
       PropertyManagerInternal.Views = value;
