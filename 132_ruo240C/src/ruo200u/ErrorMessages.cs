@@ -131,52 +131,44 @@ namespace ruo200u
 	    public static string q(object a, string c)
 	    {
 		    // The ToString call needs a non-null object.
-		    string ret = "The Object '" + a.ToString() + "' can't be converted to '" + c + "'.";
-		    return ret;
+		    return "The Object '" + a.ToString() + "' can't be converted to '" + c + "'.";
 	    }
 
 	    public static string N(int a, string c)
 	    {
-		    string ret = "The length '" + a + "' is invalid for type '" + c + "'.";
-		    return ret;
+		    return "The length '" + a + "' is invalid for type '" + c + "'.";
 	    }
 
 	    public static string x(string a)
 	    {
-		    string ret = "Invalid '" + a + "' packet.";
-		    return ret;
+		    return "Invalid '" + a + "' packet.";
 	    }
 
 	    public static string N(int a)
 	    {
-		    string ret = "The data type '" + a + "' is not supported.";
-		    return ret;
+		    return "The data type '" + a + "' is not supported.";
 	    }
         
 	    public static string v(string a)
 	    {
-		    string ret = "The data type '" + a + "' is not supported.";
-		    return ret;
+		    return "The data type '" + a + "' is not supported.";
 	    }
 
 	    public static string L(string a)
 	    {
-		    string ret = "The null value is not supported for type '" + a + "'.";
-		    return ret;
+		    return "The null value is not supported for type '" + a + "'.";
 	    }
 
 
 	    public static string D(int a, int c)
 	    {
-		    string ret = "The SSVARIANT type is invalid. VARIANT_BASETYPE: '" + a + "', VARIANT_PROPBYTES: '" + c + "'.";
-		    return ret;
+		    return "The SSVARIANT type is invalid. VARIANT_BASETYPE: '" + a + "', VARIANT_PROPBYTES: '" + c + "'.";
 	    }
 
 	    public static string i(string a)
 	    {
 		    // A null SQL text is shown as an empty string.
-		    string ret = "There is an error in the SQL syntax; check the manual that corresponds to your server for the right syntax for SQL '" + (a == null ? "" : a) + "'.";
-		    return ret;
+		    return "There is an error in the SQL syntax; check the manual that corresponds to your server for the right syntax for SQL '" + (a == null ? "" : a) + "'.";
 	    }
 
 	    private static readonly string requestHeaderDumpFormat = "SMP Request Header Dumping: SMID {0}, Flags {1}, SID {2}, Length {3}, SeqNum {4}, WndW {5}";

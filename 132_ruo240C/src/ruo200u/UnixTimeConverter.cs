@@ -13,8 +13,7 @@ namespace ruo200u
     {
       DateTime time = new DateTime(ticks);
       time = time.ToUniversalTime();
-      long result = time.Ticks / 10000L - epochOffset;
-      return result;
+      return time.Ticks / 10000L - epochOffset;
     }
 
     public static long UnixMillisecondsToLocalTicks(long milliseconds)
@@ -23,8 +22,7 @@ namespace ruo200u
       // The inverse: Unix milliseconds to local ticks.
       DateTime time = new DateTime((milliseconds + epochOffset) * 10000L);
       time = time.ToLocalTime();
-      long result = time.Ticks;
-      return result;
+      return time.Ticks;
     }
 
     static UnixTimeConverter()

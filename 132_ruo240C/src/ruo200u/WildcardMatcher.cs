@@ -10,18 +10,15 @@ namespace ruo200u
         public static bool Match(string text, string pattern)
         {
             // Null text or pattern throws, because ToCharArray is called on them directly.
-            bool matches = Match(text.ToCharArray(), 0, pattern.ToCharArray(), 0);
-            return matches;
+            return Match(text.ToCharArray(), 0, pattern.ToCharArray(), 0);
         }
         public static bool Match(string text, string pattern, bool ignoreCase)
         {
-            bool matches = Match(text.ToCharArray(), 0, pattern.ToCharArray(), 0, ignoreCase);
-            return matches;
+            return Match(text.ToCharArray(), 0, pattern.ToCharArray(), 0, ignoreCase);
         }
         public static bool Match(char[] text, int textPos, char[] pattern, int patternPos)
         {
-            bool matches = Match(text, textPos, pattern, patternPos, false);
-            return matches;
+            return Match(text, textPos, pattern, patternPos, false);
         }
         public static bool Match(char[] text, int textPos, char[] pattern, int patternPos, bool ignoreCase)
         {

@@ -16,8 +16,7 @@ namespace ruo200u
 		/// </summary>
 		public static bool a()
 		{
-			bool result = false;
-			return result;
+			return false;
 		}
 	}
 }

@@ -11,8 +11,7 @@ namespace ruo200u
     {
       // 621355968000000000 is the number of ticks from year 1 to 1970; dividing by 10000 gives
       // Unix milliseconds.
-      long milliseconds = (DateTime.UtcNow.Ticks - 621355968000000000L) / 10000L;
-      return milliseconds;
+      return (DateTime.UtcNow.Ticks - 621355968000000000L) / 10000L;
     }
 
     internal static void M(Array source, int sourceIndex, Array destination, int destinationIndex, int length)

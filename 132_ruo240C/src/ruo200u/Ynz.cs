@@ -8,25 +8,21 @@ namespace ruo200u
         private string value = "";
         public int M()
         {
-            int length = this.value.Length;
-            return length;
+            return this.value.Length;
         }
         public int L()
         {
             this.value = "";
-            int result = 0;
-            return result;
+            return 0;
         }
         public string D()
         {
-            string current = this.value;
-            return current;
+            return this.value;
         }
         public int v(string text)
         {
             this.value = text == null ? "" : text;
-            int result = 0;
-            return result;
+            return 0;
         }
     }
 }

@@ -110,18 +110,15 @@ internal class ErrorMessages {
 	/// </summary>
 	public static string j(object value, string desiredType)
     {
-        string Format = "The Object '" + value.ToString() + "' can't be converted to '" + desiredType + "'.";
-        return Format;
+        return "The Object '" + value.ToString() + "' can't be converted to '" + desiredType + "'.";
     }
 
     public static string R(int length, string type) {
-        string Format = "The length '" + length + "' is invalid for type '" + type + "'.";
-        return Format;
+        return "The length '" + length + "' is invalid for type '" + type + "'.";
     }
 
     public static string w(string n) {
-        string rp = "Invalid '" + n + "' packet.";
-        return rp;
+        return "Invalid '" + n + "' packet.";
     }
 
     /// <summary>
@@ -129,29 +126,24 @@ internal class ErrorMessages {
     /// name.
     /// </summary>
     public static string Y(int m) {
-        string rp = "The data type '" + m + "' is not supported.";
-        return rp;
+        return "The data type '" + m + "' is not supported.";
     }
 
     public static string j(string t) {
-        string rp = "The data type '" + t + "' is not supported.";
-        return rp;
+        return "The data type '" + t + "' is not supported.";
     }
 
     public static string R(string t) {
-        string rp = "The null value is not supported for type '" + t + "'.";
-        return rp;
+        return "The null value is not supported for type '" + t + "'.";
     }
 
     public static string U(int t, int len) {
-        string Format = "The SSVARIANT type is invalid. VARIANT_BASETYPE: '" + t + "', VARIANT_PROPBYTES: '" + len + "'.";
-        return Format;
+        return "The SSVARIANT type is invalid. VARIANT_BASETYPE: '" + t + "', VARIANT_PROPBYTES: '" + len + "'.";
     }
 
     public static String t(String sql) {
         // A null SQL text is shown as empty quotes instead of failing.
-        String Format = "There is an error in the SQL syntax; check the manual that corresponds to your server for the right syntax for SQL '" + (sql==null ? "" : sql) + "'.";
-        return Format;
+        return "There is an error in the SQL syntax; check the manual that corresponds to your server for the right syntax for SQL '" + (sql==null ? "" : sql) + "'.";
     }
 }
 }

@@ -23,14 +23,12 @@ namespace ruo220N
 
 		public int w()
 		{
-			int t = this.port;
-			return t;
+			return this.port;
 		}
 
 		public string t()
 		{
-			string t = server;
-			return t;
+			return server;
 		}
 	}
 }

@@ -7,8 +7,7 @@ namespace ruo230f
         /// </summary>
         public static bool IsSet()
         {
-            bool flag = false;
-            return flag;
+            return false;
         }
     }
 }

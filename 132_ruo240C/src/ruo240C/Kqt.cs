@@ -135,44 +135,37 @@ internal class Kqt
     /// </summary>
     public static string m(object value, string typeName)
     {
-        string result = "The Object '" + value.ToString() + "' can't be converted to '" + typeName + "'.";
-        return result;
+        return "The Object '" + value.ToString() + "' can't be converted to '" + typeName + "'.";
     }
 
     public static string U(int length, string typeName)
     {
-        string result = "The length '" + length + "' is invalid for type '" + typeName + "'.";
-        return result;
+        return "The length '" + length + "' is invalid for type '" + typeName + "'.";
     }
 
     public static string O(string packetName)
     {
-        string result = "Invalid '" + packetName + "' packet.";
-        return result;
+        return "Invalid '" + packetName + "' packet.";
     }
 
     public static string k(int dataType)
     {
-        string result = "The data type '" + dataType + "' is not supported.";
-        return result;
+        return "The data type '" + dataType + "' is not supported.";
     }
 
     public static string r(string dataType)
     {
-        string result = "The data type '" + dataType + "' is not supported.";
-        return result;
+        return "The data type '" + dataType + "' is not supported.";
     }
 
     public static string v(string typeName)
     {
-        string result = "The null value is not supported for type '" + typeName + "'.";
-        return result;
+        return "The null value is not supported for type '" + typeName + "'.";
     }
 
     public static string D(int baseType, int propBytes)
     {
-        string result = "The SSVARIANT type is invalid. VARIANT_BASETYPE: '" + baseType + "', VARIANT_PROPBYTES: '" + propBytes + "'.";
-        return result;
+        return "The SSVARIANT type is invalid. VARIANT_BASETYPE: '" + baseType + "', VARIANT_PROPBYTES: '" + propBytes + "'.";
     }
 
     /// <summary>
@@ -180,7 +173,6 @@ internal class Kqt
     /// </summary>
     public static string x(string sql)
     {
-        string result = "There is an error in the SQL syntax; check the manual that corresponds to your server for the right syntax for SQL '" + ((sql == null) ? "" : sql) + "'.";
-        return result;
+        return "There is an error in the SQL syntax; check the manual that corresponds to your server for the right syntax for SQL '" + ((sql == null) ? "" : sql) + "'.";
     }
 }

@@ -7,8 +7,7 @@ namespace ruo240C
         /// </summary>
         public static bool E()
         {
-            bool r = false;
-            return r;
+            return false;
         }
 
     }
