@@ -96,8 +96,7 @@ namespace ZenraRa {
 				}
 				}
 
-				string result = builder.w();
-				return result;
+				return builder.w();
 			}
 			set {
 				// A null or empty value resets only the base dictionary. The platform manager, the
@@ -137,8 +136,7 @@ namespace ZenraRa {
 		[TypeConverter(typeof(ApacheHBaseConnectionStringBuilderConverter))]
 		public string AuthScheme { 
 			get { 
-				string result = PropertyManagerInternal.B;
-				return result; 
+				return PropertyManagerInternal.B; 
 			}
 			// Every property setter follows this order: manager field first, then SetValue.
 			// SetValue stores the display name, spaces included, in the base dictionary and the
@@ -156,8 +154,7 @@ namespace ZenraRa {
 		[DefaultValue(false)]
 		public bool AutoCache { 
 			get { 
-				bool result = PropertyManagerInternal.zm;
-				return result; 
+				return PropertyManagerInternal.zm; 
 			}
 			set { 
 				PropertyManagerInternal.zm = value;
@@ -176,8 +173,7 @@ namespace ZenraRa {
 		[Category("")]
 		public int BatchSize { 
 			get { 
-				int result = PropertyManagerInternal.t;
-				return result; 
+				return PropertyManagerInternal.t; 
 			}
 			set { 
 				PropertyManagerInternal.t = value;
@@ -192,8 +188,7 @@ namespace ZenraRa {
 		[Description("Optional setting that restricts the schemas reported to a subset of all available schemas. For example, BrowsableSchemas=SchemaA,SchemaB,SchemaC .")]
 		public string BrowsableSchemas { 
 			get { 
-				string result = PropertyManagerInternal.zn;
-				return result; 
+				return PropertyManagerInternal.zn; 
 			}
 			set { 
 				PropertyManagerInternal.zn = value;
@@ -208,8 +203,7 @@ namespace ZenraRa {
 		[RefreshProperties(RefreshProperties.All)]
 		public string CacheConnection { 
 			get { 
-				string result = PropertyManagerInternal.S;
-				return result; 
+				return PropertyManagerInternal.S; 
 			}
 			set { 
 				PropertyManagerInternal.S = value;
@@ -224,8 +218,7 @@ namespace ZenraRa {
 		[Category("Caching")]
 		public string CacheDriver { 
 			get { 
-				string result = PropertyManagerInternal.G;
-				return result; 
+				return PropertyManagerInternal.G; 
 			}
 			set { 
 				PropertyManagerInternal.G = value;
@@ -245,8 +238,7 @@ namespace ZenraRa {
 		[DefaultValue("%APPDATA%\\EvdeFen\\ApacheHBase Data Provider")]
 		public string CacheLocation { 
 			get { 
-				string result = PropertyManagerInternal.q;
-				return result; 
+				return PropertyManagerInternal.q; 
 			}
 			set { 
 				PropertyManagerInternal.q = value;
@@ -261,8 +253,7 @@ namespace ZenraRa {
 		[DisplayName("Cache Metadata")]
 		public bool CacheMetadata { 
 			get { 
-				bool result = PropertyManagerInternal.E;
-				return result; 
+				return PropertyManagerInternal.E; 
 			}
 			set { 
 				PropertyManagerInternal.E = value;
@@ -277,8 +268,7 @@ namespace ZenraRa {
 		[Category("Caching")]
 		public string CacheProvider { 
 			get { 
-				string result = PropertyManagerInternal.W;
-				return result; 
+				return PropertyManagerInternal.W; 
 			}
 			set { 
 				PropertyManagerInternal.W = value;
@@ -293,8 +283,7 @@ namespace ZenraRa {
 		[DisplayName("Cache Tolerance")]
 		public int CacheTolerance { 
 			get { 
-				int result = PropertyManagerInternal.J;
-				return result; 
+				return PropertyManagerInternal.J; 
 			}
 			set { 
 				PropertyManagerInternal.J = value;
@@ -311,8 +300,7 @@ namespace ZenraRa {
 		[CandidateValue("None,UTF8,BASE64")]
 		public string ColumnEncoding { 
 			get { 
-				string result = PropertyManagerInternal.d;
-				return result; 
+				return PropertyManagerInternal.d; 
 			}
 			set { 
 				PropertyManagerInternal.d = value;
@@ -327,8 +315,7 @@ namespace ZenraRa {
 		[DisplayName("Datetime Format")]
 		public string DatetimeFormat { 
 			get { 
-				string result = PropertyManagerInternal.n;
-				return result; 
+				return PropertyManagerInternal.n; 
 			}
 			set { 
 				PropertyManagerInternal.n = value;
@@ -343,8 +330,7 @@ namespace ZenraRa {
 		[RefreshProperties(RefreshProperties.All)]
 		public string DefaultDomain { 
 			get { 
-				string result = PropertyManagerInternal.k;
-				return result; 
+				return PropertyManagerInternal.k; 
 			}
 			set { 
 				PropertyManagerInternal.k = value;
@@ -359,8 +345,7 @@ namespace ZenraRa {
 		[RefreshProperties(RefreshProperties.All)]
 		public bool EnableForeignKeyDetection { 
 			get { 
-				bool result = PropertyManagerInternal.O;
-				return result; 
+				return PropertyManagerInternal.O; 
 			}
 			set { 
 				PropertyManagerInternal.O = value;
@@ -375,8 +360,7 @@ namespace ZenraRa {
 		[Category("")]
 		public bool ExposeColumnTimestamp { 
 			get { 
-				bool result = PropertyManagerInternal.T;
-				return result; 
+				return PropertyManagerInternal.T; 
 			}
 			set { 
 				PropertyManagerInternal.T = value;
@@ -392,8 +376,7 @@ namespace ZenraRa {
 		[DisplayName("Firewall Password")]
 		public string FirewallPassword { 
 			get { 
-				string result = PropertyManagerInternal.V;
-				return result; 
+				return PropertyManagerInternal.V; 
 			}
 			set { 
 				PropertyManagerInternal.V = value;
@@ -408,8 +391,7 @@ namespace ZenraRa {
 		[RefreshProperties(RefreshProperties.All)]
 		public int FirewallPort { 
 			get { 
-				int result = PropertyManagerInternal.zp;
-				return result; 
+				return PropertyManagerInternal.zp; 
 			}
 			set { 
 				PropertyManagerInternal.zp = value;
@@ -424,8 +406,7 @@ namespace ZenraRa {
 		[Category("Firewall")]
 		public string FirewallServer { 
 			get { 
-				string result = PropertyManagerInternal.e;
-				return result; 
+				return PropertyManagerInternal.e; 
 			}
 			set { 
 				PropertyManagerInternal.e = value;
@@ -442,8 +423,7 @@ namespace ZenraRa {
 		[TypeConverter(typeof(ApacheHBaseConnectionStringBuilderConverter))]
 		public string FirewallType { 
 			get { 
-				string result = PropertyManagerInternal.U;
-				return result; 
+				return PropertyManagerInternal.U; 
 			}
 			set { 
 				PropertyManagerInternal.U = value;
@@ -458,8 +438,7 @@ namespace ZenraRa {
 		[DisplayName("Firewall User")]
 		public string FirewallUser { 
 			get { 
-				string result = PropertyManagerInternal.c;
-				return result; 
+				return PropertyManagerInternal.c; 
 			}
 			set { 
 				PropertyManagerInternal.c = value;
@@ -474,8 +453,7 @@ namespace ZenraRa {
 		[RefreshProperties(RefreshProperties.All)]
 		public bool IncludeDisabledTables { 
 			get { 
-				bool result = PropertyManagerInternal.zs;
-				return result; 
+				return PropertyManagerInternal.zs; 
 			}
 			set { 
 				PropertyManagerInternal.zs = value;
@@ -490,8 +468,7 @@ namespace ZenraRa {
 		[DefaultValue(false)]
 		public bool IncludeDualTable { 
 			get { 
-				bool result = PropertyManagerInternal.zu;
-				return result; 
+				return PropertyManagerInternal.zu; 
 			}
 			set { 
 				PropertyManagerInternal.zu = value;
@@ -506,8 +483,7 @@ namespace ZenraRa {
 		[Category("Kerberos")]
 		public string KerberosKDC { 
 			get { 
-				string result = PropertyManagerInternal.p;
-				return result; 
+				return PropertyManagerInternal.p; 
 			}
 			set { 
 				PropertyManagerInternal.p = value;
@@ -522,8 +498,7 @@ namespace ZenraRa {
 		[DefaultValue("")]
 		public string KerberosKeytabFile { 
 			get { 
-				string result = PropertyManagerInternal.F;
-				return result; 
+				return PropertyManagerInternal.F; 
 			}
 			set { 
 				PropertyManagerInternal.F = value;
@@ -538,8 +513,7 @@ namespace ZenraRa {
 		[Description("The Kerberos Realm used to authenticate the user.")]
 		public string KerberosRealm { 
 			get { 
-				string result = PropertyManagerInternal.zy;
-				return result; 
+				return PropertyManagerInternal.zy; 
 			}
 			set { 
 				PropertyManagerInternal.zy = value;
@@ -554,8 +528,7 @@ namespace ZenraRa {
 		[DefaultValue("")]
 		public string KerberosServiceKDC { 
 			get { 
-				string result = PropertyManagerInternal.R;
-				return result; 
+				return PropertyManagerInternal.R; 
 			}
 			set { 
 				PropertyManagerInternal.R = value;
@@ -570,8 +543,7 @@ namespace ZenraRa {
 		[Category("Kerberos")]
 		public string KerberosServiceRealm { 
 			get { 
-				string result = PropertyManagerInternal.aaa;
-				return result; 
+				return PropertyManagerInternal.aaa; 
 			}
 			set { 
 				PropertyManagerInternal.aaa = value;
@@ -586,8 +558,7 @@ namespace ZenraRa {
 		[Description("The service principal name (SPN) for the Kerberos Domain Controller.")]
 		public string KerberosSPN { 
 			get { 
-				string result = PropertyManagerInternal.aab;
-				return result; 
+				return PropertyManagerInternal.aab; 
 			}
 			set { 
 				PropertyManagerInternal.aab = value;
@@ -602,8 +573,7 @@ namespace ZenraRa {
 		[RefreshProperties(RefreshProperties.All)]
 		public string KerberosTicketCache { 
 			get { 
-				string result = PropertyManagerInternal.I;
-				return result; 
+				return PropertyManagerInternal.I; 
 			}
 			set { 
 				PropertyManagerInternal.I = value;
@@ -618,8 +588,7 @@ namespace ZenraRa {
 		[RefreshProperties(RefreshProperties.All)]
 		public string KerberosUser { 
 			get { 
-				string result = PropertyManagerInternal.aac;
-				return result; 
+				return PropertyManagerInternal.aac; 
 			}
 			set { 
 				PropertyManagerInternal.aac = value;
@@ -634,8 +603,7 @@ namespace ZenraRa {
 		[DefaultValue(255)]
 		public int LimitKeySize { 
 			get { 
-				int result = PropertyManagerInternal.w;
-				return result; 
+				return PropertyManagerInternal.w; 
 			}
 			set { 
 				PropertyManagerInternal.w = value;
@@ -651,8 +619,7 @@ namespace ZenraRa {
 		[Description("Specifies the location of a directory containing schema files that define tables, views, and stored procedures. Depending on your service's requirements, this may be expressed as either an absolute path or a relative path.")]
 		public string Location { 
 			get { 
-				string result = PropertyManagerInternal.h;
-				return result; 
+				return PropertyManagerInternal.h; 
 			}
 			set { 
 				PropertyManagerInternal.h = value;
@@ -668,8 +635,7 @@ namespace ZenraRa {
 		[RefreshProperties(RefreshProperties.All)]
 		public string Logfile { 
 			get { 
-				string result = PropertyManagerInternal.L;
-				return result; 
+				return PropertyManagerInternal.L; 
 			}
 			set { 
 				PropertyManagerInternal.L = value;
@@ -684,8 +650,7 @@ namespace ZenraRa {
 		[DefaultValue("")]
 		public string LogModules { 
 			get { 
-				string result = PropertyManagerInternal.a;
-				return result; 
+				return PropertyManagerInternal.a; 
 			}
 			set { 
 				PropertyManagerInternal.a = value;
@@ -700,8 +665,7 @@ namespace ZenraRa {
 		[DisplayName("Map Bigint To Varchar")]
 		public bool MapBigintToVarchar { 
 			get { 
-				bool result = PropertyManagerInternal.l;
-				return result; 
+				return PropertyManagerInternal.l; 
 			}
 			set { 
 				PropertyManagerInternal.l = value;
@@ -716,8 +680,7 @@ namespace ZenraRa {
 		[RefreshProperties(RefreshProperties.All)]
 		public bool MapToInt { 
 			get { 
-				bool result = PropertyManagerInternal.aad;
-				return result; 
+				return PropertyManagerInternal.aad; 
 			}
 			set { 
 				PropertyManagerInternal.aad = value;
@@ -736,8 +699,7 @@ namespace ZenraRa {
 		[DefaultValue("-1")]
 		public string MapToLongVarchar { 
 			get { 
-				string result = PropertyManagerInternal.x;
-				return result; 
+				return PropertyManagerInternal.x; 
 			}
 			set { 
 				PropertyManagerInternal.x = value;
@@ -752,8 +714,7 @@ namespace ZenraRa {
 		[DisplayName("Map To WVarchar")]
 		public bool MapToWVarchar { 
 			get { 
-				bool result = PropertyManagerInternal.aae;
-				return result; 
+				return PropertyManagerInternal.aae; 
 			}
 			set { 
 				PropertyManagerInternal.aae = value;
@@ -768,8 +729,7 @@ namespace ZenraRa {
 		[DisplayName("Maximum Column Size")]
 		public int MaximumColumnSize { 
 			get { 
-				int result = PropertyManagerInternal.aaf;
-				return result; 
+				return PropertyManagerInternal.aaf; 
 			}
 			set { 
 				PropertyManagerInternal.aaf = value;
@@ -787,8 +747,7 @@ namespace ZenraRa {
 		[Description("Specifies the maximum number of log files the provider retains. When the limit is reached, the oldest log file is deleted to make space for a new one.")]
 		public int MaxLogFileCount { 
 			get { 
-				int result = PropertyManagerInternal.aag;
-				return result; 
+				return PropertyManagerInternal.aag; 
 			}
 			set { 
 				PropertyManagerInternal.aag = value;
@@ -806,8 +765,7 @@ namespace ZenraRa {
 		[DisplayName("Max Log File Size")]
 		public string MaxLogFileSize { 
 			get { 
-				string result = PropertyManagerInternal.Z;
-				return result; 
+				return PropertyManagerInternal.Z; 
 			}
 			set { 
 				PropertyManagerInternal.Z = value;
@@ -822,8 +780,7 @@ namespace ZenraRa {
 		[Description("Specifies the maximum rows returned for queries without aggregation or GROUP BY.")]
 		public int MaxRows { 
 			get { 
-				int result = PropertyManagerInternal.C;
-				return result; 
+				return PropertyManagerInternal.C; 
 			}
 			set { 
 				PropertyManagerInternal.C = value;
@@ -838,8 +795,7 @@ namespace ZenraRa {
 		[Description("Get the data from the specified cache database instead of live Apache HBase data.")]
 		public bool Offline { 
 			get { 
-				bool result = PropertyManagerInternal.aah;
-				return result; 
+				return PropertyManagerInternal.aah; 
 			}
 			set { 
 				PropertyManagerInternal.aah = value;
@@ -854,8 +810,7 @@ namespace ZenraRa {
 		[DefaultValue("")]
 		public string Other { 
 			get { 
-				string result = PropertyManagerInternal.MB;
-				return result; 
+				return PropertyManagerInternal.MB; 
 			}
 			set { 
 				PropertyManagerInternal.MB = value;
@@ -870,8 +825,7 @@ namespace ZenraRa {
 		[RefreshProperties(RefreshProperties.All)]
 		public int Pagesize { 
 			get { 
-				int result = PropertyManagerInternal.aai;
-				return result; 
+				return PropertyManagerInternal.aai; 
 			}
 			set { 
 				PropertyManagerInternal.aai = value;
@@ -887,8 +841,7 @@ namespace ZenraRa {
 		[DisplayName("Password")]
 		public string Password { 
 			get { 
-				string result = PropertyManagerInternal.MM;
-				return result; 
+				return PropertyManagerInternal.MM; 
 			}
 			set { 
 				PropertyManagerInternal.MM = value;
@@ -907,8 +860,7 @@ namespace ZenraRa {
 		[Category("Authentication")]
 		public string Port { 
 			get { 
-				string result = PropertyManagerInternal.MS;
-				return result; 
+				return PropertyManagerInternal.MS; 
 			}
 			set { 
 				PropertyManagerInternal.MS = value;
@@ -925,8 +877,7 @@ namespace ZenraRa {
 		[CandidateValue("BASIC,DIGEST,NONE,NEGOTIATE,NTLM,PROPRIETARY")]
 		public string ProxyAuthScheme { 
 			get { 
-				string result = PropertyManagerInternal.MG;
-				return result; 
+				return PropertyManagerInternal.MG; 
 			}
 			set { 
 				PropertyManagerInternal.MG = value;
@@ -941,8 +892,7 @@ namespace ZenraRa {
 		[Description("Specifies whether the provider checks your system proxy settings for existing proxy server configurations, rather than using a manually specified proxy server.")]
 		public bool ProxyAutoDetect { 
 			get { 
-				bool result = PropertyManagerInternal.aaj;
-				return result; 
+				return PropertyManagerInternal.aaj; 
 			}
 			set { 
 				PropertyManagerInternal.aaj = value;
@@ -957,8 +907,7 @@ namespace ZenraRa {
 		[DefaultValue("")]
 		public string ProxyExceptions { 
 			get { 
-				string result = PropertyManagerInternal.Mq;
-				return result; 
+				return PropertyManagerInternal.Mq; 
 			}
 			set { 
 				PropertyManagerInternal.Mq = value;
@@ -974,8 +923,7 @@ namespace ZenraRa {
 		[DefaultValue("")]
 		public string ProxyPassword { 
 			get { 
-				string result = PropertyManagerInternal.MW;
-				return result; 
+				return PropertyManagerInternal.MW; 
 			}
 			set { 
 				PropertyManagerInternal.MW = value;
@@ -990,8 +938,7 @@ namespace ZenraRa {
 		[DefaultValue(80)]
 		public int ProxyPort { 
 			get { 
-				int result = PropertyManagerInternal.aak;
-				return result; 
+				return PropertyManagerInternal.aak; 
 			}
 			set { 
 				PropertyManagerInternal.aak = value;
@@ -1006,8 +953,7 @@ namespace ZenraRa {
 		[RefreshProperties(RefreshProperties.All)]
 		public string ProxyServer { 
 			get { 
-				string result = PropertyManagerInternal.Md;
-				return result; 
+				return PropertyManagerInternal.Md; 
 			}
 			set { 
 				PropertyManagerInternal.Md = value;
@@ -1024,8 +970,7 @@ namespace ZenraRa {
 		[TypeConverter(typeof(ApacheHBaseConnectionStringBuilderConverter))]
 		public string ProxySSLType { 
 			get { 
-				string result = PropertyManagerInternal.Mn;
-				return result; 
+				return PropertyManagerInternal.Mn; 
 			}
 			set { 
 				PropertyManagerInternal.Mn = value;
@@ -1040,8 +985,7 @@ namespace ZenraRa {
 		[Category("Proxy")]
 		public string ProxyUser { 
 			get { 
-				string result = PropertyManagerInternal.Mk;
-				return result; 
+				return PropertyManagerInternal.Mk; 
 			}
 			set { 
 				PropertyManagerInternal.Mk = value;
@@ -1056,8 +1000,7 @@ namespace ZenraRa {
 		[Category("")]
 		public string PseudoColumns { 
 			get { 
-				string result = PropertyManagerInternal.MV;
-				return result; 
+				return PropertyManagerInternal.MV; 
 			}
 			set { 
 				PropertyManagerInternal.MV = value;
@@ -1072,8 +1015,7 @@ namespace ZenraRa {
 		[Category("")]
 		public bool Readonly { 
 			get { 
-				bool result = PropertyManagerInternal.i;
-				return result; 
+				return PropertyManagerInternal.i; 
 			}
 			set { 
 				PropertyManagerInternal.i = value;
@@ -1088,8 +1030,7 @@ namespace ZenraRa {
 		[RefreshProperties(RefreshProperties.All)]
 		public bool ResetTableMetadataOnDelete { 
 			get { 
-				bool result = PropertyManagerInternal.aal;
-				return result; 
+				return PropertyManagerInternal.aal; 
 			}
 			set { 
 				PropertyManagerInternal.aal = value;
@@ -1104,8 +1045,7 @@ namespace ZenraRa {
 		[DefaultValue(false)]
 		public bool RetrieveSelectedColumnsOnly { 
 			get { 
-				bool result = PropertyManagerInternal.u;
-				return result; 
+				return PropertyManagerInternal.u; 
 			}
 			set { 
 				PropertyManagerInternal.u = value;
@@ -1120,8 +1060,7 @@ namespace ZenraRa {
 		[RefreshProperties(RefreshProperties.All)]
 		public int RowScanDepth { 
 			get { 
-				int result = PropertyManagerInternal.m;
-				return result; 
+				return PropertyManagerInternal.m; 
 			}
 			set { 
 				PropertyManagerInternal.m = value;
@@ -1155,8 +1094,7 @@ namespace ZenraRa {
 		[Category("")]
 		public string ScannerCaching { 
 			get { 
-				string result = PropertyManagerInternal.MU;
-				return result; 
+				return PropertyManagerInternal.MU; 
 			}
 			set { 
 				PropertyManagerInternal.MU = value;
@@ -1172,8 +1110,7 @@ namespace ZenraRa {
 		[DisplayName("Server")]
 		public string Server { 
 			get { 
-				string result=PropertyManagerInternal.Mc;
-				return result; 
+				return PropertyManagerInternal.Mc; 
 			}
 			set { 
 				PropertyManagerInternal.Mc = value;
@@ -1189,8 +1126,7 @@ namespace ZenraRa {
 		[Editor(typeof(System.ComponentModel.Design.MultilineStringEditor), typeof(UITypeEditor))]
 		public string SSLClientCert { 
 			get { 
-				string result = PropertyManagerInternal.Mp;
-				return result; 
+				return PropertyManagerInternal.Mp; 
 			}
 			set { 
 				PropertyManagerInternal.Mp = value;
@@ -1206,8 +1142,7 @@ namespace ZenraRa {
 		[PasswordPropertyText(true)]
 		public string SSLClientCertPassword { 
 			get { 
-				string result = PropertyManagerInternal.MF;
-				return result; 
+				return PropertyManagerInternal.MF; 
 			}
 			set { 
 				PropertyManagerInternal.MF = value;
@@ -1222,8 +1157,7 @@ namespace ZenraRa {
 		[Description("Specifes the subject of the TLS/SSL client certificate to locate it in the certificate store.  Use a comma-separated list of distinguished name fields, such as CN=www.server.com, C=US. The wildcard * selects the first certificate in the store.")]
 		public string SSLClientCertSubject { 
 			get { 
-				string result = PropertyManagerInternal.My;
-				return result; 
+				return PropertyManagerInternal.My; 
 			}
 			set { 
 				PropertyManagerInternal.My = value;
@@ -1240,8 +1174,7 @@ namespace ZenraRa {
 		[Category("SSL")]
 		public string SSLClientCertType { 
 			get { 
-				string result = PropertyManagerInternal.MR;
-				return result; 
+				return PropertyManagerInternal.MR; 
 			}
 			set { 
 				PropertyManagerInternal.MR = value;
@@ -1257,8 +1190,7 @@ namespace ZenraRa {
 		[Category("SSL")]
 		public string SSLServerCert { 
 			get { 
-				string result = PropertyManagerInternal.MJ;
-				return result; 
+				return PropertyManagerInternal.MJ; 
 			}
 			set { 
 				PropertyManagerInternal.MJ = value;
@@ -1273,8 +1205,7 @@ namespace ZenraRa {
 		[Description("Optional setting that restricts the tables reported to a subset of all available tables. For example, Tables=TableA,TableB,TableC .")]
 		public string Tables { 
 			get { 
-				string result = PropertyManagerInternal.MO;
-				return result; 
+				return PropertyManagerInternal.MO; 
 			}
 			set { 
 				PropertyManagerInternal.MO = value;
@@ -1292,8 +1223,7 @@ namespace ZenraRa {
 		[DefaultValue(60)]
 		public int Timeout { 
 			get { 
-				int result = PropertyManagerInternal.K;
-				return result; 
+				return PropertyManagerInternal.K; 
 			}
 			set { 
 				PropertyManagerInternal.K = value;
@@ -1310,8 +1240,7 @@ namespace ZenraRa {
 		[Category("")]
 		public string TypeDetectionScheme { 
 			get { 
-				string result = PropertyManagerInternal.MI;
-				return result; 
+				return PropertyManagerInternal.MI; 
 			}
 			set { 
 				PropertyManagerInternal.MI = value;
@@ -1326,8 +1255,7 @@ namespace ZenraRa {
 		[DefaultValue(false)]
 		public bool UpperCaseIdentifiers { 
 			get { 
-				bool result = PropertyManagerInternal.b;
-				return result; 
+				return PropertyManagerInternal.b; 
 			}
 			set { 
 				PropertyManagerInternal.b = value;
@@ -1342,8 +1270,7 @@ namespace ZenraRa {
 		[Category("Authentication")]
 		public string User { 
 			get { 
-				string result=PropertyManagerInternal.MT;
-				return result; 
+				return PropertyManagerInternal.MT; 
 			}
 			set { 
 				PropertyManagerInternal.MT = value;
@@ -1358,8 +1285,7 @@ namespace ZenraRa {
 		[DefaultValue("")]
 		public string UserDefinedViews { 
 			get { 
-				string result=PropertyManagerInternal.Mh;
-				return result; 
+				return PropertyManagerInternal.Mh; 
 			}
 			set { 
 				PropertyManagerInternal.Mh = value;
@@ -1374,8 +1300,7 @@ namespace ZenraRa {
 		[Category("")]
 		public bool UseSQLFiltering { 
 			get { 
-				bool result = PropertyManagerInternal.aam;
-				return result; 
+				return PropertyManagerInternal.aam; 
 			}
 			set { 
 				PropertyManagerInternal.aam = value;
@@ -1393,8 +1318,7 @@ namespace ZenraRa {
 		[DisplayName("Verbosity")]
 		public string Verbosity { 
 			get { 
-				string result = PropertyManagerInternal.ML;
-				return result; 
+				return PropertyManagerInternal.ML; 
 			}
 			set { 
 				PropertyManagerInternal.ML = value;
@@ -1409,8 +1333,7 @@ namespace ZenraRa {
 		[DisplayName("Views")]
 		public string Views { 
 			get { 
-				string result = PropertyManagerInternal.Ma;
-				return result; 
+				return PropertyManagerInternal.Ma; 
 			}
 			set { 
 				PropertyManagerInternal.Ma = value;

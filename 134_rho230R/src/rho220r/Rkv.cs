@@ -7,8 +7,7 @@ namespace rho220r
         /// </summary>
         public static bool k()
         {
-            bool result = false;
-            return result;
+            return false;
         }
     }
 }

@@ -30,8 +30,7 @@ namespace rho230R
 		}
 		public int r()
 		{
-			int value = this.nativeError;
-			return value;
+			return this.nativeError;
 		}
 		public string x()
 		{
