@@ -17,8 +17,7 @@ namespace NetSuiteConnector {
         /// <summary>Gets the Count of the List</summary>
         /// <returns>the count of the List</returns>
         internal int GetCount() {
-            int count = Count;
-            return count;
+            return Count;
         }
 
         /// <summary>Sets the Count of the List</summary>
@@ -63,22 +62,19 @@ namespace NetSuiteConnector {
 
 		/// <returns>true if the list is empty</returns>
 		internal bool IsEmpty() {
-			bool empty = Count == 0;
-			return empty;
+			return Count == 0;
 		}
 
         /// <param name="index">index of the element to return</param>
         /// <returns>the element at position index</returns>
 		internal object GetAt(int index) {
-			object item = this[index];
-			return item;
+			return this[index];
 		}
 
         /// <param name="index">Index of the element to return from the IList</param>
         /// <returns>The element at the specified index</returns>
 		internal object ItemAt(int index) {
-			object item = this[index];
-			return item;
+			return this[index];
 		}
 
         /// <summary>Removes the specified object from the IList</summary>
@@ -127,8 +123,7 @@ namespace NetSuiteConnector {
 
             builder.Append(']');
 
-            string result = builder.ToString();
-			return result;
+            return builder.ToString();
 		}
 
         /// <returns>A shallow copy of all elements in the list</returns>

@@ -112,8 +112,7 @@ public string ConnectionString
 {
 	get
 	{
-		string s = base.ConnectionString;
-        return s;
+		return base.ConnectionString;
 	}
 
 	set
@@ -139,8 +138,7 @@ public string ConnectionString
 /// </summary>
 public string GetDefaultConnectionString()
 {
-    string connString = string.Format("Offline={0}", Offline);
-    return connString;
+    return string.Format("Offline={0}", Offline);
 }
 
 #region Properties
@@ -158,8 +156,7 @@ public string AccountId
 {
   get
   {
-    string value = _AccountId;
-    return value;
+    return _AccountId;
   }
   set
   {
@@ -180,8 +177,7 @@ public string AggregateColumnMode
 {
   get
   {
-    string value = _AggregateColumnMode;
-    return value;
+    return _AggregateColumnMode;
   }
   set
   {
@@ -198,8 +194,7 @@ public bool AutoCache
 {
   get
   {
-    bool value = _AutoCache;
-    return value;
+    return _AutoCache;
   }
   set
   {
@@ -216,8 +211,7 @@ public string CacheConnection
 {
   get
   {
-    string value = _CacheConnection;
-    return value;
+    return _CacheConnection;
   }
   set
   {
@@ -234,8 +228,7 @@ public string CacheLocation
 {
   get
   {
-    string value = _CacheLocation;
-    return value;
+    return _CacheLocation;
   }
   set
   {
@@ -252,8 +245,7 @@ public bool CacheMetadata
 {
   get
   {
-    bool value = _CacheMetadata;
-    return value;
+    return _CacheMetadata;
   }
   set
   {
@@ -271,8 +263,7 @@ public string FirewallPassword
 {
   get
   {
-    string value = _FirewallPassword;
-    return value;
+    return _FirewallPassword;
   }
   set
   {
@@ -289,8 +280,7 @@ public string FirewallPort
 {
   get
   {
-    string value = _FirewallPort;
-    return value;
+    return _FirewallPort;
   }
   set
   {
@@ -307,8 +297,7 @@ public string FirewallServer
 {
   get
   {
-    string value = _FirewallServer;
-    return value;
+    return _FirewallServer;
   }
   set
   {
@@ -327,8 +316,7 @@ public string FirewallType
 {
   get
   {
-    string value = _FirewallType;
-    return value;
+    return _FirewallType;
   }
   set
   {
@@ -345,8 +333,7 @@ public string FirewallUser
 {
   get
   {
-    string value = _FirewallUser;
-    return value;
+    return _FirewallUser;
   }
   set
   {
@@ -363,8 +350,7 @@ public bool IncludeChildTables
 {
   get
   {
-    bool value = _IncludeChildTables;
-    return value;
+    return _IncludeChildTables;
   }
   set
   {
@@ -381,8 +367,7 @@ public bool IncludeCustomFieldColumns
 {
   get
   {
-    bool value = _IncludeCustomFieldColumns;
-    return value;
+    return _IncludeCustomFieldColumns;
   }
   set
   {
@@ -399,8 +384,7 @@ public bool IncludeCustomListTables
 {
   get
   {
-    bool value = _IncludeCustomListTables;
-    return value;
+    return _IncludeCustomListTables;
   }
   set
   {
@@ -417,8 +401,7 @@ public bool IncludeCustomRecordTables
 {
   get
   {
-    bool value = _IncludeCustomRecordTables;
-    return value;
+    return _IncludeCustomRecordTables;
   }
   set
   {
@@ -435,8 +418,7 @@ public bool IncludeDualTable
 {
   get
   {
-    bool value = _IncludeDualTable;
-    return value;
+    return _IncludeDualTable;
   }
   set
   {
@@ -453,8 +435,7 @@ public string IncludeReferenceColumns
 {
   get
   {
-    string value = _IncludeReferenceColumns;
-    return value;
+    return _IncludeReferenceColumns;
   }
   set
   {
@@ -471,8 +452,7 @@ public string LimitKeySize
 {
   get
   {
-    string value = _LimitKeySize;
-    return value;
+    return _LimitKeySize;
   }
   set
   {
@@ -490,8 +470,7 @@ public string Location
 {
   get
   {
-    string value = _Location;
-    return value;
+    return _Location;
   }
   set
   {
@@ -509,8 +488,7 @@ public string Logfile
 {
   get
   {
-    string value = _Logfile;
-    return value;
+    return _Logfile;
   }
   set
   {
@@ -527,8 +505,7 @@ public bool LogoutUnknownSessions
 {
   get
   {
-    bool value = _LogoutUnknownSessions;
-    return value;
+    return _LogoutUnknownSessions;
   }
   set
   {
@@ -545,8 +522,7 @@ public bool MapToInt
 {
   get
   {
-    bool value = _MapToInt;
-    return value;
+    return _MapToInt;
   }
   set
   {
@@ -563,8 +539,7 @@ public string MapToLongVarchar
 {
   get
   {
-    string value = _MapToLongVarchar;
-    return value;
+    return _MapToLongVarchar;
   }
   set
   {
@@ -581,8 +556,7 @@ public bool MapToWVarchar
 {
   get
   {
-    bool value = _MapToWVarchar;
-    return value;
+    return _MapToWVarchar;
   }
   set
   {
@@ -599,8 +573,7 @@ public string MaximumColumnSize
 {
   get
   {
-    string value = _MaximumColumnSize;
-    return value;
+    return _MaximumColumnSize;
   }
   set
   {
@@ -617,8 +590,7 @@ public string MaximumConcurrentSessions
 {
   get
   {
-    string value = _MaximumConcurrentSessions;
-    return value;
+    return _MaximumConcurrentSessions;
   }
   set
   {
@@ -635,8 +607,7 @@ public string MaxLogFileSize
 {
   get
   {
-    string value = _MaxLogFileSize;
-    return value;
+    return _MaxLogFileSize;
   }
   set
   {
@@ -654,8 +625,7 @@ public string NetsuiteMetadataFolder
 {
   get
   {
-    string value = _NetsuiteMetadataFolder;
-    return value;
+    return _NetsuiteMetadataFolder;
   }
   set
   {
@@ -672,8 +642,7 @@ public bool Offline
 {
   get
   {
-    bool value = _Offline;
-    return value;
+    return _Offline;
   }
   set
   {
@@ -690,8 +659,7 @@ public string Other
 {
   get
   {
-    string value = _Other;
-    return value;
+    return _Other;
   }
   set
   {
@@ -708,8 +676,7 @@ public string Pagesize
 {
   get
   {
-    string value = _Pagesize;
-    return value;
+    return _Pagesize;
   }
   set
   {
@@ -728,8 +695,7 @@ public string Password
 {
   get
   {
-    string value = _Password;
-    return value;
+    return _Password;
   }
   set
   {
@@ -748,8 +714,7 @@ public string ProxyAuthScheme
 {
   get
   {
-    string value = _ProxyAuthScheme;
-    return value;
+    return _ProxyAuthScheme;
   }
   set
   {
@@ -766,8 +731,7 @@ public bool ProxyAutoDetect
 {
   get
   {
-    bool value = _ProxyAutoDetect;
-    return value;
+    return _ProxyAutoDetect;
   }
   set
   {
@@ -785,8 +749,7 @@ public string ProxyPassword
 {
   get
   {
-    string value = _ProxyPassword;
-    return value;
+    return _ProxyPassword;
   }
   set
   {
@@ -803,8 +766,7 @@ public string ProxyPort
 {
   get
   {
-    string value = _ProxyPort;
-    return value;
+    return _ProxyPort;
   }
   set
   {
@@ -821,8 +783,7 @@ public string ProxyServer
 {
   get
   {
-    string value = _ProxyServer;
-    return value;
+    return _ProxyServer;
   }
   set
   {
@@ -841,8 +802,7 @@ public string ProxySSLType
 {
   get
   {
-    string value = _ProxySSLType;
-    return value;
+    return _ProxySSLType;
   }
   set
   {
@@ -859,8 +819,7 @@ public string ProxyUser
 {
   get
   {
-    string value = _ProxyUser;
-    return value;
+    return _ProxyUser;
   }
   set
   {
@@ -877,8 +836,7 @@ public string PseudoColumns
 {
   get
   {
-    string value = _PseudoColumns;
-    return value;
+    return _PseudoColumns;
   }
   set
   {
@@ -895,8 +853,7 @@ public string QueryCache
 {
   get
   {
-    string value = _QueryCache;
-    return value;
+    return _QueryCache;
   }
   set
   {
@@ -913,8 +870,7 @@ public bool Readonly
 {
   get
   {
-    bool value = _Readonly;
-    return value;
+    return _Readonly;
   }
   set
   {
@@ -931,8 +887,7 @@ public bool RequestMemorizedTransactions
 {
   get
   {
-    bool value = _RequestMemorizedTransactions;
-    return value;
+    return _RequestMemorizedTransactions;
   }
   set
   {
@@ -949,8 +904,7 @@ public string RoleId
 {
   get
   {
-    string value = _RoleId;
-    return value;
+    return _RoleId;
   }
   set
   {
@@ -986,8 +940,7 @@ public string SSLCert
 {
   get
   {
-    string value = _SSLCert;
-    return value;
+    return _SSLCert;
   }
   set
   {
@@ -1004,8 +957,7 @@ public string Tables
 {
   get
   {
-    string value = _Tables;
-    return value;
+    return _Tables;
   }
   set
   {
@@ -1022,8 +974,7 @@ public string Timeout
 {
   get
   {
-    string value = _Timeout;
-    return value;
+    return _Timeout;
   }
   set
   {
@@ -1040,8 +991,7 @@ public bool UpperCaseIdentifiers
 {
   get
   {
-    bool value = _UpperCaseIdentifiers;
-    return value;
+    return _UpperCaseIdentifiers;
   }
   set
   {
@@ -1058,8 +1008,7 @@ public bool UseAsyncServices
 {
   get
   {
-    bool value = _UseAsyncServices;
-    return value;
+    return _UseAsyncServices;
   }
   set
   {
@@ -1077,8 +1026,7 @@ public string User
 {
   get
   {
-    string value = _User;
-    return value;
+    return _User;
   }
   set
   {
@@ -1096,8 +1044,7 @@ public bool UseSandbox
 {
   get
   {
-    bool value = _UseSandbox;
-    return value;
+    return _UseSandbox;
   }
   set
   {
@@ -1114,8 +1061,7 @@ public bool UseSessions
 {
   get
   {
-    bool value = _UseSessions;
-    return value;
+    return _UseSessions;
   }
   set
   {
@@ -1132,8 +1078,7 @@ public bool UseUpserts
 {
   get
   {
-    bool value = _UseUpserts;
-    return value;
+    return _UseUpserts;
   }
   set
   {
@@ -1150,8 +1095,7 @@ public string Verbosity
 {
   get
   {
-    string value = _Verbosity;
-    return value;
+    return _Verbosity;
   }
   set
   {
@@ -1168,8 +1112,7 @@ public string Version
 {
   get
   {
-    string value = _Version;
-    return value;
+    return _Version;
   }
   set
   {
@@ -1186,8 +1129,7 @@ public string WebServiceHost
 {
   get
   {
-    string value = _WebServiceHost;
-    return value;
+    return _WebServiceHost;
   }
   set
   {

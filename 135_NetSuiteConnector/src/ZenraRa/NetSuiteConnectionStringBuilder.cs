@@ -79,8 +79,7 @@ namespace ZenraRa
             sb.Append(val, UndocumentedProperties[val]);
           }
         }
-        string connectionString = sb.Build();
-        return connectionString;
+        return sb.Build();
       }
       // A null or empty value bypasses the settings reset and only clears the base dictionary.
       // Settings already held by the property manager stay as they were.
@@ -121,8 +120,7 @@ namespace ZenraRa
       // dictionary. The display name passed to SetValue must match the DisplayName attribute so
       // that both views agree.
       get {
-        string value = PropertyManagerInternal.SettingText01;
-        return value;
+        return PropertyManagerInternal.SettingText01;
       }
       set {
         PropertyManagerInternal.SettingText01 = value;
@@ -137,8 +135,7 @@ namespace ZenraRa
     [RefreshProperties(RefreshProperties.All)]
     public bool AccountSupportsSuiteAnalyticsConnect {
       get {
-        bool value = PropertyManagerInternal.SettingFlag01;
-        return value;
+        return PropertyManagerInternal.SettingFlag01;
       }
       set {
         PropertyManagerInternal.SettingFlag01 = value;
@@ -155,8 +152,7 @@ namespace ZenraRa
     [TypeConverter(typeof(NetSuiteConnectionStringBuilderConverter))]
     public string AggregateColumnMode {
       get {
-        string value = PropertyManagerInternal.SettingText02;
-        return value;
+        return PropertyManagerInternal.SettingText02;
       }
       set {
         PropertyManagerInternal.SettingText02 = value;
@@ -171,8 +167,7 @@ namespace ZenraRa
     [RefreshProperties(RefreshProperties.All)]
     public string ApplicationId {
       get {
-        string value = PropertyManagerInternal.SettingText03;
-        return value;
+        return PropertyManagerInternal.SettingText03;
       }
       set {
         PropertyManagerInternal.SettingText03 = value;
@@ -187,8 +182,7 @@ namespace ZenraRa
     [RefreshProperties(RefreshProperties.All)]
     public string AuthKey {
       get {
-        string value = PropertyManagerInternal.SettingText04;
-        return value;
+        return PropertyManagerInternal.SettingText04;
       }
       set {
         PropertyManagerInternal.SettingText04 = value;
@@ -205,8 +199,7 @@ namespace ZenraRa
     [TypeConverter(typeof(NetSuiteConnectionStringBuilderConverter))]
     public string AuthScheme {
       get {
-        string value = PropertyManagerInternal.SettingText05;
-        return value;
+        return PropertyManagerInternal.SettingText05;
       }
       set {
         PropertyManagerInternal.SettingText05 = value;
@@ -221,8 +214,7 @@ namespace ZenraRa
     [RefreshProperties(RefreshProperties.All)]
     public string AuthToken {
       get {
-        string value = PropertyManagerInternal.SettingText06;
-        return value;
+        return PropertyManagerInternal.SettingText06;
       }
       set {
         PropertyManagerInternal.SettingText06 = value;
@@ -237,8 +229,7 @@ namespace ZenraRa
     [RefreshProperties(RefreshProperties.All)]
     public bool AutoCache {
       get {
-        bool value = PropertyManagerInternal.SettingFlag02;
-        return value;
+        return PropertyManagerInternal.SettingFlag02;
       }
       set {
         PropertyManagerInternal.SettingFlag02 = value;
@@ -253,8 +244,7 @@ namespace ZenraRa
     [RefreshProperties(RefreshProperties.All)]
     public string BrowsableSchemas {
       get {
-        string value = PropertyManagerInternal.SettingText07;
-        return value;
+        return PropertyManagerInternal.SettingText07;
       }
       set {
         PropertyManagerInternal.SettingText07 = value;
@@ -269,8 +259,7 @@ namespace ZenraRa
     [RefreshProperties(RefreshProperties.All)]
     public string CacheConnection {
       get {
-        string value = PropertyManagerInternal.SettingText08;
-        return value;
+        return PropertyManagerInternal.SettingText08;
       }
       set {
         PropertyManagerInternal.SettingText08 = value;
@@ -285,8 +274,7 @@ namespace ZenraRa
     [RefreshProperties(RefreshProperties.All)]
     public string CacheDriver {
       get {
-        string value = PropertyManagerInternal.SettingText09;
-        return value;
+        return PropertyManagerInternal.SettingText09;
       }
       set {
         PropertyManagerInternal.SettingText09 = value;
@@ -302,8 +290,7 @@ namespace ZenraRa
     [RefreshProperties(RefreshProperties.All)]
     public string CacheLocation {
       get {
-        string value = PropertyManagerInternal.SettingText10;
-        return value;
+        return PropertyManagerInternal.SettingText10;
       }
       set {
         PropertyManagerInternal.SettingText10 = value;
@@ -318,8 +305,7 @@ namespace ZenraRa
     [RefreshProperties(RefreshProperties.All)]
     public bool CacheMetadata {
       get {
-        bool value = PropertyManagerInternal.SettingFlag03;
-        return value;
+        return PropertyManagerInternal.SettingFlag03;
       }
       set {
         PropertyManagerInternal.SettingFlag03 = value;
@@ -334,8 +320,7 @@ namespace ZenraRa
     [RefreshProperties(RefreshProperties.All)]
     public string CacheProvider {
       get {
-        string value = PropertyManagerInternal.SettingText11;
-        return value;
+        return PropertyManagerInternal.SettingText11;
       }
       set {
         PropertyManagerInternal.SettingText11 = value;
@@ -350,8 +335,7 @@ namespace ZenraRa
     [RefreshProperties(RefreshProperties.All)]
     public int CacheTolerance {
       get {
-        int value = PropertyManagerInternal.SettingNumber01;
-        return value;
+        return PropertyManagerInternal.SettingNumber01;
       }
       set {
         PropertyManagerInternal.SettingNumber01 = value;
@@ -366,8 +350,7 @@ namespace ZenraRa
     [RefreshProperties(RefreshProperties.All)]
     public string CallbackURL {
       get {
-        string value = PropertyManagerInternal.SettingText12;
-        return value;
+        return PropertyManagerInternal.SettingText12;
       }
       set {
         PropertyManagerInternal.SettingText12 = value;
@@ -382,8 +365,7 @@ namespace ZenraRa
     [RefreshProperties(RefreshProperties.All)]
     public string CustomFieldPermissions {
       get {
-        string value = PropertyManagerInternal.SettingText13;
-        return value;
+        return PropertyManagerInternal.SettingText13;
       }
       set {
         PropertyManagerInternal.SettingText13 = value;
@@ -398,8 +380,7 @@ namespace ZenraRa
     [RefreshProperties(RefreshProperties.All)]
     public string DefaultDomain {
       get {
-        string value = PropertyManagerInternal.SettingText14;
-        return value;
+        return PropertyManagerInternal.SettingText14;
       }
       set {
         PropertyManagerInternal.SettingText14 = value;
@@ -414,8 +395,7 @@ namespace ZenraRa
     [RefreshProperties(RefreshProperties.All)]
     public bool EnableForeignKeyDetection {
       get {
-        bool value = PropertyManagerInternal.SettingFlag04;
-        return value;
+        return PropertyManagerInternal.SettingFlag04;
       }
       set {
         PropertyManagerInternal.SettingFlag04 = value;
@@ -431,8 +411,7 @@ namespace ZenraRa
     [PasswordPropertyText(true)]
     public string FirewallPassword {
       get {
-        string value = PropertyManagerInternal.SettingText15;
-        return value;
+        return PropertyManagerInternal.SettingText15;
       }
       set {
         PropertyManagerInternal.SettingText15 = value;
@@ -447,8 +426,7 @@ namespace ZenraRa
     [RefreshProperties(RefreshProperties.All)]
     public int FirewallPort {
       get {
-        int value = PropertyManagerInternal.SettingNumber02;
-        return value;
+        return PropertyManagerInternal.SettingNumber02;
       }
       set {
         PropertyManagerInternal.SettingNumber02 = value;
@@ -463,8 +441,7 @@ namespace ZenraRa
     [RefreshProperties(RefreshProperties.All)]
     public string FirewallServer {
       get {
-        string value = PropertyManagerInternal.SettingText16;
-        return value;
+        return PropertyManagerInternal.SettingText16;
       }
       set {
         PropertyManagerInternal.SettingText16 = value;
@@ -481,8 +458,7 @@ namespace ZenraRa
     [TypeConverter(typeof(NetSuiteConnectionStringBuilderConverter))]
     public string FirewallType {
       get {
-        string value = PropertyManagerInternal.SettingText17;
-        return value;
+        return PropertyManagerInternal.SettingText17;
       }
       set {
         PropertyManagerInternal.SettingText17 = value;
@@ -497,8 +473,7 @@ namespace ZenraRa
     [RefreshProperties(RefreshProperties.All)]
     public string FirewallUser {
       get {
-        string value = PropertyManagerInternal.SettingText18;
-        return value;
+        return PropertyManagerInternal.SettingText18;
       }
       set {
         PropertyManagerInternal.SettingText18 = value;
@@ -513,8 +488,7 @@ namespace ZenraRa
     [RefreshProperties(RefreshProperties.All)]
     public bool IncludeChildTables {
       get {
-        bool value = PropertyManagerInternal.SettingFlag05;
-        return value;
+        return PropertyManagerInternal.SettingFlag05;
       }
       set {
         PropertyManagerInternal.SettingFlag05 = value;
@@ -529,8 +503,7 @@ namespace ZenraRa
     [RefreshProperties(RefreshProperties.All)]
     public bool IncludeCustomFieldColumns {
       get {
-        bool value = PropertyManagerInternal.SettingFlag06;
-        return value;
+        return PropertyManagerInternal.SettingFlag06;
       }
       set {
         PropertyManagerInternal.SettingFlag06 = value;
@@ -545,8 +518,7 @@ namespace ZenraRa
     [RefreshProperties(RefreshProperties.All)]
     public bool IncludeCustomListTables {
       get {
-        bool value = PropertyManagerInternal.SettingFlag07;
-        return value;
+        return PropertyManagerInternal.SettingFlag07;
       }
       set {
         PropertyManagerInternal.SettingFlag07 = value;
@@ -561,8 +533,7 @@ namespace ZenraRa
     [RefreshProperties(RefreshProperties.All)]
     public bool IncludeCustomRecordTables {
       get {
-        bool value = PropertyManagerInternal.SettingFlag08;
-        return value;
+        return PropertyManagerInternal.SettingFlag08;
       }
       set {
         PropertyManagerInternal.SettingFlag08 = value;
@@ -577,8 +548,7 @@ namespace ZenraRa
     [RefreshProperties(RefreshProperties.All)]
     public bool IncludeDualTable {
       get {
-        bool value = PropertyManagerInternal.SettingFlag09;
-        return value;
+        return PropertyManagerInternal.SettingFlag09;
       }
       set {
         PropertyManagerInternal.SettingFlag09 = value;
@@ -593,8 +563,7 @@ namespace ZenraRa
     [RefreshProperties(RefreshProperties.All)]
     public bool IncludeLongTextColumns {
       get {
-        bool value = PropertyManagerInternal.SettingFlag10;
-        return value;
+        return PropertyManagerInternal.SettingFlag10;
       }
       set {
         PropertyManagerInternal.SettingFlag10 = value;
@@ -609,8 +578,7 @@ namespace ZenraRa
     [RefreshProperties(RefreshProperties.All)]
     public string IncludeReferenceColumns {
       get {
-        string value = PropertyManagerInternal.SettingText19;
-        return value;
+        return PropertyManagerInternal.SettingText19;
       }
       set {
         PropertyManagerInternal.SettingText19 = value;
@@ -627,8 +595,7 @@ namespace ZenraRa
     [TypeConverter(typeof(NetSuiteConnectionStringBuilderConverter))]
     public string InitiateOAuth {
       get {
-        string value = PropertyManagerInternal.SettingText20;
-        return value;
+        return PropertyManagerInternal.SettingText20;
       }
       set {
         PropertyManagerInternal.SettingText20 = value;
@@ -643,8 +610,7 @@ namespace ZenraRa
     [RefreshProperties(RefreshProperties.All)]
     public string JWTScope {
       get {
-        string value = PropertyManagerInternal.SettingText21;
-        return value;
+        return PropertyManagerInternal.SettingText21;
       }
       set {
         PropertyManagerInternal.SettingText21 = value;
@@ -659,8 +625,7 @@ namespace ZenraRa
     [RefreshProperties(RefreshProperties.All)]
     public int LimitKeySize {
       get {
-        int value = PropertyManagerInternal.SettingNumber03;
-        return value;
+        return PropertyManagerInternal.SettingNumber03;
       }
       set {
         PropertyManagerInternal.SettingNumber03 = value;
@@ -676,8 +641,7 @@ namespace ZenraRa
     [RefreshProperties(RefreshProperties.All)]
     public string Location {
       get {
-        string value = PropertyManagerInternal.SettingText22;
-        return value;
+        return PropertyManagerInternal.SettingText22;
       }
       set {
         PropertyManagerInternal.SettingText22 = value;
@@ -693,8 +657,7 @@ namespace ZenraRa
     [Editor(typeof(FileSelector),typeof(UITypeEditor))]
     public string Logfile {
       get {
-        string value = PropertyManagerInternal.SettingText23;
-        return value;
+        return PropertyManagerInternal.SettingText23;
       }
       set {
         PropertyManagerInternal.SettingText23 = value;
@@ -709,8 +672,7 @@ namespace ZenraRa
     [RefreshProperties(RefreshProperties.All)]
     public string LogModules {
       get {
-        string value = PropertyManagerInternal.SettingText24;
-        return value;
+        return PropertyManagerInternal.SettingText24;
       }
       set {
         PropertyManagerInternal.SettingText24 = value;
@@ -725,8 +687,7 @@ namespace ZenraRa
     [RefreshProperties(RefreshProperties.All)]
     public bool MapBigintToVarchar {
       get {
-        bool value = PropertyManagerInternal.SettingFlag11;
-        return value;
+        return PropertyManagerInternal.SettingFlag11;
       }
       set {
         PropertyManagerInternal.SettingFlag11 = value;
@@ -741,8 +702,7 @@ namespace ZenraRa
     [RefreshProperties(RefreshProperties.All)]
     public bool MapToInt {
       get {
-        bool value = PropertyManagerInternal.SettingFlag12;
-        return value;
+        return PropertyManagerInternal.SettingFlag12;
       }
       set {
         PropertyManagerInternal.SettingFlag12 = value;
@@ -757,8 +717,7 @@ namespace ZenraRa
     [RefreshProperties(RefreshProperties.All)]
     public string MapToLongVarchar {
       get {
-        string value = PropertyManagerInternal.SettingText25;
-        return value;
+        return PropertyManagerInternal.SettingText25;
       }
       set {
         PropertyManagerInternal.SettingText25 = value;
@@ -773,8 +732,7 @@ namespace ZenraRa
     [RefreshProperties(RefreshProperties.All)]
     public bool MapToWVarchar {
       get {
-        bool value = PropertyManagerInternal.SettingFlag13;
-        return value;
+        return PropertyManagerInternal.SettingFlag13;
       }
       set {
         PropertyManagerInternal.SettingFlag13 = value;
@@ -789,8 +747,7 @@ namespace ZenraRa
     [RefreshProperties(RefreshProperties.All)]
     public int MaximumColumnSize {
       get {
-        int value = PropertyManagerInternal.SettingNumber04;
-        return value;
+        return PropertyManagerInternal.SettingNumber04;
       }
       set {
         PropertyManagerInternal.SettingNumber04 = value;
@@ -805,8 +762,7 @@ namespace ZenraRa
     [RefreshProperties(RefreshProperties.All)]
     public int MaximumConcurrentSessions {
       get {
-        int value = PropertyManagerInternal.SettingNumber05;
-        return value;
+        return PropertyManagerInternal.SettingNumber05;
       }
       set {
         PropertyManagerInternal.SettingNumber05 = value;
@@ -821,8 +777,7 @@ namespace ZenraRa
     [RefreshProperties(RefreshProperties.All)]
     public int MaxLogFileCount {
       get {
-        int value = PropertyManagerInternal.SettingNumber06;
-        return value;
+        return PropertyManagerInternal.SettingNumber06;
       }
       set {
         PropertyManagerInternal.SettingNumber06 = value;
@@ -837,8 +792,7 @@ namespace ZenraRa
     [RefreshProperties(RefreshProperties.All)]
     public string MaxLogFileSize {
       get {
-        string value = PropertyManagerInternal.SettingText26;
-        return value;
+        return PropertyManagerInternal.SettingText26;
       }
       set {
         PropertyManagerInternal.SettingText26 = value;
@@ -853,8 +807,7 @@ namespace ZenraRa
     [RefreshProperties(RefreshProperties.All)]
     public int MaxRows {
       get {
-        int value = PropertyManagerInternal.SettingNumber07;
-        return value;
+        return PropertyManagerInternal.SettingNumber07;
       }
       set {
         PropertyManagerInternal.SettingNumber07 = value;
@@ -869,8 +822,7 @@ namespace ZenraRa
     [RefreshProperties(RefreshProperties.All)]
     public string NetsuiteDateFormat {
       get {
-        string value = PropertyManagerInternal.SettingText27;
-        return value;
+        return PropertyManagerInternal.SettingText27;
       }
       set {
         PropertyManagerInternal.SettingText27 = value;
@@ -885,8 +837,7 @@ namespace ZenraRa
     [RefreshProperties(RefreshProperties.All)]
     public string NetsuiteLongDateFormat {
       get {
-        string value = PropertyManagerInternal.SettingText28;
-        return value;
+        return PropertyManagerInternal.SettingText28;
       }
       set {
         PropertyManagerInternal.SettingText28 = value;
@@ -902,8 +853,7 @@ namespace ZenraRa
     [Editor(typeof(FolderSelector),typeof(UITypeEditor))]
     public string NetsuiteMetadataFolder {
       get {
-        string value = PropertyManagerInternal.SettingText29;
-        return value;
+        return PropertyManagerInternal.SettingText29;
       }
       set {
         PropertyManagerInternal.SettingText29 = value;
@@ -919,8 +869,7 @@ namespace ZenraRa
     [MyBrowsable]
     public string OAuthAccessToken {
       get {
-        string value = PropertyManagerInternal.SettingText30;
-        return value;
+        return PropertyManagerInternal.SettingText30;
       }
       set {
         PropertyManagerInternal.SettingText30 = value;
@@ -936,8 +885,7 @@ namespace ZenraRa
     [MyBrowsable]
     public string OAuthAccessTokenSecret {
       get {
-        string value = PropertyManagerInternal.SettingText31;
-        return value;
+        return PropertyManagerInternal.SettingText31;
       }
       set {
         PropertyManagerInternal.SettingText31 = value;
@@ -953,8 +901,7 @@ namespace ZenraRa
     [MyBrowsable]
     public string OAuthClientId {
       get {
-        string value = PropertyManagerInternal.SettingText32;
-        return value;
+        return PropertyManagerInternal.SettingText32;
       }
       set {
         PropertyManagerInternal.SettingText32 = value;
@@ -970,8 +917,7 @@ namespace ZenraRa
     [MyBrowsable]
     public string OAuthClientSecret {
       get {
-        string value = PropertyManagerInternal.SettingText33;
-        return value;
+        return PropertyManagerInternal.SettingText33;
       }
       set {
         PropertyManagerInternal.SettingText33 = value;
@@ -1003,8 +949,7 @@ namespace ZenraRa
     [Editor( typeof(System.ComponentModel.Design.MultilineStringEditor), typeof(System.Drawing.Design.UITypeEditor) )]
     public string OAuthJWTCert {
       get {
-        string value = PropertyManagerInternal.SettingText35;
-        return value;
+        return PropertyManagerInternal.SettingText35;
       }
       set {
         PropertyManagerInternal.SettingText35 = value;
@@ -1020,8 +965,7 @@ namespace ZenraRa
     [PasswordPropertyText(true)]
     public string OAuthJWTCertPassword {
       get {
-        string value = PropertyManagerInternal.SettingText36;
-        return value;
+        return PropertyManagerInternal.SettingText36;
       }
       set {
         PropertyManagerInternal.SettingText36 = value;
@@ -1036,8 +980,7 @@ namespace ZenraRa
     [RefreshProperties(RefreshProperties.All)]
     public string OAuthJWTCertSubject {
       get {
-        string value = PropertyManagerInternal.SettingText37;
-        return value;
+        return PropertyManagerInternal.SettingText37;
       }
       set {
         PropertyManagerInternal.SettingText37 = value;
@@ -1054,8 +997,7 @@ namespace ZenraRa
     [TypeConverter(typeof(NetSuiteConnectionStringBuilderConverter))]
     public string OAuthJWTCertType {
       get {
-        string value = PropertyManagerInternal.SettingText38;
-        return value;
+        return PropertyManagerInternal.SettingText38;
       }
       set {
         PropertyManagerInternal.SettingText38 = value;
@@ -1072,8 +1014,7 @@ namespace ZenraRa
     [TypeConverter(typeof(NetSuiteConnectionStringBuilderConverter))]
     public string OAuthJWTEncryption {
       get {
-        string value = PropertyManagerInternal.SettingText39;
-        return value;
+        return PropertyManagerInternal.SettingText39;
       }
       set {
         PropertyManagerInternal.SettingText39 = value;
@@ -1089,8 +1030,7 @@ namespace ZenraRa
     [PasswordPropertyText(true)]
     public string OAuthJWTEncryptionKey {
       get {
-        string value = PropertyManagerInternal.SettingText40;
-        return value;
+        return PropertyManagerInternal.SettingText40;
       }
       set {
         PropertyManagerInternal.SettingText40 = value;
@@ -1105,8 +1045,7 @@ namespace ZenraRa
     [RefreshProperties(RefreshProperties.All)]
     public string OAuthJWTHeaders {
       get {
-        string value = PropertyManagerInternal.SettingText41;
-        return value;
+        return PropertyManagerInternal.SettingText41;
       }
       set {
         PropertyManagerInternal.SettingText41 = value;
@@ -1121,8 +1060,7 @@ namespace ZenraRa
     [RefreshProperties(RefreshProperties.All)]
     public string OAuthJWTIssuer {
       get {
-        string value = PropertyManagerInternal.SettingText42;
-        return value;
+        return PropertyManagerInternal.SettingText42;
       }
       set {
         PropertyManagerInternal.SettingText42 = value;
@@ -1137,8 +1075,7 @@ namespace ZenraRa
     [RefreshProperties(RefreshProperties.All)]
     public int OAuthJWTValidityTime {
       get {
-        int value = PropertyManagerInternal.SettingNumber08;
-        return value;
+        return PropertyManagerInternal.SettingNumber08;
       }
       set {
         PropertyManagerInternal.SettingNumber08 = value;
@@ -1153,8 +1090,7 @@ namespace ZenraRa
     [RefreshProperties(RefreshProperties.All)]
     public string OAuthRefreshToken {
       get {
-        string value = PropertyManagerInternal.SettingText43;
-        return value;
+        return PropertyManagerInternal.SettingText43;
       }
       set {
         PropertyManagerInternal.SettingText43 = value;
@@ -1170,8 +1106,7 @@ namespace ZenraRa
     [Editor(typeof(FileSelector),typeof(UITypeEditor))]
     public string OAuthSettingsLocation {
       get {
-        string value = PropertyManagerInternal.SettingText44;
-        return value;
+        return PropertyManagerInternal.SettingText44;
       }
       set {
         PropertyManagerInternal.SettingText44 = value;
@@ -1186,8 +1121,7 @@ namespace ZenraRa
     [RefreshProperties(RefreshProperties.All)]
     public string OAuthTokenTimestamp {
       get {
-        string value = PropertyManagerInternal.SettingText45;
-        return value;
+        return PropertyManagerInternal.SettingText45;
       }
       set {
         PropertyManagerInternal.SettingText45 = value;
@@ -1202,8 +1136,7 @@ namespace ZenraRa
     [RefreshProperties(RefreshProperties.All)]
     public string OAuthVerifier {
       get {
-        string value = PropertyManagerInternal.SettingText46;
-        return value;
+        return PropertyManagerInternal.SettingText46;
       }
       set {
         PropertyManagerInternal.SettingText46 = value;
@@ -1220,8 +1153,7 @@ namespace ZenraRa
     [TypeConverter(typeof(NetSuiteConnectionStringBuilderConverter))]
     public string OAuthVersion {
       get {
-        string value = PropertyManagerInternal.SettingText47;
-        return value;
+        return PropertyManagerInternal.SettingText47;
       }
       set {
         PropertyManagerInternal.SettingText47 = value;
@@ -1236,8 +1168,7 @@ namespace ZenraRa
     [RefreshProperties(RefreshProperties.All)]
     public bool Offline {
       get {
-        bool value = PropertyManagerInternal.SettingFlag14;
-        return value;
+        return PropertyManagerInternal.SettingFlag14;
       }
       set {
         PropertyManagerInternal.SettingFlag14 = value;
@@ -1252,8 +1183,7 @@ namespace ZenraRa
     [RefreshProperties(RefreshProperties.All)]
     public string Other {
       get {
-        string value = PropertyManagerInternal.SettingText48;
-        return value;
+        return PropertyManagerInternal.SettingText48;
       }
       set {
         PropertyManagerInternal.SettingText48 = value;
@@ -1268,8 +1198,7 @@ namespace ZenraRa
     [RefreshProperties(RefreshProperties.All)]
     public string Pagesize {
       get {
-        string value = PropertyManagerInternal.SettingText49;
-        return value;
+        return PropertyManagerInternal.SettingText49;
       }
       set {
         PropertyManagerInternal.SettingText49 = value;
@@ -1286,8 +1215,7 @@ namespace ZenraRa
     [MyBrowsable]
     public string Password {
       get {
-        string value = PropertyManagerInternal.SettingText50;
-        return value;
+        return PropertyManagerInternal.SettingText50;
       }
       set {
         PropertyManagerInternal.SettingText50 = value;
@@ -1304,8 +1232,7 @@ namespace ZenraRa
     [TypeConverter(typeof(NetSuiteConnectionStringBuilderConverter))]
     public string ProxyAuthScheme {
       get {
-        string value = PropertyManagerInternal.SettingText51;
-        return value;
+        return PropertyManagerInternal.SettingText51;
       }
       set {
         PropertyManagerInternal.SettingText51 = value;
@@ -1320,8 +1247,7 @@ namespace ZenraRa
     [RefreshProperties(RefreshProperties.All)]
     public bool ProxyAutoDetect {
       get {
-        bool value = PropertyManagerInternal.SettingFlag15;
-        return value;
+        return PropertyManagerInternal.SettingFlag15;
       }
       set {
         PropertyManagerInternal.SettingFlag15 = value;
@@ -1336,8 +1262,7 @@ namespace ZenraRa
     [RefreshProperties(RefreshProperties.All)]
     public string ProxyExceptions {
       get {
-        string value = PropertyManagerInternal.SettingText52;
-        return value;
+        return PropertyManagerInternal.SettingText52;
       }
       set {
         PropertyManagerInternal.SettingText52 = value;
@@ -1353,8 +1278,7 @@ namespace ZenraRa
     [PasswordPropertyText(true)]
     public string ProxyPassword {
       get {
-        string value = PropertyManagerInternal.SettingText53;
-        return value;
+        return PropertyManagerInternal.SettingText53;
       }
       set {
         PropertyManagerInternal.SettingText53 = value;
@@ -1369,8 +1293,7 @@ namespace ZenraRa
     [RefreshProperties(RefreshProperties.All)]
     public int ProxyPort {
       get {
-        int value = PropertyManagerInternal.SettingNumber09;
-        return value;
+        return PropertyManagerInternal.SettingNumber09;
       }
       set {
         PropertyManagerInternal.SettingNumber09 = value;
@@ -1385,8 +1308,7 @@ namespace ZenraRa
     [RefreshProperties(RefreshProperties.All)]
     public string ProxyServer {
       get {
-        string value = PropertyManagerInternal.SettingText54;
-        return value;
+        return PropertyManagerInternal.SettingText54;
       }
       set {
         PropertyManagerInternal.SettingText54 = value;
@@ -1403,8 +1325,7 @@ namespace ZenraRa
     [TypeConverter(typeof(NetSuiteConnectionStringBuilderConverter))]
     public string ProxySSLType {
       get {
-        string value = PropertyManagerInternal.SettingText55;
-        return value;
+        return PropertyManagerInternal.SettingText55;
       }
       set {
         PropertyManagerInternal.SettingText55 = value;
@@ -1419,8 +1340,7 @@ namespace ZenraRa
     [RefreshProperties(RefreshProperties.All)]
     public string ProxyUser {
       get {
-        string value = PropertyManagerInternal.SettingText56;
-        return value;
+        return PropertyManagerInternal.SettingText56;
       }
       set {
         PropertyManagerInternal.SettingText56 = value;
@@ -1435,8 +1355,7 @@ namespace ZenraRa
     [RefreshProperties(RefreshProperties.All)]
     public string PseudoColumns {
       get {
-        string value = PropertyManagerInternal.SettingText57;
-        return value;
+        return PropertyManagerInternal.SettingText57;
       }
       set {
         PropertyManagerInternal.SettingText57 = value;
@@ -1451,8 +1370,7 @@ namespace ZenraRa
     [RefreshProperties(RefreshProperties.All)]
     public bool Readonly {
       get {
-        bool value = PropertyManagerInternal.SettingFlag16;
-        return value;
+        return PropertyManagerInternal.SettingFlag16;
       }
       set {
         PropertyManagerInternal.SettingFlag16 = value;
@@ -1467,8 +1385,7 @@ namespace ZenraRa
     [RefreshProperties(RefreshProperties.All)]
     public bool ReportDoublesAsDecimal {
       get {
-        bool value = PropertyManagerInternal.SettingFlag17;
-        return value;
+        return PropertyManagerInternal.SettingFlag17;
       }
       set {
         PropertyManagerInternal.SettingFlag17 = value;
@@ -1483,8 +1400,7 @@ namespace ZenraRa
     [RefreshProperties(RefreshProperties.All)]
     public bool RequestMemorizedTransactions {
       get {
-        bool value = PropertyManagerInternal.SettingFlag18;
-        return value;
+        return PropertyManagerInternal.SettingFlag18;
       }
       set {
         PropertyManagerInternal.SettingFlag18 = value;
@@ -1499,8 +1415,7 @@ namespace ZenraRa
     [RefreshProperties(RefreshProperties.All)]
     public string RoleId {
       get {
-        string value = PropertyManagerInternal.SettingText58;
-        return value;
+        return PropertyManagerInternal.SettingText58;
       }
       set {
         PropertyManagerInternal.SettingText58 = value;
@@ -1515,8 +1430,7 @@ namespace ZenraRa
     [RefreshProperties(RefreshProperties.All)]
     public string RowScanDepth {
       get {
-        string value = PropertyManagerInternal.SettingText59;
-        return value;
+        return PropertyManagerInternal.SettingText59;
       }
       set {
         PropertyManagerInternal.SettingText59 = value;
@@ -1550,8 +1464,7 @@ namespace ZenraRa
     [TypeConverter(typeof(NetSuiteConnectionStringBuilderConverter))]
     public string Schema {
       get {
-        string value = PropertyManagerInternal.SettingText61;
-        return value;
+        return PropertyManagerInternal.SettingText61;
       }
       set {
         PropertyManagerInternal.SettingText61 = value;
@@ -1566,8 +1479,7 @@ namespace ZenraRa
     [RefreshProperties(RefreshProperties.All)]
     public string Scope {
       get {
-        string value = PropertyManagerInternal.SettingText62;
-        return value;
+        return PropertyManagerInternal.SettingText62;
       }
       set {
         PropertyManagerInternal.SettingText62 = value;
@@ -1583,8 +1495,7 @@ namespace ZenraRa
     [Editor( typeof(System.ComponentModel.Design.MultilineStringEditor), typeof(System.Drawing.Design.UITypeEditor) )]
     public string SSLServerCert {
       get {
-        string value = PropertyManagerInternal.SettingText63;
-        return value;
+        return PropertyManagerInternal.SettingText63;
       }
       set {
         PropertyManagerInternal.SettingText63 = value;
@@ -1599,8 +1510,7 @@ namespace ZenraRa
     [RefreshProperties(RefreshProperties.All)]
     public string SuiteQLDateFormat {
       get {
-        string value = PropertyManagerInternal.SettingText64;
-        return value;
+        return PropertyManagerInternal.SettingText64;
       }
       set {
         PropertyManagerInternal.SettingText64 = value;
@@ -1615,8 +1525,7 @@ namespace ZenraRa
     [RefreshProperties(RefreshProperties.All)]
     public string SuiteQLDatetimeFormat {
       get {
-        string value = PropertyManagerInternal.SettingText65;
-        return value;
+        return PropertyManagerInternal.SettingText65;
       }
       set {
         PropertyManagerInternal.SettingText65 = value;
@@ -1631,8 +1540,7 @@ namespace ZenraRa
     [RefreshProperties(RefreshProperties.All)]
     public string SuiteQLDatetimeFormula {
       get {
-        string value = PropertyManagerInternal.SettingText66;
-        return value;
+        return PropertyManagerInternal.SettingText66;
       }
       set {
         PropertyManagerInternal.SettingText66 = value;
@@ -1647,8 +1555,7 @@ namespace ZenraRa
     [RefreshProperties(RefreshProperties.All)]
     public string Tables {
       get {
-        string value = PropertyManagerInternal.SettingText67;
-        return value;
+        return PropertyManagerInternal.SettingText67;
       }
       set {
         PropertyManagerInternal.SettingText67 = value;
@@ -1663,8 +1570,7 @@ namespace ZenraRa
     [RefreshProperties(RefreshProperties.All)]
     public int Timeout {
       get {
-        int value = PropertyManagerInternal.SettingNumber10;
-        return value;
+        return PropertyManagerInternal.SettingNumber10;
       }
       set {
         PropertyManagerInternal.SettingNumber10 = value;
@@ -1679,8 +1585,7 @@ namespace ZenraRa
     [RefreshProperties(RefreshProperties.All)]
     public bool UpperCaseIdentifiers {
       get {
-        bool value = PropertyManagerInternal.SettingFlag19;
-        return value;
+        return PropertyManagerInternal.SettingFlag19;
       }
       set {
         PropertyManagerInternal.SettingFlag19 = value;
@@ -1695,8 +1600,7 @@ namespace ZenraRa
     [RefreshProperties(RefreshProperties.All)]
     public bool UseAsyncServices {
       get {
-        bool value = PropertyManagerInternal.SettingFlag20;
-        return value;
+        return PropertyManagerInternal.SettingFlag20;
       }
       set {
         PropertyManagerInternal.SettingFlag20 = value;
@@ -1713,8 +1617,7 @@ namespace ZenraRa
     [TypeConverter(typeof(NetSuiteConnectionStringBuilderConverter))]
     public string UseInternalNamesForCustomizations {
       get {
-        string value = PropertyManagerInternal.SettingText68;
-        return value;
+        return PropertyManagerInternal.SettingText68;
       }
       set {
         PropertyManagerInternal.SettingText68 = value;
@@ -1730,8 +1633,7 @@ namespace ZenraRa
     [MyBrowsable]
     public string User {
       get {
-        string value = PropertyManagerInternal.SettingText69;
-        return value;
+        return PropertyManagerInternal.SettingText69;
       }
       set {
         PropertyManagerInternal.SettingText69 = value;
@@ -1746,8 +1648,7 @@ namespace ZenraRa
     [RefreshProperties(RefreshProperties.All)]
     public string UserDefinedViews {
       get {
-        string value = PropertyManagerInternal.SettingText70;
-        return value;
+        return PropertyManagerInternal.SettingText70;
       }
       set {
         PropertyManagerInternal.SettingText70 = value;
@@ -1762,8 +1663,7 @@ namespace ZenraRa
     [RefreshProperties(RefreshProperties.All)]
     public string UserTimezoneOffset {
       get {
-        string value = PropertyManagerInternal.SettingText71;
-        return value;
+        return PropertyManagerInternal.SettingText71;
       }
       set {
         PropertyManagerInternal.SettingText71 = value;
@@ -1778,8 +1678,7 @@ namespace ZenraRa
     [RefreshProperties(RefreshProperties.All)]
     public bool UseSimpleNames {
       get {
-        bool value = PropertyManagerInternal.SettingFlag21;
-        return value;
+        return PropertyManagerInternal.SettingFlag21;
       }
       set {
         PropertyManagerInternal.SettingFlag21 = value;
@@ -1794,8 +1693,7 @@ namespace ZenraRa
     [RefreshProperties(RefreshProperties.All)]
     public bool UseUpserts {
       get {
-        bool value = PropertyManagerInternal.SettingFlag22;
-        return value;
+        return PropertyManagerInternal.SettingFlag22;
       }
       set {
         PropertyManagerInternal.SettingFlag22 = value;
@@ -1810,8 +1708,7 @@ namespace ZenraRa
     [RefreshProperties(RefreshProperties.All)]
     public string Verbosity {
       get {
-        string value = PropertyManagerInternal.SettingText72;
-        return value;
+        return PropertyManagerInternal.SettingText72;
       }
       set {
         PropertyManagerInternal.SettingText72 = value;
@@ -1826,8 +1723,7 @@ namespace ZenraRa
     [RefreshProperties(RefreshProperties.All)]
     public string Version {
       get {
-        string value = PropertyManagerInternal.SettingText73;
-        return value;
+        return PropertyManagerInternal.SettingText73;
       }
       set {
         PropertyManagerInternal.SettingText73 = value;
@@ -1842,8 +1738,7 @@ namespace ZenraRa
     [RefreshProperties(RefreshProperties.All)]
     public string Views {
       get {
-        string value = PropertyManagerInternal.SettingText74;
-        return value;
+        return PropertyManagerInternal.SettingText74;
       }
       set {
         PropertyManagerInternal.SettingText74 = value;
@@ -1858,8 +1753,7 @@ namespace ZenraRa
     [RefreshProperties(RefreshProperties.All)]
     public string WebServiceHost {
       get {
-        string value = PropertyManagerInternal.SettingText75;
-        return value;
+        return PropertyManagerInternal.SettingText75;
       }
       set {
         PropertyManagerInternal.SettingText75 = value;
