@@ -83,8 +83,7 @@ namespace ZenraRa {
           }
         }
 
-        string connStr = connStringBuilder.Build();
-        return connStr;
+        return connStringBuilder.Build();
       }
       set {
         // Null or empty text clears only the base dictionary. The current ProviderBase, the hidden

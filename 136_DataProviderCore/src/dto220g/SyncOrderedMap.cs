@@ -57,8 +57,7 @@ namespace dto220g
 		public IDictionaryEnumerator getEnumerator()
 		{
 			// Takes no lock; callers lock this object themselves while enumerating.
-			IDictionaryEnumerator result = entries.GetEnumerator();
-			return result;
+			return entries.GetEnumerator();
 		}
 
 		public SyncOrderedMap copy()

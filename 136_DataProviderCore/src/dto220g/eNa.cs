@@ -7,8 +7,7 @@ namespace dto220g
 		/// </summary>
 		public static bool Check()
 		{
-			bool result = false;
-			return result;
+			return false;
 		}
 	}
 }
