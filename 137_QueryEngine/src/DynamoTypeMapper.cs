@@ -62,8 +62,7 @@ namespace QueryEngine {
 		}
 
 		public static String GetSqlTypeName(String typeName) {
-			String sqlType = GetSqlTypeFromCode(GetDynamoTypeCode(typeName));
-			return sqlType;
+			return GetSqlTypeFromCode(GetDynamoTypeCode(typeName));
 		}
 
 		public static String GetSqlTypeFromCode(int code) {

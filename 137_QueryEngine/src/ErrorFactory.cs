@@ -129,8 +129,7 @@ internal sealed partial class ErrorFactory {
 	/// Returns the same exception object unchanged.
 	/// </summary>
 	internal static System.Exception Wrap(System.Exception ex) {
-		System.Exception output = ex;
-        return output;
+		return ex;
 	}
 }
 }

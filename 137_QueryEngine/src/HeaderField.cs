@@ -16,14 +16,12 @@ namespace QueryEngine
 
         public string GetName()
         {
-            string rv = this.name;
-            return rv;
+            return this.name;
         }
 
         public string GetValue()
         {
-            string bret = this.value;
-            return bret;
+            return this.value;
         }
     }
 }

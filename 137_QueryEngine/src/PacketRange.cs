@@ -27,8 +27,7 @@ namespace QueryEngine
         /// </summary>
         public long GetLength()
         {
-            var ret = End - Start + 1;
-            return ret;
+            return End - Start + 1;
         }
     } 
 }

@@ -43,39 +43,33 @@ namespace QueryEngine
 
 		public bool HasState()
 		{
-			bool result = !(kind == StateKind.None);
-			return result;
+			return !(kind == StateKind.None);
 		}
 
 		public bool IsRowSet()
 		{
-			bool result = kind == StateKind.Top || kind == StateKind.Bottom;
-			return result;
+			return kind == StateKind.Top || kind == StateKind.Bottom;
 		}
 
 		public bool IsExclusive()
 		{
-			bool result = kind == StateKind.Bottom;
-			return result;
+			return kind == StateKind.Bottom;
 		}
 
 		public bool IsFinal()
 		{
-			bool result = kind == StateKind.NTile;
-			return result;
+			return kind == StateKind.NTile;
 		}
 
 		public int GetDepth()
 		{
-			int result = depth;
-			return result;
+			return depth;
 		}
 
 		public override bool Equals(object other)
 		{
 			// Equality compares kind and depth. GetHashCode is not overridden to match.
-			bool result = other is ParseState && ((ParseState)other).kind == kind && ((ParseState)other).depth == depth;
-			return result;
+			return other is ParseState && ((ParseState)other).kind == kind && ((ParseState)other).depth == depth;
 		}
 	}
 }

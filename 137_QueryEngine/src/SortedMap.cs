@@ -27,17 +27,13 @@ namespace QueryEngine
 		
 		public TValue GetValue22(TKey key)
 		{
-			TValue value = this[key];
-
-			return value;
+			return this[key];
 		}
 
 		
 		public int KeyCount()
 		{
-			int count = Keys.Count;
-
-			return count;
+			return Keys.Count;
 		}
 	}
 }

@@ -9,8 +9,7 @@ namespace QueryEngine {
 		static Placeholder placeholder = new Placeholder();
 		DateTime timestamp;
 		public virtual DateTime GetTimestamp() {
-			DateTime value = timestamp;
-			return value;
+			return timestamp;
 		}
 	}
 	internal sealed class Placeholder {

@@ -13,13 +13,11 @@ namespace QueryEngine {
 		}
 
 		public string GetName() {
-			string result = this.name;
-			return result;
+			return this.name;
 		}
 
 		public string[] GetArguments() {
-			string[] result = this.arguments;
-			return result;
+			return this.arguments;
 		}
 	}
 }

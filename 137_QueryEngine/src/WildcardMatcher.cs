@@ -12,19 +12,16 @@ namespace QueryEngine
 	  	 */
 		public static bool Matches(string filename, string wilde) 
 		{
-			bool r = MatchesChars(filename.ToCharArray(), 0, wilde.ToCharArray(), 0);
-			return r;
+			return MatchesChars(filename.ToCharArray(), 0, wilde.ToCharArray(), 0);
 		}
 		public static bool MatchesWithCase(string filename, string wilde, bool caseinsensitive) 
 		{
-			bool r = MatchCore(filename.ToCharArray(), 0, wilde.ToCharArray(), 0, caseinsensitive);
-			return r;
+			return MatchCore(filename.ToCharArray(), 0, wilde.ToCharArray(), 0, caseinsensitive);
 		}
 
 		public static bool MatchesChars(char[] filename, int filenameIndex, char[] wilde, int wildeIndex) 
 		{
-			bool r = MatchCore(filename, filenameIndex, wilde, wildeIndex, false);
-			return r;
+			return MatchCore(filename, filenameIndex, wilde, wildeIndex, false);
 		}
 
 		/// <summary>

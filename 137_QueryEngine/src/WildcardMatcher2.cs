@@ -17,8 +17,7 @@ namespace QueryEngine
         /// <returns> b </returns>
         public static bool MatchIgnoreCase(string expr, string pattern)
         {
-            bool res = WildcardMatcher2.Match(expr.ToLower(), pattern.ToLower());
-            return res;
+            return WildcardMatcher2.Match(expr.ToLower(), pattern.ToLower());
         }
 
         /// <param name="str"> text </param>
