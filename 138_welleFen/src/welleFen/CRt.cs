@@ -34,14 +34,12 @@ namespace welleFen
 
         public string T()
         {
-            string v = this.Message;
-            return v;
+            return this.Message;
         }
 
         public string K()
         {
-            string v = detail;
-            return v;
+            return detail;
         }
 
         public void M(String detail)
@@ -51,8 +49,7 @@ namespace welleFen
 
         public string C()
         {
-            string v = command;
-            return v;
+            return command;
         }
 #pragma warning restore 1591
     }

@@ -54,8 +54,7 @@ namespace welleFen
 		{
 			get
 			{
-				T b = current;
-				return b;
+				return current;
 			}
 		}
 

@@ -19,8 +19,7 @@ namespace welleFen
 		{
 			ItemList<T> c = new ItemList<T>();
 			c.SetInner(b);
-			ItemList<T> e = c;
-			return e;
+			return c;
 		}
 
 		/// <summary>
@@ -28,8 +27,7 @@ namespace welleFen
 		/// </summary>
 		public static implicit operator System.Collections.Generic.List<T>(ItemList<T> b)
 		{
-			System.Collections.Generic.List<T> c = b.GetInner();
-			return c;
+			return b.GetInner();
 		}
 
 		public void Add(T b)
@@ -49,8 +47,7 @@ namespace welleFen
 
 		public T ItemAt(int b)
 		{
-			T c = this[b];
-			return c;
+			return this[b];
 		}
 
 		System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
@@ -71,8 +68,7 @@ namespace welleFen
 		/// </summary>
 		public ItemEnumerator<T> GetEnumerator()
 		{
-			ItemEnumerator<T> b = new ItemEnumerator<T>(this);
-			return b;
+			return new ItemEnumerator<T>(this);
 		}
 
 		/// <summary>
@@ -86,8 +82,7 @@ namespace welleFen
 
 		public System.Collections.Generic.List<T> GetInner()
 		{
-			System.Collections.Generic.List<T> b = items;
-			return b;
+			return items;
 		}
 
 		/// <summary>
@@ -97,8 +92,7 @@ namespace welleFen
 		{
 			get
 			{
-				T c = items[b];
-				return c;
+				return items[b];
 			}
 			set
 			{
@@ -108,8 +102,7 @@ namespace welleFen
 
 		public int Size()
 		{
-			int b = items.Count;
-			return b;
+			return items.Count;
 		}
 
 		/// <summary>
@@ -124,14 +117,12 @@ namespace welleFen
 				c[e] = ItemAt(e);
 				e++;
 			}
-			T[] f = c;
-			return f;
+			return c;
 		}
 
 		public bool Contains(T b)
 		{
-			bool c = items.Contains(b);
-			return c;
+			return items.Contains(b);
 		}
 
 		public void Clear()
@@ -141,16 +132,14 @@ namespace welleFen
 
 		public int IndexOf(T b)
 		{
-			int c = items.IndexOf(b);
-			return c;
+			return items.IndexOf(b);
 		}
 
 		public int Count
 		{
 			get
 			{
-				int b = Size();
-				return b;
+				return Size();
 			}
 		}
 
@@ -168,8 +157,7 @@ namespace welleFen
 		{
 			get
 			{
-				bool b = ((System.Collections.IList)items).IsReadOnly;
-				return b;
+				return ((System.Collections.IList)items).IsReadOnly;
 			}
 		}
 
@@ -177,8 +165,7 @@ namespace welleFen
 		{
 			get
 			{
-				bool b = ((System.Collections.IList)items).IsFixedSize;
-				return b;
+				return ((System.Collections.IList)items).IsFixedSize;
 			}
 		}
 
@@ -186,8 +173,7 @@ namespace welleFen
 		{
 			get
 			{
-				object c = ((System.Collections.IList)items)[b];
-				return c;
+				return ((System.Collections.IList)items)[b];
 			}
 			set
 			{
@@ -207,14 +193,12 @@ namespace welleFen
 
 		int System.Collections.IList.IndexOf(object b)
 		{
-			int c = ((System.Collections.IList)items).IndexOf(b);
-			return c;
+			return ((System.Collections.IList)items).IndexOf(b);
 		}
 
 		bool System.Collections.IList.Contains(object b)
 		{
-			bool c = ((System.Collections.IList)items).Contains(b);
-			return c;
+			return ((System.Collections.IList)items).Contains(b);
 		}
 
 		/// <summary>
@@ -223,8 +207,7 @@ namespace welleFen
 		/// </summary>
 		int System.Collections.IList.Add(object b)
 		{
-			int c = ((System.Collections.IList)items).Add(b);
-			return c;
+			return ((System.Collections.IList)items).Add(b);
 		}
 
 		void System.Collections.ICollection.CopyTo(System.Array b, int c)
@@ -236,8 +219,7 @@ namespace welleFen
 		{
 			get
 			{
-				bool b = ((System.Collections.ICollection)items).IsSynchronized;
-				return b;
+				return ((System.Collections.ICollection)items).IsSynchronized;
 			}
 		}
 
@@ -245,8 +227,7 @@ namespace welleFen
 		{
 			get
 			{
-				object b = ((System.Collections.ICollection)items).SyncRoot;
-				return b;
+				return ((System.Collections.ICollection)items).SyncRoot;
 			}
 		}
 
@@ -254,8 +235,7 @@ namespace welleFen
 		{
 			get
 			{
-				bool b = ((System.Collections.Generic.ICollection<T>)items).IsReadOnly;
-				return b;
+				return ((System.Collections.Generic.ICollection<T>)items).IsReadOnly;
 			}
 		}
 
@@ -266,8 +246,7 @@ namespace welleFen
 
 		public bool Remove(T b)
 		{
-			bool c = items.Remove(b);
-			return c;
+			return items.Remove(b);
 		}
 
 		/// <summary>

@@ -22,26 +22,22 @@ namespace welleFen
 			object c = items[count - 1];
 			items.RemoveAt(count - 1);
 			count--;
-			object f = c;
-			return f;
+			return c;
 		}
 
 		public int Size()
 		{
-			int c = count;
-			return c;
+			return count;
 		}
 
 		public object Peek()
 		{
-			object c = items[count - 1];
-			return c;
+			return items[count - 1];
 		}
 
 		public object PeekAt(int c)
 		{
-			object f = items[c];
-			return f;
+			return items[c];
 		}
 
 		/// <summary>
@@ -54,8 +50,7 @@ namespace welleFen
 
 		public object GetAt(int c)
 		{
-			object f = items[c];
-			return f;
+			return items[c];
 		}
 	}
 }

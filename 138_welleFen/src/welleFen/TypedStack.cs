@@ -22,20 +22,17 @@ namespace welleFen
 			T b = (T)items[this.count - 1];
 			items.RemoveAt(this.count - 1);
 			this.count--;
-			T c = b;
-			return c;
+			return b;
 		}
 
 		public int Size()
 		{
-			int b = this.count;
-			return b;
+			return this.count;
 		}
 
 		public T Peek()
 		{
-			T b = (T)items[this.count - 1];
-			return b;
+			return (T)items[this.count - 1];
 		}
 	}
 }
