@@ -172,8 +172,7 @@ namespace ZenraRa
         {
             get
             {
-                string value = this.PropertyManagerInternal.AuthScheme;
-                return value;
+                return this.PropertyManagerInternal.AuthScheme;
             }
             set
             {
@@ -194,8 +193,7 @@ namespace ZenraRa
         {
             get
             {
-                bool value = this.PropertyManagerInternal.AutoCache;
-                return value;
+                return this.PropertyManagerInternal.AutoCache;
             }
             set
             {
@@ -213,8 +211,7 @@ namespace ZenraRa
         {
             get
             {
-                string value = this.PropertyManagerInternal.BrowsableSchemas;
-                return value;
+                return this.PropertyManagerInternal.BrowsableSchemas;
             }
             set
             {
@@ -232,8 +229,7 @@ namespace ZenraRa
         {
             get
             {
-                string value = this.PropertyManagerInternal.CacheConnection;
-                return value;
+                return this.PropertyManagerInternal.CacheConnection;
             }
             set
             {
@@ -251,8 +247,7 @@ namespace ZenraRa
         {
             get
             {
-                string value = this.PropertyManagerInternal.CacheDriver;
-                return value;
+                return this.PropertyManagerInternal.CacheDriver;
             }
             set
             {
@@ -271,8 +266,7 @@ namespace ZenraRa
         {
             get
             {
-                string value = this.PropertyManagerInternal.CacheLocation;
-                return value;
+                return this.PropertyManagerInternal.CacheLocation;
             }
             set
             {
@@ -290,8 +284,7 @@ namespace ZenraRa
         {
             get
             {
-                bool value = this.PropertyManagerInternal.CacheMetadata;
-                return value;
+                return this.PropertyManagerInternal.CacheMetadata;
             }
             set
             {
@@ -309,8 +302,7 @@ namespace ZenraRa
         {
             get
             {
-                string value = this.PropertyManagerInternal.CacheProvider;
-                return value;
+                return this.PropertyManagerInternal.CacheProvider;
             }
             set
             {
@@ -328,8 +320,7 @@ namespace ZenraRa
         {
             get
             {
-                int value = this.PropertyManagerInternal.CacheTolerance;
-                return value;
+                return this.PropertyManagerInternal.CacheTolerance;
             }
             set
             {
@@ -348,8 +339,7 @@ namespace ZenraRa
         {
             get
             {
-                string value = this.PropertyManagerInternal.CompanyId;
-                return value;
+                return this.PropertyManagerInternal.CompanyId;
             }
             set
             {
@@ -367,8 +357,7 @@ namespace ZenraRa
         {
             get
             {
-                string value = this.PropertyManagerInternal.DefaultDomain;
-                return value;
+                return this.PropertyManagerInternal.DefaultDomain;
             }
             set
             {
@@ -386,8 +375,7 @@ namespace ZenraRa
         {
             get
             {
-                bool value = this.PropertyManagerInternal.EnableForeignKeyDetection;
-                return value;
+                return this.PropertyManagerInternal.EnableForeignKeyDetection;
             }
             set
             {
@@ -406,8 +394,7 @@ namespace ZenraRa
         {
             get
             {
-                string value = this.PropertyManagerInternal.FirewallPassword;
-                return value;
+                return this.PropertyManagerInternal.FirewallPassword;
             }
             set
             {
@@ -425,8 +412,7 @@ namespace ZenraRa
         {
             get
             {
-                int value = this.PropertyManagerInternal.FirewallPort;
-                return value;
+                return this.PropertyManagerInternal.FirewallPort;
             }
             set
             {
@@ -444,8 +430,7 @@ namespace ZenraRa
         {
             get
             {
-                string value = this.PropertyManagerInternal.FirewallServer;
-                return value;
+                return this.PropertyManagerInternal.FirewallServer;
             }
             set
             {
@@ -465,8 +450,7 @@ namespace ZenraRa
         {
             get
             {
-                string value = this.PropertyManagerInternal.FirewallType;
-                return value;
+                return this.PropertyManagerInternal.FirewallType;
             }
             set
             {
@@ -484,8 +468,7 @@ namespace ZenraRa
         {
             get
             {
-                string value = this.PropertyManagerInternal.FirewallUser;
-                return value;
+                return this.PropertyManagerInternal.FirewallUser;
             }
             set
             {
@@ -503,8 +486,7 @@ namespace ZenraRa
         {
             get
             {
-                bool value = this.PropertyManagerInternal.IgnoreLookupIdErrors;
-                return value;
+                return this.PropertyManagerInternal.IgnoreLookupIdErrors;
             }
             set
             {
@@ -522,8 +504,7 @@ namespace ZenraRa
         {
             get
             {
-                bool value = this.PropertyManagerInternal.IncludeDualTable;
-                return value;
+                return this.PropertyManagerInternal.IncludeDualTable;
             }
             set
             {
@@ -541,8 +522,7 @@ namespace ZenraRa
         {
             get
             {
-                string value = this.PropertyManagerInternal.KerberosKDC;
-                return value;
+                return this.PropertyManagerInternal.KerberosKDC;
             }
             set
             {
@@ -560,8 +540,7 @@ namespace ZenraRa
         {
             get
             {
-                string value = this.PropertyManagerInternal.KerberosKeytabFile;
-                return value;
+                return this.PropertyManagerInternal.KerberosKeytabFile;
             }
             set
             {
@@ -579,8 +558,7 @@ namespace ZenraRa
         {
             get
             {
-                string value = this.PropertyManagerInternal.KerberosRealm;
-                return value;
+                return this.PropertyManagerInternal.KerberosRealm;
             }
             set
             {
@@ -598,8 +576,7 @@ namespace ZenraRa
         {
             get
             {
-                string value = this.PropertyManagerInternal.KerberosServiceKDC;
-                return value;
+                return this.PropertyManagerInternal.KerberosServiceKDC;
             }
             set
             {
@@ -617,8 +594,7 @@ namespace ZenraRa
         {
             get
             {
-                string value = this.PropertyManagerInternal.KerberosServiceRealm;
-                return value;
+                return this.PropertyManagerInternal.KerberosServiceRealm;
             }
             set
             {
@@ -636,8 +612,7 @@ namespace ZenraRa
         {
             get
             {
-                string value = this.PropertyManagerInternal.KerberosSPN;
-                return value;
+                return this.PropertyManagerInternal.KerberosSPN;
             }
             set
             {
@@ -655,8 +630,7 @@ namespace ZenraRa
         {
             get
             {
-                string value = this.PropertyManagerInternal.KerberosTicketCache;
-                return value;
+                return this.PropertyManagerInternal.KerberosTicketCache;
             }
             set
             {
@@ -674,8 +648,7 @@ namespace ZenraRa
         {
             get
             {
-                string value = this.PropertyManagerInternal.KerberosUser;
-                return value;
+                return this.PropertyManagerInternal.KerberosUser;
             }
             set
             {
@@ -693,8 +666,7 @@ namespace ZenraRa
         {
             get
             {
-                int value = this.PropertyManagerInternal.LimitKeySize;
-                return value;
+                return this.PropertyManagerInternal.LimitKeySize;
             }
             set
             {
@@ -713,8 +685,7 @@ namespace ZenraRa
         {
             get
             {
-                string value = this.PropertyManagerInternal.Location;
-                return value;
+                return this.PropertyManagerInternal.Location;
             }
             set
             {
@@ -733,8 +704,7 @@ namespace ZenraRa
         {
             get
             {
-                string value = this.PropertyManagerInternal.Logfile;
-                return value;
+                return this.PropertyManagerInternal.Logfile;
             }
             set
             {
@@ -752,8 +722,7 @@ namespace ZenraRa
         {
             get
             {
-                string value = this.PropertyManagerInternal.LogModules;
-                return value;
+                return this.PropertyManagerInternal.LogModules;
             }
             set
             {
@@ -771,8 +740,7 @@ namespace ZenraRa
         {
             get
             {
-                bool value = this.PropertyManagerInternal.LookupIds;
-                return value;
+                return this.PropertyManagerInternal.LookupIds;
             }
             set
             {
@@ -790,8 +758,7 @@ namespace ZenraRa
         {
             get
             {
-                bool value = this.PropertyManagerInternal.MapBigintToVarchar;
-                return value;
+                return this.PropertyManagerInternal.MapBigintToVarchar;
             }
             set
             {
@@ -809,8 +776,7 @@ namespace ZenraRa
         {
             get
             {
-                bool value = this.PropertyManagerInternal.MapToInt;
-                return value;
+                return this.PropertyManagerInternal.MapToInt;
             }
             set
             {
@@ -828,8 +794,7 @@ namespace ZenraRa
         {
             get
             {
-                string value = this.PropertyManagerInternal.MapToLongVarchar;
-                return value;
+                return this.PropertyManagerInternal.MapToLongVarchar;
             }
             set
             {
@@ -847,8 +812,7 @@ namespace ZenraRa
         {
             get
             {
-                bool value = this.PropertyManagerInternal.MapToWVarchar;
-                return value;
+                return this.PropertyManagerInternal.MapToWVarchar;
             }
             set
             {
@@ -866,8 +830,7 @@ namespace ZenraRa
         {
             get
             {
-                int value = this.PropertyManagerInternal.MaximumColumnSize;
-                return value;
+                return this.PropertyManagerInternal.MaximumColumnSize;
             }
             set
             {
@@ -885,8 +848,7 @@ namespace ZenraRa
         {
             get
             {
-                int value = this.PropertyManagerInternal.MaxLogFileCount;
-                return value;
+                return this.PropertyManagerInternal.MaxLogFileCount;
             }
             set
             {
@@ -904,8 +866,7 @@ namespace ZenraRa
         {
             get
             {
-                string value = this.PropertyManagerInternal.MaxLogFileSize;
-                return value;
+                return this.PropertyManagerInternal.MaxLogFileSize;
             }
             set
             {
@@ -923,8 +884,7 @@ namespace ZenraRa
         {
             get
             {
-                int value = this.PropertyManagerInternal.MaxRows;
-                return value;
+                return this.PropertyManagerInternal.MaxRows;
             }
             set
             {
@@ -942,8 +902,7 @@ namespace ZenraRa
         {
             get
             {
-                bool value = this.PropertyManagerInternal.Offline;
-                return value;
+                return this.PropertyManagerInternal.Offline;
             }
             set
             {
@@ -961,8 +920,7 @@ namespace ZenraRa
         {
             get
             {
-                string value = this.PropertyManagerInternal.Other;
-                return value;
+                return this.PropertyManagerInternal.Other;
             }
             set
             {
@@ -982,8 +940,7 @@ namespace ZenraRa
         {
             get
             {
-                string value = this.PropertyManagerInternal.Password;
-                return value;
+                return this.PropertyManagerInternal.Password;
             }
             set
             {
@@ -1003,8 +960,7 @@ namespace ZenraRa
         {
             get
             {
-                string value = this.PropertyManagerInternal.ProxyAuthScheme;
-                return value;
+                return this.PropertyManagerInternal.ProxyAuthScheme;
             }
             set
             {
@@ -1022,8 +978,7 @@ namespace ZenraRa
         {
             get
             {
-                bool value = this.PropertyManagerInternal.ProxyAutoDetect;
-                return value;
+                return this.PropertyManagerInternal.ProxyAutoDetect;
             }
             set
             {
@@ -1041,8 +996,7 @@ namespace ZenraRa
         {
             get
             {
-                string value = this.PropertyManagerInternal.ProxyExceptions;
-                return value;
+                return this.PropertyManagerInternal.ProxyExceptions;
             }
             set
             {
@@ -1061,8 +1015,7 @@ namespace ZenraRa
         {
             get
             {
-                string value = this.PropertyManagerInternal.ProxyPassword;
-                return value;
+                return this.PropertyManagerInternal.ProxyPassword;
             }
             set
             {
@@ -1080,8 +1033,7 @@ namespace ZenraRa
         {
             get
             {
-                int value = this.PropertyManagerInternal.ProxyPort;
-                return value;
+                return this.PropertyManagerInternal.ProxyPort;
             }
             set
             {
@@ -1099,8 +1051,7 @@ namespace ZenraRa
         {
             get
             {
-                string value = this.PropertyManagerInternal.ProxyServer;
-                return value;
+                return this.PropertyManagerInternal.ProxyServer;
             }
             set
             {
@@ -1120,8 +1071,7 @@ namespace ZenraRa
         {
             get
             {
-                string value = this.PropertyManagerInternal.ProxySSLType;
-                return value;
+                return this.PropertyManagerInternal.ProxySSLType;
             }
             set
             {
@@ -1139,8 +1089,7 @@ namespace ZenraRa
         {
             get
             {
-                string value = this.PropertyManagerInternal.ProxyUser;
-                return value;
+                return this.PropertyManagerInternal.ProxyUser;
             }
             set
             {
@@ -1158,8 +1107,7 @@ namespace ZenraRa
         {
             get
             {
-                string value = this.PropertyManagerInternal.PseudoColumns;
-                return value;
+                return this.PropertyManagerInternal.PseudoColumns;
             }
             set
             {
@@ -1177,8 +1125,7 @@ namespace ZenraRa
         {
             get
             {
-                bool value = this.PropertyManagerInternal.Readonly;
-                return value;
+                return this.PropertyManagerInternal.Readonly;
             }
             set
             {
@@ -1216,8 +1163,7 @@ namespace ZenraRa
         {
             get
             {
-                string value = this.PropertyManagerInternal.SSLServerCert;
-                return value;
+                return this.PropertyManagerInternal.SSLServerCert;
             }
             set
             {
@@ -1235,8 +1181,7 @@ namespace ZenraRa
         {
             get
             {
-                string value = this.PropertyManagerInternal.Tables;
-                return value;
+                return this.PropertyManagerInternal.Tables;
             }
             set
             {
@@ -1254,8 +1199,7 @@ namespace ZenraRa
         {
             get
             {
-                int value = this.PropertyManagerInternal.Timeout;
-                return value;
+                return this.PropertyManagerInternal.Timeout;
             }
             set
             {
@@ -1273,8 +1217,7 @@ namespace ZenraRa
         {
             get
             {
-                bool value = this.PropertyManagerInternal.UpperCaseIdentifiers;
-                return value;
+                return this.PropertyManagerInternal.UpperCaseIdentifiers;
             }
             set
             {
@@ -1293,8 +1236,7 @@ namespace ZenraRa
         {
             get
             {
-                string value = this.PropertyManagerInternal.URL;
-                return value;
+                return this.PropertyManagerInternal.URL;
             }
             set
             {
@@ -1313,8 +1255,7 @@ namespace ZenraRa
         {
             get
             {
-                string value = this.PropertyManagerInternal.User;
-                return value;
+                return this.PropertyManagerInternal.User;
             }
             set
             {
@@ -1332,8 +1273,7 @@ namespace ZenraRa
         {
             get
             {
-                string value = this.PropertyManagerInternal.UserDefinedViews;
-                return value;
+                return this.PropertyManagerInternal.UserDefinedViews;
             }
             set
             {
@@ -1351,8 +1291,7 @@ namespace ZenraRa
         {
             get
             {
-                string value = this.PropertyManagerInternal.Verbosity;
-                return value;
+                return this.PropertyManagerInternal.Verbosity;
             }
             set
             {
@@ -1370,8 +1309,7 @@ namespace ZenraRa
         {
             get
             {
-                string value = this.PropertyManagerInternal.Views;
-                return value;
+                return this.PropertyManagerInternal.Views;
             }
             set
             {

@@ -7,8 +7,7 @@ namespace dpp200R
         /// </summary>
         public static bool IsEnabled()
         {
-            bool b = false;
-            return b;
+            return false;
         }
     }
 }
