@@ -48,8 +48,7 @@ namespace JiraConnector {
 
         public uint Finish()
         {
-            uint result = crc ^ 0xFFFFFFFF;
-            return result;
+            return crc ^ 0xFFFFFFFF;
         }
 
         public Crc32Calculator()

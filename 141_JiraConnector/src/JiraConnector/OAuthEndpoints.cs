@@ -32,14 +32,12 @@ namespace JiraConnector
 		}
 		public static string BuildAuthorizeUrl (string cloud, string tenant, int version)
 		{
-			string url = GetOAuthBaseUrl (cloud, tenant, version) + "authorize";
-			return url;
+			return GetOAuthBaseUrl (cloud, tenant, version) + "authorize";
 		}
 
 		public static string BuildTokenUrl (string cloud, string tenant, int version)
 		{
-			string url = GetOAuthBaseUrl (cloud, tenant, version) + "token";
-			return url;
+			return GetOAuthBaseUrl (cloud, tenant, version) + "token";
 		}
 
 		private static string GetOAuthBaseUrl (string cloud, string tenant, int version)

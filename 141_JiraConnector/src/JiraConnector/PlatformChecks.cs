@@ -7,8 +7,7 @@ namespace JiraConnector
 		/// </summary>
 		public static bool IsUnsupported()
 		{
-			bool result = false;
-			return result;
+			return false;
 		}
 	}
 }

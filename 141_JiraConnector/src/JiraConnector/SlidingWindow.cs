@@ -106,8 +106,7 @@ namespace JiraConnector
 
         public byte GetByte(int index)
         {
-            byte b = buffer[bufferStart + position + index];
-            return b;
+            return buffer[bufferStart + position + index];
         }
 
         public uint GetMatchLength(int index, uint distance, uint limit)
@@ -130,8 +129,7 @@ namespace JiraConnector
 
         public uint GetAvailable()
         {
-            uint uInt = availableBytes - position;
-            return uInt;
+            return availableBytes - position;
         }
 
         public void Skip(int offset)

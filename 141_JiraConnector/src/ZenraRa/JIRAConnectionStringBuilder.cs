@@ -155,7 +155,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 		// unset property returns whatever the manager holds as its default. The setter writes the
 		// field and then calls SetValue with the display name, so the base store, the input store
 		// and the manager stay in step.
-		get { string retVal = this.PropertyManagerInternal._acceptLanguage; return retVal;  }
+		get { return this.PropertyManagerInternal._acceptLanguage;  }
 		set {
 			this.PropertyManagerInternal._acceptLanguage = value;
 			// The key passed here is the display name with spaces. SetValue stores it in the base
@@ -176,7 +176,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	public string APIToken {
 		// MyBrowsable is applied to the credential and URL properties. Its effect on the property
 		// grid depends on that attribute's own code.
-		get { string retVal = this.PropertyManagerInternal._APIToken; return retVal;  }
+		get { return this.PropertyManagerInternal._APIToken;  }
 		set {
 			this.PropertyManagerInternal._APIToken = value;
 			SetValue("API Token", value);
@@ -192,7 +192,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	[DisplayName("Auth Key")]
 	[RefreshProperties(RefreshProperties.All)]
 	public string AuthKey {
-		get { string retVal = this.PropertyManagerInternal._authKey; return retVal;  }
+		get { return this.PropertyManagerInternal._authKey;  }
 		set {
 			this.PropertyManagerInternal._authKey = value;
 			SetValue("Auth Key", value);
@@ -213,7 +213,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 		// AuthScheme is the DefaultProperty of the class, so a property grid selects it first. Its
 		// candidate list comes from the CandidateValue attribute and is read by
 		// JIRAConnectionStringBuilderConverter.
-		get { string retVal = this.PropertyManagerInternal._authScheme; return retVal;  }
+		get { return this.PropertyManagerInternal._authScheme;  }
 		set {
 			this.PropertyManagerInternal._authScheme = value;
 			SetValue("Auth Scheme", value);
@@ -229,7 +229,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	[DisplayName("Auth Token")]
 	[RefreshProperties(RefreshProperties.All)]
 	public string AuthToken {
-		get { string retVal = this.PropertyManagerInternal._authToken; return retVal;  }
+		get { return this.PropertyManagerInternal._authToken;  }
 		set {
 			this.PropertyManagerInternal._authToken = value;
 			SetValue("Auth Token", value);
@@ -245,7 +245,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	[DisplayName("Auto Cache")]
 	[RefreshProperties(RefreshProperties.All)]
 	public bool AutoCache {
-		get { bool retVal = this.PropertyManagerInternal._autoCache; return retVal;  }
+		get { return this.PropertyManagerInternal._autoCache;  }
 		set {
 			this.PropertyManagerInternal._autoCache = value;
 			SetValue("Auto Cache", value);
@@ -262,7 +262,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	[RefreshProperties(RefreshProperties.All)]
 	public int BatchSize {
 		// A batch size of 0 means no splitting, as the description states.
-		get { int retVal = this.PropertyManagerInternal._batchSize; return retVal;  }
+		get { return this.PropertyManagerInternal._batchSize;  }
 		set {
 			this.PropertyManagerInternal._batchSize = value;
 			SetValue("Batch Size", value);
@@ -278,7 +278,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	[DisplayName("Browsable Schemas")]
 	[RefreshProperties(RefreshProperties.All)]
 	public string BrowsableSchemas {
-		get { string retVal = this.PropertyManagerInternal._browsableSchemas; return retVal;  }
+		get { return this.PropertyManagerInternal._browsableSchemas;  }
 		set {
 			this.PropertyManagerInternal._browsableSchemas= value;
 			SetValue("Browsable Schemas", value);
@@ -294,7 +294,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	[DisplayName("Cache Connection")]
 	[RefreshProperties(RefreshProperties.All)]
 	public string CacheConnection {
-		get { string retVal = this.PropertyManagerInternal._cacheConnection; return retVal;  }
+		get { return this.PropertyManagerInternal._cacheConnection;  }
 		set {
 			this.PropertyManagerInternal._cacheConnection = value;
 			SetValue("Cache Connection", value);
@@ -310,7 +310,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	[DisplayName("Cache Driver")]
 	[RefreshProperties(RefreshProperties.All)]
 	public string CacheDriver {
-		get { string retVal = this.PropertyManagerInternal._cacheDriver; return retVal;  }
+		get { return this.PropertyManagerInternal._cacheDriver;  }
 		set {
 			this.PropertyManagerInternal._cacheDriver = value;
 			SetValue("Cache Driver", value);
@@ -327,7 +327,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	[Editor(typeof(FolderSelector), typeof(UITypeEditor))]
 	[RefreshProperties(RefreshProperties.All)]
 	public string CacheLocation {
-		get { string retVal = this.PropertyManagerInternal._cacheLocation; return retVal;  }
+		get { return this.PropertyManagerInternal._cacheLocation;  }
 		set {
 			this.PropertyManagerInternal._cacheLocation = value;
 			SetValue("Cache Location", value);
@@ -343,7 +343,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	[DisplayName("Cache Metadata")]
 	[RefreshProperties(RefreshProperties.All)]
 	public bool CacheMetadata {
-		get { bool retVal = this.PropertyManagerInternal._cacheMetadata; return retVal;  }
+		get { return this.PropertyManagerInternal._cacheMetadata;  }
 		set {
 			this.PropertyManagerInternal._cacheMetadata = value;
 			SetValue("Cache Metadata", value);
@@ -359,7 +359,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	[DisplayName("Cache Provider")]
 	[RefreshProperties(RefreshProperties.All)]
 	public string CacheProvider {
-		get { string retVal = this.PropertyManagerInternal._cacheProvider; return retVal;  }
+		get { return this.PropertyManagerInternal._cacheProvider;  }
 		set {
 			this.PropertyManagerInternal._cacheProvider = value;
 			SetValue("Cache Provider", value);
@@ -376,7 +376,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	[RefreshProperties(RefreshProperties.All)]
 	public int CacheTolerance {
 		// The value is in seconds. The default of 600 equals ten minutes.
-		get { int retVal = this.PropertyManagerInternal._cacheTolerance; return retVal;  }
+		get { return this.PropertyManagerInternal._cacheTolerance;  }
 		set {
 			this.PropertyManagerInternal._cacheTolerance = value;
 			SetValue("Cache Tolerance", value);
@@ -393,7 +393,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	[DisplayName("Callback URL")]
 	[RefreshProperties(RefreshProperties.All)]
 	public string CallbackURL {
-		get { string retVal = this.PropertyManagerInternal._callbackURL; return retVal;  }
+		get { return this.PropertyManagerInternal._callbackURL;  }
 		set {
 			this.PropertyManagerInternal._callbackURL = value;
 			SetValue("Callback URL", value);
@@ -410,7 +410,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	[Editor(typeof(FileSelector), typeof(UITypeEditor))]
 	[RefreshProperties(RefreshProperties.All)]
 	public string CertificateStore {
-		get { string retVal = this.PropertyManagerInternal._certificateStore; return retVal;  }
+		get { return this.PropertyManagerInternal._certificateStore;  }
 		set {
 			this.PropertyManagerInternal._certificateStore = value;
 			SetValue("Certificate Store", value);
@@ -428,7 +428,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	[PasswordPropertyText(true)]
 	[RefreshProperties(RefreshProperties.All)]
 	public string CertificateStorePassword {
-		get { string retVal = this.PropertyManagerInternal._certificateStorePassword; return retVal;  }
+		get { return this.PropertyManagerInternal._certificateStorePassword;  }
 		set {
 			this.PropertyManagerInternal._certificateStorePassword = value;
 			SetValue("Certificate Store Password", value);
@@ -448,7 +448,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	public string CertificateStoreType {
 		// The candidate list here differs from SSLClientCertType's list, so the two are not
 		// interchangeable.
-		get { string retVal = this.PropertyManagerInternal._certificateStoreType; return retVal;  }
+		get { return this.PropertyManagerInternal._certificateStoreType;  }
 		set {
 			this.PropertyManagerInternal._certificateStoreType = value;
 			SetValue("Certificate Store Type", value);
@@ -464,7 +464,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	[DisplayName("Certificate Subject")]
 	[RefreshProperties(RefreshProperties.All)]
 	public string CertificateSubject {
-		get { string retVal = this.PropertyManagerInternal._certificateSubject; return retVal;  }
+		get { return this.PropertyManagerInternal._certificateSubject;  }
 		set {
 			this.PropertyManagerInternal._certificateSubject = value;
 			SetValue("Certificate Subject", value);
@@ -480,7 +480,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	[DisplayName("Cloud Id")]
 	[RefreshProperties(RefreshProperties.All)]
 	public string CloudId {
-		get { string retVal = this.PropertyManagerInternal._cloudId; return retVal;  }
+		get { return this.PropertyManagerInternal._cloudId;  }
 		set {
 			this.PropertyManagerInternal._cloudId = value;
 			SetValue("Cloud Id", value);
@@ -496,7 +496,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	[DisplayName("Default Domain")]
 	[RefreshProperties(RefreshProperties.All)]
 	public string DefaultDomain {
-		get { string retVal = this.PropertyManagerInternal._defaultDomain; return retVal;  }
+		get { return this.PropertyManagerInternal._defaultDomain;  }
 		set {
 			this.PropertyManagerInternal._defaultDomain = value;
 			SetValue("Default Domain", value);
@@ -512,7 +512,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	[DisplayName("Enable Foreign Key Detection")]
 	[RefreshProperties(RefreshProperties.All)]
 	public bool EnableForeignKeyDetection {
-		get { bool retVal = this.PropertyManagerInternal._enableForeignKeyDetection; return retVal;  }
+		get { return this.PropertyManagerInternal._enableForeignKeyDetection;  }
 		set {
 			this.PropertyManagerInternal._enableForeignKeyDetection = value;
 			SetValue("Enable Foreign Key Detection", value);
@@ -529,7 +529,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	[PasswordPropertyText(true)]
 	[RefreshProperties(RefreshProperties.All)]
 	public string FirewallPassword {
-		get { string retVal = this.PropertyManagerInternal._firewallPassword; return retVal;  }
+		get { return this.PropertyManagerInternal._firewallPassword;  }
 		set {
 			this.PropertyManagerInternal._firewallPassword = value;
 			SetValue("Firewall Password", value);
@@ -547,7 +547,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	public int FirewallPort {
 		// The default of 0 is the integer default. FirewallType defaults to "NONE", so no port is
 		// in use by default.
-		get { int retVal = this.PropertyManagerInternal._firewallPort; return retVal;  }
+		get { return this.PropertyManagerInternal._firewallPort;  }
 		set {
 			this.PropertyManagerInternal._firewallPort = value;
 			SetValue("Firewall Port", value);
@@ -563,7 +563,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	[DisplayName("Firewall Server")]
 	[RefreshProperties(RefreshProperties.All)]
 	public string FirewallServer {
-		get { string retVal = this.PropertyManagerInternal._firewallServer; return retVal;  }
+		get { return this.PropertyManagerInternal._firewallServer;  }
 		set {
 			this.PropertyManagerInternal._firewallServer = value;
 			SetValue("Firewall Server", value);
@@ -581,7 +581,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	[RefreshProperties(RefreshProperties.All)]
 	[TypeConverter(typeof(JIRAConnectionStringBuilderConverter))]
 	public string FirewallType {
-		get { string retVal = this.PropertyManagerInternal._firewallType; return retVal;  }
+		get { return this.PropertyManagerInternal._firewallType;  }
 		set {
 			this.PropertyManagerInternal._firewallType = value;
 			SetValue("Firewall Type", value);
@@ -597,7 +597,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	[DisplayName("Firewall User")]
 	[RefreshProperties(RefreshProperties.All)]
 	public string FirewallUser {
-		get { string retVal = this.PropertyManagerInternal._firewallUser; return retVal;  }
+		get { return this.PropertyManagerInternal._firewallUser;  }
 		set {
 			this.PropertyManagerInternal._firewallUser = value;
 			SetValue("Firewall User", value);
@@ -613,7 +613,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	[DisplayName("Include Custom Fields")]
 	[RefreshProperties(RefreshProperties.All)]
 	public bool IncludeCustomFields {
-		get { bool retVal = this.PropertyManagerInternal._includeCustomFields; return retVal;  }
+		get { return this.PropertyManagerInternal._includeCustomFields;  }
 		set {
 			this.PropertyManagerInternal._includeCustomFields = value;
 			SetValue("Include Custom Fields", value);
@@ -629,7 +629,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	[DisplayName("Include Dual Table")]
 	[RefreshProperties(RefreshProperties.All)]
 	public bool IncludeDualTable {
-		get { bool retVal = this.PropertyManagerInternal._includeDualTable; return retVal;  }
+		get { return this.PropertyManagerInternal._includeDualTable;  }
 		set {
 			this.PropertyManagerInternal._includeDualTable = value;
 			SetValue("Include Dual Table", value);
@@ -647,7 +647,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	[RefreshProperties(RefreshProperties.All)]
 	[TypeConverter(typeof(JIRAConnectionStringBuilderConverter))]
 	public string IncludeMetadataDescription {
-		get { string retVal = this.PropertyManagerInternal._includeMetadataDescription; return retVal;  }
+		get { return this.PropertyManagerInternal._includeMetadataDescription;  }
 		set {
 			this.PropertyManagerInternal._includeMetadataDescription = value;
 			SetValue("Include Metadata Description", value);
@@ -665,7 +665,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	[RefreshProperties(RefreshProperties.All)]
 	[TypeConverter(typeof(JIRAConnectionStringBuilderConverter))]
 	public string InitiateOAuth {
-		get { string retVal = this.PropertyManagerInternal._initiateOAuth; return retVal;  }
+		get { return this.PropertyManagerInternal._initiateOAuth;  }
 		set {
 			this.PropertyManagerInternal._initiateOAuth = value;
 			SetValue("Initiate OAuth", value);
@@ -681,7 +681,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	[DisplayName("Key Column Operators")]
 	[RefreshProperties(RefreshProperties.All)]
 	public string KeyColumnOperators {
-		get { string retVal = this.PropertyManagerInternal._keyColumnOperators; return retVal;  }
+		get { return this.PropertyManagerInternal._keyColumnOperators;  }
 		set {
 			this.PropertyManagerInternal._keyColumnOperators = value;
 			SetValue("Key Column Operators", value);
@@ -699,7 +699,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	public int LimitKeySize {
 		// The value is an integer length. The default of 255 caps key columns independently of
 		// MaximumColumnSize, which defaults to 16000.
-		get { int retVal = this.PropertyManagerInternal._limitKeySize; return retVal;  }
+		get { return this.PropertyManagerInternal._limitKeySize;  }
 		set {
 			this.PropertyManagerInternal._limitKeySize = value;
 			SetValue("Limit Key Size", value);
@@ -716,7 +716,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	[Editor(typeof(FolderSelector), typeof(UITypeEditor))]
 	[RefreshProperties(RefreshProperties.All)]
 	public string Location {
-		get { string retVal = this.PropertyManagerInternal._location; return retVal;  }
+		get { return this.PropertyManagerInternal._location;  }
 		set {
 			this.PropertyManagerInternal._location = value;
 			SetValue("Location", value);
@@ -733,7 +733,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	[Editor(typeof(FileSelector), typeof(UITypeEditor))]
 	[RefreshProperties(RefreshProperties.All)]
 	public string Logfile {
-		get { string retVal = this.PropertyManagerInternal._logfile; return retVal;  }
+		get { return this.PropertyManagerInternal._logfile;  }
 		set {
 			this.PropertyManagerInternal._logfile = value;
 			SetValue("Logfile", value);
@@ -749,7 +749,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	[DisplayName("Log Modules")]
 	[RefreshProperties(RefreshProperties.All)]
 	public string LogModules {
-		get { string retVal = this.PropertyManagerInternal._logmodules; return retVal;  }
+		get { return this.PropertyManagerInternal._logmodules;  }
 		set {
 			this.PropertyManagerInternal._logmodules = value;
 			SetValue("Log Modules", value);
@@ -765,7 +765,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	[DisplayName("Map Bigint To Varchar")]
 	[RefreshProperties(RefreshProperties.All)]
 	public bool MapBigintToVarchar {
-		get { bool retVal = this.PropertyManagerInternal._mapBigintToVarchar; return retVal;  }
+		get { return this.PropertyManagerInternal._mapBigintToVarchar;  }
 		set {
 			this.PropertyManagerInternal._mapBigintToVarchar = value;
 			SetValue("Map Bigint To Varchar", value);
@@ -781,7 +781,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	[DisplayName("Map To Int")]
 	[RefreshProperties(RefreshProperties.All)]
 	public bool MapToInt {
-		get { bool retVal = this.PropertyManagerInternal._mapToInt; return retVal;  }
+		get { return this.PropertyManagerInternal._mapToInt;  }
 		set {
 			this.PropertyManagerInternal._mapToInt = value;
 			SetValue("Map To Int", value);
@@ -799,7 +799,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	public string MapToLongVarchar {
 		// Stored as a string even though the default "-1" is numeric. Callers must pass the text
 		// form.
-		get { string retVal = this.PropertyManagerInternal._mapToLongVarchar; return retVal;  }
+		get { return this.PropertyManagerInternal._mapToLongVarchar;  }
 		set {
 			this.PropertyManagerInternal._mapToLongVarchar = value;
 			SetValue("Map To Long Varchar", value);
@@ -815,7 +815,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	[DisplayName("Map To WVarchar")]
 	[RefreshProperties(RefreshProperties.All)]
 	public bool MapToWVarchar {
-		get { bool retVal = this.PropertyManagerInternal._mapToWVarchar; return retVal;  }
+		get { return this.PropertyManagerInternal._mapToWVarchar;  }
 		set {
 			this.PropertyManagerInternal._mapToWVarchar = value;
 			SetValue("Map To WVarchar", value);
@@ -831,7 +831,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	[DisplayName("Maximum Column Size")]
 	[RefreshProperties(RefreshProperties.All)]
 	public int MaximumColumnSize {
-		get { int retVal = this.PropertyManagerInternal._maximumColumnSize; return retVal;  }
+		get { return this.PropertyManagerInternal._maximumColumnSize;  }
 		set {
 			this.PropertyManagerInternal._maximumColumnSize = value;
 			SetValue("Maximum Column Size", value);
@@ -848,7 +848,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	[RefreshProperties(RefreshProperties.All)]
 	public int MaxLogFileCount {
 		// The default of -1 is a sentinel value, not a count.
-		get { int retVal = this.PropertyManagerInternal._maxLogFileCount; return retVal;  }
+		get { return this.PropertyManagerInternal._maxLogFileCount;  }
 		set {
 			this.PropertyManagerInternal._maxLogFileCount = value;
 			SetValue("Max Log File Count", value);
@@ -865,7 +865,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	[RefreshProperties(RefreshProperties.All)]
 	public string MaxLogFileSize {
 		// A text size such as "100MB" or "10 MB", kept as a string rather than a byte count.
-		get { string retVal = this.PropertyManagerInternal._maxLogfileSize; return retVal;  }
+		get { return this.PropertyManagerInternal._maxLogfileSize;  }
 		set {
 			this.PropertyManagerInternal._maxLogfileSize = value;
 			SetValue("Max Log File Size", value);
@@ -882,7 +882,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	[RefreshProperties(RefreshProperties.All)]
 	public int MaxRows {
 		// The default of -1 is a sentinel value, not a row limit.
-		get { int retVal = this.PropertyManagerInternal._maxRows; return retVal;  }
+		get { return this.PropertyManagerInternal._maxRows;  }
 		set {
 			this.PropertyManagerInternal._maxRows = value;
 			SetValue("Max Rows", value);
@@ -900,7 +900,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	public string MaxThreads {
 		// Held as text, with a default of "20". Numeric validation, if any, happens outside this
 		// builder.
-		get { string retVal = this.PropertyManagerInternal._maxThreads; return retVal;  }
+		get { return this.PropertyManagerInternal._maxThreads;  }
 		set {
 			this.PropertyManagerInternal._maxThreads = value;
 			SetValue("Max Threads", value);
@@ -917,7 +917,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	[DisplayName("OAuth Access Token")]
 	[RefreshProperties(RefreshProperties.All)]
 	public string OAuthAccessToken {
-		get { string retVal = this.PropertyManagerInternal._oauthAccessToken; return retVal;  }
+		get { return this.PropertyManagerInternal._oauthAccessToken;  }
 		set {
 			this.PropertyManagerInternal._oauthAccessToken = value;
 			SetValue("OAuth Access Token", value);
@@ -934,7 +934,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	[DisplayName("OAuth Access Token Secret")]
 	[RefreshProperties(RefreshProperties.All)]
 	public string OAuthAccessTokenSecret {
-		get { string retVal = this.PropertyManagerInternal._oauthAccessTokenSecret; return retVal;  }
+		get { return this.PropertyManagerInternal._oauthAccessTokenSecret;  }
 		set {
 			this.PropertyManagerInternal._oauthAccessTokenSecret = value;
 			SetValue("OAuth Access Token Secret", value);
@@ -950,7 +950,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	[DisplayName("OAuth Client Id")]
 	[RefreshProperties(RefreshProperties.All)]
 	public string OAuthClientId {
-		get { string retVal = this.PropertyManagerInternal._oauthClientId; return retVal;  }
+		get { return this.PropertyManagerInternal._oauthClientId;  }
 		set {
 			this.PropertyManagerInternal._oauthClientId = value;
 			SetValue("OAuth Client Id", value);
@@ -966,7 +966,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	[DisplayName("OAuth Client Secret")]
 	[RefreshProperties(RefreshProperties.All)]
 	public string OAuthClientSecret {
-		get { string retVal = this.PropertyManagerInternal._oauthClientSecret; return retVal;  }
+		get { return this.PropertyManagerInternal._oauthClientSecret;  }
 		set {
 			this.PropertyManagerInternal._oauthClientSecret = value;
 			SetValue("OAuth Client Secret", value);
@@ -999,7 +999,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	[DisplayName("OAuth Refresh Token")]
 	[RefreshProperties(RefreshProperties.All)]
 	public string OAuthRefreshToken {
-		get { string retVal = this.PropertyManagerInternal._oauthRefreshToken; return retVal;  }
+		get { return this.PropertyManagerInternal._oauthRefreshToken;  }
 		set {
 			this.PropertyManagerInternal._oauthRefreshToken = value;
 			SetValue("OAuth Refresh Token", value);
@@ -1016,7 +1016,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	[Editor(typeof(FileSelector), typeof(UITypeEditor))]
 	[RefreshProperties(RefreshProperties.All)]
 	public string OAuthSettingsLocation {
-		get { string retVal = this.PropertyManagerInternal._oAuthSettingsLocation; return retVal;  }
+		get { return this.PropertyManagerInternal._oAuthSettingsLocation;  }
 		set {
 			this.PropertyManagerInternal._oAuthSettingsLocation = value;
 			SetValue("OAuth Settings Location", value);
@@ -1033,7 +1033,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	[RefreshProperties(RefreshProperties.All)]
 	public string OAuthTokenTimestamp {
 		// Milliseconds since the Unix epoch, held as text.
-		get { string retVal = this.PropertyManagerInternal._oauthTokenTimestamp; return retVal;  }
+		get { return this.PropertyManagerInternal._oauthTokenTimestamp;  }
 		set {
 			this.PropertyManagerInternal._oauthTokenTimestamp = value;
 			SetValue("OAuth Token Timestamp", value);
@@ -1049,7 +1049,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	[DisplayName("OAuth Verifier")]
 	[RefreshProperties(RefreshProperties.All)]
 	public string OAuthVerifier {
-		get { string retVal = this.PropertyManagerInternal._oauthVerifier; return retVal;  }
+		get { return this.PropertyManagerInternal._oauthVerifier;  }
 		set {
 			this.PropertyManagerInternal._oauthVerifier = value;
 			SetValue("OAuth Verifier", value);
@@ -1067,7 +1067,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	[RefreshProperties(RefreshProperties.All)]
 	[TypeConverter(typeof(JIRAConnectionStringBuilderConverter))]
 	public string OAuthVersion {
-		get { string retVal = this.PropertyManagerInternal._oauthVersion; return retVal;  }
+		get { return this.PropertyManagerInternal._oauthVersion;  }
 		set {
 			this.PropertyManagerInternal._oauthVersion = value;
 			SetValue("OAuth Version", value);
@@ -1083,7 +1083,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	[DisplayName("Offline")]
 	[RefreshProperties(RefreshProperties.All)]
 	public bool Offline {
-		get { bool retVal = this.PropertyManagerInternal._offline; return retVal;  }
+		get { return this.PropertyManagerInternal._offline;  }
 		set {
 			this.PropertyManagerInternal._offline = value;
 			SetValue("Offline", value);
@@ -1099,7 +1099,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	[DisplayName("Other")]
 	[RefreshProperties(RefreshProperties.All)]
 	public string Other {
-		get { string retVal = this.PropertyManagerInternal._other; return retVal;  }
+		get { return this.PropertyManagerInternal._other;  }
 		set {
 			this.PropertyManagerInternal._other = value;
 			SetValue("Other", value);
@@ -1116,7 +1116,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	[RefreshProperties(RefreshProperties.All)]
 	public int Pagesize {
 		// The default is 5000 results per page.
-		get { int retVal = this.PropertyManagerInternal._pagesize; return retVal;  }
+		get { return this.PropertyManagerInternal._pagesize;  }
 		set {
 			this.PropertyManagerInternal._pagesize = value;
 			SetValue("Pagesize", value);
@@ -1136,7 +1136,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	public string Password {
 		// PasswordPropertyText only masks the value in the property grid. The value is still
 		// written into the connection string as plain text.
-		get { string retVal = this.PropertyManagerInternal._password; return retVal;  }
+		get { return this.PropertyManagerInternal._password;  }
 		set {
 			this.PropertyManagerInternal._password = value;
 			SetValue("Password", value);
@@ -1153,7 +1153,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	[DisplayName("PAT")]
 	[RefreshProperties(RefreshProperties.All)]
 	public string PAT {
-		get { string retVal = this.PropertyManagerInternal._PAT; return retVal;  }
+		get { return this.PropertyManagerInternal._PAT;  }
 		set {
 			this.PropertyManagerInternal._PAT = value;
 			SetValue("PAT", value);
@@ -1173,7 +1173,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	public string ProxyAuthScheme {
 		// The manager field is named _proxyAuthenticationMethod while the keyword is "Proxy Auth
 		// Scheme". Both names refer to this one setting.
-		get { string retVal = this.PropertyManagerInternal._proxyAuthenticationMethod; return retVal;  }
+		get { return this.PropertyManagerInternal._proxyAuthenticationMethod;  }
 		set {
 			this.PropertyManagerInternal._proxyAuthenticationMethod = value;
 			SetValue("Proxy Auth Scheme", value);
@@ -1189,7 +1189,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	[DisplayName("Proxy Auto Detect")]
 	[RefreshProperties(RefreshProperties.All)]
 	public bool ProxyAutoDetect {
-		get { bool retVal = this.PropertyManagerInternal._proxyAutoDetect; return retVal;  }
+		get { return this.PropertyManagerInternal._proxyAutoDetect;  }
 		set {
 			this.PropertyManagerInternal._proxyAutoDetect = value;
 			SetValue("Proxy Auto Detect", value);
@@ -1207,7 +1207,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	public string ProxyExceptions {
 		// Backed by _proxyBypassList. The list is separated by semicolons, so values containing
 		// ';' must be quoted inside a connection string.
-		get { string retVal = this.PropertyManagerInternal._proxyBypassList; return retVal;  }
+		get { return this.PropertyManagerInternal._proxyBypassList;  }
 		set {
 			this.PropertyManagerInternal._proxyBypassList = value;
 			SetValue("Proxy Exceptions", value);
@@ -1224,7 +1224,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	[PasswordPropertyText(true)]
 	[RefreshProperties(RefreshProperties.All)]
 	public string ProxyPassword {
-		get { string retVal = this.PropertyManagerInternal._proxyPassword; return retVal;  }
+		get { return this.PropertyManagerInternal._proxyPassword;  }
 		set {
 			this.PropertyManagerInternal._proxyPassword = value;
 			SetValue("Proxy Password", value);
@@ -1241,7 +1241,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	[RefreshProperties(RefreshProperties.All)]
 	public int ProxyPort {
 		// The default port is 80.
-		get { int retVal = this.PropertyManagerInternal._proxyPort; return retVal;  }
+		get { return this.PropertyManagerInternal._proxyPort;  }
 		set {
 			this.PropertyManagerInternal._proxyPort = value;
 			SetValue("Proxy Port", value);
@@ -1257,7 +1257,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	[DisplayName("Proxy Server")]
 	[RefreshProperties(RefreshProperties.All)]
 	public string ProxyServer {
-		get { string retVal = this.PropertyManagerInternal._proxyServer; return retVal;  }
+		get { return this.PropertyManagerInternal._proxyServer;  }
 		set {
 			this.PropertyManagerInternal._proxyServer = value;
 			SetValue("Proxy Server", value);
@@ -1275,7 +1275,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	[RefreshProperties(RefreshProperties.All)]
 	[TypeConverter(typeof(JIRAConnectionStringBuilderConverter))]
 	public string ProxySSLType {
-		get { string retVal = this.PropertyManagerInternal._proxySSLType; return retVal;  }
+		get { return this.PropertyManagerInternal._proxySSLType;  }
 		set {
 			this.PropertyManagerInternal._proxySSLType = value;
 			SetValue("Proxy SSL Type", value);
@@ -1291,7 +1291,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	[DisplayName("Proxy User")]
 	[RefreshProperties(RefreshProperties.All)]
 	public string ProxyUser {
-		get { string retVal = this.PropertyManagerInternal._proxyUser; return retVal;  }
+		get { return this.PropertyManagerInternal._proxyUser;  }
 		set {
 			this.PropertyManagerInternal._proxyUser = value;
 			SetValue("Proxy User", value);
@@ -1307,7 +1307,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	[DisplayName("Pseudo Columns")]
 	[RefreshProperties(RefreshProperties.All)]
 	public string PseudoColumns {
-		get { string retVal = this.PropertyManagerInternal._pseudoColumns; return retVal;  }
+		get { return this.PropertyManagerInternal._pseudoColumns;  }
 		set {
 			this.PropertyManagerInternal._pseudoColumns = value;
 			SetValue("Pseudo Columns", value);
@@ -1323,7 +1323,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	[DisplayName("Readonly")]
 	[RefreshProperties(RefreshProperties.All)]
 	public bool Readonly {
-		get { bool retVal = this.PropertyManagerInternal._readOnly; return retVal;  }
+		get { return this.PropertyManagerInternal._readOnly;  }
 		set {
 			this.PropertyManagerInternal._readOnly = value;
 			SetValue("Readonly", value);
@@ -1355,7 +1355,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	[DisplayName("Scope")]
 	[RefreshProperties(RefreshProperties.All)]
 	public string Scope {
-		get { string retVal = this.PropertyManagerInternal._scope; return retVal;  }
+		get { return this.PropertyManagerInternal._scope;  }
 		set {
 			this.PropertyManagerInternal._scope = value;
 			SetValue("Scope", value);
@@ -1372,7 +1372,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	[Editor(typeof(MultilineStringEditor), typeof(UITypeEditor))]
 	[RefreshProperties(RefreshProperties.All)]
 	public string SSLClientCert {
-		get { string retVal = this.PropertyManagerInternal._sSLClientCert; return retVal;  }
+		get { return this.PropertyManagerInternal._sSLClientCert;  }
 		set {
 			this.PropertyManagerInternal._sSLClientCert = value;
 			SetValue("SSL Client Cert", value);
@@ -1389,7 +1389,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	[PasswordPropertyText(true)]
 	[RefreshProperties(RefreshProperties.All)]
 	public string SSLClientCertPassword {
-		get { string retVal = this.PropertyManagerInternal._sSLClientCertPassword; return retVal;  }
+		get { return this.PropertyManagerInternal._sSLClientCertPassword;  }
 		set {
 			this.PropertyManagerInternal._sSLClientCertPassword = value;
 			SetValue("SSL Client Cert Password", value);
@@ -1405,7 +1405,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	[DisplayName("SSL Client Cert Subject")]
 	[RefreshProperties(RefreshProperties.All)]
 	public string SSLClientCertSubject {
-		get { string retVal = this.PropertyManagerInternal._sSLClientCertSubject; return retVal;  }
+		get { return this.PropertyManagerInternal._sSLClientCertSubject;  }
 		set {
 			this.PropertyManagerInternal._sSLClientCertSubject = value;
 			SetValue("SSL Client Cert Subject", value);
@@ -1423,7 +1423,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	[RefreshProperties(RefreshProperties.All)]
 	[TypeConverter(typeof(JIRAConnectionStringBuilderConverter))]
 	public string SSLClientCertType {
-		get { string retVal = this.PropertyManagerInternal._sSLClientCertType; return retVal;  }
+		get { return this.PropertyManagerInternal._sSLClientCertType;  }
 		set {
 			this.PropertyManagerInternal._sSLClientCertType = value;
 			SetValue("SSL Client Cert Type", value);
@@ -1440,7 +1440,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	[Editor(typeof(MultilineStringEditor), typeof(UITypeEditor))]
 	[RefreshProperties(RefreshProperties.All)]
 	public string SSLServerCert {
-		get { string retVal = this.PropertyManagerInternal._sSLServerCert; return retVal;  }
+		get { return this.PropertyManagerInternal._sSLServerCert;  }
 		set {
 			this.PropertyManagerInternal._sSLServerCert = value;
 			SetValue("SSL Server Cert", value);
@@ -1456,7 +1456,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	[DisplayName("SSO App Name")]
 	[RefreshProperties(RefreshProperties.All)]
 	public string SSOAppName {
-		get { string retVal = this.PropertyManagerInternal._sSOAppName; return retVal;  }
+		get { return this.PropertyManagerInternal._sSOAppName;  }
 		set {
 			this.PropertyManagerInternal._sSOAppName = value;
 			SetValue("SSO App Name", value);
@@ -1472,7 +1472,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	[DisplayName("SSO App Password")]
 	[RefreshProperties(RefreshProperties.All)]
 	public string SSOAppPassword {
-		get { string retVal = this.PropertyManagerInternal._sSOAppPassword; return retVal;  }
+		get { return this.PropertyManagerInternal._sSOAppPassword;  }
 		set {
 			this.PropertyManagerInternal._sSOAppPassword = value;
 			SetValue("SSO App Password", value);
@@ -1488,7 +1488,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	[DisplayName("SSO Exchange Url")]
 	[RefreshProperties(RefreshProperties.All)]
 	public string SSOExchangeUrl {
-		get { string retVal = this.PropertyManagerInternal._sSOExchangeUrl; return retVal;  }
+		get { return this.PropertyManagerInternal._sSOExchangeUrl;  }
 		set {
 			this.PropertyManagerInternal._sSOExchangeUrl = value;
 			SetValue("SSO Exchange Url", value);
@@ -1504,7 +1504,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	[DisplayName("SSO Login URL")]
 	[RefreshProperties(RefreshProperties.All)]
 	public string SSOLoginURL {
-		get { string retVal = this.PropertyManagerInternal._sSOLoginURL; return retVal;  }
+		get { return this.PropertyManagerInternal._sSOLoginURL;  }
 		set {
 			this.PropertyManagerInternal._sSOLoginURL = value;
 			SetValue("SSO Login URL", value);
@@ -1520,7 +1520,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	[DisplayName("SSO Properties")]
 	[RefreshProperties(RefreshProperties.All)]
 	public string SSOProperties {
-		get { string retVal = this.PropertyManagerInternal._sSOProperties; return retVal;  }
+		get { return this.PropertyManagerInternal._sSOProperties;  }
 		set {
 			this.PropertyManagerInternal._sSOProperties = value;
 			SetValue("SSO Properties", value);
@@ -1536,7 +1536,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	[DisplayName("Tables")]
 	[RefreshProperties(RefreshProperties.All)]
 	public string Tables {
-		get { string retVal = this.PropertyManagerInternal._tables; return retVal;  }
+		get { return this.PropertyManagerInternal._tables;  }
 		set {
 			this.PropertyManagerInternal._tables = value;
 			SetValue("Tables", value);
@@ -1554,7 +1554,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	public int Timeout {
 		// Measured in seconds. The default of 60 applies when the property is not set, and 0
 		// disables the timeout.
-		get { int retVal = this.PropertyManagerInternal._timeout; return retVal;  }
+		get { return this.PropertyManagerInternal._timeout;  }
 		set {
 			this.PropertyManagerInternal._timeout = value;
 			SetValue("Timeout", value);
@@ -1570,7 +1570,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	[DisplayName("Timezone")]
 	[RefreshProperties(RefreshProperties.All)]
 	public string Timezone {
-		get { string retVal = this.PropertyManagerInternal._timezone; return retVal;  }
+		get { return this.PropertyManagerInternal._timezone;  }
 		set {
 			this.PropertyManagerInternal._timezone = value;
 			SetValue("Timezone", value);
@@ -1586,7 +1586,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	[DisplayName("Upper Case Identifiers")]
 	[RefreshProperties(RefreshProperties.All)]
 	public bool UpperCaseIdentifiers {
-		get { bool retVal = this.PropertyManagerInternal._upperCaseIdentifiers; return retVal;  }
+		get { return this.PropertyManagerInternal._upperCaseIdentifiers;  }
 		set {
 			this.PropertyManagerInternal._upperCaseIdentifiers = value;
 			SetValue("Upper Case Identifiers", value);
@@ -1603,7 +1603,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	[DisplayName("URL")]
 	[RefreshProperties(RefreshProperties.All)]
 	public string URL {
-		get { string retVal = this.PropertyManagerInternal._url; return retVal;  }
+		get { return this.PropertyManagerInternal._url;  }
 		set {
 			this.PropertyManagerInternal._url = value;
 			SetValue("URL", value);
@@ -1619,7 +1619,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	[DisplayName("Use Default Order By")]
 	[RefreshProperties(RefreshProperties.All)]
 	public bool UseDefaultOrderBy {
-		get { bool retVal = this.PropertyManagerInternal._useDefaultOrderBy; return retVal;  }
+		get { return this.PropertyManagerInternal._useDefaultOrderBy;  }
 		set {
 			this.PropertyManagerInternal._useDefaultOrderBy = value;
 			SetValue("Use Default Order By", value);
@@ -1635,7 +1635,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	[DisplayName("Use Display Names")]
 	[RefreshProperties(RefreshProperties.All)]
 	public bool UseDisplayNames {
-		get { bool retVal = this.PropertyManagerInternal._useDisplayNames; return retVal;  }
+		get { return this.PropertyManagerInternal._useDisplayNames;  }
 		set {
 			this.PropertyManagerInternal._useDisplayNames = value;
 			SetValue("Use Display Names", value);
@@ -1651,7 +1651,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	[DisplayName("Use Jql Search Endpoint")]
 	[RefreshProperties(RefreshProperties.All)]
 	public bool UseJqlSearchEndpoint {
-		get { bool retVal = this.PropertyManagerInternal._useJqlSearchEndpoint; return retVal;  }
+		get { return this.PropertyManagerInternal._useJqlSearchEndpoint;  }
 		set {
 			this.PropertyManagerInternal._useJqlSearchEndpoint = value;
 			SetValue("Use Jql Search Endpoint", value);
@@ -1668,7 +1668,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	[DisplayName("User")]
 	[RefreshProperties(RefreshProperties.All)]
 	public string User {
-		get { string retVal = this.PropertyManagerInternal._user; return retVal;  }
+		get { return this.PropertyManagerInternal._user;  }
 		set {
 			this.PropertyManagerInternal._user = value;
 			SetValue("User", value);
@@ -1684,7 +1684,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	[DisplayName("User Defined Views")]
 	[RefreshProperties(RefreshProperties.All)]
 	public string UserDefinedViews {
-		get { string retVal = this.PropertyManagerInternal._userDefinedViews; return retVal;  }
+		get { return this.PropertyManagerInternal._userDefinedViews;  }
 		set {
 			this.PropertyManagerInternal._userDefinedViews = value;
 			SetValue("User Defined Views", value);
@@ -1700,7 +1700,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	[DisplayName("Use Simple Names")]
 	[RefreshProperties(RefreshProperties.All)]
 	public bool UseSimpleNames {
-		get { bool retVal = this.PropertyManagerInternal._useSimpleNames; return retVal;  }
+		get { return this.PropertyManagerInternal._useSimpleNames;  }
 		set {
 			this.PropertyManagerInternal._useSimpleNames = value;
 			SetValue("Use Simple Names", value);
@@ -1718,7 +1718,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	public string Verbosity {
 		// Held as text, with a default of "1". The description gives the supported range as 1 to
 		// 5.
-		get { string retVal = this.PropertyManagerInternal._verbosity; return retVal;  }
+		get { return this.PropertyManagerInternal._verbosity;  }
 		set {
 			this.PropertyManagerInternal._verbosity = value;
 			SetValue("Verbosity", value);
@@ -1734,7 +1734,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 	[DisplayName("Views")]
 	[RefreshProperties(RefreshProperties.All)]
 	public string Views {
-		get { string retVal = this.PropertyManagerInternal._views; return retVal;  }
+		get { return this.PropertyManagerInternal._views;  }
 		set {
 			this.PropertyManagerInternal._views= value;
 			// Setting an empty string stores an empty value rather than removing the keyword, so

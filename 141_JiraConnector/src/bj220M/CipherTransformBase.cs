@@ -48,50 +48,42 @@ namespace bj220M {
 		}
 
 		public virtual bool IsReusable() {
-			bool result = reusable;
-			return result;
+			return reusable;
 		}
 
 		public virtual bool AllowsMultipleBlocks() {
-			bool result = multiBlock;
-			return result;
+			return multiBlock;
 		}
 
 		public virtual int GetInputBlockSize() {
-			int result = blockBytes;
-			return result;
+			return blockBytes;
 		}
 
 		public virtual int GetOutputBlockSize() {
-			int result = outputBlockBytes;
-			return result;
+			return outputBlockBytes;
 		}
 
 		public virtual bool CanReuseTransform {
 			get {
-				bool result = this.IsReusable();
-				return result;
+				return this.IsReusable();
 			}
 		}
 
 		public virtual bool CanTransformMultipleBlocks {
 			get {
-				bool result = AllowsMultipleBlocks();
-				return result;
+				return AllowsMultipleBlocks();
 			}
 		}
 
 		public virtual int InputBlockSize {
 			get {
-				int result = GetInputBlockSize();
-				return result;
+				return GetInputBlockSize();
 			}
 		}
 
 		public virtual int OutputBlockSize {
 			get {
-				int result = GetOutputBlockSize();
-				return result;
+				return GetOutputBlockSize();
 			}
 		}
 
