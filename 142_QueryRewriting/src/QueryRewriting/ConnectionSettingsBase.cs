@@ -108,8 +108,7 @@ namespace QueryRewriting {
     /// The argument s is ignored; the method always returns a new DefaultConnectionSettings.
     /// </summary>
     public static ConnectionSettingsBase CreateSettings(string s){
-      var ret = new DefaultConnectionSettings();
-      return ret;
+      return new DefaultConnectionSettings();
     }
     protected ConnectionSettingsBase() {}
   }

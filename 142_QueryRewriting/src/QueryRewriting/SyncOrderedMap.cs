@@ -65,8 +65,7 @@ namespace QueryRewriting
 		/// </summary>
 		public IDictionaryEnumerator GetEnumerator()
 		{
-			IDictionaryEnumerator enumerator = map.GetEnumerator();
-			return enumerator;
+			return map.GetEnumerator();
 		}
 
 		/// <summary>
@@ -84,8 +83,7 @@ namespace QueryRewriting
 					newMap.Add(en.Key, en.Value);
 				}
 
-				SyncOrderedMap copy = new SyncOrderedMap(newMap);
-				return copy;
+				return new SyncOrderedMap(newMap);
 			}
 		}
 	}

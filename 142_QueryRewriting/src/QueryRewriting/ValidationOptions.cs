@@ -14,23 +14,19 @@ namespace QueryRewriting {
     /// not enough.
     /// </summary>
     internal bool HasHeaderMatch() {
-      bool flag = (HeadersStartIndex > -1 || LinesStartIndex > -1) && UseHeaderFilter;
-      return flag;
+      return (HeadersStartIndex > -1 || LinesStartIndex > -1) && UseHeaderFilter;
     }
 
     internal bool HasStatusLimit() {
-      bool flag = StatusStartIndex > -1 || ResponseStartIndex > -1;
-      return flag;
+      return StatusStartIndex > -1 || ResponseStartIndex > -1;
     }
 
     internal bool HasRequestLimit() {
-      bool flag = RequestStartIndex > -1 || RequestEndIndex > -1;
-      return flag;
+      return RequestStartIndex > -1 || RequestEndIndex > -1;
     }
 
     internal bool HasResponseLimit() {
-      bool flag = ResponseEndIndex > -1 || ResponseLinesIndex > -1;
-      return flag;
+      return ResponseEndIndex > -1 || ResponseLinesIndex > -1;
     }
 
     public string GetContent() {

@@ -110,8 +110,7 @@ namespace ZenraRa {
 				}
 
 
-				string tempString = connectionString.Build();
-				return tempString;
+				return connectionString.Build();
 
 			}
 			// Parsing happens in three steps, and the order matters. First the settings object is
@@ -160,8 +159,7 @@ namespace ZenraRa {
 		[System.ComponentModel.DisplayName("Auth Scheme")]
 		public string AuthScheme {
 			get {
-				string val = this.PropertyManagerInternal.ServerUrl;
-				return val;
+				return this.PropertyManagerInternal.ServerUrl;
 			}
 			set {
 				// The settings object is written before SetValue. If the assignment throws,
@@ -179,8 +177,7 @@ namespace ZenraRa {
 		[System.ComponentModel.DisplayName("Auto Cache")]
 		public bool AutoCache {
 			get {
-				bool val = this.PropertyManagerInternal.UseSsl;
-				return val;
+				return this.PropertyManagerInternal.UseSsl;
 			}
 			set {
 				this.PropertyManagerInternal.UseSsl = value;
@@ -194,8 +191,7 @@ namespace ZenraRa {
 		[System.ComponentModel.DisplayName("Batch Size")]
 		public int BatchSize {
 			get {
-				int val = this.PropertyManagerInternal.TimeoutSeconds;
-				return val;
+				return this.PropertyManagerInternal.TimeoutSeconds;
 			}
 			set {
 				this.PropertyManagerInternal.TimeoutSeconds = value;
@@ -209,8 +205,7 @@ namespace ZenraRa {
 		[System.ComponentModel.DisplayName("Browsable Schemas")]
 		public string BrowsableSchemas {
 			get {
-				string val = this.PropertyManagerInternal.UserName;
-				return val;
+				return this.PropertyManagerInternal.UserName;
 			}
 			set {
 				this.PropertyManagerInternal.UserName = value;
@@ -224,8 +219,7 @@ namespace ZenraRa {
 		[System.ComponentModel.DisplayName("Cache Connection")]
 		public string CacheConnection {
 			get {
-				string val = this.PropertyManagerInternal.Password;
-				return val;
+				return this.PropertyManagerInternal.Password;
 			}
 			set {
 				this.PropertyManagerInternal.Password = value;
@@ -239,8 +233,7 @@ namespace ZenraRa {
 		[System.ComponentModel.DisplayName("Cache Driver")]
 		public string CacheDriver {
 			get {
-				string val = this.PropertyManagerInternal.AuthToken;
-				return val;
+				return this.PropertyManagerInternal.AuthToken;
 			}
 			set {
 				this.PropertyManagerInternal.AuthToken = value;
@@ -255,8 +248,7 @@ namespace ZenraRa {
 		[System.ComponentModel.Editor(typeof(ZenraRa.FolderSelector), typeof(System.Drawing.Design.UITypeEditor))]
 		public string CacheLocation {
 			get {
-				string val = this.PropertyManagerInternal.ClientId;
-				return val;
+				return this.PropertyManagerInternal.ClientId;
 			}
 			set {
 				this.PropertyManagerInternal.ClientId = value;
@@ -270,8 +262,7 @@ namespace ZenraRa {
 		[System.ComponentModel.DisplayName("Cache Metadata")]
 		public bool CacheMetadata {
 			get {
-				bool val = this.PropertyManagerInternal.UseProxy;
-				return val;
+				return this.PropertyManagerInternal.UseProxy;
 			}
 			set {
 				this.PropertyManagerInternal.UseProxy = value;
@@ -285,8 +276,7 @@ namespace ZenraRa {
 		[System.ComponentModel.DisplayName("Cache Provider")]
 		public string CacheProvider {
 			get {
-				string val = this.PropertyManagerInternal.ProxyHost;
-				return val;
+				return this.PropertyManagerInternal.ProxyHost;
 			}
 			set {
 				this.PropertyManagerInternal.ProxyHost = value;
@@ -300,8 +290,7 @@ namespace ZenraRa {
 		[System.ComponentModel.DisplayName("Cache Tolerance")]
 		public int CacheTolerance {
 			get {
-				int val = this.PropertyManagerInternal.ProxyPort;
-				return val;
+				return this.PropertyManagerInternal.ProxyPort;
 			}
 			set {
 				this.PropertyManagerInternal.ProxyPort = value;
@@ -315,8 +304,7 @@ namespace ZenraRa {
 		[System.ComponentModel.DisplayName("Callback URL")]
 		public string CallbackURL {
 			get {
-				string val = this.PropertyManagerInternal.ProxyUser;
-				return val;
+				return this.PropertyManagerInternal.ProxyUser;
 			}
 			set {
 				this.PropertyManagerInternal.ProxyUser = value;
@@ -331,8 +319,7 @@ namespace ZenraRa {
 		[System.ComponentModel.Editor(typeof(ZenraRa.FileSelector), typeof(System.Drawing.Design.UITypeEditor))]
 		public string CredentialsLocation {
 			get {
-				string val = this.PropertyManagerInternal.ProxyPassword;
-				return val;
+				return this.PropertyManagerInternal.ProxyPassword;
 			}
 			set {
 				this.PropertyManagerInternal.ProxyPassword = value;
@@ -346,8 +333,7 @@ namespace ZenraRa {
 		[System.ComponentModel.DisplayName("Default Domain")]
 		public string DefaultDomain {
 			get {
-				string val = this.PropertyManagerInternal.InstanceName;
-				return val;
+				return this.PropertyManagerInternal.InstanceName;
 			}
 			set {
 				this.PropertyManagerInternal.InstanceName = value;
@@ -363,8 +349,7 @@ namespace ZenraRa {
 		[System.ComponentModel.DisplayName("Display Value")]
 		public string DisplayValue {
 			get {
-				string val = this.PropertyManagerInternal.ApiVersion;
-				return val;
+				return this.PropertyManagerInternal.ApiVersion;
 			}
 			set {
 				this.PropertyManagerInternal.ApiVersion = value;
@@ -378,8 +363,7 @@ namespace ZenraRa {
 		[System.ComponentModel.DisplayName("Display Value Column Name")]
 		public string DisplayValueColumnName {
 			get {
-				string val = this.PropertyManagerInternal.CallbackUrl;
-				return val;
+				return this.PropertyManagerInternal.CallbackUrl;
 			}
 			set {
 				this.PropertyManagerInternal.CallbackUrl = value;
@@ -393,8 +377,7 @@ namespace ZenraRa {
 		[System.ComponentModel.DisplayName("Enable Foreign Key Detection")]
 		public bool EnableForeignKeyDetection {
 			get {
-				bool val = this.PropertyManagerInternal.VerifyCertificate;
-				return val;
+				return this.PropertyManagerInternal.VerifyCertificate;
 			}
 			set {
 				this.PropertyManagerInternal.VerifyCertificate = value;
@@ -408,8 +391,7 @@ namespace ZenraRa {
 		[System.ComponentModel.DisplayName("Enforce Column Values")]
 		public bool EnforceColumnValues {
 			get {
-				bool val = this.PropertyManagerInternal.IncludeDeleted;
-				return val;
+				return this.PropertyManagerInternal.IncludeDeleted;
 			}
 			set {
 				this.PropertyManagerInternal.IncludeDeleted = value;
@@ -423,8 +405,7 @@ namespace ZenraRa {
 		[System.ComponentModel.DisplayName("Exclude Reference Link")]
 		public bool ExcludeReferenceLink {
 			get {
-				bool val = this.PropertyManagerInternal.UseCache;
-				return val;
+				return this.PropertyManagerInternal.UseCache;
 			}
 			set {
 				this.PropertyManagerInternal.UseCache = value;
@@ -439,8 +420,7 @@ namespace ZenraRa {
 		[System.ComponentModel.DisplayName("Firewall Password")]
 		public string FirewallPassword {
 			get {
-				string val = this.PropertyManagerInternal.CacheLocation;
-				return val;
+				return this.PropertyManagerInternal.CacheLocation;
 			}
 			set {
 				this.PropertyManagerInternal.CacheLocation = value;
@@ -454,8 +434,7 @@ namespace ZenraRa {
 		[System.ComponentModel.DisplayName("Firewall Port")]
 		public int FirewallPort {
 			get {
-				int val = this.PropertyManagerInternal.MaxRows;
-				return val;
+				return this.PropertyManagerInternal.MaxRows;
 			}
 			set {
 				this.PropertyManagerInternal.MaxRows = value;
@@ -469,8 +448,7 @@ namespace ZenraRa {
 		[System.ComponentModel.DisplayName("Firewall Server")]
 		public string FirewallServer {
 			get {
-				string val = this.PropertyManagerInternal.DefaultSchema;
-				return val;
+				return this.PropertyManagerInternal.DefaultSchema;
 			}
 			set {
 				this.PropertyManagerInternal.DefaultSchema = value;
@@ -486,8 +464,7 @@ namespace ZenraRa {
 		[System.ComponentModel.DisplayName("Firewall Type")]
 		public string FirewallType {
 			get {
-				string val = this.PropertyManagerInternal.Catalog;
-				return val;
+				return this.PropertyManagerInternal.Catalog;
 			}
 			set {
 				this.PropertyManagerInternal.Catalog = value;
@@ -501,8 +478,7 @@ namespace ZenraRa {
 		[System.ComponentModel.DisplayName("Firewall User")]
 		public string FirewallUser {
 			get {
-				string val = this.PropertyManagerInternal.LogFile;
-				return val;
+				return this.PropertyManagerInternal.LogFile;
 			}
 			set {
 				this.PropertyManagerInternal.LogFile = value;
@@ -518,8 +494,7 @@ namespace ZenraRa {
 		[System.ComponentModel.DisplayName("Get Columns Metadata")]
 		public string GetColumnsMetadata {
 			get {
-				string val = this.PropertyManagerInternal.LogDirectory;
-				return val;
+				return this.PropertyManagerInternal.LogDirectory;
 			}
 			set {
 				this.PropertyManagerInternal.LogDirectory = value;
@@ -533,8 +508,7 @@ namespace ZenraRa {
 		[System.ComponentModel.DisplayName("Include Database Views")]
 		public bool IncludeDatabaseViews {
 			get {
-				bool val = this.PropertyManagerInternal.EnableLogging;
-				return val;
+				return this.PropertyManagerInternal.EnableLogging;
 			}
 			set {
 				this.PropertyManagerInternal.EnableLogging = value;
@@ -548,8 +522,7 @@ namespace ZenraRa {
 		[System.ComponentModel.DisplayName("Include Dual Table")]
 		public bool IncludeDualTable {
 			get {
-				bool val = this.PropertyManagerInternal.EnableRetry;
-				return val;
+				return this.PropertyManagerInternal.EnableRetry;
 			}
 			set {
 				this.PropertyManagerInternal.EnableRetry = value;
@@ -563,8 +536,7 @@ namespace ZenraRa {
 		[System.ComponentModel.DisplayName("Include System Tables")]
 		public bool IncludeSystemTables {
 			get {
-				bool val = this.PropertyManagerInternal.UseGzip;
-				return val;
+				return this.PropertyManagerInternal.UseGzip;
 			}
 			set {
 				this.PropertyManagerInternal.UseGzip = value;
@@ -580,8 +552,7 @@ namespace ZenraRa {
 		[System.ComponentModel.DisplayName("Initiate OAuth")]
 		public string InitiateOAuth {
 			get {
-				string val = this.PropertyManagerInternal.TableFilter;
-				return val;
+				return this.PropertyManagerInternal.TableFilter;
 			}
 			set {
 				this.PropertyManagerInternal.TableFilter = value;
@@ -595,8 +566,7 @@ namespace ZenraRa {
 		[System.ComponentModel.DisplayName("Limit Key Size")]
 		public int LimitKeySize {
 			get {
-				int val = this.PropertyManagerInternal.PageSize;
-				return val;
+				return this.PropertyManagerInternal.PageSize;
 			}
 			set {
 				this.PropertyManagerInternal.PageSize = value;
@@ -611,8 +581,7 @@ namespace ZenraRa {
 		[System.ComponentModel.Editor(typeof(ZenraRa.FolderSelector), typeof(System.Drawing.Design.UITypeEditor))]
 		public string Location {
 			get {
-				string val = this.PropertyManagerInternal.Locale;
-				return val;
+				return this.PropertyManagerInternal.Locale;
 			}
 			set {
 				this.PropertyManagerInternal.Locale = value;
@@ -627,8 +596,7 @@ namespace ZenraRa {
 		[System.ComponentModel.Editor(typeof(ZenraRa.FileSelector), typeof(System.Drawing.Design.UITypeEditor))]
 		public string Logfile {
 			get {
-				string val = this.PropertyManagerInternal.ProductName;
-				return val;
+				return this.PropertyManagerInternal.ProductName;
 			}
 			set {
 				this.PropertyManagerInternal.ProductName = value;
@@ -642,8 +610,7 @@ namespace ZenraRa {
 		[System.ComponentModel.DisplayName("Log Modules")]
 		public string LogModules {
 			get {
-				string val = this.PropertyManagerInternal.Scheme;
-				return val;
+				return this.PropertyManagerInternal.Scheme;
 			}
 			set {
 				this.PropertyManagerInternal.Scheme = value;
@@ -657,8 +624,7 @@ namespace ZenraRa {
 		[System.ComponentModel.DisplayName("Map Bigint To Varchar")]
 		public bool MapBigintToVarchar {
 			get {
-				bool val = this.PropertyManagerInternal.UseWindowsAuth;
-				return val;
+				return this.PropertyManagerInternal.UseWindowsAuth;
 			}
 			set {
 				this.PropertyManagerInternal.UseWindowsAuth = value;
@@ -672,8 +638,7 @@ namespace ZenraRa {
 		[System.ComponentModel.DisplayName("Map To Int")]
 		public bool MapToInt {
 			get {
-				bool val = this.PropertyManagerInternal.SendCookies;
-				return val;
+				return this.PropertyManagerInternal.SendCookies;
 			}
 			set {
 				this.PropertyManagerInternal.SendCookies = value;
@@ -687,8 +652,7 @@ namespace ZenraRa {
 		[System.ComponentModel.DisplayName("Map To Long Varchar")]
 		public string MapToLongVarchar {
 			get {
-				string val = this.PropertyManagerInternal.OAuthScope;
-				return val;
+				return this.PropertyManagerInternal.OAuthScope;
 			}
 			set {
 				this.PropertyManagerInternal.OAuthScope = value;
@@ -702,8 +666,7 @@ namespace ZenraRa {
 		[System.ComponentModel.DisplayName("Map To WVarchar")]
 		public bool MapToWVarchar {
 			get {
-				bool val = this.PropertyManagerInternal.ValidateSchema;
-				return val;
+				return this.PropertyManagerInternal.ValidateSchema;
 			}
 			set {
 				this.PropertyManagerInternal.ValidateSchema = value;
@@ -717,8 +680,7 @@ namespace ZenraRa {
 		[System.ComponentModel.DisplayName("Maximum Column Size")]
 		public int MaximumColumnSize {
 			get {
-				int val = this.PropertyManagerInternal.ConnectTimeout;
-				return val;
+				return this.PropertyManagerInternal.ConnectTimeout;
 			}
 			set {
 				this.PropertyManagerInternal.ConnectTimeout = value;
@@ -732,8 +694,7 @@ namespace ZenraRa {
 		[System.ComponentModel.DisplayName("Max Log File Count")]
 		public int MaxLogFileCount {
 			get {
-				int val = this.PropertyManagerInternal.CommandTimeout;
-				return val;
+				return this.PropertyManagerInternal.CommandTimeout;
 			}
 			set {
 				this.PropertyManagerInternal.CommandTimeout = value;
@@ -747,8 +708,7 @@ namespace ZenraRa {
 		[System.ComponentModel.DisplayName("Max Log File Size")]
 		public string MaxLogFileSize {
 			get {
-				string val = this.PropertyManagerInternal.ConnectionLabel;
-				return val;
+				return this.PropertyManagerInternal.ConnectionLabel;
 			}
 			set {
 				this.PropertyManagerInternal.ConnectionLabel = value;
@@ -762,8 +722,7 @@ namespace ZenraRa {
 		[System.ComponentModel.DisplayName("Max Rows")]
 		public int MaxRows {
 			get {
-				int val = this.PropertyManagerInternal.MaxPoolSize;
-				return val;
+				return this.PropertyManagerInternal.MaxPoolSize;
 			}
 			set {
 				this.PropertyManagerInternal.MaxPoolSize = value;
@@ -778,8 +737,7 @@ namespace ZenraRa {
 		[MyBrowsable]
 		public string OAuthAccessToken {
 			get {
-				string val = this.PropertyManagerInternal.Tenant;
-				return val;
+				return this.PropertyManagerInternal.Tenant;
 			}
 			set {
 				this.PropertyManagerInternal.Tenant = value;
@@ -794,8 +752,7 @@ namespace ZenraRa {
 		[MyBrowsable]
 		public string OAuthClientId {
 			get {
-				string val = this.PropertyManagerInternal.ClientSecret;
-				return val;
+				return this.PropertyManagerInternal.ClientSecret;
 			}
 			set {
 				this.PropertyManagerInternal.ClientSecret = value;
@@ -810,8 +767,7 @@ namespace ZenraRa {
 		[MyBrowsable]
 		public string OAuthClientSecret {
 			get {
-				string val = this.PropertyManagerInternal.RedirectUri;
-				return val;
+				return this.PropertyManagerInternal.RedirectUri;
 			}
 			set {
 				this.PropertyManagerInternal.RedirectUri = value;
@@ -842,8 +798,7 @@ namespace ZenraRa {
 		[System.ComponentModel.DisplayName("OAuth Grant Type")]
 		public string OAuthGrantType {
 			get {
-				string val = this.PropertyManagerInternal.AccessToken;
-				return val;
+				return this.PropertyManagerInternal.AccessToken;
 			}
 			set {
 				this.PropertyManagerInternal.AccessToken = value;
@@ -857,8 +812,7 @@ namespace ZenraRa {
 		[System.ComponentModel.DisplayName("OAuth Refresh Token")]
 		public string OAuthRefreshToken {
 			get {
-				string val = this.PropertyManagerInternal.IdentityProvider;
-				return val;
+				return this.PropertyManagerInternal.IdentityProvider;
 			}
 			set {
 				this.PropertyManagerInternal.IdentityProvider = value;
@@ -873,8 +827,7 @@ namespace ZenraRa {
 		[System.ComponentModel.Editor(typeof(ZenraRa.FileSelector), typeof(System.Drawing.Design.UITypeEditor))]
 		public string OAuthSettingsLocation {
 			get {
-				string val = this.PropertyManagerInternal.SchemaPrefix;
-				return val;
+				return this.PropertyManagerInternal.SchemaPrefix;
 			}
 			set {
 				this.PropertyManagerInternal.SchemaPrefix = value;
@@ -888,8 +841,7 @@ namespace ZenraRa {
 		[System.ComponentModel.DisplayName("OAuth Token Timestamp")]
 		public string OAuthTokenTimestamp {
 			get {
-				string val = this.PropertyManagerInternal.QueryTag;
-				return val;
+				return this.PropertyManagerInternal.QueryTag;
 			}
 			set {
 				this.PropertyManagerInternal.QueryTag = value;
@@ -903,8 +855,7 @@ namespace ZenraRa {
 		[System.ComponentModel.DisplayName("OAuth Verifier")]
 		public string OAuthVerifier {
 			get {
-				string val = this.PropertyManagerInternal.LogPrefix;
-				return val;
+				return this.PropertyManagerInternal.LogPrefix;
 			}
 			set {
 				this.PropertyManagerInternal.LogPrefix = value;
@@ -918,8 +869,7 @@ namespace ZenraRa {
 		[System.ComponentModel.DisplayName("Offline")]
 		public bool Offline {
 			get {
-				bool val = this.PropertyManagerInternal.ForceRefresh;
-				return val;
+				return this.PropertyManagerInternal.ForceRefresh;
 			}
 			set {
 				this.PropertyManagerInternal.ForceRefresh = value;
@@ -933,8 +883,7 @@ namespace ZenraRa {
 		[System.ComponentModel.DisplayName("Other")]
 		public string Other {
 			get {
-				string val = this.PropertyManagerInternal.FieldSeparator;
-				return val;
+				return this.PropertyManagerInternal.FieldSeparator;
 			}
 			set {
 				this.PropertyManagerInternal.FieldSeparator = value;
@@ -948,8 +897,7 @@ namespace ZenraRa {
 		[System.ComponentModel.DisplayName("Pagesize")]
 		public int Pagesize {
 			get {
-				int val = this.PropertyManagerInternal.RetryCount;
-				return val;
+				return this.PropertyManagerInternal.RetryCount;
 			}
 			set {
 				this.PropertyManagerInternal.RetryCount = value;
@@ -964,8 +912,7 @@ namespace ZenraRa {
 		[System.ComponentModel.DisplayName("Password")]
 		public string Password {
 			get {
-				string val = this.PropertyManagerInternal.DateFormat;
-				return val;
+				return this.PropertyManagerInternal.DateFormat;
 			}
 			set {
 				this.PropertyManagerInternal.DateFormat = value;
@@ -981,8 +928,7 @@ namespace ZenraRa {
 		[System.ComponentModel.DisplayName("Proxy Auth Scheme")]
 		public string ProxyAuthScheme {
 			get {
-				string val = this.PropertyManagerInternal.NumberFormat;
-				return val;
+				return this.PropertyManagerInternal.NumberFormat;
 			}
 			set {
 				this.PropertyManagerInternal.NumberFormat = value;
@@ -996,8 +942,7 @@ namespace ZenraRa {
 		[System.ComponentModel.DisplayName("Proxy Auto Detect")]
 		public bool ProxyAutoDetect {
 			get {
-				bool val = this.PropertyManagerInternal.TrimStrings;
-				return val;
+				return this.PropertyManagerInternal.TrimStrings;
 			}
 			set {
 				this.PropertyManagerInternal.TrimStrings = value;
@@ -1011,8 +956,7 @@ namespace ZenraRa {
 		[System.ComponentModel.DisplayName("Proxy Exceptions")]
 		public string ProxyExceptions {
 			get {
-				string val = this.PropertyManagerInternal.EncryptionKey;
-				return val;
+				return this.PropertyManagerInternal.EncryptionKey;
 			}
 			set {
 				this.PropertyManagerInternal.EncryptionKey = value;
@@ -1027,8 +971,7 @@ namespace ZenraRa {
 		[System.ComponentModel.DisplayName("Proxy Password")]
 		public string ProxyPassword {
 			get {
-				string val = this.PropertyManagerInternal.BaseUrl;
-				return val;
+				return this.PropertyManagerInternal.BaseUrl;
 			}
 			set {
 				this.PropertyManagerInternal.BaseUrl = value;
@@ -1042,8 +985,7 @@ namespace ZenraRa {
 		[System.ComponentModel.DisplayName("Proxy Port")]
 		public int ProxyPort {
 			get {
-				int val = this.PropertyManagerInternal.RetryDelayMs;
-				return val;
+				return this.PropertyManagerInternal.RetryDelayMs;
 			}
 			set {
 				this.PropertyManagerInternal.RetryDelayMs = value;
@@ -1057,8 +999,7 @@ namespace ZenraRa {
 		[System.ComponentModel.DisplayName("Proxy Server")]
 		public string ProxyServer {
 			get {
-				string val = this.PropertyManagerInternal.ErrorMessage;
-				return val;
+				return this.PropertyManagerInternal.ErrorMessage;
 			}
 			set {
 				this.PropertyManagerInternal.ErrorMessage = value;
@@ -1074,8 +1015,7 @@ namespace ZenraRa {
 		[System.ComponentModel.DisplayName("Proxy SSL Type")]
 		public string ProxySSLType {
 			get {
-				string val = this.PropertyManagerInternal.FilterExpression;
-				return val;
+				return this.PropertyManagerInternal.FilterExpression;
 			}
 			set {
 				this.PropertyManagerInternal.FilterExpression = value;
@@ -1089,8 +1029,7 @@ namespace ZenraRa {
 		[System.ComponentModel.DisplayName("Proxy User")]
 		public string ProxyUser {
 			get {
-				string val = this.PropertyManagerInternal.SortExpression;
-				return val;
+				return this.PropertyManagerInternal.SortExpression;
 			}
 			set {
 				this.PropertyManagerInternal.SortExpression = value;
@@ -1104,8 +1043,7 @@ namespace ZenraRa {
 		[System.ComponentModel.DisplayName("Pseudo Columns")]
 		public string PseudoColumns {
 			get {
-				string val = this.PropertyManagerInternal.ViewName;
-				return val;
+				return this.PropertyManagerInternal.ViewName;
 			}
 			set {
 				this.PropertyManagerInternal.ViewName = value;
@@ -1119,8 +1057,7 @@ namespace ZenraRa {
 		[System.ComponentModel.DisplayName("Push Empty Values As Null")]
 		public bool PushEmptyValuesAsNull {
 			get {
-				bool val = this.PropertyManagerInternal.ReadUncommitted;
-				return val;
+				return this.PropertyManagerInternal.ReadUncommitted;
 			}
 			set {
 				this.PropertyManagerInternal.ReadUncommitted = value;
@@ -1134,8 +1071,7 @@ namespace ZenraRa {
 		[System.ComponentModel.DisplayName("Readonly")]
 		public bool Readonly {
 			get {
-				bool val = this.PropertyManagerInternal.AllowNulls;
-				return val;
+				return this.PropertyManagerInternal.AllowNulls;
 			}
 			set {
 				this.PropertyManagerInternal.AllowNulls = value;
@@ -1166,8 +1102,7 @@ namespace ZenraRa {
 		[System.ComponentModel.DisplayName("Show Descriptions")]
 		public string ShowDescriptions {
 			get {
-				string val = this.PropertyManagerInternal.TimeZone;
-				return val;
+				return this.PropertyManagerInternal.TimeZone;
 			}
 			set {
 				this.PropertyManagerInternal.TimeZone = value;
@@ -1182,8 +1117,7 @@ namespace ZenraRa {
 		[System.ComponentModel.Editor(typeof(System.ComponentModel.Design.MultilineStringEditor), typeof(System.Drawing.Design.UITypeEditor))]
 		public string SSLServerCert {
 			get {
-				string val = this.PropertyManagerInternal.ProxyScheme;
-				return val;
+				return this.PropertyManagerInternal.ProxyScheme;
 			}
 			set {
 				this.PropertyManagerInternal.ProxyScheme = value;
@@ -1197,8 +1131,7 @@ namespace ZenraRa {
 		[System.ComponentModel.DisplayName("SSO Login URL")]
 		public string SSOLoginURL {
 			get {
-				string val = this.PropertyManagerInternal.Region;
-				return val;
+				return this.PropertyManagerInternal.Region;
 			}
 			set {
 				this.PropertyManagerInternal.Region = value;
@@ -1212,8 +1145,7 @@ namespace ZenraRa {
 		[System.ComponentModel.DisplayName("SSO Properties")]
 		public string SSOProperties {
 			get {
-				string val = this.PropertyManagerInternal.Environment;
-				return val;
+				return this.PropertyManagerInternal.Environment;
 			}
 			set {
 				this.PropertyManagerInternal.Environment = value;
@@ -1227,8 +1159,7 @@ namespace ZenraRa {
 		[System.ComponentModel.DisplayName("Tables")]
 		public string Tables {
 			get {
-				string val = this.PropertyManagerInternal.Instance;
-				return val;
+				return this.PropertyManagerInternal.Instance;
 			}
 			set {
 				this.PropertyManagerInternal.Instance = value;
@@ -1244,8 +1175,7 @@ namespace ZenraRa {
 			get {
 				// The int setters pass the value through as it is, so zero or negative values such
 				// as the -1 defaults reach the settings object without any check.
-				int val = this.PropertyManagerInternal.BatchSize;
-				return val;
+				return this.PropertyManagerInternal.BatchSize;
 			}
 			set {
 				this.PropertyManagerInternal.BatchSize = value;
@@ -1259,8 +1189,7 @@ namespace ZenraRa {
 		[System.ComponentModel.DisplayName("Upper Case Identifiers")]
 		public bool UpperCaseIdentifiers {
 			get {
-				bool val = this.PropertyManagerInternal.UseBatching;
-				return val;
+				return this.PropertyManagerInternal.UseBatching;
 			}
 			set {
 				this.PropertyManagerInternal.UseBatching = value;
@@ -1275,8 +1204,7 @@ namespace ZenraRa {
 		[System.ComponentModel.DisplayName("URL")]
 		public string URL {
 			get {
-				string val = this.PropertyManagerInternal.ServiceAccount;
-				return val;
+				return this.PropertyManagerInternal.ServiceAccount;
 			}
 			set {
 				this.PropertyManagerInternal.ServiceAccount = value;
@@ -1290,8 +1218,7 @@ namespace ZenraRa {
 		[System.ComponentModel.DisplayName("Use Display Column Names")]
 		public bool UseDisplayColumnNames {
 			get {
-				bool val = this.PropertyManagerInternal.SkipCertCheck;
-				return val;
+				return this.PropertyManagerInternal.SkipCertCheck;
 			}
 			set {
 				this.PropertyManagerInternal.SkipCertCheck = value;
@@ -1305,8 +1232,7 @@ namespace ZenraRa {
 		[System.ComponentModel.DisplayName("Use Display Table Names")]
 		public bool UseDisplayTableNames {
 			get {
-				bool val = this.PropertyManagerInternal.StrictMode;
-				return val;
+				return this.PropertyManagerInternal.StrictMode;
 			}
 			set {
 				this.PropertyManagerInternal.StrictMode = value;
@@ -1320,8 +1246,7 @@ namespace ZenraRa {
 		[System.ComponentModel.DisplayName("User")]
 		public string User {
 			get {
-				string val = this.PropertyManagerInternal.ProxyDomain;
-				return val;
+				return this.PropertyManagerInternal.ProxyDomain;
 			}
 			set {
 				this.PropertyManagerInternal.ProxyDomain = value;
@@ -1335,8 +1260,7 @@ namespace ZenraRa {
 		[System.ComponentModel.DisplayName("User Defined Views")]
 		public string UserDefinedViews {
 			get {
-				string val = this.PropertyManagerInternal.ProxyRealm;
-				return val;
+				return this.PropertyManagerInternal.ProxyRealm;
 			}
 			set {
 				this.PropertyManagerInternal.ProxyRealm = value;
@@ -1350,8 +1274,7 @@ namespace ZenraRa {
 		[System.ComponentModel.DisplayName("Verbosity")]
 		public string Verbosity {
 			get {
-				string val = this.PropertyManagerInternal.ExtraHeaders;
-				return val;
+				return this.PropertyManagerInternal.ExtraHeaders;
 			}
 			set {
 				// Verbosity is kept as a string, so the range given in its description is not
@@ -1367,8 +1290,7 @@ namespace ZenraRa {
 		[System.ComponentModel.DisplayName("Views")]
 		public string Views {
 			get {
-				string val = this.PropertyManagerInternal.UserAgent;
-				return val;
+				return this.PropertyManagerInternal.UserAgent;
 			}
 			set {
 				this.PropertyManagerInternal.UserAgent = value;

@@ -18,8 +18,7 @@ namespace bn200L {
 			if ((right.IsKey != false)) {
 				rightName = "a";
 			}
-			int result = System.String.Compare(leftName, rightName, System.StringComparison.OrdinalIgnoreCase);
-			return result;
+			return System.String.Compare(leftName, rightName, System.StringComparison.OrdinalIgnoreCase);
 		}
 	}
 }

@@ -62,8 +62,7 @@ namespace bn230O
 
 		public uint Finish()
 		{
-			uint result = this.crc ^ uint.MaxValue;
-			return result;
+			return this.crc ^ uint.MaxValue;
 		}
 
 		public static readonly uint[] Table;
