@@ -117,8 +117,7 @@ namespace ZenraRa {
     [Category("")]
     public int AsyncQueryTimeout {
       get {
-        int val = PropertyManagerInternal.K;
-        return val;
+        return PropertyManagerInternal.K;
       }
       // Like every setter in this class, this one updates the manager before the base dictionary.
       // A getter therefore never reads the base dictionary, only the manager.
@@ -140,8 +139,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public string AuthScheme {
       get {
-        string val = PropertyManagerInternal.l;
-        return val;
+        return PropertyManagerInternal.l;
       }
       set {
         PropertyManagerInternal.l = value;
@@ -159,8 +157,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public bool AutoCache {
       get {
-        bool val = PropertyManagerInternal.C;
-        return val;
+        return PropertyManagerInternal.C;
       }
       set {
         PropertyManagerInternal.C = value;
@@ -181,8 +178,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public int BatchSize {
       get {
-        int val = PropertyManagerInternal.qh;
-        return val;
+        return PropertyManagerInternal.qh;
       }
       set {
         PropertyManagerInternal.qh = value;
@@ -199,8 +195,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public string BrowsableSchemas {
       get {
-        string val = PropertyManagerInternal.e;
-        return val;
+        return PropertyManagerInternal.e;
       }
       set {
         PropertyManagerInternal.e = value;
@@ -217,8 +212,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public string CacheConnection {
       get {
-        string val = PropertyManagerInternal.R;
-        return val;
+        return PropertyManagerInternal.R;
       }
       set {
         PropertyManagerInternal.R = value;
@@ -236,8 +230,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public string CacheDriver {
       get {
-        string val = PropertyManagerInternal.j;
-        return val;
+        return PropertyManagerInternal.j;
       }
       set {
         PropertyManagerInternal.j = value;
@@ -256,8 +249,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public string CacheLocation {
       get {
-        string val = PropertyManagerInternal.u;
-        return val;
+        return PropertyManagerInternal.u;
       }
       set {
         PropertyManagerInternal.u = value;
@@ -274,8 +266,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public bool CacheMetadata {
       get {
-        bool val = PropertyManagerInternal.qj;
-        return val;
+        return PropertyManagerInternal.qj;
       }
       set {
         PropertyManagerInternal.qj = value;
@@ -293,8 +284,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public string CacheProvider {
       get {
-        string val = PropertyManagerInternal.i;
-        return val;
+        return PropertyManagerInternal.i;
       }
       set {
         PropertyManagerInternal.i = value;
@@ -311,8 +301,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public int CacheTolerance {
       get {
-        int val = PropertyManagerInternal.qm;
-        return val;
+        return PropertyManagerInternal.qm;
       }
       set {
         PropertyManagerInternal.qm = value;
@@ -329,8 +318,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public string Database {
       get {
-        string val = PropertyManagerInternal.D;
-        return val;
+        return PropertyManagerInternal.D;
       }
       set {
         PropertyManagerInternal.D = value;
@@ -347,8 +335,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public string DefaultDomain {
       get {
-        string val = PropertyManagerInternal.G;
-        return val;
+        return PropertyManagerInternal.G;
       }
       set {
         PropertyManagerInternal.G = value;
@@ -365,8 +352,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public bool EnableForeignKeyDetection {
       get {
-        bool val = PropertyManagerInternal.N;
-        return val;
+        return PropertyManagerInternal.N;
       }
       set {
         PropertyManagerInternal.N = value;
@@ -383,8 +369,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public bool EnableXSRF {
       get {
-        bool val = PropertyManagerInternal.P;
-        return val;
+        return PropertyManagerInternal.P;
       }
       set {
         PropertyManagerInternal.P = value;
@@ -401,8 +386,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public string FailoverHosts {
       get {
-        string val = PropertyManagerInternal.s;
-        return val;
+        return PropertyManagerInternal.s;
       }
       set {
         PropertyManagerInternal.s = value;
@@ -420,8 +404,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public string FirewallPassword {
       get {
-        string val = PropertyManagerInternal.qn;
-        return val;
+        return PropertyManagerInternal.qn;
       }
       set {
         PropertyManagerInternal.qn = value;
@@ -439,8 +422,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public int FirewallPort {
       get {
-        int val = PropertyManagerInternal.U;
-        return val;
+        return PropertyManagerInternal.U;
       }
       set {
         PropertyManagerInternal.U = value;
@@ -457,8 +439,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public string FirewallServer {
       get {
-        string val = PropertyManagerInternal.qs;
-        return val;
+        return PropertyManagerInternal.qs;
       }
       set {
         PropertyManagerInternal.qs = value;
@@ -478,8 +459,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public string FirewallType {
       get {
-        string val = PropertyManagerInternal.a;
-        return val;
+        return PropertyManagerInternal.a;
       }
       set {
         PropertyManagerInternal.a = value;
@@ -496,8 +476,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public string FirewallUser {
       get {
-        string val = PropertyManagerInternal.x;
-        return val;
+        return PropertyManagerInternal.x;
       }
       set {
         PropertyManagerInternal.x = value;
@@ -514,8 +493,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public string HTTPPath {
       get {
-        string val = PropertyManagerInternal.n;
-        return val;
+        return PropertyManagerInternal.n;
       }
       set {
         PropertyManagerInternal.n = value;
@@ -533,8 +511,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public string ImpersonationProxyUser {
       get {
-        string val = PropertyManagerInternal.B;
-        return val;
+        return PropertyManagerInternal.B;
       }
       set {
         PropertyManagerInternal.B = value;
@@ -551,8 +528,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public bool IncludeDualTable {
       get {
-        bool val = PropertyManagerInternal.L;
-        return val;
+        return PropertyManagerInternal.L;
       }
       set {
         PropertyManagerInternal.L = value;
@@ -569,8 +545,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public bool JGSSPrincipalAsDBUser {
       get {
-        bool val = PropertyManagerInternal.qu;
-        return val;
+        return PropertyManagerInternal.qu;
       }
       set {
         PropertyManagerInternal.qu = value;
@@ -587,8 +562,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public string KerberosKDC {
       get {
-        string val = PropertyManagerInternal.h;
-        return val;
+        return PropertyManagerInternal.h;
       }
       set {
         PropertyManagerInternal.h = value;
@@ -605,8 +579,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public string KerberosKeytabFile {
       get {
-        string val = PropertyManagerInternal.m;
-        return val;
+        return PropertyManagerInternal.m;
       }
       set {
         PropertyManagerInternal.m = value;
@@ -623,8 +596,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public string KerberosRealm {
       get {
-        string val = PropertyManagerInternal.Q;
-        return val;
+        return PropertyManagerInternal.Q;
       }
       set {
         PropertyManagerInternal.Q = value;
@@ -642,8 +614,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public string KerberosServiceKDC {
       get {
-        string val = PropertyManagerInternal.qx;
-        return val;
+        return PropertyManagerInternal.qx;
       }
       set {
         PropertyManagerInternal.qx = value;
@@ -661,8 +632,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public string KerberosServiceRealm {
       get {
-        string val = PropertyManagerInternal.V;
-        return val;
+        return PropertyManagerInternal.V;
       }
       set {
         PropertyManagerInternal.V = value;
@@ -679,8 +649,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public string KerberosSPN {
       get {
-        string val = PropertyManagerInternal.qz;
-        return val;
+        return PropertyManagerInternal.qz;
       }
       set {
         PropertyManagerInternal.qz = value;
@@ -698,8 +667,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public string KerberosTicketCache {
       get {
-        string val = PropertyManagerInternal.Y;
-        return val;
+        return PropertyManagerInternal.Y;
       }
       set {
         PropertyManagerInternal.Y = value;
@@ -717,8 +685,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public string KerberosUser {
       get {
-        string val = PropertyManagerInternal.w;
-        return val;
+        return PropertyManagerInternal.w;
       }
       set {
         PropertyManagerInternal.w = value;
@@ -735,8 +702,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public int LimitKeySize {
       get {
-        int val = PropertyManagerInternal.M;
-        return val;
+        return PropertyManagerInternal.M;
       }
       set {
         PropertyManagerInternal.M = value;
@@ -755,8 +721,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public string Location {
       get {
-        string val = PropertyManagerInternal.T;
-        return val;
+        return PropertyManagerInternal.T;
       }
       set {
         PropertyManagerInternal.T = value;
@@ -775,8 +740,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public string Logfile {
       get {
-        string val = PropertyManagerInternal.o;
-        return val;
+        return PropertyManagerInternal.o;
       }
       set {
         PropertyManagerInternal.o = value;
@@ -793,8 +757,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public string LogModules {
       get {
-        string val = PropertyManagerInternal.z;
-        return val;
+        return PropertyManagerInternal.z;
       }
       set {
         PropertyManagerInternal.z = value;
@@ -811,8 +774,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public bool MapBigintToVarchar {
       get {
-        bool val = PropertyManagerInternal.rf;
-        return val;
+        return PropertyManagerInternal.rf;
       }
       set {
         PropertyManagerInternal.rf = value;
@@ -829,8 +791,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public bool MapToInt {
       get {
-        bool val = PropertyManagerInternal.A;
-        return val;
+        return PropertyManagerInternal.A;
       }
       set {
         PropertyManagerInternal.A = value;
@@ -851,8 +812,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public string MapToLongVarchar {
       get {
-        string val = PropertyManagerInternal.el;
-        return val;
+        return PropertyManagerInternal.el;
       }
       set {
         PropertyManagerInternal.el = value;
@@ -869,8 +829,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public bool MapToWVarchar {
       get {
-        bool val = PropertyManagerInternal.rq;
-        return val;
+        return PropertyManagerInternal.rq;
       }
       set {
         PropertyManagerInternal.rq = value;
@@ -887,8 +846,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public int MaximumColumnSize {
       get {
-        int val = PropertyManagerInternal.rs;
-        return val;
+        return PropertyManagerInternal.rs;
       }
       set {
         PropertyManagerInternal.rs = value;
@@ -908,8 +866,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public int MaxLogFileCount {
       get {
-        int val = PropertyManagerInternal.sk;
-        return val;
+        return PropertyManagerInternal.sk;
       }
       set {
         PropertyManagerInternal.sk = value;
@@ -926,8 +883,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public string MaxLogFileSize {
       get {
-        string val = PropertyManagerInternal.ee;
-        return val;
+        return PropertyManagerInternal.ee;
       }
       set {
         PropertyManagerInternal.ee = value;
@@ -944,8 +900,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public int MaxRows {
       get {
-        int val = PropertyManagerInternal.sz;
-        return val;
+        return PropertyManagerInternal.sz;
       }
       set {
         PropertyManagerInternal.sz = value;
@@ -963,8 +918,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public bool Offline {
       get {
-        bool val = PropertyManagerInternal.vc;
-        return val;
+        return PropertyManagerInternal.vc;
       }
       set {
         PropertyManagerInternal.vc = value;
@@ -982,8 +936,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public string Other {
       get {
-        string val = PropertyManagerInternal.eR;
-        return val;
+        return PropertyManagerInternal.eR;
       }
       set {
         PropertyManagerInternal.eR = value;
@@ -1000,8 +953,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public int Pagesize {
       get {
-        int val = PropertyManagerInternal.vs;
-        return val;
+        return PropertyManagerInternal.vs;
       }
       set {
         PropertyManagerInternal.vs = value;
@@ -1019,8 +971,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public string Password {
       get {
-        string val = PropertyManagerInternal.ej;
-        return val;
+        return PropertyManagerInternal.ej;
       }
       set {
         PropertyManagerInternal.ej = value;
@@ -1042,8 +993,7 @@ namespace ZenraRa {
     [MyBrowsable]
     public string Port {
       get {
-        string val = PropertyManagerInternal.eu;
-        return val;
+        return PropertyManagerInternal.eu;
       }
       set {
         PropertyManagerInternal.eu = value;
@@ -1062,8 +1012,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public string ProtocolVersion {
       get {
-        string val = PropertyManagerInternal.ei;
-        return val;
+        return PropertyManagerInternal.ei;
       }
       set {
         PropertyManagerInternal.ei = value;
@@ -1082,8 +1031,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public string ProxyAuthScheme {
       get {
-        string val = PropertyManagerInternal.eD;
-        return val;
+        return PropertyManagerInternal.eD;
       }
       set {
         PropertyManagerInternal.eD = value;
@@ -1100,8 +1048,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public bool ProxyAutoDetect {
       get {
-        bool val = PropertyManagerInternal.vx;
-        return val;
+        return PropertyManagerInternal.vx;
       }
       set {
         PropertyManagerInternal.vx = value;
@@ -1118,8 +1065,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public string ProxyExceptions {
       get {
-        string val = PropertyManagerInternal.eG;
-        return val;
+        return PropertyManagerInternal.eG;
       }
       set {
         PropertyManagerInternal.eG = value;
@@ -1137,8 +1083,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public string ProxyPassword {
       get {
-        string val = PropertyManagerInternal.es;
-        return val;
+        return PropertyManagerInternal.es;
       }
       set {
         PropertyManagerInternal.es = value;
@@ -1155,8 +1100,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public int ProxyPort {
       get {
-        int val = PropertyManagerInternal.wi;
-        return val;
+        return PropertyManagerInternal.wi;
       }
       set {
         PropertyManagerInternal.wi = value;
@@ -1173,8 +1117,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public string ProxyServer {
       get {
-        string val = PropertyManagerInternal.eK;
-        return val;
+        return PropertyManagerInternal.eK;
       }
       set {
         PropertyManagerInternal.eK = value;
@@ -1193,8 +1136,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public string ProxySSLType {
       get {
-        string val = PropertyManagerInternal.eP;
-        return val;
+        return PropertyManagerInternal.eP;
       }
       set {
         PropertyManagerInternal.eP = value;
@@ -1211,8 +1153,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public string ProxyUser {
       get {
-        string val = PropertyManagerInternal.ea;
-        return val;
+        return PropertyManagerInternal.ea;
       }
       set {
         PropertyManagerInternal.ea = value;
@@ -1229,8 +1170,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public string PseudoColumns {
       get {
-        string val = PropertyManagerInternal.ex;
-        return val;
+        return PropertyManagerInternal.ex;
       }
       set {
         PropertyManagerInternal.ex = value;
@@ -1248,8 +1188,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public bool QueryPassthrough {
       get {
-        bool val = PropertyManagerInternal.f;
-        return val;
+        return PropertyManagerInternal.f;
       }
       set {
         PropertyManagerInternal.f = value;
@@ -1267,8 +1206,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public bool Readonly {
       get {
-        bool val = PropertyManagerInternal.xa;
-        return val;
+        return PropertyManagerInternal.xa;
       }
       set {
         PropertyManagerInternal.xa = value;
@@ -1306,8 +1244,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public string SaslQop {
       get {
-        string val = PropertyManagerInternal.eB;
-        return val;
+        return PropertyManagerInternal.eB;
       }
       set {
         PropertyManagerInternal.eB = value;
@@ -1326,8 +1263,7 @@ namespace ZenraRa {
     [MyBrowsable]
     public string Server {
       get {
-        string val = PropertyManagerInternal.eh;
-        return val;
+        return PropertyManagerInternal.eh;
       }
       set {
         PropertyManagerInternal.eh = value;
@@ -1344,8 +1280,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public string ServerConfigurations {
       get {
-        string val = PropertyManagerInternal.em;
-        return val;
+        return PropertyManagerInternal.em;
       }
       set {
         PropertyManagerInternal.em = value;
@@ -1365,8 +1300,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public string SSHAuthMode {
       get {
-        string val = PropertyManagerInternal.eQ;
-        return val;
+        return PropertyManagerInternal.eQ;
       }
       set {
         PropertyManagerInternal.eQ = value;
@@ -1385,8 +1319,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public string SSHClientCert {
       get {
-        string val = PropertyManagerInternal.eC;
-        return val;
+        return PropertyManagerInternal.eC;
       }
       set {
         PropertyManagerInternal.eC = value;
@@ -1404,8 +1337,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public string SSHClientCertPassword {
       get {
-        string val = PropertyManagerInternal.eV;
-        return val;
+        return PropertyManagerInternal.eV;
       }
       set {
         PropertyManagerInternal.eV = value;
@@ -1423,8 +1355,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public string SSHClientCertSubject {
       get {
-        string val = PropertyManagerInternal.eF;
-        return val;
+        return PropertyManagerInternal.eF;
       }
       set {
         PropertyManagerInternal.eF = value;
@@ -1443,8 +1374,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public string SSHClientCertType {
       get {
-        string val = PropertyManagerInternal.eY;
-        return val;
+        return PropertyManagerInternal.eY;
       }
       set {
         PropertyManagerInternal.eY = value;
@@ -1463,8 +1393,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public string SSHPassword {
       get {
-        string val = PropertyManagerInternal.ew;
-        return val;
+        return PropertyManagerInternal.ew;
       }
       set {
         PropertyManagerInternal.ew = value;
@@ -1482,8 +1411,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public string SSHPort {
       get {
-        string val = PropertyManagerInternal.eT;
-        return val;
+        return PropertyManagerInternal.eT;
       }
       set {
         PropertyManagerInternal.eT = value;
@@ -1501,8 +1429,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public string SSHServer {
       get {
-        string val = PropertyManagerInternal.eo;
-        return val;
+        return PropertyManagerInternal.eo;
       }
       set {
         PropertyManagerInternal.eo = value;
@@ -1519,8 +1446,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public string SSHServerFingerprint {
       get {
-        string val = PropertyManagerInternal.ez;
-        return val;
+        return PropertyManagerInternal.ez;
       }
       set {
         PropertyManagerInternal.ez = value;
@@ -1538,8 +1464,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public string SSHUser {
       get {
-        string val = PropertyManagerInternal.Rl;
-        return val;
+        return PropertyManagerInternal.Rl;
       }
       set {
         PropertyManagerInternal.Rl = value;
@@ -1557,8 +1482,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public string SSLClientCert {
       get {
-        string val = PropertyManagerInternal.Re;
-        return val;
+        return PropertyManagerInternal.Re;
       }
       set {
         PropertyManagerInternal.Re = value;
@@ -1577,8 +1501,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public string SSLClientCertPassword {
       get {
-        string val = PropertyManagerInternal.RR;
-        return val;
+        return PropertyManagerInternal.RR;
       }
       set {
         PropertyManagerInternal.RR = value;
@@ -1596,8 +1519,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public string SSLClientCertSubject {
       get {
-        string val = PropertyManagerInternal.Rj;
-        return val;
+        return PropertyManagerInternal.Rj;
       }
       set {
         PropertyManagerInternal.Rj = value;
@@ -1616,8 +1538,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public string SSLClientCertType {
       get {
-        string val = PropertyManagerInternal.Ru;
-        return val;
+        return PropertyManagerInternal.Ru;
       }
       set {
         PropertyManagerInternal.Ru = value;
@@ -1635,8 +1556,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public string SSLServerCert {
       get {
-        string val = PropertyManagerInternal.Ri;
-        return val;
+        return PropertyManagerInternal.Ri;
       }
       set {
         PropertyManagerInternal.Ri = value;
@@ -1653,8 +1573,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public string Tables {
       get {
-        string val = PropertyManagerInternal.RD;
-        return val;
+        return PropertyManagerInternal.RD;
       }
       set {
         PropertyManagerInternal.RD = value;
@@ -1675,8 +1594,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public int Timeout {
       get {
-        int val = PropertyManagerInternal.xb;
-        return val;
+        return PropertyManagerInternal.xb;
       }
       set {
         PropertyManagerInternal.xb = value;
@@ -1697,8 +1615,7 @@ namespace ZenraRa {
     [MyBrowsable]
     public string TransportMode {
       get {
-        string val = PropertyManagerInternal.RG;
-        return val;
+        return PropertyManagerInternal.RG;
       }
       set {
         PropertyManagerInternal.RG = value;
@@ -1715,8 +1632,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public bool UpperCaseIdentifiers {
       get {
-        bool val = PropertyManagerInternal.k;
-        return val;
+        return PropertyManagerInternal.k;
       }
       set {
         PropertyManagerInternal.k = value;
@@ -1734,8 +1650,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public bool UseDescTableQuery {
       get {
-        bool val = PropertyManagerInternal.xc;
-        return val;
+        return PropertyManagerInternal.xc;
       }
       set {
         PropertyManagerInternal.xc = value;
@@ -1753,8 +1668,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public bool UseJGSS {
       get {
-        bool val = PropertyManagerInternal.xf;
-        return val;
+        return PropertyManagerInternal.xf;
       }
       set {
         PropertyManagerInternal.xf = value;
@@ -1771,8 +1685,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public string User {
       get {
-        string val = PropertyManagerInternal.Rs;
-        return val;
+        return PropertyManagerInternal.Rs;
       }
       set {
         PropertyManagerInternal.Rs = value;
@@ -1789,8 +1702,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public string UserDefinedViews {
       get {
-        string val = PropertyManagerInternal.RK;
-        return val;
+        return PropertyManagerInternal.RK;
       }
       set {
         PropertyManagerInternal.RK = value;
@@ -1808,8 +1720,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public bool UseShowDatabasesQuery {
       get {
-        bool val = PropertyManagerInternal.xg;
-        return val;
+        return PropertyManagerInternal.xg;
       }
       set {
         PropertyManagerInternal.xg = value;
@@ -1827,8 +1738,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public bool UseShowTablesQuery {
       get {
-        bool val = PropertyManagerInternal.xi;
-        return val;
+        return PropertyManagerInternal.xi;
       }
       set {
         PropertyManagerInternal.xi = value;
@@ -1845,8 +1755,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public bool UseSSH {
       get {
-        bool val = PropertyManagerInternal.X;
-        return val;
+        return PropertyManagerInternal.X;
       }
       set {
         PropertyManagerInternal.X = value;
@@ -1863,8 +1772,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public bool UseSSL {
       get {
-        bool val = PropertyManagerInternal.xk;
-        return val;
+        return PropertyManagerInternal.xk;
       }
       set {
         PropertyManagerInternal.xk = value;
@@ -1882,8 +1790,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public bool UseZookeeperDiscovery {
       get {
-        bool val = PropertyManagerInternal.xl;
-        return val;
+        return PropertyManagerInternal.xl;
       }
       set {
         PropertyManagerInternal.xl = value;
@@ -1903,8 +1810,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public string Verbosity {
       get {
-        string val = PropertyManagerInternal.RP;
-        return val;
+        return PropertyManagerInternal.RP;
       }
       set {
         PropertyManagerInternal.RP = value;
@@ -1921,8 +1827,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public string Views {
       get {
-        string val = PropertyManagerInternal.Ra;
-        return val;
+        return PropertyManagerInternal.Ra;
       }
       set {
         PropertyManagerInternal.Ra = value;
@@ -1939,8 +1844,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public string ZookeeperNamespace {
       get {
-        string val = PropertyManagerInternal.Rx;
-        return val;
+        return PropertyManagerInternal.Rx;
       }
       set {
         PropertyManagerInternal.Rx = value;

@@ -12,8 +12,7 @@ namespace fi200n
 		[System.Runtime.CompilerServices.SpecialName]
 		protected int GetLength()
 		{
-			int result = this.length;
-			return result;
+			return this.length;
 		}
 		[System.Runtime.CompilerServices.SpecialName]
 		private void SetLength(int value)
@@ -69,13 +68,11 @@ namespace fi200n
 		{
 			byte[] copy = new byte[this.GetLength()];
 			System.Array.Copy(this.buffer, 0, copy, 0, this.GetLength());
-			byte[] result = copy;
-			return result;
+			return copy;
 		}
 		public int Count()
 		{
-			int result = this.GetLength();
-			return result;
+			return this.GetLength();
 		}
 
 	}

@@ -6,8 +6,7 @@ namespace fi220i {
         /// Always returns false, so callers checking it never take the true branch.
         /// </summary>
         public static bool A() {
-            bool b = false;
-            return b;
+            return false;
         }
     }
 }

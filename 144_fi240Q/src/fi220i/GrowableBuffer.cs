@@ -12,7 +12,7 @@ namespace fi220i
         protected byte[] buffer;
         private int length;
         #region Method
-        protected int Length { get { int result = length; return result; } private set { length = value; } }
+        protected int Length { get { return length; } private set { length = value; } }
         /// <summary>
         /// Create a Buffer with 32 bytes of size.
         /// </summary>
@@ -45,12 +45,12 @@ namespace fi220i
         /// Returns byte data arrays pushed into the buffer.
         /// </summary>
         /// <returns>byte[]</returns>
-        public byte[] ToArray() { byte[] copy = new byte[Length]; System.Array.Copy(buffer, 0, copy, 0, Length); byte[] result = copy; return result; }
+        public byte[] ToArray() { byte[] copy = new byte[Length]; System.Array.Copy(buffer, 0, copy, 0, Length); return copy; }
         /// <summary>
         /// Returns the length of data pushed in the buffer in bytes.
         /// </summary>
         /// <returns></returns>
-        public int Count() { int result = Length; return result; }
+        public int Count() { return Length; }
         #endregion
     }
 }

@@ -25,32 +25,27 @@ internal sealed class OdbcDiagnostic {
     [System.Runtime.CompilerServices.SpecialName]
     public int GetNativeError()
     {
-        int value = this.nativeError;
-        return value;
+        return this.nativeError;
     }
     [System.Runtime.CompilerServices.SpecialName]
     public string GetSqlState()
     {
-        string value = this.sqlState;
-        return value;
+        return this.sqlState;
     }
     [System.Runtime.CompilerServices.SpecialName]
     public string GetMessage()
     {
-        string value = this.message;
-        return value;
+        return this.message;
     }
     [System.Runtime.CompilerServices.SpecialName]
     public string GetConnectionName()
     {
-        string value = this.connectionName;
-        return value;
+        return this.connectionName;
     }
     [System.Runtime.CompilerServices.SpecialName]
     public string GetServerName()
     {
-        string value = this.serverName;
-        return value;
+        return this.serverName;
     }
     [System.Runtime.CompilerServices.SpecialName]
     public string GetClassOrigin()
@@ -95,8 +90,7 @@ internal sealed class OdbcDiagnostic {
         OdbcDiagnostic copy = new OdbcDiagnostic(this);
         copy.connectionName = connectionName == null ? string.Empty : connectionName;
         copy.serverName = serverName == null ? string.Empty : serverName;
-        OdbcDiagnostic result = copy;
-        return result;
+        return copy;
     }
     public OdbcDiagnostic WithMessage(string message)
     {

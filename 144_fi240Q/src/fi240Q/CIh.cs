@@ -110,8 +110,7 @@ namespace fi240Q
 
 		public byte u(int index)
 		{
-			byte result = this.ebq[this.V + this.ebt + index];
-			return result;
+			return this.ebq[this.V + this.ebt + index];
 		}
 
 		public uint B(int index, uint distance, uint limit)
@@ -132,14 +131,12 @@ namespace fi240Q
 			{
 				length += 1U;
 			}
-			uint result = length;
-			return result;
+			return length;
 		}
 
 		public uint n()
 		{
-			uint result = this.I - this.ebt;
-			return result;
+			return this.I - this.ebt;
 		}
 
 		public void s(int subValue)

@@ -50,8 +50,7 @@ namespace fi240Q
 
 		public uint Finish()
 		{
-			uint result = this.crc ^ uint.MaxValue;
-			return result;
+			return this.crc ^ uint.MaxValue;
 		}
 
 		public static readonly uint[] Table;

@@ -11,8 +11,7 @@ namespace fi240Q {
         /// <summary> Return the writing position </summary>
         /// <returns></returns>
         protected int GetPosition() {
-            int result = this.position;
-            return result;
+            return this.position;
         }
 
         /// <summary> Set the writing position </summary>
@@ -76,15 +75,13 @@ namespace fi240Q {
         public byte[] v() {
             byte[] copy = new byte[this.GetPosition()];
             Array.Copy(this.buffer, 0, copy, 0, this.GetPosition());
-            byte[] result = copy;
-            return result;
+            return copy;
         }
 
         /// <summary> Return the size of the buffer </summary>
         /// <returns></returns>
         public int s() {
-            int size = this.GetPosition();
-            return size;
+            return this.GetPosition();
         }
     }
 }

@@ -35,8 +35,7 @@ namespace fi240Q
         {
             // Returns a value in the range 0 to limit - 1. The generator is not cryptographic and
             // is shared without locking.
-            int result = IIL.sRandom.Next(0, limit);
-            return result;
+            return IIL.sRandom.Next(0, limit);
         }
 
         /// <summary>
@@ -53,8 +52,7 @@ namespace fi240Q
                 stringBuilder.Append(IIL.HexDigits[buf[i] & 0xF]);
             }
 
-            string result = stringBuilder.ToString();
-            return result;
+            return stringBuilder.ToString();
         }
     }
 }

@@ -5,6 +5,6 @@ namespace fi240Q
         /// <summary>
         /// Always returns false. No input or state can change the result.
         /// </summary>
-        public static bool g() { var result = false; return result; }
+        public static bool g() { return false; }
     }
 }

@@ -16,14 +16,12 @@ namespace evdefen.security.kerberos
 
         public String getKey()
         {
-            String retVal = kv;
-            return retVal;
+            return kv;
         }
 
         public String getValue()
         {
-            String retVal = vv;
-            return retVal;
+            return vv;
         }
     }
 }
