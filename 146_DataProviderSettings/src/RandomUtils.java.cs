@@ -7,8 +7,7 @@ namespace DataProviderSettings
         {
             // Only the 32-bit hash of a GUID is kept, so the id has at most eight hex digits and
             // may repeat.
-            string value = Guid.NewGuid().GetHashCode().ToString("x");
-            return value;
+            return Guid.NewGuid().GetHashCode().ToString("x");
         }	
 	}
 }

@@ -30,8 +30,7 @@ namespace DataProviderSettings
 
         public IScanner<TItem> GetInner()
         {
-            IScanner<TItem> result = this.inner;
-            return result;
+            return this.inner;
         }
 
         protected abstract void VisitTyped<TSource>(IMapper<TSource, TItem> mapper);

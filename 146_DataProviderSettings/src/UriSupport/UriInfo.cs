@@ -13,20 +13,17 @@ namespace UriSupport
 
 		public string GetHost()
 		{
-			var host = uri.Host;
-			return host;
+			return uri.Host;
 		}
 
 		public string GetAbsolutePath()
 		{
-			var absolutePath = uri.AbsolutePath;
-			return absolutePath;
+			return uri.AbsolutePath;
 		}
 
 		public string GetLocalPath()
 		{
-			var localPath = uri.LocalPath;
-			return localPath;
+			return uri.LocalPath;
 		}
 
 		/// <summary>
@@ -34,20 +31,17 @@ namespace UriSupport
 		/// </summary>
 		public int GetPort()
 		{
-			var port = uri.Port;
-			return port;
+			return uri.Port;
 		}
 
 		public string GetScheme()
 		{
-			var scheme = uri.Scheme;
-			return scheme;
+			return uri.Scheme;
 		}
 
 		public bool IsDefaultPort()
 		{
-			var isDefaultPort = uri.IsDefaultPort;
-			return isDefaultPort;
+			return uri.IsDefaultPort;
 		}
 
 		private Uri uri;

@@ -69,8 +69,7 @@ namespace ZenraRa {
                 }
                 // The resulting keys are lower case, so the text differs in case from what a
                 // caller passed in, but it parses back to the same settings.
-                var connectionStringString = builder.ToConnectionString();
-				return connectionStringString;                
+                return builder.ToConnectionString();                
             }
             // Setting the string replaces every earlier value, not just the keys named in it.
             set{
@@ -104,8 +103,7 @@ namespace ZenraRa {
 			// Every property below follows the same pattern: the getter returns the typed field,
 			// which already holds the default from Clear when nothing was set.
 			get { 
-				string value = _AuthScheme;
-				return value; 
+				return _AuthScheme; 
 			}
 			// The typed field serves the getters and TryGetValue. SetValue also records the key in
 			// the base dictionary, which marks it as explicitly set for the ConnectionString
@@ -129,8 +127,7 @@ namespace ZenraRa {
 		[DisplayName("Auto Cache"), Category("Caching"), DescriptionAttribute("Automatically caches the results of SELECT queries into a cache database specified by either CacheLocation or both of CacheConnection and CacheProvider ."), DefaultValue(false), RefreshPropertiesAttribute(RefreshProperties.All)]
 		public bool AutoCache{ 
 			get { 
-				bool value = _AutoCache;
-				return value; 
+				return _AutoCache; 
 			}
 			set{
 				_AutoCache = value;
@@ -145,8 +142,7 @@ namespace ZenraRa {
 		[DisplayName("Cache Connection"), Category("Caching"), DescriptionAttribute("The connection string for the cache database. This property is always used in conjunction with CacheProvider . Setting both properties will override the value set for CacheLocation for caching data."), DefaultValue(""), RefreshPropertiesAttribute(RefreshProperties.All)]
 		public string CacheConnection{ 
 			get { 
-				string value = _CacheConnection;
-				return value; 
+				return _CacheConnection; 
 			}
 			set{
 				_CacheConnection = value;
@@ -161,8 +157,7 @@ namespace ZenraRa {
 		[EditorAttribute(typeof(FolderSelector),typeof(System.Drawing.Design.UITypeEditor)),DisplayName("Cache Location"), Category("Caching"), DescriptionAttribute("Specifies the path to the cache when caching to a file."), DefaultValue("%APPDATA%\\EvdeFen\\GaltaLor Data Provider"), RefreshPropertiesAttribute(RefreshProperties.All)]
 		public string CacheLocation{ 
 			get { 
-				string value = _CacheLocation;
-				return value; 
+				return _CacheLocation; 
 			}
 			set{
 				_CacheLocation = value;
@@ -177,8 +172,7 @@ namespace ZenraRa {
 		[DisplayName("Cache Metadata"), Category("Caching"), DescriptionAttribute("This property determines whether or not to cache the table metadata to a file store."), DefaultValue(false), RefreshPropertiesAttribute(RefreshProperties.All)]
 		public bool CacheMetadata{ 
 			get { 
-				bool value = _CacheMetadata;
-				return value; 
+				return _CacheMetadata; 
 			}
 			set{
 				_CacheMetadata = value;
@@ -193,8 +187,7 @@ namespace ZenraRa {
 		[DisplayName("Cache Provider"), Category("Caching"), DescriptionAttribute("The name of the provider to be used to cache data."), DefaultValue(""), RefreshPropertiesAttribute(RefreshProperties.All)]
 		public string CacheProvider{ 
 			get { 
-				string value = _CacheProvider;
-				return value; 
+				return _CacheProvider; 
 			}
 			set{
 				_CacheProvider = value;
@@ -209,8 +202,7 @@ namespace ZenraRa {
 		[DisplayName("Cache Tolerance"), Category("Caching"), DescriptionAttribute("The tolerance for stale data in the cache specified in seconds when using AutoCache ."), DefaultValue(600), RefreshPropertiesAttribute(RefreshProperties.All)]
 		public int CacheTolerance{ 
 			get { 
-				int value = _CacheTolerance;
-				return value; 
+				return _CacheTolerance; 
 			}
 			set{
 				_CacheTolerance = value;
@@ -225,8 +217,7 @@ namespace ZenraRa {
 		[DisplayName("Default Domain"), Category(""), DescriptionAttribute("This property is used for the Oracle Database Gateway for ODBC."), DefaultValue(""), RefreshPropertiesAttribute(RefreshProperties.All)]
 		public string DefaultDomain{ 
 			get { 
-				string value = _DefaultDomain;
-				return value; 
+				return _DefaultDomain; 
 			}
 			set{
 				_DefaultDomain = value;
@@ -241,8 +232,7 @@ namespace ZenraRa {
 		[DisplayName("Enable Foreign Key Detection"), Category(""), DescriptionAttribute("Whether to detect the foreign keys in ODBC."), DefaultValue(false), RefreshPropertiesAttribute(RefreshProperties.All)]
 		public bool EnableForeignKeyDetection{ 
 			get { 
-				bool value = _EnableForeignKeyDetection;
-				return value; 
+				return _EnableForeignKeyDetection; 
 			}
 			set{
 				_EnableForeignKeyDetection = value;
@@ -257,8 +247,7 @@ namespace ZenraRa {
 		[DisplayName("Firewall Password"), Category("Firewall"), DescriptionAttribute("A password used to authenticate to a proxy-based firewall."), PasswordPropertyTextAttribute(true), DefaultValue(""), RefreshPropertiesAttribute(RefreshProperties.All)]
 		public string FirewallPassword{ 
 			get { 
-				string value = _FirewallPassword;
-				return value; 
+				return _FirewallPassword; 
 			}
 			set{
 				_FirewallPassword = value;
@@ -273,8 +262,7 @@ namespace ZenraRa {
 		[DisplayName("Firewall Port"), Category("Firewall"), DescriptionAttribute("The TCP port for a proxy-based firewall."), DefaultValue(0), RefreshPropertiesAttribute(RefreshProperties.All)]
 		public int FirewallPort{ 
 			get { 
-				int value = _FirewallPort;
-				return value; 
+				return _FirewallPort; 
 			}
 			set{
 				_FirewallPort = value;
@@ -289,8 +277,7 @@ namespace ZenraRa {
 		[DisplayName("Firewall Server"), Category("Firewall"), DescriptionAttribute("The name or IP address of a proxy-based firewall."), DefaultValue(""), RefreshPropertiesAttribute(RefreshProperties.All)]
 		public string FirewallServer{ 
 			get { 
-				string value = _FirewallServer;
-				return value; 
+				return _FirewallServer; 
 			}
 			set{
 				_FirewallServer = value;
@@ -305,8 +292,7 @@ namespace ZenraRa {
 		[DisplayName("Firewall Type"), Category("Firewall"), DescriptionAttribute("The protocol used by a proxy-based firewall."), TypeConverterAttribute(typeof(GaltaLorConnectionStringBuilderConverter)), CandidateValue("NONE,TUNNEL,SOCKS4,SOCKS5"), DefaultValue("NONE"), RefreshPropertiesAttribute(RefreshProperties.All)]
 		public string FirewallType{ 
 			get { 
-				string value = _FirewallType;
-				return value; 
+				return _FirewallType; 
 			}
 			set{
 				_FirewallType = value;
@@ -321,8 +307,7 @@ namespace ZenraRa {
 		[DisplayName("Firewall User"), Category("Firewall"), DescriptionAttribute("The user name to use to authenticate with a proxy-based firewall."), DefaultValue(""), RefreshPropertiesAttribute(RefreshProperties.All)]
 		public string FirewallUser{ 
 			get { 
-				string value = _FirewallUser;
-				return value; 
+				return _FirewallUser; 
 			}
 			set{
 				_FirewallUser = value;
@@ -337,8 +322,7 @@ namespace ZenraRa {
 		[DisplayName("Include Dual Table"), Category("Misc"), DescriptionAttribute("Set this property to mock the Oracle DUAL table for better compatibility with Oracle database."), DefaultValue(false), RefreshPropertiesAttribute(RefreshProperties.All)]
 		public bool IncludeDualTable{ 
 			get { 
-				bool value = _IncludeDualTable;
-				return value; 
+				return _IncludeDualTable; 
 			}
 			set{
 				_IncludeDualTable = value;
@@ -353,8 +337,7 @@ namespace ZenraRa {
 		[DisplayName("Limit Key Size"), Category("Misc"), DescriptionAttribute("The maximum length of a primary key column."), DefaultValue(255), RefreshPropertiesAttribute(RefreshProperties.All)]
 		public int LimitKeySize{ 
 			get { 
-				int value = _LimitKeySize;
-				return value; 
+				return _LimitKeySize; 
 			}
 			set{
 				_LimitKeySize = value;
@@ -369,8 +352,7 @@ namespace ZenraRa {
 		[EditorAttribute(typeof(FolderSelector),typeof(System.Drawing.Design.UITypeEditor)),DisplayName("Location"), Category("Schema"), DescriptionAttribute("A path to the directory that contains the schema files defining tables, views, and stored procedures."), DefaultValue("%APPDATA%\\EvdeFen\\GaltaLor Data Provider\\Schema"), RefreshPropertiesAttribute(RefreshProperties.All)]
 		public string Location{ 
 			get { 
-				string value = _Location;
-				return value; 
+				return _Location; 
 			}
 			set{
 				_Location = value;
@@ -385,8 +367,7 @@ namespace ZenraRa {
 		[EditorAttribute(typeof(FileSelector),typeof(System.Drawing.Design.UITypeEditor)),DisplayName("Logfile"), Category("Logging"), DescriptionAttribute("A filepath which designates the name and location of the log file."), DefaultValue(""), RefreshPropertiesAttribute(RefreshProperties.All)]
 		public string Logfile{ 
 			get { 
-				string value = _Logfile;
-				return value; 
+				return _Logfile; 
 			}
 			set{
 				_Logfile = value;
@@ -401,8 +382,7 @@ namespace ZenraRa {
 		[DisplayName("Log Modules"), Category("Logging"), DescriptionAttribute("Core modules to be included in the log file."), DefaultValue(""), RefreshPropertiesAttribute(RefreshProperties.All)]
 		public string LogModules{ 
 			get { 
-				string value = _LogModules;
-				return value; 
+				return _LogModules; 
 			}
 			set{
 				_LogModules = value;
@@ -417,8 +397,7 @@ namespace ZenraRa {
 		[DisplayName("Map To Int"), Category("Misc"), DescriptionAttribute("This property controls whether or not the long type maps to SQL_INTEGER instead of SQL_BIGINT. This property is false by default."), DefaultValue(false), RefreshPropertiesAttribute(RefreshProperties.All)]
 		public bool MapToInt{ 
 			get { 
-				bool value = _MapToInt;
-				return value; 
+				return _MapToInt; 
 			}
 			set{
 				_MapToInt = value;
@@ -433,8 +412,7 @@ namespace ZenraRa {
 		[DisplayName("Map To Long Varchar"), Category("Misc"), DescriptionAttribute("This property controls whether or not a column is returned as SQL_LONGVARCHAR."), DefaultValue("-1"), RefreshPropertiesAttribute(RefreshProperties.All)]
 		public string MapToLongVarchar{ 
 			get { 
-				string value = _MapToLongVarchar;
-				return value; 
+				return _MapToLongVarchar; 
 			}
 			set{
 				_MapToLongVarchar = value;
@@ -450,8 +428,7 @@ namespace ZenraRa {
 		[DisplayName("Map To WVarchar"), Category("Misc"), DescriptionAttribute("This property controls whether or not string types map to SQL_WVARCHAR instead of SQL_VARCHAR. This property is set by default."), DefaultValue(true), RefreshPropertiesAttribute(RefreshProperties.All)]
 		public bool MapToWVarchar{ 
 			get { 
-				bool value = _MapToWVarchar;
-				return value; 
+				return _MapToWVarchar; 
 			}
 			set{
 				_MapToWVarchar = value;
@@ -466,8 +443,7 @@ namespace ZenraRa {
 		[DisplayName("Maximum Column Size"), Category("Misc"), DescriptionAttribute("The maximum column size."), DefaultValue(16000), RefreshPropertiesAttribute(RefreshProperties.All)]
 		public int MaximumColumnSize{ 
 			get { 
-				int value = _MaximumColumnSize;
-				return value; 
+				return _MaximumColumnSize; 
 			}
 			set{
 				_MaximumColumnSize = value;
@@ -482,8 +458,7 @@ namespace ZenraRa {
 		[DisplayName("Max Log File Count"), Category("Logging"), DescriptionAttribute("A string specifying the maximum file count of log files. When the limit is hit, a new log is created in the same folder with the date and time appended to the end and the oldest log file will be deleted."), DefaultValue(-1), RefreshPropertiesAttribute(RefreshProperties.All)]
 		public int MaxLogFileCount{ 
 			get { 
-				int value = _MaxLogFileCount;
-				return value; 
+				return _MaxLogFileCount; 
 			}
 			set{
 				_MaxLogFileCount = value;
@@ -498,8 +473,7 @@ namespace ZenraRa {
 		[DisplayName("Max Log File Size"), Category("Logging"), DescriptionAttribute("A string specifying the maximum size in bytes for a log file (for example, 10 MB). When the limit is hit, a new log is created in the same folder with the date and time appended to the end."), DefaultValue("100MB"), RefreshPropertiesAttribute(RefreshProperties.All)]
 		public string MaxLogFileSize{ 
 			get { 
-				string value = _MaxLogFileSize;
-				return value; 
+				return _MaxLogFileSize; 
 			}
 			set{
 				_MaxLogFileSize = value;
@@ -514,8 +488,7 @@ namespace ZenraRa {
 		[DisplayName("Max Rows"), Category("Misc"), DescriptionAttribute("Limits the number of rows returned rows when no aggregation or group by is used in the query. This helps avoid performance issues at design time."), DefaultValue(-1), RefreshPropertiesAttribute(RefreshProperties.All)]
 		public int MaxRows{ 
 			get { 
-				int value = _MaxRows;
-				return value; 
+				return _MaxRows; 
 			}
 			set{
 				_MaxRows = value;
@@ -530,8 +503,7 @@ namespace ZenraRa {
 		[DisplayName("Offline"), Category("Caching"), DescriptionAttribute("Use offline mode to get the data from the cache instead of the live source."), DefaultValue(false), RefreshPropertiesAttribute(RefreshProperties.All)]
 		public bool Offline{ 
 			get { 
-				bool value = _Offline;
-				return value; 
+				return _Offline; 
 			}
 			set{
 				_Offline = value;
@@ -546,8 +518,7 @@ namespace ZenraRa {
 		[DisplayName("Other"), Category("Misc"), DescriptionAttribute("These hidden properties are used only in specific use cases."), DefaultValue(""), RefreshPropertiesAttribute(RefreshProperties.All)]
 		public string Other{ 
 			get { 
-				string value = _Other;
-				return value; 
+				return _Other; 
 			}
 			set{
 				_Other = value;
@@ -562,8 +533,7 @@ namespace ZenraRa {
 		[DisplayName("Pagesize"), Category(""), DescriptionAttribute("The maximum number of results to return per page from Sage 50 UK."), DefaultValue(1000), RefreshPropertiesAttribute(RefreshProperties.All)]
 		public int Pagesize{ 
 			get { 
-				int value = _Pagesize;
-				return value; 
+				return _Pagesize; 
 			}
 			set{
 				_Pagesize = value;
@@ -578,8 +548,7 @@ namespace ZenraRa {
 		[DisplayName("Password"), Category("Authentication"), DescriptionAttribute("The password used to authenticate the user."), PasswordPropertyTextAttribute(true), DefaultValue(""), RefreshPropertiesAttribute(RefreshProperties.All), MyBrowsable]
 		public string Password{ 
 			get { 
-				string value = _Password;
-				return value; 
+				return _Password; 
 			}
 			set{
 				_Password = value;
@@ -594,8 +563,7 @@ namespace ZenraRa {
 		[DisplayName("Proxy Auth Scheme"), Category("Proxy"), DescriptionAttribute("The authentication type to use to authenticate to the ProxyServer proxy."), TypeConverterAttribute(typeof(GaltaLorConnectionStringBuilderConverter)), CandidateValue("BASIC,DIGEST,NONE,NEGOTIATE,NTLM,PROPRIETARY"), DefaultValue("BASIC"), RefreshPropertiesAttribute(RefreshProperties.All)]
 		public string ProxyAuthScheme{ 
 			get { 
-				string value = _ProxyAuthScheme;
-				return value; 
+				return _ProxyAuthScheme; 
 			}
 			set{
 				_ProxyAuthScheme = value;
@@ -610,8 +578,7 @@ namespace ZenraRa {
 		[DisplayName("Proxy Auto Detect"), Category("Proxy"), DescriptionAttribute("This indicates whether to use the system proxy settings or not. This takes precedence over other proxy settings, so you'll need to set ProxyAutoDetect to FALSE in order use custom proxy settings."), DefaultValue(true), RefreshPropertiesAttribute(RefreshProperties.All)]
 		public bool ProxyAutoDetect{ 
 			get { 
-				bool value = _ProxyAutoDetect;
-				return value; 
+				return _ProxyAutoDetect; 
 			}
 			set{
 				_ProxyAutoDetect = value;
@@ -626,8 +593,7 @@ namespace ZenraRa {
 		[DisplayName("Proxy Exceptions"), Category("Proxy"), DescriptionAttribute("A semicolon separated list of destination hostnames or IPs that are exempt from connecting through the ProxyServer ."), DefaultValue(""), RefreshPropertiesAttribute(RefreshProperties.All)]
 		public string ProxyExceptions{ 
 			get { 
-				string value = _ProxyExceptions;
-				return value; 
+				return _ProxyExceptions; 
 			}
 			set{
 				_ProxyExceptions = value;
@@ -642,8 +608,7 @@ namespace ZenraRa {
 		[DisplayName("Proxy Password"), Category("Proxy"), DescriptionAttribute("A password to be used to authenticate to the ProxyServer proxy."), PasswordPropertyTextAttribute(true), DefaultValue(""), RefreshPropertiesAttribute(RefreshProperties.All)]
 		public string ProxyPassword{ 
 			get { 
-				string value = _ProxyPassword;
-				return value; 
+				return _ProxyPassword; 
 			}
 			set{
 				_ProxyPassword = value;
@@ -658,8 +623,7 @@ namespace ZenraRa {
 		[DisplayName("Proxy Port"), Category("Proxy"), DescriptionAttribute("The TCP port the ProxyServer proxy is running on."), DefaultValue(80), RefreshPropertiesAttribute(RefreshProperties.All)]
 		public int ProxyPort{ 
 			get { 
-				int value = _ProxyPort;
-				return value; 
+				return _ProxyPort; 
 			}
 			set{
 				_ProxyPort = value;
@@ -674,8 +638,7 @@ namespace ZenraRa {
 		[DisplayName("Proxy Server"), Category("Proxy"), DescriptionAttribute("The hostname or IP address of a proxy to route HTTP traffic through."), DefaultValue(""), RefreshPropertiesAttribute(RefreshProperties.All)]
 		public string ProxyServer{ 
 			get { 
-				string value = _ProxyServer;
-				return value; 
+				return _ProxyServer; 
 			}
 			set{
 				_ProxyServer = value;
@@ -690,8 +653,7 @@ namespace ZenraRa {
 		[DisplayName("Proxy SSL Type"), Category("Proxy"), DescriptionAttribute("The SSL type to use when connecting to the ProxyServer proxy."), TypeConverterAttribute(typeof(GaltaLorConnectionStringBuilderConverter)), CandidateValue("AUTO,ALWAYS,NEVER,TUNNEL"), DefaultValue("AUTO"), RefreshPropertiesAttribute(RefreshProperties.All)]
 		public string ProxySSLType{ 
 			get { 
-				string value = _ProxySSLType;
-				return value; 
+				return _ProxySSLType; 
 			}
 			set{
 				_ProxySSLType = value;
@@ -706,8 +668,7 @@ namespace ZenraRa {
 		[DisplayName("Proxy User"), Category("Proxy"), DescriptionAttribute("A user name to be used to authenticate to the ProxyServer proxy."), DefaultValue(""), RefreshPropertiesAttribute(RefreshProperties.All)]
 		public string ProxyUser{ 
 			get { 
-				string value = _ProxyUser;
-				return value; 
+				return _ProxyUser; 
 			}
 			set{
 				_ProxyUser = value;
@@ -722,8 +683,7 @@ namespace ZenraRa {
 		[DisplayName("Pseudo Columns"), Category("Misc"), DescriptionAttribute("This property indicates whether or not to include pseudo columns as columns to the table."), DefaultValue(""), RefreshPropertiesAttribute(RefreshProperties.All)]
 		public string PseudoColumns{ 
 			get { 
-				string value = _PseudoColumns;
-				return value; 
+				return _PseudoColumns; 
 			}
 			set{
 				_PseudoColumns = value;
@@ -738,8 +698,7 @@ namespace ZenraRa {
 		[DisplayName("Readonly"), Category("Misc"), DescriptionAttribute("You can use this property to enforce read-only access to Sage 50 UK from the provider."), DefaultValue(false), RefreshPropertiesAttribute(RefreshProperties.All)]
 		public bool Readonly{ 
 			get { 
-				bool value = _Readonly;
-				return value; 
+				return _Readonly; 
 			}
 			set{
 				_Readonly = value;
@@ -770,8 +729,7 @@ namespace ZenraRa {
 		[EditorAttribute(typeof(System.ComponentModel.Design.MultilineStringEditor),typeof(System.Drawing.Design.UITypeEditor)),DisplayName("SSL Server Cert"), Category("SSL"), DescriptionAttribute("The certificate to be accepted from the server when connecting using TLS/SSL."), DefaultValue(""), RefreshPropertiesAttribute(RefreshProperties.All)]
 		public string SSLServerCert{ 
 			get { 
-				string value = _SSLServerCert;
-				return value; 
+				return _SSLServerCert; 
 			}
 			set{
 				_SSLServerCert = value;
@@ -786,8 +744,7 @@ namespace ZenraRa {
 		[DisplayName("Support Enhanced SQL"), Category("Misc"), DescriptionAttribute("This property enhances SQL functionality beyond what can be supported through the API directly, by enabling in-memory client-side processing."), DefaultValue(true), RefreshPropertiesAttribute(RefreshProperties.All)]
 		public bool SupportEnhancedSQL{ 
 			get { 
-				bool value = _SupportEnhancedSQL;
-				return value; 
+				return _SupportEnhancedSQL; 
 			}
 			set{
 				_SupportEnhancedSQL = value;
@@ -802,8 +759,7 @@ namespace ZenraRa {
 		[DisplayName("Tables"), Category("Schema"), DescriptionAttribute("This property restricts the tables reported to a subset of the available tables. For example, Tables=TableA,TableB,TableC."), DefaultValue(""), RefreshPropertiesAttribute(RefreshProperties.All)]
 		public string Tables{ 
 			get { 
-				string value = _Tables;
-				return value; 
+				return _Tables; 
 			}
 			set{
 				_Tables = value;
@@ -818,8 +774,7 @@ namespace ZenraRa {
 		[DisplayName("Timeout"), Category("Misc"), DescriptionAttribute("The value in seconds until the timeout error is thrown, canceling the operation."), DefaultValue(60), RefreshPropertiesAttribute(RefreshProperties.All)]
 		public int Timeout{ 
 			get { 
-				int value = _Timeout;
-				return value; 
+				return _Timeout; 
 			}
 			set{
 				_Timeout = value;
@@ -834,8 +789,7 @@ namespace ZenraRa {
 		[DisplayName("Upper Case Identifiers"), Category("Misc"), DescriptionAttribute("This property reports all identifiers in uppercase. This is the default for Oracle databases and thus allows better integration with Oracle tools such as the Oracle Database Gateway."), DefaultValue(false), RefreshPropertiesAttribute(RefreshProperties.All)]
 		public bool UpperCaseIdentifiers{ 
 			get { 
-				bool value = _UpperCaseIdentifiers;
-				return value; 
+				return _UpperCaseIdentifiers; 
 			}
 			set{
 				_UpperCaseIdentifiers = value;
@@ -850,8 +804,7 @@ namespace ZenraRa {
 		[DisplayName("URL"), Category("Authentication"), DescriptionAttribute("URL to the Sage 50 UK SData service. For example, http://MySite:5493/sdata/accounts50/GCRM/MyDatasetId/."), DefaultValue(""), RefreshPropertiesAttribute(RefreshProperties.All), MyBrowsable]
 		public string URL{ 
 			get { 
-				string value = _URL;
-				return value; 
+				return _URL; 
 			}
 			set{
 				_URL = value;
@@ -866,8 +819,7 @@ namespace ZenraRa {
 		[DisplayName("User"), Category("Authentication"), DescriptionAttribute("The Sage 50 UK user account used to authenticate."), DefaultValue(""), RefreshPropertiesAttribute(RefreshProperties.All), MyBrowsable]
 		public string User{ 
 			get { 
-				string value = _User;
-				return value; 
+				return _User; 
 			}
 			set{
 				_User = value;
@@ -882,8 +834,7 @@ namespace ZenraRa {
 		[DisplayName("Verbosity"), Category("Logging"), DescriptionAttribute("The verbosity level that determines the amount of detail included in the log file."), DefaultValue("1"), RefreshPropertiesAttribute(RefreshProperties.All)]
 		public string Verbosity{ 
 			get { 
-				string value = _Verbosity;
-				return value; 
+				return _Verbosity; 
 			}
 			set{
 				_Verbosity = value;
@@ -898,8 +849,7 @@ namespace ZenraRa {
 		[DisplayName("Views"), Category("Schema"), DescriptionAttribute("Restricts the views reported to a subset of the available tables. For example, Views=ViewA,ViewB,ViewC."), DefaultValue(""), RefreshPropertiesAttribute(RefreshProperties.All)]
 		public string Views{ 
 			get { 
-				string value = _Views;
-				return value; 
+				return _Views; 
 			}
 			set{
 				_Views = value;
