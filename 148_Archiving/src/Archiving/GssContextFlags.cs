@@ -32,8 +32,7 @@ namespace Archiving
 		}
 		public bool GetUsesChecksum()
 		{
-			bool dt = _WUM_DataIsTickgets;
-			return dt;
+			return _WUM_DataIsTickgets;
 		}
 		public void SetUsesChecksum(bool dataIsTicket)
 		{

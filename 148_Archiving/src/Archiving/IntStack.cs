@@ -64,18 +64,15 @@ namespace Archiving {
         /// </summary>
         public int Pop() {
             count--;
-            int o = items[count];
-            return o;
+            return items[count];
         }
 
         public int GetCount() {
-            int o = count;
-            return o;
+            return count;
         }
 
         public bool IsEmpty() {
-            bool o = count == 0;
-            return o;
+            return count == 0;
         }
 
         /// <summary>

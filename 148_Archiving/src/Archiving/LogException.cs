@@ -35,8 +35,7 @@ namespace Archiving
 
 		public string GetMessageText()
 		{
-			string message = this.Message;
-			return message;
+			return this.Message;
 		}
 
 		public string GetFullMessage()

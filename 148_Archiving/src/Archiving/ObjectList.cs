@@ -20,8 +20,7 @@ namespace Archiving
 
 		internal int Size()
 		{
-			int iRetVal = Count;
-			return iRetVal;
+			return Count;
 		}
 
 		internal void SetSize(int iSize)
@@ -63,20 +62,17 @@ namespace Archiving
 
 		internal bool IsEmpty()
 		{
-			bool fRetVal = Count == 0;
-			return fRetVal;
+			return Count == 0;
 		}
 
 		internal object GetItem(int i)
 		{
-			object oRetVal = this[i];
-			return oRetVal;
+			return this[i];
 		}
 
 		internal object ItemAt(int i)
 		{
-			object oRetVal = this[i];
-			return oRetVal;
+			return this[i];
 		}
 
 		internal virtual bool RemoveItem(object o)
@@ -85,8 +81,7 @@ namespace Archiving
             bool fIndex = iIndex != -1; 
             if (fIndex)
                 RemoveAt(IndexOf(o));
-            bool fRetVal = fIndex;
-			return fRetVal ;
+            return fIndex;
 		}
 		
 
@@ -106,8 +101,7 @@ namespace Archiving
                 sbuf.Append(this[i].ToString());
             }
             sbuf.Append(']');
-            string sRetVal = sbuf.ToString();
-            return sRetVal;
+            return sbuf.ToString();
         }
 
 		public override object Clone()

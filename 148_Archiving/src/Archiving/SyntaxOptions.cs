@@ -11,9 +11,7 @@ namespace Archiving {
 
 		public virtual char EscapeChar() {
 			// The base dialect escapes with a backslash; subclasses override per dialect.
-			char result = '\\';
-
-			return result;
+			return '\\';
 		}
 
 		/// <summary>

@@ -9,8 +9,7 @@ namespace Archiving
 		/// </summary>
 		public static string CreateHexId()
 		{
-			string result = Guid.NewGuid().ToString("N");
-			return result;
+			return Guid.NewGuid().ToString("N");
 		}
 	}
 }

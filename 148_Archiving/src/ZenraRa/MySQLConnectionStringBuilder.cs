@@ -147,8 +147,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			bool value = this.PropertyManagerInternal.V;
-			return value;
+			return this.PropertyManagerInternal.V;
 		}
    		set
 		{
@@ -173,8 +172,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			string value = this.PropertyManagerInternal.C;
-			return value;
+			return this.PropertyManagerInternal.C;
 		}
 		set
 		{
@@ -194,8 +192,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			bool value = this.PropertyManagerInternal.n;
-			return value;
+			return this.PropertyManagerInternal.n;
 		}
 		set
 		{
@@ -214,8 +211,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			string value = this.PropertyManagerInternal.e;
-			return value;
+			return this.PropertyManagerInternal.e;
 		}
 		set
 		{
@@ -234,8 +230,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			string value = this.PropertyManagerInternal.b;
-			return value;
+			return this.PropertyManagerInternal.b;
 		}
 		set
 		{
@@ -253,8 +248,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			string value = this.PropertyManagerInternal.d;
-			return value;
+			return this.PropertyManagerInternal.d;
 		}
 		set
 		{
@@ -272,8 +266,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			string value = this.PropertyManagerInternal.q;
-			return value;
+			return this.PropertyManagerInternal.q;
 		}
 		set
 		{
@@ -293,8 +286,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			int value = this.PropertyManagerInternal.f;
-			return value;
+			return this.PropertyManagerInternal.f;
 		}
 		set
 		{
@@ -313,8 +305,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			string value = this.PropertyManagerInternal.M;
-			return value;
+			return this.PropertyManagerInternal.M;
 		}
 		set
 		{
@@ -333,8 +324,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			string value = this.PropertyManagerInternal.A;
-			return value;
+			return this.PropertyManagerInternal.A;
 		}
 		set
 		{
@@ -353,8 +343,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			string value = this.PropertyManagerInternal.U;
-			return value;
+			return this.PropertyManagerInternal.U;
 		}
 		set
 		{
@@ -375,8 +364,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			string value = this.PropertyManagerInternal.X;
-			return value;
+			return this.PropertyManagerInternal.X;
 		}
 		set
 		{
@@ -395,8 +383,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			bool value = this.PropertyManagerInternal.acw;
-			return value;
+			return this.PropertyManagerInternal.acw;
 		}
 		set
 		{
@@ -415,8 +402,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			string value = this.PropertyManagerInternal.O;
-			return value;
+			return this.PropertyManagerInternal.O;
 		}
 		set
 		{
@@ -436,8 +422,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			int value = this.PropertyManagerInternal.acx;
-			return value;
+			return this.PropertyManagerInternal.acx;
 		}
 		set
 		{
@@ -455,8 +440,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			string value = this.PropertyManagerInternal.acy;
-			return value;
+			return this.PropertyManagerInternal.acy;
 		}
 		set
 		{
@@ -476,8 +460,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			string value = this.PropertyManagerInternal.acz;
-			return value;
+			return this.PropertyManagerInternal.acz;
 		}
 		set
 		{
@@ -497,8 +480,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			string value = this.PropertyManagerInternal.ada;
-			return value;
+			return this.PropertyManagerInternal.ada;
 		}
 		set
 		{
@@ -518,8 +500,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			string value = this.PropertyManagerInternal.R;
-			return value;
+			return this.PropertyManagerInternal.R;
 		}
 		set
 		{
@@ -539,8 +520,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			string value = this.PropertyManagerInternal.l;
-			return value;
+			return this.PropertyManagerInternal.l;
 		}
 		set
 		{
@@ -558,8 +538,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			bool value = this.PropertyManagerInternal.adb;
-			return value;
+			return this.PropertyManagerInternal.adb;
 		}
 		set
 		{
@@ -579,8 +558,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			bool value = this.PropertyManagerInternal.adc;
-			return value;
+			return this.PropertyManagerInternal.adc;
 		}
 		set
 		{
@@ -601,8 +579,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			string value = this.PropertyManagerInternal.j;
-			return value;
+			return this.PropertyManagerInternal.j;
 		}
 		set
 		{
@@ -620,8 +597,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			int value = this.PropertyManagerInternal.ade;
-			return value;
+			return this.PropertyManagerInternal.ade;
 		}
 		set
 		{
@@ -640,8 +616,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			string value = this.PropertyManagerInternal.adf;
-			return value;
+			return this.PropertyManagerInternal.adf;
 		}
 		set
 		{
@@ -663,8 +638,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			string value = this.PropertyManagerInternal.adg;
-			return value;
+			return this.PropertyManagerInternal.adg;
 		}
 		set
 		{
@@ -684,8 +658,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			string value = this.PropertyManagerInternal.F;
-			return value;
+			return this.PropertyManagerInternal.F;
 		}
 		set
 		{
@@ -705,8 +678,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			bool value = this.PropertyManagerInternal.H;
-			return value;
+			return this.PropertyManagerInternal.H;
 		}
 		set
 		{
@@ -732,8 +704,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			string value = this.PropertyManagerInternal.adh;
-			return value;
+			return this.PropertyManagerInternal.adh;
 		}
 		set
 		{
@@ -753,8 +724,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			string value = this.PropertyManagerInternal.adi;
-			return value;
+			return this.PropertyManagerInternal.adi;
 		}
 		set
 		{
@@ -774,8 +744,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			int value = this.PropertyManagerInternal.adj;
-			return value;
+			return this.PropertyManagerInternal.adj;
 		}
 		set
 		{
@@ -796,8 +765,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			string value = this.PropertyManagerInternal.s;
-			return value;
+			return this.PropertyManagerInternal.s;
 		}
 		set
 		{
@@ -818,8 +786,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			string value = this.PropertyManagerInternal.T;
-			return value;
+			return this.PropertyManagerInternal.T;
 		}
 		set
 		{
@@ -837,8 +804,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			string value = this.PropertyManagerInternal.w;
-			return value;
+			return this.PropertyManagerInternal.w;
 		}
 		set
 		{
@@ -858,8 +824,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			bool value = this.PropertyManagerInternal.adk;
-			return value;
+			return this.PropertyManagerInternal.adk;
 		}
 		set
 		{
@@ -877,8 +842,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			bool value = this.PropertyManagerInternal.adl;
-			return value;
+			return this.PropertyManagerInternal.adl;
 		}
 		set
 		{
@@ -898,8 +862,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			string value = this.PropertyManagerInternal.Y;
-			return value;
+			return this.PropertyManagerInternal.Y;
 		}
 		set
 		{
@@ -917,8 +880,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			bool value = this.PropertyManagerInternal.K;
-			return value;
+			return this.PropertyManagerInternal.K;
 		}
 		set
 		{
@@ -938,8 +900,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			int value = this.PropertyManagerInternal.adm;
-			return value;
+			return this.PropertyManagerInternal.adm;
 		}
 		set
 		{
@@ -959,8 +920,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			int value = this.PropertyManagerInternal.adn;
-			return value;
+			return this.PropertyManagerInternal.adn;
 		}
 		set
 		{
@@ -980,8 +940,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			string value = this.PropertyManagerInternal.z;
-			return value;
+			return this.PropertyManagerInternal.z;
 		}
 		set
 		{
@@ -1001,8 +960,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			int value = this.PropertyManagerInternal.y;
-			return value;
+			return this.PropertyManagerInternal.y;
 		}
 		set
 		{
@@ -1028,8 +986,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			string value = this.PropertyManagerInternal.eC;
-			return value;
+			return this.PropertyManagerInternal.eC;
 		}
 		set
 		{
@@ -1049,8 +1006,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			string value = this.PropertyManagerInternal.ee;
-			return value;
+			return this.PropertyManagerInternal.ee;
 		}
 		set
 		{
@@ -1070,8 +1026,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			string value = this.PropertyManagerInternal.eb;
-			return value;
+			return this.PropertyManagerInternal.eb;
 		}
 		set
 		{
@@ -1091,8 +1046,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			string value = this.PropertyManagerInternal.ed;
-			return value;
+			return this.PropertyManagerInternal.ed;
 		}
 		set
 		{
@@ -1155,8 +1109,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			string value = this.PropertyManagerInternal.eA;
-			return value;
+			return this.PropertyManagerInternal.eA;
 		}
 		set
 		{
@@ -1176,8 +1129,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			string value = this.PropertyManagerInternal.eU;
-			return value;
+			return this.PropertyManagerInternal.eU;
 		}
 		set
 		{
@@ -1197,8 +1149,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			string value = this.PropertyManagerInternal.eX;
-			return value;
+			return this.PropertyManagerInternal.eX;
 		}
 		set
 		{
@@ -1219,8 +1170,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			bool value = this.PropertyManagerInternal.t;
-			return value;
+			return this.PropertyManagerInternal.t;
 		}
 		set
 		{
@@ -1237,8 +1187,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
         {
 		    get
 		{
-			string value = this.PropertyManagerInternal.eO;
-			return value;
+			return this.PropertyManagerInternal.eO;
 		}
 		set
 		{
@@ -1260,8 +1209,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			string value = this.PropertyManagerInternal.ek;
-			return value;
+			return this.PropertyManagerInternal.ek;
 		}
 		set
 		{
@@ -1282,8 +1230,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			string value = this.PropertyManagerInternal.eV;
-			return value;
+			return this.PropertyManagerInternal.eV;
 		}
 		set
 		{
@@ -1309,8 +1256,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			string value = this.PropertyManagerInternal.ei;
-			return value;
+			return this.PropertyManagerInternal.ei;
 		}
 		set
 		{
@@ -1330,8 +1276,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			bool value = this.PropertyManagerInternal.ado;
-			return value;
+			return this.PropertyManagerInternal.ado;
 		}
 		set
 		{
@@ -1351,8 +1296,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			string value = this.PropertyManagerInternal.eR;
-			return value;
+			return this.PropertyManagerInternal.eR;
 		}
 		set
 		{
@@ -1373,8 +1317,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			string value = this.PropertyManagerInternal.el;
-			return value;
+			return this.PropertyManagerInternal.el;
 		}
 		set
 		{
@@ -1394,8 +1337,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			int value = this.PropertyManagerInternal.adp;
-			return value;
+			return this.PropertyManagerInternal.adp;
 		}
 		set
 		{
@@ -1415,8 +1357,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			string value = this.PropertyManagerInternal.ej;
-			return value;
+			return this.PropertyManagerInternal.ej;
 		}
 		set
 		{
@@ -1442,8 +1383,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			string value = this.PropertyManagerInternal.eg;
-			return value;
+			return this.PropertyManagerInternal.eg;
 		}
 		set
 		{
@@ -1463,8 +1403,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			string value = this.PropertyManagerInternal.ep;
-			return value;
+			return this.PropertyManagerInternal.ep;
 		}
 		set
 		{
@@ -1484,8 +1423,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			bool value = this.PropertyManagerInternal.adq;
-			return value;
+			return this.PropertyManagerInternal.adq;
 		}
 		set
 		{
@@ -1505,8 +1443,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			bool value = this.PropertyManagerInternal.E;
-			return value;
+			return this.PropertyManagerInternal.E;
 		}
 		set
 		{
@@ -1526,8 +1463,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			bool value = this.PropertyManagerInternal.m;
-			return value;
+			return this.PropertyManagerInternal.m;
 		}
 		set
 		{
@@ -1569,8 +1505,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			string value = this.PropertyManagerInternal.eH;
-			return value;
+			return this.PropertyManagerInternal.eH;
 		}
 		set
 		{
@@ -1590,8 +1525,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			string value = this.PropertyManagerInternal.eN;
-			return value;
+			return this.PropertyManagerInternal.eN;
 		}
 		set
 		{
@@ -1617,8 +1551,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			string value = this.PropertyManagerInternal.es;
-			return value;
+			return this.PropertyManagerInternal.es;
 		}
 		set
 		{
@@ -1639,8 +1572,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			string value = this.PropertyManagerInternal.eT;
-			return value;
+			return this.PropertyManagerInternal.eT;
 		}
 		set
 		{
@@ -1661,8 +1593,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			string value = this.PropertyManagerInternal.ew;
-			return value;
+			return this.PropertyManagerInternal.ew;
 		}
 		set
 		{
@@ -1682,8 +1613,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			string value = this.PropertyManagerInternal.eY;
-			return value;
+			return this.PropertyManagerInternal.eY;
 		}
 		set
 		{
@@ -1705,8 +1635,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			string value = this.PropertyManagerInternal.ez;
-			return value;
+			return this.PropertyManagerInternal.ez;
 		}
 		set
 		{
@@ -1727,8 +1656,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			string value = this.PropertyManagerInternal.bC;
-			return value;
+			return this.PropertyManagerInternal.bC;
 		}
 		set
 		{
@@ -1748,8 +1676,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			string value = this.PropertyManagerInternal.be;
-			return value;
+			return this.PropertyManagerInternal.be;
 		}
 		set
 		{
@@ -1769,8 +1696,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			string value = this.PropertyManagerInternal.bb;
-			return value;
+			return this.PropertyManagerInternal.bb;
 		}
 		set
 		{
@@ -1790,8 +1716,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			string value = this.PropertyManagerInternal.bd;
-			return value;
+			return this.PropertyManagerInternal.bd;
 		}
 		set
 		{
@@ -1811,8 +1736,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			string value = this.PropertyManagerInternal.bq;
-			return value;
+			return this.PropertyManagerInternal.bq;
 		}
 		set
 		{
@@ -1833,8 +1757,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			string value = this.PropertyManagerInternal.bM;
-			return value;
+			return this.PropertyManagerInternal.bM;
 		}
 		set
 		{
@@ -1855,8 +1778,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			string value = this.PropertyManagerInternal.bA;
-			return value;
+			return this.PropertyManagerInternal.bA;
 		}
 		set
 		{
@@ -1876,8 +1798,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			string value = this.PropertyManagerInternal.bU;
-			return value;
+			return this.PropertyManagerInternal.bU;
 		}
 		set
 		{
@@ -1903,8 +1824,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			string value = this.PropertyManagerInternal.bX;
-			return value;
+			return this.PropertyManagerInternal.bX;
 		}
 		set
 		{
@@ -1925,8 +1845,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			string value = this.PropertyManagerInternal.bO;
-			return value;
+			return this.PropertyManagerInternal.bO;
 		}
 		set
 		{
@@ -1946,8 +1865,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			string value = this.PropertyManagerInternal.bk;
-			return value;
+			return this.PropertyManagerInternal.bk;
 		}
 		set
 		{
@@ -1967,8 +1885,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			int value = this.PropertyManagerInternal.J;
-			return value;
+			return this.PropertyManagerInternal.J;
 		}
 		set
 		{
@@ -1994,8 +1911,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			string value = this.PropertyManagerInternal.bV;
-			return value;
+			return this.PropertyManagerInternal.bV;
 		}
 		set
 		{
@@ -2015,8 +1931,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			bool value = this.PropertyManagerInternal.S;
-			return value;
+			return this.PropertyManagerInternal.S;
 		}
 		set
 		{
@@ -2037,8 +1952,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			string value = this.PropertyManagerInternal.bi;
-			return value;
+			return this.PropertyManagerInternal.bi;
 		}
 		set
 		{
@@ -2058,8 +1972,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			bool value = this.PropertyManagerInternal.adr;
-			return value;
+			return this.PropertyManagerInternal.adr;
 		}
 		set
 		{
@@ -2079,8 +1992,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			bool value = this.PropertyManagerInternal.P;
-			return value;
+			return this.PropertyManagerInternal.P;
 		}
 		set
 		{
@@ -2100,8 +2012,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			string value = this.PropertyManagerInternal.bR;
-			return value;
+			return this.PropertyManagerInternal.bR;
 		}
 		set
 		{
@@ -2121,8 +2032,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			string value = this.PropertyManagerInternal.bl;
-			return value;
+			return this.PropertyManagerInternal.bl;
 		}
 		set
 		{
@@ -2142,8 +2052,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
     {
 		get
 		{
-			bool value = this.PropertyManagerInternal.ads;
-			return value;
+			return this.PropertyManagerInternal.ads;
 		}
 		set
 		{
