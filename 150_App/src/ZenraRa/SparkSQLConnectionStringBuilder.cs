@@ -100,8 +100,7 @@ namespace ZenraRa
                 }
 
 				// return the resulting Connection String
-				string result = coll.ToConnectionString();
-				return result;
+				return coll.ToConnectionString();
 			}
 			set
 			{

@@ -113,34 +113,29 @@ internal abstract class CipherTransformBase : ICryptoTransform, IDisposable
 
   public virtual bool IsReusable ()
   {
-    var result = this.reusable;
-    return result;
+    return this.reusable;
   }
 
   public virtual bool AllowsMultipleBlocks ()
   {
-    var result = this.multiBlock;
-    return result;
+    return this.multiBlock;
   }
 
   public virtual int GetInputBlockSize ()
   {
-    var result = this.blockBytes;
-    return result;
+    return this.blockBytes;
   }
 
   public virtual int GetOutputBlockSize ()
   {
-    var result = this.outputBlockBytes;
-    return result;
+    return this.outputBlockBytes;
   }
 
   public virtual bool CanReuseTransform
   {
     get
       {
-      var result = this.IsReusable ();
-      return result;
+      return this.IsReusable ();
       }
   }
 
@@ -148,8 +143,7 @@ internal abstract class CipherTransformBase : ICryptoTransform, IDisposable
   {
     get
       {
-      var result = this.AllowsMultipleBlocks ();
-      return result;
+      return this.AllowsMultipleBlocks ();
       }
   }
 
@@ -157,8 +151,7 @@ internal abstract class CipherTransformBase : ICryptoTransform, IDisposable
   {
     get
       {
-      var result = this.GetInputBlockSize ();
-      return result;
+      return this.GetInputBlockSize ();
       }
   }
 
@@ -166,8 +159,7 @@ internal abstract class CipherTransformBase : ICryptoTransform, IDisposable
   {
     get
       {
-      var result = this.GetOutputBlockSize ();
-      return result;
+      return this.GetOutputBlockSize ();
       }
   }
 

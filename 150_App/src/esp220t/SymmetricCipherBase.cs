@@ -6,8 +6,7 @@ internal abstract class SymmetricCipherBase : SymmetricAlgorithm
 {
   public virtual int J ()
   {
-    var result = this.KeySize;
-    return result;
+    return this.KeySize;
   }
 
   public virtual void Y (int size)
@@ -18,8 +17,7 @@ internal abstract class SymmetricCipherBase : SymmetricAlgorithm
 
   public virtual int B ()
   {
-    var result = this.BlockSize;
-    return result;
+    return this.BlockSize;
   }
 
   public virtual void w (int size)
@@ -30,8 +28,7 @@ internal abstract class SymmetricCipherBase : SymmetricAlgorithm
 
   public virtual int G ()
   {
-    var result = this.FeedbackSize;
-    return result;
+    return this.FeedbackSize;
   }
 
   public virtual void H (int size)
@@ -42,8 +39,7 @@ internal abstract class SymmetricCipherBase : SymmetricAlgorithm
 
   public virtual byte[] jD ()
   {
-    var result = this.IV;
-    return result;
+    return this.IV;
   }
 
   public virtual void jI (byte[] iv)
@@ -54,8 +50,7 @@ internal abstract class SymmetricCipherBase : SymmetricAlgorithm
 
   public virtual byte[] U ()
   {
-    var result = this.Key;
-    return result;
+    return this.Key;
   }
 
   public virtual void jW (byte[] key)
@@ -68,8 +63,7 @@ internal abstract class SymmetricCipherBase : SymmetricAlgorithm
   {
     get
       {
-      var result = base.Mode;
-      return result;
+      return base.Mode;
       }
     set
       {

@@ -77,14 +77,12 @@ namespace esp230y
         {
             byte[] copy = new byte[this.GetSize()];
             System.Array.Copy(this.buffer, 0, copy, 0, this.GetSize());
-            byte[] result = copy;
-            return result;
+            return copy;
         }
 
         public int Count()
         {
-            int result = this.GetSize();
-            return result;
+            return this.GetSize();
         }
     }
 }
