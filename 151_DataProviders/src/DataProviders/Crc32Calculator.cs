@@ -58,8 +58,7 @@ internal sealed class Crc32Calculator
 	
 	public uint GetValue()
 	{
-		uint result = this.crc ^ uint.MaxValue;
-		return result;
+		return this.crc ^ uint.MaxValue;
 	}
 	
 	private uint crc = uint.MaxValue;

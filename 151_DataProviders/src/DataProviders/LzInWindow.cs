@@ -167,14 +167,12 @@ internal class LzInWindow
 		for (length = 0u; length < limit && this.Buffer[start + length] == this.Buffer[start + length - distance]; length += 1u)
 		{
 		}
-		uint result = length;
-		return result;
+		return length;
 	}
 	
 	public uint GetNumAvailableBytes()
 	{
-		uint result = this.StreamPos - this.CursorPos;
-		return result;
+		return this.StreamPos - this.CursorPos;
 	}
 	
 	/// <summary>

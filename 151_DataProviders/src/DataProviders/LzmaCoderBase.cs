@@ -75,8 +75,7 @@ internal abstract class LzmaCoderBase
 		
 		public bool IsLiteralState()
 		{
-			bool result = this.State < 7u;
-			return result;
+			return this.State < 7u;
 		}
 	}
 }

@@ -108,8 +108,7 @@ internal sealed class OutWindow
 		{
 			index += this.windowSize;
 		}
-		byte result = this.buffer[index];
-		return result;
+		return this.buffer[index];
 	}
 	
 	private byte[] buffer = null;

@@ -16,8 +16,7 @@ namespace DataProviders
 
 		public byte GetState()
 		{
-			byte result = state;
-			return result;
+			return state;
 		}
 
 		public void SetState(byte value)
@@ -27,8 +26,7 @@ namespace DataProviders
 
 		public static SaslAuthPhase Create(byte value)
 		{
-			SaslAuthPhase result = new SaslAuthPhase(value);
-			return result;
+			return new SaslAuthPhase(value);
 		}
 	}
 }

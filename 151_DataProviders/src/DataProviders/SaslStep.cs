@@ -16,8 +16,7 @@ namespace DataProviders
 
 		public byte GetState()
 		{
-			byte result = state;
-			return result;
+			return state;
 		}
 
 		public void SetState(byte value)
@@ -27,8 +26,7 @@ namespace DataProviders
 
 		public static SaslStep Create(byte value)
 		{
-			SaslStep result = new SaslStep(value);
-			return result;
+			return new SaslStep(value);
 		}
 	}
 }

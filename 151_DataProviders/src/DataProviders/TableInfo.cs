@@ -16,27 +16,27 @@ namespace DataProviders {
         private string[] columnNames;
 
         public bool IsTemporary() {
-            bool b = isTemporary; return b;
+            return isTemporary;
         }
 
         public string GetSchemaName() {
-            string b = schemaName; return b;
+            return schemaName;
         }
 
         public string GetTableName() {
-            string b = tableName; return b;
+            return tableName;
         }
 
         public string GetTempTableName() {
-            string b = tempTableName; return b;
+            return tempTableName;
         }
 
         public string[] GetPrimaryKeys() {
-            string[] b = primaryKeys; return b;
+            return primaryKeys;
         }
 
         public string[] GetColumnNames() {
-            string[] b = columnNames; return b;
+            return columnNames;
         }
 
         public void SetIsTemporary(bool b) {

@@ -174,7 +174,7 @@ namespace ZenraRa
         // setter writes the manager first, then mirrors the value into the base store under its
         // display name. Writing only one of the two would make ConnectionString and the designer
         // grid disagree.
-        get { bool returnValue = PropertyManagerInternal.a; return returnValue; }
+        get { return PropertyManagerInternal.a; }
       // The display name passed here must match the manager's name for the same setting, or the
       // base store would hold two entries for one setting.
       set { PropertyManagerInternal.a = value; SetValue("Allow Prepared Statement", value); }
@@ -187,7 +187,7 @@ namespace ZenraRa
     [DefaultValue("")]
     public String ApplicationName
 		{
-        get { string returnValue = PropertyManagerInternal.sf; return returnValue; }
+        get { return PropertyManagerInternal.sf; }
       set { PropertyManagerInternal.sf = value; SetValue("Application Name", value); }
     }
     
@@ -198,7 +198,7 @@ namespace ZenraRa
         [DisplayName("Async Query Timeout")]
         public int AsyncQueryTimeout
         {
-        get { int returnValue = PropertyManagerInternal.x; return returnValue; }
+        get { return PropertyManagerInternal.x; }
       set { PropertyManagerInternal.x = value; SetValue("Async Query Timeout", value); }
     }
     
@@ -215,7 +215,7 @@ namespace ZenraRa
         [Category("Authentication")]
         public string AuthScheme
     {
-        get { string returnValue = PropertyManagerInternal.sm; return returnValue; }
+        get { return PropertyManagerInternal.sm; }
       set { PropertyManagerInternal.sm = value; SetValue("Auth Scheme", value); }
     }
 
@@ -226,7 +226,7 @@ namespace ZenraRa
         [DisplayName("Auto Cache")]
         public bool AutoCache
         {
-        get { bool returnValue = PropertyManagerInternal.Y; return returnValue; }
+        get { return PropertyManagerInternal.Y; }
       set { PropertyManagerInternal.Y = value; SetValue("Auto Cache", value); }
     }
     
@@ -237,7 +237,7 @@ namespace ZenraRa
     [DefaultValue("")]
     public String AWSAccessKey
 		{
-        get { string returnValue = PropertyManagerInternal.r; return returnValue; }
+        get { return PropertyManagerInternal.r; }
       set { PropertyManagerInternal.r = value; SetValue("AWS Access Key", value); }
     }
     
@@ -250,7 +250,7 @@ namespace ZenraRa
         [RefreshProperties(RefreshProperties.All)]
         public string AWSRegion 
         {
-        get { string returnValue = PropertyManagerInternal.P; return returnValue; }
+        get { return PropertyManagerInternal.P; }
       set { PropertyManagerInternal.P = value; SetValue("AWS Region", value); }
     }
     
@@ -261,7 +261,7 @@ namespace ZenraRa
         [Description("The name of your AWS S3 bucket.")]
         public string AWSS3Bucket 
         {
-        get { string returnValue = PropertyManagerInternal.sn; return returnValue; }
+        get { return PropertyManagerInternal.sn; }
       set { PropertyManagerInternal.sn = value; SetValue("AWSS3 Bucket", value); }
     }
     
@@ -272,7 +272,7 @@ namespace ZenraRa
     [Category("AWS Authentication")]
     public String AWSSecretKey
 		{
-        get { string returnValue = PropertyManagerInternal.v; return returnValue; }
+        get { return PropertyManagerInternal.v; }
       set { PropertyManagerInternal.v = value; SetValue("AWS Secret Key", value); }
     }
     
@@ -283,7 +283,7 @@ namespace ZenraRa
         [Description("The storage key associated with your Azure account.")]
         public string AzureAccessKey 
         {
-        get { string returnValue = PropertyManagerInternal.B; return returnValue; }
+        get { return PropertyManagerInternal.B; }
       set { PropertyManagerInternal.B = value; SetValue("Azure Access Key", value); }
     }
     
@@ -294,7 +294,7 @@ namespace ZenraRa
         [DefaultValue("")]
         public string AzureBlobContainer 
         {
-        get { string returnValue = PropertyManagerInternal.sr; return returnValue; }
+        get { return PropertyManagerInternal.sr; }
       set { PropertyManagerInternal.sr = value; SetValue("Azure Blob Container", value); }
     }
     
@@ -305,7 +305,7 @@ namespace ZenraRa
     [DefaultValue("")]
     public String AzureClientId
 		{
-        get { string returnValue = PropertyManagerInternal.C; return returnValue; }
+        get { return PropertyManagerInternal.C; }
       set { PropertyManagerInternal.C = value; SetValue("Azure Client Id", value); }
     }
     
@@ -316,7 +316,7 @@ namespace ZenraRa
     [Category("AzureServicePrincipal Authentication")]
     public String AzureClientSecret
 		{
-        get { string returnValue = PropertyManagerInternal.k; return returnValue; }
+        get { return PropertyManagerInternal.k; }
       set { PropertyManagerInternal.k = value; SetValue("Azure Client Secret", value); }
     }
     
@@ -327,7 +327,7 @@ namespace ZenraRa
         [Description("The name of your Azure storage account.")]
         public string AzureStorageAccount 
         {
-        get { string returnValue = PropertyManagerInternal.S; return returnValue; }
+        get { return PropertyManagerInternal.S; }
       set { PropertyManagerInternal.S = value; SetValue("Azure Storage Account", value); }
     }
     
@@ -343,7 +343,7 @@ namespace ZenraRa
     [Category("Azure Authentication")]
     public String AzureTenant
 		{
-        get { string returnValue = PropertyManagerInternal.h; return returnValue; }
+        get { return PropertyManagerInternal.h; }
       set { PropertyManagerInternal.h = value; SetValue("Azure Tenant", value); }
     }
     
@@ -354,7 +354,7 @@ namespace ZenraRa
     [Description("The Tenant id of your Microsoft Azure Active Directory.")]
     public String AzureTenantId
 		{
-        get { string returnValue = PropertyManagerInternal.t; return returnValue; }
+        get { return PropertyManagerInternal.t; }
       set { PropertyManagerInternal.t = value; SetValue("Azure Tenant Id", value); }
     }
     
@@ -369,7 +369,7 @@ namespace ZenraRa
     [DefaultValue(0)]
     public int BatchSize 
     {
-        get { int returnValue = PropertyManagerInternal.sy; return returnValue; }
+        get { return PropertyManagerInternal.sy; }
       set { PropertyManagerInternal.sy = value; SetValue("Batch Size", value); }
     }
 
@@ -380,7 +380,7 @@ namespace ZenraRa
         [Category("Schema")]
         public string BrowsableSchemas 
         {
-        get { string returnValue = PropertyManagerInternal.G; return returnValue; }
+        get { return PropertyManagerInternal.G; }
       set { PropertyManagerInternal.G = value; SetValue("Browsable Schemas", value); }
     }
     
@@ -391,7 +391,7 @@ namespace ZenraRa
         [Category("Caching")]
         public string CacheConnection 
         {
-        get { string returnValue = PropertyManagerInternal.E; return returnValue; }
+        get { return PropertyManagerInternal.E; }
       set { PropertyManagerInternal.E = value; SetValue("Cache Connection", value); }
     }
     
@@ -402,7 +402,7 @@ namespace ZenraRa
         [Description("The driver class of a JDBC driver. The specified driver is used to connect to the target database for all caching operations.")]
         public string CacheDriver 
         {
-        get { string returnValue = PropertyManagerInternal.sz; return returnValue; }
+        get { return PropertyManagerInternal.sz; }
       set { PropertyManagerInternal.sz = value; SetValue("Cache Driver", value); }
     }
     
@@ -418,7 +418,7 @@ namespace ZenraRa
         [Category("Caching")]
         public string CacheLocation 
         {
-        get { string returnValue = PropertyManagerInternal.tl; return returnValue; }
+        get { return PropertyManagerInternal.tl; }
       set { PropertyManagerInternal.tl = value; SetValue("Cache Location", value); }
     }
     
@@ -429,7 +429,7 @@ namespace ZenraRa
         [Description("Determines whether the provider caches table metadata to a file-based cache database.")]
         public bool CacheMetadata 
         {
-        get { bool returnValue = PropertyManagerInternal.g; return returnValue; }
+        get { return PropertyManagerInternal.g; }
       set { PropertyManagerInternal.g = value; SetValue("Cache Metadata", value); }
     }
     
@@ -440,7 +440,7 @@ namespace ZenraRa
         [Description("The namespace of an ADO.NET provider. The specified provider is used as the target database for all caching operations.")]
         public string CacheProvider 
         {
-        get { string returnValue = PropertyManagerInternal.U; return returnValue; }
+        get { return PropertyManagerInternal.U; }
       set { PropertyManagerInternal.U = value; SetValue("Cache Provider", value); }
     }
     
@@ -451,7 +451,7 @@ namespace ZenraRa
         [DisplayName("Cache Tolerance")]
         public int CacheTolerance 
         {
-        get { int returnValue = PropertyManagerInternal.c; return returnValue; }
+        get { return PropertyManagerInternal.c; }
       set { PropertyManagerInternal.c = value; SetValue("Cache Tolerance", value); }
     }
     
@@ -462,7 +462,7 @@ namespace ZenraRa
     [Description("The URL users return to after authenticating to Databricks via OAuth.")]
     public String CallbackURL
 		{
-        get { string returnValue = PropertyManagerInternal.tm; return returnValue; }
+        get { return PropertyManagerInternal.tm; }
       set { PropertyManagerInternal.tm = value; SetValue("Callback URL", value); }
     }
     
@@ -473,7 +473,7 @@ namespace ZenraRa
         [RefreshProperties(RefreshProperties.All)]
         public string Catalog 
         {
-        get { string returnValue = PropertyManagerInternal.w; return returnValue; }
+        get { return PropertyManagerInternal.w; }
       set { PropertyManagerInternal.w = value; SetValue("Catalog", value); }
     }
     
@@ -484,7 +484,7 @@ namespace ZenraRa
         [RefreshProperties(RefreshProperties.All)]
         public bool CheckSQLWarehouseAvailability 
         {
-        get { bool returnValue = PropertyManagerInternal.K; return returnValue; }
+        get { return PropertyManagerInternal.K; }
       set { PropertyManagerInternal.K = value; SetValue("Check SQL Warehouse Availability", value); }
     }
     
@@ -497,7 +497,7 @@ namespace ZenraRa
         [Category("Databricks")]
         public string CloudStorageType 
         {
-        get { string returnValue = PropertyManagerInternal.tr; return returnValue; }
+        get { return PropertyManagerInternal.tr; }
       set { PropertyManagerInternal.tr = value; SetValue("Cloud Storage Type", value); }
     }
     
@@ -512,7 +512,7 @@ namespace ZenraRa
         [Category("")]
         public string ConnectRetryWaitTime 
         {
-        get { string returnValue = PropertyManagerInternal.Q; return returnValue; }
+        get { return PropertyManagerInternal.Q; }
       set { PropertyManagerInternal.Q = value; SetValue("Connect Retry Wait Time", value); }
     }
     
@@ -523,7 +523,7 @@ namespace ZenraRa
         [Category("Authentication")]
         public string Database 
         {
-        get { string returnValue = PropertyManagerInternal.F; return returnValue; }
+        get { return PropertyManagerInternal.F; }
       set { PropertyManagerInternal.F = value; SetValue("Database", value); }
     }
     
@@ -534,7 +534,7 @@ namespace ZenraRa
     [RefreshProperties(RefreshProperties.All)]
     public String DatabricksAccountId
 		{
-        get { string returnValue = PropertyManagerInternal.vj; return returnValue; }
+        get { return PropertyManagerInternal.vj; }
       set { PropertyManagerInternal.vj = value; SetValue("Databricks Account Id", value); }
     }
     
@@ -549,7 +549,7 @@ namespace ZenraRa
     [Category("")]
     public String DefaultColumnSize
 		{
-        get { string returnValue = PropertyManagerInternal.j; return returnValue; }
+        get { return PropertyManagerInternal.j; }
       set { PropertyManagerInternal.j = value; SetValue("Default Column Size", value); }
     }
     
@@ -560,7 +560,7 @@ namespace ZenraRa
         [DisplayName("Default Domain")]
         public string DefaultDomain 
         {
-        get { string returnValue = PropertyManagerInternal.Z; return returnValue; }
+        get { return PropertyManagerInternal.Z; }
       set { PropertyManagerInternal.Z = value; SetValue("Default Domain", value); }
     }
     
@@ -573,7 +573,7 @@ namespace ZenraRa
     [CandidateValue("DESCRIBE,DESC")]
         public string DescribeCommand
     {
-        get { string returnValue = PropertyManagerInternal.oM; return returnValue; }
+        get { return PropertyManagerInternal.oM; }
       set { PropertyManagerInternal.oM = value; SetValue("Describe Command", value); }
     }
     
@@ -584,7 +584,7 @@ namespace ZenraRa
         [Category("")]
         public bool DetectView 
         {
-        get { bool returnValue = PropertyManagerInternal.O; return returnValue; }
+        get { return PropertyManagerInternal.O; }
       set { PropertyManagerInternal.O = value; SetValue("Detect View", value); }
     }
     
@@ -595,7 +595,7 @@ namespace ZenraRa
         [RefreshProperties(RefreshProperties.All)]
         public bool EnableForeignKeyDetection 
         {
-        get { bool returnValue = PropertyManagerInternal.X; return returnValue; }
+        get { return PropertyManagerInternal.X; }
       set { PropertyManagerInternal.X = value; SetValue("Enable Foreign Key Detection", value); }
     }
     
@@ -611,7 +611,7 @@ namespace ZenraRa
         [RefreshProperties(RefreshProperties.All)]
         public string FirewallPassword 
         {
-        get { string returnValue = PropertyManagerInternal.oo; return returnValue; }
+        get { return PropertyManagerInternal.oo; }
       set { PropertyManagerInternal.oo = value; SetValue("Firewall Password", value); }
     }
     
@@ -622,7 +622,7 @@ namespace ZenraRa
         [RefreshProperties(RefreshProperties.All)]
         public int FirewallPort 
         {
-        get { int returnValue = PropertyManagerInternal.s; return returnValue; }
+        get { return PropertyManagerInternal.s; }
       set { PropertyManagerInternal.s = value; SetValue("Firewall Port", value); }
     }
     
@@ -633,7 +633,7 @@ namespace ZenraRa
         [DefaultValue("")]
         public string FirewallServer 
         {
-        get { string returnValue = PropertyManagerInternal.or; return returnValue; }
+        get { return PropertyManagerInternal.or; }
       set { PropertyManagerInternal.or = value; SetValue("Firewall Server", value); }
     }
     
@@ -646,7 +646,7 @@ namespace ZenraRa
         [Category("Firewall")]
         public string FirewallType 
         {
-        get { string returnValue = PropertyManagerInternal.oP; return returnValue; }
+        get { return PropertyManagerInternal.oP; }
       set { PropertyManagerInternal.oP = value; SetValue("Firewall Type", value); }
     }
     
@@ -657,7 +657,7 @@ namespace ZenraRa
         [Category("Firewall")]
         public string FirewallUser 
         {
-        get { string returnValue = PropertyManagerInternal.oL; return returnValue; }
+        get { return PropertyManagerInternal.oL; }
       set { PropertyManagerInternal.oL = value; SetValue("Firewall User", value); }
     }
     
@@ -669,7 +669,7 @@ namespace ZenraRa
         [MyBrowsable]
         public string HTTPPath 
         {
-        get { string returnValue = PropertyManagerInternal.ov; return returnValue; }
+        get { return PropertyManagerInternal.ov; }
       set { PropertyManagerInternal.ov = value; SetValue("HTTP Path", value); }
     }
     
@@ -680,7 +680,7 @@ namespace ZenraRa
         [DefaultValue(false)]
         public bool IncludeDualTable 
         {
-        get { bool returnValue = PropertyManagerInternal.vk; return returnValue; }
+        get { return PropertyManagerInternal.vk; }
       set { PropertyManagerInternal.vk = value; SetValue("Include Dual Table", value); }
     }
     
@@ -693,7 +693,7 @@ namespace ZenraRa
         [TypeConverter(typeof(DatabricksConnectionStringBuilderConverter))]
         public string InitiateOAuth 
         {
-        get { string returnValue = PropertyManagerInternal.oB; return returnValue; }
+        get { return PropertyManagerInternal.oB; }
       set { PropertyManagerInternal.oB = value; SetValue("Initiate OAuth", value); }
     }
     
@@ -704,7 +704,7 @@ namespace ZenraRa
         [Category("")]
         public int LimitKeySize 
         {
-        get { int returnValue = PropertyManagerInternal.wv; return returnValue; }
+        get { return PropertyManagerInternal.wv; }
       set { PropertyManagerInternal.wv = value; SetValue("Limit Key Size", value); }
     }
     
@@ -716,7 +716,7 @@ namespace ZenraRa
         [DefaultValue("%APPDATA%\\EvdeFen\\Databricks Data Provider\\Schema")]
         public string Location 
         {
-        get { string returnValue = PropertyManagerInternal.on; return returnValue; }
+        get { return PropertyManagerInternal.on; }
       set { PropertyManagerInternal.on = value; SetValue("Location", value); }
     }
     
@@ -728,7 +728,7 @@ namespace ZenraRa
         [Category("Logging")]
         public string Logfile 
         {
-        get { string returnValue = PropertyManagerInternal.oC; return returnValue; }
+        get { return PropertyManagerInternal.oC; }
       set { PropertyManagerInternal.oC = value; SetValue("Logfile", value); }
     }
     
@@ -739,7 +739,7 @@ namespace ZenraRa
         [Description("Specifies the core modules to include in the log file. Use a semicolon-separated list of module names. By default, all modules are logged.")]
         public string LogModules 
         {
-        get { string returnValue = PropertyManagerInternal.ok; return returnValue; }
+        get { return PropertyManagerInternal.ok; }
       set { PropertyManagerInternal.ok = value; SetValue("Log Modules", value); }
     }
     
@@ -750,7 +750,7 @@ namespace ZenraRa
         [Description("This property controls whether or not the bigint type maps to SQL_VARCHAR instead of SQL_BIGINT. This property is false by default.")]
         public bool MapBigintToVarchar 
         {
-        get { bool returnValue = PropertyManagerInternal.xm; return returnValue; }
+        get { return PropertyManagerInternal.xm; }
       set { PropertyManagerInternal.xm = value; SetValue("Map Bigint To Varchar", value); }
     }
     
@@ -761,7 +761,7 @@ namespace ZenraRa
         [DisplayName("Map To Int")]
         public bool MapToInt 
         {
-        get { bool returnValue = PropertyManagerInternal.xv; return returnValue; }
+        get { return PropertyManagerInternal.xv; }
       set { PropertyManagerInternal.xv = value; SetValue("Map To Int", value); }
     }
     
@@ -772,7 +772,7 @@ namespace ZenraRa
         [RefreshProperties(RefreshProperties.All)]
         public string MapToLongVarchar 
         {
-        get { string returnValue = PropertyManagerInternal.oS; return returnValue; }
+        get { return PropertyManagerInternal.oS; }
       set { PropertyManagerInternal.oS = value; SetValue("Map To Long Varchar", value); }
     }
     
@@ -783,7 +783,7 @@ namespace ZenraRa
         [DisplayName("Map To WVarchar")]
         public bool MapToWVarchar 
         {
-        get { bool returnValue = PropertyManagerInternal.yh; return returnValue; }
+        get { return PropertyManagerInternal.yh; }
       set { PropertyManagerInternal.yh = value; SetValue("Map To WVarchar", value); }
     }
     
@@ -794,7 +794,7 @@ namespace ZenraRa
         [RefreshProperties(RefreshProperties.All)]
         public int MaximumColumnSize 
         {
-        get { int returnValue = PropertyManagerInternal.ym; return returnValue; }
+        get { return PropertyManagerInternal.ym; }
       set { PropertyManagerInternal.ym = value; SetValue("Maximum Column Size", value); }
     }
     
@@ -808,7 +808,7 @@ namespace ZenraRa
         [DefaultValue(-1)]
         public int MaxLogFileCount 
         {
-        get { int returnValue = PropertyManagerInternal.D; return returnValue; }
+        get { return PropertyManagerInternal.D; }
       set { PropertyManagerInternal.D = value; SetValue("Max Log File Count", value); }
     }
     
@@ -823,7 +823,7 @@ namespace ZenraRa
         [DefaultValue("100MB")]
         public string MaxLogFileSize 
         {
-        get { string returnValue = PropertyManagerInternal.oh; return returnValue; }
+        get { return PropertyManagerInternal.oh; }
       set { PropertyManagerInternal.oh = value; SetValue("Max Log File Size", value); }
     }
     
@@ -834,7 +834,7 @@ namespace ZenraRa
         [Category("")]
         public int MaxRows 
         {
-        get { int returnValue = PropertyManagerInternal.yr; return returnValue; }
+        get { return PropertyManagerInternal.yr; }
       set { PropertyManagerInternal.yr = value; SetValue("Max Rows", value); }
     }
     
@@ -845,7 +845,7 @@ namespace ZenraRa
     [DefaultValue("")]
     public String OAuthAccessToken
 		{
-        get { string returnValue = PropertyManagerInternal.ot; return returnValue; }
+        get { return PropertyManagerInternal.ot; }
       set { PropertyManagerInternal.ot = value; SetValue("OAuth Access Token", value); }
     }
     
@@ -856,7 +856,7 @@ namespace ZenraRa
     [RefreshProperties(RefreshProperties.All)]
     public String OAuthClientId
 		{
-        get { string returnValue = PropertyManagerInternal.oG; return returnValue; }
+        get { return PropertyManagerInternal.oG; }
       set { PropertyManagerInternal.oG = value; SetValue("OAuth Client Id", value); }
     }
     
@@ -867,7 +867,7 @@ namespace ZenraRa
     [DefaultValue("")]
     public String OAuthClientSecret
 		{
-        get { string returnValue = PropertyManagerInternal.oE; return returnValue; }
+        get { return PropertyManagerInternal.oE; }
       set { PropertyManagerInternal.oE = value; SetValue("OAuth Client Secret", value); }
     }
     
@@ -891,7 +891,7 @@ namespace ZenraRa
         [DefaultValue("WorkspaceLevel")]
         public string OAuthLevel 
         {
-        get { string returnValue = PropertyManagerInternal.oa; return returnValue; }
+        get { return PropertyManagerInternal.oa; }
       set { PropertyManagerInternal.oa = value; SetValue("OAuth Level", value); }
     }
 
@@ -902,7 +902,7 @@ namespace ZenraRa
         [DisplayName("OAuth Refresh Token")]
         public string OAuthRefreshToken 
         {
-        get { string returnValue = PropertyManagerInternal.oU; return returnValue; }
+        get { return PropertyManagerInternal.oU; }
       set { PropertyManagerInternal.oU = value; SetValue("OAuth Refresh Token", value); }
     }
     
@@ -918,7 +918,7 @@ namespace ZenraRa
         [Editor(typeof(FileSelector), typeof(System.Drawing.Design.UITypeEditor))]
         public string OAuthSettingsLocation 
         {
-        get { string returnValue = PropertyManagerInternal.oy; return returnValue; }
+        get { return PropertyManagerInternal.oy; }
       set { PropertyManagerInternal.oy = value; SetValue("OAuth Settings Location", value); }
     }
     
@@ -929,7 +929,7 @@ namespace ZenraRa
     [Description("Displays a Unix epoch timestamp in milliseconds that shows how long ago the current Access Token was created.")]
     public String OAuthTokenTimestamp
 		{
-        get { string returnValue = PropertyManagerInternal.ow; return returnValue; }
+        get { return PropertyManagerInternal.ow; }
       set { PropertyManagerInternal.ow = value; SetValue("OAuth Token Timestamp", value); }
     }
     
@@ -940,7 +940,7 @@ namespace ZenraRa
     [Description("Specifies a verifier code returned from the OAuthAuthorizationURL . Used when authenticating to OAuth on a headless server, where a browser can't be launched. Requires both OAuthSettingsLocation and OAuthVerifier to be set.")]
     public String OAuthVerifier
 		{
-        get { string returnValue = PropertyManagerInternal.oi; return returnValue; }
+        get { return PropertyManagerInternal.oi; }
       set { PropertyManagerInternal.oi = value; SetValue("OAuth Verifier", value); }
     }
     
@@ -951,7 +951,7 @@ namespace ZenraRa
         [DefaultValue(false)]
         public bool Offline 
         {
-        get { bool returnValue = PropertyManagerInternal.b; return returnValue; }
+        get { return PropertyManagerInternal.b; }
       set { PropertyManagerInternal.b = value; SetValue("Offline", value); }
     }
     
@@ -962,7 +962,7 @@ namespace ZenraRa
         [Category("")]
         public string Other 
         {
-        get { string returnValue = PropertyManagerInternal.oQ; return returnValue; }
+        get { return PropertyManagerInternal.oQ; }
       set { PropertyManagerInternal.oQ = value; SetValue("Other", value); }
     }
     
@@ -973,7 +973,7 @@ namespace ZenraRa
         [DefaultValue("")]
         public string PrimaryKeyIdentifiers 
         {
-        get { string returnValue = PropertyManagerInternal.oF; return returnValue; }
+        get { return PropertyManagerInternal.oF; }
       set { PropertyManagerInternal.oF = value; SetValue("Primary Key Identifiers", value); }
     }
     
@@ -989,7 +989,7 @@ namespace ZenraRa
         [DefaultValue("8")]
         public string ProtocolVersion 
         {
-        get { string returnValue = PropertyManagerInternal.ox; return returnValue; }
+        get { return PropertyManagerInternal.ox; }
       set { PropertyManagerInternal.ox = value; SetValue("Protocol Version", value); }
     }
     
@@ -1002,7 +1002,7 @@ namespace ZenraRa
         [Description("Specifies the authentication method the provider uses when authenticating to the proxy server specified in the ProxyServer connection property.")]
         public string ProxyAuthScheme 
         {
-        get { string returnValue = PropertyManagerInternal.oj; return returnValue; }
+        get { return PropertyManagerInternal.oj; }
       set { PropertyManagerInternal.oj = value; SetValue("Proxy Auth Scheme", value); }
     }
     
@@ -1013,7 +1013,7 @@ namespace ZenraRa
         [RefreshProperties(RefreshProperties.All)]
         public bool ProxyAutoDetect 
         {
-        get { bool returnValue = PropertyManagerInternal.N; return returnValue; }
+        get { return PropertyManagerInternal.N; }
       set { PropertyManagerInternal.N = value; SetValue("Proxy Auto Detect", value); }
     }
     
@@ -1024,7 +1024,7 @@ namespace ZenraRa
         [DefaultValue("")]
         public string ProxyExceptions 
         {
-        get { string returnValue = PropertyManagerInternal.oZ; return returnValue; }
+        get { return PropertyManagerInternal.oZ; }
       set { PropertyManagerInternal.oZ = value; SetValue("Proxy Exceptions", value); }
     }
     
@@ -1036,7 +1036,7 @@ namespace ZenraRa
         [DefaultValue("")]
         public string ProxyPassword 
         {
-        get { string returnValue = PropertyManagerInternal.rM; return returnValue; }
+        get { return PropertyManagerInternal.rM; }
       set { PropertyManagerInternal.rM = value; SetValue("Proxy Password", value); }
     }
     
@@ -1047,7 +1047,7 @@ namespace ZenraRa
         [DefaultValue(80)]
         public int ProxyPort 
         {
-        get { int returnValue = PropertyManagerInternal.ze; return returnValue; }
+        get { return PropertyManagerInternal.ze; }
       set { PropertyManagerInternal.ze = value; SetValue("Proxy Port", value); }
     }
     
@@ -1058,7 +1058,7 @@ namespace ZenraRa
         [DefaultValue("")]
         public string ProxyServer 
         {
-        get { string returnValue = PropertyManagerInternal.ro; return returnValue; }
+        get { return PropertyManagerInternal.ro; }
       set { PropertyManagerInternal.ro = value; SetValue("Proxy Server", value); }
     }
     
@@ -1071,7 +1071,7 @@ namespace ZenraRa
         [CandidateValue("AUTO,ALWAYS,NEVER,TUNNEL")]
         public string ProxySSLType 
         {
-        get { string returnValue = PropertyManagerInternal.rr; return returnValue; }
+        get { return PropertyManagerInternal.rr; }
       set { PropertyManagerInternal.rr = value; SetValue("Proxy SSL Type", value); }
     }
     
@@ -1082,7 +1082,7 @@ namespace ZenraRa
         [Description("The username of a user account registered with the proxy server specified in the ProxyServer connection property.")]
         public string ProxyUser 
         {
-        get { string returnValue = PropertyManagerInternal.rP; return returnValue; }
+        get { return PropertyManagerInternal.rP; }
       set { PropertyManagerInternal.rP = value; SetValue("Proxy User", value); }
     }
     
@@ -1093,7 +1093,7 @@ namespace ZenraRa
         [Category("")]
         public string PseudoColumns 
         {
-        get { string returnValue = PropertyManagerInternal.rL; return returnValue; }
+        get { return PropertyManagerInternal.rL; }
       set { PropertyManagerInternal.rL = value; SetValue("Pseudo Columns", value); }
     }
     
@@ -1104,7 +1104,7 @@ namespace ZenraRa
         [DisplayName("Query All Metadata")]
         public bool QueryAllMetadata 
         {
-        get { bool returnValue = PropertyManagerInternal.zl; return returnValue; }
+        get { return PropertyManagerInternal.zl; }
       set { PropertyManagerInternal.zl = value; SetValue("Query All Metadata", value); }
     }
     
@@ -1115,7 +1115,7 @@ namespace ZenraRa
         [Description("This option passes the query to the Databricks server as is.")]
         public bool QueryPassthrough 
         {
-        get { bool returnValue = PropertyManagerInternal.e; return returnValue; }
+        get { return PropertyManagerInternal.e; }
       set { PropertyManagerInternal.e = value; SetValue("Query Passthrough", value); }
     }
 
@@ -1126,7 +1126,7 @@ namespace ZenraRa
         [RefreshProperties(RefreshProperties.All)]
         public bool QueryTableDetails 
         {
-        get { bool returnValue = PropertyManagerInternal.H; return returnValue; }
+        get { return PropertyManagerInternal.H; }
       set { PropertyManagerInternal.H = value; SetValue("Query Table Details", value); }
     }
     
@@ -1137,7 +1137,7 @@ namespace ZenraRa
         [DefaultValue(false)]
         public bool Readonly 
         {
-        get { bool returnValue = PropertyManagerInternal.zr; return returnValue; }
+        get { return PropertyManagerInternal.zr; }
       set { PropertyManagerInternal.zr = value; SetValue("Readonly", value); }
     }
     
@@ -1164,7 +1164,7 @@ namespace ZenraRa
     [DisplayName("Server")]
     public String Server
 		{
-        get { string returnValue = PropertyManagerInternal.rB; return returnValue; }
+        get { return PropertyManagerInternal.rB; }
       set { PropertyManagerInternal.rB = value; SetValue("Server", value); }
     }
 
@@ -1175,7 +1175,7 @@ namespace ZenraRa
         [Description("A name-value list of server configuration variables to override the server defaults.")]
         public string ServerConfigurations 
         {
-        get { string returnValue = PropertyManagerInternal.rn; return returnValue; }
+        get { return PropertyManagerInternal.rn; }
       set { PropertyManagerInternal.rn = value; SetValue("Server Configurations", value); }
     }
     
@@ -1188,7 +1188,7 @@ namespace ZenraRa
         [Description("Determine how to interpret datetime values \u200B\u200Bfrom the server.")]
         public string ServerTimeZone 
         {
-        get { string returnValue = PropertyManagerInternal.rC; return returnValue; }
+        get { return PropertyManagerInternal.rC; }
       set { PropertyManagerInternal.rC = value; SetValue("Server Time Zone", value); }
     }
     
@@ -1203,7 +1203,7 @@ namespace ZenraRa
         [DefaultValue("")]
         public string SSLClientCert 
         {
-        get { string returnValue = PropertyManagerInternal.rk; return returnValue; }
+        get { return PropertyManagerInternal.rk; }
       set { PropertyManagerInternal.rk = value; SetValue("SSL Client Cert", value); }
     }
     
@@ -1215,7 +1215,7 @@ namespace ZenraRa
         [DisplayName("SSL Client Cert Password")]
         public string SSLClientCertPassword 
         {
-        get { string returnValue = PropertyManagerInternal.rS; return returnValue; }
+        get { return PropertyManagerInternal.rS; }
       set { PropertyManagerInternal.rS = value; SetValue("SSL Client Cert Password", value); }
     }
     
@@ -1229,7 +1229,7 @@ namespace ZenraRa
         [DisplayName("SSL Client Cert Subject")]
         public string SSLClientCertSubject 
         {
-        get { string returnValue = PropertyManagerInternal.rh; return returnValue; }
+        get { return PropertyManagerInternal.rh; }
       set { PropertyManagerInternal.rh = value; SetValue("SSL Client Cert Subject", value); }
     }
 
@@ -1242,7 +1242,7 @@ namespace ZenraRa
         [Category("SSL")]
         public string SSLClientCertType 
         {
-        get { string returnValue = PropertyManagerInternal.rt; return returnValue; }
+        get { return PropertyManagerInternal.rt; }
       set { PropertyManagerInternal.rt = value; SetValue("SSL Client Cert Type", value); }
     }
 
@@ -1254,7 +1254,7 @@ namespace ZenraRa
         [Category("SSL")]
         public string SSLServerCert 
         {
-        get { string returnValue = PropertyManagerInternal.rG; return returnValue; }
+        get { return PropertyManagerInternal.rG; }
       set { PropertyManagerInternal.rG = value; SetValue("SSL Server Cert", value); }
     }
     
@@ -1265,7 +1265,7 @@ namespace ZenraRa
         [Description("This option specifies whether Databricks server will create and save tables in cloud storage.")]
         public bool StoreTableInCloud 
         {
-        get { bool returnValue = PropertyManagerInternal.zs; return returnValue; }
+        get { return PropertyManagerInternal.zs; }
       set { PropertyManagerInternal.zs = value; SetValue("Store Table In Cloud", value); }
     }
 
@@ -1276,7 +1276,7 @@ namespace ZenraRa
         [DefaultValue("")]
         public string Tables 
         {
-        get { string returnValue = PropertyManagerInternal.rE; return returnValue; }
+        get { return PropertyManagerInternal.rE; }
       set { PropertyManagerInternal.rE = value; SetValue("Tables", value); }
     }
     
@@ -1291,7 +1291,7 @@ namespace ZenraRa
         [DefaultValue(60)]
         public int Timeout 
         {
-        get { int returnValue = PropertyManagerInternal.zv; return returnValue; }
+        get { return PropertyManagerInternal.zv; }
       set { PropertyManagerInternal.zv = value; SetValue("Timeout", value); }
     }
     
@@ -1303,7 +1303,7 @@ namespace ZenraRa
     [Category("Authentication")]
     public string Token 
     {
-        get { string returnValue = PropertyManagerInternal.rd; return returnValue; }
+        get { return PropertyManagerInternal.rd; }
       set { PropertyManagerInternal.rd = value; SetValue("Token", value); }
     }
     
@@ -1314,7 +1314,7 @@ namespace ZenraRa
         [Category("")]
         public bool UpperCaseIdentifiers 
         {
-        get { bool returnValue = PropertyManagerInternal.aaa; return returnValue; }
+        get { return PropertyManagerInternal.aaa; }
       set { PropertyManagerInternal.aaa = value; SetValue("Upper Case Identifiers", value); }
     }
     
@@ -1325,7 +1325,7 @@ namespace ZenraRa
         [RefreshProperties(RefreshProperties.All)]
         public bool UseCloudFetch 
         {
-        get { bool returnValue = PropertyManagerInternal.aab; return returnValue; }
+        get { return PropertyManagerInternal.aab; }
       set { PropertyManagerInternal.aab = value; SetValue("Use Cloud Fetch", value); }
     }
     
@@ -1336,7 +1336,7 @@ namespace ZenraRa
         [DefaultValue(true)]
         public bool UseDescTableQuery 
         {
-        get { bool returnValue = PropertyManagerInternal.aac; return returnValue; }
+        get { return PropertyManagerInternal.aac; }
       set { PropertyManagerInternal.aac = value; SetValue("Use Desc Table Query", value); }
     }
     
@@ -1350,7 +1350,7 @@ namespace ZenraRa
         [RefreshProperties(RefreshProperties.All)]
         public bool UseInsertSelectSyntax 
         {
-        get { bool returnValue = PropertyManagerInternal.p; return returnValue; }
+        get { return PropertyManagerInternal.p; }
       set { PropertyManagerInternal.p = value; SetValue("Use Insert Select Syntax", value); }
     }
 
@@ -1361,7 +1361,7 @@ namespace ZenraRa
         [RefreshProperties(RefreshProperties.All)]
         public bool UseLegacyDataModel 
         {
-        get { bool returnValue = PropertyManagerInternal.aad; return returnValue; }
+        get { return PropertyManagerInternal.aad; }
       set { PropertyManagerInternal.aad = value; SetValue("Use Legacy Data Model", value); }
     }
     
@@ -1372,7 +1372,7 @@ namespace ZenraRa
     [DefaultValue("")]
     public String User
 		{
-        get { string returnValue = PropertyManagerInternal.ra; return returnValue; }
+        get { return PropertyManagerInternal.ra; }
       set { PropertyManagerInternal.ra = value; SetValue("User", value); }
     }
 
@@ -1383,7 +1383,7 @@ namespace ZenraRa
         [RefreshProperties(RefreshProperties.All)]
         public string UserDefinedViews 
         {
-        get { string returnValue = PropertyManagerInternal.rU; return returnValue; }
+        get { return PropertyManagerInternal.rU; }
       set { PropertyManagerInternal.rU = value; SetValue("User Defined Views", value); }
     }
     
@@ -1394,7 +1394,7 @@ namespace ZenraRa
         [RefreshProperties(RefreshProperties.All)]
         public bool UseUploadApi 
         {
-        get { bool returnValue = PropertyManagerInternal.aae; return returnValue; }
+        get { return PropertyManagerInternal.aae; }
       set { PropertyManagerInternal.aae = value; SetValue("Use Upload Api", value); }
     }
     
@@ -1409,7 +1409,7 @@ namespace ZenraRa
         [DefaultValue("1")]
         public string Verbosity 
         {
-        get { string returnValue = PropertyManagerInternal.ry; return returnValue; }
+        get { return PropertyManagerInternal.ry; }
       set { PropertyManagerInternal.ry = value; SetValue("Verbosity", value); }
     }
     
@@ -1420,7 +1420,7 @@ namespace ZenraRa
         [DisplayName("Views")]
         public string Views 
         {
-        get { string returnValue = PropertyManagerInternal.rw; return returnValue; }
+        get { return PropertyManagerInternal.rw; }
       set { PropertyManagerInternal.rw = value; SetValue("Views", value); }
     }
     

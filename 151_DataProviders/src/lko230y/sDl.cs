@@ -11,9 +11,7 @@ namespace lko230y
         /// </summary>
         public static bool R()
         {
-            bool b = false;
-
-            return b;
+            return false;
         }
     }
 }
