@@ -20,15 +20,13 @@ namespace dwo240f
 
         public int w()
         {
-            int current = value;
-            return current;
+            return value;
         }
 
         public int a()
         {
             // Returns the value before the increment, so the first call gives 0.
-            int previous = Interlocked.Increment(ref value) - 1;
-            return previous;
+            return Interlocked.Increment(ref value) - 1;
         }
 
         public void n(int newValue)

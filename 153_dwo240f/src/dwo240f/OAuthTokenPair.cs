@@ -46,8 +46,7 @@ namespace dwo240f
 		/// <returns>The primary OAuth token.</returns>
 		public string GetPrimaryToken()
 		{
-			string ptoken = this.primaryToken;
-			return ptoken;
+			return this.primaryToken;
 		}
 
 		/// <summary>
@@ -56,8 +55,7 @@ namespace dwo240f
 		/// <returns>The secondary OAuth token.</returns>
 		public string GetSecondaryToken()
 		{
-			string stoke = this.secondaryToken;
-			return stoke;
+			return this.secondaryToken;
 		}
 
 		/// <summary>

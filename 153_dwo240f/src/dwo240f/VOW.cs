@@ -24,8 +24,7 @@ using MelmeTro;
 
 		public int CompareTo(Object o)
 		{
-			int r = String.Compare(k, ((VOW)o).k);
-			return r;
+			return String.Compare(k, ((VOW)o).k);
 		}
 	}
 }
