@@ -30,16 +30,14 @@ namespace Compression {
     /// Returns the name.
     /// </summary>
     public string GetName () {
-      String retStr = name;
-      return retStr;
+      return name;
     }
 
     /// <summary>
     /// Returns the flag.
     /// </summary>
     public bool IsFlagged () {
-      bool retBool = flag;
-      return retBool;
+      return flag;
     }
   }
 }
