@@ -12,39 +12,33 @@ namespace CertificateSelector
         }
         
         public string GetHost() {
-            string host = uri.Host;
-            return host;
+            return uri.Host;
         }
         
         public string GetAbsolutePath() {
-            string absolutePath = uri.AbsolutePath;
-            return absolutePath;
+            return uri.AbsolutePath;
         }
         
         /// <summary>
         /// Unlike the absolute path, this is unescaped.
         /// </summary>
         public string GetLocalPath() {
-            string localPath = uri.LocalPath;
-            return localPath;
+            return uri.LocalPath;
         }
         
         /// <summary>
         /// Without an explicit port this yields the scheme's default, e.g. 443 for https.
         /// </summary>
         public int GetPort() {
-            int port = uri.Port;
-            return port;
+            return uri.Port;
         }
         
         public string GetScheme() {
-            string scheme = uri.Scheme;
-            return scheme;
+            return uri.Scheme;
         }
         
         public bool IsDefaultPort() {
-            bool isDefaultPort = uri.IsDefaultPort;
-            return isDefaultPort;
+            return uri.IsDefaultPort;
         }
    }
 }

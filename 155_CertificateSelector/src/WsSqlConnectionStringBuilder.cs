@@ -147,8 +147,7 @@ namespace CertificateSelector
         public System.String GetDefaultConnectionString()
         {
             // Offline is false at this point from Clear, so this gives "Offline=False".
-            string result = string.Format("Offline={0}", this.Offline);
-            return result;
+            return string.Format("Offline={0}", this.Offline);
         }
 
         //
@@ -163,8 +162,7 @@ namespace CertificateSelector
         {
             get
             {
-                bool result = this.autoCache;
-                return result;
+                return this.autoCache;
             }
 
             set
@@ -189,8 +187,7 @@ namespace CertificateSelector
         {
             get
             {
-                string result = this.cacheConnection;
-                return result;
+                return this.cacheConnection;
             }
 
             set
@@ -212,8 +209,7 @@ namespace CertificateSelector
         {
             get
             {
-                string result = this.cacheLocation;
-                return result;
+                return this.cacheLocation;
             }
 
             set
@@ -236,8 +232,7 @@ namespace CertificateSelector
         {
             get
             {
-                bool result = this.cacheMetadata;
-                return result;
+                return this.cacheMetadata;
             }
 
             set
@@ -260,8 +255,7 @@ namespace CertificateSelector
         {
             get
             {
-                string result = this.cluster;
-                return result;
+                return this.cluster;
             }
 
             set
@@ -284,8 +278,7 @@ namespace CertificateSelector
         {
             get
             {
-                string result = this.firewallPassword;
-                return result;
+                return this.firewallPassword;
             }
 
             set
@@ -308,8 +301,7 @@ namespace CertificateSelector
         {
             get
             {
-                string result = this.firewallPort;
-                return result;
+                return this.firewallPort;
             }
 
             set
@@ -332,8 +324,7 @@ namespace CertificateSelector
         {
             get
             {
-                string result = this.firewallServer;
-                return result;
+                return this.firewallServer;
             }
 
             set
@@ -357,8 +348,7 @@ namespace CertificateSelector
         {
             get
             {
-                string result = this.firewallType;
-                return result;
+                return this.firewallType;
             }
 
             set
@@ -380,8 +370,7 @@ namespace CertificateSelector
         {
             get
             {
-                string result = this.firewallUser;
-                return result;
+                return this.firewallUser;
             }
 
             set
@@ -404,8 +393,7 @@ namespace CertificateSelector
         {
             get
             {
-                bool result = this.includeDualTable;
-                return result;
+                return this.includeDualTable;
             }
 
             set
@@ -427,8 +415,7 @@ namespace CertificateSelector
         {
             get
             {
-                string result = this.limitKeySize;
-                return result;
+                return this.limitKeySize;
             }
 
             set
@@ -452,8 +439,7 @@ namespace CertificateSelector
         {
             get
             {
-                string result = this.location;
-                return result;
+                return this.location;
             }
 
             set
@@ -473,8 +459,7 @@ namespace CertificateSelector
         {
             get
             {
-                string result = this.logfile;
-                return result;
+                return this.logfile;
             }
 
             set
@@ -497,8 +482,7 @@ namespace CertificateSelector
         {
             get
             {
-                bool result = this.mapToInt;
-                return result;
+                return this.mapToInt;
             }
 
             set
@@ -520,8 +504,7 @@ namespace CertificateSelector
         {
             get
             {
-                string result = this.mapToLongVarchar;
-                return result;
+                return this.mapToLongVarchar;
             }
 
             set
@@ -544,8 +527,7 @@ namespace CertificateSelector
         {
             get
             {
-                bool result = this.mapToWVarchar;
-                return result;
+                return this.mapToWVarchar;
             }
 
             set
@@ -567,8 +549,7 @@ namespace CertificateSelector
         {
             get
             {
-                string result = this.maximumColumnSize;
-                return result;
+                return this.maximumColumnSize;
             }
 
             set
@@ -592,8 +573,7 @@ namespace CertificateSelector
         {
             get
             {
-                string result = this.maxLogFileSize;
-                return result;
+                return this.maxLogFileSize;
             }
 
             set
@@ -615,8 +595,7 @@ namespace CertificateSelector
         {
             get
             {
-                bool result = this.offline;
-                return result;
+                return this.offline;
             }
 
             set
@@ -639,8 +618,7 @@ namespace CertificateSelector
         {
             get
             {
-                string result = this.other;
-                return result;
+                return this.other;
             }
 
             set
@@ -664,8 +642,7 @@ namespace CertificateSelector
         {
             get
             {
-                string result = this.password;
-                return result;
+                return this.password;
             }
 
             set
@@ -689,8 +666,7 @@ namespace CertificateSelector
         {
             get
             {
-                string result = this.proxyAuthScheme;
-                return result;
+                return this.proxyAuthScheme;
             }
 
             set
@@ -714,8 +690,7 @@ namespace CertificateSelector
         {
             get
             {
-                bool result = this.proxyAutoDetect;
-                return result;
+                return this.proxyAutoDetect;
             }
 
             set
@@ -738,8 +713,7 @@ namespace CertificateSelector
         {
             get
             {
-                string result = this.proxyPassword;
-                return result;
+                return this.proxyPassword;
             }
 
             set
@@ -761,8 +735,7 @@ namespace CertificateSelector
         {
             get
             {
-                string result = this.proxyPort;
-                return result;
+                return this.proxyPort;
             }
 
             set
@@ -785,8 +758,7 @@ namespace CertificateSelector
         {
             get
             {
-                string result = this.proxyServer;
-                return result;
+                return this.proxyServer;
             }
 
             set
@@ -810,8 +782,7 @@ namespace CertificateSelector
         {
             get
             {
-                string result = this.proxySslType;
-                return result;
+                return this.proxySslType;
             }
 
             set
@@ -833,8 +804,7 @@ namespace CertificateSelector
         {
             get
             {
-                string result = this.proxyUser;
-                return result;
+                return this.proxyUser;
             }
 
             set
@@ -856,8 +826,7 @@ namespace CertificateSelector
         {
             get
             {
-                string result = this.pseudoColumns;
-                return result;
+                return this.pseudoColumns;
             }
 
             set
@@ -879,8 +848,7 @@ namespace CertificateSelector
         {
             get
             {
-                string result = this.queryCache;
-                return result;
+                return this.queryCache;
             }
 
             set
@@ -902,8 +870,7 @@ namespace CertificateSelector
         {
             get
             {
-                bool result = this.isReadonly;
-                return result;
+                return this.isReadonly;
             }
 
             set
@@ -948,8 +915,7 @@ namespace CertificateSelector
         {
             get
             {
-                string result = this.sslCert;
-                return result;
+                return this.sslCert;
             }
 
             set
@@ -971,8 +937,7 @@ namespace CertificateSelector
         {
             get
             {
-                string result = this.tables;
-                return result;
+                return this.tables;
             }
 
             set
@@ -994,8 +959,7 @@ namespace CertificateSelector
         {
             get
             {
-                string result = this.timeout;
-                return result;
+                return this.timeout;
             }
 
             set
@@ -1018,8 +982,7 @@ namespace CertificateSelector
         {
             get
             {
-                bool result = this.upperCaseIdentifiers;
-                return result;
+                return this.upperCaseIdentifiers;
             }
 
             set
@@ -1043,8 +1006,7 @@ namespace CertificateSelector
         {
             get
             {
-                string result = this.url;
-                return result;
+                return this.url;
             }
 
             set
@@ -1068,8 +1030,7 @@ namespace CertificateSelector
         {
             get
             {
-                string result = this.user;
-                return result;
+                return this.user;
             }
 
             set
@@ -1091,8 +1052,7 @@ namespace CertificateSelector
         {
             get
             {
-                string result = this.verbosity;
-                return result;
+                return this.verbosity;
             }
 
             set
@@ -1117,8 +1077,7 @@ namespace CertificateSelector
             {
                 // Reads the field directly, the same as the other getters, even though "this." is
                 // left off.
-                string result = version;
-                return result;
+                return version;
             }
 
             set
