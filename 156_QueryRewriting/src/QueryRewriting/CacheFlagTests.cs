@@ -11,26 +11,22 @@ namespace QueryRewriting
 
         public static bool HasBitTwo(int flags)
         {
-            bool result = (flags & 2) > 0;
-            return result;
+            return (flags & 2) > 0;
         }
 
         public static bool HasBitEight(int flags)
         {
-            bool result = (flags & 8) > 0;
-            return result;
+            return (flags & 8) > 0;
         }
 
         public static bool HasBitFour(int flags)
         {
-            bool result = (flags & 4) > 0;
-            return result;
+            return (flags & 4) > 0;
         }
 
         public static bool HasBitSixteen(int flags)
         {
-            bool result = (flags & 16) > 0;
-            return result;
+            return (flags & 16) > 0;
         }
     }
 }

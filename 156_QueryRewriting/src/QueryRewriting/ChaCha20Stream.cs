@@ -181,9 +181,7 @@ namespace QueryRewriting
 		{
 			// C# masks 32-bit shift counts to 5 bits, so >> -count is >> (32 - count). count must
 			// be between 1 and 31.
-			uint result = (value << count) | (value >> -count);
-
-			return result;
+			return (value << count) | (value >> -count);
 		}
 
 		public static void SetupState(uint[] state, byte[] key, byte[] nonce, long counter, int mode)

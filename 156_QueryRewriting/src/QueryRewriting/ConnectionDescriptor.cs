@@ -72,8 +72,7 @@ namespace QueryRewriting
 
 		public static int Compare(ConnectionDescriptor e, ConnectionDescriptor g)
 		{
-			int result = e.CompareTo(g);
-			return result;
+			return e.CompareTo(g);
 		}
 	}
 }

@@ -37,8 +37,7 @@ namespace QueryRewriting {
 		}
 
 		public uint GetChecksum() {
-			uint result = this.crc ^ uint.MaxValue;
-			return result;
+			return this.crc ^ uint.MaxValue;
 		}
 
 		private uint crc = uint.MaxValue;

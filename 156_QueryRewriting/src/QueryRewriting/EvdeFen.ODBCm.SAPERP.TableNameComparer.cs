@@ -10,8 +10,7 @@ namespace QueryRewriting {
 		public int Compare(object obj1, object obj2) {
 			string comparison1 = (string)obj1;
 			string comparison2 = (string)obj2;
-			int result = comparison1.CompareTo(comparison2);
-			return result;
+			return comparison1.CompareTo(comparison2);
 		}
 	}
 }

@@ -17,8 +17,7 @@ namespace QueryRewriting
         {
             get
             {
-                bool result = inner.CanRead;
-                return result;
+                return inner.CanRead;
             }
         }
 
@@ -26,8 +25,7 @@ namespace QueryRewriting
         {
             get
             {
-                bool result = inner.CanSeek;
-                return result;
+                return inner.CanSeek;
             }
         }
 
@@ -35,8 +33,7 @@ namespace QueryRewriting
         {
             get
             {
-                bool result = inner.CanWrite;
-                return result;
+                return inner.CanWrite;
             }
         }
 
@@ -49,8 +46,7 @@ namespace QueryRewriting
         {
             get
             {
-                long val = inner.Length;
-                return val;
+                return inner.Length;
             }
         }
 
@@ -135,8 +131,7 @@ namespace QueryRewriting
 
         public override long Seek(long offset, SeekOrigin val)
         {
-            long result = inner.Seek(offset, val);
-            return result;
+            return inner.Seek(offset, val);
         }
 
         public override void SetLength(long value)

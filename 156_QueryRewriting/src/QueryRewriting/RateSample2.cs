@@ -18,8 +18,7 @@ namespace QueryRewriting
 
 		public virtual int GetSize()
 		{
-			int result=0;
-			return result;
+			return 0;
 		}
 
 		public override string ToString()
@@ -28,8 +27,7 @@ namespace QueryRewriting
 			buffer.Append("first_sent_time=").Append(this.FirstSentTime).Append(", sent_time=")
 				.Append(this.SentTime).Append(", p.rtt=").Append(this.Rtt)
 				.Append(", p.delivered=").Append(this.Delivered);
-			string result = buffer.ToString();
-			return result;
+			return buffer.ToString();
 		}
 	}
 }

@@ -14,40 +14,34 @@ namespace QueryRewriting {
 
         /// <summary>Gets the hostname of this URI.</summary> 
         public string GetHost() {
-            var URI = this.uri.Host;
-            return URI;
+            return this.uri.Host;
         }
 
         /// <summary>Gets the abosolute path of this URI.</summary> 
         public string GetPath() {
             // AbsolutePath is escaped, so it is unescaped here; a bare "/" is then checked against
             // the raw string.
-            var URI = setPath(Uri.UnescapeDataString(this.uri.AbsolutePath));
-            return URI;
+            return setPath(Uri.UnescapeDataString(this.uri.AbsolutePath));
         }
 
         /// <summary> Gets the local path of this URI.</summary>
         public string GetLocalPath() {
-            var URI = setPath(this.uri.LocalPath);
-            return URI;
+            return setPath(this.uri.LocalPath);
         }
 
         /// <summary> Gets the TCP port number of this URI.</summary> 
         public int GetPort() {
-            var URI = this.uri.Port;
-            return URI;
+            return this.uri.Port;
         }
 
         /// <summary> Gets the scheme name of this URI.</summary> 
         public string GetScheme() {
-            var URI = this.uri.Scheme;
-            return URI;
+            return this.uri.Scheme;
         }
 
         /// <summary> Gets whether the port is default for the coresponding scheme.</summary>
         public bool HasDefaultPort() {
-            var URI = this.uri.IsDefaultPort;
-            return URI;
+            return this.uri.IsDefaultPort;
         }
 
         private string setPath(string path) {

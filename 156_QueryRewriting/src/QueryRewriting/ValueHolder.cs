@@ -8,8 +8,7 @@ namespace QueryRewriting {
       value=initialValue;
     }
     public TValue GetValue() {
-      TValue result=value;
-      return result;
+      return value;
     }
     protected void SetValue(TValue newValue) {
       value=newValue;

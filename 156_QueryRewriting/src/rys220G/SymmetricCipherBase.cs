@@ -9,8 +9,7 @@ namespace rys220G
     {
         public virtual int GetKeySize()
         {
-            int size = this.KeySize;
-            return size;
+            return this.KeySize;
         }
 
         public virtual void SetKeySize(int size)
@@ -20,8 +19,7 @@ namespace rys220G
 
         public virtual int GetBlockSize()
         {
-            int size = this.BlockSize;
-            return size;
+            return this.BlockSize;
         }
 
         public virtual void SetBlockSize(int size)
@@ -31,8 +29,7 @@ namespace rys220G
 
         public virtual int GetFeedbackSize()
         {
-            int size = this.FeedbackSize;
-            return size;
+            return this.FeedbackSize;
         }
 
         public virtual void SetFeedbackSize(int size)
@@ -42,8 +39,7 @@ namespace rys220G
 
         public virtual byte[] GetIV()
         {
-            byte[] iv = this.IV;
-            return iv;
+            return this.IV;
         }
 
         public virtual void SetIV(byte[] iv)
@@ -54,8 +50,7 @@ namespace rys220G
 
         public virtual byte[] GetKey()
         {
-            byte[] key = this.Key;
-            return key;
+            return this.Key;
         }
 
         public virtual void SetKey(byte[] key)
@@ -66,8 +61,7 @@ namespace rys220G
 
         public override CipherMode Mode {
             get {
-                CipherMode mode = base.Mode;
-                return mode;
+                return base.Mode;
             }
             set {
                 // Only ECB, the modes after CFB other than 6 and 7, and so on reach the base

@@ -41,8 +41,7 @@ namespace rys250J
                 .Append("\tsend_elapsed=" + n)
                 .Append("\tack_elapsed=" + Q);
 
-            String result = text.ToString();
-            return result;
+            return text.ToString();
         }
     }
 }

@@ -19,13 +19,11 @@ namespace rys250J
 		public override string ToString() {
 			StringBuilder sb = new StringBuilder();
 			sb.Append("first_sent_time=").Append(n).Append(", sent_time=").Append(r).Append(", p.rtt=").Append(d).Append(", p.delivered=").Append(S);
-			string rs = sb.ToString();
-			return rs;
+			return sb.ToString();
 		}
 
 		public virtual int nEp() {
-			int rs = 0;
-			return rs;
+			return 0;
 		}
 	}
 }
