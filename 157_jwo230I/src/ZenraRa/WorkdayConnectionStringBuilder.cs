@@ -151,8 +151,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string member = PropertyManagerInternal.i;
-				return member;
+				return PropertyManagerInternal.i;
 			}
 			set
 			{
@@ -170,8 +169,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				bool member = PropertyManagerInternal.E;
-				return member;
+				return PropertyManagerInternal.E;
 			}
 			set
 			{
@@ -190,8 +188,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string member = PropertyManagerInternal.N;
-				return member;
+				return PropertyManagerInternal.N;
 			}
 			set
 			{
@@ -213,8 +210,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				int member = PropertyManagerInternal.aam;
-				return member;
+				return PropertyManagerInternal.aam;
 			}
 			set
 			{
@@ -232,8 +228,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string member = PropertyManagerInternal.s;
-				return member;
+				return PropertyManagerInternal.s;
 			}
 			set
 			{
@@ -251,8 +246,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string member = PropertyManagerInternal.a;
-				return member;
+				return PropertyManagerInternal.a;
 			}
 			set
 			{
@@ -270,8 +264,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string member = PropertyManagerInternal.X;
-				return member;
+				return PropertyManagerInternal.X;
 			}
 			set
 			{
@@ -294,8 +287,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string member = PropertyManagerInternal.aan;
-				return member;
+				return PropertyManagerInternal.aan;
 			}
 			set
 			{
@@ -313,8 +305,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				bool member = PropertyManagerInternal.L;
-				return member;
+				return PropertyManagerInternal.L;
 			}
 			set
 			{
@@ -332,8 +323,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string member = PropertyManagerInternal.h;
-				return member;
+				return PropertyManagerInternal.h;
 			}
 			set
 			{
@@ -351,8 +341,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				int member = PropertyManagerInternal.w;
-				return member;
+				return PropertyManagerInternal.w;
 			}
 			set
 			{
@@ -370,8 +359,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string member = PropertyManagerInternal.R;
-				return member;
+				return PropertyManagerInternal.R;
 			}
 			set
 			{
@@ -392,8 +380,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string member = PropertyManagerInternal.V;
-				return member;
+				return PropertyManagerInternal.V;
 			}
 			set
 			{
@@ -411,8 +398,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string member = PropertyManagerInternal.F;
-				return member;
+				return PropertyManagerInternal.F;
 			}
 			set
 			{
@@ -430,8 +416,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string member = PropertyManagerInternal.P;
-				return member;
+				return PropertyManagerInternal.P;
 			}
 			set
 			{
@@ -449,8 +434,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				bool member = PropertyManagerInternal.p;
-				return member;
+				return PropertyManagerInternal.p;
 			}
 			set
 			{
@@ -468,8 +452,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				bool member = PropertyManagerInternal.aao;
-				return member;
+				return PropertyManagerInternal.aao;
 			}
 			set
 			{
@@ -487,8 +470,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				bool member = PropertyManagerInternal.Q;
-				return member;
+				return PropertyManagerInternal.Q;
 			}
 			set
 			{
@@ -506,8 +488,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				int member = PropertyManagerInternal.K;
-				return member;
+				return PropertyManagerInternal.K;
 			}
 			set
 			{
@@ -525,8 +506,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				bool member = PropertyManagerInternal.B;
-				return member;
+				return PropertyManagerInternal.B;
 			}
 			set
 			{
@@ -545,8 +525,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string member = PropertyManagerInternal.o;
-				return member;
+				return PropertyManagerInternal.o;
 			}
 			set
 			{
@@ -564,8 +543,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				int member = PropertyManagerInternal.u;
-				return member;
+				return PropertyManagerInternal.u;
 			}
 			set
 			{
@@ -583,8 +561,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string member = PropertyManagerInternal.q;
-				return member;
+				return PropertyManagerInternal.q;
 			}
 			set
 			{
@@ -604,8 +581,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string member = PropertyManagerInternal.aap;
-				return member;
+				return PropertyManagerInternal.aap;
 			}
 			set
 			{
@@ -623,8 +599,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string member = PropertyManagerInternal.aaq;
-				return member;
+				return PropertyManagerInternal.aaq;
 			}
 			set
 			{
@@ -642,8 +617,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				bool member = PropertyManagerInternal.I;
-				return member;
+				return PropertyManagerInternal.I;
 			}
 			set
 			{
@@ -661,8 +635,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				bool member = PropertyManagerInternal.aar;
-				return member;
+				return PropertyManagerInternal.aar;
 			}
 			set
 			{
@@ -680,8 +653,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				bool member = PropertyManagerInternal.m;
-				return member;
+				return PropertyManagerInternal.m;
 			}
 			set
 			{
@@ -699,8 +671,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				bool member = PropertyManagerInternal.aas;
-				return member;
+				return PropertyManagerInternal.aas;
 			}
 			set
 			{
@@ -720,8 +691,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string member = PropertyManagerInternal.j;
-				return member;
+				return PropertyManagerInternal.j;
 			}
 			set
 			{
@@ -739,8 +709,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				int member = PropertyManagerInternal.aat;
-				return member;
+				return PropertyManagerInternal.aat;
 			}
 			set
 			{
@@ -759,8 +728,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string member = PropertyManagerInternal.l;
-				return member;
+				return PropertyManagerInternal.l;
 			}
 			set
 			{
@@ -779,8 +747,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string member = PropertyManagerInternal.W;
-				return member;
+				return PropertyManagerInternal.W;
 			}
 			set
 			{
@@ -798,8 +765,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string member = PropertyManagerInternal.e;
-				return member;
+				return PropertyManagerInternal.e;
 			}
 			set
 			{
@@ -817,8 +783,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				bool member = PropertyManagerInternal.aau;
-				return member;
+				return PropertyManagerInternal.aau;
 			}
 			set
 			{
@@ -836,8 +801,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				bool member = PropertyManagerInternal.Y;
-				return member;
+				return PropertyManagerInternal.Y;
 			}
 			set
 			{
@@ -858,8 +822,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string member = PropertyManagerInternal.aav;
-				return member;
+				return PropertyManagerInternal.aav;
 			}
 			set
 			{
@@ -877,8 +840,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				bool member = PropertyManagerInternal.G;
-				return member;
+				return PropertyManagerInternal.G;
 			}
 			set
 			{
@@ -896,8 +858,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				int member = PropertyManagerInternal.aaw;
-				return member;
+				return PropertyManagerInternal.aaw;
 			}
 			set
 			{
@@ -918,8 +879,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				int member = PropertyManagerInternal.aax;
-				return member;
+				return PropertyManagerInternal.aax;
 			}
 			set
 			{
@@ -940,8 +900,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string member = PropertyManagerInternal.M;
-				return member;
+				return PropertyManagerInternal.M;
 			}
 			set
 			{
@@ -959,8 +918,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				int member = PropertyManagerInternal.aay;
-				return member;
+				return PropertyManagerInternal.aay;
 			}
 			set
 			{
@@ -978,8 +936,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string member = PropertyManagerInternal.k;
-				return member;
+				return PropertyManagerInternal.k;
 			}
 			set
 			{
@@ -998,8 +955,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string member = PropertyManagerInternal.aaz;
-				return member;
+				return PropertyManagerInternal.aaz;
 			}
 			set
 			{
@@ -1017,8 +973,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string member = PropertyManagerInternal.D;
-				return member;
+				return PropertyManagerInternal.D;
 			}
 			set
 			{
@@ -1037,8 +992,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string member = PropertyManagerInternal.aba;
-				return member;
+				return PropertyManagerInternal.aba;
 			}
 			set
 			{
@@ -1057,8 +1011,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string member = PropertyManagerInternal.Z;
-				return member;
+				return PropertyManagerInternal.Z;
 			}
 			set
 			{
@@ -1099,8 +1052,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string member = PropertyManagerInternal.NN;
-				return member;
+				return PropertyManagerInternal.NN;
 			}
 			set
 			{
@@ -1119,8 +1071,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string member = PropertyManagerInternal.Ns;
-				return member;
+				return PropertyManagerInternal.Ns;
 			}
 			set
 			{
@@ -1138,8 +1089,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string member = PropertyManagerInternal.Na;
-				return member;
+				return PropertyManagerInternal.Na;
 			}
 			set
 			{
@@ -1159,8 +1109,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string member = PropertyManagerInternal.NX;
-				return member;
+				return PropertyManagerInternal.NX;
 			}
 			set
 			{
@@ -1178,8 +1127,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string member = PropertyManagerInternal.Nc;
-				return member;
+				return PropertyManagerInternal.Nc;
 			}
 			set
 			{
@@ -1197,8 +1145,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string member = PropertyManagerInternal.Nh;
-				return member;
+				return PropertyManagerInternal.Nh;
 			}
 			set
 			{
@@ -1216,8 +1163,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string member = PropertyManagerInternal.NR;
-				return member;
+				return PropertyManagerInternal.NR;
 			}
 			set
 			{
@@ -1240,8 +1186,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string member = PropertyManagerInternal.NV;
-				return member;
+				return PropertyManagerInternal.NV;
 			}
 			set
 			{
@@ -1259,8 +1204,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string member = PropertyManagerInternal.NF;
-				return member;
+				return PropertyManagerInternal.NF;
 			}
 			set
 			{
@@ -1278,8 +1222,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string member = PropertyManagerInternal.NP;
-				return member;
+				return PropertyManagerInternal.NP;
 			}
 			set
 			{
@@ -1297,8 +1240,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				bool member = PropertyManagerInternal.abb;
-				return member;
+				return PropertyManagerInternal.abb;
 			}
 			set
 			{
@@ -1320,8 +1262,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string member = PropertyManagerInternal.No;
-				return member;
+				return PropertyManagerInternal.No;
 			}
 			set
 			{
@@ -1339,8 +1280,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				int member = PropertyManagerInternal.d;
-				return member;
+				return PropertyManagerInternal.d;
 			}
 			set
 			{
@@ -1360,8 +1300,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string member = PropertyManagerInternal.Nq;
-				return member;
+				return PropertyManagerInternal.Nq;
 			}
 			set
 			{
@@ -1381,8 +1320,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string member = PropertyManagerInternal.Ng;
-				return member;
+				return PropertyManagerInternal.Ng;
 			}
 			set
 			{
@@ -1400,8 +1338,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				bool member = PropertyManagerInternal.abc;
-				return member;
+				return PropertyManagerInternal.abc;
 			}
 			set
 			{
@@ -1419,8 +1356,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string member = PropertyManagerInternal.Nu;
-				return member;
+				return PropertyManagerInternal.Nu;
 			}
 			set
 			{
@@ -1439,8 +1375,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string member = PropertyManagerInternal.Nj;
-				return member;
+				return PropertyManagerInternal.Nj;
 			}
 			set
 			{
@@ -1458,8 +1393,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				int member = PropertyManagerInternal.v;
-				return member;
+				return PropertyManagerInternal.v;
 			}
 			set
 			{
@@ -1477,8 +1411,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string member = PropertyManagerInternal.Nl;
-				return member;
+				return PropertyManagerInternal.Nl;
 			}
 			set
 			{
@@ -1498,8 +1431,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string member = PropertyManagerInternal.NW;
-				return member;
+				return PropertyManagerInternal.NW;
 			}
 			set
 			{
@@ -1517,8 +1449,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string member = PropertyManagerInternal.Ne;
-				return member;
+				return PropertyManagerInternal.Ne;
 			}
 			set
 			{
@@ -1536,8 +1467,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string member = PropertyManagerInternal.NT;
-				return member;
+				return PropertyManagerInternal.NT;
 			}
 			set
 			{
@@ -1574,8 +1504,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string member = PropertyManagerInternal.Nk;
-				return member;
+				return PropertyManagerInternal.Nk;
 			}
 			set
 			{
@@ -1593,8 +1522,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string member = PropertyManagerInternal.Ny;
-				return member;
+				return PropertyManagerInternal.Ny;
 			}
 			set
 			{
@@ -1614,8 +1542,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string member = PropertyManagerInternal.ND;
-				return member;
+				return PropertyManagerInternal.ND;
 			}
 			set
 			{
@@ -1633,8 +1560,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				bool member = PropertyManagerInternal.abd;
-				return member;
+				return PropertyManagerInternal.abd;
 			}
 			set
 			{
@@ -1653,8 +1579,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string member = PropertyManagerInternal.Nb;
-				return member;
+				return PropertyManagerInternal.Nb;
 			}
 			set
 			{
@@ -1672,8 +1597,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string member = PropertyManagerInternal.NZ;
-				return member;
+				return PropertyManagerInternal.NZ;
 			}
 			set
 			{
@@ -1691,8 +1615,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string member = PropertyManagerInternal.si;
-				return member;
+				return PropertyManagerInternal.si;
 			}
 			set
 			{
@@ -1710,8 +1633,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string member = PropertyManagerInternal.sN;
-				return member;
+				return PropertyManagerInternal.sN;
 			}
 			set
 			{
@@ -1730,8 +1652,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string member = PropertyManagerInternal.ss;
-				return member;
+				return PropertyManagerInternal.ss;
 			}
 			set
 			{
@@ -1752,8 +1673,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				int member = PropertyManagerInternal.abe;
-				return member;
+				return PropertyManagerInternal.abe;
 			}
 			set
 			{
@@ -1771,8 +1691,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				bool member = PropertyManagerInternal.abf;
-				return member;
+				return PropertyManagerInternal.abf;
 			}
 			set
 			{
@@ -1791,8 +1710,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string member = PropertyManagerInternal.sa;
-				return member;
+				return PropertyManagerInternal.sa;
 			}
 			set
 			{
@@ -1810,8 +1728,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string member = PropertyManagerInternal.sX;
-				return member;
+				return PropertyManagerInternal.sX;
 			}
 			set
 			{
@@ -1829,8 +1746,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				bool member = PropertyManagerInternal.abg;
-				return member;
+				return PropertyManagerInternal.abg;
 			}
 			set
 			{
@@ -1851,8 +1767,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string member = PropertyManagerInternal.sc;
-				return member;
+				return PropertyManagerInternal.sc;
 			}
 			set
 			{
@@ -1870,8 +1785,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string member = PropertyManagerInternal.sh;
-				return member;
+				return PropertyManagerInternal.sh;
 			}
 			set
 			{
@@ -1889,8 +1803,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string member = PropertyManagerInternal.sR;
-				return member;
+				return PropertyManagerInternal.sR;
 			}
 			set
 			{
@@ -1908,8 +1821,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string member = PropertyManagerInternal.sV;
-				return member;
+				return PropertyManagerInternal.sV;
 			}
 			set
 			{
@@ -1927,8 +1839,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string member = PropertyManagerInternal.sF;
-				return member;
+				return PropertyManagerInternal.sF;
 			}
 			set
 			{

@@ -33,13 +33,11 @@ namespace alviNor
 		}
 		public static string s(string environment, string directoryTenant, int oAuthVersion)
 		{
-			string url = WLk.GetOAuthBaseUrl(environment, directoryTenant, oAuthVersion) + "authorize";
-			return url;
+			return WLk.GetOAuthBaseUrl(environment, directoryTenant, oAuthVersion) + "authorize";
 		}
 		public static string a(string environment, string directoryTenant, int oAuthVersion)
 		{
-			string url = WLk.GetOAuthBaseUrl(environment, directoryTenant, oAuthVersion) + "token";
-			return url;
+			return WLk.GetOAuthBaseUrl(environment, directoryTenant, oAuthVersion) + "token";
 		}
 		private static string GetOAuthBaseUrl(string environment, string directoryTenant, int oAuthVersion)
 		{
@@ -66,8 +64,7 @@ namespace alviNor
 			{
 				baseUrl += "v2.0/";
 			}
-			string url = baseUrl + "adminconsent";
-			return url;
+			return baseUrl + "adminconsent";
 		}
 	}
 }

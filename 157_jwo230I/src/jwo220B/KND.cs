@@ -9,8 +9,7 @@ namespace jwo220B
         /// </summary>
         public static bool w()
         {
-            bool result = false;
-            return result;
+            return false;
         }
     }
 }

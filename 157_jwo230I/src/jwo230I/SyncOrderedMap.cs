@@ -107,8 +107,7 @@ namespace jwo230I
     /// </summary>
     public IDictionaryEnumerator b()
     {
-      IDictionaryEnumerator enumerator = this.collection.GetEnumerator();
-      return enumerator;
+      return this.collection.GetEnumerator();
     }
 
     /// <summary>
@@ -125,8 +124,7 @@ namespace jwo230I
         {
           collection.Add(enumerator.Key, enumerator.Value);
         }
-        SyncOrderedMap querySchema = new SyncOrderedMap(collection);
-        return querySchema;
+        return new SyncOrderedMap(collection);
       }
     }
   }

@@ -9,8 +9,7 @@ namespace EvdeFen.ODBC.Workday
 	{
 		public int Compare(string a, string b)
 		{
-			int result = string.CompareOrdinal(a, b);
-			return result;
+			return string.CompareOrdinal(a, b);
 		}
 		public CDAppStringComparator()
 		{
