@@ -12,8 +12,7 @@ namespace QueryRewriting {
         /// <param name="value">The number to take the upper 16 bits of.</param>
         /// <returns>The upper 16 bits, shifted down to the low end.</returns>
         public static int GetHighWord(int value) {
-            int highWord = value >> 16 & 65535;
-            return highWord;        
+            return value >> 16 & 65535;        
         }
     }
 }

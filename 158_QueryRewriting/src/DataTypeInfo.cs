@@ -53,8 +53,7 @@ namespace QueryRewriting
 
 		public static int Compare(DataTypeInfo left, DataTypeInfo right)
 		{
-			var result = left.CompareTo(right);
-			return result;
+			return left.CompareTo(right);
 		}
 	}
 }

@@ -9,8 +9,7 @@ namespace QueryRewriting
         {
             // The id is the hex form of a new GUID, using all 128 bits so that ids do not collide
             // in practice.
-            string id = System.Guid.NewGuid().ToString("N");
-            return id;
+            return System.Guid.NewGuid().ToString("N");
         }
     }
 }

@@ -25,8 +25,7 @@ namespace QueryRewriting
         public int ReadInflated(byte[] buffer, int offset, int count)
         {
             this.lastRead = this.inflater.Read(buffer, offset, count);
-            int result = this.lastRead;
-            return result;
+            return this.lastRead;
         }
 
         public int AvailableBytes()

@@ -14,8 +14,7 @@ namespace QueryRewriting
         }        
         public string GetText()
         {
-            string value = text;
-            return value;
+            return text;
         }
 
     }

@@ -24,8 +24,7 @@ namespace QueryRewriting {
         /// <param name="key">The key to look up. Should not equal null.</param>
         public TValue GetValue(TKey key) {
             object stored = this[key];
-            TValue value = stored == null ? default(TValue) : (TValue) stored;
-            return value;
+            return stored == null ? default(TValue) : (TValue) stored;
         }
 
         /// <summary>
@@ -44,8 +43,7 @@ namespace QueryRewriting {
                 TValue empty = default(TValue);
                 result = empty;
             }
-            TValue returned = result;
-            return returned;
+            return result;
         }
 
         /// <summary>
@@ -63,8 +61,7 @@ namespace QueryRewriting {
                 TValue empty = default(TValue);
                 result = empty;
             }
-            TValue returned = result;
-            return returned;
+            return result;
         }
 
         /// <summary>
@@ -72,8 +69,7 @@ namespace QueryRewriting {
         /// </summary>
         /// <returns>The number of entries.</returns>
         public int GetCount() {
-            int count = this.Count;
-            return count;
+            return this.Count;
         }
 
         public override object Clone() {

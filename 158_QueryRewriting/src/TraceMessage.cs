@@ -19,34 +19,29 @@ namespace QueryRewriting
                
         public static TraceMessage CreatePlain(string value)
         {
-            TraceMessage message = new TraceMessage(value,false);
-            return message;
+            return new TraceMessage(value,false);
         }                
 
         public static TraceMessage CreateBold(string value)
         {
-            TraceMessage message = new TraceMessage(value,true);
-            return message;
+            return new TraceMessage(value,true);
         }                
 
                
         public string GetText()
         {
-            string value = text;
-            return value;
+            return text;
         }                
 
         public bool IsBold()
         {
-            bool value = bold;
-            return value;
+            return bold;
         }                
 
                
         public TraceMessage WithText(string value)
         {
-            TraceMessage message = new TraceMessage(value,bold);
-            return message;
+            return new TraceMessage(value,bold);
         }                
 
         /// <summary>
@@ -55,8 +50,7 @@ namespace QueryRewriting
         /// </summary>
         public TraceMessage Append(string value)
         {
-            TraceMessage message = new TraceMessage(text + value,bold);
-            return message;
+            return new TraceMessage(text + value,bold);
         }                
 
 

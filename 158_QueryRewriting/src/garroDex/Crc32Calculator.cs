@@ -60,8 +60,7 @@ namespace garroDex
 
     public uint Finish()
     {
-      uint result = crc ^ 0xFFFFFFFF;
-      return result;
+      return crc ^ 0xFFFFFFFF;
     }
   }
 }

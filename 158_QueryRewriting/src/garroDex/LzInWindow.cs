@@ -150,8 +150,7 @@ namespace garroDex
 
     public byte GetIndexByte(int index)
     {
-      byte result = Buffer[BlockStart + this.CursorPos + index];
-      return result;
+      return Buffer[BlockStart + this.CursorPos + index];
     }
 
     public uint GetMatchLen(int index, uint distance, uint limit)
@@ -177,14 +176,12 @@ namespace garroDex
         length++;
       }
 
-      uint result = length;
-      return result;
+      return length;
     }
 
     public uint GetNumAvailableBytes()
     {
-      uint result = StreamPos - this.CursorPos;
-      return result;
+      return StreamPos - this.CursorPos;
     }
 
     /// <summary>

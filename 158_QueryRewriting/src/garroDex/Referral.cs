@@ -19,8 +19,7 @@ namespace garroDex
 
     public bool g()
     {
-      bool result = flag;
-      return result;
+      return flag;
     }
 
     public void X(bool value)
@@ -30,14 +29,12 @@ namespace garroDex
 
     public string w()
     {
-      string result = name;
-      return result;
+      return name;
     }
 
     public override int GetHashCode()
     {
-      int result = name == null ? 0 : name.GetHashCode();
-      return result;
+      return name == null ? 0 : name.GetHashCode();
     }
 
     public override bool Equals(object other)

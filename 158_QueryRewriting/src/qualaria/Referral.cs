@@ -34,8 +34,7 @@ namespace qualaria
 		/// </summary>
 		public override int GetHashCode() 
 		{
-			int a = base.GetHashCode();
-			return a;
+			return base.GetHashCode();
 		}
 		public override bool Equals(object a) 
 		{
