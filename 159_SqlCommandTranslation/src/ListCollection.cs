@@ -32,8 +32,7 @@ namespace SqlCommandTranslation {
         public ListCollectionEnumerator<T> GetItemEnumerator() {
             // A new enumerator over this collection. It does not detect changes made during
             // enumeration, so items inserted or removed while iterating shift what is visited.
-            ListCollectionEnumerator<T> _ =  new ListCollectionEnumerator<T>(this);
-            return _;
+            return new ListCollectionEnumerator<T>(this);
         }
 
         /// <summary>
@@ -41,21 +40,18 @@ namespace SqlCommandTranslation {
         /// </summary>
         public T this[int index] {
             get {
-                T _ =  items[index];
-                return _;
+                return items[index];
             }
             set {
                 items[index] = value;
             }
         }
         public int CountItems() {
-            int _ =  items.Count;
-            return _;
+            return items.Count;
         }
 
         public bool Contains(T a) {
-            bool _ =  items.Contains(a);
-            return _;
+            return items.Contains(a);
         }
 
         /// <summary>
@@ -71,8 +67,7 @@ namespace SqlCommandTranslation {
         /// <param name="a">indexを調べる対象となるオブジェクト</param>
         /// <returns>インデックス番号</returns>
         public int IndexOf(T a) {
-            int _ =  items.IndexOf(a);
-            return _;
+            return items.IndexOf(a);
         }
         #endregion
 

@@ -38,8 +38,7 @@ namespace SqlCommandTranslation {
         }
         public T Current {
             get {
-                T _ =  current;
-                return _;
+                return current;
             }
         }
         object IEnumerator.Current {

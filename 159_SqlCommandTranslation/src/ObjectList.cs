@@ -64,8 +64,7 @@ namespace SqlCommandTranslation {
             }
 
             b.Append(']');
-            string _ =  b.ToString();
-            return _;
+            return b.ToString();
         }
 
         public override object Clone() {

@@ -3,8 +3,7 @@ namespace SqlCommandTranslation {
     internal class TypedHashtable<TKey, TValue> : Hashtable {
         public TValue Get(TKey a) {
             // A missing key yields null. Casting that null to a value-type TValue throws.
-            TValue _ =  (TValue) base[a];
-            return _;
+            return (TValue) base[a];
         }
 
         public TValue Replace(TKey a, TValue b) {
@@ -12,8 +11,7 @@ namespace SqlCommandTranslation {
             base[a] = b;
             // Returns the previous value, or default(TValue) when the key was absent or stored
             // null.
-            TValue r =  (v != null) ? (TValue) v : default(TValue);
-            return r;
+            return (v != null) ? (TValue) v : default(TValue);
         }
 
         public override object Clone() {

@@ -63,8 +63,7 @@ namespace SqlCommandTranslation {
             }
 
             a.Append(']');
-            string _ =  a.ToString();
-            return _;
+            return a.ToString();
         }
 
         public override object Clone() {
