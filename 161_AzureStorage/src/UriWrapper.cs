@@ -7,14 +7,14 @@ private Uri uri;
 /// getter.
 /// </summary>
 public UriWrapper(string uriString) { this.uri = new Uri(uriString); }
-public string GetHost() { var value = this.uri.Host; return value; }
-public string GetAbsolutePath() { var value = this.uri.AbsolutePath; return value; }
-public string GetLocalPath() { var value = this.uri.LocalPath; return value; }
+public string GetHost() { return this.uri.Host; }
+public string GetAbsolutePath() { return this.uri.AbsolutePath; }
+public string GetLocalPath() { return this.uri.LocalPath; }
 /// <summary>
 /// For a known scheme with no explicit port, Port returns that scheme's default, such as 443 for
 /// https.
 /// </summary>
-public int GetPort() { var value = this.uri.Port; return value; }
-public string GetScheme() { var value = this.uri.Scheme; return value; }
-public bool IsDefaultPort() { var value = this.uri.IsDefaultPort; return value; }
+public int GetPort() { return this.uri.Port; }
+public string GetScheme() { return this.uri.Scheme; }
+public bool IsDefaultPort() { return this.uri.IsDefaultPort; }
 } }
