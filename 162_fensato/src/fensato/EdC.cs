@@ -21,8 +21,7 @@ namespace fensato
 
 		{
 			
-			string text = "None";
-			return text;
+			return "None";
 
 		}
 

@@ -32,9 +32,7 @@ namespace fensato
 
         {
 
-            object[] result = values;
-
-            return result;
+            return values;
 
         }
 

@@ -105,9 +105,7 @@ namespace fensato
 
         {
 
-            string result = typeName;
-
-            return result;
+            return typeName;
 
         }
 
@@ -117,9 +115,7 @@ namespace fensato
 
         {
 
-            int result = count;
-
-            return result;
+            return count;
 
         }
 
@@ -129,9 +125,7 @@ namespace fensato
 
         {
 
-            int result = typeCodes[index];
-
-            return result;
+            return typeCodes[index];
 
         }
 
@@ -141,9 +135,7 @@ namespace fensato
 
         {
 
-            EdN result = elementTypes[index];
-
-            return result;
+            return elementTypes[index];
 
         }
 
@@ -153,9 +145,7 @@ namespace fensato
 
         {
 
-            string result = fieldNames[index];
-
-            return result;
+            return fieldNames[index];
 
         }
 

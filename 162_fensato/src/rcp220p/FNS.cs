@@ -82,8 +82,7 @@ namespace rcp220p
 
 		public int m()
 		{
-			int result = dynamicIndex;
-			return result;
+			return dynamicIndex;
 		}
 
 		public void D(int index)
@@ -131,8 +130,7 @@ namespace rcp220p
 
 		public int r()
 		{
-			int result = mappings.Length;
-			return result;
+			return mappings.Length;
 		}
 	}
 }

@@ -21,20 +21,17 @@ namespace rcp220p
 
 		public int v()
 		{
-			int result = a;
-			return result;
+			return a;
 		}
 
 		public object[] k()
 		{
-			object[] result = h;
-			return result;
+			return h;
 		}
 
 		public int f()
 		{
-			int result = dataType;
-			return result;
+			return dataType;
 		}
 	}
 }

@@ -1,8 +1,7 @@
 namespace rcp220p {
   internal sealed class FgR : FgP {
     public override string ToString ( ) {
-      string text = "None";
-      return text;
+      return "None";
     }
     public static FgP aZ ( ) {
       FgP value = instance;

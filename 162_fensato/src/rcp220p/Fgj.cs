@@ -6,8 +6,7 @@ namespace rcp220p {
     }
     private object[] values;
     public object[] aZ ( ) {
-      object[] result = this . values;
-      return result;
+      return this . values;
     }
   }
 }

@@ -37,31 +37,26 @@ namespace rcp220p {
       }
     }
     public string y ( ) {
-      string value = typeName;
-      return value;
+      return typeName;
     }
     public int T ( ) {
-      int value = childCount;
-      return value;
+      return childCount;
     }
 
     // child type code
     public int A ( int index ) {
-      int value = this . childTypes [ index ];
-      return value;
+      return this . childTypes [ index ];
     }
 
     // sub type info
     public Fgm k ( int index ) {
-      Fgm value = children [ index ];
-      return value;
+      return children [ index ];
     }
     /// <summary>
     /// Throws when the info was built without names; P returns 0 in that case.
     /// </summary>
     public string W ( int index ) {
-      string value = fieldNames [ index ];
-      return value;
+      return fieldNames [ index ];
     }
     public int P ( ) {
       int count;

@@ -10,9 +10,7 @@ namespace rcp240Y
 	{
 		public int Nc ()
 		{
-			int count = this.items.Count;
-
-			return count;
+			return this.items.Count;
 		}
 
 		public void X (T item)
@@ -22,9 +20,7 @@ namespace rcp240Y
 
 		public T NJ ()
 		{
-			T item = this.items.Dequeue ();
-
-			return item;
+			return this.items.Dequeue ();
 		}
 
 		private Queue<T> items = new Queue<T> ();

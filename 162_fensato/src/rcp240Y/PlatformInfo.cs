@@ -7,8 +7,7 @@ namespace rcp240Y
 		/// </summary>
 		public static bool IsEnabled()
 		{
-			bool flag = false;
-			return flag;
+			return false;
 		}
 	}
 }
