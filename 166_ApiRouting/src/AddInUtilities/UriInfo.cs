@@ -17,36 +17,30 @@ namespace AddInUtilities
         }
         public string GetHost()
         {
-            string value = uri.Host;
-            return value;
+            return uri.Host;
         }
         public string GetAbsolutePath()
         {
-            string value = uri.AbsolutePath;
-            return value;
+            return uri.AbsolutePath;
         }
         public string GetLocalPath()
         {
             // Unlike AbsolutePath, this is unescaped, so "%20" comes back as a space.
-            string value = uri.LocalPath;
-            return value;
+            return uri.LocalPath;
         }
         public int GetPort()
         {
             // Returns the scheme's default port when the address names none, so 443 appears for a
             // plain https address.
-            int value = uri.Port;
-            return value;
+            return uri.Port;
         }
         public string GetScheme()
         {
-            string value = uri.Scheme;
-            return value;
+            return uri.Scheme;
         }
         public bool IsDefaultPort()
         {
-            bool value = uri.IsDefaultPort;
-            return value;
+            return uri.IsDefaultPort;
         }
     }
 }
