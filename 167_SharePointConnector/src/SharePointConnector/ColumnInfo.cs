@@ -20,26 +20,22 @@ namespace SharePointConnector
 
 		public string GetDisplayName()
 		{
-			string result = displayName;
-			return result;
+			return displayName;
 		}
 
 		public string GetInternalName()
 		{
-			string result = internalName;
-			return result;
+			return internalName;
 		}
 
 		public string GetNavigationProperty()
 		{
-			string result = navigationProperty;
-			return result;
+			return navigationProperty;
 		}
 
 		public bool IsMultiValue()
 		{
-			bool result = isMultiValue;
-			return result;
+			return isMultiValue;
 		}
 	}
 }

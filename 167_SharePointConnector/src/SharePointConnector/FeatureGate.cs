@@ -4,8 +4,7 @@ namespace SharePointConnector {
         /// The result is always false, so every caller sees this feature as disabled.
         /// </summary>
         public static bool IsEnabled() {
-            bool result = false;
-            return result;
+            return false;
         }
     }
 }

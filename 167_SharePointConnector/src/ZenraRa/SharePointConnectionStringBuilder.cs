@@ -139,8 +139,7 @@ namespace ZenraRa {
     [TypeConverter(typeof(SharePointConnectionStringBuilderConverter))]
     public String AuthScheme {
       get {
-        string value = PropertyManagerInternal.AuthScheme;
-        return value;
+        return PropertyManagerInternal.AuthScheme;
       }
       // The store is updated before SetValue runs, so it already holds the new value by the time
       // the base store and the user-input record are written.
@@ -157,8 +156,7 @@ namespace ZenraRa {
     [DefaultValue(false)]
     public Boolean AutoCache {
       get {
-        Boolean value = PropertyManagerInternal.AutoCache;
-        return value;
+        return PropertyManagerInternal.AutoCache;
       }
       set {
         PropertyManagerInternal.AutoCache = value;
@@ -175,8 +173,7 @@ namespace ZenraRa {
     [DefaultValue("GLOBAL")]
     public String AzureEnvironment {
       get {
-        string value = PropertyManagerInternal.AzureEnvironment;
-        return value;
+        return PropertyManagerInternal.AzureEnvironment;
       }
       set {
         PropertyManagerInternal.AzureEnvironment = value;
@@ -192,8 +189,7 @@ namespace ZenraRa {
     [DisplayName("Azure Tenant")]
     public String AzureTenant {
       get {
-        string value = PropertyManagerInternal.AzureTenant;
-        return value;
+        return PropertyManagerInternal.AzureTenant;
       }
       set {
         PropertyManagerInternal.AzureTenant = value;
@@ -212,8 +208,7 @@ namespace ZenraRa {
     [Category("")]
     public Int32 BatchSize {
       get {
-        Int32 value = PropertyManagerInternal.BatchSize;
-        return value;
+        return PropertyManagerInternal.BatchSize;
       }
       set {
         PropertyManagerInternal.BatchSize = value;
@@ -228,8 +223,7 @@ namespace ZenraRa {
     [Description("Optional setting that restricts the schemas reported to a subset of all available schemas. For example, BrowsableSchemas=SchemaA,SchemaB,SchemaC .")]
     public String BrowsableSchemas {
       get {
-        string value = PropertyManagerInternal.BrowsableSchemas;
-        return value;
+        return PropertyManagerInternal.BrowsableSchemas;
       }
       set {
         PropertyManagerInternal.BrowsableSchemas = value;
@@ -244,8 +238,7 @@ namespace ZenraRa {
     [Category("Caching")]
     public String CacheConnection {
       get {
-        string value = PropertyManagerInternal.CacheConnection;
-        return value;
+        return PropertyManagerInternal.CacheConnection;
       }
       set {
         PropertyManagerInternal.CacheConnection = value;
@@ -260,8 +253,7 @@ namespace ZenraRa {
     [DefaultValue("")]
     public String CacheDriver {
       get {
-        string value = PropertyManagerInternal.CacheDriver;
-        return value;
+        return PropertyManagerInternal.CacheDriver;
       }
       set {
         PropertyManagerInternal.CacheDriver = value;
@@ -281,8 +273,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public String CacheLocation {
       get {
-        string value = PropertyManagerInternal.CacheLocation;
-        return value;
+        return PropertyManagerInternal.CacheLocation;
       }
       set {
         PropertyManagerInternal.CacheLocation = value;
@@ -297,8 +288,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public Boolean CacheMetadata {
       get {
-        Boolean value = PropertyManagerInternal.CacheMetadata;
-        return value;
+        return PropertyManagerInternal.CacheMetadata;
       }
       set {
         PropertyManagerInternal.CacheMetadata = value;
@@ -313,8 +303,7 @@ namespace ZenraRa {
     [DefaultValue("")]
     public String CacheProvider {
       get {
-        string value = PropertyManagerInternal.CacheProvider;
-        return value;
+        return PropertyManagerInternal.CacheProvider;
       }
       set {
         PropertyManagerInternal.CacheProvider = value;
@@ -329,8 +318,7 @@ namespace ZenraRa {
     [DisplayName("Cache Tolerance")]
     public Int32 CacheTolerance {
       get {
-        Int32 value = PropertyManagerInternal.CacheTolerance;
-        return value;
+        return PropertyManagerInternal.CacheTolerance;
       }
       set {
         PropertyManagerInternal.CacheTolerance = value;
@@ -347,8 +335,7 @@ namespace ZenraRa {
     [DisplayName("Calculated Data Type")]
     public String CalculatedDataType {
       get {
-        string value = PropertyManagerInternal.CalculatedDataType;
-        return value;
+        return PropertyManagerInternal.CalculatedDataType;
       }
       set {
         PropertyManagerInternal.CalculatedDataType = value;
@@ -363,8 +350,7 @@ namespace ZenraRa {
     [DisplayName("Callback URL")]
     public String CallbackURL {
       get {
-        string value = PropertyManagerInternal.CallbackURL;
-        return value;
+        return PropertyManagerInternal.CallbackURL;
       }
       set {
         PropertyManagerInternal.CallbackURL = value;
@@ -379,8 +365,7 @@ namespace ZenraRa {
     [DefaultValue(true)]
     public Boolean ContinueOnError {
       get {
-        Boolean value = PropertyManagerInternal.ContinueOnError;
-        return value;
+        return PropertyManagerInternal.ContinueOnError;
       }
       set {
         PropertyManagerInternal.ContinueOnError = value;
@@ -395,8 +380,7 @@ namespace ZenraRa {
     [Category("")]
     public Boolean CreateIDColumns {
       get {
-        Boolean value = PropertyManagerInternal.CreateIDColumns;
-        return value;
+        return PropertyManagerInternal.CreateIDColumns;
       }
       set {
         PropertyManagerInternal.CreateIDColumns = value;
@@ -411,8 +395,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public String DefaultDomain {
       get {
-        string value = PropertyManagerInternal.DefaultDomain;
-        return value;
+        return PropertyManagerInternal.DefaultDomain;
       }
       set {
         PropertyManagerInternal.DefaultDomain = value;
@@ -427,8 +410,7 @@ namespace ZenraRa {
     [Description("Microsoft SharePoint natively supports listing up to 5000 records as they appear in your list filter. Use this property to pull more than 5000 records from the list filter at the cost of additional performance overhead. This property applies only to the REST schema.")]
     public Boolean DisableFilterLimit {
       get {
-        Boolean value = PropertyManagerInternal.DisableFilterLimit;
-        return value;
+        return PropertyManagerInternal.DisableFilterLimit;
       }
       set {
         PropertyManagerInternal.DisableFilterLimit = value;
@@ -443,8 +425,7 @@ namespace ZenraRa {
     [DisplayName("Enable Foreign Key Detection")]
     public Boolean EnableForeignKeyDetection {
       get {
-        Boolean value = PropertyManagerInternal.EnableForeignKeyDetection;
-        return value;
+        return PropertyManagerInternal.EnableForeignKeyDetection;
       }
       set {
         PropertyManagerInternal.EnableForeignKeyDetection = value;
@@ -464,8 +445,7 @@ namespace ZenraRa {
     [Description("Specifies the password of the user account authenticating to a proxy-based firewall.")]
     public String FirewallPassword {
       get {
-        string value = PropertyManagerInternal.FirewallPassword;
-        return value;
+        return PropertyManagerInternal.FirewallPassword;
       }
       set {
         PropertyManagerInternal.FirewallPassword = value;
@@ -480,8 +460,7 @@ namespace ZenraRa {
     [Description("Specifies the TCP port to be used for a proxy-based firewall.")]
     public Int32 FirewallPort {
       get {
-        Int32 value = PropertyManagerInternal.FirewallPort;
-        return value;
+        return PropertyManagerInternal.FirewallPort;
       }
       set {
         PropertyManagerInternal.FirewallPort = value;
@@ -496,8 +475,7 @@ namespace ZenraRa {
     [DefaultValue("")]
     public String FirewallServer {
       get {
-        string value = PropertyManagerInternal.FirewallServer;
-        return value;
+        return PropertyManagerInternal.FirewallServer;
       }
       set {
         PropertyManagerInternal.FirewallServer = value;
@@ -514,8 +492,7 @@ namespace ZenraRa {
     [TypeConverter(typeof(SharePointConnectionStringBuilderConverter))]
     public String FirewallType {
       get {
-        string value = PropertyManagerInternal.FirewallType;
-        return value;
+        return PropertyManagerInternal.FirewallType;
       }
       set {
         PropertyManagerInternal.FirewallType = value;
@@ -530,8 +507,7 @@ namespace ZenraRa {
     [Category("Firewall")]
     public String FirewallUser {
       get {
-        string value = PropertyManagerInternal.FirewallUser;
-        return value;
+        return PropertyManagerInternal.FirewallUser;
       }
       set {
         PropertyManagerInternal.FirewallUser = value;
@@ -548,8 +524,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public String FolderOption {
       get {
-        string value = PropertyManagerInternal.FolderOption;
-        return value;
+        return PropertyManagerInternal.FolderOption;
       }
       set {
         PropertyManagerInternal.FolderOption = value;
@@ -566,8 +541,7 @@ namespace ZenraRa {
     [CandidateValue("OnUse,OnStart")]
     public String GetColumnsMetadata {
       get {
-        string value = PropertyManagerInternal.GetColumnsMetadata;
-        return value;
+        return PropertyManagerInternal.GetColumnsMetadata;
       }
       set {
         PropertyManagerInternal.GetColumnsMetadata = value;
@@ -582,8 +556,7 @@ namespace ZenraRa {
     [DefaultValue(false)]
     public Boolean IncludeDualTable {
       get {
-        Boolean value = PropertyManagerInternal.IncludeDualTable;
-        return value;
+        return PropertyManagerInternal.IncludeDualTable;
       }
       set {
         PropertyManagerInternal.IncludeDualTable = value;
@@ -598,8 +571,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public Boolean IncludeLookupColumns {
       get {
-        Boolean value = PropertyManagerInternal.IncludeLookupColumns;
-        return value;
+        return PropertyManagerInternal.IncludeLookupColumns;
       }
       set {
         PropertyManagerInternal.IncludeLookupColumns = value;
@@ -614,8 +586,7 @@ namespace ZenraRa {
     [Description("Determines whether the display values for lookup columns should be included. This property applies only to the REST schema.")]
     public Boolean IncludeLookupDisplayValueColumns {
       get {
-        Boolean value = PropertyManagerInternal.IncludeLookupDisplayValueColumns;
-        return value;
+        return PropertyManagerInternal.IncludeLookupDisplayValueColumns;
       }
       set {
         PropertyManagerInternal.IncludeLookupDisplayValueColumns = value;
@@ -632,8 +603,7 @@ namespace ZenraRa {
     [DefaultValue("GETANDREFRESH")]
     public String InitiateOAuth {
       get {
-        string value = PropertyManagerInternal.InitiateOAuth;
-        return value;
+        return PropertyManagerInternal.InitiateOAuth;
       }
       set {
         PropertyManagerInternal.InitiateOAuth = value;
@@ -648,8 +618,7 @@ namespace ZenraRa {
     [DisplayName("Kerberos KDC")]
     public String KerberosKDC {
       get {
-        string value = PropertyManagerInternal.KerberosKDC;
-        return value;
+        return PropertyManagerInternal.KerberosKDC;
       }
       set {
         PropertyManagerInternal.KerberosKDC = value;
@@ -664,8 +633,7 @@ namespace ZenraRa {
     [Description("The Keytab file containing your pairs of Kerberos principals and encrypted keys.")]
     public String KerberosKeytabFile {
       get {
-        string value = PropertyManagerInternal.KerberosKeytabFile;
-        return value;
+        return PropertyManagerInternal.KerberosKeytabFile;
       }
       set {
         PropertyManagerInternal.KerberosKeytabFile = value;
@@ -680,8 +648,7 @@ namespace ZenraRa {
     [Category("Kerberos")]
     public String KerberosRealm {
       get {
-        string value = PropertyManagerInternal.KerberosRealm;
-        return value;
+        return PropertyManagerInternal.KerberosRealm;
       }
       set {
         PropertyManagerInternal.KerberosRealm = value;
@@ -696,8 +663,7 @@ namespace ZenraRa {
     [DisplayName("Kerberos Service KDC")]
     public String KerberosServiceKDC {
       get {
-        string value = PropertyManagerInternal.KerberosServiceKDC;
-        return value;
+        return PropertyManagerInternal.KerberosServiceKDC;
       }
       set {
         PropertyManagerInternal.KerberosServiceKDC = value;
@@ -712,8 +678,7 @@ namespace ZenraRa {
     [DisplayName("Kerberos Service Realm")]
     public String KerberosServiceRealm {
       get {
-        string value = PropertyManagerInternal.KerberosServiceRealm;
-        return value;
+        return PropertyManagerInternal.KerberosServiceRealm;
       }
       set {
         PropertyManagerInternal.KerberosServiceRealm = value;
@@ -728,8 +693,7 @@ namespace ZenraRa {
     [DisplayName("Kerberos SPN")]
     public String KerberosSPN {
       get {
-        string value = PropertyManagerInternal.KerberosSPN;
-        return value;
+        return PropertyManagerInternal.KerberosSPN;
       }
       set {
         PropertyManagerInternal.KerberosSPN = value;
@@ -744,8 +708,7 @@ namespace ZenraRa {
     [Category("Kerberos")]
     public String KerberosTicketCache {
       get {
-        string value = PropertyManagerInternal.KerberosTicketCache;
-        return value;
+        return PropertyManagerInternal.KerberosTicketCache;
       }
       set {
         PropertyManagerInternal.KerberosTicketCache = value;
@@ -760,8 +723,7 @@ namespace ZenraRa {
     [Description("The principal name for the Kerberos Domain Controller. Used in the format host/user@realm.")]
     public String KerberosUser {
       get {
-        string value = PropertyManagerInternal.KerberosUser;
-        return value;
+        return PropertyManagerInternal.KerberosUser;
       }
       set {
         PropertyManagerInternal.KerberosUser = value;
@@ -776,8 +738,7 @@ namespace ZenraRa {
     [DefaultValue(255)]
     public Int32 LimitKeySize {
       get {
-        Int32 value = PropertyManagerInternal.LimitKeySize;
-        return value;
+        return PropertyManagerInternal.LimitKeySize;
       }
       set {
         PropertyManagerInternal.LimitKeySize = value;
@@ -797,8 +758,7 @@ namespace ZenraRa {
     [DefaultValue("%APPDATA%\\EvdeFen\\SharePoint Data Provider\\Schema")]
     public String Location {
       get {
-        string value = PropertyManagerInternal.Location;
-        return value;
+        return PropertyManagerInternal.Location;
       }
       set {
         PropertyManagerInternal.Location = value;
@@ -814,8 +774,7 @@ namespace ZenraRa {
     [DisplayName("Logfile")]
     public String Logfile {
       get {
-        string value = PropertyManagerInternal.Logfile;
-        return value;
+        return PropertyManagerInternal.Logfile;
       }
       set {
         PropertyManagerInternal.Logfile = value;
@@ -830,8 +789,7 @@ namespace ZenraRa {
     [DefaultValue("")]
     public String LogModules {
       get {
-        string value = PropertyManagerInternal.LogModules;
-        return value;
+        return PropertyManagerInternal.LogModules;
       }
       set {
         PropertyManagerInternal.LogModules = value;
@@ -846,8 +804,7 @@ namespace ZenraRa {
     [DefaultValue(false)]
     public Boolean MapBigintToVarchar {
       get {
-        Boolean value = PropertyManagerInternal.MapBigintToVarchar;
-        return value;
+        return PropertyManagerInternal.MapBigintToVarchar;
       }
       set {
         PropertyManagerInternal.MapBigintToVarchar = value;
@@ -862,8 +819,7 @@ namespace ZenraRa {
     [DisplayName("Map To Int")]
     public Boolean MapToInt {
       get {
-        Boolean value = PropertyManagerInternal.MapToInt;
-        return value;
+        return PropertyManagerInternal.MapToInt;
       }
       set {
         PropertyManagerInternal.MapToInt = value;
@@ -883,8 +839,7 @@ namespace ZenraRa {
     [DefaultValue("-1")]
     public String MapToLongVarchar {
       get {
-        string value = PropertyManagerInternal.MapToLongVarchar;
-        return value;
+        return PropertyManagerInternal.MapToLongVarchar;
       }
       set {
         PropertyManagerInternal.MapToLongVarchar = value;
@@ -899,8 +854,7 @@ namespace ZenraRa {
     [DisplayName("Map To WVarchar")]
     public Boolean MapToWVarchar {
       get {
-        Boolean value = PropertyManagerInternal.MapToWVarchar;
-        return value;
+        return PropertyManagerInternal.MapToWVarchar;
       }
       set {
         PropertyManagerInternal.MapToWVarchar = value;
@@ -915,8 +869,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public Int32 MaximumColumnSize {
       get {
-        Int32 value = PropertyManagerInternal.MaximumColumnSize;
-        return value;
+        return PropertyManagerInternal.MaximumColumnSize;
       }
       set {
         PropertyManagerInternal.MaximumColumnSize = value;
@@ -931,8 +884,7 @@ namespace ZenraRa {
     [DefaultValue(-1)]
     public Int32 MaxLogFileCount {
       get {
-        Int32 value = PropertyManagerInternal.MaxLogFileCount;
-        return value;
+        return PropertyManagerInternal.MaxLogFileCount;
       }
       set {
         PropertyManagerInternal.MaxLogFileCount = value;
@@ -951,8 +903,7 @@ namespace ZenraRa {
     [Description("Specifies the maximum size of a single log file in bytes. For example, '10 MB'. When the file reaches the limit, the provider creates a new log file with the date and time appended to the name.")]
     public String MaxLogFileSize {
       get {
-        string value = PropertyManagerInternal.MaxLogFileSize;
-        return value;
+        return PropertyManagerInternal.MaxLogFileSize;
       }
       set {
         PropertyManagerInternal.MaxLogFileSize = value;
@@ -967,8 +918,7 @@ namespace ZenraRa {
     [DefaultValue(-1)]
     public Int32 MaxRows {
       get {
-        Int32 value = PropertyManagerInternal.MaxRows;
-        return value;
+        return PropertyManagerInternal.MaxRows;
       }
       set {
         PropertyManagerInternal.MaxRows = value;
@@ -983,8 +933,7 @@ namespace ZenraRa {
     [Description("A token received after authentication to the OAuth network, granting the user access.  The access token is used in place of the user's login ID and password, which stay on the server.")]
     public String OAuthAccessToken {
       get {
-        string value = PropertyManagerInternal.OAuthAccessToken;
-        return value;
+        return PropertyManagerInternal.OAuthAccessToken;
       }
       set {
         PropertyManagerInternal.OAuthAccessToken = value;
@@ -999,8 +948,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public String OAuthClientId {
       get {
-        string value = PropertyManagerInternal.OAuthClientId;
-        return value;
+        return PropertyManagerInternal.OAuthClientId;
       }
       set {
         PropertyManagerInternal.OAuthClientId = value;
@@ -1015,8 +963,7 @@ namespace ZenraRa {
     [Description("Specifies the client secret that was assigned when the custom OAuth application was created. (Also known as the consumer secret ). This secret registers the custom application with the OAuth authorization server.")]
     public String OAuthClientSecret {
       get {
-        string value = PropertyManagerInternal.OAuthClientSecret;
-        return value;
+        return PropertyManagerInternal.OAuthClientSecret;
       }
       set {
         PropertyManagerInternal.OAuthClientSecret = value;
@@ -1049,8 +996,7 @@ namespace ZenraRa {
     [DefaultValue("CODE")]
     public String OAuthGrantType {
       get {
-        string value = PropertyManagerInternal.OAuthGrantType;
-        return value;
+        return PropertyManagerInternal.OAuthGrantType;
       }
       set {
         PropertyManagerInternal.OAuthGrantType = value;
@@ -1070,8 +1016,7 @@ namespace ZenraRa {
     [DisplayName("OAuth JWT Cert")]
     public String OAuthJWTCert {
       get {
-        string value = PropertyManagerInternal.OAuthJWTCert;
-        return value;
+        return PropertyManagerInternal.OAuthJWTCert;
       }
       set {
         PropertyManagerInternal.OAuthJWTCert = value;
@@ -1087,8 +1032,7 @@ namespace ZenraRa {
     [Description("The password for the OAuth JWT certificate used to access a certificate store that requires a password. If the certificate store does not require a password, leave this property blank.")]
     public String OAuthJWTCertPassword {
       get {
-        string value = PropertyManagerInternal.OAuthJWTCertPassword;
-        return value;
+        return PropertyManagerInternal.OAuthJWTCertPassword;
       }
       set {
         PropertyManagerInternal.OAuthJWTCertPassword = value;
@@ -1109,8 +1053,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public String OAuthJWTCertType {
       get {
-        string value = PropertyManagerInternal.OAuthJWTCertType;
-        return value;
+        return PropertyManagerInternal.OAuthJWTCertType;
       }
       set {
         PropertyManagerInternal.OAuthJWTCertType = value;
@@ -1125,8 +1068,7 @@ namespace ZenraRa {
     [Description("The issuer of the Java Web Token.")]
     public String OAuthJWTIssuer {
       get {
-        string value = PropertyManagerInternal.OAuthJWTIssuer;
-        return value;
+        return PropertyManagerInternal.OAuthJWTIssuer;
       }
       set {
         PropertyManagerInternal.OAuthJWTIssuer = value;
@@ -1141,8 +1083,7 @@ namespace ZenraRa {
     [DefaultValue("")]
     public String OAuthRefreshToken {
       get {
-        string value = PropertyManagerInternal.OAuthRefreshToken;
-        return value;
+        return PropertyManagerInternal.OAuthRefreshToken;
       }
       set {
         PropertyManagerInternal.OAuthRefreshToken = value;
@@ -1158,8 +1099,7 @@ namespace ZenraRa {
     [Category("OAuth")]
     public String OAuthSettingsLocation {
       get {
-        string value = PropertyManagerInternal.OAuthSettingsLocation;
-        return value;
+        return PropertyManagerInternal.OAuthSettingsLocation;
       }
       set {
         PropertyManagerInternal.OAuthSettingsLocation = value;
@@ -1174,8 +1114,7 @@ namespace ZenraRa {
     [DisplayName("OAuth Token Timestamp")]
     public String OAuthTokenTimestamp {
       get {
-        string value = PropertyManagerInternal.OAuthTokenTimestamp;
-        return value;
+        return PropertyManagerInternal.OAuthTokenTimestamp;
       }
       set {
         PropertyManagerInternal.OAuthTokenTimestamp = value;
@@ -1190,8 +1129,7 @@ namespace ZenraRa {
     [Category("OAuth")]
     public String OAuthVerifier {
       get {
-        string value = PropertyManagerInternal.OAuthVerifier;
-        return value;
+        return PropertyManagerInternal.OAuthVerifier;
       }
       set {
         PropertyManagerInternal.OAuthVerifier = value;
@@ -1206,8 +1144,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public Boolean Offline {
       get {
-        Boolean value = PropertyManagerInternal.Offline;
-        return value;
+        return PropertyManagerInternal.Offline;
       }
       set {
         PropertyManagerInternal.Offline = value;
@@ -1226,8 +1163,7 @@ namespace ZenraRa {
     [DisplayName("Other")]
     public String Other {
       get {
-        string value = PropertyManagerInternal.Other;
-        return value;
+        return PropertyManagerInternal.Other;
       }
       set {
         PropertyManagerInternal.Other = value;
@@ -1242,8 +1178,7 @@ namespace ZenraRa {
     [DefaultValue(1000)]
     public Int32 Pagesize {
       get {
-        Int32 value = PropertyManagerInternal.Pagesize;
-        return value;
+        return PropertyManagerInternal.Pagesize;
       }
       set {
         PropertyManagerInternal.Pagesize = value;
@@ -1264,8 +1199,7 @@ namespace ZenraRa {
     [PasswordPropertyText(true)]
     public String Password {
       get {
-        string value = PropertyManagerInternal.Password;
-        return value;
+        return PropertyManagerInternal.Password;
       }
       set {
         PropertyManagerInternal.Password = value;
@@ -1282,8 +1216,7 @@ namespace ZenraRa {
     [DisplayName("Proxy Auth Scheme")]
     public String ProxyAuthScheme {
       get {
-        string value = PropertyManagerInternal.ProxyAuthScheme;
-        return value;
+        return PropertyManagerInternal.ProxyAuthScheme;
       }
       set {
         PropertyManagerInternal.ProxyAuthScheme = value;
@@ -1298,8 +1231,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public Boolean ProxyAutoDetect {
       get {
-        Boolean value = PropertyManagerInternal.ProxyAutoDetect;
-        return value;
+        return PropertyManagerInternal.ProxyAutoDetect;
       }
       set {
         PropertyManagerInternal.ProxyAutoDetect = value;
@@ -1314,8 +1246,7 @@ namespace ZenraRa {
     [Category("Proxy")]
     public String ProxyExceptions {
       get {
-        string value = PropertyManagerInternal.ProxyExceptions;
-        return value;
+        return PropertyManagerInternal.ProxyExceptions;
       }
       set {
         PropertyManagerInternal.ProxyExceptions = value;
@@ -1334,8 +1265,7 @@ namespace ZenraRa {
     [DisplayName("Proxy Password")]
     public String ProxyPassword {
       get {
-        string value = PropertyManagerInternal.ProxyPassword;
-        return value;
+        return PropertyManagerInternal.ProxyPassword;
       }
       set {
         PropertyManagerInternal.ProxyPassword = value;
@@ -1354,8 +1284,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public Int32 ProxyPort {
       get {
-        Int32 value = PropertyManagerInternal.ProxyPort;
-        return value;
+        return PropertyManagerInternal.ProxyPort;
       }
       set {
         PropertyManagerInternal.ProxyPort = value;
@@ -1370,8 +1299,7 @@ namespace ZenraRa {
     [Description("The hostname or IP address of the proxy server that you want to route HTTP traffic through.")]
     public String ProxyServer {
       get {
-        string value = PropertyManagerInternal.ProxyServer;
-        return value;
+        return PropertyManagerInternal.ProxyServer;
       }
       set {
         PropertyManagerInternal.ProxyServer = value;
@@ -1388,8 +1316,7 @@ namespace ZenraRa {
     [Category("Proxy")]
     public String ProxySSLType {
       get {
-        string value = PropertyManagerInternal.ProxySSLType;
-        return value;
+        return PropertyManagerInternal.ProxySSLType;
       }
       set {
         PropertyManagerInternal.ProxySSLType = value;
@@ -1404,8 +1331,7 @@ namespace ZenraRa {
     [Description("The username of a user account registered with the proxy server specified in the ProxyServer connection property.")]
     public String ProxyUser {
       get {
-        string value = PropertyManagerInternal.ProxyUser;
-        return value;
+        return PropertyManagerInternal.ProxyUser;
       }
       set {
         PropertyManagerInternal.ProxyUser = value;
@@ -1420,8 +1346,7 @@ namespace ZenraRa {
     [Description("Specifies the pseudocolumns to expose as table columns. Use the format 'TableName=ColumnName;TableName=ColumnName'. The default is an empty string, which disables this property.")]
     public String PseudoColumns {
       get {
-        string value = PropertyManagerInternal.PseudoColumns;
-        return value;
+        return PropertyManagerInternal.PseudoColumns;
       }
       set {
         PropertyManagerInternal.PseudoColumns = value;
@@ -1436,8 +1361,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public Boolean Readonly {
       get {
-        Boolean value = PropertyManagerInternal.Readonly;
-        return value;
+        return PropertyManagerInternal.Readonly;
       }
       set {
         PropertyManagerInternal.Readonly = value;
@@ -1475,8 +1399,7 @@ namespace ZenraRa {
     [Category("Schema")]
     public String Schema {
       get {
-        string value = PropertyManagerInternal.Schema;
-        return value;
+        return PropertyManagerInternal.Schema;
       }
       set {
         PropertyManagerInternal.Schema = value;
@@ -1493,8 +1416,7 @@ namespace ZenraRa {
     [Description("The scope used for the OAuth flow to access data from the Application.")]
     public String Scope {
       get {
-        string value = PropertyManagerInternal.Scope;
-        return value;
+        return PropertyManagerInternal.Scope;
       }
       set {
         PropertyManagerInternal.Scope = value;
@@ -1516,8 +1438,7 @@ namespace ZenraRa {
     [Description("The edition of SharePoint being used. Set either SharePoint Online or SharePoint On-Premise.")]
     public String SharePointEdition {
       get {
-        string value = PropertyManagerInternal.SharePointEdition;
-        return value;
+        return PropertyManagerInternal.SharePointEdition;
       }
       set {
         PropertyManagerInternal.SharePointEdition = value;
@@ -1532,8 +1453,7 @@ namespace ZenraRa {
     [Description("Boolean determining if hidden columns should be shown or not. If false, all hidden columns will be removed from the column listing.")]
     public Boolean ShowHiddenColumns {
       get {
-        Boolean value = PropertyManagerInternal.ShowHiddenColumns;
-        return value;
+        return PropertyManagerInternal.ShowHiddenColumns;
       }
       set {
         PropertyManagerInternal.ShowHiddenColumns = value;
@@ -1548,8 +1468,7 @@ namespace ZenraRa {
     [Category("")]
     public Boolean ShowPredefinedColumns {
       get {
-        Boolean value = PropertyManagerInternal.ShowPredefinedColumns;
-        return value;
+        return PropertyManagerInternal.ShowPredefinedColumns;
       }
       set {
         PropertyManagerInternal.ShowPredefinedColumns = value;
@@ -1564,8 +1483,7 @@ namespace ZenraRa {
     [Description("Indicates whether to include the list version views during metadata discovery. This property applies only to the SOAP schema.")]
     public Boolean ShowVersionViews {
       get {
-        Boolean value = PropertyManagerInternal.ShowVersionViews;
-        return value;
+        return PropertyManagerInternal.ShowVersionViews;
       }
       set {
         PropertyManagerInternal.ShowVersionViews = value;
@@ -1585,8 +1503,7 @@ namespace ZenraRa {
     [Category("SSL")]
     public String SSLClientCert {
       get {
-        string value = PropertyManagerInternal.SSLClientCert;
-        return value;
+        return PropertyManagerInternal.SSLClientCert;
       }
       set {
         PropertyManagerInternal.SSLClientCert = value;
@@ -1602,8 +1519,7 @@ namespace ZenraRa {
     [Description("Specifes the password required to access the TLS/SSL client certificate store. Use this property if the selected certificate store type requires a password for access.")]
     public String SSLClientCertPassword {
       get {
-        string value = PropertyManagerInternal.SSLClientCertPassword;
-        return value;
+        return PropertyManagerInternal.SSLClientCertPassword;
       }
       set {
         PropertyManagerInternal.SSLClientCertPassword = value;
@@ -1618,8 +1534,7 @@ namespace ZenraRa {
     [Description("Specifes the subject of the TLS/SSL client certificate to locate it in the certificate store.  Use a comma-separated list of distinguished name fields, such as CN=www.server.com, C=US. The wildcard * selects the first certificate in the store.")]
     public String SSLClientCertSubject {
       get {
-        string value = PropertyManagerInternal.SSLClientCertSubject;
-        return value;
+        return PropertyManagerInternal.SSLClientCertSubject;
       }
       set {
         PropertyManagerInternal.SSLClientCertSubject = value;
@@ -1636,8 +1551,7 @@ namespace ZenraRa {
     [TypeConverter(typeof(SharePointConnectionStringBuilderConverter))]
     public String SSLClientCertType {
       get {
-        string value = PropertyManagerInternal.SSLClientCertType;
-        return value;
+        return PropertyManagerInternal.SSLClientCertType;
       }
       set {
         PropertyManagerInternal.SSLClientCertType = value;
@@ -1653,8 +1567,7 @@ namespace ZenraRa {
     [Description("Specifies the certificate to be accepted from the server when connecting using TLS/SSL.")]
     public String SSLServerCert {
       get {
-        string value = PropertyManagerInternal.SSLServerCert;
-        return value;
+        return PropertyManagerInternal.SSLServerCert;
       }
       set {
         PropertyManagerInternal.SSLServerCert = value;
@@ -1669,8 +1582,7 @@ namespace ZenraRa {
     [DefaultValue("")]
     public String SSODomain {
       get {
-        string value = PropertyManagerInternal.SSODomain;
-        return value;
+        return PropertyManagerInternal.SSODomain;
       }
       set {
         PropertyManagerInternal.SSODomain = value;
@@ -1685,8 +1597,7 @@ namespace ZenraRa {
     [DisplayName("SSO Login URL")]
     public String SSOLoginURL {
       get {
-        string value = PropertyManagerInternal.SSOLoginURL;
-        return value;
+        return PropertyManagerInternal.SSOLoginURL;
       }
       set {
         PropertyManagerInternal.SSOLoginURL = value;
@@ -1701,8 +1612,7 @@ namespace ZenraRa {
     [Category("SSO")]
     public String SSOProperties {
       get {
-        string value = PropertyManagerInternal.SSOProperties;
-        return value;
+        return PropertyManagerInternal.SSOProperties;
       }
       set {
         PropertyManagerInternal.SSOProperties = value;
@@ -1721,8 +1631,7 @@ namespace ZenraRa {
     [Category("OAuth")]
     public String State {
       get {
-        string value = PropertyManagerInternal.State;
-        return value;
+        return PropertyManagerInternal.State;
       }
       set {
         PropertyManagerInternal.State = value;
@@ -1737,8 +1646,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public String STSURL {
       get {
-        string value = PropertyManagerInternal.STSURL;
-        return value;
+        return PropertyManagerInternal.STSURL;
       }
       set {
         PropertyManagerInternal.STSURL = value;
@@ -1753,8 +1661,7 @@ namespace ZenraRa {
     [Category("Schema")]
     public String Tables {
       get {
-        string value = PropertyManagerInternal.Tables;
-        return value;
+        return PropertyManagerInternal.Tables;
       }
       set {
         PropertyManagerInternal.Tables = value;
@@ -1773,8 +1680,7 @@ namespace ZenraRa {
     [Category("")]
     public Int32 Timeout {
       get {
-        Int32 value = PropertyManagerInternal.Timeout;
-        return value;
+        return PropertyManagerInternal.Timeout;
       }
       set {
         PropertyManagerInternal.Timeout = value;
@@ -1789,8 +1695,7 @@ namespace ZenraRa {
     [Category("")]
     public Boolean UpperCaseIdentifiers {
       get {
-        Boolean value = PropertyManagerInternal.UpperCaseIdentifiers;
-        return value;
+        return PropertyManagerInternal.UpperCaseIdentifiers;
       }
       set {
         PropertyManagerInternal.UpperCaseIdentifiers = value;
@@ -1806,8 +1711,7 @@ namespace ZenraRa {
     [Category("Authentication")]
     public String URL {
       get {
-        string value = PropertyManagerInternal.URL;
-        return value;
+        return PropertyManagerInternal.URL;
       }
       set {
         PropertyManagerInternal.URL = value;
@@ -1822,8 +1726,7 @@ namespace ZenraRa {
     [Category("")]
     public Boolean UseDisplayNames {
       get {
-        Boolean value = PropertyManagerInternal.UseDisplayNames;
-        return value;
+        return PropertyManagerInternal.UseDisplayNames;
       }
       set {
         PropertyManagerInternal.UseDisplayNames = value;
@@ -1838,8 +1741,7 @@ namespace ZenraRa {
     [Description("Boolean determining if the list's EntityTypeName field should be used as the table name during metadata discovery instead of the Title field. This property applies only to the REST schema.")]
     public Boolean UseEntityTypeName {
       get {
-        Boolean value = PropertyManagerInternal.UseEntityTypeName;
-        return value;
+        return PropertyManagerInternal.UseEntityTypeName;
       }
       set {
         PropertyManagerInternal.UseEntityTypeName = value;
@@ -1858,8 +1760,7 @@ namespace ZenraRa {
     [Category("")]
     public Boolean UseNTLMV1 {
       get {
-        Boolean value = PropertyManagerInternal.UseNTLMV1;
-        return value;
+        return PropertyManagerInternal.UseNTLMV1;
       }
       set {
         PropertyManagerInternal.UseNTLMV1 = value;
@@ -1875,8 +1776,7 @@ namespace ZenraRa {
     [Category("Authentication")]
     public String User {
       get {
-        string value = PropertyManagerInternal.User;
-        return value;
+        return PropertyManagerInternal.User;
       }
       set {
         PropertyManagerInternal.User = value;
@@ -1891,8 +1791,7 @@ namespace ZenraRa {
     [Category("")]
     public String UserDefinedViews {
       get {
-        string value = PropertyManagerInternal.UserDefinedViews;
-        return value;
+        return PropertyManagerInternal.UserDefinedViews;
       }
       set {
         PropertyManagerInternal.UserDefinedViews = value;
@@ -1907,8 +1806,7 @@ namespace ZenraRa {
     [DisplayName("Use Simple Names")]
     public Boolean UseSimpleNames {
       get {
-        Boolean value = PropertyManagerInternal.UseSimpleNames;
-        return value;
+        return PropertyManagerInternal.UseSimpleNames;
       }
       set {
         PropertyManagerInternal.UseSimpleNames = value;
@@ -1927,8 +1825,7 @@ namespace ZenraRa {
     [RefreshProperties(RefreshProperties.All)]
     public String Verbosity {
       get {
-        string value = PropertyManagerInternal.Verbosity;
-        return value;
+        return PropertyManagerInternal.Verbosity;
       }
       set {
         PropertyManagerInternal.Verbosity = value;
@@ -1943,8 +1840,7 @@ namespace ZenraRa {
     [Category("Schema")]
     public String Views {
       get {
-        string value = PropertyManagerInternal.Views;
-        return value;
+        return PropertyManagerInternal.Views;
       }
       set {
         PropertyManagerInternal.Views = value;

@@ -6,8 +6,7 @@ namespace drarozo {
 	/// </summary>
 	internal static class cIB { 
 		public static bool T() { 
-			bool result = false;
-			return result; 
+			return false; 
 		} 
 	}
 }

@@ -21,36 +21,31 @@ namespace rso200I
 		[System.Runtime.CompilerServices.SpecialName]
 		public int X()
 		{
-			int result = code;
-			return result;
+			return code;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
 		public string w()
 		{
-			string result = sqlState;
-			return result;
+			return sqlState;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
 		public string j()
 		{
-			string result = nativeError;
-			return result;
+			return nativeError;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
 		public string H()
 		{
-			string result = subclassOrigin;
-			return result;
+			return subclassOrigin;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
 		public string d()
 		{
-			string result = errorMessage;
-			return result;
+			return errorMessage;
 		}
 
 		/// <summary>
@@ -124,8 +119,7 @@ namespace rso200I
 				"IM011",
 				"IM012"
 			};
-			string result = (Array.IndexOf(array, sqlState) <= -1) ? "ISO 9075" : "ODBC 3.0";
-			return result;
+			return (Array.IndexOf(array, sqlState) <= -1) ? "ISO 9075" : "ODBC 3.0";
 		}
 
 		/// <summary>
@@ -137,8 +131,7 @@ namespace rso200I
 			DiagnosticRecord copy = new DiagnosticRecord(this);
 			copy.subclassOrigin = ((subclassOriginValue != null) ? subclassOriginValue : string.Empty);
 			copy.errorMessage = ((errorMessage != null) ? errorMessage : string.Empty);
-			DiagnosticRecord result = copy;
-			return result;
+			return copy;
 		}
 
 		/// <summary>
