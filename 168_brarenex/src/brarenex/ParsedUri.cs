@@ -16,14 +16,12 @@ internal class ParsedUri
 
     public string GetHost()
     {
-        var host = this.uri.Host;
-        return host;
+        return this.uri.Host;
     }
 
     public string GetAbsolutePath()
     {
-        var absolutePath = this.uri.AbsolutePath;
-        return absolutePath;
+        return this.uri.AbsolutePath;
     }
 
     /// <summary>
@@ -31,26 +29,22 @@ internal class ParsedUri
     /// </summary>
     public string GetLocalPath()
     {
-        var localPath = this.uri.LocalPath;
-        return localPath;
+        return this.uri.LocalPath;
     }
 
     public int GetPort()
     {
-        var port = this.uri.Port;
-        return port;
+        return this.uri.Port;
     }
 
     public string GetScheme()
     {
-        var scheme = this.uri.Scheme;
-        return scheme;
+        return this.uri.Scheme;
     }
 
     public bool IsDefaultPort()
     {
-        var isDefaultPort = this.uri.IsDefaultPort;
-        return isDefaultPort;
+        return this.uri.IsDefaultPort;
     }
 }
 }
