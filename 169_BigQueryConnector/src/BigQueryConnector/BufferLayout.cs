@@ -44,32 +44,27 @@ internal class BufferLayout
 
     public static BufferLayout GetTypeIdLayout()
     {
-        BufferLayout layout = typeIdLayout;
-        return layout;
+        return typeIdLayout;
     }
 
     public static BufferLayout GetOffsetLayout()
     {
-        BufferLayout layout = offsetLayout;
-        return layout;
+        return offsetLayout;
     }
 
     public static BufferLayout GetValidityLayout()
     {
-        BufferLayout layout = validityLayout;
-        return layout;
+        return validityLayout;
     }
 
     public static BufferLayout GetBooleanLayout()
     {
-        BufferLayout layout = booleanLayout;
-        return layout;
+        return booleanLayout;
     }
 
     public static BufferLayout GetLayout8()
     {
-        BufferLayout layout = FromBitWidth(8);
-        return layout;
+        return FromBitWidth(8);
     }
 
     public BufferLayout(int layoutType, int width)

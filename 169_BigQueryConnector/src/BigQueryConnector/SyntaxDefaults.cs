@@ -7,8 +7,7 @@ namespace BigQueryConnector
 
         public virtual char EscapeChar()
         {
-            char b = '\\';
-            return b;
+            return '\\';
         }
 
         public virtual string[] IdentifierPrefixes()

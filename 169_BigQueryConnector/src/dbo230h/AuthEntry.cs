@@ -26,20 +26,17 @@ namespace dbo230h
 
     public string GetName()
     {
-      string result = name;
-      return result;
+      return name;
     }
 
     public string GetValue()
     {
-      string result = value;
-      return result;
+      return value;
     }
 
     public bool IsEnabled()
     {
-      bool result = enabled;
-      return result;
+      return enabled;
     }
 
     /// <summary>

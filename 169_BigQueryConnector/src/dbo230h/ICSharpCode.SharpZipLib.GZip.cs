@@ -49,8 +49,7 @@ internal sealed class Crc32
 	}
 	public uint Value()
 	{
-		uint result = this.crc ^ 4294967295u;
-		return result;
+		return this.crc ^ 4294967295u;
 	}
 	private uint crc = 4294967295u;
 }
@@ -157,8 +156,7 @@ internal class InputWindow
 	}
 	public byte GetIndexByte(int index)
 	{
-		byte b = this.buffer[this.bufferOffset + this.pos + index];
-		return b;
+		return this.buffer[this.bufferOffset + this.pos + index];
 	}
 	public uint GetMatchLen(int index, uint distance, uint limit)
 	{
@@ -180,8 +178,7 @@ internal class InputWindow
 	}
 	public uint GetNumAvailableBytes()
 	{
-		uint available = this.streamPos - this.pos;
-		return available;
+		return this.streamPos - this.pos;
 	}
 	public void ReduceOffsets(int subValue)
 	{
