@@ -97,8 +97,7 @@ namespace reo150R {
     /// "Offline=False", because a bool formats as "True" or "False".
     /// </summary>
     public string GetDefaultConnectionString() {
-      string result = string.Format("Offline={0}",Offline);
-      return result;
+      return string.Format("Offline={0}",Offline);
     }
 
     /// <summary>
@@ -114,8 +113,7 @@ namespace reo150R {
     [DisplayName("Auto Cache")]
     public bool AutoCache {
       get {
-        bool result = this.autoCache;
-        return result;
+        return this.autoCache;
       }
       set {
         this.autoCache = value;
@@ -130,8 +128,7 @@ namespace reo150R {
     [DisplayName("Cache Connection")]
     public string CacheConnection {
       get {
-        string result = cacheConnection;
-        return result;
+        return cacheConnection;
       }
       set {
         cacheConnection = value;
@@ -146,8 +143,7 @@ namespace reo150R {
     [Category("Caching")]
     public string CacheLocation {
       get {
-        string result = cacheLocation;
-        return result;
+        return cacheLocation;
       }
       set {
         cacheLocation = value;
@@ -162,8 +158,7 @@ namespace reo150R {
     [DisplayName("Cache Metadata")]
     public bool CacheMetadata {
       get {
-        bool result = cacheMetadata;
-        return result;
+        return cacheMetadata;
       }
       set {
         cacheMetadata = value;
@@ -178,8 +173,7 @@ namespace reo150R {
     [Category("")]
     public string EmailService {
       get {
-        string result = emailService;
-        return result;
+        return emailService;
       }
       set {
         emailService = value;
@@ -195,8 +189,7 @@ namespace reo150R {
     [PasswordPropertyText(true)]
     public string FirewallPassword {
       get {
-        string result = firewallPassword;
-        return result;
+        return firewallPassword;
       }
       set {
         firewallPassword = value;
@@ -211,8 +204,7 @@ namespace reo150R {
     [DefaultValue("")]
     public string FirewallPort {
       get {
-        string result = firewallPort;
-        return result;
+        return firewallPort;
       }
       set {
         firewallPort = value;
@@ -227,8 +219,7 @@ namespace reo150R {
     [DisplayName("Firewall Server")]
     public string FirewallServer {
       get {
-        string result = this.firewallServer;
-        return result;
+        return this.firewallServer;
       }
       set {
         this.firewallServer = value;
@@ -249,8 +240,7 @@ namespace reo150R {
     [RefreshProperties(RefreshProperties.All)]
     public string FirewallType {
       get {
-        string result = firewallType;
-        return result;
+        return firewallType;
       }
       set {
         firewallType = value;
@@ -265,8 +255,7 @@ namespace reo150R {
     [Description("The user name to authenticate with the firewall.")]
     public string FirewallUser {
       get {
-        string result = firewallUser;
-        return result;
+        return firewallUser;
       }
       set {
         firewallUser = value;
@@ -281,8 +270,7 @@ namespace reo150R {
     [DefaultValue(false)]
     public bool IncludeDualTable {
       get {
-        bool result = includeDualTable;
-        return result;
+        return includeDualTable;
       }
       set {
         includeDualTable = value;
@@ -297,8 +285,7 @@ namespace reo150R {
     [DisplayName("Keep Alive")]
     public string KeepAlive {
       get {
-        string result = keepAlive;
-        return result;
+        return keepAlive;
       }
       set {
         keepAlive = value;
@@ -313,8 +300,7 @@ namespace reo150R {
     [DisplayName("Limit Key Size")]
     public string LimitKeySize {
       get {
-        string result = limitKeySize;
-        return result;
+        return limitKeySize;
       }
       set {
         limitKeySize = value;
@@ -331,8 +317,7 @@ namespace reo150R {
     [DisplayName("List Mailboxes")]
     public string ListMailboxes {
       get {
-        string result = listMailboxes;
-        return result;
+        return listMailboxes;
       }
       set {
         listMailboxes = value;
@@ -348,8 +333,7 @@ namespace reo150R {
     [Category("Schema")]
     public string Location {
       get {
-        string result = location;
-        return result;
+        return location;
       }
       set {
         location = value;
@@ -365,8 +349,7 @@ namespace reo150R {
     [Category("Logging")]
     public string Logfile {
       get {
-        string result = logfile;
-        return result;
+        return logfile;
       }
       set {
         logfile = value;
@@ -381,8 +364,7 @@ namespace reo150R {
     [RefreshProperties(RefreshProperties.All)]
     public bool MapToInt {
       get {
-        bool result = mapToInt;
-        return result;
+        return mapToInt;
       }
       set {
         mapToInt = value;
@@ -397,8 +379,7 @@ namespace reo150R {
     [Category("")]
     public string MapToLongVarchar {
       get {
-        string result = mapToLongVarchar;
-        return result;
+        return mapToLongVarchar;
       }
       set {
         mapToLongVarchar = value;
@@ -413,8 +394,7 @@ namespace reo150R {
     [RefreshProperties(RefreshProperties.All)]
     public bool MapToWVarchar {
       get {
-        bool result = mapToWVarchar;
-        return result;
+        return mapToWVarchar;
       }
       set {
         mapToWVarchar = value;
@@ -429,8 +409,7 @@ namespace reo150R {
     [DisplayName("Maximum Column Size")]
     public string MaximumColumnSize {
       get {
-        string result = maximumColumnSize;
-        return result;
+        return maximumColumnSize;
       }
       set {
         maximumColumnSize = value;
@@ -445,8 +424,7 @@ namespace reo150R {
     [Category("Logging")]
     public string MaxLogFileSize {
       get {
-        string result = maxLogFileSize;
-        return result;
+        return maxLogFileSize;
       }
       set {
         maxLogFileSize = value;
@@ -461,8 +439,7 @@ namespace reo150R {
     [Description("Use offline mode to get the data from the cache instead of the live source.")]
     public bool Offline {
       get {
-        bool result = offline;
-        return result;
+        return offline;
       }
       set {
         offline = value;
@@ -477,8 +454,7 @@ namespace reo150R {
     [RefreshProperties(RefreshProperties.All)]
     public string Other {
       get {
-        string result = other;
-        return result;
+        return other;
       }
       set {
         other = value;
@@ -499,8 +475,7 @@ namespace reo150R {
     [DisplayName("Password")]
     public string Password {
       get {
-        string result = password;
-        return result;
+        return password;
       }
       set {
         password = value;
@@ -516,8 +491,7 @@ namespace reo150R {
     [Description("The port of the mail server. The default value is 143 for IMAP and 110 for POP.")]
     public string Port {
       get {
-        string result = port;
-        return result;
+        return port;
       }
       set {
         port = value;
@@ -535,8 +509,7 @@ namespace reo150R {
     [ConnectionSettingAttribute]
     public string Protocol {
       get {
-        string result = protocol;
-        return result;
+        return protocol;
       }
       set {
         protocol = value;
@@ -553,8 +526,7 @@ namespace reo150R {
     [DisplayName("Proxy Auth Scheme")]
     public string ProxyAuthScheme {
       get {
-        string result = proxyAuthScheme;
-        return result;
+        return proxyAuthScheme;
       }
       set {
         proxyAuthScheme = value;
@@ -573,8 +545,7 @@ namespace reo150R {
     [Description("This indicates whether to use the default system proxy settings or not. Set ProxyAutoDetect to FALSE to use custom proxy settings. This  takes precedence over other proxy settings.")]
     public bool ProxyAutoDetect {
       get {
-        bool result = proxyAutoDetect;
-        return result;
+        return proxyAutoDetect;
       }
       set {
         proxyAutoDetect = value;
@@ -590,8 +561,7 @@ namespace reo150R {
     [Description("A password, if authenticating with a proxy server.")]
     public string ProxyPassword {
       get {
-        string result = proxyPassword;
-        return result;
+        return proxyPassword;
       }
       set {
         proxyPassword = value;
@@ -606,8 +576,7 @@ namespace reo150R {
     [DefaultValue("")]
     public string ProxyPort {
       get {
-        string result = proxyPort;
-        return result;
+        return proxyPort;
       }
       set {
         proxyPort = value;
@@ -622,8 +591,7 @@ namespace reo150R {
     [Description("If a proxy server is given, then the HTTP request is sent to the proxy instead of the specified server.")]
     public string ProxyServer {
       get {
-        string result = proxyServer;
-        return result;
+        return proxyServer;
       }
       set {
         proxyServer = value;
@@ -640,8 +608,7 @@ namespace reo150R {
     [DefaultValue("")]
     public string ProxySSLType {
       get {
-        string result = proxySslType;
-        return result;
+        return proxySslType;
       }
       set {
         proxySslType = value;
@@ -656,8 +623,7 @@ namespace reo150R {
     [Description("A user name, if authentication is to be used for the proxy.")]
     public string ProxyUser {
       get {
-        string result = proxyUser;
-        return result;
+        return proxyUser;
       }
       set {
         proxyUser = value;
@@ -672,8 +638,7 @@ namespace reo150R {
     [DisplayName("Pseudo Columns")]
     public string PseudoColumns {
       get {
-        string result = pseudoColumns;
-        return result;
+        return pseudoColumns;
       }
       set {
         pseudoColumns = value;
@@ -688,8 +653,7 @@ namespace reo150R {
     [RefreshProperties(RefreshProperties.All)]
     public string QueryCache {
       get {
-        string result = queryCache;
-        return result;
+        return queryCache;
       }
       set {
         queryCache = value;
@@ -704,8 +668,7 @@ namespace reo150R {
     [RefreshProperties(RefreshProperties.All)]
     public bool Readonly {
       get {
-        bool result = isReadonly;
-        return result;
+        return isReadonly;
       }
       set {
         isReadonly = value;
@@ -737,8 +700,7 @@ namespace reo150R {
     [ConnectionSettingAttribute]
     public string Server {
       get {
-        string result = server;
-        return result;
+        return server;
       }
       set {
         server = value;
@@ -754,8 +716,7 @@ namespace reo150R {
     [ConnectionSettingAttribute]
     public string SMTPPort {
       get {
-        string result = smtpPort;
-        return result;
+        return smtpPort;
       }
       set {
         smtpPort = value;
@@ -771,8 +732,7 @@ namespace reo150R {
     [ConnectionSettingAttribute]
     public string SMTPServer {
       get {
-        string result = smtpServer;
-        return result;
+        return smtpServer;
       }
       set {
         smtpServer = value;
@@ -788,8 +748,7 @@ namespace reo150R {
     [RefreshProperties(RefreshProperties.All)]
     public string SSLCert {
       get {
-        string result = sslCert;
-        return result;
+        return sslCert;
       }
       set {
         sslCert = value;
@@ -804,8 +763,7 @@ namespace reo150R {
     [DisplayName("Tables")]
     public string Tables {
       get {
-        string result = tables;
-        return result;
+        return tables;
       }
       set {
         tables = value;
@@ -820,8 +778,7 @@ namespace reo150R {
     [DisplayName("Timeout")]
     public string Timeout {
       get {
-        string result = timeout;
-        return result;
+        return timeout;
       }
       set {
         timeout = value;
@@ -836,8 +793,7 @@ namespace reo150R {
     [Category("")]
     public string UIDMode {
       get {
-        string result = uidMode;
-        return result;
+        return uidMode;
       }
       set {
         uidMode = value;
@@ -852,8 +808,7 @@ namespace reo150R {
     [Category("")]
     public bool UpperCaseIdentifiers {
       get {
-        bool result = upperCaseIdentifiers;
-        return result;
+        return upperCaseIdentifiers;
       }
       set {
         upperCaseIdentifiers = value;
@@ -869,8 +824,7 @@ namespace reo150R {
     [ConnectionSettingAttribute]
     public string User {
       get {
-        string result = user;
-        return result;
+        return user;
       }
       set {
         user = value;
@@ -885,8 +839,7 @@ namespace reo150R {
     [Description("The verbosity level that determines the amount of detail included in the log file.")]
     public string Verbosity {
       get {
-        string result = verbosity;
-        return result;
+        return verbosity;
       }
       set {
         verbosity = value;
