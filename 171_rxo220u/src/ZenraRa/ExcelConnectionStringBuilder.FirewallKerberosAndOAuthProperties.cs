@@ -23,8 +23,7 @@ namespace ZenraRa {
 			// The getter reads the backing field, not the keyword dictionary. The value shown here
 			// is whatever the setter last stored.
 			get {
-				var value = _ExcelFile;
-				return value;
+				return _ExcelFile;
 			}
 			// The backing field is assigned before SetValue, so the getter already returns the new
 			// value if anything reads the property during SetValue.
@@ -42,8 +41,7 @@ namespace ZenraRa {
 		[RefreshProperties(RefreshProperties.All)]
 		public string FirewallPassword {
 			get {
-				var value = _FirewallPassword;
-				return value;
+				return _FirewallPassword;
 			}
 			// PasswordPropertyText only masks the value in the property editor. The setter still
 			// writes the plain text into the connection string.
@@ -60,8 +58,7 @@ namespace ZenraRa {
 		[DefaultValue(0)]
 		public int FirewallPort {
 			get {
-				var value = _FirewallPort;
-				return value;
+				return _FirewallPort;
 			}
 			set {
 				_FirewallPort = value;
@@ -76,8 +73,7 @@ namespace ZenraRa {
 		[Description("The name or IP address of a proxy-based firewall.")]
 		public string FirewallServer {
 			get {
-				var value = _FirewallServer;
-				return value;
+				return _FirewallServer;
 			}
 			set {
 				_FirewallServer = value;
@@ -100,8 +96,7 @@ namespace ZenraRa {
 		[Category("Firewall")]
 		public string FirewallType {
 			get {
-				var value = _FirewallType;
-				return value;
+				return _FirewallType;
 			}
 			set {
 				_FirewallType = value;
@@ -116,8 +111,7 @@ namespace ZenraRa {
 		[DefaultValue("")]
 		public string FirewallUser {
 			get {
-				var value = _FirewallUser;
-				return value;
+				return _FirewallUser;
 			}
 			set {
 				_FirewallUser = value;
@@ -136,8 +130,7 @@ namespace ZenraRa {
 		[RefreshProperties(RefreshProperties.All)]
 		public bool HasCrossSheetReferences {
 			get {
-				var value = _HasCrossSheetReferences;
-				return value;
+				return _HasCrossSheetReferences;
 			}
 			set {
 				_HasCrossSheetReferences = value;
@@ -156,8 +149,7 @@ namespace ZenraRa {
 		[DefaultValue("true")]
 		public string Header {
 			get {
-				var value = _Header;
-				return value;
+				return _Header;
 			}
 			// Any text is accepted and written as given. Passing "True" instead of "true" makes
 			// the editor treat the value as changed from its default.
@@ -174,8 +166,7 @@ namespace ZenraRa {
 		[Category("Data")]
 		public bool IgnoreCalcError {
 			get {
-				var value = _IgnoreCalcError;
-				return value;
+				return _IgnoreCalcError;
 			}
 			set {
 				_IgnoreCalcError = value;
@@ -190,8 +181,7 @@ namespace ZenraRa {
 		[RefreshProperties(RefreshProperties.All)]
 		public bool IncludeCustomNames {
 			get {
-				var value = _IncludeCustomNames;
-				return value;
+				return _IncludeCustomNames;
 			}
 			set {
 				_IncludeCustomNames = value;
@@ -210,8 +200,7 @@ namespace ZenraRa {
 		[DisplayName("Include Dropbox Team Resources")]
 		public bool IncludeDropboxTeamResources {
 			get {
-				var value = _IncludeDropboxTeamResources;
-				return value;
+				return _IncludeDropboxTeamResources;
 			}
 			set {
 				_IncludeDropboxTeamResources = value;
@@ -226,8 +215,7 @@ namespace ZenraRa {
 		[DefaultValue(false)]
 		public bool IncludeDualTable {
 			get {
-				var value = _IncludeDualTable;
-				return value;
+				return _IncludeDualTable;
 			}
 			set {
 				_IncludeDualTable = value;
@@ -248,8 +236,7 @@ namespace ZenraRa {
 		[DefaultValue("GETANDREFRESH")]
 		public string InitiateOAuth {
 			get {
-				var value = _InitiateOAuth;
-				return value;
+				return _InitiateOAuth;
 			}
 			set {
 				_InitiateOAuth = value;
@@ -264,8 +251,7 @@ namespace ZenraRa {
 		[Description("The Kerberos Key Distribution Center (KDC) service used to authenticate the user.")]
 		public string KerberosKDC {
 			get {
-				var value = _KerberosKDC;
-				return value;
+				return _KerberosKDC;
 			}
 			set {
 				_KerberosKDC = value;
@@ -280,8 +266,7 @@ namespace ZenraRa {
 		[RefreshProperties(RefreshProperties.All)]
 		public string KerberosKeytabFile {
 			get {
-				var value = _KerberosKeytabFile;
-				return value;
+				return _KerberosKeytabFile;
 			}
 			set {
 				_KerberosKeytabFile = value;
@@ -296,8 +281,7 @@ namespace ZenraRa {
 		[Description("The Kerberos Realm used to authenticate the user with.")]
 		public string KerberosRealm {
 			get {
-				var value = _KerberosRealm;
-				return value;
+				return _KerberosRealm;
 			}
 			set {
 				_KerberosRealm = value;
@@ -312,8 +296,7 @@ namespace ZenraRa {
 		[DefaultValue("")]
 		public string KerberosServiceKDC {
 			get {
-				var value = _KerberosServiceKDC;
-				return value;
+				return _KerberosServiceKDC;
 			}
 			set {
 				_KerberosServiceKDC = value;
@@ -328,8 +311,7 @@ namespace ZenraRa {
 		[Description("The Kerberos realm of the service.")]
 		public string KerberosServiceRealm {
 			get {
-				var value = _KerberosServiceRealm;
-				return value;
+				return _KerberosServiceRealm;
 			}
 			set {
 				_KerberosServiceRealm = value;
@@ -344,8 +326,7 @@ namespace ZenraRa {
 		[DefaultValue("")]
 		public string KerberosSPN {
 			get {
-				var value = _KerberosSPN;
-				return value;
+				return _KerberosSPN;
 			}
 			set {
 				_KerberosSPN = value;
@@ -360,8 +341,7 @@ namespace ZenraRa {
 		[DisplayName("Kerberos Ticket Cache")]
 		public string KerberosTicketCache {
 			get {
-				var value = _KerberosTicketCache;
-				return value;
+				return _KerberosTicketCache;
 			}
 			set {
 				_KerberosTicketCache = value;
@@ -380,8 +360,7 @@ namespace ZenraRa {
 		[RefreshProperties(RefreshProperties.All)]
 		public int LimitKeySize {
 			get {
-				var value = _LimitKeySize;
-				return value;
+				return _LimitKeySize;
 			}
 			set {
 				_LimitKeySize = value;
@@ -401,8 +380,7 @@ namespace ZenraRa {
 		[RefreshProperties(RefreshProperties.All)]
 		public string Location {
 			get {
-				var value = _Location;
-				return value;
+				return _Location;
 			}
 			set {
 				_Location = value;
@@ -418,8 +396,7 @@ namespace ZenraRa {
 		[Category("Logging")]
 		public string Logfile {
 			get {
-				var value = _Logfile;
-				return value;
+				return _Logfile;
 			}
 			set {
 				_Logfile = value;
@@ -434,8 +411,7 @@ namespace ZenraRa {
 		[Category("Logging")]
 		public string LogModules {
 			get {
-				var value = _LogModules;
-				return value;
+				return _LogModules;
 			}
 			set {
 				_LogModules = value;
@@ -450,8 +426,7 @@ namespace ZenraRa {
 		[DisplayName("Map Bigint To Varchar")]
 		public bool MapBigintToVarchar {
 			get {
-				var value = _MapBigintToVarchar;
-				return value;
+				return _MapBigintToVarchar;
 			}
 			set {
 				_MapBigintToVarchar = value;
@@ -466,8 +441,7 @@ namespace ZenraRa {
 		[Description("This property controls whether or not the long type maps to SQL_INTEGER instead of SQL_BIGINT. This property is false by default.")]
 		public bool MapToInt {
 			get {
-				var value = _MapToInt;
-				return value;
+				return _MapToInt;
 			}
 			set {
 				_MapToInt = value;
@@ -486,8 +460,7 @@ namespace ZenraRa {
 		[Description("This property controls whether or not a column is returned as SQL_LONGVARCHAR.")]
 		public string MapToLongVarchar {
 			get {
-				var value = _MapToLongVarchar;
-				return value;
+				return _MapToLongVarchar;
 			}
 			set {
 				_MapToLongVarchar = value;
@@ -502,8 +475,7 @@ namespace ZenraRa {
 		[DisplayName("Map To WVarchar")]
 		public bool MapToWVarchar {
 			get {
-				var value = _MapToWVarchar;
-				return value;
+				return _MapToWVarchar;
 			}
 			set {
 				_MapToWVarchar = value;
@@ -521,8 +493,7 @@ namespace ZenraRa {
 		[Description("The maximum column size.")]
 		public int MaximumColumnSize {
 			get {
-				var value = _MaximumColumnSize;
-				return value;
+				return _MaximumColumnSize;
 			}
 			set {
 				_MaximumColumnSize = value;
@@ -541,8 +512,7 @@ namespace ZenraRa {
 		[DefaultValue(-1)]
 		public int MaxLogFileCount {
 			get {
-				var value = _MaxLogFileCount;
-				return value;
+				return _MaxLogFileCount;
 			}
 			set {
 				_MaxLogFileCount = value;
@@ -561,8 +531,7 @@ namespace ZenraRa {
 		[DefaultValue("100MB")]
 		public string MaxLogFileSize {
 			get {
-				var value = _MaxLogFileSize;
-				return value;
+				return _MaxLogFileSize;
 			}
 			set {
 				_MaxLogFileSize = value;
@@ -581,8 +550,7 @@ namespace ZenraRa {
 		[DisplayName("Max Rows")]
 		public int MaxRows {
 			get {
-				var value = _MaxRows;
-				return value;
+				return _MaxRows;
 			}
 			set {
 				_MaxRows = value;
@@ -602,8 +570,7 @@ namespace ZenraRa {
 		[Category("AWS Authentication")]
 		public string MFASerialNumber {
 			get {
-				var value = _MFASerialNumber;
-				return value;
+				return _MFASerialNumber;
 			}
 			set {
 				_MFASerialNumber = value;
@@ -619,8 +586,7 @@ namespace ZenraRa {
 		[Category("AWS Authentication")]
 		public string MFAToken {
 			get {
-				var value = _MFAToken;
-				return value;
+				return _MFAToken;
 			}
 			set {
 				_MFAToken = value;
@@ -641,8 +607,7 @@ namespace ZenraRa {
 		[Category("Data")]
 		public string NullValueMode {
 			get {
-				var value = _NullValueMode;
-				return value;
+				return _NullValueMode;
 			}
 			set {
 				_NullValueMode = value;
@@ -661,8 +626,7 @@ namespace ZenraRa {
 		[DisplayName("Null Values")]
 		public string NullValues {
 			get {
-				var value = _NullValues;
-				return value;
+				return _NullValues;
 			}
 			set {
 				_NullValues = value;
@@ -677,8 +641,7 @@ namespace ZenraRa {
 		[DisplayName("OAuth Access Token URL")]
 		public string OAuthAccessTokenURL {
 			get {
-				var value = _OAuthAccessTokenURL;
-				return value;
+				return _OAuthAccessTokenURL;
 			}
 			set {
 				_OAuthAccessTokenURL = value;
@@ -693,8 +656,7 @@ namespace ZenraRa {
 		[DefaultValue("")]
 		public string OAuthAuthorizationURL {
 			get {
-				var value = _OAuthAuthorizationURL;
-				return value;
+				return _OAuthAuthorizationURL;
 			}
 			set {
 				_OAuthAuthorizationURL = value;
@@ -709,8 +671,7 @@ namespace ZenraRa {
 		[DefaultValue("")]
 		public string OAuthClientId {
 			get {
-				var value = _OAuthClientId;
-				return value;
+				return _OAuthClientId;
 			}
 			set {
 				_OAuthClientId = value;
@@ -725,8 +686,7 @@ namespace ZenraRa {
 		[RefreshProperties(RefreshProperties.All)]
 		public string OAuthClientSecret {
 			get {
-				var value = _OAuthClientSecret;
-				return value;
+				return _OAuthClientSecret;
 			}
 			set {
 				_OAuthClientSecret = value;
@@ -747,8 +707,7 @@ namespace ZenraRa {
 		[DefaultValue("CODE")]
 		public string OAuthGrantType {
 			get {
-				var value = _OAuthGrantType;
-				return value;
+				return _OAuthGrantType;
 			}
 			set {
 				_OAuthGrantType = value;
@@ -763,8 +722,7 @@ namespace ZenraRa {
 		[DisplayName("OAuth Include Callback URL")]
 		public bool OAuthIncludeCallbackURL {
 			get {
-				var value = _OAuthIncludeCallbackURL;
-				return value;
+				return _OAuthIncludeCallbackURL;
 			}
 			set {
 				_OAuthIncludeCallbackURL = value;
@@ -784,8 +742,7 @@ namespace ZenraRa {
 		[DefaultValue("")]
 		public string OAuthJWTCert {
 			get {
-				var value = _OAuthJWTCert;
-				return value;
+				return _OAuthJWTCert;
 			}
 			set {
 				_OAuthJWTCert = value;
@@ -805,8 +762,7 @@ namespace ZenraRa {
 		[DefaultValue("")]
 		public string OAuthJWTCertPassword {
 			get {
-				var value = _OAuthJWTCertPassword;
-				return value;
+				return _OAuthJWTCertPassword;
 			}
 			set {
 				_OAuthJWTCertPassword = value;
@@ -825,8 +781,7 @@ namespace ZenraRa {
 		[DefaultValue("*")]
 		public string OAuthJWTCertSubject {
 			get {
-				var value = _OAuthJWTCertSubject;
-				return value;
+				return _OAuthJWTCertSubject;
 			}
 			set {
 				_OAuthJWTCertSubject = value;
@@ -847,8 +802,7 @@ namespace ZenraRa {
 		[DefaultValue("USER")]
 		public string OAuthJWTCertType {
 			get {
-				var value = _OAuthJWTCertType;
-				return value;
+				return _OAuthJWTCertType;
 			}
 			set {
 				_OAuthJWTCertType = value;
@@ -863,8 +817,7 @@ namespace ZenraRa {
 		[DefaultValue("")]
 		public string OAuthJWTIssuer {
 			get {
-				var value = _OAuthJWTIssuer;
-				return value;
+				return _OAuthJWTIssuer;
 			}
 			set {
 				_OAuthJWTIssuer = value;
@@ -879,8 +832,7 @@ namespace ZenraRa {
 		[DefaultValue("")]
 		public string OAuthJWTSubject {
 			get {
-				var value = _OAuthJWTSubject;
-				return value;
+				return _OAuthJWTSubject;
 			}
 			set {
 				_OAuthJWTSubject = value;
@@ -899,8 +851,7 @@ namespace ZenraRa {
 		[Description("A comma-separated list of other parameters to submit in the request for the OAuth access token in the format paramname=value.")]
 		public string OAuthParams {
 			get {
-				var value = _OAuthParams;
-				return value;
+				return _OAuthParams;
 			}
 			set {
 				_OAuthParams = value;
@@ -921,8 +872,7 @@ namespace ZenraRa {
 		[DefaultValue("Post")]
 		public string OAuthPasswordGrantMode {
 			get {
-				var value = _OAuthPasswordGrantMode;
-				return value;
+				return _OAuthPasswordGrantMode;
 			}
 			set {
 				_OAuthPasswordGrantMode = value;
@@ -937,8 +887,7 @@ namespace ZenraRa {
 		[Category("OAuth")]
 		public string OAuthRefreshTokenURL {
 			get {
-				var value = _OAuthRefreshTokenURL;
-				return value;
+				return _OAuthRefreshTokenURL;
 			}
 			set {
 				_OAuthRefreshTokenURL = value;

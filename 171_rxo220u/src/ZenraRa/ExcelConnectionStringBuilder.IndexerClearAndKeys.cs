@@ -20,8 +20,7 @@ namespace ZenraRa
       {
         // Reads come from the backing field rather than the base dictionary, so the value seen is
         // whatever Clear or the setter last stored.
-        string __value = this._User;
-        return __value;
+        return this._User;
       }
       set
       {
@@ -46,8 +45,7 @@ namespace ZenraRa
     {
       get
       {
-        string __value = this._UserDefinedViews;
-        return __value;
+        return this._UserDefinedViews;
       }
       set
       {
@@ -70,8 +68,7 @@ namespace ZenraRa
     {
       get
       {
-        bool __value = this._UseVirtualHosting;
-        return __value;
+        return this._UseVirtualHosting;
       }
       set
       {
@@ -94,8 +91,7 @@ namespace ZenraRa
     {
       get
       {
-        string __value = this._Verbosity;
-        return __value;
+        return this._Verbosity;
       }
       set
       {
@@ -116,8 +112,7 @@ namespace ZenraRa
     {
       get
       {
-        string __value = this._Views;
-        return __value;
+        return this._Views;
       }
       set
       {

@@ -23,8 +23,7 @@ namespace ZenraRa
 			// so a value placed in the dictionary directly is not seen here until the setter runs.
 			get
 			{
-				string value = _OAuthRequestTokenURL;
-				return value;
+				return _OAuthRequestTokenURL;
 			}
 			set
 			{
@@ -45,8 +44,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = _OAuthVerifier;
-				return value;
+				return _OAuthVerifier;
 			}
 			set
 			{
@@ -70,8 +68,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = _OAuthVersion;
-				return value;
+				return _OAuthVersion;
 			}
 			set
 			{
@@ -95,8 +92,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				bool value = _Offline;
-				return value;
+				return _Offline;
 			}
 			set
 			{
@@ -114,8 +110,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = _OracleNamespace;
-				return value;
+				return _OracleNamespace;
 			}
 			set
 			{
@@ -135,8 +130,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = _Orientation;
-				return value;
+				return _Orientation;
 			}
 			set
 			{
@@ -157,8 +151,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = _Other;
-				return value;
+				return _Other;
 			}
 			set
 			{
@@ -182,8 +175,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = _Password;
-				return value;
+				return _Password;
 			}
 			set
 			{
@@ -201,8 +193,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = _ProjectId;
-				return value;
+				return _ProjectId;
 			}
 			set
 			{
@@ -222,8 +213,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = _ProxyAuthScheme;
-				return value;
+				return _ProxyAuthScheme;
 			}
 			set
 			{
@@ -245,8 +235,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				bool value = _ProxyAutoDetect;
-				return value;
+				return _ProxyAutoDetect;
 			}
 			set
 			{
@@ -267,8 +256,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = _ProxyExceptions;
-				return value;
+				return _ProxyExceptions;
 			}
 			set
 			{
@@ -287,8 +275,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = _ProxyPassword;
-				return value;
+				return _ProxyPassword;
 			}
 			set
 			{
@@ -310,8 +297,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				int value = _ProxyPort;
-				return value;
+				return _ProxyPort;
 			}
 			set
 			{
@@ -329,8 +315,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = _ProxyServer;
-				return value;
+				return _ProxyServer;
 			}
 			set
 			{
@@ -350,8 +335,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = _ProxySSLType;
-				return value;
+				return _ProxySSLType;
 			}
 			set
 			{
@@ -369,8 +353,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = _ProxyUser;
-				return value;
+				return _ProxyUser;
 			}
 			set
 			{
@@ -388,8 +371,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = _PseudoColumns;
-				return value;
+				return _PseudoColumns;
 			}
 			set
 			{
@@ -407,8 +389,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				bool value = _Readonly;
-				return value;
+				return _Readonly;
 			}
 			set
 			{
@@ -426,8 +407,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				bool value = _Recalculate;
-				return value;
+				return _Recalculate;
 			}
 			set
 			{
@@ -445,8 +425,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = _Region;
-				return value;
+				return _Region;
 			}
 			set
 			{
@@ -468,8 +447,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				int value = _RowScanDepth;
-				return value;
+				return _RowScanDepth;
 			}
 			set
 			{
@@ -506,8 +484,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = _Scope;
-				return value;
+				return _Scope;
 			}
 			set
 			{
@@ -525,8 +502,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = _SecretKey;
-				return value;
+				return _SecretKey;
 			}
 			set
 			{
@@ -547,8 +523,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = _SharePointEdition;
-				return value;
+				return _SharePointEdition;
 			}
 			set
 			{
@@ -566,8 +541,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				bool value = _ShowEmptyRows;
-				return value;
+				return _ShowEmptyRows;
 			}
 			set
 			{
@@ -588,8 +562,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				int value = _SkipTop;
-				return value;
+				return _SkipTop;
 			}
 			set
 			{
@@ -607,8 +580,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = _SQLDBMSName;
-				return value;
+				return _SQLDBMSName;
 			}
 			set
 			{
@@ -628,8 +600,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = _SSHAuthMode;
-				return value;
+				return _SSHAuthMode;
 			}
 			set
 			{
@@ -647,8 +618,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = _SSHClientCert;
-				return value;
+				return _SSHClientCert;
 			}
 			set
 			{
@@ -667,8 +637,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = _SSHClientCertPassword;
-				return value;
+				return _SSHClientCertPassword;
 			}
 			set
 			{
@@ -692,8 +661,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = _SSHClientCertType;
-				return value;
+				return _SSHClientCertType;
 			}
 			set
 			{
@@ -712,8 +680,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = _SSHPassword;
-				return value;
+				return _SSHPassword;
 			}
 			set
 			{
@@ -731,8 +698,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = _SSHUser;
-				return value;
+				return _SSHUser;
 			}
 			set
 			{
@@ -755,8 +721,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = _SSLClientCert;
-				return value;
+				return _SSLClientCert;
 			}
 			set
 			{
@@ -775,8 +740,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = _SSLClientCertPassword;
-				return value;
+				return _SSLClientCertPassword;
 			}
 			set
 			{
@@ -797,8 +761,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = _SSLClientCertSubject;
-				return value;
+				return _SSLClientCertSubject;
 			}
 			set
 			{
@@ -822,8 +785,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = _SSLClientCertType;
-				return value;
+				return _SSLClientCertType;
 			}
 			set
 			{
@@ -844,8 +806,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = _SSLMode;
-				return value;
+				return _SSLMode;
 			}
 			set
 			{
@@ -864,8 +825,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = _SSLServerCert;
-				return value;
+				return _SSLServerCert;
 			}
 			set
 			{
@@ -883,8 +843,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = _SSOLoginURL;
-				return value;
+				return _SSOLoginURL;
 			}
 			set
 			{
@@ -902,8 +861,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = _SSOProperties;
-				return value;
+				return _SSOProperties;
 			}
 			set
 			{
@@ -921,8 +879,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = _StorageBaseURL;
-				return value;
+				return _StorageBaseURL;
 			}
 			set
 			{
@@ -944,8 +901,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = _Tables;
-				return value;
+				return _Tables;
 			}
 			set
 			{
@@ -967,8 +923,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				int value = _Timeout;
-				return value;
+				return _Timeout;
 			}
 			set
 			{
@@ -991,8 +946,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = _TypeDetectionScheme;
-				return value;
+				return _TypeDetectionScheme;
 			}
 			set
 			{
@@ -1010,8 +964,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				bool value = _UpperCaseIdentifiers;
-				return value;
+				return _UpperCaseIdentifiers;
 			}
 			set
 			{
@@ -1035,8 +988,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = _URI;
-				return value;
+				return _URI;
 			}
 			set
 			{
@@ -1054,8 +1006,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				bool value = _UseFastInsert;
-				return value;
+				return _UseFastInsert;
 			}
 			set
 			{

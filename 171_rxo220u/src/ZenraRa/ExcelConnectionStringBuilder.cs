@@ -259,8 +259,7 @@ namespace ZenraRa {
     [DefaultValue("")]
     public string AccessKey {
       get {
-        var value = _AccessKey;
-        return value;
+        return _AccessKey;
       }
       // Every typed setter follows the same two steps: store the field, then call SetValue under
       // the spaced display name. That name is the keyword that appears in the connection string,
@@ -279,8 +278,7 @@ namespace ZenraRa {
     [DefaultValue(true)]
     public bool AllowFormula {
       get {
-        var value = _AllowFormula;
-        return value;
+        return _AllowFormula;
       }
       set {
         _AllowFormula = value;
@@ -298,8 +296,7 @@ namespace ZenraRa {
     [DefaultValue("")]
     public string AuthKey {
       get {
-        var value = _AuthKey;
-        return value;
+        return _AuthKey;
       }
       set {
         _AuthKey = value;
@@ -321,8 +318,7 @@ namespace ZenraRa {
     [DefaultValue("None")]
     public string AuthScheme {
       get {
-        var value = _AuthScheme;
-        return value;
+        return _AuthScheme;
       }
       set {
         _AuthScheme = value;
@@ -337,8 +333,7 @@ namespace ZenraRa {
     [DefaultValue("")]
     public string AuthToken {
       get {
-        var value = _AuthToken;
-        return value;
+        return _AuthToken;
       }
       set {
         _AuthToken = value;
@@ -353,8 +348,7 @@ namespace ZenraRa {
     [DefaultValue(false)]
     public bool AutoCache {
       get {
-        var value = _AutoCache;
-        return value;
+        return _AutoCache;
       }
       set {
         _AutoCache = value;
@@ -370,8 +364,7 @@ namespace ZenraRa {
     [DefaultValue("")]
     public string AWSAccessKey {
       get {
-        var value = _AWSAccessKey;
-        return value;
+        return _AWSAccessKey;
       }
       set {
         _AWSAccessKey = value;
@@ -386,8 +379,7 @@ namespace ZenraRa {
     [DefaultValue("")]
     public string AWSPrincipalARN {
       get {
-        var value = _AWSPrincipalARN;
-        return value;
+        return _AWSPrincipalARN;
       }
       set {
         _AWSPrincipalARN = value;
@@ -405,8 +397,7 @@ namespace ZenraRa {
     [DefaultValue("NORTHERNVIRGINIA")]
     public string AWSRegion {
       get {
-        var value = _AWSRegion;
-        return value;
+        return _AWSRegion;
       }
       set {
         _AWSRegion = value;
@@ -422,8 +413,7 @@ namespace ZenraRa {
     [DefaultValue("")]
     public string AWSRoleARN {
       get {
-        var value = _AWSRoleARN;
-        return value;
+        return _AWSRoleARN;
       }
       set {
         _AWSRoleARN = value;
@@ -439,8 +429,7 @@ namespace ZenraRa {
     [DefaultValue("")]
     public string AWSSecretKey {
       get {
-        var value = _AWSSecretKey;
-        return value;
+        return _AWSSecretKey;
       }
       set {
         _AWSSecretKey = value;
@@ -455,8 +444,7 @@ namespace ZenraRa {
     [DefaultValue("")]
     public string AWSSessionToken {
       get {
-        var value = _AWSSessionToken;
-        return value;
+        return _AWSSessionToken;
       }
       set {
         _AWSSessionToken = value;
@@ -472,8 +460,7 @@ namespace ZenraRa {
     [DefaultValue("")]
     public string AzureAccessKey {
       get {
-        var value = _AzureAccessKey;
-        return value;
+        return _AzureAccessKey;
       }
       set {
         _AzureAccessKey = value;
@@ -490,8 +477,7 @@ namespace ZenraRa {
     [DefaultValue("GLOBAL")]
     public string AzureEnvironment {
       get {
-        var value = _AzureEnvironment;
-        return value;
+        return _AzureEnvironment;
       }
       set {
         _AzureEnvironment = value;
@@ -507,8 +493,7 @@ namespace ZenraRa {
     [DefaultValue("")]
     public string AzureSharedAccessSignature {
       get {
-        var value = _AzureSharedAccessSignature;
-        return value;
+        return _AzureSharedAccessSignature;
       }
       set {
         _AzureSharedAccessSignature = value;
@@ -524,8 +509,7 @@ namespace ZenraRa {
     [DefaultValue("")]
     public string AzureStorageAccount {
       get {
-        var value = _AzureStorageAccount;
-        return value;
+        return _AzureStorageAccount;
       }
       set {
         _AzureStorageAccount = value;
@@ -541,8 +525,7 @@ namespace ZenraRa {
     [DefaultValue("")]
     public string AzureTenant {
       get {
-        var value = _AzureTenant;
-        return value;
+        return _AzureTenant;
       }
       set {
         _AzureTenant = value;
@@ -562,8 +545,7 @@ namespace ZenraRa {
     [DefaultValue(0)]
     public int BatchSize {
       get {
-        var value = _BatchSize;
-        return value;
+        return _BatchSize;
       }
       set {
         _BatchSize = value;
@@ -578,8 +560,7 @@ namespace ZenraRa {
     [DefaultValue("")]
     public string BrowsableSchemas {
       get {
-        var value = _BrowsableSchemas;
-        return value;
+        return _BrowsableSchemas;
       }
       set {
         _BrowsableSchemas = value;
@@ -594,8 +575,7 @@ namespace ZenraRa {
     [DefaultValue(true)]
     public bool BufferChanges {
       get {
-        var value = _BufferChanges;
-        return value;
+        return _BufferChanges;
       }
       set {
         _BufferChanges = value;
@@ -610,8 +590,7 @@ namespace ZenraRa {
     [DefaultValue("")]
     public string CacheConnection {
       get {
-        var value = _CacheConnection;
-        return value;
+        return _CacheConnection;
       }
       set {
         _CacheConnection = value;
@@ -626,8 +605,7 @@ namespace ZenraRa {
     [DefaultValue("")]
     public string CacheDriver {
       get {
-        var value = _CacheDriver;
-        return value;
+        return _CacheDriver;
       }
       set {
         _CacheDriver = value;
@@ -643,8 +621,7 @@ namespace ZenraRa {
     [DefaultValue("%APPDATA%\\EvdeFen\\Excel Data Provider")]
     public string CacheLocation {
       get {
-        var value = _CacheLocation;
-        return value;
+        return _CacheLocation;
       }
       set {
         _CacheLocation = value;
@@ -659,8 +636,7 @@ namespace ZenraRa {
     [DefaultValue(false)]
     public bool CacheMetadata {
       get {
-        var value = _CacheMetadata;
-        return value;
+        return _CacheMetadata;
       }
       set {
         _CacheMetadata = value;
@@ -675,8 +651,7 @@ namespace ZenraRa {
     [DefaultValue("")]
     public string CacheProvider {
       get {
-        var value = _CacheProvider;
-        return value;
+        return _CacheProvider;
       }
       set {
         _CacheProvider = value;
@@ -691,8 +666,7 @@ namespace ZenraRa {
     [DefaultValue(600)]
     public int CacheTolerance {
       get {
-        var value = _CacheTolerance;
-        return value;
+        return _CacheTolerance;
       }
       set {
         _CacheTolerance = value;
@@ -707,8 +681,7 @@ namespace ZenraRa {
     [DefaultValue("")]
     public string CallbackURL {
       get {
-        var value = _CallbackURL;
-        return value;
+        return _CallbackURL;
       }
       set {
         _CallbackURL = value;
@@ -723,8 +696,7 @@ namespace ZenraRa {
     [DefaultValue("UTF-8")]
     public string Charset {
       get {
-        var value = _Charset;
-        return value;
+        return _Charset;
       }
       set {
         _Charset = value;
@@ -739,8 +711,7 @@ namespace ZenraRa {
     [DefaultValue("")]
     public string ClientCulture {
       get {
-        var value = _ClientCulture;
-        return value;
+        return _ClientCulture;
       }
       set {
         _ClientCulture = value;
@@ -757,8 +728,7 @@ namespace ZenraRa {
     [DefaultValue("Auto")]
     public string ConnectionType {
       get {
-        var value = _ConnectionType;
-        return value;
+        return _ConnectionType;
       }
       set {
         _ConnectionType = value;
@@ -773,8 +743,7 @@ namespace ZenraRa {
     [DefaultValue("")]
     public string Culture {
       get {
-        var value = _Culture;
-        return value;
+        return _Culture;
       }
       set {
         _Culture = value;
@@ -790,8 +759,7 @@ namespace ZenraRa {
     [DefaultValue("")]
     public string CustomHeaders {
       get {
-        var value = _CustomHeaders;
-        return value;
+        return _CustomHeaders;
       }
       set {
         _CustomHeaders = value;
@@ -806,8 +774,7 @@ namespace ZenraRa {
     [DefaultValue("")]
     public string CustomUrlParams {
       get {
-        var value = _CustomUrlParams;
-        return value;
+        return _CustomUrlParams;
       }
       set {
         _CustomUrlParams = value;
@@ -822,8 +789,7 @@ namespace ZenraRa {
     [DefaultValue("")]
     public string DefaultDomain {
       get {
-        var value = _DefaultDomain;
-        return value;
+        return _DefaultDomain;
       }
       set {
         _DefaultDomain = value;
@@ -838,8 +804,7 @@ namespace ZenraRa {
     [DefaultValue("")]
     public string DefineTables {
       get {
-        var value = _DefineTables;
-        return value;
+        return _DefineTables;
       }
       set {
         _DefineTables = value;
@@ -856,8 +821,7 @@ namespace ZenraRa {
     [DefaultValue("ReadAsEmpty")]
     public string EmptyValueMode {
       get {
-        var value = _EmptyValueMode;
-        return value;
+        return _EmptyValueMode;
       }
       set {
         _EmptyValueMode = value;
@@ -872,8 +836,7 @@ namespace ZenraRa {
     [DefaultValue(false)]
     public bool EnableForeignKeyDetection {
       get {
-        var value = _EnableForeignKeyDetection;
-        return value;
+        return _EnableForeignKeyDetection;
       }
       set {
         _EnableForeignKeyDetection = value;
@@ -888,8 +851,7 @@ namespace ZenraRa {
     [DefaultValue(false)]
     public bool EnableOleDbCompatibility {
       get {
-        var value = _EnableOleDbCompatibility;
-        return value;
+        return _EnableOleDbCompatibility;
       }
       set {
         _EnableOleDbCompatibility = value;

@@ -32,7 +32,7 @@ namespace rxo200P
 			this.A();
 		}
 
-		public bool r() { bool found = this.hasMatch; return found; }
+		public bool r() { return this.hasMatch; }
 
 		/// <summary>
 		/// Moves to the next match. When the matches run out, current becomes null but start and
@@ -66,8 +66,7 @@ namespace rxo200P
 		/// </summary>
 		public string g(int group)
 		{
-			string value = this.current.Groups[group].Value;
-			return value;
+			return this.current.Groups[group].Value;
 		}
 
 		/// <summary>

@@ -49,8 +49,7 @@ namespace rxo200P
 		public RegexMatcher Y(string input)
 		{
 			// A null input makes Regex.Matches throw ArgumentNullException.
-			RegexMatcher result = new RegexMatcher(input, Regex.Matches(input, pattern, options));
-			return result;
+			return new RegexMatcher(input, Regex.Matches(input, pattern, options));
 		}
 	}
 }

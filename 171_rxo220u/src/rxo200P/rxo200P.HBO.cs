@@ -9,8 +9,7 @@ namespace rxo200P
         /// </summary>
         public static bool GetFlag()
         {
-            bool flag = false;
-            return flag;
+            return false;
         }
     }
 }

@@ -21,8 +21,7 @@ namespace rxo220u
 		/// </summary>
 		public bool V ()
 		{
-			bool result=this.valueMode;
-			return result;
+			return this.valueMode;
 			}
 		public void V (bool value)
 		{
@@ -34,8 +33,7 @@ namespace rxo220u
 		/// </summary>
 		public  bool w ()
 		{
-			bool result=errorMode;
-			return result;
+			return errorMode;
 		}
 		public  void K (bool value)
 		{

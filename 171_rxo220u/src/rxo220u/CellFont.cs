@@ -27,8 +27,7 @@ class CellFont
 		def.duh = duh;
 		def.valueSix = valueSix;
 		def.extra = extra;
-		CellFont res = def;
-		return res;
+		return def;
 	}
 	/// <summary>
 	/// Compares every field except duh, so two records with the same values are equal even if they
@@ -36,13 +35,11 @@ class CellFont
 	/// </summary>
 	public bool b(CellFont other)
 	{
-		bool ret = valueOne == other.valueOne && valueTwo == other.valueTwo && formatCode.Equals(other.formatCode) && valueThree == other.valueThree && valueFour == other.valueFour && fontSize == other.fontSize && this.colorThree.Equals(other.colorThree) && fontName.Equals(other.fontName) && colorTwo.Equals(other.colorTwo) && extra.Equals(other.extra) && colorOne.Equals(other.colorOne) && enabled == other.enabled && valueFive == other.valueFive && valueSix == other.valueSix && underline.Equals(other.underline);
-		return ret;
+		return valueOne == other.valueOne && valueTwo == other.valueTwo && formatCode.Equals(other.formatCode) && valueThree == other.valueThree && valueFour == other.valueFour && fontSize == other.fontSize && this.colorThree.Equals(other.colorThree) && fontName.Equals(other.fontName) && colorTwo.Equals(other.colorTwo) && extra.Equals(other.extra) && colorOne.Equals(other.colorOne) && enabled == other.enabled && valueFive == other.valueFive && valueSix == other.valueSix && underline.Equals(other.underline);
 	}
 	public int j()
 	{
-		int ret = valueOne;
-		return ret;
+		return valueOne;
 	}
 	public void G(int a)
 	{
@@ -51,8 +48,7 @@ class CellFont
 	}
 	public int O()
 	{
-		int ret = valueTwo;
-		return ret;
+		return valueTwo;
 	}
 	public void O(int a)
 	{
@@ -61,8 +57,7 @@ class CellFont
 	}
 	public string C()
 	{
-		string a = colorOne;
-		return a;
+		return colorOne;
 	}
 	public void w(string a)
 	{
@@ -71,8 +66,7 @@ class CellFont
 	}
 	public int q()
 	{
-		int ret = valueThree;
-		return ret;
+		return valueThree;
 	}
 	public void E(int a)
 	{
@@ -81,8 +75,7 @@ class CellFont
 	}
 	public string T()
 	{
-		string ret = fontName;
-		return ret;
+		return fontName;
 	}
 	public void f(string a)
 	{
@@ -91,8 +84,7 @@ class CellFont
 	}
 	public double U()
 	{
-		double ret = fontSize;
-		return ret;
+		return fontSize;
 	}
 	public void T(double a)
 	{
@@ -101,8 +93,7 @@ class CellFont
 	}
 	public string R()
 	{
-		string a = this.colorThree;
-		return a;
+		return this.colorThree;
 	}
 	public void A(string a)
 	{
@@ -111,8 +102,7 @@ class CellFont
 	}
 	public int p()
 	{
-		int ret = valueFour;
-		return ret;
+		return valueFour;
 	}
 	public void m(int a)
 	{
@@ -121,8 +111,7 @@ class CellFont
 	}
 	public bool E()
 	{
-		bool ret = enabled;
-		return ret;
+		return enabled;
 	}
 	public void QJ(bool a)
 	{
@@ -131,8 +120,7 @@ class CellFont
 	}
 	public int V()
 	{
-		int ret = valueSix;
-		return ret;
+		return valueSix;
 	}
 	public void QQ(int a)
 	{
@@ -141,8 +129,7 @@ class CellFont
 	}
 	public string h()
 	{
-		string ret = colorTwo;
-		return ret;
+		return colorTwo;
 	}
 	public void Qb(string a)
 	{
@@ -151,8 +138,7 @@ class CellFont
 	}
 	public string S()
 	{
-		string ret = underline;
-		return ret;
+		return underline;
 	}
 	public void Qr(string a)
 	{
@@ -161,8 +147,7 @@ class CellFont
 	}
 	public string z()
 	{
-		string a = formatCode;
-		return a;
+		return formatCode;
 	}
 	public void QG(string a)
 	{
@@ -171,8 +156,7 @@ class CellFont
 	}
 	public int WY()
 	{
-		int ret = valueFive;
-		return ret;
+		return valueFive;
 	}
 	public void QL(int a)
 	{
@@ -181,8 +165,7 @@ class CellFont
 	}
 	public string Wj()
 	{
-		string ret = extra;
-		return ret;
+		return extra;
 	}
 	public void QO(string a)
 	{

@@ -14,8 +14,7 @@ namespace rxo220u {
      /// </summary>
      class CodedException : System.Exception {
     public static string GetMessage(System.Exception ex) {
-      string message = ex.Message;
-      return message;
+      return ex.Message;
     }
     private int errorCode = 0;
     public CodedException(System.Exception inner, int code, string message) : base(message, inner) {
@@ -26,12 +25,10 @@ namespace rxo220u {
     public CodedException(string message) : this(0, message) {
     }
     public virtual int GetErrorCode() {
-      int code = errorCode;
-      return code;
+      return errorCode;
     }
     public virtual string GetMessageText() {
-      string message = Message;
-      return message;
+      return Message;
     }
 }
 }

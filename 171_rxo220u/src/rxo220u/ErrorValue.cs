@@ -33,14 +33,12 @@ namespace rxo220u
 
 		public int GetCode()
 		{
-			int result	= code;
-			return result;
+			return code;
 		}
 
 		public string GetText()
 		{
-			string result = text;
-			return result;
+			return text;
 		}
 
 		/// <summary>

@@ -12,8 +12,7 @@ namespace rxo220u {
      /// </summary>
      class FieldTypeNames {
     public static string DecodeName(string name) {
-        string decoded = System.Xml.XmlConvert.DecodeName(name);
-        return decoded;
+        return System.Xml.XmlConvert.DecodeName(name);
     }
     /// <summary>
     /// Codes 0 and 2 both map to "text", and any code outside 0..33 (including negatives) also

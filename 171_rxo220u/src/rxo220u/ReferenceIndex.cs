@@ -24,8 +24,7 @@ namespace rxo220u
 
 		public int GetIndex()
 		{
-		    int result	= index;
-			return result;
+		    return index;
 		}
 
 		public void SetIndex(int value)
@@ -53,8 +52,7 @@ namespace rxo220u
 
 		public bool IsRelative()
 		{
-		    bool result	= relative;
-			return result;
+		    return relative;
 		}
 
 		public void SetRelative(bool value)

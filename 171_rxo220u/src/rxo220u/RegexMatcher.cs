@@ -35,8 +35,7 @@ namespace rxo220u
 
 		public bool HasMatch()
 		{
-			bool result = this.found;
-			return result;
+			return this.found;
 		}
 		
 		/// <summary>
@@ -70,8 +69,7 @@ namespace rxo220u
 		/// </summary>
 		public string Group(int index)
 		{
-			string value = current.Groups[index].Value;
-			return value;
+			return current.Groups[index].Value;
 		}
 
 		/// <summary>

@@ -51,8 +51,7 @@ namespace rxo220u
 	    
 		public RegexMatcher Matcher(string input)
 		{
-			RegexMatcher matcher = new RegexMatcher(input, Regex.Matches(input, pattern, options));
-			return matcher;
+			return new RegexMatcher(input, Regex.Matches(input, pattern, options));
 		}
 	}
 }

@@ -15,27 +15,19 @@ namespace rxo220u {
     }
 
     public int l () {
-      int result = second;
-
-      return result;
+      return second;
     }
 
     public int q () {
-      int result = third;
-
-      return result;
+      return third;
     }
 
     public int f () {
-      int result = fourth;
-
-      return result;
+      return fourth;
     }
 
     public int R () {
-      int result = first;
-
-      return result;
+      return first;
     }
   }
 }
