@@ -145,8 +145,7 @@ namespace ZenraRa
           // Every typed property reads and writes through the property manager, which holds the
           // actual values. The setter then mirrors the value into the base dictionary and the
           // user-input store through SetValue.
-          string value = PropertyManagerInternal.w;
-          return value;
+          return PropertyManagerInternal.w;
           }
 
           set
@@ -167,8 +166,7 @@ namespace ZenraRa
         {
           get
           {
-          bool value = PropertyManagerInternal.v;
-          return value;
+          return PropertyManagerInternal.v;
           }
 
           set
@@ -189,8 +187,7 @@ namespace ZenraRa
         {
           get
           {
-          bool value = PropertyManagerInternal.n;
-          return value;
+          return PropertyManagerInternal.n;
           }
 
           set
@@ -211,8 +208,7 @@ namespace ZenraRa
         {
           get
           {
-          string value = PropertyManagerInternal.y;
-          return value;
+          return PropertyManagerInternal.y;
           }
 
           set
@@ -233,8 +229,7 @@ namespace ZenraRa
         {
           get
           {
-          int value = PropertyManagerInternal.a;
-          return value;
+          return PropertyManagerInternal.a;
           }
 
           set
@@ -257,8 +252,7 @@ namespace ZenraRa
         {
           get
           {
-          string value = PropertyManagerInternal.C;
-          return value;
+          return PropertyManagerInternal.C;
           }
 
           set
@@ -279,8 +273,7 @@ namespace ZenraRa
         {
           get
           {
-          bool value = PropertyManagerInternal.R;
-          return value;
+          return PropertyManagerInternal.R;
           }
 
           set
@@ -301,8 +294,7 @@ namespace ZenraRa
         {
           get
           {
-          string value = PropertyManagerInternal.t;
-          return value;
+          return PropertyManagerInternal.t;
           }
 
           set
@@ -324,8 +316,7 @@ namespace ZenraRa
         {
           get
           {
-          string value = PropertyManagerInternal.o;
-          return value;
+          return PropertyManagerInternal.o;
           }
 
           set
@@ -348,8 +339,7 @@ namespace ZenraRa
         {
           get
           {
-          string value = PropertyManagerInternal.qt;
-          return value;
+          return PropertyManagerInternal.qt;
           }
 
           set
@@ -370,8 +360,7 @@ namespace ZenraRa
         {
           get
           {
-          int value = PropertyManagerInternal.J;
-          return value;
+          return PropertyManagerInternal.J;
           }
 
           set
@@ -394,8 +383,7 @@ namespace ZenraRa
         {
           get
           {
-          string value = PropertyManagerInternal.Q;
-          return value;
+          return PropertyManagerInternal.Q;
           }
 
           set
@@ -416,8 +404,7 @@ namespace ZenraRa
         {
           get
           {
-          string value = PropertyManagerInternal.p;
-          return value;
+          return PropertyManagerInternal.p;
           }
 
           set
@@ -438,8 +425,7 @@ namespace ZenraRa
         {
           get
           {
-          string value = PropertyManagerInternal.U;
-          return value;
+          return PropertyManagerInternal.U;
           }
 
           set
@@ -460,8 +446,7 @@ namespace ZenraRa
         {
           get
           {
-          string value = PropertyManagerInternal.qu;
-          return value;
+          return PropertyManagerInternal.qu;
           }
 
           set
@@ -483,8 +468,7 @@ namespace ZenraRa
         {
           get
           {
-          string value = PropertyManagerInternal.qv;
-          return value;
+          return PropertyManagerInternal.qv;
           }
 
           set
@@ -505,8 +489,7 @@ namespace ZenraRa
         {
           get
           {
-          bool value = PropertyManagerInternal.D;
-          return value;
+          return PropertyManagerInternal.D;
           }
 
           set
@@ -527,8 +510,7 @@ namespace ZenraRa
         {
           get
           {
-          string value = PropertyManagerInternal.B;
-          return value;
+          return PropertyManagerInternal.B;
           }
 
           set
@@ -549,8 +531,7 @@ namespace ZenraRa
         {
           get
           {
-          int value = PropertyManagerInternal.T;
-          return value;
+          return PropertyManagerInternal.T;
           }
 
           set
@@ -571,8 +552,7 @@ namespace ZenraRa
         {
           get
           {
-          string value = PropertyManagerInternal.qw;
-          return value;
+          return PropertyManagerInternal.qw;
           }
 
           set
@@ -594,8 +574,7 @@ namespace ZenraRa
         {
           get
           {
-          string value = PropertyManagerInternal.x;
-          return value;
+          return PropertyManagerInternal.x;
           }
 
           set
@@ -616,8 +595,7 @@ namespace ZenraRa
         {
           get
           {
-          string value = PropertyManagerInternal.i;
-          return value;
+          return PropertyManagerInternal.i;
           }
 
           set
@@ -638,8 +616,7 @@ namespace ZenraRa
         {
           get
           {
-          string value = PropertyManagerInternal.s;
-          return value;
+          return PropertyManagerInternal.s;
           }
 
           set
@@ -660,8 +637,7 @@ namespace ZenraRa
         {
           get
           {
-          string value = PropertyManagerInternal.qx;
-          return value;
+          return PropertyManagerInternal.qx;
           }
 
           set
@@ -682,8 +658,7 @@ namespace ZenraRa
         {
           get
           {
-          bool value = PropertyManagerInternal.X;
-          return value;
+          return PropertyManagerInternal.X;
           }
 
           set
@@ -704,8 +679,7 @@ namespace ZenraRa
         {
           get
           {
-          string value = PropertyManagerInternal.qy;
-          return value;
+          return PropertyManagerInternal.qy;
           }
 
           set
@@ -726,8 +700,7 @@ namespace ZenraRa
         {
           get
           {
-          string value = PropertyManagerInternal.qz;
-          return value;
+          return PropertyManagerInternal.qz;
           }
 
           set
@@ -748,8 +721,7 @@ namespace ZenraRa
         {
           get
           {
-          string value = PropertyManagerInternal.M;
-          return value;
+          return PropertyManagerInternal.M;
           }
 
           set
@@ -770,8 +742,7 @@ namespace ZenraRa
         {
           get
           {
-          string value = PropertyManagerInternal.ri;
-          return value;
+          return PropertyManagerInternal.ri;
           }
 
           set
@@ -793,8 +764,7 @@ namespace ZenraRa
         {
           get
           {
-          string value = PropertyManagerInternal.h;
-          return value;
+          return PropertyManagerInternal.h;
           }
 
           set
@@ -815,8 +785,7 @@ namespace ZenraRa
         {
           get
           {
-          int value = PropertyManagerInternal.rm;
-          return value;
+          return PropertyManagerInternal.rm;
           }
 
           set
@@ -837,8 +806,7 @@ namespace ZenraRa
         {
           get
           {
-          string value = PropertyManagerInternal.E;
-          return value;
+          return PropertyManagerInternal.E;
           }
 
           set
@@ -861,8 +829,7 @@ namespace ZenraRa
         {
           get
           {
-          string value = PropertyManagerInternal.N;
-          return value;
+          return PropertyManagerInternal.N;
           }
 
           set
@@ -883,8 +850,7 @@ namespace ZenraRa
         {
           get
           {
-          string value = PropertyManagerInternal.ro;
-          return value;
+          return PropertyManagerInternal.ro;
           }
 
           set
@@ -905,8 +871,7 @@ namespace ZenraRa
         {
           get
           {
-          bool value = PropertyManagerInternal.rz;
-          return value;
+          return PropertyManagerInternal.rz;
           }
 
           set
@@ -927,8 +892,7 @@ namespace ZenraRa
         {
           get
           {
-          bool value = PropertyManagerInternal.ud;
-          return value;
+          return PropertyManagerInternal.ud;
           }
 
           set
@@ -949,8 +913,7 @@ namespace ZenraRa
         {
           get
           {
-          bool value = PropertyManagerInternal.O;
-          return value;
+          return PropertyManagerInternal.O;
           }
 
           set
@@ -973,8 +936,7 @@ namespace ZenraRa
         {
           get
           {
-          string value = PropertyManagerInternal.z;
-          return value;
+          return PropertyManagerInternal.z;
           }
 
           set
@@ -995,8 +957,7 @@ namespace ZenraRa
         {
           get
           {
-          int value = PropertyManagerInternal.H;
-          return value;
+          return PropertyManagerInternal.H;
           }
 
           set
@@ -1018,8 +979,7 @@ namespace ZenraRa
         {
           get
           {
-          string value = PropertyManagerInternal.yw;
-          return value;
+          return PropertyManagerInternal.yw;
           }
 
           set
@@ -1041,8 +1001,7 @@ namespace ZenraRa
         {
           get
           {
-          string value = PropertyManagerInternal.yy;
-          return value;
+          return PropertyManagerInternal.yy;
           }
 
           set
@@ -1063,8 +1022,7 @@ namespace ZenraRa
         {
           get
           {
-          string value = PropertyManagerInternal.yC;
-          return value;
+          return PropertyManagerInternal.yC;
           }
 
           set
@@ -1085,8 +1043,7 @@ namespace ZenraRa
         {
           get
           {
-          bool value = PropertyManagerInternal.e;
-          return value;
+          return PropertyManagerInternal.e;
           }
 
           set
@@ -1107,8 +1064,7 @@ namespace ZenraRa
         {
           get
           {
-          bool value = PropertyManagerInternal.S;
-          return value;
+          return PropertyManagerInternal.S;
           }
 
           set
@@ -1129,8 +1085,7 @@ namespace ZenraRa
         {
           get
           {
-          string value = PropertyManagerInternal.yt;
-          return value;
+          return PropertyManagerInternal.yt;
           }
 
           set
@@ -1151,8 +1106,7 @@ namespace ZenraRa
         {
           get
           {
-          bool value = PropertyManagerInternal.c;
-          return value;
+          return PropertyManagerInternal.c;
           }
 
           set
@@ -1173,8 +1127,7 @@ namespace ZenraRa
         {
           get
           {
-          int value = PropertyManagerInternal.G;
-          return value;
+          return PropertyManagerInternal.G;
           }
 
           set
@@ -1195,8 +1148,7 @@ namespace ZenraRa
         {
           get
           {
-          int value = PropertyManagerInternal.ug;
-          return value;
+          return PropertyManagerInternal.ug;
           }
 
           set
@@ -1217,8 +1169,7 @@ namespace ZenraRa
         {
           get
           {
-          string value = PropertyManagerInternal.yo;
-          return value;
+          return PropertyManagerInternal.yo;
           }
 
           set
@@ -1239,8 +1190,7 @@ namespace ZenraRa
         {
           get
           {
-          int value = PropertyManagerInternal.ul;
-          return value;
+          return PropertyManagerInternal.ul;
           }
 
           set
@@ -1261,8 +1211,7 @@ namespace ZenraRa
         {
           get
           {
-          string value = PropertyManagerInternal.yg;
-          return value;
+          return PropertyManagerInternal.yg;
           }
 
           set
@@ -1283,8 +1232,7 @@ namespace ZenraRa
         {
           get
           {
-          bool value = PropertyManagerInternal.ur;
-          return value;
+          return PropertyManagerInternal.ur;
           }
 
           set
@@ -1305,8 +1253,7 @@ namespace ZenraRa
         {
           get
           {
-          bool value = PropertyManagerInternal.j;
-          return value;
+          return PropertyManagerInternal.j;
           }
 
           set
@@ -1327,8 +1274,7 @@ namespace ZenraRa
         {
           get
           {
-          bool value = PropertyManagerInternal.P;
-          return value;
+          return PropertyManagerInternal.P;
           }
 
           set
@@ -1349,8 +1295,7 @@ namespace ZenraRa
         {
           get
           {
-          string value = PropertyManagerInternal.yQ;
-          return value;
+          return PropertyManagerInternal.yQ;
           }
 
           set
@@ -1371,8 +1316,7 @@ namespace ZenraRa
         {
           get
           {
-          string value = PropertyManagerInternal.yp;
-          return value;
+          return PropertyManagerInternal.yp;
           }
 
           set
@@ -1393,8 +1337,7 @@ namespace ZenraRa
         {
           get
           {
-          string value = PropertyManagerInternal.yU;
-          return value;
+          return PropertyManagerInternal.yU;
           }
 
           set
@@ -1417,8 +1360,7 @@ namespace ZenraRa
         {
           get
           {
-          string value = PropertyManagerInternal.yJ;
-          return value;
+          return PropertyManagerInternal.yJ;
           }
 
           set
@@ -1439,8 +1381,7 @@ namespace ZenraRa
         {
           get
           {
-          string value = PropertyManagerInternal.yR;
-          return value;
+          return PropertyManagerInternal.yR;
           }
 
           set
@@ -1461,8 +1402,7 @@ namespace ZenraRa
         {
           get
           {
-          string value = PropertyManagerInternal.yB;
-          return value;
+          return PropertyManagerInternal.yB;
           }
 
           set
@@ -1483,8 +1423,7 @@ namespace ZenraRa
         {
           get
           {
-          string value = PropertyManagerInternal.yk;
-          return value;
+          return PropertyManagerInternal.yk;
           }
 
           set
@@ -1527,8 +1466,7 @@ namespace ZenraRa
         {
           get
           {
-          string value = PropertyManagerInternal.yi;
-          return value;
+          return PropertyManagerInternal.yi;
           }
 
           set
@@ -1550,8 +1488,7 @@ namespace ZenraRa
         {
           get
           {
-          string value = PropertyManagerInternal.ys;
-          return value;
+          return PropertyManagerInternal.ys;
           }
 
           set
@@ -1572,8 +1509,7 @@ namespace ZenraRa
         {
           get
           {
-          string value = PropertyManagerInternal.yv;
-          return value;
+          return PropertyManagerInternal.yv;
           }
 
           set
@@ -1594,8 +1530,7 @@ namespace ZenraRa
         {
           get
           {
-          string value = PropertyManagerInternal.yl;
-          return value;
+          return PropertyManagerInternal.yl;
           }
 
           set
@@ -1616,8 +1551,7 @@ namespace ZenraRa
         {
           get
           {
-          bool value = PropertyManagerInternal.uw;
-          return value;
+          return PropertyManagerInternal.uw;
           }
 
           set
@@ -1638,8 +1572,7 @@ namespace ZenraRa
         {
           get
           {
-          string value = PropertyManagerInternal.yd;
-          return value;
+          return PropertyManagerInternal.yd;
           }
 
           set
@@ -1660,8 +1593,7 @@ namespace ZenraRa
         {
           get
           {
-          int value = PropertyManagerInternal.vn;
-          return value;
+          return PropertyManagerInternal.vn;
           }
 
           set
@@ -1684,8 +1616,7 @@ namespace ZenraRa
         {
           get
           {
-          string value = PropertyManagerInternal.yM;
-          return value;
+          return PropertyManagerInternal.yM;
           }
 
           set
@@ -1706,8 +1637,7 @@ namespace ZenraRa
         {
           get
           {
-          string value = PropertyManagerInternal.yA;
-          return value;
+          return PropertyManagerInternal.yA;
           }
 
           set
@@ -1730,8 +1660,7 @@ namespace ZenraRa
         {
           get
           {
-          string value = PropertyManagerInternal.yh;
-          return value;
+          return PropertyManagerInternal.yh;
           }
 
           set
@@ -1753,8 +1682,7 @@ namespace ZenraRa
         {
           get
           {
-          string value = PropertyManagerInternal.yE;
-          return value;
+          return PropertyManagerInternal.yE;
           }
 
           set
@@ -1775,8 +1703,7 @@ namespace ZenraRa
         {
           get
           {
-          string value = PropertyManagerInternal.yN;
-          return value;
+          return PropertyManagerInternal.yN;
           }
 
           set
@@ -1799,8 +1726,7 @@ namespace ZenraRa
         {
           get
           {
-          string value = PropertyManagerInternal.yf;
-          return value;
+          return PropertyManagerInternal.yf;
           }
 
           set
@@ -1821,8 +1747,7 @@ namespace ZenraRa
         {
           get
           {
-          string value = PropertyManagerInternal.yz;
-          return value;
+          return PropertyManagerInternal.yz;
           }
 
           set
@@ -1845,8 +1770,7 @@ namespace ZenraRa
         {
           get
           {
-          string value = PropertyManagerInternal.Cw;
-          return value;
+          return PropertyManagerInternal.Cw;
           }
 
           set
@@ -1867,8 +1791,7 @@ namespace ZenraRa
         {
           get
           {
-          bool value = PropertyManagerInternal.wb;
-          return value;
+          return PropertyManagerInternal.wb;
           }
 
           set
@@ -1889,8 +1812,7 @@ namespace ZenraRa
         {
           get
           {
-          string value = PropertyManagerInternal.Cy;
-          return value;
+          return PropertyManagerInternal.Cy;
           }
 
           set
@@ -1912,8 +1834,7 @@ namespace ZenraRa
         {
           get
           {
-          string value = PropertyManagerInternal.CC;
-          return value;
+          return PropertyManagerInternal.CC;
           }
 
           set
@@ -1934,8 +1855,7 @@ namespace ZenraRa
         {
           get
           {
-          int value = PropertyManagerInternal.wd;
-          return value;
+          return PropertyManagerInternal.wd;
           }
 
           set
@@ -1956,8 +1876,7 @@ namespace ZenraRa
         {
           get
           {
-          string value = PropertyManagerInternal.Ct;
-          return value;
+          return PropertyManagerInternal.Ct;
           }
 
           set
@@ -1980,8 +1899,7 @@ namespace ZenraRa
         {
           get
           {
-          string value = PropertyManagerInternal.Co;
-          return value;
+          return PropertyManagerInternal.Co;
           }
 
           set
@@ -2002,8 +1920,7 @@ namespace ZenraRa
         {
           get
           {
-          string value = PropertyManagerInternal.Cg;
-          return value;
+          return PropertyManagerInternal.Cg;
           }
 
           set
@@ -2024,8 +1941,7 @@ namespace ZenraRa
         {
           get
           {
-          bool value = PropertyManagerInternal.wg;
-          return value;
+          return PropertyManagerInternal.wg;
           }
 
           set
@@ -2046,8 +1962,7 @@ namespace ZenraRa
         {
           get
           {
-          bool value = PropertyManagerInternal.b;
-          return value;
+          return PropertyManagerInternal.b;
           }
 
           set
@@ -2068,8 +1983,7 @@ namespace ZenraRa
         {
           get
           {
-          bool value = PropertyManagerInternal.wj;
-          return value;
+          return PropertyManagerInternal.wj;
           }
 
           set
@@ -2090,8 +2004,7 @@ namespace ZenraRa
         {
           get
           {
-          bool value = PropertyManagerInternal.wn;
-          return value;
+          return PropertyManagerInternal.wn;
           }
 
           set
@@ -2112,8 +2025,7 @@ namespace ZenraRa
         {
           get
           {
-          string value = PropertyManagerInternal.CQ;
-          return value;
+          return PropertyManagerInternal.CQ;
           }
 
           set
@@ -2156,8 +2068,7 @@ namespace ZenraRa
         {
           get
           {
-          string value = PropertyManagerInternal.CU;
-          return value;
+          return PropertyManagerInternal.CU;
           }
 
           set
@@ -2178,8 +2089,7 @@ namespace ZenraRa
         {
           get
           {
-          string value = PropertyManagerInternal.CJ;
-          return value;
+          return PropertyManagerInternal.CJ;
           }
 
           set
@@ -2200,8 +2110,7 @@ namespace ZenraRa
         {
           get
           {
-          string value = PropertyManagerInternal.CR;
-          return value;
+          return PropertyManagerInternal.CR;
           }
 
           set
@@ -2222,8 +2131,7 @@ namespace ZenraRa
         {
           get
           {
-          int value = PropertyManagerInternal.wo;
-          return value;
+          return PropertyManagerInternal.wo;
           }
 
           set
@@ -2244,8 +2152,7 @@ namespace ZenraRa
         {
           get
           {
-          string value = PropertyManagerInternal.CB;
-          return value;
+          return PropertyManagerInternal.CB;
           }
 
           set
@@ -2267,8 +2174,7 @@ namespace ZenraRa
         {
           get
           {
-          string value = PropertyManagerInternal.Ck;
-          return value;
+          return PropertyManagerInternal.Ck;
           }
 
           set
@@ -2289,8 +2195,7 @@ namespace ZenraRa
         {
           get
           {
-          string value = PropertyManagerInternal.Cx;
-          return value;
+          return PropertyManagerInternal.Cx;
           }
 
           set
@@ -2311,8 +2216,7 @@ namespace ZenraRa
         {
           get
           {
-          string value = PropertyManagerInternal.Ci;
-          return value;
+          return PropertyManagerInternal.Ci;
           }
 
           set
@@ -2333,8 +2237,7 @@ namespace ZenraRa
         {
           get
           {
-          string value = PropertyManagerInternal.Cs;
-          return value;
+          return PropertyManagerInternal.Cs;
           }
 
           set
@@ -2355,8 +2258,7 @@ namespace ZenraRa
         {
           get
           {
-          int value = PropertyManagerInternal.wr;
-          return value;
+          return PropertyManagerInternal.wr;
           }
 
           set
@@ -2377,8 +2279,7 @@ namespace ZenraRa
         {
           get
           {
-          bool value = PropertyManagerInternal.ws;
-          return value;
+          return PropertyManagerInternal.ws;
           }
 
           set
@@ -2400,8 +2301,7 @@ namespace ZenraRa
         {
           get
           {
-          string value = PropertyManagerInternal.Cv;
-          return value;
+          return PropertyManagerInternal.Cv;
           }
 
           set
@@ -2423,8 +2323,7 @@ namespace ZenraRa
         {
           get
           {
-          string value = PropertyManagerInternal.Cl;
-          return value;
+          return PropertyManagerInternal.Cl;
           }
 
           set
@@ -2445,8 +2344,7 @@ namespace ZenraRa
         {
           get
           {
-          bool value = PropertyManagerInternal.K;
-          return value;
+          return PropertyManagerInternal.K;
           }
 
           set
@@ -2467,8 +2365,7 @@ namespace ZenraRa
         {
           get
           {
-          string value = PropertyManagerInternal.Cd;
-          return value;
+          return PropertyManagerInternal.Cd;
           }
 
           set
@@ -2489,8 +2386,7 @@ namespace ZenraRa
         {
           get
           {
-          string value = PropertyManagerInternal.CM;
-          return value;
+          return PropertyManagerInternal.CM;
           }
 
           set
@@ -2512,8 +2408,7 @@ namespace ZenraRa
         {
           get
           {
-          string value = PropertyManagerInternal.CA;
-          return value;
+          return PropertyManagerInternal.CA;
           }
 
           set

@@ -7,8 +7,7 @@ namespace owo220a
         /// </summary>
         public static bool I()
         {
-            bool result = false;
-            return result;
+            return false;
         }
     }
 }

@@ -45,8 +45,7 @@ namespace owo230N {
         }
 
         public uint GetValue() {
-            uint result = crc ^ UInt32.MaxValue;
-            return result;
+            return crc ^ UInt32.MaxValue;
         }
 
         private uint crc = 4294967295;

@@ -10,8 +10,7 @@ namespace owo230N {
         }
 
         public string D() {
-            string result = V;
-            return result;
+            return V;
         }
     }
 }

@@ -118,8 +118,7 @@ namespace owo230N {
         }
 
         public byte O(int index) {
-            byte value = this.E[S + D + (uint)index];
-            return value;
+            return this.E[S + D + (uint)index];
         }
 
         public uint XL(int index, uint distance, uint limit) {
@@ -139,13 +138,11 @@ namespace owo230N {
                 }
             }
 
-            uint result = length;
-            return result;
+            return length;
         }
 
         public uint Q() {
-            uint available = J - D;
-            return available;
+            return J - D;
         }
 
         public void B(int offset) {

@@ -23,8 +23,7 @@ namespace owo240q
         /// </summary>
         public string v()
         {
-            string result = this.queryId;
-            return result;
+            return this.queryId;
         }
 
         /// <summary>

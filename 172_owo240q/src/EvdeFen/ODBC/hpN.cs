@@ -12,8 +12,7 @@ namespace EVDEFEN.ODBC
 
         public String O()
         {
-            String item = value;
-            return item;
+            return value;
         }
     }
 }
