@@ -174,8 +174,7 @@ namespace ZenraRa
 				// Every typed property follows this same pattern: the getter reads only from the
 				// manager, and the setter writes the manager first and then the base store through
 				// SetValue.
-				string value = PropertyManagerInternal.U;
-				return value;
+				return PropertyManagerInternal.U;
 			}
 			set
 			{
@@ -203,8 +202,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				bool value = PropertyManagerInternal.ph;
-				return value;
+				return PropertyManagerInternal.ph;
 			}
 			set
 			{
@@ -230,8 +228,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				bool value = PropertyManagerInternal.m;
-				return value;
+				return PropertyManagerInternal.m;
 			}
 			set
 			{
@@ -256,8 +253,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.I;
-				return value;
+				return PropertyManagerInternal.I;
 			}
 			set
 			{
@@ -283,8 +279,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.C;
-				return value;
+				return PropertyManagerInternal.C;
 			}
 			set
 			{
@@ -309,8 +304,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.H;
-				return value;
+				return PropertyManagerInternal.H;
 			}
 			set
 			{
@@ -334,8 +328,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.V;
-				return value;
+				return PropertyManagerInternal.V;
 			}
 			set
 			{
@@ -360,8 +353,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.k;
-				return value;
+				return PropertyManagerInternal.k;
 			}
 			set
 			{
@@ -385,8 +377,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.pi;
-				return value;
+				return PropertyManagerInternal.pi;
 			}
 			set
 			{
@@ -413,8 +404,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.w;
-				return value;
+				return PropertyManagerInternal.w;
 			}
 			set
 			{
@@ -439,8 +429,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.B;
-				return value;
+				return PropertyManagerInternal.B;
 			}
 			set
 			{
@@ -465,8 +454,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.pk;
-				return value;
+				return PropertyManagerInternal.pk;
 			}
 			set
 			{
@@ -490,8 +478,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.pw;
-				return value;
+				return PropertyManagerInternal.pw;
 			}
 			set
 			{
@@ -515,8 +502,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.qx;
-				return value;
+				return PropertyManagerInternal.qx;
 			}
 			set
 			{
@@ -540,8 +526,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.E;
-				return value;
+				return PropertyManagerInternal.E;
 			}
 			set
 			{
@@ -565,8 +550,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.r;
-				return value;
+				return PropertyManagerInternal.r;
 			}
 			set
 			{
@@ -590,8 +574,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.p;
-				return value;
+				return PropertyManagerInternal.p;
 			}
 			set
 			{
@@ -618,8 +601,7 @@ namespace ZenraRa
 				// An int is stored in the base store through Convert.ToString, which uses the
 				// current culture. ConnectionString instead serializes it with the invariant
 				// culture.
-				int value = PropertyManagerInternal.sc;
-				return value;
+				return PropertyManagerInternal.sc;
 			}
 			set
 			{
@@ -644,8 +626,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.j;
-				return value;
+				return PropertyManagerInternal.j;
 			}
 			set
 			{
@@ -669,8 +650,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.a;
-				return value;
+				return PropertyManagerInternal.a;
 			}
 			set
 			{
@@ -694,8 +674,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.f;
-				return value;
+				return PropertyManagerInternal.f;
 			}
 			set
 			{
@@ -720,8 +699,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.Q;
-				return value;
+				return PropertyManagerInternal.Q;
 			}
 			set
 			{
@@ -745,8 +723,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				bool value = PropertyManagerInternal.J;
-				return value;
+				return PropertyManagerInternal.J;
 			}
 			set
 			{
@@ -770,8 +747,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.x;
-				return value;
+				return PropertyManagerInternal.x;
 			}
 			set
 			{
@@ -795,8 +771,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				int value = PropertyManagerInternal.b;
-				return value;
+				return PropertyManagerInternal.b;
 			}
 			set
 			{
@@ -821,8 +796,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.o;
-				return value;
+				return PropertyManagerInternal.o;
 			}
 			set
 			{
@@ -859,8 +833,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.y;
-				return value;
+				return PropertyManagerInternal.y;
 			}
 			set
 			{
@@ -884,8 +857,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.N;
-				return value;
+				return PropertyManagerInternal.N;
 			}
 			set
 			{
@@ -909,8 +881,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				bool value = PropertyManagerInternal.uk;
-				return value;
+				return PropertyManagerInternal.uk;
 			}
 			set
 			{
@@ -938,8 +909,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.vc;
-				return value;
+				return PropertyManagerInternal.vc;
 			}
 			set
 			{
@@ -963,8 +933,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				int value = PropertyManagerInternal.Y;
-				return value;
+				return PropertyManagerInternal.Y;
 			}
 			set
 			{
@@ -994,8 +963,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.d;
-				return value;
+				return PropertyManagerInternal.d;
 			}
 			set
 			{
@@ -1026,8 +994,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.z;
-				return value;
+				return PropertyManagerInternal.z;
 			}
 			set
 			{
@@ -1054,8 +1021,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.IU;
-				return value;
+				return PropertyManagerInternal.IU;
 			}
 			set
 			{
@@ -1079,8 +1045,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.II;
-				return value;
+				return PropertyManagerInternal.II;
 			}
 			set
 			{
@@ -1104,8 +1069,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				bool value = PropertyManagerInternal.vj;
-				return value;
+				return PropertyManagerInternal.vj;
 			}
 			set
 			{
@@ -1129,8 +1093,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				bool value = PropertyManagerInternal.i;
-				return value;
+				return PropertyManagerInternal.i;
 			}
 			set
 			{
@@ -1160,8 +1123,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.IC;
-				return value;
+				return PropertyManagerInternal.IC;
 			}
 			set
 			{
@@ -1187,8 +1149,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.IH;
-				return value;
+				return PropertyManagerInternal.IH;
 			}
 			set
 			{
@@ -1209,8 +1170,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				bool value = PropertyManagerInternal.vk;
-				return value;
+				return PropertyManagerInternal.vk;
 			}
 			set
 			{
@@ -1236,8 +1196,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				int value = PropertyManagerInternal.vq;
-				return value;
+				return PropertyManagerInternal.vq;
 			}
 			set
 			{
@@ -1262,8 +1221,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.IV;
-				return value;
+				return PropertyManagerInternal.IV;
 			}
 			set
 			{
@@ -1300,8 +1258,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.Ik;
-				return value;
+				return PropertyManagerInternal.Ik;
 			}
 			set
 			{
@@ -1325,8 +1282,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.IG;
-				return value;
+				return PropertyManagerInternal.IG;
 			}
 			set
 			{
@@ -1353,8 +1309,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				bool value = PropertyManagerInternal.vt;
-				return value;
+				return PropertyManagerInternal.vt;
 			}
 			set
 			{
@@ -1378,8 +1333,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				bool value = PropertyManagerInternal.vy;
-				return value;
+				return PropertyManagerInternal.vy;
 			}
 			set
 			{
@@ -1412,8 +1366,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.Iw;
-				return value;
+				return PropertyManagerInternal.Iw;
 			}
 			set
 			{
@@ -1440,8 +1393,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				bool value = PropertyManagerInternal.wk;
-				return value;
+				return PropertyManagerInternal.wk;
 			}
 			set
 			{
@@ -1465,8 +1417,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				int value = PropertyManagerInternal.v;
-				return value;
+				return PropertyManagerInternal.v;
 			}
 			set
 			{
@@ -1492,8 +1443,7 @@ namespace ZenraRa
 			{
 				// This setting is typed as a string even though its default "4" is numeric, so the
 				// text is kept exactly as entered.
-				string value = PropertyManagerInternal.IB;
-				return value;
+				return PropertyManagerInternal.IB;
 			}
 			set
 			{
@@ -1517,8 +1467,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				int value = PropertyManagerInternal.xn;
-				return value;
+				return PropertyManagerInternal.xn;
 			}
 			set
 			{
@@ -1542,8 +1491,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.IS;
-				return value;
+				return PropertyManagerInternal.IS;
 			}
 			set
 			{
@@ -1569,8 +1517,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				int value = PropertyManagerInternal.xw;
-				return value;
+				return PropertyManagerInternal.xw;
 			}
 			set
 			{
@@ -1594,8 +1541,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.Im;
-				return value;
+				return PropertyManagerInternal.Im;
 			}
 			set
 			{
@@ -1619,8 +1565,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.IL;
-				return value;
+				return PropertyManagerInternal.IL;
 			}
 			set
 			{
@@ -1644,8 +1589,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				bool value = PropertyManagerInternal.zh;
-				return value;
+				return PropertyManagerInternal.zh;
 			}
 			set
 			{
@@ -1669,8 +1613,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.IE;
-				return value;
+				return PropertyManagerInternal.IE;
 			}
 			set
 			{
@@ -1699,8 +1642,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				int value = PropertyManagerInternal.zi;
-				return value;
+				return PropertyManagerInternal.zi;
 			}
 			set
 			{
@@ -1730,8 +1672,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.Ir;
-				return value;
+				return PropertyManagerInternal.Ir;
 			}
 			set
 			{
@@ -1757,8 +1698,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.Ip;
-				return value;
+				return PropertyManagerInternal.Ip;
 			}
 			set
 			{
@@ -1783,8 +1723,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				bool value = PropertyManagerInternal.zo;
-				return value;
+				return PropertyManagerInternal.zo;
 			}
 			set
 			{
@@ -1810,8 +1749,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.Ij;
-				return value;
+				return PropertyManagerInternal.Ij;
 			}
 			set
 			{
@@ -1838,8 +1776,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.Ia;
-				return value;
+				return PropertyManagerInternal.Ia;
 			}
 			set
 			{
@@ -1863,8 +1800,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				int value = PropertyManagerInternal.e;
-				return value;
+				return PropertyManagerInternal.e;
 			}
 			set
 			{
@@ -1888,8 +1824,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.If;
-				return value;
+				return PropertyManagerInternal.If;
 			}
 			set
 			{
@@ -1921,8 +1856,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.IQ;
-				return value;
+				return PropertyManagerInternal.IQ;
 			}
 			set
 			{
@@ -1948,8 +1882,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.Ix;
-				return value;
+				return PropertyManagerInternal.Ix;
 			}
 			set
 			{
@@ -1982,8 +1915,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.Io;
-				return value;
+				return PropertyManagerInternal.Io;
 			}
 			set
 			{
@@ -2013,8 +1945,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.Iy;
-				return value;
+				return PropertyManagerInternal.Iy;
 			}
 			set
 			{
@@ -2038,8 +1969,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				bool value = PropertyManagerInternal.zv;
-				return value;
+				return PropertyManagerInternal.zv;
 			}
 			set
 			{
@@ -2063,8 +1993,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.IN;
-				return value;
+				return PropertyManagerInternal.IN;
 			}
 			set
 			{
@@ -2088,8 +2017,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				int value = PropertyManagerInternal.n;
-				return value;
+				return PropertyManagerInternal.n;
 			}
 			set
 			{
@@ -2138,8 +2066,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.Id;
-				return value;
+				return PropertyManagerInternal.Id;
 			}
 			set
 			{
@@ -2177,8 +2104,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.Iz;
-				return value;
+				return PropertyManagerInternal.Iz;
 			}
 			set
 			{
@@ -2202,8 +2128,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.CU;
-				return value;
+				return PropertyManagerInternal.CU;
 			}
 			set
 			{
@@ -2229,8 +2154,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.CI;
-				return value;
+				return PropertyManagerInternal.CI;
 			}
 			set
 			{
@@ -2255,8 +2179,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.CC;
-				return value;
+				return PropertyManagerInternal.CC;
 			}
 			set
 			{
@@ -2282,8 +2205,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.CH;
-				return value;
+				return PropertyManagerInternal.CH;
 			}
 			set
 			{
@@ -2308,8 +2230,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.CV;
-				return value;
+				return PropertyManagerInternal.CV;
 			}
 			set
 			{
@@ -2334,8 +2255,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.Ck;
-				return value;
+				return PropertyManagerInternal.Ck;
 			}
 			set
 			{
@@ -2359,8 +2279,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				int value = PropertyManagerInternal.zw;
-				return value;
+				return PropertyManagerInternal.zw;
 			}
 			set
 			{
@@ -2388,8 +2307,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.CG;
-				return value;
+				return PropertyManagerInternal.CG;
 			}
 			set
 			{
@@ -2434,8 +2352,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				bool value = PropertyManagerInternal.zx;
-				return value;
+				return PropertyManagerInternal.zx;
 			}
 			set
 			{
@@ -2459,8 +2376,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				bool value = PropertyManagerInternal.u;
-				return value;
+				return PropertyManagerInternal.u;
 			}
 			set
 			{
@@ -2484,8 +2400,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				bool value = PropertyManagerInternal.aaa;
-				return value;
+				return PropertyManagerInternal.aaa;
 			}
 			set
 			{
@@ -2509,8 +2424,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				bool value = PropertyManagerInternal.aab;
-				return value;
+				return PropertyManagerInternal.aab;
 			}
 			set
 			{
@@ -2537,8 +2451,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.Cw;
-				return value;
+				return PropertyManagerInternal.Cw;
 			}
 			set
 			{
@@ -2573,8 +2486,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.CB;
-				return value;
+				return PropertyManagerInternal.CB;
 			}
 			set
 			{
@@ -2595,8 +2507,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				bool value = PropertyManagerInternal.R;
-				return value;
+				return PropertyManagerInternal.R;
 			}
 			set
 			{
@@ -2634,8 +2545,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.CS;
-				return value;
+				return PropertyManagerInternal.CS;
 			}
 			set
 			{
@@ -2659,8 +2569,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.Cm;
-				return value;
+				return PropertyManagerInternal.Cm;
 			}
 			set
 			{

@@ -110,8 +110,7 @@ namespace dds200F
 
         public static String J(String typeName)
         {
-            string result = q(p(typeName));
-            return result;
+            return q(p(typeName));
         }
 
         /// <summary>

@@ -100,8 +100,7 @@ namespace dds220b
         /// </summary>
         public IDictionaryEnumerator y()
         {
-            IDictionaryEnumerator enumerator = entries.GetEnumerator();
-            return enumerator;
+            return entries.GetEnumerator();
         }
 
         /// <summary>
@@ -118,8 +117,7 @@ namespace dds220b
                 {
                     copy.Add(enumerator.Key, enumerator.Value);
                 }
-                SynchronizedOrderedDictionary result = new SynchronizedOrderedDictionary(copy);
-                return result;
+                return new SynchronizedOrderedDictionary(copy);
             }
         }
     }

@@ -12,8 +12,7 @@ public abstract class SyntaxOptions
     /// </summary>
     public virtual char F()
     {
-        char result = '\\';
-        return result;
+        return '\\';
     }
 
     /// <summary>
