@@ -139,9 +139,7 @@ namespace ZenraRa
 			[DisplayName("Auth Database")] public string AuthDatabase
 			{
 				get {
-					string val = PropertyManagerInternal.aad;
-
-					return val;
+					return PropertyManagerInternal.aad;
 				}
 				
 				set {
@@ -159,9 +157,7 @@ namespace ZenraRa
 				[Description("The authentication mechanism that MongoDB will use to authenticate the connection.")] public string AuthScheme
 			{
 				get {
-					string val = PropertyManagerInternal.n;
-
-					return val;
+					return PropertyManagerInternal.n;
 				}
 				
 				set {
@@ -177,9 +173,7 @@ namespace ZenraRa
 				[Description("Specifies whether the content of tables targeted by SELECT queries is automatically cached to the specified cache database.")] public bool AutoCache
 			{
 				get {
-					bool val = PropertyManagerInternal.aae;
-
-					return val;
+					return PropertyManagerInternal.aae;
 				}
 				
 				set {
@@ -195,9 +189,7 @@ namespace ZenraRa
 				[Description("Specifies the maximum number of rows included in each batch operation. Set to 0 to submit the entire batch as a single request.")] public int BatchSize
 			{
 				get {
-					int val = PropertyManagerInternal.aag;
-
-					return val;
+					return PropertyManagerInternal.aag;
 				}
 				
 				set {
@@ -213,9 +205,7 @@ namespace ZenraRa
 					[Category("Schema")] public string BrowsableSchemas
 			{
 				get {
-					string val = PropertyManagerInternal.E;
-
-					return val;
+					return PropertyManagerInternal.E;
 				}
 				
 				set {
@@ -231,9 +221,7 @@ namespace ZenraRa
 					[Category("")] public string BuiltInColumnMapping
 			{
 				get {
-					string val = PropertyManagerInternal.aah;
-
-					return val;
+					return PropertyManagerInternal.aah;
 				}
 				
 				set {
@@ -250,9 +238,7 @@ namespace ZenraRa
 				 public string CacheConnection
 			{
 				get {
-					string val = PropertyManagerInternal.H;
-
-					return val;
+					return PropertyManagerInternal.H;
 				}
 				
 				set {
@@ -268,9 +254,7 @@ namespace ZenraRa
 										[Description("The driver class of a JDBC driver. The specified driver is used to connect to the target database for all caching operations.")] public string CacheDriver
 			{
 				get {
-					string val = PropertyManagerInternal.G;
-
-					return val;
+					return PropertyManagerInternal.G;
 				}
 				
 				set {
@@ -287,9 +271,7 @@ namespace ZenraRa
 				[DisplayName("Cache Location")] public string CacheLocation
 			{
 				get {
-					string val = PropertyManagerInternal.aai;
-
-					return val;
+					return PropertyManagerInternal.aai;
 				}
 				
 				set {
@@ -306,9 +288,7 @@ namespace ZenraRa
 				 public bool CacheMetadata
 			{
 				get {
-					bool val = PropertyManagerInternal.aaj;
-
-					return val;
+					return PropertyManagerInternal.aaj;
 				}
 				
 				set {
@@ -324,9 +304,7 @@ namespace ZenraRa
 					[Category("Caching")]		 public string CacheProvider
 			{
 				get {
-					string val = PropertyManagerInternal.r;
-
-					return val;
+					return PropertyManagerInternal.r;
 				}
 				
 				set {
@@ -342,9 +320,7 @@ namespace ZenraRa
 										[Description("The tolerance, in seconds, for stale data in the specified cache database.")] public int CacheTolerance
 			{
 				get {
-					int val = PropertyManagerInternal.aal;
-
-					return val;
+					return PropertyManagerInternal.aal;
 				}
 				
 				set {
@@ -362,9 +338,7 @@ namespace ZenraRa
 									[TypeConverter(typeof(MongoDBConnectionStringBuilderConverter))]  public string Compression
 			{
 				get {
-					string val = PropertyManagerInternal.M;
-
-					return val;
+					return PropertyManagerInternal.M;
 				}
 				
 				set {
@@ -382,9 +356,7 @@ namespace ZenraRa
 				 public string Database
 			{
 				get {
-					string val = PropertyManagerInternal.j;
-
-					return val;
+					return PropertyManagerInternal.j;
 				}
 				
 				set {
@@ -402,9 +374,7 @@ namespace ZenraRa
 						[DefaultValue("DOCUMENT")] public string DataModel
 			{
 				get {
-					string val = PropertyManagerInternal.b;
-
-					return val;
+					return PropertyManagerInternal.b;
 				}
 				
 				set {
@@ -420,9 +390,7 @@ namespace ZenraRa
 							[DisplayName("Default Domain")] public string DefaultDomain
 			{
 				get {
-					string val = PropertyManagerInternal.X;
-
-					return val;
+					return PropertyManagerInternal.X;
 				}
 				
 				set {
@@ -439,9 +407,7 @@ namespace ZenraRa
 				 public string DNSServer
 			{
 				get {
-					string val = PropertyManagerInternal.u;
-
-					return val;
+					return PropertyManagerInternal.u;
 				}
 				
 				set {
@@ -458,9 +424,7 @@ namespace ZenraRa
 				 public bool EnableForeignKeyDetection
 			{
 				get {
-					bool val = PropertyManagerInternal.aam;
-
-					return val;
+					return PropertyManagerInternal.aam;
 				}
 				
 				set {
@@ -477,9 +441,7 @@ namespace ZenraRa
 					[Category("Firewall")]  public string FirewallPassword
 			{
 				get {
-					string val = PropertyManagerInternal.f;
-
-					return val;
+					return PropertyManagerInternal.f;
 				}
 				
 				set {
@@ -495,9 +457,7 @@ namespace ZenraRa
 				[Description("Specifies the TCP port to be used for a proxy-based firewall.")] public int FirewallPort
 			{
 				get {
-					int val = PropertyManagerInternal.aan;
-
-					return val;
+					return PropertyManagerInternal.aan;
 				}
 				
 				set {
@@ -513,9 +473,7 @@ namespace ZenraRa
 				[Description("Identifies the IP address, DNS name, or host name of a proxy used to traverse a firewall and relay user queries to network resources.")] public string FirewallServer
 			{
 				get {
-					string val = PropertyManagerInternal.P;
-
-					return val;
+					return PropertyManagerInternal.P;
 				}
 				
 				set {
@@ -534,9 +492,7 @@ namespace ZenraRa
 				 public string FirewallType
 			{
 				get {
-					string val = PropertyManagerInternal.aao;
-
-					return val;
+					return PropertyManagerInternal.aao;
 				}
 				
 				set {
@@ -553,9 +509,7 @@ namespace ZenraRa
 										 public string FirewallUser
 			{
 				get {
-					string val = PropertyManagerInternal.y;
-
-					return val;
+					return PropertyManagerInternal.y;
 				}
 				
 				set {
@@ -572,9 +526,7 @@ namespace ZenraRa
 				 public string FlattenArrays
 			{
 				get {
-					string val = PropertyManagerInternal.A;
-
-					return val;
+					return PropertyManagerInternal.A;
 				}
 				
 				set {
@@ -590,9 +542,7 @@ namespace ZenraRa
 				[Description("Set FlattenObjects to true to flatten object properties into columns of their own. Otherwise, objects nested in arrays are returned as strings of JSON.")] public bool FlattenObjects
 			{
 				get {
-					bool val = PropertyManagerInternal.aap;
-
-					return val;
+					return PropertyManagerInternal.aap;
 				}
 				
 				set {
@@ -610,9 +560,7 @@ namespace ZenraRa
 									[Description("Indicates the user preference as to when schemas should be generated and saved.")]  public string GenerateSchemaFiles
 			{
 				get {
-					string val = PropertyManagerInternal.aar;
-
-					return val;
+					return PropertyManagerInternal.aar;
 				}
 				
 				set {
@@ -629,9 +577,7 @@ namespace ZenraRa
 				 public bool IncludeDualTable
 			{
 				get {
-					bool val = PropertyManagerInternal.aas;
-
-					return val;
+					return PropertyManagerInternal.aas;
 				}
 				
 				set {
@@ -648,9 +594,7 @@ namespace ZenraRa
 				 public string KerberosKDC
 			{
 				get {
-					string val = PropertyManagerInternal.t;
-
-					return val;
+					return PropertyManagerInternal.t;
 				}
 				
 				set {
@@ -667,9 +611,7 @@ namespace ZenraRa
 				 public string KerberosKeytabFile
 			{
 				get {
-					string val = PropertyManagerInternal.d;
-
-					return val;
+					return PropertyManagerInternal.d;
 				}
 				
 				set {
@@ -685,9 +627,7 @@ namespace ZenraRa
 				[Description("The Kerberos Realm used to authenticate the user.")] public string KerberosRealm
 			{
 				get {
-					string val = PropertyManagerInternal.q;
-
-					return val;
+					return PropertyManagerInternal.q;
 				}
 				
 				set {
@@ -703,9 +643,7 @@ namespace ZenraRa
 									[Category("Kerberos")]  public string KerberosServiceKDC
 			{
 				get {
-					string val = PropertyManagerInternal.W;
-
-					return val;
+					return PropertyManagerInternal.W;
 				}
 				
 				set {
@@ -721,9 +659,7 @@ namespace ZenraRa
 									[Description("The Kerberos realm of the service.")]  public string KerberosServiceRealm
 			{
 				get {
-					string val = PropertyManagerInternal.l;
-
-					return val;
+					return PropertyManagerInternal.l;
 				}
 				
 				set {
@@ -739,9 +675,7 @@ namespace ZenraRa
 									[Description("The service principal name (SPN) for the Kerberos Domain Controller.")]  public string KerberosSPN
 			{
 				get {
-					string val = PropertyManagerInternal.v;
-
-					return val;
+					return PropertyManagerInternal.v;
 				}
 				
 				set {
@@ -757,9 +691,7 @@ namespace ZenraRa
 				[Description("The full file path to an MIT Kerberos credential cache file.")] public string KerberosTicketCache
 			{
 				get {
-					string val = PropertyManagerInternal.z;
-
-					return val;
+					return PropertyManagerInternal.z;
 				}
 				
 				set {
@@ -775,9 +707,7 @@ namespace ZenraRa
 					[Category("Kerberos")] public string KerberosUser
 			{
 				get {
-					string val = PropertyManagerInternal.nK;
-
-					return val;
+					return PropertyManagerInternal.nK;
 				}
 				
 				set {
@@ -794,9 +724,7 @@ namespace ZenraRa
 				 public int LimitKeySize
 			{
 				get {
-					int val = PropertyManagerInternal.aat;
-
-					return val;
+					return PropertyManagerInternal.aat;
 				}
 				
 				set {
@@ -813,9 +741,7 @@ namespace ZenraRa
 					[Category("Schema")] public string Location
 			{
 				get {
-					string val = PropertyManagerInternal.nn;
-
-					return val;
+					return PropertyManagerInternal.nn;
 				}
 				
 				set {
@@ -832,9 +758,7 @@ namespace ZenraRa
 				[DisplayName("Logfile")]			 public string Logfile
 			{
 				get {
-					string val = PropertyManagerInternal.nE;
-
-					return val;
+					return PropertyManagerInternal.nE;
 				}
 				
 				set {
@@ -850,9 +774,7 @@ namespace ZenraRa
 					[Category("Logging")] public string LogModules
 			{
 				get {
-					string val = PropertyManagerInternal.nI;
-
-					return val;
+					return PropertyManagerInternal.nI;
 				}
 				
 				set {
@@ -869,9 +791,7 @@ namespace ZenraRa
 				 public bool MapBigintToVarchar
 			{
 				get {
-					bool val = PropertyManagerInternal.aau;
-
-					return val;
+					return PropertyManagerInternal.aau;
 				}
 				
 				set {
@@ -888,9 +808,7 @@ namespace ZenraRa
 				 public bool MapToInt
 			{
 				get {
-					bool val = PropertyManagerInternal.aav;
-
-					return val;
+					return PropertyManagerInternal.aav;
 				}
 				
 				set {
@@ -907,9 +825,7 @@ namespace ZenraRa
 				 public string MapToLongVarchar
 			{
 				get {
-					string val = PropertyManagerInternal.nH;
-
-					return val;
+					return PropertyManagerInternal.nH;
 				}
 				
 				set {
@@ -926,9 +842,7 @@ namespace ZenraRa
 					 public bool MapToWVarchar
 			{
 				get {
-					bool val = PropertyManagerInternal.abd;
-
-					return val;
+					return PropertyManagerInternal.abd;
 				}
 				
 				set {
@@ -945,9 +859,7 @@ namespace ZenraRa
 					 public int MaximumColumnSize
 			{
 				get {
-					int val = PropertyManagerInternal.abe;
-
-					return val;
+					return PropertyManagerInternal.abe;
 				}
 				
 				set {
@@ -964,9 +876,7 @@ namespace ZenraRa
 				 public int MaxLogFileCount
 			{
 				get {
-					int val = PropertyManagerInternal.abg;
-
-					return val;
+					return PropertyManagerInternal.abg;
 				}
 				
 				set {
@@ -983,9 +893,7 @@ namespace ZenraRa
 				 public string MaxLogFileSize
 			{
 				get {
-					string val = PropertyManagerInternal.nG;
-
-					return val;
+					return PropertyManagerInternal.nG;
 				}
 				
 				set {
@@ -1002,9 +910,7 @@ namespace ZenraRa
 					 public int MaxRows
 			{
 				get {
-					int val = PropertyManagerInternal.abh;
-
-					return val;
+					return PropertyManagerInternal.abh;
 				}
 				
 				set {
@@ -1020,9 +926,7 @@ namespace ZenraRa
 														[Description("The server normally times out idle cursors after an inactivity period (10 minutes) to prevent excess memory use. Set this option to prevent that.")] public bool NoCursorTimeout
 			{
 				get {
-					bool val = PropertyManagerInternal.abi;
-
-					return val;
+					return PropertyManagerInternal.abi;
 				}
 				
 				set {
@@ -1039,9 +943,7 @@ namespace ZenraRa
 				 public bool Offline
 			{
 				get {
-					bool val = PropertyManagerInternal.abj;
-
-					return val;
+					return PropertyManagerInternal.abj;
 				}
 				
 				set {
@@ -1058,9 +960,7 @@ namespace ZenraRa
 				 public string Other
 			{
 				get {
-					string val = PropertyManagerInternal.nO;
-
-					return val;
+					return PropertyManagerInternal.nO;
 				}
 				
 				set {
@@ -1077,9 +977,7 @@ namespace ZenraRa
 				 public int Pagesize
 			{
 				get {
-					int val = PropertyManagerInternal.abl;
-
-					return val;
+					return PropertyManagerInternal.abl;
 				}
 				
 				set {
@@ -1097,9 +995,7 @@ namespace ZenraRa
 					[PasswordPropertyText(true)]  public string Password
 			{
 				get {
-					string val = PropertyManagerInternal.nr;
-
-					return val;
+					return PropertyManagerInternal.nr;
 				}
 				
 				set {
@@ -1116,9 +1012,7 @@ namespace ZenraRa
 				[DisplayName("Port")]		 public string Port
 			{
 				get {
-					string val = PropertyManagerInternal.nM;
-
-					return val;
+					return PropertyManagerInternal.nM;
 				}
 				
 				set {
@@ -1135,9 +1029,7 @@ namespace ZenraRa
 				 public string PseudoColumns
 			{
 				get {
-					string val = PropertyManagerInternal.nj;
-
-					return val;
+					return PropertyManagerInternal.nj;
 				}
 				
 				set {
@@ -1154,9 +1046,7 @@ namespace ZenraRa
 				 public bool QueryPassthrough
 			{
 				get {
-					bool val = PropertyManagerInternal.abm;
-
-					return val;
+					return PropertyManagerInternal.abm;
 				}
 				
 				set {
@@ -1173,9 +1063,7 @@ namespace ZenraRa
 				 public bool Readonly
 			{
 				get {
-					bool val = PropertyManagerInternal.abn;
-
-					return val;
+					return PropertyManagerInternal.abn;
 				}
 				
 				set {
@@ -1193,9 +1081,7 @@ namespace ZenraRa
 						[Description("Set this to a strategy for reading from a replica set. Accepted values are primary, primaryPreferred, secondary, secondaryPreferred, and nearest.")] public string ReadPreference
 			{
 				get {
-					string val = PropertyManagerInternal.nb;
-
-					return val;
+					return PropertyManagerInternal.nb;
 				}
 				
 				set {
@@ -1212,9 +1098,7 @@ namespace ZenraRa
 					 public string ReadPreferenceTags
 			{
 				get {
-					string val = PropertyManagerInternal.nX;
-
-					return val;
+					return PropertyManagerInternal.nX;
 				}
 				
 				set {
@@ -1231,9 +1115,7 @@ namespace ZenraRa
 				 public string ReplicaSet
 			{
 				get {
-					string val = PropertyManagerInternal.nu;
-
-					return val;
+					return PropertyManagerInternal.nu;
 				}
 				
 				set {
@@ -1249,9 +1131,7 @@ namespace ZenraRa
 						[DefaultValue(100)] public int RowScanDepth
 			{
 				get {
-					int val = PropertyManagerInternal.abo;
-
-					return val;
+					return PropertyManagerInternal.abo;
 				}
 				
 				set {
@@ -1287,9 +1167,7 @@ namespace ZenraRa
 				[DisplayName("Server")]		 public string Server
 			{
 				get {
-					string val = PropertyManagerInternal.nP;
-
-					return val;
+					return PropertyManagerInternal.nP;
 				}
 				
 				set {
@@ -1308,9 +1186,7 @@ namespace ZenraRa
 				 public string ServiceKind
 			{
 				get {
-					string val = PropertyManagerInternal.nC;
-
-					return val;
+					return PropertyManagerInternal.nC;
 				}
 				
 				set {
@@ -1326,9 +1202,7 @@ namespace ZenraRa
 										[Description("This property sets whether the provider is allowed to read from secondary (slave) servers.")]  public bool SlaveOK
 			{
 				get {
-					bool val = PropertyManagerInternal.abp;
-
-					return val;
+					return PropertyManagerInternal.abp;
 				}
 				
 				set {
@@ -1346,9 +1220,7 @@ namespace ZenraRa
 					[DefaultValue("Password")]   public string SSHAuthMode
 			{
 				get {
-					string val = PropertyManagerInternal.ny;
-
-					return val;
+					return PropertyManagerInternal.ny;
 				}
 				
 				set {
@@ -1365,9 +1237,7 @@ namespace ZenraRa
 						[DisplayName("SSH Client Cert")]  public string SSHClientCert
 			{
 				get {
-					string val = PropertyManagerInternal.nA;
-
-					return val;
+					return PropertyManagerInternal.nA;
 				}
 				
 				set {
@@ -1385,9 +1255,7 @@ namespace ZenraRa
 					 public string SSHClientCertPassword
 			{
 				get {
-					string val = PropertyManagerInternal.nS;
-
-					return val;
+					return PropertyManagerInternal.nS;
 				}
 				
 				set {
@@ -1403,9 +1271,7 @@ namespace ZenraRa
 				[DisplayName("SSH Client Cert Subject")] public string SSHClientCertSubject
 			{
 				get {
-					string val = PropertyManagerInternal.nt;
-
-					return val;
+					return PropertyManagerInternal.nt;
 				}
 				
 				set {
@@ -1423,9 +1289,7 @@ namespace ZenraRa
 					[Category("SSH")] public string SSHClientCertType
 			{
 				get {
-					string val = PropertyManagerInternal.nd;
-
-					return val;
+					return PropertyManagerInternal.nd;
 				}
 				
 				set {
@@ -1443,9 +1307,7 @@ namespace ZenraRa
 				 public string SSHPassword
 			{
 				get {
-					string val = PropertyManagerInternal.nq;
-
-					return val;
+					return PropertyManagerInternal.nq;
 				}
 				
 				set {
@@ -1462,9 +1324,7 @@ namespace ZenraRa
 					 public string SSHPort
 			{
 				get {
-					string val = PropertyManagerInternal.nW;
-
-					return val;
+					return PropertyManagerInternal.nW;
 				}
 				
 				set {
@@ -1480,9 +1340,7 @@ namespace ZenraRa
 					[Category("SSH")] public string SSHServer
 			{
 				get {
-					string val = PropertyManagerInternal.nl;
-
-					return val;
+					return PropertyManagerInternal.nl;
 				}
 				
 				set {
@@ -1498,9 +1356,7 @@ namespace ZenraRa
 				[Description("The SSH server fingerprint.")] public string SSHServerFingerprint
 			{
 				get {
-					string val = PropertyManagerInternal.nv;
-
-					return val;
+					return PropertyManagerInternal.nv;
 				}
 				
 				set {
@@ -1517,9 +1373,7 @@ namespace ZenraRa
 				 public string SSHUser
 			{
 				get {
-					string val = PropertyManagerInternal.nz;
-
-					return val;
+					return PropertyManagerInternal.nz;
 				}
 				
 				set {
@@ -1537,9 +1391,7 @@ namespace ZenraRa
 				 public string SSLClientCert
 			{
 				get {
-					string val = PropertyManagerInternal.EK;
-
-					return val;
+					return PropertyManagerInternal.EK;
 				}
 				
 				set {
@@ -1556,9 +1408,7 @@ namespace ZenraRa
 						[Category("SSL")] public string SSLClientCertPassword
 			{
 				get {
-					string val = PropertyManagerInternal.En;
-
-					return val;
+					return PropertyManagerInternal.En;
 				}
 				
 				set {
@@ -1575,9 +1425,7 @@ namespace ZenraRa
 				 public string SSLClientCertSubject
 			{
 				get {
-					string val = PropertyManagerInternal.EE;
-
-					return val;
+					return PropertyManagerInternal.EE;
 				}
 				
 				set {
@@ -1596,9 +1444,7 @@ namespace ZenraRa
 				 public string SSLClientCertType
 			{
 				get {
-					string val = PropertyManagerInternal.EI;
-
-					return val;
+					return PropertyManagerInternal.EI;
 				}
 				
 				set {
@@ -1616,9 +1462,7 @@ namespace ZenraRa
 				 public string SSLServerCert
 			{
 				get {
-					string val = PropertyManagerInternal.EH;
-
-					return val;
+					return PropertyManagerInternal.EH;
 				}
 				
 				set {
@@ -1634,9 +1478,7 @@ namespace ZenraRa
 								[Description("Optional setting that restricts the tables reported to a subset of all available tables. For example, Tables=TableA,TableB,TableC .")] public string Tables
 			{
 				get {
-					string val = PropertyManagerInternal.EG;
-
-					return val;
+					return PropertyManagerInternal.EG;
 				}
 				
 				set {
@@ -1653,9 +1495,7 @@ namespace ZenraRa
 				 public int Timeout
 			{
 				get {
-					int val = PropertyManagerInternal.abr;
-
-					return val;
+					return PropertyManagerInternal.abr;
 				}
 				
 				set {
@@ -1673,9 +1513,7 @@ namespace ZenraRa
 					[Category("")]  public string TypeDetectionScheme
 			{
 				get {
-					string val = PropertyManagerInternal.EO;
-
-					return val;
+					return PropertyManagerInternal.EO;
 				}
 				
 				set {
@@ -1693,9 +1531,7 @@ namespace ZenraRa
 				[CandidateValue("Default,Merge")] public string UpdateScheme
 			{
 				get {
-					string val = PropertyManagerInternal.Er;
-
-					return val;
+					return PropertyManagerInternal.Er;
 				}
 				
 				set {
@@ -1712,9 +1548,7 @@ namespace ZenraRa
 				 public bool UpperCaseIdentifiers
 			{
 				get {
-					bool val = PropertyManagerInternal.abs;
-
-					return val;
+					return PropertyManagerInternal.abs;
 				}
 				
 				set {
@@ -1731,9 +1565,7 @@ namespace ZenraRa
 				 public bool UseFindAPI
 			{
 				get {
-					bool val = PropertyManagerInternal.abt;
-
-					return val;
+					return PropertyManagerInternal.abt;
 				}
 				
 				set {
@@ -1751,9 +1583,7 @@ namespace ZenraRa
 				 public string User
 			{
 				get {
-					string val = PropertyManagerInternal.EM;
-
-					return val;
+					return PropertyManagerInternal.EM;
 				}
 				
 				set {
@@ -1770,9 +1600,7 @@ namespace ZenraRa
 				 public string UserDefinedViews
 			{
 				get {
-					string val = PropertyManagerInternal.Ej;
-
-					return val;
+					return PropertyManagerInternal.Ej;
 				}
 				
 				set {
@@ -1788,9 +1616,7 @@ namespace ZenraRa
 				[Category("SSH")] public bool UseSSH
 			{
 				get {
-					bool val = PropertyManagerInternal.abu;
-
-					return val;
+					return PropertyManagerInternal.abu;
 				}
 				
 				set {
@@ -1806,9 +1632,7 @@ namespace ZenraRa
 					[Category("Authentication")]		 public bool UseSSL
 			{
 				get {
-					bool val = PropertyManagerInternal.abv;
-
-					return val;
+					return PropertyManagerInternal.abv;
 				}
 				
 				set {
@@ -1825,9 +1649,7 @@ namespace ZenraRa
 				 public string Verbosity
 			{
 				get {
-					string val = PropertyManagerInternal.Eb;
-
-					return val;
+					return PropertyManagerInternal.Eb;
 				}
 				
 				set {
@@ -1844,9 +1666,7 @@ namespace ZenraRa
 				 public string Views
 			{
 				get {
-					string val = PropertyManagerInternal.EX;
-
-					return val;
+					return PropertyManagerInternal.EX;
 				}
 				
 				set {
@@ -1862,9 +1682,7 @@ namespace ZenraRa
 					[DefaultValue("0")] public string WriteConcern
 			{
 				get {
-					string val = PropertyManagerInternal.Eu;
-
-					return val;
+					return PropertyManagerInternal.Eu;
 				}
 				
 				set {
@@ -1881,9 +1699,7 @@ namespace ZenraRa
 				 public bool WriteConcernJournaled
 			{
 				get {
-					bool val = PropertyManagerInternal.acd;
-
-					return val;
+					return PropertyManagerInternal.acd;
 				}
 				
 				set {
@@ -1900,9 +1716,7 @@ namespace ZenraRa
 				 public string WriteConcernTimeout
 			{
 				get {
-					string val = PropertyManagerInternal.Ef;
-
-					return val;
+					return PropertyManagerInternal.Ef;
 				}
 				
 				set {
@@ -1920,9 +1734,7 @@ namespace ZenraRa
 														[CandidateValue("RawValue,Metadata")]  public string WriteScheme
 			{
 				get {
-					string val = PropertyManagerInternal.EP;
-
-					return val;
+					return PropertyManagerInternal.EP;
 				}
 				
 				set {

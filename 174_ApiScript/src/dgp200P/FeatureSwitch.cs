@@ -4,8 +4,7 @@ namespace dgp200P {
 		/// Always returns false, so code guarded by this switch never runs.
 		/// </summary>
 		public static bool IsEnabled () {
-			bool b = false;
-			return b;
+			return false;
 		}
 	}
 }

@@ -43,8 +43,7 @@ namespace dgp220H {
                 }
             }
 
-            int result = best;
-            return result;
+            return best;
         }
 
         private static int ResolveType(int[] counts, int mostFrequent) {

@@ -9,8 +9,7 @@ namespace dgp220H
 		/// </summary>
 		public static bool IsEnabled()
 		{
-			bool flag = false;
-			return flag;
+			return false;
 		}
 	}
 }

@@ -36,8 +36,7 @@ namespace dgp220H
 		/// <summary>Gets the flag indicating that the GSSAPI message is encrypted.</summary>
 		public bool Y()
 		{
-			bool result = encrypted;
-			return result;
+			return encrypted;
 		}
 
 		/// <summary>Sets the flag indicating that the GSSAPI message is encrypted.</summary>

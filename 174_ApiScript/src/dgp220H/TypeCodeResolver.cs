@@ -17,43 +17,35 @@ namespace dgp220H {
         }
 
         private bool IsSetAt1Or16Or18Or19(int[] values) {
-            bool result = IsSetAt1Or19(values) || IsSetAt16Or18(values);
-            return result;
+            return IsSetAt1Or19(values) || IsSetAt16Or18(values);
         }
 
         private bool IsSetAt1Or19(int[] values) {
-            bool result = values[1] > 0 || values[19] > 0;
-            return result;
+            return values[1] > 0 || values[19] > 0;
         }
 
         private bool IsSetAt7(int[] values) {
-            bool result = values[7] > 0;
-            return result;
+            return values[7] > 0;
         }
 
         private bool IsSetAt16Or18(int[] values) {
-            bool result = values[18] > 0 || values[16] > 0;
-            return result;
+            return values[18] > 0 || values[16] > 0;
         }
 
         private bool IsSetAt8(int[] values) {
-            bool result = values[8] > 0;
-            return result;
+            return values[8] > 0;
         }
 
         private bool IsSetAt9Or17(int[] values) {
-            bool result = values[9] > 0 || values[17] > 0;
-            return result;
+            return values[9] > 0 || values[17] > 0;
         }
 
         private bool IsSetAt2(int[] values) {
-            bool result = values[2] > 0;
-            return result;
+            return values[2] > 0;
         }
 
         private bool IsSetAt5(int[] values) {
-            bool result = values[5] > 0;
-            return result;
+            return values[5] > 0;
         }
 
         /// <summary>

@@ -48,8 +48,7 @@ namespace ApiScript.Translation
 					best = i;
 				}
 			}
-			int result = best;
-			return result;
+			return best;
 		}
 
 		private static int ResolveType(int[] counts, int dominantType)

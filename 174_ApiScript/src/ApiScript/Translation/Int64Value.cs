@@ -14,8 +14,7 @@ namespace ApiScript.Translation
 
 		public long GetValue()
 		{
-			long result = this.value;
-			return result;
+			return this.value;
 		}
 	}
 }
