@@ -146,8 +146,7 @@ namespace ZenraRa {
             // property manager, and the setter writes that value first and then records its text
             // in the base dictionary through SetValue.
             get {
-                System.String value = PropertyManagerInternal.V;
-                return value;
+                return PropertyManagerInternal.V;
             }
             set {
                 // The manager is updated before the base dictionary, so the getter reflects the
@@ -166,8 +165,7 @@ namespace ZenraRa {
         [System.ComponentModel.DisplayName("Auto Cache")]
         public bool AutoCache {
             get {
-                System.Boolean value = PropertyManagerInternal.E;
-                return value;
+                return PropertyManagerInternal.E;
             }
             set {
                 PropertyManagerInternal.E = value;
@@ -186,8 +184,7 @@ namespace ZenraRa {
         [System.ComponentModel.DisplayName("Batch Size")]
         public int BatchSize {
             get {
-                System.Int32 value = PropertyManagerInternal.e;
-                return value;
+                return PropertyManagerInternal.e;
             }
             set {
                 PropertyManagerInternal.e = value;
@@ -202,8 +199,7 @@ namespace ZenraRa {
         [System.ComponentModel.DefaultValue("")]
         public string BrowsableSchemas {
             get {
-                System.String value = PropertyManagerInternal.a;
-                return value;
+                return PropertyManagerInternal.a;
             }
             set {
                 PropertyManagerInternal.a = value;
@@ -218,8 +214,7 @@ namespace ZenraRa {
         [System.ComponentModel.DefaultValue("")]
         public string CacheConnection {
             get {
-                System.String value = PropertyManagerInternal.k;
-                return value;
+                return PropertyManagerInternal.k;
             }
             set {
                 PropertyManagerInternal.k = value;
@@ -234,8 +229,7 @@ namespace ZenraRa {
         [System.ComponentModel.DefaultValue("")]
         public string CacheDriver {
             get {
-                System.String value = PropertyManagerInternal.j;
-                return value;
+                return PropertyManagerInternal.j;
             }
             set {
                 PropertyManagerInternal.j = value;
@@ -255,8 +249,7 @@ namespace ZenraRa {
         [System.ComponentModel.DefaultValue("%APPDATA%\\EvdeFen\\SAPConcur Data Provider")]
         public string CacheLocation {
             get {
-                System.String value = PropertyManagerInternal.l;
-                return value;
+                return PropertyManagerInternal.l;
             }
             set {
                 PropertyManagerInternal.l = value;
@@ -271,8 +264,7 @@ namespace ZenraRa {
         [System.ComponentModel.DisplayName("Cache Metadata")]
         public bool CacheMetadata {
             get {
-                System.Boolean value = PropertyManagerInternal.v;
-                return value;
+                return PropertyManagerInternal.v;
             }
             set {
                 PropertyManagerInternal.v = value;
@@ -287,8 +279,7 @@ namespace ZenraRa {
         [System.ComponentModel.DefaultValue("")]
         public string CacheProvider {
             get {
-                System.String value = PropertyManagerInternal.qk;
-                return value;
+                return PropertyManagerInternal.qk;
             }
             set {
                 PropertyManagerInternal.qk = value;
@@ -303,8 +294,7 @@ namespace ZenraRa {
         [System.ComponentModel.Description("The tolerance, in seconds, for stale data in the specified cache database.")]
         public int CacheTolerance {
             get {
-                System.Int32 value = PropertyManagerInternal.qo;
-                return value;
+                return PropertyManagerInternal.qo;
             }
             set {
                 PropertyManagerInternal.qo = value;
@@ -319,8 +309,7 @@ namespace ZenraRa {
         [System.ComponentModel.DisplayName("Callback URL")]
         public string CallbackURL {
             get {
-                System.String value = PropertyManagerInternal.M;
-                return value;
+                return PropertyManagerInternal.M;
             }
             set {
                 PropertyManagerInternal.M = value;
@@ -336,8 +325,7 @@ namespace ZenraRa {
         [System.ComponentModel.DisplayName("Company Id")]
         public string CompanyId {
             get {
-                System.String value = PropertyManagerInternal.sj;
-                return value;
+                return PropertyManagerInternal.sj;
             }
             set {
                 PropertyManagerInternal.sj = value;
@@ -353,8 +341,7 @@ namespace ZenraRa {
         [System.ComponentModel.DefaultValue("")]
         public string CompanyRequestToken {
             get {
-                System.String value = PropertyManagerInternal.b;
-                return value;
+                return PropertyManagerInternal.b;
             }
             set {
                 PropertyManagerInternal.b = value;
@@ -369,8 +356,7 @@ namespace ZenraRa {
         [System.ComponentModel.DefaultValue("")]
         public string ConcurInstanceURL {
             get {
-                System.String value = PropertyManagerInternal.D;
-                return value;
+                return PropertyManagerInternal.D;
             }
             set {
                 PropertyManagerInternal.D = value;
@@ -385,8 +371,7 @@ namespace ZenraRa {
         [System.ComponentModel.Description("This property is used for the Oracle Database Gateway for ODBC.")]
         public string DefaultDomain {
             get {
-                System.String value = PropertyManagerInternal.sk;
-                return value;
+                return PropertyManagerInternal.sk;
             }
             set {
                 PropertyManagerInternal.sk = value;
@@ -401,8 +386,7 @@ namespace ZenraRa {
         [System.ComponentModel.RefreshPropertiesAttribute(System.ComponentModel.RefreshProperties.All)]
         public bool EnableForeignKeyDetection {
             get {
-                System.Boolean value = PropertyManagerInternal.A;
-                return value;
+                return PropertyManagerInternal.A;
             }
             set {
                 PropertyManagerInternal.A = value;
@@ -422,8 +406,7 @@ namespace ZenraRa {
         [System.ComponentModel.DefaultValue("")]
         public string FirewallPassword {
             get {
-                System.String value = PropertyManagerInternal.w;
-                return value;
+                return PropertyManagerInternal.w;
             }
             set {
                 PropertyManagerInternal.w = value;
@@ -438,8 +421,7 @@ namespace ZenraRa {
         [System.ComponentModel.DefaultValue(0)]
         public int FirewallPort {
             get {
-                System.Int32 value = PropertyManagerInternal.q;
-                return value;
+                return PropertyManagerInternal.q;
             }
             set {
                 PropertyManagerInternal.q = value;
@@ -454,8 +436,7 @@ namespace ZenraRa {
         [System.ComponentModel.DefaultValue("")]
         public string FirewallServer {
             get {
-                System.String value = PropertyManagerInternal.so;
-                return value;
+                return PropertyManagerInternal.so;
             }
             set {
                 PropertyManagerInternal.so = value;
@@ -476,8 +457,7 @@ namespace ZenraRa {
         [System.ComponentModel.DefaultValue("NONE")]
         public string FirewallType {
             get {
-                System.String value = PropertyManagerInternal.su;
-                return value;
+                return PropertyManagerInternal.su;
             }
             set {
                 PropertyManagerInternal.su = value;
@@ -492,8 +472,7 @@ namespace ZenraRa {
         [System.ComponentModel.DefaultValue("")]
         public string FirewallUser {
             get {
-                System.String value = PropertyManagerInternal.sx;
-                return value;
+                return PropertyManagerInternal.sx;
             }
             set {
                 PropertyManagerInternal.sx = value;
@@ -508,8 +487,7 @@ namespace ZenraRa {
         [System.ComponentModel.DefaultValue("")]
         public string GeoLocation {
             get {
-                System.String value = PropertyManagerInternal.y;
-                return value;
+                return PropertyManagerInternal.y;
             }
             set {
                 PropertyManagerInternal.y = value;
@@ -524,8 +502,7 @@ namespace ZenraRa {
         [System.ComponentModel.DefaultValue(false)]
         public bool IncludeDualTable {
             get {
-                System.Boolean value = PropertyManagerInternal.c;
-                return value;
+                return PropertyManagerInternal.c;
             }
             set {
                 PropertyManagerInternal.c = value;
@@ -542,8 +519,7 @@ namespace ZenraRa {
         [System.ComponentModel.DefaultValue("GETANDREFRESH")]
         public string InitiateOAuth {
             get {
-                System.String value = PropertyManagerInternal.tg;
-                return value;
+                return PropertyManagerInternal.tg;
             }
             set {
                 PropertyManagerInternal.tg = value;
@@ -558,8 +534,7 @@ namespace ZenraRa {
         [System.ComponentModel.RefreshPropertiesAttribute(System.ComponentModel.RefreshProperties.All)]
         public int LimitKeySize {
             get {
-                System.Int32 value = PropertyManagerInternal.d;
-                return value;
+                return PropertyManagerInternal.d;
             }
             set {
                 PropertyManagerInternal.d = value;
@@ -575,8 +550,7 @@ namespace ZenraRa {
         [System.ComponentModel.Editor(typeof(FolderSelector), typeof(System.Drawing.Design.UITypeEditor))]
         public string Location {
             get {
-                System.String value = PropertyManagerInternal.Q;
-                return value;
+                return PropertyManagerInternal.Q;
             }
             set {
                 PropertyManagerInternal.Q = value;
@@ -592,8 +566,7 @@ namespace ZenraRa {
         [System.ComponentModel.DefaultValue("")]
         public string Logfile {
             get {
-                System.String value = PropertyManagerInternal.x;
-                return value;
+                return PropertyManagerInternal.x;
             }
             set {
                 PropertyManagerInternal.x = value;
@@ -608,8 +581,7 @@ namespace ZenraRa {
         [System.ComponentModel.DefaultValue("")]
         public string LoginId {
             get {
-                System.String value = PropertyManagerInternal.O;
-                return value;
+                return PropertyManagerInternal.O;
             }
             set {
                 PropertyManagerInternal.O = value;
@@ -624,8 +596,7 @@ namespace ZenraRa {
         [System.ComponentModel.DefaultValue("")]
         public string LogModules {
             get {
-                System.String value = PropertyManagerInternal.s;
-                return value;
+                return PropertyManagerInternal.s;
             }
             set {
                 PropertyManagerInternal.s = value;
@@ -640,8 +611,7 @@ namespace ZenraRa {
         [System.ComponentModel.RefreshPropertiesAttribute(System.ComponentModel.RefreshProperties.All)]
         public bool MapBigintToVarchar {
             get {
-                System.Boolean value = PropertyManagerInternal.ts;
-                return value;
+                return PropertyManagerInternal.ts;
             }
             set {
                 PropertyManagerInternal.ts = value;
@@ -656,8 +626,7 @@ namespace ZenraRa {
         [System.ComponentModel.DisplayName("Map To Int")]
         public bool MapToInt {
             get {
-                System.Boolean value = PropertyManagerInternal.ua;
-                return value;
+                return PropertyManagerInternal.ua;
             }
             set {
                 PropertyManagerInternal.ua = value;
@@ -676,8 +645,7 @@ namespace ZenraRa {
         [System.ComponentModel.DisplayName("Map To Long Varchar")]
         public string MapToLongVarchar {
             get {
-                System.String value = PropertyManagerInternal.t;
-                return value;
+                return PropertyManagerInternal.t;
             }
             set {
                 PropertyManagerInternal.t = value;
@@ -692,8 +660,7 @@ namespace ZenraRa {
         [System.ComponentModel.DisplayName("Map To WVarchar")]
         public bool MapToWVarchar {
             get {
-                System.Boolean value = PropertyManagerInternal.u;
-                return value;
+                return PropertyManagerInternal.u;
             }
             set {
                 PropertyManagerInternal.u = value;
@@ -708,8 +675,7 @@ namespace ZenraRa {
         [System.ComponentModel.DefaultValue(16000)]
         public int MaximumColumnSize {
             get {
-                System.Int32 value = PropertyManagerInternal.p;
-                return value;
+                return PropertyManagerInternal.p;
             }
             set {
                 PropertyManagerInternal.p = value;
@@ -728,8 +694,7 @@ namespace ZenraRa {
         [System.ComponentModel.DefaultValue(-1)]
         public int MaxLogFileCount {
             get {
-                System.Int32 value = PropertyManagerInternal.ue;
-                return value;
+                return PropertyManagerInternal.ue;
             }
             set {
                 PropertyManagerInternal.ue = value;
@@ -747,8 +712,7 @@ namespace ZenraRa {
         [System.ComponentModel.DefaultValue("100MB")]
         public string MaxLogFileSize {
             get {
-                System.String value = PropertyManagerInternal.N;
-                return value;
+                return PropertyManagerInternal.N;
             }
             set {
                 PropertyManagerInternal.N = value;
@@ -763,8 +727,7 @@ namespace ZenraRa {
         [System.ComponentModel.DisplayName("Max Rows")]
         public int MaxRows {
             get {
-                System.Int32 value = PropertyManagerInternal.uf;
-                return value;
+                return PropertyManagerInternal.uf;
             }
             set {
                 PropertyManagerInternal.uf = value;
@@ -780,8 +743,7 @@ namespace ZenraRa {
         [System.ComponentModel.Description("A token received after authentication to the OAuth network, granting the user access.  The access token is used in place of the user's login ID and password, which stay on the server.")]
         public string OAuthAccessToken {
             get {
-                System.String value = PropertyManagerInternal.I;
-                return value;
+                return PropertyManagerInternal.I;
             }
             set {
                 PropertyManagerInternal.I = value;
@@ -797,8 +759,7 @@ namespace ZenraRa {
         [System.ComponentModel.Description("Specifies the client Id that was assigned the custom OAuth application was created. (Also known as the consumer key.) This ID registers the custom application with the OAuth authorization server.")]
         public string OAuthClientId {
             get {
-                System.String value = PropertyManagerInternal.uh;
-                return value;
+                return PropertyManagerInternal.uh;
             }
             set {
                 PropertyManagerInternal.uh = value;
@@ -814,8 +775,7 @@ namespace ZenraRa {
         [MyBrowsable]
         public string OAuthClientSecret {
             get {
-                System.String value = PropertyManagerInternal.z;
-                return value;
+                return PropertyManagerInternal.z;
             }
             set {
                 PropertyManagerInternal.z = value;
@@ -848,8 +808,7 @@ namespace ZenraRa {
         [System.ComponentModel.TypeConverterAttribute(typeof(SAPConcurConnectionStringBuilderConverter))]
         public string OAuthGrantType {
             get {
-                System.String value = PropertyManagerInternal.aa;
-                return value;
+                return PropertyManagerInternal.aa;
             }
             set {
                 PropertyManagerInternal.aa = value;
@@ -864,8 +823,7 @@ namespace ZenraRa {
         [System.ComponentModel.Category("OAuth")]
         public string OAuthRefreshToken {
             get {
-                System.String value = PropertyManagerInternal.ak;
-                return value;
+                return PropertyManagerInternal.ak;
             }
             set {
                 PropertyManagerInternal.ak = value;
@@ -885,8 +843,7 @@ namespace ZenraRa {
         [System.ComponentModel.RefreshPropertiesAttribute(System.ComponentModel.RefreshProperties.All)]
         public string OAuthSettingsLocation {
             get {
-                System.String value = PropertyManagerInternal.aj;
-                return value;
+                return PropertyManagerInternal.aj;
             }
             set {
                 PropertyManagerInternal.aj = value;
@@ -901,8 +858,7 @@ namespace ZenraRa {
         [System.ComponentModel.DefaultValue("")]
         public string OAuthTokenTimestamp {
             get {
-                System.String value = PropertyManagerInternal.al;
-                return value;
+                return PropertyManagerInternal.al;
             }
             set {
                 PropertyManagerInternal.al = value;
@@ -917,8 +873,7 @@ namespace ZenraRa {
         [System.ComponentModel.DisplayName("OAuth Verifier")]
         public string OAuthVerifier {
             get {
-                System.String value = PropertyManagerInternal.aG;
-                return value;
+                return PropertyManagerInternal.aG;
             }
             set {
                 PropertyManagerInternal.aG = value;
@@ -933,8 +888,7 @@ namespace ZenraRa {
         [System.ComponentModel.Category("Caching")]
         public bool Offline {
             get {
-                System.Boolean value = PropertyManagerInternal.uj;
-                return value;
+                return PropertyManagerInternal.uj;
             }
             set {
                 PropertyManagerInternal.uj = value;
@@ -953,8 +907,7 @@ namespace ZenraRa {
         [System.ComponentModel.DefaultValue("")]
         public string Other {
             get {
-                System.String value = PropertyManagerInternal.aM;
-                return value;
+                return PropertyManagerInternal.aM;
             }
             set {
                 PropertyManagerInternal.aM = value;
@@ -969,8 +922,7 @@ namespace ZenraRa {
         [System.ComponentModel.DisplayName("Pagesize")]
         public int Pagesize {
             get {
-                System.Int32 value = PropertyManagerInternal.Y;
-                return value;
+                return PropertyManagerInternal.Y;
             }
             set {
                 PropertyManagerInternal.Y = value;
@@ -987,8 +939,7 @@ namespace ZenraRa {
         [System.ComponentModel.DisplayName("Password")]
         public string Password {
             get {
-                System.String value = PropertyManagerInternal.af;
-                return value;
+                return PropertyManagerInternal.af;
             }
             set {
                 PropertyManagerInternal.af = value;
@@ -1005,8 +956,7 @@ namespace ZenraRa {
         [System.ComponentModel.DefaultValue("BASIC")]
         public string ProxyAuthScheme {
             get {
-                System.String value = PropertyManagerInternal.ab;
-                return value;
+                return PropertyManagerInternal.ab;
             }
             set {
                 PropertyManagerInternal.ab = value;
@@ -1021,8 +971,7 @@ namespace ZenraRa {
         [System.ComponentModel.DisplayName("Proxy Auto Detect")]
         public bool ProxyAutoDetect {
             get {
-                System.Boolean value = PropertyManagerInternal.uk;
-                return value;
+                return PropertyManagerInternal.uk;
             }
             set {
                 PropertyManagerInternal.uk = value;
@@ -1037,8 +986,7 @@ namespace ZenraRa {
         [System.ComponentModel.Description("A semicolon separated list of destination hostnames or IPs that are exempt from connecting through the proxy server set in the ProxyServer connection property.")]
         public string ProxyExceptions {
             get {
-                System.String value = PropertyManagerInternal.aD;
-                return value;
+                return PropertyManagerInternal.aD;
             }
             set {
                 PropertyManagerInternal.aD = value;
@@ -1054,8 +1002,7 @@ namespace ZenraRa {
         [System.ComponentModel.Category("Proxy")]
         public string ProxyPassword {
             get {
-                System.String value = PropertyManagerInternal.ae;
-                return value;
+                return PropertyManagerInternal.ae;
             }
             set {
                 PropertyManagerInternal.ae = value;
@@ -1070,8 +1017,7 @@ namespace ZenraRa {
         [System.ComponentModel.Category("Proxy")]
         public int ProxyPort {
             get {
-                System.Int32 value = PropertyManagerInternal.W;
-                return value;
+                return PropertyManagerInternal.W;
             }
             set {
                 PropertyManagerInternal.W = value;
@@ -1086,8 +1032,7 @@ namespace ZenraRa {
         [System.ComponentModel.DisplayName("Proxy Server")]
         public string ProxyServer {
             get {
-                System.String value = PropertyManagerInternal.aw;
-                return value;
+                return PropertyManagerInternal.aw;
             }
             set {
                 PropertyManagerInternal.aw = value;
@@ -1104,8 +1049,7 @@ namespace ZenraRa {
         [System.ComponentModel.Description("The SSL type to use when connecting to the proxy server specified in the ProxyServer connection property.")]
         public string ProxySSLType {
             get {
-                System.String value = PropertyManagerInternal.aU;
-                return value;
+                return PropertyManagerInternal.aU;
             }
             set {
                 PropertyManagerInternal.aU = value;
@@ -1120,8 +1064,7 @@ namespace ZenraRa {
         [System.ComponentModel.DefaultValue("")]
         public string ProxyUser {
             get {
-                System.String value = PropertyManagerInternal.ah;
-                return value;
+                return PropertyManagerInternal.ah;
             }
             set {
                 PropertyManagerInternal.ah = value;
@@ -1136,8 +1079,7 @@ namespace ZenraRa {
         [System.ComponentModel.Description("Specifies the pseudocolumns to expose as table columns. Use the format 'TableName=ColumnName;TableName=ColumnName'. The default is an empty string, which disables this property.")]
         public string PseudoColumns {
             get {
-                System.String value = PropertyManagerInternal.aP;
-                return value;
+                return PropertyManagerInternal.aP;
             }
             set {
                 PropertyManagerInternal.aP = value;
@@ -1152,8 +1094,7 @@ namespace ZenraRa {
         [System.ComponentModel.DisplayName("Readonly")]
         public bool Readonly {
             get {
-                System.Boolean value = PropertyManagerInternal.ul;
-                return value;
+                return PropertyManagerInternal.ul;
             }
             set {
                 PropertyManagerInternal.ul = value;
@@ -1171,8 +1112,7 @@ namespace ZenraRa {
         [MyBrowsable]
         public string Region {
             get {
-                System.String value = PropertyManagerInternal.ay;
-                return value;
+                return PropertyManagerInternal.ay;
             }
             set {
                 PropertyManagerInternal.ay = value;
@@ -1204,8 +1144,7 @@ namespace ZenraRa {
         [System.ComponentModel.DisplayName("SSL Server Cert")]
         public string SSLServerCert {
             get {
-                System.String value = PropertyManagerInternal.aQ;
-                return value;
+                return PropertyManagerInternal.aQ;
             }
             set {
                 PropertyManagerInternal.aQ = value;
@@ -1220,8 +1159,7 @@ namespace ZenraRa {
         [System.ComponentModel.DisplayName("Tables")]
         public string Tables {
             get {
-                System.String value = PropertyManagerInternal.ax;
-                return value;
+                return PropertyManagerInternal.ax;
             }
             set {
                 PropertyManagerInternal.ax = value;
@@ -1240,8 +1178,7 @@ namespace ZenraRa {
         [System.ComponentModel.DisplayName("Timeout")]
         public int Timeout {
             get {
-                System.Int32 value = PropertyManagerInternal.um;
-                return value;
+                return PropertyManagerInternal.um;
             }
             set {
                 PropertyManagerInternal.um = value;
@@ -1256,8 +1193,7 @@ namespace ZenraRa {
         [System.ComponentModel.DefaultValue(false)]
         public bool UpperCaseIdentifiers {
             get {
-                System.Boolean value = PropertyManagerInternal.X;
-                return value;
+                return PropertyManagerInternal.X;
             }
             set {
                 PropertyManagerInternal.X = value;
@@ -1272,8 +1208,7 @@ namespace ZenraRa {
         [System.ComponentModel.DisplayName("User Defined Views")]
         public string UserDefinedViews {
             get {
-                System.String value = PropertyManagerInternal.aO;
-                return value;
+                return PropertyManagerInternal.aO;
             }
             set {
                 PropertyManagerInternal.aO = value;
@@ -1288,8 +1223,7 @@ namespace ZenraRa {
         [System.ComponentModel.Category("Connection")]
         public string UserId {
             get {
-                System.String value = PropertyManagerInternal.@as;
-                return value;
+                return PropertyManagerInternal.@as;
             }
             set {
                 PropertyManagerInternal.@as = value;
@@ -1305,8 +1239,7 @@ namespace ZenraRa {
         [System.ComponentModel.Description("The user account used to authenticate to SAP Concur.")]
         public string Username {
             get {
-                System.String value = PropertyManagerInternal.at;
-                return value;
+                return PropertyManagerInternal.at;
             }
             set {
                 PropertyManagerInternal.at = value;
@@ -1321,8 +1254,7 @@ namespace ZenraRa {
         [System.ComponentModel.DisplayName("Use Sandbox")]
         public bool UseSandbox {
             get {
-                System.Boolean value = PropertyManagerInternal.T;
-                return value;
+                return PropertyManagerInternal.T;
             }
             set {
                 PropertyManagerInternal.T = value;
@@ -1340,8 +1272,7 @@ namespace ZenraRa {
         [System.ComponentModel.DisplayName("Verbosity")]
         public string Verbosity {
             get {
-                System.String value = PropertyManagerInternal.aN;
-                return value;
+                return PropertyManagerInternal.aN;
             }
             set {
                 PropertyManagerInternal.aN = value;
@@ -1356,8 +1287,7 @@ namespace ZenraRa {
         [System.ComponentModel.DisplayName("Views")]
         public string Views {
             get {
-                System.String value = PropertyManagerInternal.aI;
-                return value;
+                return PropertyManagerInternal.aI;
             }
             set {
                 PropertyManagerInternal.aI = value;

@@ -3,8 +3,7 @@ using System.Globalization;
 namespace fn220P {
     internal class LargeInteger {
         public override string ToString() {
-            string text = Format(this);
-            return text;
+            return Format(this);
         }
         /// <summary>
         /// Ignores at most one trailing zero word, so an all-zero array of length 1 reports 0 used
@@ -98,8 +97,7 @@ namespace fn220P {
             return result;
         }
         public static ulong x(uint high, uint low) {
-            ulong combined = (ulong)high << 32 | low;
-            return combined;
+            return (ulong)high << 32 | low;
         }
         private int sign;
         private uint[] bits;

@@ -29,20 +29,17 @@ namespace fn220P
 
         public string GetName()
         {
-            string result = name;
-            return result;
+            return name;
         }
 
         public string GetValue()
         {
-            string result = value;
-            return result;
+            return value;
         }
 
         public bool IsEnabled()
         {
-            bool result = enabled;
-            return result;
+            return enabled;
         }
 
         public void SetValue(string value)

@@ -7,8 +7,7 @@ namespace fn220P
           /// </summary>
           public static bool P()
           {
-               bool result = false;
-               return result;
+               return false;
           }
      }
 }

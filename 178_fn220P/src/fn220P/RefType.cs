@@ -19,8 +19,7 @@ namespace fn220P
 
         public string GetInternalPrefix()
         {
-            string result = this.internalPrefix;
-            return result;
+            return this.internalPrefix;
         }
 
         public static RefType Definition = new RefType("#/definitions/");
