@@ -111,9 +111,7 @@ namespace ZenraRa
 					}
 				}
 
-				var _retorno = builder.GetConnectionString();
-				
-				return _retorno;
+				return builder.GetConnectionString();
 			}
 			set
 			{
@@ -163,8 +161,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    bool _returnValue = this.PropertyManagerInternal.zx;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.zx;
 
 		  }
 		  set
@@ -188,8 +185,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    string _returnValue = this.PropertyManagerInternal.t;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.t;
 
 		  }
 		  set
@@ -207,8 +203,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    bool _returnValue = this.PropertyManagerInternal.zy;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.zy;
 
 		  }
 		  set
@@ -226,8 +221,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    string _returnValue = this.PropertyManagerInternal.A;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.A;
 
 		  }
 		  set
@@ -246,8 +240,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    string _returnValue = this.PropertyManagerInternal.g;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.g;
 
 		  }
 		  set
@@ -266,8 +259,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    string _returnValue = this.PropertyManagerInternal.zz;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.zz;
 
 		  }
 		  set
@@ -285,8 +277,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    string _returnValue = this.PropertyManagerInternal.F;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.F;
 
 		  }
 		  set
@@ -305,8 +296,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    string _returnValue = this.PropertyManagerInternal.i;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.i;
 
 		  }
 		  set
@@ -327,8 +317,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    int _returnValue = this.PropertyManagerInternal.X;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.X;
 
 		  }
 		  set
@@ -346,8 +335,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    string _returnValue = this.PropertyManagerInternal.J;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.J;
 
 		  }
 		  set
@@ -365,8 +353,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    bool _returnValue = this.PropertyManagerInternal.b;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.b;
 
 		  }
 		  set
@@ -384,8 +371,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    string _returnValue = this.PropertyManagerInternal.x;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.x;
 
 		  }
 		  set
@@ -403,8 +389,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    string _returnValue = this.PropertyManagerInternal.V;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.V;
 
 		  }
 		  set
@@ -427,8 +412,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    string _returnValue = this.PropertyManagerInternal.aaa;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.aaa;
 
 		  }
 		  set
@@ -446,8 +430,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    bool _returnValue = this.PropertyManagerInternal.aab;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.aab;
 
 		  }
 		  set
@@ -465,8 +448,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    string _returnValue = this.PropertyManagerInternal.Q;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.Q;
 
 		  }
 		  set
@@ -484,8 +466,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    int _returnValue = this.PropertyManagerInternal.I;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.I;
 
 		  }
 		  set
@@ -503,8 +484,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    string _returnValue = this.PropertyManagerInternal.n;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.n;
 
 		  }
 		  set
@@ -523,8 +503,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    string _returnValue = this.PropertyManagerInternal.aac;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.aac;
 
 		  }
 		  set
@@ -542,8 +521,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    string _returnValue = this.PropertyManagerInternal.K;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.K;
 
 		  }
 		  set
@@ -561,8 +539,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    bool _returnValue = this.PropertyManagerInternal.a;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.a;
 
 		  }
 		  set
@@ -580,8 +557,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    bool _returnValue = this.PropertyManagerInternal.aad;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.aad;
 
 		  }
 		  set
@@ -600,8 +576,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    string _returnValue = this.PropertyManagerInternal.o;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.o;
 
 		  }
 		  set
@@ -619,8 +594,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    int _returnValue = this.PropertyManagerInternal.O;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.O;
 
 		  }
 		  set
@@ -638,8 +612,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    string _returnValue = this.PropertyManagerInternal.e;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.e;
 
 		  }
 		  set
@@ -662,8 +635,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    string _returnValue = this.PropertyManagerInternal.C;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.C;
 
 		  }
 		  set
@@ -681,8 +653,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    string _returnValue = this.PropertyManagerInternal.W;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.W;
 
 		  }
 		  set
@@ -700,8 +671,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    string _returnValue = this.PropertyManagerInternal.aae;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.aae;
 
 		  }
 		  set
@@ -719,8 +689,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    bool _returnValue = this.PropertyManagerInternal.D;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.D;
 
 		  }
 		  set
@@ -738,8 +707,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    bool _returnValue = this.PropertyManagerInternal.aaf;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.aaf;
 
 		  }
 		  set
@@ -759,8 +727,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    string _returnValue = this.PropertyManagerInternal.r;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.r;
 
 		  }
 		  set
@@ -780,8 +747,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    string _returnValue = this.PropertyManagerInternal.aag;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.aag;
 
 		  }
 		  set
@@ -799,8 +765,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    string _returnValue = this.PropertyManagerInternal.U;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.U;
 
 		  }
 		  set
@@ -818,8 +783,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    string _returnValue = this.PropertyManagerInternal.aah;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.aah;
 
 		  }
 		  set
@@ -837,8 +801,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    string _returnValue = this.PropertyManagerInternal.d;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.d;
 
 		  }
 		  set
@@ -856,8 +819,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    string _returnValue = this.PropertyManagerInternal.y;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.y;
 
 		  }
 		  set
@@ -875,8 +837,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    string _returnValue = this.PropertyManagerInternal.Z;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.Z;
 
 		  }
 		  set
@@ -894,8 +855,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    string _returnValue = this.PropertyManagerInternal.At;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.At;
 
 		  }
 		  set
@@ -913,8 +873,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    string _returnValue = this.PropertyManagerInternal.AA;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.AA;
 
 		  }
 		  set
@@ -932,8 +891,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    string _returnValue = this.PropertyManagerInternal.Ag;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.Ag;
 
 		  }
 		  set
@@ -951,8 +909,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    int _returnValue = this.PropertyManagerInternal.aai;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.aai;
 
 		  }
 		  set
@@ -971,8 +928,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    string _returnValue = this.PropertyManagerInternal.Ah;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.Ah;
 
 		  }
 		  set
@@ -991,8 +947,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    string _returnValue = this.PropertyManagerInternal.AF;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.AF;
 
 		  }
 		  set
@@ -1010,8 +965,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    string _returnValue = this.PropertyManagerInternal.Ai;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.Ai;
 
 		  }
 		  set
@@ -1029,8 +983,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    bool _returnValue = this.PropertyManagerInternal.aaj;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.aaj;
 
 		  }
 		  set
@@ -1048,8 +1001,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    bool _returnValue = this.PropertyManagerInternal.G;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.G;
 
 		  }
 		  set
@@ -1067,8 +1019,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    string _returnValue = this.PropertyManagerInternal.AJ;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.AJ;
 
 		  }
 		  set
@@ -1086,8 +1037,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    bool _returnValue = this.PropertyManagerInternal.Y;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.Y;
 
 		  }
 		  set
@@ -1105,8 +1055,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    int _returnValue = this.PropertyManagerInternal.aak;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.aak;
 
 		  }
 		  set
@@ -1124,8 +1073,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    int _returnValue = this.PropertyManagerInternal.q;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.q;
 
 		  }
 		  set
@@ -1143,8 +1091,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    string _returnValue = this.PropertyManagerInternal.Ax;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.Ax;
 
 		  }
 		  set
@@ -1162,8 +1109,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    int _returnValue = this.PropertyManagerInternal.B;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.B;
 
 		  }
 		  set
@@ -1181,8 +1127,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    string _returnValue = this.PropertyManagerInternal.AV;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.AV;
 
 		  }
 		  set
@@ -1200,8 +1145,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    string _returnValue = this.PropertyManagerInternal.As;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.As;
 
 		  }
 		  set
@@ -1219,8 +1163,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    string _returnValue = this.PropertyManagerInternal.AQ;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.AQ;
 
 		  }
 		  set
@@ -1259,8 +1202,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    string _returnValue = this.PropertyManagerInternal.Al;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.Al;
 
 		  }
 		  set
@@ -1279,8 +1221,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    string _returnValue = this.PropertyManagerInternal.AK;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.AK;
 
 		  }
 		  set
@@ -1299,8 +1240,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    string _returnValue = this.PropertyManagerInternal.Ao;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.Ao;
 
 		  }
 		  set
@@ -1318,8 +1258,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    string _returnValue = this.PropertyManagerInternal.Ae;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.Ae;
 
 		  }
 		  set
@@ -1339,8 +1278,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    string _returnValue = this.PropertyManagerInternal.AC;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.AC;
 
 		  }
 		  set
@@ -1358,8 +1296,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    string _returnValue = this.PropertyManagerInternal.AW;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.AW;
 
 		  }
 		  set
@@ -1378,8 +1315,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    string _returnValue = this.PropertyManagerInternal.AM;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.AM;
 
 		  }
 		  set
@@ -1397,8 +1333,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    string _returnValue = this.PropertyManagerInternal.Ar;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.Ar;
 
 		  }
 		  set
@@ -1416,8 +1351,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    string _returnValue = this.PropertyManagerInternal.Ab;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.Ab;
 
 		  }
 		  set
@@ -1435,8 +1369,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    bool _returnValue = this.PropertyManagerInternal.aal;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.aal;
 
 		  }
 		  set
@@ -1458,8 +1391,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    string _returnValue = this.PropertyManagerInternal.AU;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.AU;
 
 		  }
 		  set
@@ -1483,8 +1415,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    string _returnValue = this.PropertyManagerInternal.AP;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.AP;
 
 		  }
 		  set
@@ -1506,8 +1437,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    string _returnValue = this.PropertyManagerInternal.Ad;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.Ad;
 
 		  }
 		  set
@@ -1525,8 +1455,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    bool _returnValue = this.PropertyManagerInternal.N;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.N;
 
 		  }
 		  set
@@ -1544,8 +1473,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    bool _returnValue = this.PropertyManagerInternal.E;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.E;
 
 		  }
 		  set
@@ -1583,8 +1511,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    string _returnValue = this.PropertyManagerInternal.AZ;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.AZ;
 
 		  }
 		  set
@@ -1604,8 +1531,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    string _returnValue = this.PropertyManagerInternal.gt;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.gt;
 
 		  }
 		  set
@@ -1624,8 +1550,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    string _returnValue = this.PropertyManagerInternal.gA;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.gA;
 
 		  }
 		  set
@@ -1644,8 +1569,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    string _returnValue = this.PropertyManagerInternal.gg;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.gg;
 
 		  }
 		  set
@@ -1663,8 +1587,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    string _returnValue = this.PropertyManagerInternal.gh;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.gh;
 
 		  }
 		  set
@@ -1684,8 +1607,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    string _returnValue = this.PropertyManagerInternal.gF;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.gF;
 
 		  }
 		  set
@@ -1704,8 +1626,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    string _returnValue = this.PropertyManagerInternal.gi;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.gi;
 
 		  }
 		  set
@@ -1726,8 +1647,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    string _returnValue = this.PropertyManagerInternal.gJ;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.gJ;
 
 		  }
 		  set
@@ -1745,8 +1665,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    string _returnValue = this.PropertyManagerInternal.gx;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.gx;
 
 		  }
 		  set
@@ -1764,8 +1683,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    string _returnValue = this.PropertyManagerInternal.gV;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.gV;
 
 		  }
 		  set
@@ -1783,8 +1701,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    string _returnValue = this.PropertyManagerInternal.gs;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.gs;
 
 		  }
 		  set
@@ -1803,8 +1720,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    string _returnValue = this.PropertyManagerInternal.gQ;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.gQ;
 
 		  }
 		  set
@@ -1823,8 +1739,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    string _returnValue = this.PropertyManagerInternal.gn;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.gn;
 
 		  }
 		  set
@@ -1842,8 +1757,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    string _returnValue = this.PropertyManagerInternal.gl;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.gl;
 
 		  }
 		  set
@@ -1863,8 +1777,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    string _returnValue = this.PropertyManagerInternal.gK;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.gK;
 
 		  }
 		  set
@@ -1883,8 +1796,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    string _returnValue = this.PropertyManagerInternal.go;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.go;
 
 		  }
 		  set
@@ -1902,8 +1814,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    string _returnValue = this.PropertyManagerInternal.ge;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.ge;
 
 		  }
 		  set
@@ -1925,8 +1836,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    int _returnValue = this.PropertyManagerInternal.aam;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.aam;
 
 		  }
 		  set
@@ -1944,8 +1854,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    string _returnValue = this.PropertyManagerInternal.gC;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.gC;
 
 		  }
 		  set
@@ -1963,8 +1872,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    bool _returnValue = this.PropertyManagerInternal.aan;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.aan;
 
 		  }
 		  set
@@ -1983,8 +1891,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    string _returnValue = this.PropertyManagerInternal.gW;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.gW;
 
 		  }
 		  set
@@ -2002,8 +1909,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    bool _returnValue = this.PropertyManagerInternal.aao;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.aao;
 
 		  }
 		  set
@@ -2021,8 +1927,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    bool _returnValue = this.PropertyManagerInternal.S;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.S;
 
 		  }
 		  set
@@ -2043,8 +1948,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    string _returnValue = this.PropertyManagerInternal.gM;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.gM;
 
 		  }
 		  set
@@ -2062,8 +1966,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    string _returnValue = this.PropertyManagerInternal.gr;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.gr;
 
 		  }
 		  set
@@ -2085,8 +1988,7 @@ namespace ZenraRa
 		{
 		  get
 		  {
-		    string _returnValue = this.PropertyManagerInternal.gb;
-		    return _returnValue;
+		    return this.PropertyManagerInternal.gb;
 
 		  }
 		  set

@@ -72,8 +72,7 @@ namespace fpp220m
                 {
                     Console.Out.WriteLine(string.Format("(*probe %d) Delta: %f, New size: %d", probeCount++, delta, size));
                 }
-                long probed = size;
-                return probed;
+                return size;
             }
             // This is the ratio from the previous rate change to the previous step. The gain then
             // scales by the new change, with a tiny fallback when it is near zero.
@@ -120,8 +119,7 @@ namespace fpp220m
             {
                 Console.Out.WriteLine(string.Format("(probe %d, %s) Delta: %f; Buffers pool %d; New size: %d;", probeCount++, restricted ? "restricted" : "", delta, poolSize, size));
             }
-            long adjusted = size;
-            return adjusted;
+            return size;
         }
         public void D(int size, bool reset)
         {

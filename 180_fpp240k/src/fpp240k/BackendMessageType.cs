@@ -10,8 +10,7 @@ namespace fpp240k {
 		}
 
 		public override String ToString() {
-			String s = MessageType.H[1][f()];
-			return s;
+			return MessageType.H[1][f()];
 		}
 
 		public static BackendMessageType T = new BackendMessageType("E");

@@ -10,8 +10,7 @@ namespace fpp240k {
 		}
 
 		public override String ToString() {
-			String s = H[0][f()];
-			return s;
+			return H[0][f()];
 		}
 
 		public static FrontendMessageType r = new FrontendMessageType("0");
@@ -47,8 +46,7 @@ namespace fpp240k {
 			}
 
 			public override string ToString() {
-				String s = "(->) SSLHandshake";
-				return s;
+				return "(->) SSLHandshake";
 			}
 		}
 
@@ -60,8 +58,7 @@ namespace fpp240k {
 			}
 
 			public override String ToString() {
-				String s = "(->) CancelRequest";
-				return s;
+				return "(->) CancelRequest";
 			}
 		}
 	}

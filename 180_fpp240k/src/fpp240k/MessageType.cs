@@ -28,8 +28,7 @@ namespace fpp240k {
 			}
 
 			try {
-				byte first = System.Text.Encoding.GetEncoding(encodingName).GetBytes(s)[0];
-				return first;
+				return System.Text.Encoding.GetEncoding(encodingName).GetBytes(s)[0];
 			} catch (Exception) {
 				return 0;
 			}
@@ -91,18 +90,15 @@ namespace fpp240k {
 
 		public int CompareTo(MessageType other) {
 			// Bytes are unsigned, so the difference stays within -255..255 and cannot overflow.
-			int difference = code - other.code;
-			return difference;
+			return code - other.code;
 		}
 
 		public bool Fr(MessageType other) {
-			bool equal = CompareTo(other) == 0;
-			return equal;
+			return CompareTo(other) == 0;
 		}
 
 		public bool FQ(byte c) {
-			bool equal = code == c;
-			return equal;
+			return code == c;
 		}
 
 		public byte f() {

@@ -49,34 +49,29 @@ namespace pelnefen
 
 		public virtual bool K()
 		{
-			bool result = dlm;
-			return result;
+			return dlm;
 		}
 
 		public virtual bool E()
 		{
-			bool result = dln;
-			return result;
+			return dln;
 		}
 
 		public virtual int F()
 		{
-			int result = dlo;
-			return result;
+			return dlo;
 		}
 
 		public virtual int I()
 		{
-			int result = dlp;
-			return result;
+			return dlp;
 		}
 
 		public virtual bool CanReuseTransform
 		{
 			get
 			{
-				bool result = K();
-				return result;
+				return K();
 			}
 		}
 
@@ -84,8 +79,7 @@ namespace pelnefen
 		{
 			get
 			{
-				bool result = E();
-				return result;
+				return E();
 			}
 		}
 
@@ -93,8 +87,7 @@ namespace pelnefen
 		{
 			get
 			{
-				int result = F();
-				return result;
+				return F();
 			}
 		}
 
@@ -102,8 +95,7 @@ namespace pelnefen
 		{
 			get
 			{
-				int result = I();
-				return result;
+				return I();
 			}
 		}
 
@@ -231,8 +223,7 @@ namespace pelnefen
 				Array.Copy(input, inputOffset, dlv, dlw, inputCount);
 				dlw += inputCount;
 			}
-			int result2 = result;
-			return result2;
+			return result;
 		}
 
 		protected void H(byte[] counter)

@@ -6,8 +6,7 @@ namespace pelnefen
 	{
 		public virtual int r()
 		{
-			int keySize = base.KeySize;
-			return keySize;
+			return base.KeySize;
 		}
 
 		public virtual void K(int keySize)
@@ -17,8 +16,7 @@ namespace pelnefen
 
 		public virtual int u()
 		{
-			int blockSize = base.BlockSize;
-			return blockSize;
+			return base.BlockSize;
 		}
 
 		public virtual void B(int blockSize)
@@ -28,8 +26,7 @@ namespace pelnefen
 
 		public virtual int P()
 		{
-			int feedbackSize = base.FeedbackSize;
-			return feedbackSize;
+			return base.FeedbackSize;
 		}
 
 		public virtual void l(int feedbackSize)
@@ -39,8 +36,7 @@ namespace pelnefen
 
 		public virtual byte[] vU()
 		{
-			byte[] iV = base.IV;
-			return iV;
+			return base.IV;
 		}
 
 		public virtual void Di(byte[] iv)
@@ -50,8 +46,7 @@ namespace pelnefen
 
 		public virtual byte[] V()
 		{
-			byte[] key = base.Key;
-			return key;
+			return base.Key;
 		}
 
 		public virtual void Dz(byte[] key)
@@ -63,8 +58,7 @@ namespace pelnefen
 		{
 			get
 			{
-				CipherMode mode = base.Mode;
-				return mode;
+				return base.Mode;
 			}
 			set
 			{
