@@ -23,8 +23,7 @@ namespace belmelia
 		/// <returns>A string with the header and value in it.</returns>
 		public string b()
 		{
-			string definition = headerName + ": " + headerValue;
-			return definition;
+			return headerName + ": " + headerValue;
 		}
 	}
 }

@@ -10,8 +10,7 @@ namespace ceo200D
         /// </summary>
         public static bool M()
         {
-            bool a = false;
-            return a;
+            return false;
         }
     }
 }
