@@ -12,8 +12,7 @@ namespace frp200W
 
         public override string ToString()
         {
-            string e = ProtocolMessageType.Names[1][GetCode()];
-            return e;
+            return ProtocolMessageType.Names[1][GetCode()];
         }
 
         public static BackendMessage Error = new BackendMessage("E");

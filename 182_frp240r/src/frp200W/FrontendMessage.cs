@@ -12,8 +12,7 @@ namespace frp200W
 
         public override string ToString()
         {
-            string e = ProtocolMessageType.Names[0][GetCode()];
-            return e;
+            return ProtocolMessageType.Names[0][GetCode()];
         }
 
         public static FrontendMessage Nop = new FrontendMessage("0");
@@ -57,8 +56,7 @@ namespace frp200W
 
             public override string ToString()
             {
-                string e = "(->) CancelRequest";
-                return e;
+                return "(->) CancelRequest";
             }
         }
 
@@ -70,8 +68,7 @@ namespace frp200W
 
             public override string ToString()
             {
-                string e = "(->) SSLHandshake";
-                return e;
+                return "(->) SSLHandshake";
             }
         }
     }

@@ -71,26 +71,22 @@ namespace frp200W
 
         public int CompareTo(ProtocolMessageType c)
         {
-            int e = code - c.code;
-            return e;
+            return code - c.code;
         }
 
         public bool IsSameAs(ProtocolMessageType c)
         {
-            bool e = CompareTo(c) == 0;
-            return e;
+            return CompareTo(c) == 0;
         }
 
         public bool Is(byte c)
         {
-            bool e = code == c;
-            return e;
+            return code == c;
         }
 
         public byte GetCode()
         {
-            byte c = code;
-            return c;
+            return code;
         }
     }
 }

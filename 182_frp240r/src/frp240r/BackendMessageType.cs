@@ -14,8 +14,7 @@ internal sealed class BackendMessageType : frp240r.MessageType
 	public override string ToString()
 	{
 		// Server message names come from table 1 of dsv, indexed by the code value.
-		string name = MessageType.dsv[1][d()];
-		return name;
+		return MessageType.dsv[1][d()];
 	}
 
 	public static BackendMessageType K = new BackendMessageType("E"); //ErrorResponse

@@ -20,14 +20,12 @@ namespace frp240r
 
         public bool f()
         {
-            var ret = remote;
-            return ret;
+            return remote;
         }
 
         public string I()
         {
-            var ret = message;
-            return ret;
+            return message;
         }
     }
 }

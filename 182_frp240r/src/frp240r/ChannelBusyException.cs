@@ -13,8 +13,7 @@ namespace frp240r
 
         public string h()
         {
-            var ret = text;
-            return ret;
+            return text;
         }
     }
 }

@@ -10,8 +10,7 @@ namespace frp240r
 
         public static string d(string m)
         {
-            var ret = m != null ? m : string.Format("{0} {1}", "Communication with server broken.", "Unrecognizable or wrong message.");
-            return ret;
+            return m != null ? m : string.Format("{0} {1}", "Communication with server broken.", "Unrecognizable or wrong message.");
         }
     }
 }

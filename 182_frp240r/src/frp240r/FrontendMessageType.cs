@@ -40,8 +40,7 @@ internal class FrontendMessageType : frp240r.MessageType
 	{
 		// The name is looked up in table 0 of dsv by the code value, so each code must be in range
 		// there.
-		string name = MessageType.dsv[0][d()];
-		return name;
+		return MessageType.dsv[0][d()];
 	}
 
 	sealed class CancelRequestCommand : frp240r.FrontendMessageType
@@ -52,8 +51,7 @@ internal class FrontendMessageType : frp240r.MessageType
 
 		public override string ToString()
 		{
-			string name = "(->) CancelRequest";
-			return name;
+			return "(->) CancelRequest";
 		}
 	}
 
