@@ -7,8 +7,7 @@ namespace ConnectionProperties
 		/// </summary>
 		public static bool IsFeatureEnabled()
 		{
-			bool flag = false;
-			return flag;
+			return false;
 		}
 	}
 }

@@ -11,8 +11,7 @@ namespace ConnectionProperties
 		{
 			// 621355968000000000 is the tick count at 1970-01-01. Dividing by 10000 turns 100 ns
 			// ticks into milliseconds.
-			long returnValue = (System.DateTime.UtcNow.Ticks - 621355968000000000L) / 10000;
-			return returnValue;
+			return (System.DateTime.UtcNow.Ticks - 621355968000000000L) / 10000;
 		}
 		
 		/// @~english 
@@ -88,8 +87,7 @@ namespace ConnectionProperties
 		/// </summary>
 		public static System.IO.StreamReader CreateReader(System.IO.Stream stream, System.Text.Encoding encoding)
 		{
-			System.IO.StreamReader returnValue = new System.IO.StreamReader(stream, encoding);
-			return returnValue;
+			return new System.IO.StreamReader(stream, encoding);
 		}
 	}
 }

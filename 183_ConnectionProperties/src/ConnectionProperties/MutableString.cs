@@ -16,18 +16,15 @@ namespace ConnectionProperties
 		}
 		public string GetText()
 		{
-			string returnValue = psBuffer_;
-			return returnValue;
+			return psBuffer_;
 		}
 		public string GetValue()
 		{
-			string returnValue = psBuffer_;
-			return returnValue;
+			return psBuffer_;
 		}
 		public string GetContent()
 		{
-			string returnValue = psBuffer_;
-			return returnValue;
+			return psBuffer_;
 		}
 		public int SetText(string psValue)
 		{

@@ -21,15 +21,11 @@ namespace ConnectionProperties
 			}
 			public string GetFullPath()
 			{
-				string value = fullPath;
-
-				return value;
+				return fullPath;
 			}
 			public bool IsDirectoryEntry()
 			{
-				bool value = isDirectory;
-
-				return value;
+				return isDirectory;
 			}
 		}
 }

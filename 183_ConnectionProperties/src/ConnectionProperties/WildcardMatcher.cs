@@ -17,8 +17,7 @@ namespace ConnectionProperties
 		/// </summary>
 		public static bool Matches(string psData, string psWild)
 		{
-			bool returnValue = MatchesChars(psData.ToCharArray(), 0, psWild.ToCharArray(), 0);
-			return returnValue;
+			return MatchesChars(psData.ToCharArray(), 0, psWild.ToCharArray(), 0);
 		}
 
 		/// @~english 
@@ -30,8 +29,7 @@ namespace ConnectionProperties
 		/// </summary>
 		public static bool MatchesWithCase(string psData, string psWild, bool ignorecase)
 		{
-			bool returnValue = MatchAt(psData.ToCharArray(), 0, psWild.ToCharArray(), 0, ignorecase);
-			return returnValue;
+			return MatchAt(psData.ToCharArray(), 0, psWild.ToCharArray(), 0, ignorecase);
 		}
 
 		/// @~english 
@@ -45,8 +43,7 @@ namespace ConnectionProperties
 		/// </summary>
 		public static bool MatchesChars(char[] abData, int iData, char[] abWild, int iWild)
 		{
-			bool returnValue = MatchAt(abData, iData, abWild, iWild, false);
-			return returnValue;
+			return MatchAt(abData, iData, abWild, iWild, false);
 		}
 
 		/// @~english 

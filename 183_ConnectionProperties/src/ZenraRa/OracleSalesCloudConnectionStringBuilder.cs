@@ -179,8 +179,7 @@ namespace ZenraRa {
       // Read from the manager's UseSsl member; the builder keeps no field of its own for this
       // value.
       get {
-        var value = PropertyManagerInternal.UseSsl;
-        return value;
+        return PropertyManagerInternal.UseSsl;
       }
       set {
         // The manager is written first. SetValue then records the value under the display key
@@ -224,8 +223,7 @@ namespace ZenraRa {
     public int BatchSize {
       get {
         // Read from the manager's Port member.
-        var value = PropertyManagerInternal.Port;
-        return value;
+        return PropertyManagerInternal.Port;
       }
       set {
         // Manager first, then SetValue records it under "Batch Size". Per its description, 0 sends
@@ -270,8 +268,7 @@ namespace ZenraRa {
     public string BrowsableSchemas {
       get {
         // Read from the manager's Server member; an empty string means no restriction on schemas.
-        var value = PropertyManagerInternal.Server;
-        return value;
+        return PropertyManagerInternal.Server;
       }
       set {
         // Manager first, then SetValue records it under "Browsable Schemas".
@@ -314,8 +311,7 @@ namespace ZenraRa {
     public string CacheConnection {
       get {
         // Read from the manager's Database member.
-        var value = PropertyManagerInternal.Database;
-        return value;
+        return PropertyManagerInternal.Database;
       }
       set {
         // Manager first, then SetValue records it under "Cache Connection".
@@ -359,8 +355,7 @@ namespace ZenraRa {
     public string CacheDriver {
       get {
         // Read from the manager's User member.
-        var value = PropertyManagerInternal.User;
-        return value;
+        return PropertyManagerInternal.User;
       }
       set {
         // Manager first, then SetValue records it under "Cache Driver".
@@ -405,8 +400,7 @@ namespace ZenraRa {
       get {
         // Read from the manager's Password member. The DefaultValue keeps %APPDATA% unexpanded, so
         // the grid compares against the literal text.
-        var value = PropertyManagerInternal.Password;
-        return value;
+        return PropertyManagerInternal.Password;
       }
       set {
         // Manager first, then SetValue records it under "Cache Location".
@@ -450,8 +444,7 @@ namespace ZenraRa {
     public bool CacheMetadata {
       get {
         // Read from the manager's Pooling member.
-        var value = PropertyManagerInternal.Pooling;
-        return value;
+        return PropertyManagerInternal.Pooling;
       }
       set {
         // Manager first, then SetValue records it under "Cache Metadata".
@@ -495,8 +488,7 @@ namespace ZenraRa {
     public string CacheProvider {
       get {
         // Read from the manager's Schema member.
-        var value = PropertyManagerInternal.Schema;
-        return value;
+        return PropertyManagerInternal.Schema;
       }
       set {
         // Manager first, then SetValue records it under "Cache Provider".
@@ -541,8 +533,7 @@ namespace ZenraRa {
       get {
         // Read from the manager's Timeout member; the value is in seconds, with a declared default
         // of 600, which is ten minutes.
-        var value = PropertyManagerInternal.Timeout;
-        return value;
+        return PropertyManagerInternal.Timeout;
       }
       set {
         // Manager first, then SetValue records it under "Cache Tolerance".
@@ -585,8 +576,7 @@ namespace ZenraRa {
     public string DefaultDomain {
       get {
         // Read from the manager's ApiVersion member.
-        var value = PropertyManagerInternal.ApiVersion;
-        return value;
+        return PropertyManagerInternal.ApiVersion;
       }
       set {
         // Manager first, then SetValue records it under "Default Domain".
@@ -629,8 +619,7 @@ namespace ZenraRa {
     public bool EnableForeignKeyDetection {
       get {
         // Read from the manager's Verbose member.
-        var value = PropertyManagerInternal.Verbose;
-        return value;
+        return PropertyManagerInternal.Verbose;
       }
       set {
         // Manager first, then SetValue records it under "Enable Foreign Key Detection".
@@ -673,8 +662,7 @@ namespace ZenraRa {
     public bool ExpandFields {
       get {
         // Read from the manager's Logging member; the declared default is true.
-        var value = PropertyManagerInternal.Logging;
-        return value;
+        return PropertyManagerInternal.Logging;
       }
       set {
         // Manager first, then SetValue records it under "Expand Fields".
@@ -725,8 +713,7 @@ namespace ZenraRa {
       get {
         // Read from the manager's LogFile member. PasswordPropertyText only masks the text in the
         // grid; the value is still written in plain form to the connection string.
-        var value = PropertyManagerInternal.LogFile;
-        return value;
+        return PropertyManagerInternal.LogFile;
       }
       set {
         // Manager first, then SetValue records it under "Firewall Password".
@@ -770,8 +757,7 @@ namespace ZenraRa {
     public int FirewallPort {
       get {
         // Read from the manager's MaxRows member.
-        var value = PropertyManagerInternal.MaxRows;
-        return value;
+        return PropertyManagerInternal.MaxRows;
       }
       set {
         // Manager first, then SetValue records it under "Firewall Port".
@@ -815,8 +801,7 @@ namespace ZenraRa {
     public string FirewallServer {
       get {
         // Read from the manager's Culture member.
-        var value = PropertyManagerInternal.Culture;
-        return value;
+        return PropertyManagerInternal.Culture;
       }
       set {
         // Manager first, then SetValue records it under "Firewall Server".
@@ -871,8 +856,7 @@ namespace ZenraRa {
     public string FirewallType {
       get {
         // Read from the manager's Domain member; the default is "NONE".
-        var value = PropertyManagerInternal.Domain;
-        return value;
+        return PropertyManagerInternal.Domain;
       }
       set {
         // Manager first, then SetValue records it under "Firewall Type".
@@ -916,8 +900,7 @@ namespace ZenraRa {
     public string FirewallUser {
       get {
         // Read from the manager's ProxyHost member.
-        var value = PropertyManagerInternal.ProxyHost;
-        return value;
+        return PropertyManagerInternal.ProxyHost;
       }
       set {
         // Manager first, then SetValue records it under "Firewall User".
@@ -970,8 +953,7 @@ namespace ZenraRa {
     public string GenerateSchemaFiles {
       get {
         // Read from the manager's ProxyUser member; the default is "Never".
-        var value = PropertyManagerInternal.ProxyUser;
-        return value;
+        return PropertyManagerInternal.ProxyUser;
       }
       set {
         // Manager first, then SetValue records it under "Generate Schema Files".
@@ -1015,8 +997,7 @@ namespace ZenraRa {
     public string HostURL {
       get {
         // Read from the manager's ProxyPassword member. This is the grid's default property.
-        var value = PropertyManagerInternal.ProxyPassword;
-        return value;
+        return PropertyManagerInternal.ProxyPassword;
       }
       set {
         // Manager first, then SetValue records it under "Host URL", which normalizes to "hosturl".
@@ -1060,8 +1041,7 @@ namespace ZenraRa {
     public bool IncludeCustomFields {
       get {
         // Read from the manager's ProxyEnabled member; the declared default is true.
-        var value = PropertyManagerInternal.ProxyEnabled;
-        return value;
+        return PropertyManagerInternal.ProxyEnabled;
       }
       set {
         // Manager first, then SetValue records it under "Include Custom Fields".
@@ -1105,8 +1085,7 @@ namespace ZenraRa {
     public bool IncludeCustomObjects {
       get {
         // Read from the manager's UseCache member.
-        var value = PropertyManagerInternal.UseCache;
-        return value;
+        return PropertyManagerInternal.UseCache;
       }
       set {
         // Manager first, then SetValue records it under "Include Custom Objects".
@@ -1149,8 +1128,7 @@ namespace ZenraRa {
     public bool IncludeDualTable {
       get {
         // Read from the manager's ReadOnly member.
-        var value = PropertyManagerInternal.ReadOnly;
-        return value;
+        return PropertyManagerInternal.ReadOnly;
       }
       set {
         // Manager first, then SetValue records it under "Include Dual Table".
@@ -1193,8 +1171,7 @@ namespace ZenraRa {
     public int LimitKeySize {
       get {
         // Read from the manager's CacheTimeout member; the declared default is 255.
-        var value = PropertyManagerInternal.CacheTimeout;
-        return value;
+        return PropertyManagerInternal.CacheTimeout;
       }
       set {
         // Manager first, then SetValue records it under "Limit Key Size".
@@ -1244,8 +1221,7 @@ namespace ZenraRa {
     public string Location {
       get {
         // Read from the manager's CachePath member. The default path is kept unexpanded.
-        var value = PropertyManagerInternal.CachePath;
-        return value;
+        return PropertyManagerInternal.CachePath;
       }
       set {
         // Manager first, then SetValue records it under "Location".
@@ -1295,8 +1271,7 @@ namespace ZenraRa {
     public string Logfile {
       get {
         // Read from the manager's Locale member.
-        var value = PropertyManagerInternal.Locale;
-        return value;
+        return PropertyManagerInternal.Locale;
       }
       set {
         // Manager first, then SetValue records it under "Logfile".
@@ -1340,8 +1315,7 @@ namespace ZenraRa {
     public string LogModules {
       get {
         // Read from the manager's Token member; an empty string means every module is logged.
-        var value = PropertyManagerInternal.Token;
-        return value;
+        return PropertyManagerInternal.Token;
       }
       set {
         // Manager first, then SetValue records it under "Log Modules".
@@ -1384,8 +1358,7 @@ namespace ZenraRa {
     public bool MapBigintToVarchar {
       get {
         // Read from the manager's Compress member.
-        var value = PropertyManagerInternal.Compress;
-        return value;
+        return PropertyManagerInternal.Compress;
       }
       set {
         // Manager first, then SetValue records it under "Map Bigint To Varchar".
@@ -1428,8 +1401,7 @@ namespace ZenraRa {
     public bool MapToInt {
       get {
         // Read from the manager's Trace member.
-        var value = PropertyManagerInternal.Trace;
-        return value;
+        return PropertyManagerInternal.Trace;
       }
       set {
         // Manager first, then SetValue records it under "Map To Int".
@@ -1473,8 +1445,7 @@ namespace ZenraRa {
       get {
         // Read from the manager's TraceFile member. The value is a string even though its default,
         // "-1", looks numeric.
-        var value = PropertyManagerInternal.TraceFile;
-        return value;
+        return PropertyManagerInternal.TraceFile;
       }
       set {
         // Manager first, then SetValue records it under "Map To Long Varchar".
@@ -1517,8 +1488,7 @@ namespace ZenraRa {
     public bool MapToWVarchar {
       get {
         // Read from the manager's SkipSchema member; the declared default is true.
-        var value = PropertyManagerInternal.SkipSchema;
-        return value;
+        return PropertyManagerInternal.SkipSchema;
       }
       set {
         // Manager first, then SetValue records it under "Map To WVarchar".
@@ -1561,8 +1531,7 @@ namespace ZenraRa {
     public int MaximumColumnSize {
       get {
         // Read from the manager's PageSize member; the declared default is 16000.
-        var value = PropertyManagerInternal.PageSize;
-        return value;
+        return PropertyManagerInternal.PageSize;
       }
       set {
         // Manager first, then SetValue records it under "Maximum Column Size".
@@ -1606,8 +1575,7 @@ namespace ZenraRa {
     public int MaxLogFileCount {
       get {
         // Read from the manager's RetryCount member; the declared default is -1.
-        var value = PropertyManagerInternal.RetryCount;
-        return value;
+        return PropertyManagerInternal.RetryCount;
       }
       set {
         // Manager first, then SetValue records it under "Max Log File Count".
@@ -1652,8 +1620,7 @@ namespace ZenraRa {
       get {
         // Read from the manager's Endpoint member. Sizes are kept as text with a unit, such as
         // "100MB", not as a byte count.
-        var value = PropertyManagerInternal.Endpoint;
-        return value;
+        return PropertyManagerInternal.Endpoint;
       }
       set {
         // Manager first, then SetValue records it under "Max Log File Size".
@@ -1697,8 +1664,7 @@ namespace ZenraRa {
       get {
         // Read from the manager's Attempts member; the declared default is -1. This property is
         // not in the sorter's list, so it is shown after the ordered ones.
-        var value = PropertyManagerInternal.Attempts;
-        return value;
+        return PropertyManagerInternal.Attempts;
       }
       set {
         // Manager first, then SetValue records it under "Max Rows".
@@ -1742,8 +1708,7 @@ namespace ZenraRa {
     public bool Offline {
       get {
         // Read from the manager's IncludeDeleted member.
-        var value = PropertyManagerInternal.IncludeDeleted;
-        return value;
+        return PropertyManagerInternal.IncludeDeleted;
       }
       set {
         // Manager first, then SetValue records it under "Offline".
@@ -1787,8 +1752,7 @@ namespace ZenraRa {
       get {
         // Read from the manager's OrderBy member. The value is kept as one string; this builder
         // does not split it at its semicolons.
-        var value = PropertyManagerInternal.OrderBy;
-        return value;
+        return PropertyManagerInternal.OrderBy;
       }
       set {
         // Manager first, then SetValue records it under "Other".
@@ -1831,8 +1795,7 @@ namespace ZenraRa {
     public int Pagesize {
       get {
         // Read from the manager's BatchSize member; the declared default is 100.
-        var value = PropertyManagerInternal.BatchSize;
-        return value;
+        return PropertyManagerInternal.BatchSize;
       }
       set {
         // Manager first, then SetValue records it under "Pagesize".
@@ -1876,8 +1839,7 @@ namespace ZenraRa {
       get {
         // Read from the manager's Filter member. The grid masks it, but the connection string
         // carries it as plain text.
-        var value = PropertyManagerInternal.Filter;
-        return value;
+        return PropertyManagerInternal.Filter;
       }
       set {
         // Manager first, then SetValue records it under "Password".
@@ -1930,8 +1892,7 @@ namespace ZenraRa {
     public string ProxyAuthScheme {
       get {
         // Read from the manager's Certificate member; the default is "BASIC".
-        var value = PropertyManagerInternal.Certificate;
-        return value;
+        return PropertyManagerInternal.Certificate;
       }
       set {
         // Manager first, then SetValue records it under "Proxy Auth Scheme".
@@ -1975,8 +1936,7 @@ namespace ZenraRa {
     public bool ProxyAutoDetect {
       get {
         // Read from the manager's Encrypt member; the declared default is true.
-        var value = PropertyManagerInternal.Encrypt;
-        return value;
+        return PropertyManagerInternal.Encrypt;
       }
       set {
         // Manager first, then SetValue records it under "Proxy Auto Detect".
@@ -2021,8 +1981,7 @@ namespace ZenraRa {
       get {
         // Read from the manager's KeyFile member. The semicolon-separated list stays one string
         // here.
-        var value = PropertyManagerInternal.KeyFile;
-        return value;
+        return PropertyManagerInternal.KeyFile;
       }
       set {
         // Manager first, then SetValue records it under "Proxy Exceptions".
@@ -2066,8 +2025,7 @@ namespace ZenraRa {
     public string ProxyPassword {
       get {
         // Read from the manager's Realm member. It is masked in the grid only.
-        var value = PropertyManagerInternal.Realm;
-        return value;
+        return PropertyManagerInternal.Realm;
       }
       set {
         // Manager first, then SetValue records it under "Proxy Password".
@@ -2111,8 +2069,7 @@ namespace ZenraRa {
     public int ProxyPort {
       get {
         // Read from the manager's LockTimeout member; the declared default is 80.
-        var value = PropertyManagerInternal.LockTimeout;
-        return value;
+        return PropertyManagerInternal.LockTimeout;
       }
       set {
         // Manager first, then SetValue records it under "Proxy Port".
@@ -2156,8 +2113,7 @@ namespace ZenraRa {
     public string ProxyServer {
       get {
         // Read from the manager's Scope member.
-        var value = PropertyManagerInternal.Scope;
-        return value;
+        return PropertyManagerInternal.Scope;
       }
       set {
         // Manager first, then SetValue records it under "Proxy Server".
@@ -2211,8 +2167,7 @@ namespace ZenraRa {
     public string ProxySSLType {
       get {
         // Read from the manager's Tenant member; the default is "AUTO".
-        var value = PropertyManagerInternal.Tenant;
-        return value;
+        return PropertyManagerInternal.Tenant;
       }
       set {
         // Manager first, then SetValue records it under "Proxy SSL Type", which normalizes to
@@ -2257,8 +2212,7 @@ namespace ZenraRa {
     public string ProxyUser {
       get {
         // Read from the manager's ClientId member.
-        var value = PropertyManagerInternal.ClientId;
-        return value;
+        return PropertyManagerInternal.ClientId;
       }
       set {
         // Manager first, then SetValue records it under "Proxy User".
@@ -2301,8 +2255,7 @@ namespace ZenraRa {
     public string PseudoColumns {
       get {
         // Read from the manager's ClientSecret member; an empty string turns the feature off.
-        var value = PropertyManagerInternal.ClientSecret;
-        return value;
+        return PropertyManagerInternal.ClientSecret;
       }
       set {
         // Manager first, then SetValue records it under "Pseudo Columns".
@@ -2345,8 +2298,7 @@ namespace ZenraRa {
     public bool Readonly {
       get {
         // Read from the manager's AllowInsecure member.
-        var value = PropertyManagerInternal.AllowInsecure;
-        return value;
+        return PropertyManagerInternal.AllowInsecure;
       }
       set {
         // Manager first, then SetValue records it under "Readonly". The sorter's list spells the
@@ -2436,8 +2388,7 @@ namespace ZenraRa {
       get {
         // Read from the manager's Instance member. A multiline editor is used because certificate
         // text spans several lines.
-        var value = PropertyManagerInternal.Instance;
-        return value;
+        return PropertyManagerInternal.Instance;
       }
       set {
         // Manager first, then SetValue records it under "SSL Server Cert". This property is not in
@@ -2482,8 +2433,7 @@ namespace ZenraRa {
     public string Tables {
       get {
         // Read from the manager's Service member; an empty string means no restriction on tables.
-        var value = PropertyManagerInternal.Service;
-        return value;
+        return PropertyManagerInternal.Service;
       }
       set {
         // Manager first, then SetValue records it under "Tables".
@@ -2527,8 +2477,7 @@ namespace ZenraRa {
       get {
         // Read from the manager's Threads member; the value is in seconds, and the declared
         // default is 60.
-        var value = PropertyManagerInternal.Threads;
-        return value;
+        return PropertyManagerInternal.Threads;
       }
       set {
         // Manager first, then SetValue records it under "Timeout". Per its description, 0 disables
@@ -2572,8 +2521,7 @@ namespace ZenraRa {
     public bool UpperCaseIdentifiers {
       get {
         // Read from the manager's Debug member.
-        var value = PropertyManagerInternal.Debug;
-        return value;
+        return PropertyManagerInternal.Debug;
       }
       set {
         // Manager first, then SetValue records it under "Upper Case Identifiers".
@@ -2616,8 +2564,7 @@ namespace ZenraRa {
     public string UserDefinedViews {
       get {
         // Read from the manager's Prefix member.
-        var value = PropertyManagerInternal.Prefix;
-        return value;
+        return PropertyManagerInternal.Prefix;
       }
       set {
         // Manager first, then SetValue records it under "User Defined Views".
@@ -2641,8 +2588,7 @@ namespace ZenraRa {
     public string Username {
       get {
         // Read from the manager's Suffix member.
-        var value = PropertyManagerInternal.Suffix;
-        return value;
+        return PropertyManagerInternal.Suffix;
       }
       set {
         // Manager first, then SetValue records it under "Username".
@@ -2687,8 +2633,7 @@ namespace ZenraRa {
       get {
         // Read from the manager's Host member. The level is a string such as "1", so a range of 1
         // to 5 is not checked here.
-        var value = PropertyManagerInternal.Host;
-        return value;
+        return PropertyManagerInternal.Host;
       }
       set {
         // Manager first, then SetValue records it under "Verbosity".
@@ -2732,8 +2677,7 @@ namespace ZenraRa {
     public string Views {
       get {
         // Read from the manager's Url member; an empty string means no restriction on views.
-        var value = PropertyManagerInternal.Url;
-        return value;
+        return PropertyManagerInternal.Url;
       }
       set {
         // Manager first, then SetValue records it under "Views".

@@ -44,8 +44,7 @@ namespace eo230H
 			}
 		}
 		public uint Xh() {
-			uint result = crc ^ uint.MaxValue;
-			return result;
+			return crc ^ uint.MaxValue;
 		}
 
 

@@ -104,8 +104,7 @@ namespace eo230H
 			}
 		}
 		public byte J(int offset) {
-			byte value = this.y[(O + T) + offset];
-			return value;
+			return this.y[(O + T) + offset];
 		}
 		public uint H(int offset, uint distance, uint limit) {
 			// After stream end, the compare length is cut to the bytes actually loaded, so the
@@ -123,12 +122,10 @@ namespace eo230H
 			while (length < limit && this.y[start + length] == this.y[(start + length) - distance]) {
 				length++;
 			}
-			uint result = length;
-			return result;
+			return length;
 		}
 		public uint H() {
-			uint available = E - T;
-			return available;
+			return E - T;
 		}
 		/// <summary>
 		/// Adding delta to O and subtracting it from T, E and readLimit leaves O + T unchanged. Msy

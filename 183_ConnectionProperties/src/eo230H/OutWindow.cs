@@ -87,8 +87,7 @@ namespace eo230H
 			if (index >= size) {
 				index += size;
 			}
-			byte value = buffer[index];
-			return value;
+			return buffer[index];
 		}
 
 

@@ -7,8 +7,7 @@ namespace eo230H
         /// </summary>
         public static bool m()
         {
-            bool result = false;
-            return result;
+            return false;
         }
     }
 }
