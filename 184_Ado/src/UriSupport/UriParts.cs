@@ -16,36 +16,30 @@ namespace UriSupport {
         }
 
         public string GetHost() {
-            string a = uri.Host;
-            return a;
+            return uri.Host;
         }
 
         public string GetAbsolutePath() {
-            string a = uri.AbsolutePath;
-            return a;
+            return uri.AbsolutePath;
         }
 
         public string GetLocalPath() {
-            string a = uri.LocalPath;
-            return a;
+            return uri.LocalPath;
         }
 
         /// <summary>
         /// Returns the scheme's default port when none is written, for example 443 for https.
         /// </summary>
         public int GetPort() {
-            int a = uri.Port;
-            return a;
+            return uri.Port;
         }
 
         public string GetScheme() {
-            string a = uri.Scheme;
-            return a;
+            return uri.Scheme;
         }
 
         public bool IsDefaultPort() {
-            bool a = uri.IsDefaultPort;
-            return a;
+            return uri.IsDefaultPort;
         }
     }
 }

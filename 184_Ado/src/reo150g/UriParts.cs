@@ -13,35 +13,29 @@ uri = new System.Uri(uriString);
        }
        public string Host()
        {
-string s = uri.Host;
-return s;
+return uri.Host;
        }
        public string AbsolutePath()
        {
-string s = uri.AbsolutePath;
-return s;
+return uri.AbsolutePath;
        }
        public string LocalPath()
        {
            // For a file URI this is the platform path form; for other schemes it matches the
            // unescaped path.
-           string s = uri.LocalPath;
-           return s;
+           return uri.LocalPath;
        }
        public int Port()
        {
-   int i = uri.Port;
-   return i;
+   return uri.Port;
        }
        public string Scheme()
        {
-string s = uri.Scheme;
-return s;
+return uri.Scheme;
        }
        public bool IsDefaultPort()
        {
-    bool b = uri.IsDefaultPort;
-    return b;
+    return uri.IsDefaultPort;
 }
     }
 }

@@ -10,8 +10,7 @@ namespace reo220Q
 		/// </summary>
 		public static bool g()
 		{
-			bool result = false;
-			return result;
+			return false;
 		}
 	}
 }

@@ -12,8 +12,7 @@ namespace reo220Q
 	{
 		public virtual int Q()
 		{
-			int keySize = base.KeySize;
-			return keySize;
+			return base.KeySize;
 		}
 
 		public virtual void e(int value)
@@ -23,8 +22,7 @@ namespace reo220Q
 
 		public virtual int f()
 		{
-			int blockSize = base.BlockSize;
-			return blockSize;
+			return base.BlockSize;
 		}
 
 		public virtual void b(int value)
@@ -34,8 +32,7 @@ namespace reo220Q
 
 		public virtual int R()
 		{
-			int feedbackSize = base.FeedbackSize;
-			return feedbackSize;
+			return base.FeedbackSize;
 		}
 
 		public virtual void n(int value)
@@ -45,8 +42,7 @@ namespace reo220Q
 
 		public virtual byte[] id()
 		{
-			byte[] iV = base.IV;
-			return iV;
+			return base.IV;
 		}
 
 		public virtual void pE(byte[] value)
@@ -56,8 +52,7 @@ namespace reo220Q
 
 		public virtual byte[] m()
 		{
-			byte[] key = base.Key;
-			return key;
+			return base.Key;
 		}
 
 		public virtual void pF(byte[] value)
@@ -69,8 +64,7 @@ namespace reo220Q
 		{
 			get
 			{
-				CipherMode mode = base.Mode;
-				return mode;
+				return base.Mode;
 			}
 			set
 			{

@@ -9,8 +9,7 @@ namespace reo230i
 
         public static int NextInt(int max)
         {
-            int value = Rng.Next(0, max);
-            return value;
+            return Rng.Next(0, max);
         }
 
         public static string ToHex(byte[] data)
@@ -23,8 +22,7 @@ namespace reo230i
                 builder.Append(HexDigits[data[index] & 15]);
                 index++;
             }
-            string result = builder.ToString();
-            return result;
+            return builder.ToString();
         }
     }
 }

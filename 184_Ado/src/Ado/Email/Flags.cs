@@ -10,8 +10,7 @@ namespace Ado.Email
     /// </summary>
     public static bool Disabled()
     {
-      bool flag = false;
-      return flag;
+      return false;
     }
   }
 }
