@@ -44,8 +44,7 @@ namespace GmailConnector
 		/// <Returns>string</Returns>
 		public string GetToken()
 		{
-			string result = token;
-			return result;
+			return token;
 		}
 		
 		/// <Summary>
@@ -54,8 +53,7 @@ namespace GmailConnector
 		/// <Returns>string</Returns>
 		public string GetSecret()
 		{
-			string result = secret;
-			return result;
+			return secret;
 		}
 		
 		/// <Summary>
@@ -64,8 +62,7 @@ namespace GmailConnector
 		/// <Returns>boolean</Returns>
 		public bool GetFlag()
 		{
-			bool result = flag; 
-			return result;
+			return flag;
 		}
 		
 		/// <Summary>

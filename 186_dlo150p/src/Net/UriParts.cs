@@ -19,40 +19,34 @@ namespace Net
 
 		public string GetHost()
 		{
-			string host = this.uri.Host;
-			return host;
+			return this.uri.Host;
 		}
 
 		public string GetAbsolutePath()
 		{
-			string absolutePath = this.uri.AbsolutePath;
-			return absolutePath;
+			return this.uri.AbsolutePath;
 		}
 
 		public string GetLocalPath()
 		{
-			string localPath = this.uri.LocalPath;
-			return localPath;
+			return this.uri.LocalPath;
 		}
 
 		public int GetPort()
 		{
-			int port = this.uri.Port;
-			return port;
+			return this.uri.Port;
 		}
 
 		public string GetScheme()
 		{
-			string scheme = this.uri.Scheme;
-			return scheme;
+			return this.uri.Scheme;
 		}
 
 		public bool IsDefaultPort()
 		{
 			// True when the port is omitted or equals the scheme's standard port, such as 443 for
 			// https.
-			bool isDefaultPort = this.uri.IsDefaultPort;
-			return isDefaultPort;
+			return this.uri.IsDefaultPort;
 		}
 	}
 }

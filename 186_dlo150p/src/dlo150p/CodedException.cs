@@ -25,14 +25,12 @@ namespace dlo150p
 
         public string m()
         {
-            string result = Message;
-            return result;
+            return Message;
         }
 
         public string n()
         {
-            string result = this.details;
-            return result;
+            return this.details;
         }
 
         public void t(string details)
@@ -42,8 +40,7 @@ namespace dlo150p
 
         public string B()
         {
-            string result = this.code;
-            return result;
+            return this.code;
         }
     }
 }

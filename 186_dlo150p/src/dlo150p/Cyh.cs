@@ -23,8 +23,7 @@ namespace dlo150p
 		{
 			System.DateTime dt = new DateTime(x);
 			dt = dt.ToUniversalTime();
-			long time = dt.Ticks / 10000 - adjust;
-			return time;
+			return dt.Ticks / 10000 - adjust;
 		}
 	}
 }

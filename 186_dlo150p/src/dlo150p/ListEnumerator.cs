@@ -38,8 +38,7 @@ namespace dlo150p
 
 		public virtual bool jW()
 		{
-			bool ret = !(this.values == null || !(t_ndx < this.values.Count));
-			return ret;
+			return !(this.values == null || !(t_ndx < this.values.Count));
 		}
 	}
 }

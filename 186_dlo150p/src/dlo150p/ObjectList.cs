@@ -18,8 +18,7 @@ namespace dlo150p
 		}
 
 		internal int t() {
-			int i = Count;
-			return i;
+			return Count;
 		}
 
 		/*
@@ -68,18 +67,15 @@ namespace dlo150p
 		}
 
 		internal bool Q() {
-			bool ret = Count == 0;
-			return ret;
+			return Count == 0;
 		}
 
 		internal object u(int i) {
-			object ans = this[i];
-			return ans;
+			return this[i];
 		}
 
 		internal object e(int index) {
-			object ans = this[index];
-			return ans;
+			return this[index];
 		}
 
 		internal virtual bool c(object obj) {
@@ -99,8 +95,7 @@ namespace dlo150p
 
 		public ListEnumerator L()
 		{
-			ListEnumerator rv = new ListEnumerator (this);
-			return rv;
+			return new ListEnumerator (this);
 		}
 
 		public override string ToString()
@@ -121,8 +116,7 @@ namespace dlo150p
 
 			sb.Append(']');
 
-			string ret = sb.ToString();
-			return ret;
+			return sb.ToString();
 		}
 
 		public override System.Object Clone()

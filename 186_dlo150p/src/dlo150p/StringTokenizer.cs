@@ -112,8 +112,7 @@ namespace dlo150p
 				}
 			}
 
-			int ret = i;
-			return ret;
+			return i;
 		}
 
 		internal bool D()
@@ -142,8 +141,7 @@ namespace dlo150p
 
 		public override bool jW()
 		{
-			bool ret = D();
-			return ret;
+			return D();
 		}
 
 		public override object ji()

@@ -9,8 +9,7 @@ namespace dlo150p
 	{
 		internal static long X()
 		{
-			long t = (System.DateTime.UtcNow.Ticks - new System.DateTime(1970,1,1).Ticks)/TimeSpan.TicksPerMillisecond;
-			return t;
+			return (System.DateTime.UtcNow.Ticks - new System.DateTime(1970,1,1).Ticks)/TimeSpan.TicksPerMillisecond;
 		}
 
 		internal static void t(System.Array v1, int so, System.Array v2, int dp, int n)

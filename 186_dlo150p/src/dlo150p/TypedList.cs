@@ -21,8 +21,7 @@ namespace dlo150p
 		}
 
 		internal int S() {
-			int t = Count;
-			return t;
+			return Count;
 		}
 
 		internal virtual void B(T val, int ind) {
@@ -88,8 +87,7 @@ namespace dlo150p
 
 			sb.Append(']');
 
-			string ret = sb.ToString();
-			return ret;
+			return sb.ToString();
 		}
 
 		public override System.Object Clone()
@@ -102,8 +100,7 @@ namespace dlo150p
 		{
 			T t = S(idx);
 			Y(idx);
-			T ret = t;
-			return ret;
+			return t;
 		}
 	}
 }
