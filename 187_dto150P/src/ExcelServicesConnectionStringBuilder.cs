@@ -109,7 +109,7 @@ namespace dto150P {
     [AllowedValuesAttribute("NTLM,BASIC,DIGEST,FORMS,NONE,NEGOTIATE,KERBEROSDELEGATION")]
     public string AuthScheme 
       {
-      get { var value = authScheme; return value; }
+      get { return authScheme; }
       // The setter writes both the field and the base entry. Assigning the field alone would leave
       // ConnectionString and the indexer reporting the old value.
       set { authScheme = value; SetBaseValue("Auth Scheme", value);}
@@ -121,7 +121,7 @@ namespace dto150P {
     [Description("The AutoCache property controls automatic caching of data.")]
     public bool AutoCache 
       {
-      get { var value = autoCache; return value; }
+      get { return autoCache; }
       // A bool is stored in the base dictionary as "True" or "False", while the field keeps the
       // typed value for the getter.
       set { autoCache = value; SetBaseValue("Auto Cache", value);}
@@ -133,7 +133,7 @@ namespace dto150P {
     [RefreshProperties(RefreshProperties.All)]
     public string CacheConnection 
       {
-      get { var value = cacheConnection; return value; }
+      get { return cacheConnection; }
       set { cacheConnection = value; SetBaseValue("Cache Connection", value);}
     }
     [Category("Caching")]
@@ -143,7 +143,7 @@ namespace dto150P {
     [RefreshProperties(RefreshProperties.All)]
     public string CacheLocation 
       {
-      get { var value = cacheLocation; return value; }
+      get { return cacheLocation; }
       set { cacheLocation = value; SetBaseValue("Cache Location", value);}
     }
     [DisplayName("Cache Metadata")]
@@ -153,7 +153,7 @@ namespace dto150P {
     [RefreshProperties(RefreshProperties.All)]
     public bool CacheMetadata 
       {
-      get { var value = cacheMetadata; return value; }
+      get { return cacheMetadata; }
       set { cacheMetadata = value; SetBaseValue("Cache Metadata", value);}
     }
     [DisplayName("File")]
@@ -164,7 +164,7 @@ namespace dto150P {
     [RefreshProperties(RefreshProperties.All)]
     public string File 
       {
-      get { var value = file; return value; }
+      get { return file; }
       set { file = value; SetBaseValue("File", value);}
     }
     [RefreshProperties(RefreshProperties.All)]
@@ -175,7 +175,7 @@ namespace dto150P {
     [Description("A password, if authentication is required to connect through a firewall.")]
     public string FirewallPassword 
       {
-      get { var value = firewallPassword; return value; }
+      get { return firewallPassword; }
       set { firewallPassword = value; SetBaseValue("Firewall Password", value);}
     }
     [Description("The TCP port for the firewall FirewallServer -- see the description of the FirewallServer option for details.")]
@@ -185,7 +185,7 @@ namespace dto150P {
     [RefreshProperties(RefreshProperties.All)]
     public string FirewallPort 
       {
-      get { var value = firewallPort; return value; }
+      get { return firewallPort; }
       set { firewallPort = value; SetBaseValue("Firewall Port", value);}
     }
     [RefreshProperties(RefreshProperties.All)]
@@ -195,7 +195,7 @@ namespace dto150P {
     [Description("Specify a firewall name or IP address to authenticate requested connections, if necessary.")]
     public string FirewallServer 
       {
-      get { var value = firewallServer; return value; }
+      get { return firewallServer; }
       set { firewallServer = value; SetBaseValue("Firewall Server", value);}
     }
     [TypeConverter(typeof(StringListConverter))]
@@ -207,7 +207,7 @@ namespace dto150P {
     [DefaultValue("NONE")]
     public string FirewallType 
       {
-      get { var value = firewallType; return value; }
+      get { return firewallType; }
       set { firewallType = value; SetBaseValue("Firewall Type", value);}
     }
     [Description("The user name to authenticate with the firewall.")]
@@ -217,7 +217,7 @@ namespace dto150P {
     [RefreshProperties(RefreshProperties.All)]
     public string FirewallUser 
       {
-      get { var value = firewallUser; return value; }
+      get { return firewallUser; }
       set { firewallUser = value; SetBaseValue("Firewall User", value);}
     }
     [DefaultValue("")]
@@ -227,7 +227,7 @@ namespace dto150P {
     [RefreshProperties(RefreshProperties.All)]
     public string Folder 
       {
-      get { var value = folder; return value; }
+      get { return folder; }
       set { folder = value; SetBaseValue("Folder", value);}
     }
     [RefreshProperties(RefreshProperties.All)]
@@ -237,7 +237,7 @@ namespace dto150P {
     [Description("Set this property to mock the Oracle DUAL table for better compatibility with Oracle database.")]
     public bool IncludeDualTable 
       {
-      get { var value = includeDualTable; return value; }
+      get { return includeDualTable; }
       set { includeDualTable = value; SetBaseValue("Include Dual Table", value);}
     }
     [RefreshProperties(RefreshProperties.All)]
@@ -247,7 +247,7 @@ namespace dto150P {
     [DisplayName("Library")]
     public string Library 
       {
-      get { var value = library; return value; }
+      get { return library; }
       set { library = value; SetBaseValue("Library", value);}
     }
     [DefaultValue("255")]
@@ -257,7 +257,7 @@ namespace dto150P {
     [Description("The maximum length of a primary key column.")]
     public string LimitKeySize 
       {
-      get { var value = limitKeySize; return value; }
+      get { return limitKeySize; }
       set { limitKeySize = value; SetBaseValue("Limit Key Size", value);}
     }
     [Description("A path to the directory that contains the schema files defining tables, views, and stored procedures.")]
@@ -268,7 +268,7 @@ namespace dto150P {
     [Editor(typeof(FolderPathEditor), typeof(System.Drawing.Design.UITypeEditor))]
     public string Location 
       {
-      get { var value = location; return value; }
+      get { return location; }
       set { location = value; SetBaseValue("Location", value);}
     }
     [DisplayName("Logfile")]
@@ -279,7 +279,7 @@ namespace dto150P {
     [DefaultValue("")]
     public string Logfile 
       {
-      get { var value = logfile; return value; }
+      get { return logfile; }
       set { logfile = value; SetBaseValue("Logfile", value);}
     }
     [DefaultValue(false)]
@@ -289,7 +289,7 @@ namespace dto150P {
     [Category("")]
     public bool MapToInt 
       {
-      get { var value = mapToInt; return value; }
+      get { return mapToInt; }
       set { mapToInt = value; SetBaseValue("Map To Int", value);}
     }
     [Category("")]
@@ -299,7 +299,7 @@ namespace dto150P {
     [Description("This property controls whether or not a column is returned as SQL_LONGVARCHAR.")]
     public string MapToLongVarchar 
       {
-      get { var value = mapToLongVarchar; return value; }
+      get { return mapToLongVarchar; }
       set { mapToLongVarchar = value; SetBaseValue("Map To Long Varchar", value);}
     }
     [Category("")]
@@ -309,7 +309,7 @@ namespace dto150P {
     [DefaultValue(true)]
     public bool MapToWVarchar 
       {
-      get { var value = mapToWVarchar; return value; }
+      get { return mapToWVarchar; }
       set { mapToWVarchar = value; SetBaseValue("Map To WVarchar", value);}
     }
     [Description("The maximum column size.")]
@@ -319,7 +319,7 @@ namespace dto150P {
     [Category("")]
     public string MaximumColumnSize 
       {
-      get { var value = maximumColumnSize; return value; }
+      get { return maximumColumnSize; }
       set { maximumColumnSize = value; SetBaseValue("Maximum Column Size", value);}
     }
     [Category("Logging")]
@@ -329,7 +329,7 @@ namespace dto150P {
     [Description("A string specifying the maximum size in bytes for a log file (ex: 10MB).  When the limit is hit, a new log is created in the same folder with the date and time appended to the end.")]
     public string MaxLogFileSize 
       {
-      get { var value = maxLogFileSize; return value; }
+      get { return maxLogFileSize; }
       set { maxLogFileSize = value; SetBaseValue("Max Log File Size", value);}
     }
     [Description("Use offline mode to get the data from the cache instead of the live source.")]
@@ -339,7 +339,7 @@ namespace dto150P {
     [DefaultValue(false)]
     public bool Offline 
       {
-      get { var value = offline; return value; }
+      get { return offline; }
       set { offline = value; SetBaseValue("Offline", value);}
     }
     [DisplayName("Other")]
@@ -349,7 +349,7 @@ namespace dto150P {
     [RefreshProperties(RefreshProperties.All)]
     public string Other 
       {
-      get { var value = other; return value; }
+      get { return other; }
       set { other = value; SetBaseValue("Other", value);}
     }
     [Description("The password of the SharePoint Online account used to authenticate to the SharePoint Online server.")]
@@ -361,7 +361,7 @@ namespace dto150P {
     [DefaultValue("")]
     public string Password 
       {
-      get { var value = password; return value; }
+      get { return password; }
       set { password = value; SetBaseValue("Password", value);}
     }
     [AllowedValuesAttribute("BASIC,DIGEST,NONE,NEGOTIATE,NTLM,PROPRIETARY")]
@@ -373,7 +373,7 @@ namespace dto150P {
     [Description("The proxy server authorization scheme (default: BASIC).")]
     public string ProxyAuthScheme 
       {
-      get { var value = proxyAuthScheme; return value; }
+      get { return proxyAuthScheme; }
       set { proxyAuthScheme = value; SetBaseValue("Proxy Auth Scheme", value);}
     }
     [DisplayName("Proxy Auto Detect")]
@@ -383,7 +383,7 @@ namespace dto150P {
     [RefreshProperties(RefreshProperties.All)]
     public bool ProxyAutoDetect 
       {
-      get { var value = proxyAutoDetect; return value; }
+      get { return proxyAutoDetect; }
       set { proxyAutoDetect = value; SetBaseValue("Proxy Auto Detect", value);}
     }
     [DisplayName("Proxy Password")]
@@ -394,7 +394,7 @@ namespace dto150P {
     [Category("Proxy")]
     public string ProxyPassword 
       {
-      get { var value = proxyPassword; return value; }
+      get { return proxyPassword; }
       set { proxyPassword = value; SetBaseValue("Proxy Password", value);}
     }
     [Category("Proxy")]
@@ -404,7 +404,7 @@ namespace dto150P {
     [DisplayName("Proxy Port")]
     public string ProxyPort 
       {
-      get { var value = proxyPort; return value; }
+      get { return proxyPort; }
       set { proxyPort = value; SetBaseValue("Proxy Port", value);}
     }
     [DisplayName("Proxy Server")]
@@ -414,7 +414,7 @@ namespace dto150P {
     [DefaultValue("")]
     public string ProxyServer 
       {
-      get { var value = proxyServer; return value; }
+      get { return proxyServer; }
       set { proxyServer = value; SetBaseValue("Proxy Server", value);}
     }
     [Category("Proxy")]
@@ -426,7 +426,7 @@ namespace dto150P {
     [DefaultValue("")]
     public string ProxySSLType 
       {
-      get { var value = proxySSLType; return value; }
+      get { return proxySSLType; }
       set { proxySSLType = value; SetBaseValue("Proxy SSL Type", value);}
     }
     [Description("A user name, if authentication is to be used for the proxy.")]
@@ -436,7 +436,7 @@ namespace dto150P {
     [DisplayName("Proxy User")]
     public string ProxyUser 
       {
-      get { var value = proxyUser; return value; }
+      get { return proxyUser; }
       set { proxyUser = value; SetBaseValue("Proxy User", value);}
     }
     [RefreshProperties(RefreshProperties.All)]
@@ -446,7 +446,7 @@ namespace dto150P {
     [Category("")]
     public string PseudoColumns 
       {
-      get { var value = pseudoColumns; return value; }
+      get { return pseudoColumns; }
       set { pseudoColumns = value; SetBaseValue("Pseudo Columns", value);}
     }
     [DefaultValue("")]
@@ -456,7 +456,7 @@ namespace dto150P {
     [RefreshProperties(RefreshProperties.All)]
     public string QueryCache 
       {
-      get { var value = queryCache; return value; }
+      get { return queryCache; }
       set { queryCache = value; SetBaseValue("Query Cache", value);}
     }
     [DefaultValue(false)]
@@ -466,7 +466,7 @@ namespace dto150P {
     [RefreshProperties(RefreshProperties.All)]
     public bool Readonly 
       {
-      get { var value = readOnly; return value; }
+      get { return readOnly; }
       set { readOnly = value; SetBaseValue("Readonly", value);}
     }
     [DefaultValue("")]
@@ -489,7 +489,7 @@ namespace dto150P {
     [ConnectionSettingAttribute]
     public string SharePointEdition 
       {
-      get { var value = sharePointEdition; return value; }
+      get { return sharePointEdition; }
       set { sharePointEdition = value; SetBaseValue("Share Point Edition", value);}
     }
     [Editor(typeof(System.ComponentModel.Design.MultilineStringEditor), typeof(System.Drawing.Design.UITypeEditor))]
@@ -500,7 +500,7 @@ namespace dto150P {
     [Description("The certificate to be accepted from the server when connecting using SSL.")]
     public string SSLCert 
       {
-      get { var value = sslCert; return value; }
+      get { return sslCert; }
       set { sslCert = value; SetBaseValue("SSL Cert", value);}
     }
     [Description("Comma-separated list of tables to be listed. For example: Tables=TableA,TableB,TableC.")]
@@ -510,7 +510,7 @@ namespace dto150P {
     [DefaultValue("")]
     public string Tables 
       {
-      get { var value = tables; return value; }
+      get { return tables; }
       set { tables = value; SetBaseValue("Tables", value);}
     }
     [RefreshProperties(RefreshProperties.All)]
@@ -520,7 +520,7 @@ namespace dto150P {
     [DisplayName("Timeout")]
     public string Timeout 
       {
-      get { var value = timeout; return value; }
+      get { return timeout; }
       set { timeout = value; SetBaseValue("Timeout", value);}
     }
     [RefreshProperties(RefreshProperties.All)]
@@ -530,7 +530,7 @@ namespace dto150P {
     [DisplayName("Upper Case Identifiers")]
     public bool UpperCaseIdentifiers 
       {
-      get { var value = upperCaseIdentifiers; return value; }
+      get { return upperCaseIdentifiers; }
       set { upperCaseIdentifiers = value; SetBaseValue("Upper Case Identifiers", value);}
     }
     [Category("Authentication")]
@@ -541,7 +541,7 @@ namespace dto150P {
     [DefaultValue("")]
     public string URL 
       {
-      get { var value = url; return value; }
+      get { return url; }
       set { url = value; SetBaseValue("URL", value);}
     }
     [RefreshProperties(RefreshProperties.All)]
@@ -552,7 +552,7 @@ namespace dto150P {
     [Description("The username of the SharePoint Online account used to authenticate to the server.")]
     public string User 
       {
-      get { var value = user; return value; }
+      get { return user; }
       set { user = value; SetBaseValue("User", value);}
     }
     [DisplayName("Verbosity")]
@@ -562,7 +562,7 @@ namespace dto150P {
     [RefreshProperties(RefreshProperties.All)]
     public string Verbosity 
       {
-      get { var value = verbosity; return value; }
+      get { return verbosity; }
       set { verbosity = value; SetBaseValue("Verbosity", value);}
     }
     public override object this[string keyword] {
