@@ -5,8 +5,7 @@ namespace App.Connector.Metadata
         public static bool IsActive()
         {
             // The value is fixed, so every caller always receives false.
-            bool flag = false;
-            return flag;
+            return false;
         }
     }
 }

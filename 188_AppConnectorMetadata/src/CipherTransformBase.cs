@@ -89,34 +89,29 @@ internal abstract class CipherTransformBase : ICryptoTransform, IDisposable
 
 	public virtual bool IsReusable()
 	{
-		bool reusable = this.Reusable;
-		return reusable;
+		return this.Reusable;
 	}
 
 	public virtual bool AllowsMultipleBlocks()
 	{
-		bool multiBlock = this.MultiBlock;
-		return multiBlock;
+		return this.MultiBlock;
 	}
 
 	public virtual int GetInputBlockSize()
 	{
-		int blockBytes = this.BlockBytes;
-		return blockBytes;
+		return this.BlockBytes;
 	}
 
 	public virtual int GetOutputBlockSize()
 	{
-		int outputBlockBytes = this.OutputBlockBytes;
-		return outputBlockBytes;
+		return this.OutputBlockBytes;
 	}
 
 	public virtual bool CanReuseTransform
 	{
 		get
 		{
-			bool @bool = this.IsReusable();
-			return @bool;
+			return this.IsReusable();
 		}
 	}
 
@@ -124,8 +119,7 @@ internal abstract class CipherTransformBase : ICryptoTransform, IDisposable
 	{
 		get
 		{
-			bool flag = this.AllowsMultipleBlocks();
-			return flag;
+			return this.AllowsMultipleBlocks();
 		}
 	}
 
@@ -133,8 +127,7 @@ internal abstract class CipherTransformBase : ICryptoTransform, IDisposable
 	{
 		get
 		{
-			int num = this.GetInputBlockSize();
-			return num;
+			return this.GetInputBlockSize();
 		}
 	}
 
@@ -142,8 +135,7 @@ internal abstract class CipherTransformBase : ICryptoTransform, IDisposable
 	{
 		get
 		{
-			int num = this.GetOutputBlockSize();
-			return num;
+			return this.GetOutputBlockSize();
 		}
 	}
 
@@ -298,8 +290,7 @@ internal abstract class CipherTransformBase : ICryptoTransform, IDisposable
 			Array.Copy(inputBuffer, inputOffset, this.PendingInput, this.PendingLength, inputCount);
 			this.PendingLength += inputCount;
 		}
-		int result = num;
-		return result;
+		return num;
 	}
 
 	/// <summary>

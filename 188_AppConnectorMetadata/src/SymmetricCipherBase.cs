@@ -19,8 +19,7 @@ internal abstract class SymmetricCipherBase : SymmetricAlgorithm
 {
 	public virtual int GetKeySize()
 	{
-		int keySize = this.KeySize;
-		return keySize;
+		return this.KeySize;
 	}
 
 	public virtual void SetKeySize(int value)
@@ -30,8 +29,7 @@ internal abstract class SymmetricCipherBase : SymmetricAlgorithm
 
 	public virtual int GetBlockSize()
 	{
-		int blockSize = this.BlockSize;
-		return blockSize;
+		return this.BlockSize;
 	}
 
 	public virtual void SetBlockSize(int value)
@@ -41,8 +39,7 @@ internal abstract class SymmetricCipherBase : SymmetricAlgorithm
 
 	public virtual int GetFeedbackSize()
 	{
-		int feedbackSize = this.FeedbackSize;
-		return feedbackSize;
+		return this.FeedbackSize;
 	}
 
 	public virtual void SetFeedbackSize(int value)
@@ -52,8 +49,7 @@ internal abstract class SymmetricCipherBase : SymmetricAlgorithm
 
 	public virtual byte[] GetIV()
 	{
-		byte[] iV = this.IV;
-		return iV;
+		return this.IV;
 	}
 
 	public virtual void SetIV(byte[] iv)
@@ -63,8 +59,7 @@ internal abstract class SymmetricCipherBase : SymmetricAlgorithm
 
 	public virtual byte[] GetKey()
 	{
-		byte[] key = this.Key;
-		return key;
+		return this.Key;
 	}
 
 	public virtual void SetKey(byte[] key)
@@ -76,8 +71,7 @@ internal abstract class SymmetricCipherBase : SymmetricAlgorithm
 	{
 		get
 		{
-			CipherMode mode = base.Mode;
-			return mode;
+			return base.Mode;
 		}
 		set
 		{

@@ -119,8 +119,7 @@ namespace ZenraRa
 		[Description("The ADFS Server used for authentication.")]
 		public string ADFSServer {
 		  get {
-		   string _data = _ADFSServer;
-		   return _data;
+		   return _ADFSServer;
 		  }
 		  // Every property setter follows this pattern: it stores the typed field, then records
 		  // the value under the spaced display name. That record is what makes the option appear
@@ -142,8 +141,7 @@ namespace ZenraRa
 		[DisplayName("Auth Scheme")]
 		public string AuthScheme {
 		  get {
-		   string _data = _AuthScheme;
-		   return _data;
+		   return _AuthScheme;
 		  }
 		  set {
 			   _AuthScheme = value;
@@ -161,8 +159,7 @@ namespace ZenraRa
 		[DisplayName("Azure Environment"), Category("")]
 		public string AzureEnvironment {
 		  get {
-		   string _data = _AzureEnvironment;
-		   return _data;
+		   return _AzureEnvironment;
 		  }
 		  set {
 			   _AzureEnvironment = value;
@@ -178,8 +175,7 @@ namespace ZenraRa
 		[Description("The Microsoft Online tenant being used to access data. If not specified, your default tentant will be used.")]
 		public string AzureTenant {
 		  get {
-		   string _data = _AzureTenant;
-		   return _data;
+		   return _AzureTenant;
 		  }
 		  set {
 			   _AzureTenant = value;
@@ -196,8 +192,7 @@ namespace ZenraRa
 		[RefreshProperties(RefreshProperties.All)]
 		public string OrganizationURL {
 		  get {
-		   string _data = _OrganizationURL;
-		   return _data;
+		   return _OrganizationURL;
 		  }
 		  set {
 			   _OrganizationURL = value;
@@ -226,8 +221,7 @@ namespace ZenraRa
 		[Description("Automatically caches the results of SELECT queries into a cache database specified by either CacheLocation or both of CacheConnection and CacheProvider .")]
 		public bool AutoCache {
 		  get {
-		   bool _data = _AutoCache;
-		   return _data;
+		   return _AutoCache;
 		  }
 		  set {
 			   _AutoCache = value;
@@ -244,8 +238,7 @@ namespace ZenraRa
 		[DefaultValue("")]
 		public string CacheConnection {
 		  get {
-		   string _data = _CacheConnection;
-		   return _data;
+		   return _CacheConnection;
 		  }
 		  set {
 			   _CacheConnection = value;
@@ -263,8 +256,7 @@ namespace ZenraRa
 		[DisplayName("Cache Location")]
 		public string CacheLocation {
 		  get {
-		   string _data = _CacheLocation;
-		   return _data;
+		   return _CacheLocation;
 		  }
 		  set {
 			   _CacheLocation = value;
@@ -281,8 +273,7 @@ namespace ZenraRa
 		[DisplayName("Cache Metadata")]
 		public bool CacheMetadata {
 		  get {
-		   bool _data = _CacheMetadata;
-		   return _data;
+		   return _CacheMetadata;
 		  }
 		  set {
 			   _CacheMetadata = value;
@@ -299,8 +290,7 @@ namespace ZenraRa
 		[Category("Caching")]
 		public string CacheProvider {
 		  get {
-		   string _data = _CacheProvider;
-		   return _data;
+		   return _CacheProvider;
 		  }
 		  set {
 			   _CacheProvider = value;
@@ -317,8 +307,7 @@ namespace ZenraRa
 		[Description("The tolerance for stale data in the cache specified in seconds when using AutoCache .")]
 		public int CacheTolerance {
 		  get {
-		   int _data = _CacheTolerance;
-		   return _data;
+		   return _CacheTolerance;
 		  }
 		  set {
 			   _CacheTolerance = value;
@@ -335,8 +324,7 @@ namespace ZenraRa
 		[DisplayName("Offline")]
 		public bool Offline {
 		  get {
-		   bool _data = _Offline;
-		   return _data;
+		   return _Offline;
 		  }
 		  set {
 			   _Offline = value;
@@ -364,8 +352,7 @@ namespace ZenraRa
 		[DefaultValue("")]
 		public string FirewallPassword {
 		  get {
-		   string _data = _FirewallPassword;
-		   return _data;
+		   return _FirewallPassword;
 		  }
 		  set {
 			   _FirewallPassword = value;
@@ -382,8 +369,7 @@ namespace ZenraRa
 		[DefaultValue(0)]
 		public int FirewallPort {
 		  get {
-		   int _data = _FirewallPort;
-		   return _data;
+		   return _FirewallPort;
 		  }
 		  set {
 			   _FirewallPort = value;
@@ -400,8 +386,7 @@ namespace ZenraRa
 		[Category("Firewall")]
 		public string FirewallServer {
 		  get {
-		   string _data = _FirewallServer;
-		   return _data;
+		   return _FirewallServer;
 		  }
 		  set {
 			   _FirewallServer = value;
@@ -420,8 +405,7 @@ namespace ZenraRa
 		[Description("The protocol used by a proxy-based firewall.")]
 		public string FirewallType {
 		  get {
-		   string _data = _FirewallType;
-		   return _data;
+		   return _FirewallType;
 		  }
 		  set {
 			   _FirewallType = value;
@@ -438,8 +422,7 @@ namespace ZenraRa
 		[DefaultValue("")]
 		public string FirewallUser {
 		  get {
-		   string _data = _FirewallUser;
-		   return _data;
+		   return _FirewallUser;
 		  }
 		  set {
 			   _FirewallUser = value;
@@ -467,8 +450,7 @@ namespace ZenraRa
 		[DisplayName("Logfile")]
 		public string Logfile {
 		  get {
-		   string _data = _Logfile;
-		   return _data;
+		   return _Logfile;
 		  }
 		  set {
 			   _Logfile = value;
@@ -485,8 +467,7 @@ namespace ZenraRa
 		[DefaultValue("")]
 		public string LogModules {
 		  get {
-		   string _data = _LogModules;
-		   return _data;
+		   return _LogModules;
 		  }
 		  set {
 			   _LogModules = value;
@@ -503,8 +484,7 @@ namespace ZenraRa
 		[DefaultValue("100MB")]
 		public string MaxLogFileSize {
 		  get {
-		   string _data = _MaxLogFileSize;
-		   return _data;
+		   return _MaxLogFileSize;
 		  }
 		  set {
 			   _MaxLogFileSize = value;
@@ -521,8 +501,7 @@ namespace ZenraRa
 		[Description("A string specifying the maximum file count of log files. When the limit is hit, a new log is created in the same folder with the date and time appended to the end and the oldest log file will be deleted.")]
 		public int MaxLogFileCount {
 		  get {
-		   int _data = _MaxLogFileCount;
-		   return _data;
+		   return _MaxLogFileCount;
 		  }
 		  set {
 			   _MaxLogFileCount = value;
@@ -539,8 +518,7 @@ namespace ZenraRa
 		[DefaultValue("1")]
 		public string Verbosity {
 		  get {
-		   string _data = _Verbosity;
-		   return _data;
+		   return _Verbosity;
 		  }
 		  set {
 			   _Verbosity = value;
@@ -582,8 +560,7 @@ namespace ZenraRa
 		[DisplayName("Cross Company")]
 		public bool CrossCompany {
 		  get {
-		   bool _data = _CrossCompany;
-		   return _data;
+		   return _CrossCompany;
 		  }
 		  set {
 			   _CrossCompany = value;
@@ -600,8 +577,7 @@ namespace ZenraRa
 		[Category("")]
 		public string DefaultDomain {
 		  get {
-		   string _data = _DefaultDomain;
-		   return _data;
+		   return _DefaultDomain;
 		  }
 		  set {
 			   _DefaultDomain = value;
@@ -620,8 +596,7 @@ namespace ZenraRa
 		[RefreshProperties(RefreshProperties.All)]
 		public string Edition {
 		  get {
-		   string _data = _Edition;
-		   return _data;
+		   return _Edition;
 		  }
 		  set {
 			   _Edition = value;
@@ -638,8 +613,7 @@ namespace ZenraRa
 		[DisplayName("Enable Foreign Key Detection")]
 		public bool EnableForeignKeyDetection {
 		  get {
-		   bool _data = _EnableForeignKeyDetection;
-		   return _data;
+		   return _EnableForeignKeyDetection;
 		  }
 		  set {
 			   _EnableForeignKeyDetection = value;
@@ -656,8 +630,7 @@ namespace ZenraRa
 		[RefreshProperties(RefreshProperties.All)]
 		public bool IncludeDualTable {
 		  get {
-		   bool _data = _IncludeDualTable;
-		   return _data;
+		   return _IncludeDualTable;
 		  }
 		  set {
 			   _IncludeDualTable = value;
@@ -674,8 +647,7 @@ namespace ZenraRa
 		[DefaultValue(false)]
 		public bool IncludeNavigationProperties {
 		  get {
-		   bool _data = _IncludeNavigationProperties;
-		   return _data;
+		   return _IncludeNavigationProperties;
 		  }
 		  set {
 			   _IncludeNavigationProperties = value;
@@ -692,8 +664,7 @@ namespace ZenraRa
 		[DefaultValue(255)]
 		public int LimitKeySize {
 		  get {
-		   int _data = _LimitKeySize;
-		   return _data;
+		   return _LimitKeySize;
 		  }
 		  set {
 			   _LimitKeySize = value;
@@ -710,8 +681,7 @@ namespace ZenraRa
 		[RefreshProperties(RefreshProperties.All)]
 		public bool MapToInt {
 		  get {
-		   bool _data = _MapToInt;
-		   return _data;
+		   return _MapToInt;
 		  }
 		  set {
 			   _MapToInt = value;
@@ -728,8 +698,7 @@ namespace ZenraRa
 		[Category("Misc")]
 		public string MapToLongVarchar {
 		  get {
-		   string _data = _MapToLongVarchar;
-		   return _data;
+		   return _MapToLongVarchar;
 		  }
 		  set {
 			   _MapToLongVarchar = value;
@@ -746,8 +715,7 @@ namespace ZenraRa
 		[Description("This property controls whether or not string types map to SQL_WVARCHAR instead of SQL_VARCHAR. This property is set by default.")]
 		public bool MapToWVarchar {
 		  get {
-		   bool _data = _MapToWVarchar;
-		   return _data;
+		   return _MapToWVarchar;
 		  }
 		  set {
 			   _MapToWVarchar = value;
@@ -764,8 +732,7 @@ namespace ZenraRa
 		[DisplayName("Maximum Column Size")]
 		public int MaximumColumnSize {
 		  get {
-		   int _data = _MaximumColumnSize;
-		   return _data;
+		   return _MaximumColumnSize;
 		  }
 		  set {
 			   _MaximumColumnSize = value;
@@ -782,8 +749,7 @@ namespace ZenraRa
 		[Description("Limits the number of rows returned rows when no aggregation or group by is used in the query. This helps avoid performance issues at design time.")]
 		public int MaxRows {
 		  get {
-		   int _data = _MaxRows;
-		   return _data;
+		   return _MaxRows;
 		  }
 		  set {
 			   _MaxRows = value;
@@ -800,8 +766,7 @@ namespace ZenraRa
 		[RefreshProperties(RefreshProperties.All)]
 		public string Other {
 		  get {
-		   string _data = _Other;
-		   return _data;
+		   return _Other;
 		  }
 		  set {
 			   _Other = value;
@@ -818,8 +783,7 @@ namespace ZenraRa
 		[DisplayName("Pseudo Columns")]
 		public string PseudoColumns {
 		  get {
-		   string _data = _PseudoColumns;
-		   return _data;
+		   return _PseudoColumns;
 		  }
 		  set {
 			   _PseudoColumns = value;
@@ -836,8 +800,7 @@ namespace ZenraRa
 		[Description("You can use this property to enforce read-only access to Dynamics 365 Finance and Operations from the provider.")]
 		public bool Readonly {
 		  get {
-		   bool _data = _Readonly;
-		   return _data;
+		   return _Readonly;
 		  }
 		  set {
 			   _Readonly = value;
@@ -872,8 +835,7 @@ namespace ZenraRa
 		[Description("This property enhances SQL functionality beyond what can be supported through the API directly, by enabling in-memory client-side processing.")]
 		public bool SupportEnhancedSQL {
 		  get {
-		   bool _data = _SupportEnhancedSQL;
-		   return _data;
+		   return _SupportEnhancedSQL;
 		  }
 		  set {
 			   _SupportEnhancedSQL = value;
@@ -890,8 +852,7 @@ namespace ZenraRa
 		[DisplayName("Timeout")]
 		public int Timeout {
 		  get {
-		   int _data = _Timeout;
-		   return _data;
+		   return _Timeout;
 		  }
 		  set {
 			   _Timeout = value;
@@ -908,8 +869,7 @@ namespace ZenraRa
 		[RefreshProperties(RefreshProperties.All)]
 		public bool UpperCaseIdentifiers {
 		  get {
-		   bool _data = _UpperCaseIdentifiers;
-		   return _data;
+		   return _UpperCaseIdentifiers;
 		  }
 		  set {
 			   _UpperCaseIdentifiers = value;
@@ -926,8 +886,7 @@ namespace ZenraRa
 		[DisplayName("Use Client Side Paging")]
 		public bool UseClientSidePaging {
 		  get {
-		   bool _data = _UseClientSidePaging;
-		   return _data;
+		   return _UseClientSidePaging;
 		  }
 		  set {
 			   _UseClientSidePaging = value;
@@ -944,8 +903,7 @@ namespace ZenraRa
 		[RefreshProperties(RefreshProperties.All)]
 		public bool UseDynamicStoredProcedures {
 		  get {
-		   bool _data = _UseDynamicStoredProcedures;
-		   return _data;
+		   return _UseDynamicStoredProcedures;
 		  }
 		  set {
 			   _UseDynamicStoredProcedures = value;
@@ -968,8 +926,7 @@ namespace ZenraRa
 		[DefaultValue("")]
 		public string CallbackURL {
 		  get {
-		   string _data = _CallbackURL;
-		   return _data;
+		   return _CallbackURL;
 		  }
 		  set {
 			   _CallbackURL = value;
@@ -986,8 +943,7 @@ namespace ZenraRa
 		[TypeConverter(typeof(D365FinOpConnectionStringBuilderConverter))]
 		public string InitiateOAuth {
 		  get {
-		   string _data = _InitiateOAuth;
-		   return _data;
+		   return _InitiateOAuth;
 		  }
 		  set {
 			   _InitiateOAuth = value;
@@ -1004,8 +960,7 @@ namespace ZenraRa
 		[Category("OAuth")]
 		public string OAuthAccessToken {
 		  get {
-		   string _data = _OAuthAccessToken;
-		   return _data;
+		   return _OAuthAccessToken;
 		  }
 		  set {
 			   _OAuthAccessToken = value;
@@ -1022,8 +977,7 @@ namespace ZenraRa
 		[RefreshProperties(RefreshProperties.All)]
 		public string OAuthClientId {
 		  get {
-		   string _data = _OAuthClientId;
-		   return _data;
+		   return _OAuthClientId;
 		  }
 		  set {
 			   _OAuthClientId = value;
@@ -1040,8 +994,7 @@ namespace ZenraRa
 		[Category("OAuth")]
 		public string OAuthClientSecret {
 		  get {
-		   string _data = _OAuthClientSecret;
-		   return _data;
+		   return _OAuthClientSecret;
 		  }
 		  set {
 			   _OAuthClientSecret = value;
@@ -1078,8 +1031,7 @@ namespace ZenraRa
 		[CandidateValue("CODE,CLIENT,PASSWORD")]
 		public string OAuthGrantType {
 		  get {
-		   string _data = _OAuthGrantType;
-		   return _data;
+		   return _OAuthGrantType;
 		  }
 		  set {
 			   _OAuthGrantType = value;
@@ -1096,8 +1048,7 @@ namespace ZenraRa
 		[DisplayName("OAuth Refresh Token")]
 		public string OAuthRefreshToken {
 		  get {
-		   string _data = _OAuthRefreshToken;
-		   return _data;
+		   return _OAuthRefreshToken;
 		  }
 		  set {
 			   _OAuthRefreshToken = value;
@@ -1115,8 +1066,7 @@ namespace ZenraRa
 		[Category("OAuth")]
 		public string OAuthSettingsLocation {
 		  get {
-		   string _data = _OAuthSettingsLocation;
-		   return _data;
+		   return _OAuthSettingsLocation;
 		  }
 		  set {
 			   _OAuthSettingsLocation = value;
@@ -1133,8 +1083,7 @@ namespace ZenraRa
 		[DefaultValue("")]
 		public string OAuthTokenTimestamp {
 		  get {
-		   string _data = _OAuthTokenTimestamp;
-		   return _data;
+		   return _OAuthTokenTimestamp;
 		  }
 		  set {
 			   _OAuthTokenTimestamp = value;
@@ -1151,8 +1100,7 @@ namespace ZenraRa
 		[Category("OAuth")]
 		public string OAuthVerifier {
 		  get {
-		   string _data = _OAuthVerifier;
-		   return _data;
+		   return _OAuthVerifier;
 		  }
 		  set {
 			   _OAuthVerifier = value;
@@ -1184,8 +1132,7 @@ namespace ZenraRa
 		[TypeConverter(typeof(D365FinOpConnectionStringBuilderConverter))]
 		public string ProxyAuthScheme {
 		  get {
-		   string _data = _ProxyAuthScheme;
-		   return _data;
+		   return _ProxyAuthScheme;
 		  }
 		  set {
 			   _ProxyAuthScheme = value;
@@ -1202,8 +1149,7 @@ namespace ZenraRa
 		[DisplayName("Proxy Auto Detect")]
 		public bool ProxyAutoDetect {
 		  get {
-		   bool _data = _ProxyAutoDetect;
-		   return _data;
+		   return _ProxyAutoDetect;
 		  }
 		  set {
 			   _ProxyAutoDetect = value;
@@ -1220,8 +1166,7 @@ namespace ZenraRa
 		[Category("Proxy")]
 		public string ProxyExceptions {
 		  get {
-		   string _data = _ProxyExceptions;
-		   return _data;
+		   return _ProxyExceptions;
 		  }
 		  set {
 			   _ProxyExceptions = value;
@@ -1239,8 +1184,7 @@ namespace ZenraRa
 		[Description("A password to be used to authenticate to the ProxyServer proxy.")]
 		public string ProxyPassword {
 		  get {
-		   string _data = _ProxyPassword;
-		   return _data;
+		   return _ProxyPassword;
 		  }
 		  set {
 			   _ProxyPassword = value;
@@ -1257,8 +1201,7 @@ namespace ZenraRa
 		[Description("The TCP port the ProxyServer proxy is running on.")]
 		public int ProxyPort {
 		  get {
-		   int _data = _ProxyPort;
-		   return _data;
+		   return _ProxyPort;
 		  }
 		  set {
 			   _ProxyPort = value;
@@ -1275,8 +1218,7 @@ namespace ZenraRa
 		[RefreshProperties(RefreshProperties.All)]
 		public string ProxyServer {
 		  get {
-		   string _data = _ProxyServer;
-		   return _data;
+		   return _ProxyServer;
 		  }
 		  set {
 			   _ProxyServer = value;
@@ -1295,8 +1237,7 @@ namespace ZenraRa
 		[DefaultValue("AUTO")]
 		public string ProxySSLType {
 		  get {
-		   string _data = _ProxySSLType;
-		   return _data;
+		   return _ProxySSLType;
 		  }
 		  set {
 			   _ProxySSLType = value;
@@ -1313,8 +1254,7 @@ namespace ZenraRa
 		[Description("A user name to be used to authenticate to the ProxyServer proxy.")]
 		public string ProxyUser {
 		  get {
-		   string _data = _ProxyUser;
-		   return _data;
+		   return _ProxyUser;
 		  }
 		  set {
 			   _ProxyUser = value;
@@ -1340,8 +1280,7 @@ namespace ZenraRa
 		[DefaultValue("%APPDATA%\\EvdeFen\\D365FinOp Data Provider\\Schema")]
 		public string Location {
 		  get {
-		   string _data = _Location;
-		   return _data;
+		   return _Location;
 		  }
 		  set {
 			   _Location = value;
@@ -1358,8 +1297,7 @@ namespace ZenraRa
 		[DisplayName("Tables")]
 		public string Tables {
 		  get {
-		   string _data = _Tables;
-		   return _data;
+		   return _Tables;
 		  }
 		  set {
 			   _Tables = value;
@@ -1376,8 +1314,7 @@ namespace ZenraRa
 		[DefaultValue("")]
 		public string Views {
 		  get {
-		   string _data = _Views;
-		   return _data;
+		   return _Views;
 		  }
 		  set {
 			   _Views = value;
@@ -1401,8 +1338,7 @@ namespace ZenraRa
 		[RefreshProperties(RefreshProperties.All)]
 		public string SSLServerCert {
 		  get {
-		   string _data = _SSLServerCert;
-		   return _data;
+		   return _SSLServerCert;
 		  }
 		  set {
 			   _SSLServerCert = value;
