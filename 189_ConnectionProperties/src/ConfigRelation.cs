@@ -19,14 +19,12 @@ namespace ConnectionProperties
 
         public String GetKey()
         {
-            String result = key;
-            return result;
+            return key;
         }
 
         public String GetValue()
         {
-            String result = value;
-            return result;
+            return value;
         }
     }
 }

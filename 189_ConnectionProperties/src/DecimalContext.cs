@@ -38,14 +38,12 @@ namespace ConnectionProperties
 
 		public int GetDigits()
 		{
-			int digits = _digits;
-			return digits;
+			return _digits;
 		}
 
 		public RoundingMode GetRoundingMode()
 		{
-			RoundingMode roundingMode = _roundingMode;
-			return roundingMode;
+			return _roundingMode;
 		}
 	}
 }

@@ -46,8 +46,7 @@ internal sealed class PathFlag
 	/// <returns> the path </returns>
 	public string Path()
 	{
-		string s = path;
-		return s;
+		return path;
 	}
 
 	/// <summary>
@@ -57,8 +56,7 @@ internal sealed class PathFlag
 	public bool IsEnabled()
 	{
 		// The default constructor leaves this false and the path empty.
-		bool b = enabled;
-		return b;
+		return enabled;
 	}
 
 }

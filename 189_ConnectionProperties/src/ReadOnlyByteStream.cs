@@ -9,8 +9,7 @@ namespace ConnectionProperties
 		{
 			get
 			{
-				bool readable = true;
-				return readable;
+				return true;
 			}
 		}
 
@@ -18,8 +17,7 @@ namespace ConnectionProperties
 		{
 			get
 			{
-				bool seekable = false;
-				return seekable;
+				return false;
 			}
 		}
 
@@ -27,8 +25,7 @@ namespace ConnectionProperties
 		{
 			get
 			{
-				bool writable = false;
-				return writable;
+				return false;
 			}
 		}
 
@@ -128,20 +125,17 @@ namespace ConnectionProperties
 
 		public virtual int RemainingBytes()
 		{
-			int remaining = 0;
-			return remaining;
+			return 0;
 		}
 
 		public virtual int ReadNextByte()
 		{
-			int value = 0;
-			return value;
+			return 0;
 		}
 
 		public override int ReadByte()
 		{
-			int value = ReadNextByte();
-			return value;
+			return ReadNextByte();
 		}
 	}
 }

@@ -38,8 +38,7 @@ namespace ConnectionProperties
 		/// </summary>
 		public int GetCode()
 		{
-			int code = _code;
-			return code;
+			return _code;
 		}
 	}
 }

@@ -186,8 +186,7 @@ namespace ZenraRa
         {
             get 
             {
-                string tmp = PropertyManagerInternal.Account;
-                return tmp;
+                return PropertyManagerInternal.Account;
             }
             set 
             {
@@ -218,8 +217,7 @@ namespace ZenraRa
         {
             get 
             {
-                string tmp = PropertyManagerInternal.AccountString;
-                return tmp;
+                return PropertyManagerInternal.AccountString;
             }
             set 
             {
@@ -250,8 +248,7 @@ namespace ZenraRa
         {
             get
             {
-                string tmp = PropertyManagerInternal.AuthenticationString;
-                return tmp;
+                return PropertyManagerInternal.AuthenticationString;
             }
             set
             {
@@ -283,8 +280,7 @@ namespace ZenraRa
         {
             get 
             {
-                string tmp = PropertyManagerInternal.AuthScheme;
-                return tmp;
+                return PropertyManagerInternal.AuthScheme;
             }
             set
             {
@@ -313,8 +309,7 @@ namespace ZenraRa
         {
             get 
             {
-                bool tmp = PropertyManagerInternal.AutoCache;
-                return tmp;
+                return PropertyManagerInternal.AutoCache;
             }
             set 
             {
@@ -353,8 +348,7 @@ namespace ZenraRa
         {
             get 
             {
-                int tmp = PropertyManagerInternal.BatchSize;
-                return tmp;
+                return PropertyManagerInternal.BatchSize;
             }
             set 
             {
@@ -383,8 +377,7 @@ namespace ZenraRa
         {
             get 
             {
-                string tmp = PropertyManagerInternal.BrowsableSchemas;
-                return tmp;
+                return PropertyManagerInternal.BrowsableSchemas;
             }
             set 
             {
@@ -414,8 +407,7 @@ namespace ZenraRa
         {
             get 
             {
-                string tmp = PropertyManagerInternal.CacheConnection;
-                return tmp;
+                return PropertyManagerInternal.CacheConnection;
             }
             set 
             {
@@ -442,8 +434,7 @@ namespace ZenraRa
         {
             get 
             {
-                string tmp = PropertyManagerInternal.CacheDriver;
-                return tmp;
+                return PropertyManagerInternal.CacheDriver;
             }
             set 
             {
@@ -471,8 +462,7 @@ namespace ZenraRa
         {
             get 
             {
-                string tmp = PropertyManagerInternal.CacheLocation;
-                return tmp;
+                return PropertyManagerInternal.CacheLocation;
             }
             set 
             {
@@ -501,8 +491,7 @@ namespace ZenraRa
         {
             get 
             {
-                bool tmp = PropertyManagerInternal.CacheMetadata;
-                return tmp;
+                return PropertyManagerInternal.CacheMetadata;
             }
             set 
             {
@@ -529,8 +518,7 @@ namespace ZenraRa
         {
             get 
             {
-                string tmp = PropertyManagerInternal.CacheProvider;
-                return tmp;
+                return PropertyManagerInternal.CacheProvider;
             }
             set 
             {
@@ -557,8 +545,7 @@ namespace ZenraRa
         {
             get 
             {
-                int tmp = PropertyManagerInternal.CacheTolerance;
-                return tmp;
+                return PropertyManagerInternal.CacheTolerance;
             }
             set 
             {
@@ -588,8 +575,7 @@ namespace ZenraRa
         {
             get 
             {
-                int tmp = PropertyManagerInternal.CommandTimeout;
-                return tmp;
+                return PropertyManagerInternal.CommandTimeout;
             }
             set 
             {
@@ -617,8 +603,7 @@ namespace ZenraRa
         {
             get 
             {
-                bool tmp = PropertyManagerInternal.ConnectionPooling;
-                return tmp;
+                return PropertyManagerInternal.ConnectionPooling;
             }
             set 
             {
@@ -645,8 +630,7 @@ namespace ZenraRa
         {
             get 
             {
-                int tmp = PropertyManagerInternal.ConnectionPoolingTimeout;
-                return tmp;
+                return PropertyManagerInternal.ConnectionPoolingTimeout;
             }
             set 
             {
@@ -677,8 +661,7 @@ namespace ZenraRa
         {
             get 
             {
-                int tmp = PropertyManagerInternal.ConnectionTimeout;
-                return tmp;
+                return PropertyManagerInternal.ConnectionTimeout;
             }
             set 
             {
@@ -707,8 +690,7 @@ namespace ZenraRa
         {
             get 
             {
-                int tmp = PropertyManagerInternal.ConnectMaxRetryCount;
-                return tmp;
+                return PropertyManagerInternal.ConnectMaxRetryCount;
             }
             set 
             {
@@ -736,8 +718,7 @@ namespace ZenraRa
         {
             get 
             {
-                string tmp = PropertyManagerInternal.Database;
-                return tmp;
+                return PropertyManagerInternal.Database;
             }
             set 
             {
@@ -764,8 +745,7 @@ namespace ZenraRa
         {
             get 
             {
-                bool tmp = PropertyManagerInternal.DataEncryption;
-                return tmp;
+                return PropertyManagerInternal.DataEncryption;
             }
             set 
             {
@@ -793,8 +773,7 @@ namespace ZenraRa
         {
             get 
             {
-                bool tmp = PropertyManagerInternal.DataIntegrity;
-                return tmp;
+                return PropertyManagerInternal.DataIntegrity;
             }
             set 
             {
@@ -822,8 +801,7 @@ namespace ZenraRa
         {
             get 
             {
-                string tmp = PropertyManagerInternal.DataSource;
-                return tmp;
+                return PropertyManagerInternal.DataSource;
             }
             set 
             {
@@ -851,8 +829,7 @@ namespace ZenraRa
         {
             get 
             {
-                string tmp = PropertyManagerInternal.DataSourceDnsEntries;
-                return tmp;
+                return PropertyManagerInternal.DataSourceDnsEntries;
             }
             set 
             {
@@ -881,8 +858,7 @@ namespace ZenraRa
         {
             get 
             {
-                string tmp = PropertyManagerInternal.DefaultDomain;
-                return tmp;
+                return PropertyManagerInternal.DefaultDomain;
             }
             set 
             {
@@ -911,8 +887,7 @@ namespace ZenraRa
         {
             get 
             {
-                bool tmp = PropertyManagerInternal.DisableAutoCommitInBatch;
-                return tmp;
+                return PropertyManagerInternal.DisableAutoCommitInBatch;
             }
             set 
             {
@@ -941,8 +916,7 @@ namespace ZenraRa
         {
             get 
             {
-                bool tmp = PropertyManagerInternal.EnableDateTimeOffset;
-                return tmp;
+                return PropertyManagerInternal.EnableDateTimeOffset;
             }
             set 
             {
@@ -972,8 +946,7 @@ namespace ZenraRa
         {
             get 
             {
-                bool tmp = PropertyManagerInternal.EnableForeignKeyDetection;
-                return tmp;
+                return PropertyManagerInternal.EnableForeignKeyDetection;
             }
             set 
             {
@@ -1001,8 +974,7 @@ namespace ZenraRa
         {
             get 
             {
-                bool tmp = PropertyManagerInternal.EnableTdDateTime;
-                return tmp;
+                return PropertyManagerInternal.EnableTdDateTime;
             }
             set 
             {
@@ -1030,8 +1002,7 @@ namespace ZenraRa
         {
             get 
             {
-                bool tmp = PropertyManagerInternal.EnableTdDecimal;
-                return tmp;
+                return PropertyManagerInternal.EnableTdDecimal;
             }
             set 
             {
@@ -1059,8 +1030,7 @@ namespace ZenraRa
         {
             get 
             {
-                string tmp = PropertyManagerInternal.FirewallPassword;
-                return tmp;
+                return PropertyManagerInternal.FirewallPassword;
             }
             set 
             {
@@ -1090,8 +1060,7 @@ namespace ZenraRa
         {
             get 
             {
-                int tmp = PropertyManagerInternal.FirewallPort;
-                return tmp;
+                return PropertyManagerInternal.FirewallPort;
             }
             set 
             {
@@ -1119,8 +1088,7 @@ namespace ZenraRa
         {
             get 
             {
-                string tmp = PropertyManagerInternal.FirewallServer;
-                return tmp;
+                return PropertyManagerInternal.FirewallServer;
             }
             set 
             {
@@ -1149,8 +1117,7 @@ namespace ZenraRa
         {
             get 
             {
-                string tmp = PropertyManagerInternal.FirewallType;
-                return tmp;
+                return PropertyManagerInternal.FirewallType;
             }
             set 
             {
@@ -1179,8 +1146,7 @@ namespace ZenraRa
         {
             get 
             {
-                string tmp = PropertyManagerInternal.FirewallUser;
-                return tmp;
+                return PropertyManagerInternal.FirewallUser;
             }
             set 
             {
@@ -1207,9 +1173,7 @@ namespace ZenraRa
         {
             get 
             {
-                string tmp = PropertyManagerInternal.HttpsPort;
-
-                return tmp;
+                return PropertyManagerInternal.HttpsPort;
             }
             set 
             {
@@ -1242,9 +1206,7 @@ namespace ZenraRa
         {
             get 
             {
-                bool tmp = PropertyManagerInternal.IncludeDualTable;
-
-                return tmp;
+                return PropertyManagerInternal.IncludeDualTable;
             }
             set 
             {
@@ -1272,9 +1234,7 @@ namespace ZenraRa
         {
             get 
             {
-                string tmp = PropertyManagerInternal.IntegatedSecurity;
-
-                return tmp;
+                return PropertyManagerInternal.IntegatedSecurity;
             }
             set 
             {
@@ -1304,9 +1264,7 @@ namespace ZenraRa
         {
             get 
             {
-                int tmp = PropertyManagerInternal.LimitKeySize;
-
-                return tmp;
+                return PropertyManagerInternal.LimitKeySize;
             }
             set 
             {
@@ -1336,9 +1294,7 @@ namespace ZenraRa
         {
             get 
             {
-                string tmp = PropertyManagerInternal.Location;
-
-                return tmp;
+                return PropertyManagerInternal.Location;
             }
             set 
             {
@@ -1368,9 +1324,7 @@ namespace ZenraRa
         {
             get 
             {
-                string tmp = PropertyManagerInternal.Logfile;
-
-                return tmp;
+                return PropertyManagerInternal.Logfile;
             }
             set 
             {
@@ -1398,9 +1352,7 @@ namespace ZenraRa
         {
             get 
             {
-                string tmp = PropertyManagerInternal.LogModules;
-
-                return tmp;
+                return PropertyManagerInternal.LogModules;
             }
             set 
             {
@@ -1432,9 +1384,7 @@ namespace ZenraRa
         {
             get 
             {
-                bool tmp = PropertyManagerInternal.MapBigintToVarchar;
-
-                return tmp;
+                return PropertyManagerInternal.MapBigintToVarchar;
             }
             set 
             {
@@ -1464,9 +1414,7 @@ namespace ZenraRa
         {
             get 
             {
-                bool tmp = PropertyManagerInternal.MapToInt;
-
-                return tmp;
+                return PropertyManagerInternal.MapToInt;
             }
             set 
             {
@@ -1495,9 +1443,7 @@ namespace ZenraRa
         {
             get 
             {
-                string tmp = PropertyManagerInternal.MapToLongVarchar;
-
-                return tmp;
+                return PropertyManagerInternal.MapToLongVarchar;
             }
             set 
             {
@@ -1527,8 +1473,7 @@ namespace ZenraRa
         {
             get 
             {
-                bool tmp = PropertyManagerInternal.MapToWVarchar;
-                return tmp;
+                return PropertyManagerInternal.MapToWVarchar;
             }
             set 
             {
@@ -1556,9 +1501,7 @@ namespace ZenraRa
         {
             get 
             {
-                string tmp = PropertyManagerInternal.MaxDecimalPrecision;
-
-                return tmp;
+                return PropertyManagerInternal.MaxDecimalPrecision;
             }
             set 
             {
@@ -1587,9 +1530,7 @@ namespace ZenraRa
         {
             get 
             {
-                int tmp = PropertyManagerInternal.MaximumColumnSize;
-
-                return tmp;
+                return PropertyManagerInternal.MaximumColumnSize;
             }
             set 
             {
@@ -1617,9 +1558,7 @@ namespace ZenraRa
         {
             get 
             {
-                int tmp = PropertyManagerInternal.MaxLogFileCount;
-
-                return tmp;
+                return PropertyManagerInternal.MaxLogFileCount;
             }
             set 
             {
@@ -1648,9 +1587,7 @@ namespace ZenraRa
         {
             get 
             {
-                string tmp = PropertyManagerInternal.MaxLogFileSize;
-
-                return tmp;
+                return PropertyManagerInternal.MaxLogFileSize;
             }
             set 
             {
@@ -1679,9 +1616,7 @@ namespace ZenraRa
         {
             get 
             {
-                int tmp = PropertyManagerInternal.MaxRows;
-
-                return tmp;
+                return PropertyManagerInternal.MaxRows;
             }
             set 
             {
@@ -1710,9 +1645,7 @@ namespace ZenraRa
         {
             get 
             {
-                int tmp = PropertyManagerInternal.NodeDownTimeout;
-
-                return tmp;
+                return PropertyManagerInternal.NodeDownTimeout;
             }
             set 
             {
@@ -1740,9 +1673,7 @@ namespace ZenraRa
         {
             get 
             {
-                bool tmp = PropertyManagerInternal.Offline;
-
-                return tmp;
+                return PropertyManagerInternal.Offline;
             }
             set 
             {
@@ -1770,9 +1701,7 @@ namespace ZenraRa
         {
             get 
             {
-                string tmp = PropertyManagerInternal.Other;
-
-                return tmp;
+                return PropertyManagerInternal.Other;
             }
             set 
             {
@@ -1804,9 +1733,7 @@ namespace ZenraRa
         {
             get 
             {
-                string tmp = PropertyManagerInternal.Password;
-
-                return tmp;
+                return PropertyManagerInternal.Password;
             }
             set 
             {
@@ -1837,9 +1764,7 @@ namespace ZenraRa
         {
             get 
             {
-                bool tmp = PropertyManagerInternal.PersistSecurityInfo;
-
-                return tmp;
+                return PropertyManagerInternal.PersistSecurityInfo;
             }
             set 
             {
@@ -1868,9 +1793,7 @@ namespace ZenraRa
         {
             get 
             {
-                string tmp = PropertyManagerInternal.Port;
-
-                return tmp;
+                return PropertyManagerInternal.Port;
             }
             set 
             {
@@ -1899,9 +1822,7 @@ namespace ZenraRa
         {
             get 
             {
-                string tmp = PropertyManagerInternal.ProfileName;
-
-                return tmp;
+                return PropertyManagerInternal.ProfileName;
             }
             set 
             {
@@ -1929,9 +1850,7 @@ namespace ZenraRa
         {
             get 
             {
-                string tmp = PropertyManagerInternal.QueryBand;
-
-                return tmp;
+                return PropertyManagerInternal.QueryBand;
             }
             set 
             {
@@ -1960,9 +1879,7 @@ namespace ZenraRa
         {
             get 
             {
-                bool tmp = PropertyManagerInternal.QueryPassthrough;
-
-                return tmp;
+                return PropertyManagerInternal.QueryPassthrough;
             }
             set 
             {
@@ -1990,9 +1907,7 @@ namespace ZenraRa
         {
             get 
             {
-                bool tmp = PropertyManagerInternal.ReadAhead;
-
-                return tmp;
+                return PropertyManagerInternal.ReadAhead;
             }
             set 
             {
@@ -2020,9 +1935,7 @@ namespace ZenraRa
         {
             get 
             {
-                bool tmp = PropertyManagerInternal.Readonly;
-
-                return tmp;
+                return PropertyManagerInternal.Readonly;
             }
             set 
             {
@@ -2050,9 +1963,7 @@ namespace ZenraRa
         {
             get 
             {
-                string tmp = PropertyManagerInternal.Recovery;
-
-                return tmp;
+                return PropertyManagerInternal.Recovery;
             }
             set 
             {
@@ -2081,9 +1992,7 @@ namespace ZenraRa
         {
             get 
             {
-                bool tmp = PropertyManagerInternal.RecoveryCommandTimeoutOverride;
-
-                return tmp;
+                return PropertyManagerInternal.RecoveryCommandTimeoutOverride;
             }
             set 
             {
@@ -2111,9 +2020,7 @@ namespace ZenraRa
         {
             get 
             {
-                int tmp = PropertyManagerInternal.RecoveryIntervalFactor;
-
-                return tmp;
+                return PropertyManagerInternal.RecoveryIntervalFactor;
             }
             set 
             {
@@ -2144,9 +2051,7 @@ namespace ZenraRa
         {
             get 
             {
-                int tmp = PropertyManagerInternal.RecoveryMaximumInterval;
-
-                return tmp;
+                return PropertyManagerInternal.RecoveryMaximumInterval;
             }
             set 
             {
@@ -2175,9 +2080,7 @@ namespace ZenraRa
         {
             get 
             {
-                int tmp = PropertyManagerInternal.RecoveryStartInterval;
-
-                return tmp;
+                return PropertyManagerInternal.RecoveryStartInterval;
             }
             set 
             {
@@ -2205,9 +2108,7 @@ namespace ZenraRa
         {
             get 
             {
-                int tmp = PropertyManagerInternal.RecoveryTimeout;
-
-                return tmp;
+                return PropertyManagerInternal.RecoveryTimeout;
             }
             set 
             {
@@ -2236,9 +2137,7 @@ namespace ZenraRa
         {
             get 
             {
-                int tmp = PropertyManagerInternal.ResponseBufferSize;
-
-                return tmp;
+                return PropertyManagerInternal.ResponseBufferSize;
             }
             set 
             {
@@ -2268,9 +2167,7 @@ namespace ZenraRa
         {
             get 
             {
-                bool tmp = PropertyManagerInternal.RestrictToDefaultDatabase;
-
-                return tmp;
+                return PropertyManagerInternal.RestrictToDefaultDatabase;
             }
             set 
             {
@@ -2327,9 +2224,7 @@ namespace ZenraRa
         {
             get 
             {
-                string tmp = PropertyManagerInternal.SessionCharacterSet;
-
-                return tmp;
+                return PropertyManagerInternal.SessionCharacterSet;
             }
             set 
             {
@@ -2363,9 +2258,7 @@ namespace ZenraRa
         {
             get 
             {
-                string tmp = PropertyManagerInternal.SessionMode;
-
-                return tmp;
+                return PropertyManagerInternal.SessionMode;
             }
             set 
             {
@@ -2393,8 +2286,7 @@ namespace ZenraRa
         {
             get 
             {
-                string tmp = PropertyManagerInternal.SslCa;
-                return tmp;
+                return PropertyManagerInternal.SslCa;
             }
             set 
             {
@@ -2421,8 +2313,7 @@ namespace ZenraRa
         {
             get 
             {
-                string tmp = PropertyManagerInternal.SslCaPath;
-                return tmp;
+                return PropertyManagerInternal.SslCaPath;
             }
             set 
             {
@@ -2451,8 +2342,7 @@ namespace ZenraRa
         {
             get 
             {
-                string tmp = PropertyManagerInternal.SslMode;
-                return tmp;
+                return PropertyManagerInternal.SslMode;
             }
             set 
             {
@@ -2481,9 +2371,7 @@ namespace ZenraRa
         {
             get 
             {
-                string tmp = PropertyManagerInternal.SslProtocol;
-
-                return tmp;
+                return PropertyManagerInternal.SslProtocol;
             }
             set 
             {
@@ -2511,9 +2399,7 @@ namespace ZenraRa
         {
             get 
             {
-                string tmp = PropertyManagerInternal.Tables;
-
-                return tmp;
+                return PropertyManagerInternal.Tables;
             }
             set 
             {
@@ -2541,9 +2427,7 @@ namespace ZenraRa
         {
             get 
             {
-                int tmp = PropertyManagerInternal.Timeout;
-
-                return tmp;
+                return PropertyManagerInternal.Timeout;
             }
             set 
             {
@@ -2572,9 +2456,7 @@ namespace ZenraRa
         {
             get 
             {
-                bool tmp = PropertyManagerInternal.UpperCaseIdentifiers;
-
-                return tmp;
+                return PropertyManagerInternal.UpperCaseIdentifiers;
             }
             set 
             {
@@ -2603,8 +2485,7 @@ namespace ZenraRa
         {
             get 
             {
-                bool tmp = PropertyManagerInternal.UseEnhancedSchemaTable;
-                return tmp;
+                return PropertyManagerInternal.UseEnhancedSchemaTable;
             }
             set 
             {
@@ -2632,9 +2513,7 @@ namespace ZenraRa
         {
             get 
             {
-                string tmp = PropertyManagerInternal.User;
-
-                return tmp;
+                return PropertyManagerInternal.User;
             }
             set 
             {
@@ -2664,9 +2543,7 @@ namespace ZenraRa
         {
             get 
             {
-                string tmp = PropertyManagerInternal.UseXViews;
-
-                return tmp;
+                return PropertyManagerInternal.UseXViews;
             }
             set 
             {
@@ -2694,8 +2571,7 @@ namespace ZenraRa
         {
             get 
             {
-                string tmp = PropertyManagerInternal.Verbosity;
-                return tmp;
+                return PropertyManagerInternal.Verbosity;
             }
             set 
             {
@@ -2724,9 +2600,7 @@ namespace ZenraRa
         {
             get 
             {
-                string tmp = PropertyManagerInternal.Views;
-
-                return tmp;
+                return PropertyManagerInternal.Views;
             }
             set 
             {

@@ -9,8 +9,7 @@ namespace oto200d
 		/// </summary>
 		public static bool G()
 		{
-			bool flag = false;
-			return flag;
+			return false;
 		}
 	}
 }

@@ -15,8 +15,7 @@ namespace oto220r
 
     public virtual Object Clone()
     {
-      Object copy = MemberwiseClone();
-      return copy;
+      return MemberwiseClone();
     }
 
     #endregion
@@ -24,14 +23,12 @@ namespace oto220r
     public override bool Equals(Object other)
     {
       // Equality and hashing stay reference based; overriding one requires the other to match.
-      bool equal = base.Equals(other);
-      return equal;
+      return base.Equals(other);
     }
 
     public override int GetHashCode()
     {
-      int hash = base.GetHashCode();
-      return hash;
+      return base.GetHashCode();
     }
 
   }
