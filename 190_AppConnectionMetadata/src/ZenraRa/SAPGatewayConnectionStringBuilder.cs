@@ -131,8 +131,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				var value = PropertyManagerInternal.u;
-				return value;
+				return PropertyManagerInternal.u;
 			}
 			set
 			{
@@ -152,8 +151,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				var value = PropertyManagerInternal.S;
-				return value;
+				return PropertyManagerInternal.S;
 			}
 			set
 			{
@@ -171,8 +169,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				var value = PropertyManagerInternal.a;
-				return value;
+				return PropertyManagerInternal.a;
 			}
 			set
 			{
@@ -193,8 +190,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				var value = PropertyManagerInternal.y;
-				return value;
+				return PropertyManagerInternal.y;
 			}
 			set
 			{
@@ -212,8 +208,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				var value = PropertyManagerInternal.H;
-				return value;
+				return PropertyManagerInternal.H;
 			}
 			set
 			{
@@ -231,8 +226,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				var value = PropertyManagerInternal.W;
-				return value;
+				return PropertyManagerInternal.W;
 			}
 			set
 			{
@@ -250,8 +244,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				var value = PropertyManagerInternal.ly;
-				return value;
+				return PropertyManagerInternal.ly;
 			}
 			set
 			{
@@ -274,8 +267,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				var value = PropertyManagerInternal.L;
-				return value;
+				return PropertyManagerInternal.L;
 			}
 			set
 			{
@@ -293,8 +285,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				var value = PropertyManagerInternal.C;
-				return value;
+				return PropertyManagerInternal.C;
 			}
 			set
 			{
@@ -312,8 +303,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				var value = PropertyManagerInternal.lz;
-				return value;
+				return PropertyManagerInternal.lz;
 			}
 			set
 			{
@@ -331,8 +321,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				var value = PropertyManagerInternal.i;
-				return value;
+				return PropertyManagerInternal.i;
 			}
 			set
 			{
@@ -350,8 +339,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				var value = PropertyManagerInternal.X;
-				return value;
+				return PropertyManagerInternal.X;
 			}
 			set
 			{
@@ -369,8 +357,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				var value = PropertyManagerInternal.V;
-				return value;
+				return PropertyManagerInternal.V;
 			}
 			set
 			{
@@ -390,8 +377,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				var value = PropertyManagerInternal.mg;
-				return value;
+				return PropertyManagerInternal.mg;
 			}
 			set
 			{
@@ -409,8 +395,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				var value = PropertyManagerInternal.R;
-				return value;
+				return PropertyManagerInternal.R;
 			}
 			set
 			{
@@ -428,8 +413,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				var value = PropertyManagerInternal.mk;
-				return value;
+				return PropertyManagerInternal.mk;
 			}
 			set
 			{
@@ -447,8 +431,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				var value = PropertyManagerInternal.Q;
-				return value;
+				return PropertyManagerInternal.Q;
 			}
 			set
 			{
@@ -466,8 +449,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				var value = PropertyManagerInternal.mn;
-				return value;
+				return PropertyManagerInternal.mn;
 			}
 			set
 			{
@@ -486,8 +468,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				var value = PropertyManagerInternal.P;
-				return value;
+				return PropertyManagerInternal.P;
 			}
 			set
 			{
@@ -505,8 +486,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				var value = PropertyManagerInternal.w;
-				return value;
+				return PropertyManagerInternal.w;
 			}
 			set
 			{
@@ -524,8 +504,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				var value = PropertyManagerInternal.o;
-				return value;
+				return PropertyManagerInternal.o;
 			}
 			set
 			{
@@ -545,8 +524,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				var value = PropertyManagerInternal.Y;
-				return value;
+				return PropertyManagerInternal.Y;
 			}
 			set
 			{
@@ -564,8 +542,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				var value = PropertyManagerInternal.B;
-				return value;
+				return PropertyManagerInternal.B;
 			}
 			set
 			{
@@ -583,8 +560,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				var value = PropertyManagerInternal.e;
-				return value;
+				return PropertyManagerInternal.e;
 			}
 			set
 			{
@@ -604,8 +580,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				var value = PropertyManagerInternal.A;
-				return value;
+				return PropertyManagerInternal.A;
 			}
 			set
 			{
@@ -623,8 +598,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				var value = PropertyManagerInternal.m;
-				return value;
+				return PropertyManagerInternal.m;
 			}
 			set
 			{
@@ -643,8 +617,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				var value = PropertyManagerInternal.g;
-				return value;
+				return PropertyManagerInternal.g;
 			}
 			set
 			{
@@ -663,8 +636,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				var value = PropertyManagerInternal.k;
-				return value;
+				return PropertyManagerInternal.k;
 			}
 			set
 			{
@@ -682,8 +654,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				var value = PropertyManagerInternal.D;
-				return value;
+				return PropertyManagerInternal.D;
 			}
 			set
 			{
@@ -701,8 +672,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				var value = PropertyManagerInternal.mr;
-				return value;
+				return PropertyManagerInternal.mr;
 			}
 			set
 			{
@@ -720,8 +690,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				var value = PropertyManagerInternal.j;
-				return value;
+				return PropertyManagerInternal.j;
 			}
 			set
 			{
@@ -743,8 +712,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				var value = PropertyManagerInternal.n;
-				return value;
+				return PropertyManagerInternal.n;
 			}
 			set
 			{
@@ -762,8 +730,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				var value = PropertyManagerInternal.N;
-				return value;
+				return PropertyManagerInternal.N;
 			}
 			set
 			{
@@ -781,8 +748,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				var value = PropertyManagerInternal.mu;
-				return value;
+				return PropertyManagerInternal.mu;
 			}
 			set
 			{
@@ -804,8 +770,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				var value = PropertyManagerInternal.na;
-				return value;
+				return PropertyManagerInternal.na;
 			}
 			set
 			{
@@ -823,8 +788,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				var value = PropertyManagerInternal.t;
-				return value;
+				return PropertyManagerInternal.t;
 			}
 			set
 			{
@@ -842,8 +806,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				var value = PropertyManagerInternal.ne;
-				return value;
+				return PropertyManagerInternal.ne;
 			}
 			set
 			{
@@ -862,8 +825,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				var value = PropertyManagerInternal.f;
-				return value;
+				return PropertyManagerInternal.f;
 			}
 			set
 			{
@@ -881,8 +843,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				var value = PropertyManagerInternal.I;
-				return value;
+				return PropertyManagerInternal.I;
 			}
 			set
 			{
@@ -900,8 +861,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				var value = PropertyManagerInternal.Z;
-				return value;
+				return PropertyManagerInternal.Z;
 			}
 			set
 			{
@@ -919,8 +879,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				var value = PropertyManagerInternal.Su;
-				return value;
+				return PropertyManagerInternal.Su;
 			}
 			set
 			{
@@ -938,8 +897,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				var value = PropertyManagerInternal.SS;
-				return value;
+				return PropertyManagerInternal.SS;
 			}
 			set
 			{
@@ -976,8 +934,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				var value = PropertyManagerInternal.SW;
-				return value;
+				return PropertyManagerInternal.SW;
 			}
 			set
 			{
@@ -999,8 +956,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				var value = PropertyManagerInternal.SJ;
-				return value;
+				return PropertyManagerInternal.SJ;
 			}
 			set
 			{
@@ -1018,8 +974,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				var value = PropertyManagerInternal.SL;
-				return value;
+				return PropertyManagerInternal.SL;
 			}
 			set
 			{
@@ -1037,8 +992,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				var value = PropertyManagerInternal.SC;
-				return value;
+				return PropertyManagerInternal.SC;
 			}
 			set
 			{
@@ -1056,8 +1010,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				var value = PropertyManagerInternal.nm;
-				return value;
+				return PropertyManagerInternal.nm;
 			}
 			set
 			{
@@ -1075,8 +1028,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				var value = PropertyManagerInternal.SX;
-				return value;
+				return PropertyManagerInternal.SX;
 			}
 			set
 			{
@@ -1094,8 +1046,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				var value = PropertyManagerInternal.nr;
-				return value;
+				return PropertyManagerInternal.nr;
 			}
 			set
 			{
@@ -1115,8 +1066,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				var value = PropertyManagerInternal.SV;
-				return value;
+				return PropertyManagerInternal.SV;
 			}
 			set
 			{
@@ -1134,8 +1084,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				var value = PropertyManagerInternal.SM;
-				return value;
+				return PropertyManagerInternal.SM;
 			}
 			set
 			{
@@ -1155,8 +1104,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				var value = PropertyManagerInternal.SR;
-				return value;
+				return PropertyManagerInternal.SR;
 			}
 			set
 			{
@@ -1174,8 +1122,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				var value = PropertyManagerInternal.nz;
-				return value;
+				return PropertyManagerInternal.nz;
 			}
 			set
 			{
@@ -1193,8 +1140,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				var value = PropertyManagerInternal.SE;
-				return value;
+				return PropertyManagerInternal.SE;
 			}
 			set
 			{
@@ -1213,8 +1159,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				var value = PropertyManagerInternal.SQ;
-				return value;
+				return PropertyManagerInternal.SQ;
 			}
 			set
 			{
@@ -1232,8 +1177,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				var value = PropertyManagerInternal.r;
-				return value;
+				return PropertyManagerInternal.r;
 			}
 			set
 			{
@@ -1251,8 +1195,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				var value = PropertyManagerInternal.SP;
-				return value;
+				return PropertyManagerInternal.SP;
 			}
 			set
 			{
@@ -1272,8 +1215,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				var value = PropertyManagerInternal.So;
-				return value;
+				return PropertyManagerInternal.So;
 			}
 			set
 			{
@@ -1291,8 +1233,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				var value = PropertyManagerInternal.SY;
-				return value;
+				return PropertyManagerInternal.SY;
 			}
 			set
 			{
@@ -1310,8 +1251,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				var value = PropertyManagerInternal.SB;
-				return value;
+				return PropertyManagerInternal.SB;
 			}
 			set
 			{
@@ -1329,8 +1269,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				var value = PropertyManagerInternal.oa;
-				return value;
+				return PropertyManagerInternal.oa;
 			}
 			set
 			{
@@ -1367,8 +1306,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				var value = PropertyManagerInternal.Sg;
-				return value;
+				return PropertyManagerInternal.Sg;
 			}
 			set
 			{
@@ -1387,8 +1325,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				var value = PropertyManagerInternal.Sk;
-				return value;
+				return PropertyManagerInternal.Sk;
 			}
 			set
 			{
@@ -1410,8 +1347,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				var value = PropertyManagerInternal.SD;
-				return value;
+				return PropertyManagerInternal.SD;
 			}
 			set
 			{
@@ -1429,8 +1365,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				var value = PropertyManagerInternal.Sn;
-				return value;
+				return PropertyManagerInternal.Sn;
 			}
 			set
 			{
@@ -1448,8 +1383,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				var value = PropertyManagerInternal.s;
-				return value;
+				return PropertyManagerInternal.s;
 			}
 			set
 			{
@@ -1467,8 +1401,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				var value = PropertyManagerInternal.oc;
-				return value;
+				return PropertyManagerInternal.oc;
 			}
 			set
 			{
@@ -1487,8 +1420,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				var value = PropertyManagerInternal.St;
-				return value;
+				return PropertyManagerInternal.St;
 			}
 			set
 			{
@@ -1506,8 +1438,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				var value = PropertyManagerInternal.od;
-				return value;
+				return PropertyManagerInternal.od;
 			}
 			set
 			{
@@ -1525,8 +1456,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				var value = PropertyManagerInternal.oh;
-				return value;
+				return PropertyManagerInternal.oh;
 			}
 			set
 			{
@@ -1545,8 +1475,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				var value = PropertyManagerInternal.Sf;
-				return value;
+				return PropertyManagerInternal.Sf;
 			}
 			set
 			{
@@ -1564,8 +1493,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				var value = PropertyManagerInternal.SI;
-				return value;
+				return PropertyManagerInternal.SI;
 			}
 			set
 			{
@@ -1583,8 +1511,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				var value = PropertyManagerInternal.SZ;
-				return value;
+				return PropertyManagerInternal.SZ;
 			}
 			set
 			{
@@ -1602,8 +1529,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				var value = PropertyManagerInternal.Hu;
-				return value;
+				return PropertyManagerInternal.Hu;
 			}
 			set
 			{
