@@ -62,8 +62,7 @@ namespace SalesforceConnector
         /// <value>The name of the table.</value>
         public string GetValue()
         {
-            string tableName = this.tableName;
-            return tableName;
+            return this.tableName;
         }
 
         /// <summary>
@@ -72,8 +71,7 @@ namespace SalesforceConnector
         /// <value><c>true</c> if not filtered; otherwise, <c>false</c>.</value>
         public bool IsNegated()
         {
-            bool notFiltered = this.notFiltered;
-            return notFiltered;
+            return this.notFiltered;
         }
 
         /// <summary>
@@ -82,8 +80,7 @@ namespace SalesforceConnector
         /// <value><c>true</c> if this instance is delete events; otherwise, <c>false</c>.</value>
         public bool IsWrapped()
         {
-            bool isDeleteEvents = this.isDeleteEvents;
-            return isDeleteEvents;
+            return this.isDeleteEvents;
         }
 
         /// <summary>
@@ -92,8 +89,7 @@ namespace SalesforceConnector
         /// <value><c>true</c> if [add2 nd deletion threshold]; otherwise, <c>false</c>.</value>
         public bool IsAndLogic()
         {
-            bool add2ndDeletionThreshold = this.add2ndDeletionThreshold;
-            return add2ndDeletionThreshold;
+            return this.add2ndDeletionThreshold;
         }
 
         /// <summary>
@@ -102,8 +98,7 @@ namespace SalesforceConnector
         /// <value><c>true</c> if [add deletion thresholds]; otherwise, <c>false</c>.</value>
         public bool AllowsEmpty()
         {
-            bool addDeletionThresholds = this.addDeletionThresholds;
-            return addDeletionThresholds;
+            return this.addDeletionThresholds;
         }
 
         /// <summary>
@@ -112,8 +107,7 @@ namespace SalesforceConnector
         /// <value><c>true</c> if [where contains fixed]; otherwise, <c>false</c>.</value>
         public bool IsNullable()
         {
-            bool whereContainsFixed = this.whereContainsFixed;
-            return whereContainsFixed;
+            return this.whereContainsFixed;
         }
 
         /// <summary>
@@ -122,8 +116,7 @@ namespace SalesforceConnector
         /// <value><c>true</c> if [where contains field reference]; otherwise, <c>false</c>.</value>
         public bool RequiresIdField()
         {
-            bool whereContainsFieldRef = this.whereContainsFieldRef;
-            return whereContainsFieldRef;
+            return this.whereContainsFieldRef;
         }
 
         /// <summary>
@@ -132,8 +125,7 @@ namespace SalesforceConnector
         /// <value>The number of inconditions.</value>
         public int GetIndex()
         {
-            int numberOfINconditions = inConditionCount;
-            return numberOfINconditions;
+            return inConditionCount;
         }
 
         /// <summary>
@@ -144,8 +136,7 @@ namespace SalesforceConnector
         /// <returns>cloned condition with the not filtered flag updated</returns>
         public static FilterSpec CloneWithNegation(FilterSpec obj, bool notFiltered)
         {
-            FilterSpec cloned = new FilterSpec(obj.GetValue(), obj.GetIndex(), notFiltered, obj.IsWrapped(), obj.addDeletionThresholds, obj.add2ndDeletionThreshold, obj.IsNullable(), obj.RequiresIdField());
-            return cloned;
+            return new FilterSpec(obj.GetValue(), obj.GetIndex(), notFiltered, obj.IsWrapped(), obj.addDeletionThresholds, obj.add2ndDeletionThreshold, obj.IsNullable(), obj.RequiresIdField());
         }
 
         /// <summary>
@@ -156,8 +147,7 @@ namespace SalesforceConnector
         /// <returns>cloned condition with numberOfInconditions updated</returns>
         public static FilterSpec CloneWithIndex(FilterSpec obj, int numberOfINconditions)
         {
-            FilterSpec cloned = new FilterSpec(obj.GetValue(), numberOfINconditions, obj.IsNegated(), obj.IsWrapped(), obj.addDeletionThresholds, obj.add2ndDeletionThreshold, obj.IsNullable(), obj.RequiresIdField());
-            return cloned;
+            return new FilterSpec(obj.GetValue(), numberOfINconditions, obj.IsNegated(), obj.IsWrapped(), obj.addDeletionThresholds, obj.add2ndDeletionThreshold, obj.IsNullable(), obj.RequiresIdField());
         }
     }
 }

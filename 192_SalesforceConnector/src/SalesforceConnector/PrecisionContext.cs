@@ -28,12 +28,10 @@ namespace SalesforceConnector{
             roundingMode=mode;
         }
         public int GetDigits(){
-            int result=this.digits;
-            return result;
+            return this.digits;
         }
         public RoundingMode GetRoundingMode(){
-            RoundingMode result=roundingMode;
-            return result;
+            return roundingMode;
         }
     }
 }

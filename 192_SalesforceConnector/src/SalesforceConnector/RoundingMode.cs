@@ -32,8 +32,7 @@ namespace SalesforceConnector{
         /// Returns one of the codes 0 to 7.
         /// </summary>
         public int GetValue(){
-            int code=value;
-            return code;
+            return value;
         }
     }
 }

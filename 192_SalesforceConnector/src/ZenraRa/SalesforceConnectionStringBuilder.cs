@@ -91,8 +91,7 @@ namespace ZenraRa {
 					if (UndocumentedProperties.ContainsKey(lowerCaseKey))
 						c.m(lowerCaseKey, UndocumentedProperties[lowerCaseKey]);
 				}
-				string s = c.G();
-				return s;
+				return c.G();
 			}
 			// The base ConnectionString setter calls this class's Clear and then its indexer once
 			// per pair. Every key therefore passes through TrySetValue, and an unsupported keyword
@@ -137,8 +136,7 @@ namespace ZenraRa {
 				// Each property getter reads from the translator. Each setter writes the
 				// translator first, then calls SetValue with the same display name that appears in
 				// the DisplayName attribute.
-				bool value = PropertyManagerInternal.F;
-				return value;
+				return PropertyManagerInternal.F;
 			}
 			set
 			{
@@ -160,8 +158,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				string value = PropertyManagerInternal.S;
-				return value;
+				return PropertyManagerInternal.S;
 			}
 			set
 			{
@@ -181,8 +178,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				bool value = PropertyManagerInternal.G;
-				return value;
+				return PropertyManagerInternal.G;
 			}
 			set
 			{
@@ -204,8 +200,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				string value = PropertyManagerInternal.X;
-				return value;
+				return PropertyManagerInternal.X;
 			}
 			set
 			{
@@ -225,8 +220,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				bool value = PropertyManagerInternal.U;
-				return value;
+				return PropertyManagerInternal.U;
 			}
 			set
 			{
@@ -246,8 +240,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				string value = PropertyManagerInternal.Y;
-				return value;
+				return PropertyManagerInternal.Y;
 			}
 			set
 			{
@@ -269,8 +262,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				string value = PropertyManagerInternal.ns;
-				return value;
+				return PropertyManagerInternal.ns;
 			}
 			set
 			{
@@ -292,8 +284,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				string value = PropertyManagerInternal.L;
-				return value;
+				return PropertyManagerInternal.L;
 			}
 			set
 			{
@@ -313,8 +304,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				string value = PropertyManagerInternal.H;
-				return value;
+				return PropertyManagerInternal.H;
 			}
 			set
 			{
@@ -334,8 +324,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				string value = PropertyManagerInternal.I;
-				return value;
+				return PropertyManagerInternal.I;
 			}
 			set
 			{
@@ -355,8 +344,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				int value = PropertyManagerInternal.nu;
-				return value;
+				return PropertyManagerInternal.nu;
 			}
 			set
 			{
@@ -376,8 +364,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				string value = PropertyManagerInternal.A;
-				return value;
+				return PropertyManagerInternal.A;
 			}
 			set
 			{
@@ -397,8 +384,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				string value = PropertyManagerInternal.c;
-				return value;
+				return PropertyManagerInternal.c;
 			}
 			set
 			{
@@ -419,8 +405,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				string value = PropertyManagerInternal.nv;
-				return value;
+				return PropertyManagerInternal.nv;
 			}
 			set
 			{
@@ -440,8 +425,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				bool value = PropertyManagerInternal.nx;
-				return value;
+				return PropertyManagerInternal.nx;
 			}
 			set
 			{
@@ -461,8 +445,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				string value = PropertyManagerInternal.t;
-				return value;
+				return PropertyManagerInternal.t;
 			}
 			set
 			{
@@ -482,8 +465,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				int value = PropertyManagerInternal.p;
-				return value;
+				return PropertyManagerInternal.p;
 			}
 			set
 			{
@@ -503,8 +485,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				string value = PropertyManagerInternal.ny;
-				return value;
+				return PropertyManagerInternal.ny;
 			}
 			set
 			{
@@ -524,8 +505,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				bool value = PropertyManagerInternal.nz;
-				return value;
+				return PropertyManagerInternal.nz;
 			}
 			set
 			{
@@ -546,8 +526,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				string value = PropertyManagerInternal.oe;
-				return value;
+				return PropertyManagerInternal.oe;
 			}
 			set
 			{
@@ -567,8 +546,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				string value = PropertyManagerInternal.v;
-				return value;
+				return PropertyManagerInternal.v;
 			}
 			set
 			{
@@ -588,8 +566,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				bool value = PropertyManagerInternal.e;
-				return value;
+				return PropertyManagerInternal.e;
 			}
 			set
 			{
@@ -609,8 +586,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				bool value = PropertyManagerInternal.of;
-				return value;
+				return PropertyManagerInternal.of;
 			}
 			set
 			{
@@ -632,8 +608,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				string value = PropertyManagerInternal.r;
-				return value;
+				return PropertyManagerInternal.r;
 			}
 			set
 			{
@@ -654,8 +629,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				string value = PropertyManagerInternal.d;
-				return value;
+				return PropertyManagerInternal.d;
 			}
 			set
 			{
@@ -675,8 +649,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				int value = PropertyManagerInternal.oi;
-				return value;
+				return PropertyManagerInternal.oi;
 			}
 			set
 			{
@@ -696,8 +669,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				string value = PropertyManagerInternal.J;
-				return value;
+				return PropertyManagerInternal.J;
 			}
 			set
 			{
@@ -719,8 +691,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				string value = PropertyManagerInternal.u;
-				return value;
+				return PropertyManagerInternal.u;
 			}
 			set
 			{
@@ -740,8 +711,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				string value = PropertyManagerInternal.ok;
-				return value;
+				return PropertyManagerInternal.ok;
 			}
 			set
 			{
@@ -761,8 +731,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				bool value = PropertyManagerInternal.b;
-				return value;
+				return PropertyManagerInternal.b;
 			}
 			set
 			{
@@ -784,8 +753,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				string value = PropertyManagerInternal.Q;
-				return value;
+				return PropertyManagerInternal.Q;
 			}
 			set
 			{
@@ -805,8 +773,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				bool value = PropertyManagerInternal.os;
-				return value;
+				return PropertyManagerInternal.os;
 			}
 			set
 			{
@@ -828,8 +795,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				string value = PropertyManagerInternal.pe;
-				return value;
+				return PropertyManagerInternal.pe;
 			}
 			set
 			{
@@ -849,8 +815,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				int value = PropertyManagerInternal.pi;
-				return value;
+				return PropertyManagerInternal.pi;
 			}
 			set
 			{
@@ -871,8 +836,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				string value = PropertyManagerInternal.pj;
-				return value;
+				return PropertyManagerInternal.pj;
 			}
 			set
 			{
@@ -893,8 +857,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				string value = PropertyManagerInternal.B;
-				return value;
+				return PropertyManagerInternal.B;
 			}
 			set
 			{
@@ -914,8 +877,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				string value = PropertyManagerInternal.o;
-				return value;
+				return PropertyManagerInternal.o;
 			}
 			set
 			{
@@ -935,8 +897,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				string value = PropertyManagerInternal.N;
-				return value;
+				return PropertyManagerInternal.N;
 			}
 			set
 			{
@@ -956,8 +917,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				bool value = PropertyManagerInternal.pl;
-				return value;
+				return PropertyManagerInternal.pl;
 			}
 			set
 			{
@@ -977,8 +937,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				bool value = PropertyManagerInternal.pn;
-				return value;
+				return PropertyManagerInternal.pn;
 			}
 			set
 			{
@@ -998,8 +957,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				string value = PropertyManagerInternal.z;
-				return value;
+				return PropertyManagerInternal.z;
 			}
 			set
 			{
@@ -1019,8 +977,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				bool value = PropertyManagerInternal.m;
-				return value;
+				return PropertyManagerInternal.m;
 			}
 			set
 			{
@@ -1040,8 +997,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				int value = PropertyManagerInternal.pq;
-				return value;
+				return PropertyManagerInternal.pq;
 			}
 			set
 			{
@@ -1061,8 +1017,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				int value = PropertyManagerInternal.W;
-				return value;
+				return PropertyManagerInternal.W;
 			}
 			set
 			{
@@ -1082,8 +1037,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				string value = PropertyManagerInternal.XS;
-				return value;
+				return PropertyManagerInternal.XS;
 			}
 			set
 			{
@@ -1103,8 +1057,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				int value = PropertyManagerInternal.O;
-				return value;
+				return PropertyManagerInternal.O;
 			}
 			set
 			{
@@ -1124,8 +1077,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				string value = PropertyManagerInternal.XX;
-				return value;
+				return PropertyManagerInternal.XX;
 			}
 			set
 			{
@@ -1145,8 +1097,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				string value = PropertyManagerInternal.XY;
-				return value;
+				return PropertyManagerInternal.XY;
 			}
 			set
 			{
@@ -1166,8 +1117,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				string value = PropertyManagerInternal.XF;
-				return value;
+				return PropertyManagerInternal.XF;
 			}
 			set
 			{
@@ -1187,8 +1137,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				string value = PropertyManagerInternal.XL;
-				return value;
+				return PropertyManagerInternal.XL;
 			}
 			set
 			{
@@ -1208,8 +1157,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				string value = PropertyManagerInternal.XH;
-				return value;
+				return PropertyManagerInternal.XH;
 			}
 			set
 			{
@@ -1252,8 +1200,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				string value = PropertyManagerInternal.XA;
-				return value;
+				return PropertyManagerInternal.XA;
 			}
 			set
 			{
@@ -1274,8 +1221,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				string value = PropertyManagerInternal.Xc;
-				return value;
+				return PropertyManagerInternal.Xc;
 			}
 			set
 			{
@@ -1296,8 +1242,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				string value = PropertyManagerInternal.Xw;
-				return value;
+				return PropertyManagerInternal.Xw;
 			}
 			set
 			{
@@ -1317,8 +1262,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				string value = PropertyManagerInternal.Xt;
-				return value;
+				return PropertyManagerInternal.Xt;
 			}
 			set
 			{
@@ -1340,8 +1284,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				string value = PropertyManagerInternal.XK;
-				return value;
+				return PropertyManagerInternal.XK;
 			}
 			set
 			{
@@ -1361,8 +1304,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				string value = PropertyManagerInternal.XM;
-				return value;
+				return PropertyManagerInternal.XM;
 			}
 			set
 			{
@@ -1382,8 +1324,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				string value = PropertyManagerInternal.Xv;
-				return value;
+				return PropertyManagerInternal.Xv;
 			}
 			set
 			{
@@ -1403,8 +1344,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				string value = PropertyManagerInternal.Xr;
-				return value;
+				return PropertyManagerInternal.Xr;
 			}
 			set
 			{
@@ -1424,8 +1364,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				string value = PropertyManagerInternal.Xd;
-				return value;
+				return PropertyManagerInternal.Xd;
 			}
 			set
 			{
@@ -1446,8 +1385,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				string value = PropertyManagerInternal.XJ;
-				return value;
+				return PropertyManagerInternal.XJ;
 			}
 			set
 			{
@@ -1467,8 +1405,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				string value = PropertyManagerInternal.Xu;
-				return value;
+				return PropertyManagerInternal.Xu;
 			}
 			set
 			{
@@ -1488,8 +1425,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				string value = PropertyManagerInternal.XP;
-				return value;
+				return PropertyManagerInternal.XP;
 			}
 			set
 			{
@@ -1509,8 +1445,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				bool value = PropertyManagerInternal.ps;
-				return value;
+				return PropertyManagerInternal.ps;
 			}
 			set
 			{
@@ -1530,8 +1465,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				string value = PropertyManagerInternal.XQ;
-				return value;
+				return PropertyManagerInternal.XQ;
 			}
 			set
 			{
@@ -1553,8 +1487,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				string value = PropertyManagerInternal.XE;
-				return value;
+				return PropertyManagerInternal.XE;
 			}
 			set
 			{
@@ -1574,8 +1507,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				string value = PropertyManagerInternal.XG;
-				return value;
+				return PropertyManagerInternal.XG;
 			}
 			set
 			{
@@ -1597,8 +1529,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				string value = PropertyManagerInternal.XB;
-				return value;
+				return PropertyManagerInternal.XB;
 			}
 			set
 			{
@@ -1618,8 +1549,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				bool value = PropertyManagerInternal.px;
-				return value;
+				return PropertyManagerInternal.px;
 			}
 			set
 			{
@@ -1639,8 +1569,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				string value = PropertyManagerInternal.Xo;
-				return value;
+				return PropertyManagerInternal.Xo;
 			}
 			set
 			{
@@ -1661,8 +1590,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				string value = PropertyManagerInternal.XN;
-				return value;
+				return PropertyManagerInternal.XN;
 			}
 			set
 			{
@@ -1682,8 +1610,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				int value = PropertyManagerInternal.V;
-				return value;
+				return PropertyManagerInternal.V;
 			}
 			set
 			{
@@ -1703,8 +1630,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				string value = PropertyManagerInternal.Xz;
-				return value;
+				return PropertyManagerInternal.Xz;
 			}
 			set
 			{
@@ -1726,8 +1652,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				string value = PropertyManagerInternal.YS;
-				return value;
+				return PropertyManagerInternal.YS;
 			}
 			set
 			{
@@ -1747,8 +1672,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				string value = PropertyManagerInternal.YX;
-				return value;
+				return PropertyManagerInternal.YX;
 			}
 			set
 			{
@@ -1768,8 +1692,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				string value = PropertyManagerInternal.YY;
-				return value;
+				return PropertyManagerInternal.YY;
 			}
 			set
 			{
@@ -1789,8 +1712,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				bool value = PropertyManagerInternal.T;
-				return value;
+				return PropertyManagerInternal.T;
 			}
 			set
 			{
@@ -1810,8 +1732,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				bool value = PropertyManagerInternal.py;
-				return value;
+				return PropertyManagerInternal.py;
 			}
 			set
 			{
@@ -1831,8 +1752,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				bool value = PropertyManagerInternal.R;
-				return value;
+				return PropertyManagerInternal.R;
 			}
 			set
 			{
@@ -1852,8 +1772,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				bool value = PropertyManagerInternal.y;
-				return value;
+				return PropertyManagerInternal.y;
 			}
 			set
 			{
@@ -1873,8 +1792,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				bool value = PropertyManagerInternal.pz;
-				return value;
+				return PropertyManagerInternal.pz;
 			}
 			set
 			{
@@ -1894,8 +1812,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				bool value = PropertyManagerInternal.qb;
-				return value;
+				return PropertyManagerInternal.qb;
 			}
 			set
 			{
@@ -1937,8 +1854,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				string value = PropertyManagerInternal.YL;
-				return value;
+				return PropertyManagerInternal.YL;
 			}
 			set
 			{
@@ -1958,8 +1874,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				bool value = PropertyManagerInternal.qg;
-				return value;
+				return PropertyManagerInternal.qg;
 			}
 			set
 			{
@@ -1979,8 +1894,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				string value = PropertyManagerInternal.YH;
-				return value;
+				return PropertyManagerInternal.YH;
 			}
 			set
 			{
@@ -2000,8 +1914,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				bool value = PropertyManagerInternal.qh;
-				return value;
+				return PropertyManagerInternal.qh;
 			}
 			set
 			{
@@ -2021,8 +1934,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				string value = PropertyManagerInternal.YI;
-				return value;
+				return PropertyManagerInternal.YI;
 			}
 			set
 			{
@@ -2042,8 +1954,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				bool value = PropertyManagerInternal.n;
-				return value;
+				return PropertyManagerInternal.n;
 			}
 			set
 			{
@@ -2064,8 +1975,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				string value = PropertyManagerInternal.YA;
-				return value;
+				return PropertyManagerInternal.YA;
 			}
 			set
 			{
@@ -2085,8 +1995,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				string value = PropertyManagerInternal.Yc;
-				return value;
+				return PropertyManagerInternal.Yc;
 			}
 			set
 			{
@@ -2106,8 +2015,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				string value = PropertyManagerInternal.Yw;
-				return value;
+				return PropertyManagerInternal.Yw;
 			}
 			set
 			{
@@ -2127,8 +2035,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				string value = PropertyManagerInternal.Yt;
-				return value;
+				return PropertyManagerInternal.Yt;
 			}
 			set
 			{
@@ -2148,8 +2055,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				string value = PropertyManagerInternal.YK;
-				return value;
+				return PropertyManagerInternal.YK;
 			}
 			set
 			{
@@ -2169,8 +2075,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				int value = PropertyManagerInternal.f;
-				return value;
+				return PropertyManagerInternal.f;
 			}
 			set
 			{
@@ -2190,8 +2095,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				bool value = PropertyManagerInternal.qo;
-				return value;
+				return PropertyManagerInternal.qo;
 			}
 			set
 			{
@@ -2211,8 +2115,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				bool value = PropertyManagerInternal.qz;
-				return value;
+				return PropertyManagerInternal.qz;
 			}
 			set
 			{
@@ -2232,8 +2135,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				bool value = PropertyManagerInternal.ra;
-				return value;
+				return PropertyManagerInternal.ra;
 			}
 			set
 			{
@@ -2253,8 +2155,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				bool value = PropertyManagerInternal.GF;
-				return value;
+				return PropertyManagerInternal.GF;
 			}
 			set
 			{
@@ -2275,8 +2176,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				string value = PropertyManagerInternal.YM;
-				return value;
+				return PropertyManagerInternal.YM;
 			}
 			set
 			{
@@ -2296,8 +2196,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				string value = PropertyManagerInternal.Yv;
-				return value;
+				return PropertyManagerInternal.Yv;
 			}
 			set
 			{
@@ -2318,8 +2217,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				bool value = PropertyManagerInternal.GG;
-				return value;
+				return PropertyManagerInternal.GG;
 			}
 			set
 			{
@@ -2339,8 +2237,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				bool value = PropertyManagerInternal.GU;
-				return value;
+				return PropertyManagerInternal.GU;
 			}
 			set
 			{
@@ -2360,8 +2257,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				string value = PropertyManagerInternal.Yr;
-				return value;
+				return PropertyManagerInternal.Yr;
 			}
 			set
 			{
@@ -2381,8 +2277,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				string value = PropertyManagerInternal.Yd;
-				return value;
+				return PropertyManagerInternal.Yd;
 			}
 			set
 			{
@@ -2402,8 +2297,7 @@ namespace ZenraRa {
 		{
 			get
 			{
-				bool value = PropertyManagerInternal.GX;
-				return value;
+				return PropertyManagerInternal.GX;
 			}
 			set
 			{

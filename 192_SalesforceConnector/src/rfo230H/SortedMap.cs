@@ -23,14 +23,12 @@ namespace rfo230H
 		public TValue rN(TKey pKey)
 		{
 			// A missing key throws KeyNotFoundException.
-			TValue result = this[pKey];
-			return result;
+			return this[pKey];
 		}
 
 		public int S()
 		{
-			int result = this.Keys.Count;
-			return result;
+			return this.Keys.Count;
 		}
 	}
 }
