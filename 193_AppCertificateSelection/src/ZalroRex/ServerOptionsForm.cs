@@ -3298,9 +3298,7 @@ namespace ZalroRex
 					}
 				}
 				sb.Append(" role=\"").Append(groups).Append("\"");
-				var replacement = sb.Append("/>").ToString();
-
-				return replacement;
+				return sb.Append("/>").ToString();
 			});
 
 			File.WriteAllText(filepath, updatedText);
@@ -3525,9 +3523,7 @@ namespace ZalroRex
 		string GetAdminToken()
 		{
 			RegistryKey key = Registry.LocalMachine.OpenSubKey(RSBLib.REGISTRY_ADMIN_TOKEN);
-			string adminToken = (string)key.GetValue("AdminToken");
-
-			return adminToken;
+			return (string)key.GetValue("AdminToken");
 		}
 
 		void SetAdminToken()
@@ -3539,9 +3535,7 @@ namespace ZalroRex
 		string GenerateAdminToken()
 		{
 			Guid token = Guid.NewGuid();
-			string guidAsString = token.ToString();
-
-			return guidAsString;
+			return token.ToString();
 		}
 		#endregion Utils
 	}
