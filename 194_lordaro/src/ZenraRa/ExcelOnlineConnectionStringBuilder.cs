@@ -186,8 +186,7 @@ namespace ZenraRa {
       // keeping the two in step. The string passed to SetValue must match the DisplayName, because
       // TrySetValue relies on whitespace-insensitive matching of the same name.
       get {
-        bool ret = PropertyManagerInternal.A;
-        return ret;
+        return PropertyManagerInternal.A;
       }
         
       set {
@@ -216,8 +215,7 @@ namespace ZenraRa {
 
     public string AuthScheme {
       get {
-        string ret = PropertyManagerInternal.yt;
-        return ret;
+        return PropertyManagerInternal.yt;
       }
         
       set {
@@ -242,8 +240,7 @@ namespace ZenraRa {
 
     public bool AutoCache {
       get {
-        bool ret = PropertyManagerInternal.g;
-        return ret;
+        return PropertyManagerInternal.g;
       }
         
       set {
@@ -270,8 +267,7 @@ namespace ZenraRa {
 
     public string AzureEnvironment {
       get {
-        string ret = PropertyManagerInternal.W;
-        return ret;
+        return PropertyManagerInternal.W;
       }
         
       set {
@@ -297,8 +293,7 @@ namespace ZenraRa {
 
     public string AzureTenant {
       get {
-        string ret = PropertyManagerInternal.G;
-        return ret;
+        return PropertyManagerInternal.G;
       }
         
       set {
@@ -323,8 +318,7 @@ namespace ZenraRa {
 
     public int BatchSize {
       get {
-        int ret = PropertyManagerInternal.M;
-        return ret;
+        return PropertyManagerInternal.M;
       }
         
       set {
@@ -349,8 +343,7 @@ namespace ZenraRa {
 
     public string BrowsableSchemas {
       get {
-        string ret = PropertyManagerInternal.yv;
-        return ret;
+        return PropertyManagerInternal.yv;
       }
         
       set {
@@ -375,8 +368,7 @@ namespace ZenraRa {
 
     public string CacheConnection {
       get {
-        string ret = PropertyManagerInternal.r;
-        return ret;
+        return PropertyManagerInternal.r;
       }
         
       set {
@@ -401,8 +393,7 @@ namespace ZenraRa {
 
     public string CacheDriver {
       get {
-        string ret = PropertyManagerInternal.f;
-        return ret;
+        return PropertyManagerInternal.f;
       }
         
       set {
@@ -428,8 +419,7 @@ namespace ZenraRa {
 
     public string CacheLocation {
       get {
-        string ret = PropertyManagerInternal.x;
-        return ret;
+        return PropertyManagerInternal.x;
       }
         
       set {
@@ -454,8 +444,7 @@ namespace ZenraRa {
 
     public bool CacheMetadata {
       get {
-        bool ret = PropertyManagerInternal.J;
-        return ret;
+        return PropertyManagerInternal.J;
       }
         
       set {
@@ -480,8 +469,7 @@ namespace ZenraRa {
 
     public string CacheProvider {
       get {
-        string ret = PropertyManagerInternal.L;
-        return ret;
+        return PropertyManagerInternal.L;
       }
         
       set {
@@ -506,8 +494,7 @@ namespace ZenraRa {
 
     public int CacheTolerance {
       get {
-        int ret = PropertyManagerInternal.yx;
-        return ret;
+        return PropertyManagerInternal.yx;
       }
         
       set {
@@ -532,8 +519,7 @@ namespace ZenraRa {
 
     public string CallbackURL {
       get {
-        string ret = PropertyManagerInternal.V;
-        return ret;
+        return PropertyManagerInternal.V;
       }
         
       set {
@@ -558,8 +544,7 @@ namespace ZenraRa {
 
     public string DefaultDomain {
       get {
-        string ret = PropertyManagerInternal.p;
-        return ret;
+        return PropertyManagerInternal.p;
       }
         
       set {
@@ -584,8 +569,7 @@ namespace ZenraRa {
 
     public string DefineTables {
       get {
-        string ret = PropertyManagerInternal.c;
-        return ret;
+        return PropertyManagerInternal.c;
       }
         
       set {
@@ -610,8 +594,7 @@ namespace ZenraRa {
 
     public string Drive {
       get {
-        string ret = PropertyManagerInternal.j;
-        return ret;
+        return PropertyManagerInternal.j;
       }
         
       set {
@@ -636,8 +619,7 @@ namespace ZenraRa {
 
     public bool EnableForeignKeyDetection {
       get {
-        bool ret = PropertyManagerInternal.yz;
-        return ret;
+        return PropertyManagerInternal.yz;
       }
         
       set {
@@ -663,8 +645,7 @@ namespace ZenraRa {
 
     public string FirewallPassword {
       get {
-        string ret = PropertyManagerInternal.b;
-        return ret;
+        return PropertyManagerInternal.b;
       }
         
       set {
@@ -689,8 +670,7 @@ namespace ZenraRa {
 
     public int FirewallPort {
       get {
-        int ret = PropertyManagerInternal.l;
-        return ret;
+        return PropertyManagerInternal.l;
       }
         
       set {
@@ -715,8 +695,7 @@ namespace ZenraRa {
 
     public string FirewallServer {
       get {
-        string ret = PropertyManagerInternal.a;
-        return ret;
+        return PropertyManagerInternal.a;
       }
         
       set {
@@ -743,8 +722,7 @@ namespace ZenraRa {
 
     public string FirewallType {
       get {
-        string ret = PropertyManagerInternal.H;
-        return ret;
+        return PropertyManagerInternal.H;
       }
         
       set {
@@ -769,8 +747,7 @@ namespace ZenraRa {
 
     public string FirewallUser {
       get {
-        string ret = PropertyManagerInternal.T;
-        return ret;
+        return PropertyManagerInternal.T;
       }
         
       set {
@@ -795,8 +772,7 @@ namespace ZenraRa {
 
     public bool Header {
       get {
-        bool ret = PropertyManagerInternal.h;
-        return ret;
+        return PropertyManagerInternal.h;
       }
         
       set {
@@ -821,8 +797,7 @@ namespace ZenraRa {
 
     public bool IncludeDualTable {
       get {
-        bool ret = PropertyManagerInternal.q;
-        return ret;
+        return PropertyManagerInternal.q;
       }
         
       set {
@@ -847,8 +822,7 @@ namespace ZenraRa {
 
     public bool IncludeSharePointSites {
       get {
-        bool ret = PropertyManagerInternal.s;
-        return ret;
+        return PropertyManagerInternal.s;
       }
         
       set {
@@ -875,8 +849,7 @@ namespace ZenraRa {
 
     public string InitiateOAuth {
       get {
-        string ret = PropertyManagerInternal.za;
-        return ret;
+        return PropertyManagerInternal.za;
       }
         
       set {
@@ -901,8 +874,7 @@ namespace ZenraRa {
 
     public int LimitKeySize {
       get {
-        int ret = PropertyManagerInternal.zb;
-        return ret;
+        return PropertyManagerInternal.zb;
       }
         
       set {
@@ -928,8 +900,7 @@ namespace ZenraRa {
 
     public string Location {
       get {
-        string ret = PropertyManagerInternal.o;
-        return ret;
+        return PropertyManagerInternal.o;
       }
         
       set {
@@ -955,8 +926,7 @@ namespace ZenraRa {
 
     public string Logfile {
       get {
-        string ret = PropertyManagerInternal.i;
-        return ret;
+        return PropertyManagerInternal.i;
       }
         
       set {
@@ -981,8 +951,7 @@ namespace ZenraRa {
 
     public string LogModules {
       get {
-        string ret = PropertyManagerInternal.u;
-        return ret;
+        return PropertyManagerInternal.u;
       }
         
       set {
@@ -1007,8 +976,7 @@ namespace ZenraRa {
 
     public bool MapBigintToVarchar {
       get {
-        bool ret = PropertyManagerInternal.Y;
-        return ret;
+        return PropertyManagerInternal.Y;
       }
         
       set {
@@ -1033,8 +1001,7 @@ namespace ZenraRa {
 
     public bool MapToInt {
       get {
-        bool ret = PropertyManagerInternal.N;
-        return ret;
+        return PropertyManagerInternal.N;
       }
         
       set {
@@ -1061,8 +1028,7 @@ namespace ZenraRa {
       // This is a string, not an int, although its default "-1" looks numeric. The text is stored
       // and emitted as given.
       get {
-        string ret = PropertyManagerInternal.zc;
-        return ret;
+        return PropertyManagerInternal.zc;
       }
         
       set {
@@ -1087,8 +1053,7 @@ namespace ZenraRa {
 
     public bool MapToWVarchar {
       get {
-        bool ret = PropertyManagerInternal.zh;
-        return ret;
+        return PropertyManagerInternal.zh;
       }
         
       set {
@@ -1113,8 +1078,7 @@ namespace ZenraRa {
 
     public int MaximumColumnSize {
       get {
-        int ret = PropertyManagerInternal.e;
-        return ret;
+        return PropertyManagerInternal.e;
       }
         
       set {
@@ -1139,8 +1103,7 @@ namespace ZenraRa {
 
     public int MaxLogFileCount {
       get {
-        int ret = PropertyManagerInternal.k;
-        return ret;
+        return PropertyManagerInternal.k;
       }
         
       set {
@@ -1165,8 +1128,7 @@ namespace ZenraRa {
 
     public string MaxLogFileSize {
       get {
-        string ret = PropertyManagerInternal.d;
-        return ret;
+        return PropertyManagerInternal.d;
       }
         
       set {
@@ -1191,8 +1153,7 @@ namespace ZenraRa {
 
     public int MaxRows {
       get {
-        int ret = PropertyManagerInternal.F;
-        return ret;
+        return PropertyManagerInternal.F;
       }
         
       set {
@@ -1218,8 +1179,7 @@ namespace ZenraRa {
 
     public string OAuthAccessToken {
       get {
-        string ret = PropertyManagerInternal.zi;
-        return ret;
+        return PropertyManagerInternal.zi;
       }
         
       set {
@@ -1244,8 +1204,7 @@ namespace ZenraRa {
 
     public string OAuthClientId {
       get {
-        string ret = PropertyManagerInternal.Q;
-        return ret;
+        return PropertyManagerInternal.Q;
       }
         
       set {
@@ -1270,8 +1229,7 @@ namespace ZenraRa {
 
     public string OAuthClientSecret {
       get {
-        string ret = PropertyManagerInternal.zj;
-        return ret;
+        return PropertyManagerInternal.zj;
       }
         
       set {
@@ -1324,8 +1282,7 @@ namespace ZenraRa {
 
     public string OAuthGrantType {
       get {
-        string ret = PropertyManagerInternal.Wy;
-        return ret;
+        return PropertyManagerInternal.Wy;
       }
         
       set {
@@ -1351,8 +1308,7 @@ namespace ZenraRa {
 
     public string OAuthJWTCert {
       get {
-        string ret = PropertyManagerInternal.WW;
-        return ret;
+        return PropertyManagerInternal.WW;
       }
         
       set {
@@ -1378,8 +1334,7 @@ namespace ZenraRa {
 
     public string OAuthJWTCertPassword {
       get {
-        string ret = PropertyManagerInternal.WG;
-        return ret;
+        return PropertyManagerInternal.WG;
       }
         
       set {
@@ -1404,8 +1359,7 @@ namespace ZenraRa {
 
     public string OAuthJWTCertSubject {
       get {
-        string ret = PropertyManagerInternal.WE;
-        return ret;
+        return PropertyManagerInternal.WE;
       }
         
       set {
@@ -1432,8 +1386,7 @@ namespace ZenraRa {
 
     public string OAuthJWTCertType {
       get {
-        string ret = PropertyManagerInternal.Wr;
-        return ret;
+        return PropertyManagerInternal.Wr;
       }
         
       set {
@@ -1458,8 +1411,7 @@ namespace ZenraRa {
 
     public string OAuthJWTIssuer {
       get {
-        string ret = PropertyManagerInternal.Wf;
-        return ret;
+        return PropertyManagerInternal.Wf;
       }
         
       set {
@@ -1484,8 +1436,7 @@ namespace ZenraRa {
 
     public string OAuthJWTSubject {
       get {
-        string ret = PropertyManagerInternal.Wx;
-        return ret;
+        return PropertyManagerInternal.Wx;
       }
         
       set {
@@ -1510,8 +1461,7 @@ namespace ZenraRa {
 
     public string OAuthRefreshToken {
       get {
-        string ret = PropertyManagerInternal.WL;
-        return ret;
+        return PropertyManagerInternal.WL;
       }
         
       set {
@@ -1537,8 +1487,7 @@ namespace ZenraRa {
 
     public string OAuthSettingsLocation {
       get {
-        string ret = PropertyManagerInternal.WV;
-        return ret;
+        return PropertyManagerInternal.WV;
       }
         
       set {
@@ -1563,8 +1512,7 @@ namespace ZenraRa {
 
     public string OAuthTokenTimestamp {
       get {
-        string ret = PropertyManagerInternal.Wp;
-        return ret;
+        return PropertyManagerInternal.Wp;
       }
         
       set {
@@ -1589,8 +1537,7 @@ namespace ZenraRa {
 
     public string OAuthVerifier {
       get {
-        string ret = PropertyManagerInternal.Wc;
-        return ret;
+        return PropertyManagerInternal.Wc;
       }
         
       set {
@@ -1615,8 +1562,7 @@ namespace ZenraRa {
 
     public bool Offline {
       get {
-        bool ret = PropertyManagerInternal.zk;
-        return ret;
+        return PropertyManagerInternal.zk;
       }
         
       set {
@@ -1641,8 +1587,7 @@ namespace ZenraRa {
 
     public string Other {
       get {
-        string ret = PropertyManagerInternal.Wj;
-        return ret;
+        return PropertyManagerInternal.Wj;
       }
         
       set {
@@ -1667,8 +1612,7 @@ namespace ZenraRa {
 
     public int Pagesize {
       get {
-        int ret = PropertyManagerInternal.zn;
-        return ret;
+        return PropertyManagerInternal.zn;
       }
         
       set {
@@ -1695,8 +1639,7 @@ namespace ZenraRa {
 
     public string ProxyAuthScheme {
       get {
-        string ret = PropertyManagerInternal.Wb;
-        return ret;
+        return PropertyManagerInternal.Wb;
       }
         
       set {
@@ -1721,8 +1664,7 @@ namespace ZenraRa {
 
     public bool ProxyAutoDetect {
       get {
-        bool ret = PropertyManagerInternal.zo;
-        return ret;
+        return PropertyManagerInternal.zo;
       }
         
       set {
@@ -1747,8 +1689,7 @@ namespace ZenraRa {
 
     public string ProxyExceptions {
       get {
-        string ret = PropertyManagerInternal.Wa;
-        return ret;
+        return PropertyManagerInternal.Wa;
       }
         
       set {
@@ -1774,8 +1715,7 @@ namespace ZenraRa {
 
     public string ProxyPassword {
       get {
-        string ret = PropertyManagerInternal.WH;
-        return ret;
+        return PropertyManagerInternal.WH;
       }
         
       set {
@@ -1800,8 +1740,7 @@ namespace ZenraRa {
 
     public int ProxyPort {
       get {
-        int ret = PropertyManagerInternal.v;
-        return ret;
+        return PropertyManagerInternal.v;
       }
         
       set {
@@ -1826,8 +1765,7 @@ namespace ZenraRa {
 
     public string ProxyServer {
       get {
-        string ret = PropertyManagerInternal.WT;
-        return ret;
+        return PropertyManagerInternal.WT;
       }
         
       set {
@@ -1854,8 +1792,7 @@ namespace ZenraRa {
 
     public string ProxySSLType {
       get {
-        string ret = PropertyManagerInternal.Wm;
-        return ret;
+        return PropertyManagerInternal.Wm;
       }
         
       set {
@@ -1880,8 +1817,7 @@ namespace ZenraRa {
 
     public string ProxyUser {
       get {
-        string ret = PropertyManagerInternal.Wo;
-        return ret;
+        return PropertyManagerInternal.Wo;
       }
         
       set {
@@ -1906,8 +1842,7 @@ namespace ZenraRa {
 
     public string PseudoColumns {
       get {
-        string ret = PropertyManagerInternal.Wi;
-        return ret;
+        return PropertyManagerInternal.Wi;
       }
         
       set {
@@ -1932,8 +1867,7 @@ namespace ZenraRa {
 
     public bool Readonly {
       get {
-        bool ret = PropertyManagerInternal.zq;
-        return ret;
+        return PropertyManagerInternal.zq;
       }
         
       set {
@@ -1958,8 +1892,7 @@ namespace ZenraRa {
 
     public int RowScanDepth {
       get {
-        int ret = PropertyManagerInternal.zr;
-        return ret;
+        return PropertyManagerInternal.zr;
       }
         
       set {
@@ -2010,8 +1943,7 @@ namespace ZenraRa {
 
     public string SharepointURL {
       get {
-        string ret = PropertyManagerInternal.Wn;
-        return ret;
+        return PropertyManagerInternal.Wn;
       }
         
       set {
@@ -2036,8 +1968,7 @@ namespace ZenraRa {
 
     public bool ShowSharedDocuments {
       get {
-        bool ret = PropertyManagerInternal.zs;
-        return ret;
+        return PropertyManagerInternal.zs;
       }
         
       set {
@@ -2063,8 +1994,7 @@ namespace ZenraRa {
 
     public string SSLServerCert {
       get {
-        string ret = PropertyManagerInternal.Wd;
-        return ret;
+        return PropertyManagerInternal.Wd;
       }
         
       set {
@@ -2090,8 +2020,7 @@ namespace ZenraRa {
 
     public string State {
       get {
-        string ret = PropertyManagerInternal.WS;
-        return ret;
+        return PropertyManagerInternal.WS;
       }
         
       set {
@@ -2116,8 +2045,7 @@ namespace ZenraRa {
 
     public string Tables {
       get {
-        string ret = PropertyManagerInternal.WQ;
-        return ret;
+        return PropertyManagerInternal.WQ;
       }
         
       set {
@@ -2142,8 +2070,7 @@ namespace ZenraRa {
 
     public int Timeout {
       get {
-        int ret = PropertyManagerInternal.zt;
-        return ret;
+        return PropertyManagerInternal.zt;
       }
         
       set {
@@ -2170,8 +2097,7 @@ namespace ZenraRa {
 
     public string TypeDetectionScheme {
       get {
-        string ret = PropertyManagerInternal.Wk;
-        return ret;
+        return PropertyManagerInternal.Wk;
       }
         
       set {
@@ -2196,8 +2122,7 @@ namespace ZenraRa {
 
     public bool UpperCaseIdentifiers {
       get {
-        bool ret = PropertyManagerInternal.zu;
-        return ret;
+        return PropertyManagerInternal.zu;
       }
         
       set {
@@ -2222,8 +2147,7 @@ namespace ZenraRa {
 
     public bool UsePagination {
       get {
-        bool ret = PropertyManagerInternal.zv;
-        return ret;
+        return PropertyManagerInternal.zv;
       }
         
       set {
@@ -2248,8 +2172,7 @@ namespace ZenraRa {
 
     public string UserDefinedViews {
       get {
-        string ret = PropertyManagerInternal.Wz;
-        return ret;
+        return PropertyManagerInternal.Wz;
       }
         
       set {
@@ -2274,8 +2197,7 @@ namespace ZenraRa {
 
     public bool UseSandbox {
       get {
-        bool ret = PropertyManagerInternal.w;
-        return ret;
+        return PropertyManagerInternal.w;
       }
         
       set {
@@ -2300,8 +2222,7 @@ namespace ZenraRa {
 
     public bool UseSearchAPI {
       get {
-        bool ret = PropertyManagerInternal.zw;
-        return ret;
+        return PropertyManagerInternal.zw;
       }
         
       set {
@@ -2326,8 +2247,7 @@ namespace ZenraRa {
 
     public bool UseSimpleNames {
       get {
-        bool ret = PropertyManagerInternal.zx;
-        return ret;
+        return PropertyManagerInternal.zx;
       }
         
       set {
@@ -2354,8 +2274,7 @@ namespace ZenraRa {
 
     public string ValueInputOption {
       get {
-        string ret = PropertyManagerInternal.Gy;
-        return ret;
+        return PropertyManagerInternal.Gy;
       }
         
       set {
@@ -2382,8 +2301,7 @@ namespace ZenraRa {
 
     public string ValueRenderOption {
       get {
-        string ret = PropertyManagerInternal.GW;
-        return ret;
+        return PropertyManagerInternal.GW;
       }
         
       set {
@@ -2410,8 +2328,7 @@ namespace ZenraRa {
       // This is a string property. "1" is text, and the documented 1 to 5 range is not checked
       // here.
       get {
-        string ret = PropertyManagerInternal.GG;
-        return ret;
+        return PropertyManagerInternal.GG;
       }
         
       set {
@@ -2436,8 +2353,7 @@ namespace ZenraRa {
 
     public string Views {
       get {
-        string ret = PropertyManagerInternal.GE;
-        return ret;
+        return PropertyManagerInternal.GE;
       }
         
       set {
@@ -2462,8 +2378,7 @@ namespace ZenraRa {
 
     public string Workbook {
       get {
-        string ret = PropertyManagerInternal.Gr;
-        return ret;
+        return PropertyManagerInternal.Gr;
       }
         
       set {

@@ -7,8 +7,7 @@ namespace lordaro
     /// Always returns false; no input or state can change the result.
     /// </summary>
     public static bool N() {
-      bool val = false;
-      return val;
+      return false;
     }
   }
 }
