@@ -9,9 +9,7 @@ namespace ck200r
         /// </summary>
         public static bool d()
         {
-            Boolean result = false;
-
-            return result;
+            return false;
         }
     }
 }

@@ -10,13 +10,11 @@ namespace ck200r
 		private string[] arguments;
 		public string GetName()
 		{
-			string result = name;
-			return result;
+			return name;
 		}
 		public string[] GetArguments()
 		{
-			string[] result = this.arguments;
-			return result;
+			return this.arguments;
 		}
 		public DataTypeSpec(string name, string[] arguments)
 		{

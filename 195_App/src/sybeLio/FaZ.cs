@@ -4,8 +4,7 @@ namespace sybeLio {
 		/// Always returns false; no input or state changes the answer.
 		/// </summary>
 		public static bool e(){
-			bool b = false;
-			return b;
+			return false;
 		}
 	}
 }

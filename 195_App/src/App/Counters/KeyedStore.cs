@@ -61,8 +61,7 @@ namespace App.Counters
         /// </summary>
         public IDictionaryEnumerator GetEnumerator()
         {
-            IDictionaryEnumerator enumerator = this.items.GetEnumerator();
-            return enumerator;
+            return this.items.GetEnumerator();
         }
 
         /// <summary>
@@ -79,8 +78,7 @@ namespace App.Counters
                 {
                     copy.Add(enumerator.Key, enumerator.Value);
                 }
-                KeyedStore copyNameSet = new KeyedStore(copy);
-                return copyNameSet;
+                return new KeyedStore(copy);
             }
         }
     }
