@@ -113,8 +113,7 @@ namespace ZenraRa
                         composer.Append(keyLwr, UndocumentedProperties[keyLwr]);
                     }
                 }
-                string returnStr = composer.GetConnectionString();
-                return returnStr;
+                return composer.GetConnectionString();
             }
             set
             {
@@ -150,8 +149,7 @@ namespace ZenraRa
         {
             get
             {
-                int value = _BatchSize;
-                return value;
+                return _BatchSize;
             }
             set
             {
@@ -172,8 +170,7 @@ namespace ZenraRa
         {
             get
             {
-                string value = _BrowsableSchemas;
-                return value;
+                return _BrowsableSchemas;
             }
             set
             {
@@ -196,8 +193,7 @@ namespace ZenraRa
         {
             get
             {
-                string value = _Database;
-                return value;
+                return _Database;
             }
             set
             {
@@ -218,8 +214,7 @@ namespace ZenraRa
         {
             get
             {
-                string value = _DatabaseLocation;
-                return value;
+                return _DatabaseLocation;
             }
             set
             {
@@ -240,8 +235,7 @@ namespace ZenraRa
         {
             get
             {
-                string value = _DefaultDomain;
-                return value;
+                return _DefaultDomain;
             }
             set
             {
@@ -262,8 +256,7 @@ namespace ZenraRa
         {
             get
             {
-                bool value = _EnableForeignKeyDetection;
-                return value;
+                return _EnableForeignKeyDetection;
             }
             set
             {
@@ -285,8 +278,7 @@ namespace ZenraRa
         {
             get
             {
-                string value = _FirewallPassword;
-                return value;
+                return _FirewallPassword;
             }
             set
             {
@@ -307,8 +299,7 @@ namespace ZenraRa
         {
             get
             {
-                int value = _FirewallPort;
-                return value;
+                return _FirewallPort;
             }
             set
             {
@@ -329,8 +320,7 @@ namespace ZenraRa
         {
             get
             {
-                string value = _FirewallServer;
-                return value;
+                return _FirewallServer;
             }
             set
             {
@@ -353,8 +343,7 @@ namespace ZenraRa
         {
             get
             {
-                string value = _FirewallType;
-                return value;
+                return _FirewallType;
             }
             set
             {
@@ -375,8 +364,7 @@ namespace ZenraRa
         {
             get
             {
-                string value = _FirewallUser;
-                return value;
+                return _FirewallUser;
             }
             set
             {
@@ -397,8 +385,7 @@ namespace ZenraRa
         {
             get
             {
-                bool value = _IncludeDualTable;
-                return value;
+                return _IncludeDualTable;
             }
             set
             {
@@ -419,8 +406,7 @@ namespace ZenraRa
         {
             get
             {
-                int value = _LimitKeySize;
-                return value;
+                return _LimitKeySize;
             }
             set
             {
@@ -442,8 +428,7 @@ namespace ZenraRa
         {
             get
             {
-                string value = _Location;
-                return value;
+                return _Location;
             }
             set
             {
@@ -465,8 +450,7 @@ namespace ZenraRa
         {
             get
             {
-                string value = _Logfile;
-                return value;
+                return _Logfile;
             }
             set
             {
@@ -487,8 +471,7 @@ namespace ZenraRa
         {
             get
             {
-                string value = _LogModules;
-                return value;
+                return _LogModules;
             }
             set
             {
@@ -509,8 +492,7 @@ namespace ZenraRa
         {
             get
             {
-                bool value = _MapBigintToVarchar;
-                return value;
+                return _MapBigintToVarchar;
             }
             set
             {
@@ -531,8 +513,7 @@ namespace ZenraRa
         {
             get
             {
-                bool value = _MapToInt;
-                return value;
+                return _MapToInt;
             }
             set
             {
@@ -553,8 +534,7 @@ namespace ZenraRa
         {
             get
             {
-                string value = _MapToLongVarchar;
-                return value;
+                return _MapToLongVarchar;
             }
             set
             {
@@ -575,8 +555,7 @@ namespace ZenraRa
         {
             get
             {
-                bool value = _MapToWVarchar;
-                return value;
+                return _MapToWVarchar;
             }
             set
             {
@@ -597,8 +576,7 @@ namespace ZenraRa
         {
             get
             {
-                int value = _MaximumColumnSize;
-                return value;
+                return _MaximumColumnSize;
             }
             set
             {
@@ -619,8 +597,7 @@ namespace ZenraRa
         {
             get
             {
-                int value = _MaxLogFileCount;
-                return value;
+                return _MaxLogFileCount;
             }
             set
             {
@@ -641,8 +618,7 @@ namespace ZenraRa
         {
             get
             {
-                string value = _MaxLogFileSize;
-                return value;
+                return _MaxLogFileSize;
             }
             set
             {
@@ -663,8 +639,7 @@ namespace ZenraRa
         {
             get
             {
-                int value = _MaxRows;
-                return value;
+                return _MaxRows;
             }
             set
             {
@@ -688,8 +663,7 @@ namespace ZenraRa
         {
             get
             {
-                string value = _MetadataVersion;
-                return value;
+                return _MetadataVersion;
             }
             set
             {
@@ -710,8 +684,7 @@ namespace ZenraRa
         {
             get
             {
-                string value = _Other;
-                return value;
+                return _Other;
             }
             set
             {
@@ -734,8 +707,7 @@ namespace ZenraRa
         {
             get
             {
-                string value = _Password;
-                return value;
+                return _Password;
             }
             set
             {
@@ -756,8 +728,7 @@ namespace ZenraRa
         {
             get
             {
-                bool value = _Readonly;
-                return value;
+                return _Readonly;
             }
             set
             {
@@ -801,8 +772,7 @@ namespace ZenraRa
         {
             get
             {
-                string value = _Server;
-                return value;
+                return _Server;
             }
             set
             {
@@ -823,8 +793,7 @@ namespace ZenraRa
         {
             get
             {
-                string value = _SQLDBMSName;
-                return value;
+                return _SQLDBMSName;
             }
             set
             {
@@ -846,8 +815,7 @@ namespace ZenraRa
         {
             get
             {
-                string value = _SSLClientCert;
-                return value;
+                return _SSLClientCert;
             }
             set
             {
@@ -869,8 +837,7 @@ namespace ZenraRa
         {
             get
             {
-                string value = _SSLClientCertPassword;
-                return value;
+                return _SSLClientCertPassword;
             }
             set
             {
@@ -891,8 +858,7 @@ namespace ZenraRa
         {
             get
             {
-                string value = _SSLClientCertSubject;
-                return value;
+                return _SSLClientCertSubject;
             }
             set
             {
@@ -915,8 +881,7 @@ namespace ZenraRa
         {
             get
             {
-                string value = _SSLClientCertType;
-                return value;
+                return _SSLClientCertType;
             }
             set
             {
@@ -938,8 +903,7 @@ namespace ZenraRa
         {
             get
             {
-                string value = _SSLServerCert;
-                return value;
+                return _SSLServerCert;
             }
             set
             {
@@ -960,8 +924,7 @@ namespace ZenraRa
         {
             get
             {
-                string value = _Tables;
-                return value;
+                return _Tables;
             }
             set
             {
@@ -982,8 +945,7 @@ namespace ZenraRa
         {
             get
             {
-                int value = _Timeout;
-                return value;
+                return _Timeout;
             }
             set
             {
@@ -1004,8 +966,7 @@ namespace ZenraRa
         {
             get
             {
-                bool value = _UpperCaseIdentifiers;
-                return value;
+                return _UpperCaseIdentifiers;
             }
             set
             {
@@ -1027,8 +988,7 @@ namespace ZenraRa
         {
             get
             {
-                string value = _User;
-                return value;
+                return _User;
             }
             set
             {
@@ -1049,8 +1009,7 @@ namespace ZenraRa
         {
             get
             {
-                string value = _Verbosity;
-                return value;
+                return _Verbosity;
             }
             set
             {
@@ -1071,8 +1030,7 @@ namespace ZenraRa
         {
             get
             {
-                string value = _Views;
-                return value;
+                return _Views;
             }
             set
             {

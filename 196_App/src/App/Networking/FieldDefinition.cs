@@ -150,8 +150,7 @@ namespace App.Networking
 		/// 
 		/// </summary>
 		public bool IsBinaryField() {
-			bool ret = (this.DataType == 15);
-			return ret;
+			return (this.DataType == 15);
 		}
 	}
 }

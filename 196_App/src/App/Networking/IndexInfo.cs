@@ -95,8 +95,7 @@ namespace App.Networking
 		/// 
 		/// </summary>
 		public bool IsPrimary() {
-			bool ret = (this.Flags == 255);
-			return ret;
+			return (this.Flags == 255);
 		}
 
 		/// <summary>
@@ -105,8 +104,7 @@ namespace App.Networking
 		/// 
 		/// </summary>
 		public bool IsAutoIncrement() {
-			bool ret = (this.Flags == 227);
-			return ret;
+			return (this.Flags == 227);
 		}
 
 		/// <summary>
@@ -115,8 +113,7 @@ namespace App.Networking
 		/// 
 		/// </summary>
 		public bool IsSegmented() {
-			bool ret = ((0x4 & this.KeyAttributes) > 0);
-			return ret;
+			return ((0x4 & this.KeyAttributes) > 0);
 		}
 	}
 }

@@ -68,8 +68,7 @@ namespace App.Networking
 		/// 
 		/// </summary>
 		public bool IsNullableSegment() {
-			bool ret = ((16384 & this.SegmentFlags) > 0);
-			return ret;
+			return ((16384 & this.SegmentFlags) > 0);
 		}
 	}
 }

@@ -53,8 +53,7 @@ namespace App.Networking
 		/// 
 		/// </summary>
 		public static bool IsVisible(int attributes) {
-			bool ret = ((attributes & 16) == 0);
-			return ret;
+			return ((attributes & 16) == 0);
 		}
 	}
 }

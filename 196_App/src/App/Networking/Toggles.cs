@@ -7,8 +7,7 @@ namespace App.Networking
     /// </summary>
     public static bool IsActive()
     {
-      bool v = false;
-      return v;
+      return false;
     }
   }
 }
