@@ -17,36 +17,30 @@ namespace App.CertificateSelection
 		}
 
 		public string GetHost() {
-			string ret = uri.Host;
-			return ret;
+			return uri.Host;
 		}
 
 		public string GetAbsolutePath() {
-			string ret = uri.AbsolutePath;
-			return ret;
+			return uri.AbsolutePath;
 		}
 
 		public string GetLocalPath() {
-			string ret = uri.LocalPath;
-			return ret;
+			return uri.LocalPath;
 		}
 
 		public int GetPort() {
-			int ret = uri.Port;
-			return ret;
+			return uri.Port;
 		}
 
 		public string GetScheme() {
-			string ret = uri.Scheme;
-			return ret;
+			return uri.Scheme;
 		}
 
 		/// <summary>
 		/// True when the port is the scheme default, for example 443 for https.
 		/// </summary>
 		public bool IsDefaultPort() {
-			bool ret = uri.IsDefaultPort;
-			return ret;
+			return uri.IsDefaultPort;
 		}
 	}
 }
