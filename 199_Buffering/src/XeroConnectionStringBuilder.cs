@@ -123,8 +123,7 @@ namespace Buffering
   {
     // string.Format renders the bool as "True" or "False", the same text SetValue stores through
     // Convert.ToString.
-    String s = string.Format(@"Offline={0}", Offline);
-    return s;
+    return string.Format(@"Offline={0}", Offline);
   }
 
   [DisplayNameAttribute("Auto Cache")]
