@@ -12,8 +12,7 @@ using System;
     {
       get
       {
-        bool result = true;
-        return result;
+        return true;
       }
     }
 
@@ -21,8 +20,7 @@ using System;
     {
       get
       {
-        bool result = false;
-        return result;
+        return false;
       }
     }
 
@@ -30,8 +28,7 @@ using System;
     {
       get
       {
-        bool result = false;
-        return result;
+        return false;
       }
     }
 
@@ -127,20 +124,17 @@ using System;
 
     public virtual int ComputeLength()
     {
-      int result = 0;
-      return result;
+      return 0;
     }
 
     public virtual int NextByte()
     {
-      int result = 0;
-      return result;
+      return 0;
     }
 
     public override int ReadByte()
     {
-      int result = this.NextByte();
-      return result;
+      return this.NextByte();
     }
   }
 }

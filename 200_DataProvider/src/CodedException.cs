@@ -7,8 +7,7 @@ namespace DataProvider {
     internal class CodedException : Exception {
         public static string GetMessage(Exception exception)
 {
-            string result = exception.Message;
-            return result;
+            return exception.Message;
         }
 
         private int errorCode = 0;
@@ -30,14 +29,12 @@ namespace DataProvider {
 
         public virtual int GetErrorCode()
 {
-            int result = errorCode;
-            return result;
+            return errorCode;
         }
 
         public virtual string GetMessageText()
 {
-            string result = Message;
-            return result;
+            return Message;
         }
 
 

@@ -339,8 +339,7 @@ namespace DataProvider {
             while (0 < iEnd && char.IsWhiteSpace(sb.A(iEnd - 1))) {
                 --iEnd;
             }
-            string s = StringSlicer.j(sb, 0, iEnd);
-            return s;
+            return StringSlicer.j(sb, 0, iEnd);
         }
 
         /// <summary>
@@ -361,15 +360,13 @@ namespace DataProvider {
                     --iEnd;
                 }
             }
-            string s = StringSlicer.j(sb, iBegin, iEnd);
-            return s;
+            return StringSlicer.j(sb, iBegin, iEnd);
         }
 
         private static bool IsValidKeyName(string name, char v) {
             // A key is valid only if it is non-empty, does not start with the separator or
             // whitespace, and contains no NUL.
-            bool fOk = name != null && 0 < name.Length && v != name[0] && !char.IsWhiteSpace(name[0]) && -1 == name.IndexOf('\0');
-            return fOk;
+            return name != null && 0 < name.Length && v != name[0] && !char.IsWhiteSpace(name[0]) && -1 == name.IndexOf('\0');
         }
     }
 }

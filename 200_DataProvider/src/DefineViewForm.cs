@@ -131,8 +131,7 @@ namespace DataProvider
                 this.request = request;
 
                 // Blocks until the dialog closes. The worker starts from OnLoad.
-                DialogResult result = ShowDialog();
-                return result;
+                return ShowDialog();
             }
             // PROTECTED MEMBERS
 

@@ -30,13 +30,11 @@ namespace DataProvider {
     }
 
     public string GetMessage() {
-      string b = this.Message;
-      return b;
+      return this.Message;
     }
 
     public string GetDetails() {
-      string b = details;
-      return b;
+      return details;
     }
 
     /// <summary>
@@ -47,8 +45,7 @@ namespace DataProvider {
     }
 
     public string GetCode() {
-      string b = code;
-      return b;
+      return code;
     }
 
 	[SecurityPermission( SecurityAction.Demand, SerializationFormatter=true )]

@@ -28,8 +28,7 @@ namespace DataProvider
 
         public static int RandomBelow(int max)
         {
-            int result = HexUtil.random.Next(0, max);
-            return result;
+            return HexUtil.random.Next(0, max);
         }
 
         /// <summary>
@@ -44,8 +43,7 @@ namespace DataProvider
                 stringBuilder.Append(HexUtil.HexDigits[data[i] & 15]);
             }
 
-            string result = stringBuilder.ToString();
-            return result;
+            return stringBuilder.ToString();
         }
     }
 }

@@ -17,8 +17,7 @@ namespace DataProvider {
                     builder.NM(ch);
                 }
             }
-            string target = builder.ToString();
-            return target;
+            return builder.ToString();
         }
     }
 }

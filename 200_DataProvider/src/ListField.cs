@@ -27,8 +27,7 @@ namespace DataProvider
 
 	        public int CompareTo(object other)
 	        {
-	            global::System.Int32 result = global::System.String.Compare(this.Name, ((global::DataProvider.ListField) other).Name);
-	            return result;
+	            return global::System.String.Compare(this.Name, ((global::DataProvider.ListField) other).Name);
 	        }
 	    }
 	}

@@ -8,8 +8,7 @@ namespace DataProvider {
     /// </summary>
     public virtual char GetEscapeCharacter()
     {
-      char a = '\\';
-      return a;
+      return '\\';
     }
     
     /// <summary>

@@ -18,47 +18,40 @@ namespace DataProvider {
 			if (paginationType != TypeNone) {
 				throw new System.Exception("Feature not implemented for this pagination type!");
 			}
-			int result = pageSize;
-			return result;
+			return pageSize;
 		}
 		public int GetPageNumber() {
 			if (paginationType != TypeNone) {
 				throw new System.Exception("Feature not implemented for this pagination type!");
 			}
-			int result = pageNumber;
-			return result;
+			return pageNumber;
 		}
 		public int GetRowOffset() {
 			if (paginationType != TypeNone) {
 				throw new System.Exception("Feature not implemented for this pagination type!");
 			}
-			int result = rowOffset;
-			return result;
+			return rowOffset;
 		}
 		/// <summary>
 		/// Unlike the size, number and offset getters, this one answers for every pagination type.
 		/// </summary>
 		public bool IsForwardOnly() {
-			bool result = forwardOnly;
-			return result;
+			return forwardOnly;
 		}
 		public int GetPaginationType() {
-			int result = paginationType;
-			return result;
+			return paginationType;
 		}
 		public bool HasRowLimit() {
 			if (paginationType != TypeNone) {
 				throw new System.Exception("Feature not implemented for this pagination type!");
 			}
-			bool result = hasRowLimit;
-			return result;
+			return hasRowLimit;
 		}
 		/// <summary>
 		/// Also answers for every pagination type.
 		/// </summary>
 		public int GetTotalPages() {
-			int result = totalPages;
-			return result;
+			return totalPages;
 		}
 	}
 }

@@ -78,8 +78,7 @@ namespace DataProvider
 		/// </summary>
 		public int GetPosition()
 		{
-			int a = position;
-			return a;
+			return position;
 		}
 		
 		/// <summary>
@@ -95,8 +94,7 @@ namespace DataProvider
 		/// </summary>
 		public int GetLength()
 		{
-			int a = length;
-			return a;
+			return length;
 		}
 		
 		/// <summary>
@@ -112,8 +110,7 @@ namespace DataProvider
 		/// </summary>
 		public System.String GetSource()
 		{
-			System.String a = source;
-			return a;
+			return source;
 		}
 		
 		/// <summary>
@@ -129,8 +126,7 @@ namespace DataProvider
 		/// </summary>
 		public System.String GetCode()
 		{
-			System.String a = this.detail;
-			return a;
+			return this.detail;
 		}
 		
 		/// <summary>
@@ -146,8 +142,7 @@ namespace DataProvider
 		/// </summary>
 		public System.String GetOperation()
 		{
-			System.String a = operation;
-			return a;
+			return operation;
 		}
 		
 		/// <summary>
@@ -155,8 +150,7 @@ namespace DataProvider
 		/// </summary>
 		public System.String GetHint()
 		{
-			System.String a = this.hint;
-			return a;
+			return this.hint;
 		}
 		
 		/// <summary>

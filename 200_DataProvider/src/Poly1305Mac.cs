@@ -135,8 +135,7 @@ namespace DataProvider
         /// <returns>The message authentication code.</returns>
         public byte[] GetTag()
         {
-            byte[] result = tag;
-            return result;
+            return tag;
         }
         
         private void UpdateBlocks( byte[] data, int offset, int length, Poly1305Mac ctx )

@@ -47,8 +47,7 @@ namespace DataProvider
         /// <value><c>true</c> if handled; otherwise, <c>false</c>.</value>
         public bool IsHandled()
         {
-            bool flag = handled;
-            return flag;
+            return handled;
         }
         /// <summary>
         /// Sets a value indicating whether the request was handled.
@@ -65,8 +64,7 @@ namespace DataProvider
         public string Message()
         {
             // Normalizes null, so callers never get null even after SetMessage(null).
-            string label = message == null ? "" : message;
-            return label;
+            return message == null ? "" : message;
         }
         /// <summary>
         /// Sets the message.
@@ -83,8 +81,7 @@ namespace DataProvider
         public string Name()
         {
             // A null name is returned as "", so callers can use it without null checks.
-            string local = name == null ? "" : name;
-            return local;
+            return name == null ? "" : name;
         }
         /// <summary>
         /// Gets the arguments.
@@ -92,8 +89,7 @@ namespace DataProvider
         /// <value>The arguments.</value>
         public Dictionary<string, string> Arguments()
         {
-            Dictionary<string, string> local = arguments;
-            return local;
+            return arguments;
         }
     }
 }

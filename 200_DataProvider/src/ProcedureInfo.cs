@@ -102,8 +102,7 @@ namespace DataProvider
         /// </summary>
         public static ProcedureInfo LoadProcedure(string prefix, DataTable parameterInfo)
         {
-            ProcedureInfo procedure = ReadProcedure(prefix, null, parameterInfo, null);
-            return procedure;
+            return ReadProcedure(prefix, null, parameterInfo, null);
         }
         /// <summary>
         /// Creates a new view based on the specified parameters.
@@ -235,8 +234,7 @@ namespace DataProvider
         /// <value>The name.</value>
         public string ProcedureName()
         {
-            string label = name;
-            return label;
+            return name;
         }
         /// <summary>
         /// Gets the description.
@@ -244,8 +242,7 @@ namespace DataProvider
         /// <value>The description.</value>
         public string ProcedureDescription()
         {
-            string local = description;
-            return local;
+            return description;
         }
 
         // METHODS (INSTANCE)
@@ -280,8 +277,7 @@ namespace DataProvider
         /// <returns></returns>
         public int GetParameterCount()
         {
-            int count = parameters.Count;
-            return count;
+            return parameters.Count;
         }
         /// <summary>
         /// Gets the name of the parameter at the specified index.
@@ -448,8 +444,7 @@ namespace DataProvider
         public override string ToString()
         {
             // Shown in lists, so it uses the spaced form. A null or empty name gives null.
-            string displayName = SplitCamelCase(name);
-            return displayName;
+            return SplitCamelCase(name);
         }
     }
 }

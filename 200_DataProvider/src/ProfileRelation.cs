@@ -10,12 +10,10 @@ internal sealed class ProfileRelation {
     value = relationValue;
   }
   public string GetKey() {
-    string result = key;
-    return result;
+    return key;
   }
   public string GetValue() {
-    string result = value;
-    return result;
+    return value;
   }
 }
 }

@@ -70,28 +70,23 @@ namespace DataProvider
 		{
 			// The greater-than test is false when the result has only the sign bit set, since that
 			// value is negative.
-			bool ret = (this.StyleFlags & flag) > 0;
-			return ret;
+			return (this.StyleFlags & flag) > 0;
 		}
 		public bool HasWriteFlag(int flag)
 		{
-			bool ret = (this.WriteFlags & flag) > 0;
-			return ret;
+			return (this.WriteFlags & flag) > 0;
 		}
 		public bool HasReadFlag(int flag)
 		{
-			bool ret = (this.ReadFlags & flag) > 0;
-			return ret;
+			return (this.ReadFlags & flag) > 0;
 		}
 		public bool HasScanFlag(int flag)
 		{
-			bool ret = (this.ScanFlags & flag) > 0;
-			return ret;
+			return (this.ScanFlags & flag) > 0;
 		}
 		public bool HasLoadFlag(int flag)
 		{
-			bool ret = (this.LoadFlags & flag) > 0;
-			return ret;
+			return (this.LoadFlags & flag) > 0;
 		}
 
 		public QueryOptions Clone()

@@ -193,8 +193,7 @@ namespace DataProvider {
 		/// bits must be 1..31; a shift by 32 would be masked to 0 in C#.
 		/// </summary>
 		private static uint RotateLeft(uint value, int bits) {
-			uint result = (value << bits) | (value >> (32 - bits));
-			return result;
+			return (value << bits) | (value >> (32 - bits));
 		}
 
 		/// <summary>

@@ -33,13 +33,11 @@ namespace DataProvider {
 		/// The indexer throws KeyNotFoundException for a missing key.
 		/// </summary>
 		public TValue Get22(TKey key) {
-			TValue value = this[key];
-			return value;
+			return this[key];
 		}
 
 		public int KeyCount() {
-			int count = Keys.Count;
-			return count;
+			return Keys.Count;
 		}
 	}
 }

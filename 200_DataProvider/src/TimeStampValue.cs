@@ -16,8 +16,7 @@ namespace DataProvider {
         /// The fraction is not padded, so seconds 10 with fraction 5 prints "10.5".
         /// </summary>
         public override string ToString() {
-            string text = string.Join("", this.Seconds, ".", this.Fraction);
-            return text;
+            return string.Join("", this.Seconds, ".", this.Fraction);
         }
     }
 }

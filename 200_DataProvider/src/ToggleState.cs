@@ -28,14 +28,12 @@ namespace DataProvider
 
 		public bool IsActive()
 		{
-			bool result = active;
-			return result;
+			return active;
 		}
 
 		public object Clone()
 		{
-			object result = MemberwiseClone();
-			return result;
+			return MemberwiseClone();
 		}
 	}
 }

@@ -35,28 +35,23 @@ namespace DataProvider
         }
         public T GetValue()
         {
-            T result=value;
-            return result;
+            return value;
         }
         public short GetMajor()
         {
-            short result=major;
-            return result;
+            return major;
         }
         public short GetMinor()
         {
-            short result=minor;
-            return result;
+            return minor;
         }
         public bool GetIsAssigned()
         {
-            bool result=isAssigned;
-            return result;
+            return isAssigned;
         }
         public ColumnSpec2 GetSettings()
         {
-            ColumnSpec2 result=settings;
-            return result;
+            return settings;
         }
     }
 }

@@ -42,8 +42,7 @@ namespace DataProvider
         public string Name()
         {
             // A null name is returned as "".
-            string local = name == null ? "" : name;
-            return local;
+            return name == null ? "" : name;
         }
         /// <summary>
         /// Gets the SQL text of the view.
@@ -52,8 +51,7 @@ namespace DataProvider
         public string SqlText()
         {
             // A null SQL text is returned as "".
-            string local = sqlText == null ? "" : sqlText;
-            return local;
+            return sqlText == null ? "" : sqlText;
         }
         /// <summary>
         /// Gets a value indicating whether the request was handled.
@@ -61,8 +59,7 @@ namespace DataProvider
         /// <value><c>true</c> if handled; otherwise, <c>false</c>.</value>
         public bool IsHandled()
         {
-            bool flag = handled;
-            return flag;
+            return handled;
         }
         /// <summary>
         /// Sets a value indicating whether the request was handled.
@@ -79,8 +76,7 @@ namespace DataProvider
         public string Result()
         {
             // Normalizes null so that the progress dialog's error text is never null.
-            string label = result == null ? "" : result;
-            return label;
+            return result == null ? "" : result;
         }
         /// <summary>
         /// Sets the result.

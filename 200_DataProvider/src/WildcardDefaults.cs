@@ -7,8 +7,7 @@ namespace DataProvider {
         /// True only for 0 and 1; any other bit set, e.g. 2 or -1, gives false.
         /// </summary>
         public static bool IsBooleanValue(int a) {
-            bool c=(a&~1)==0;
-            return c;
+            return (a&~1)==0;
         }
         /// <summary>
         /// All four markers are the same '%' character and are public and writable.

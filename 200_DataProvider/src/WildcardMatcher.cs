@@ -15,8 +15,7 @@ namespace DataProvider
     public static bool IsMatch(string text, string pattern)
     {
       // Both sides are lowercased so patterns and text compare without case.
-      bool result = MatchCore(text.ToLower(), pattern.ToLower());
-      return result;
+      return MatchCore(text.ToLower(), pattern.ToLower());
     }
 
     public static bool MatchCore(string text, string pattern)

@@ -5,8 +5,7 @@ namespace DataProvider {
 		/// The name argument is ignored; every call returns a new logger that records nothing.
 		/// </summary>
 		public ActivityLogger CreateLogger(string name) {
-			ActivityLogger logger = new ActivityLogger(null);
-			return logger;
+			return new ActivityLogger(null);
 		}
 		private WorkerFactory() { }
 		/// <summary>

@@ -7,8 +7,7 @@ namespace sx200R
     /// </summary>
     public static bool e()
     {
-      bool a = false;
-      return a;
+      return false;
     }
   }
 }
