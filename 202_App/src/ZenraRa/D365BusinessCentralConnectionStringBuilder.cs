@@ -105,8 +105,7 @@ namespace ZenraRa
 						builder.Append(curkey, UndocumentedProperties[curkey]);
 					}
 				}
-				string connString = builder.GetConnectionString();
-				return connString;
+				return builder.GetConnectionString();
 			}
 			set
 			{
@@ -145,8 +144,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.v;
-				return value;
+				return PropertyManagerInternal.v;
 			}
  			set
 			{
@@ -166,8 +164,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.k;
-				return value;
+				return PropertyManagerInternal.k;
 			}
  			set
 			{
@@ -185,8 +182,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				bool value = PropertyManagerInternal.w;
-				return value;
+				return PropertyManagerInternal.w;
 			}
  			set
 			{
@@ -206,8 +202,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.d;
-				return value;
+				return PropertyManagerInternal.d;
 			}
  			set
 			{
@@ -226,8 +221,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.c;
-				return value;
+				return PropertyManagerInternal.c;
 			}
  			set
 			{
@@ -248,8 +242,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				int value = PropertyManagerInternal.om;
-				return value;
+				return PropertyManagerInternal.om;
 			}
  			set
 			{
@@ -267,8 +260,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.s;
-				return value;
+				return PropertyManagerInternal.s;
 			}
  			set
 			{
@@ -286,8 +278,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.t;
-				return value;
+				return PropertyManagerInternal.t;
 			}
  			set
 			{
@@ -305,8 +296,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.h;
-				return value;
+				return PropertyManagerInternal.h;
 			}
  			set
 			{
@@ -325,8 +315,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.oq;
-				return value;
+				return PropertyManagerInternal.oq;
 			}
  			set
 			{
@@ -344,8 +333,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				bool value = PropertyManagerInternal.C;
-				return value;
+				return PropertyManagerInternal.C;
 			}
  			set
 			{
@@ -363,8 +351,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.I;
-				return value;
+				return PropertyManagerInternal.I;
 			}
  			set
 			{
@@ -382,8 +369,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				int value = PropertyManagerInternal.J;
-				return value;
+				return PropertyManagerInternal.J;
 			}
  			set
 			{
@@ -401,8 +387,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.n;
-				return value;
+				return PropertyManagerInternal.n;
 			}
  			set
 			{
@@ -421,8 +406,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.U;
-				return value;
+				return PropertyManagerInternal.U;
 			}
  			set
 			{
@@ -440,8 +424,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.ox;
-				return value;
+				return PropertyManagerInternal.ox;
 			}
  			set
 			{
@@ -459,8 +442,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				bool value = PropertyManagerInternal.Y;
-				return value;
+				return PropertyManagerInternal.Y;
 			}
  			set
 			{
@@ -478,8 +460,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				bool value = PropertyManagerInternal.g;
-				return value;
+				return PropertyManagerInternal.g;
 			}
  			set
 			{
@@ -499,8 +480,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.q;
-				return value;
+				return PropertyManagerInternal.q;
 			}
  			set
 			{
@@ -519,8 +499,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.y;
-				return value;
+				return PropertyManagerInternal.y;
 			}
  			set
 			{
@@ -538,8 +517,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				int value = PropertyManagerInternal.oy;
-				return value;
+				return PropertyManagerInternal.oy;
 			}
  			set
 			{
@@ -557,8 +535,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.px;
-				return value;
+				return PropertyManagerInternal.px;
 			}
  			set
 			{
@@ -578,8 +555,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.qe;
-				return value;
+				return PropertyManagerInternal.qe;
 			}
  			set
 			{
@@ -597,8 +573,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.O;
-				return value;
+				return PropertyManagerInternal.O;
 			}
  			set
 			{
@@ -616,8 +591,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				bool value = PropertyManagerInternal.qw;
-				return value;
+				return PropertyManagerInternal.qw;
 			}
  			set
 			{
@@ -635,8 +609,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				bool value = PropertyManagerInternal.S;
-				return value;
+				return PropertyManagerInternal.S;
 			}
  			set
 			{
@@ -656,8 +629,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.R;
-				return value;
+				return PropertyManagerInternal.R;
 			}
  			set
 			{
@@ -675,8 +647,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.B;
-				return value;
+				return PropertyManagerInternal.B;
 			}
  			set
 			{
@@ -694,8 +665,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.L;
-				return value;
+				return PropertyManagerInternal.L;
 			}
  			set
 			{
@@ -713,8 +683,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.j;
-				return value;
+				return PropertyManagerInternal.j;
 			}
  			set
 			{
@@ -732,8 +701,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.qx;
-				return value;
+				return PropertyManagerInternal.qx;
 			}
  			set
 			{
@@ -751,8 +719,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.wc;
-				return value;
+				return PropertyManagerInternal.wc;
 			}
  			set
 			{
@@ -770,8 +737,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.f;
-				return value;
+				return PropertyManagerInternal.f;
 			}
  			set
 			{
@@ -789,8 +755,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.wd;
-				return value;
+				return PropertyManagerInternal.wd;
 			}
  			set
 			{
@@ -808,8 +773,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.Z;
-				return value;
+				return PropertyManagerInternal.Z;
 			}
  			set
 			{
@@ -827,8 +791,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				int value = PropertyManagerInternal.wj;
-				return value;
+				return PropertyManagerInternal.wj;
 			}
  			set
 			{
@@ -847,8 +810,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.kv;
-				return value;
+				return PropertyManagerInternal.kv;
 			}
  			set
 			{
@@ -867,8 +829,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.kk;
-				return value;
+				return PropertyManagerInternal.kk;
 			}
  			set
 			{
@@ -886,8 +847,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.kd;
-				return value;
+				return PropertyManagerInternal.kd;
 			}
  			set
 			{
@@ -905,8 +865,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				bool value = PropertyManagerInternal.wq;
-				return value;
+				return PropertyManagerInternal.wq;
 			}
  			set
 			{
@@ -924,8 +883,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				bool value = PropertyManagerInternal.F;
-				return value;
+				return PropertyManagerInternal.F;
 			}
  			set
 			{
@@ -943,8 +901,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.kc;
-				return value;
+				return PropertyManagerInternal.kc;
 			}
  			set
 			{
@@ -962,8 +919,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				bool value = PropertyManagerInternal.T;
-				return value;
+				return PropertyManagerInternal.T;
 			}
  			set
 			{
@@ -981,8 +937,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				int value = PropertyManagerInternal.wx;
-				return value;
+				return PropertyManagerInternal.wx;
 			}
  			set
 			{
@@ -1004,8 +959,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				int value = PropertyManagerInternal.xl;
-				return value;
+				return PropertyManagerInternal.xl;
 			}
  			set
 			{
@@ -1023,8 +977,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.ks;
-				return value;
+				return PropertyManagerInternal.ks;
 			}
  			set
 			{
@@ -1045,8 +998,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				int value = PropertyManagerInternal.xq;
-				return value;
+				return PropertyManagerInternal.xq;
 			}
  			set
 			{
@@ -1064,8 +1016,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				int value = PropertyManagerInternal.yj;
-				return value;
+				return PropertyManagerInternal.yj;
 			}
  			set
 			{
@@ -1083,8 +1034,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.kt;
-				return value;
+				return PropertyManagerInternal.kt;
 			}
  			set
 			{
@@ -1102,8 +1052,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.kh;
-				return value;
+				return PropertyManagerInternal.kh;
 			}
  			set
 			{
@@ -1121,8 +1070,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.kX;
-				return value;
+				return PropertyManagerInternal.kX;
 			}
  			set
 			{
@@ -1160,8 +1108,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.kn;
-				return value;
+				return PropertyManagerInternal.kn;
 			}
  			set
 			{
@@ -1180,8 +1127,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.kU;
-				return value;
+				return PropertyManagerInternal.kU;
 			}
  			set
 			{
@@ -1199,8 +1145,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.kA;
-				return value;
+				return PropertyManagerInternal.kA;
 			}
  			set
 			{
@@ -1220,8 +1165,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.kq;
-				return value;
+				return PropertyManagerInternal.kq;
 			}
  			set
 			{
@@ -1239,8 +1183,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.ky;
-				return value;
+				return PropertyManagerInternal.ky;
 			}
  			set
 			{
@@ -1259,8 +1202,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.km;
-				return value;
+				return PropertyManagerInternal.km;
 			}
  			set
 			{
@@ -1278,8 +1220,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.kw;
-				return value;
+				return PropertyManagerInternal.kw;
 			}
  			set
 			{
@@ -1297,8 +1238,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.kO;
-				return value;
+				return PropertyManagerInternal.kO;
 			}
  			set
 			{
@@ -1316,8 +1256,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				bool value = PropertyManagerInternal.i;
-				return value;
+				return PropertyManagerInternal.i;
 			}
  			set
 			{
@@ -1336,8 +1275,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.kR;
-				return value;
+				return PropertyManagerInternal.kR;
 			}
  			set
 			{
@@ -1355,8 +1293,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.kB;
-				return value;
+				return PropertyManagerInternal.kB;
 			}
  			set
 			{
@@ -1374,8 +1311,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				int value = PropertyManagerInternal.yo;
-				return value;
+				return PropertyManagerInternal.yo;
 			}
  			set
 			{
@@ -1395,8 +1331,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.kL;
-				return value;
+				return PropertyManagerInternal.kL;
 			}
  			set
 			{
@@ -1416,8 +1351,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.kj;
-				return value;
+				return PropertyManagerInternal.kj;
 			}
  			set
 			{
@@ -1435,8 +1369,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				bool value = PropertyManagerInternal.zn;
-				return value;
+				return PropertyManagerInternal.zn;
 			}
  			set
 			{
@@ -1454,8 +1387,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.kg;
-				return value;
+				return PropertyManagerInternal.kg;
 			}
  			set
 			{
@@ -1474,8 +1406,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.ke;
-				return value;
+				return PropertyManagerInternal.ke;
 			}
  			set
 			{
@@ -1493,8 +1424,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				int value = PropertyManagerInternal.N;
-				return value;
+				return PropertyManagerInternal.N;
 			}
  			set
 			{
@@ -1512,8 +1442,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.kf;
-				return value;
+				return PropertyManagerInternal.kf;
 			}
  			set
 			{
@@ -1533,8 +1462,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.kp;
-				return value;
+				return PropertyManagerInternal.kp;
 			}
  			set
 			{
@@ -1552,8 +1480,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.kZ;
-				return value;
+				return PropertyManagerInternal.kZ;
 			}
  			set
 			{
@@ -1571,8 +1498,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.dv;
-				return value;
+				return PropertyManagerInternal.dv;
 			}
  			set
 			{
@@ -1590,8 +1516,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				bool value = PropertyManagerInternal.E;
-				return value;
+				return PropertyManagerInternal.E;
 			}
  			set
 			{
@@ -1629,8 +1554,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.dd;
-				return value;
+				return PropertyManagerInternal.dd;
 			}
  			set
 			{
@@ -1648,8 +1572,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.dc;
-				return value;
+				return PropertyManagerInternal.dc;
 			}
  			set
 			{
@@ -1670,8 +1593,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				int value = PropertyManagerInternal.aaa;
-				return value;
+				return PropertyManagerInternal.aaa;
 			}
  			set
 			{
@@ -1689,8 +1611,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				bool value = PropertyManagerInternal.aab;
-				return value;
+				return PropertyManagerInternal.aab;
 			}
  			set
 			{
@@ -1708,8 +1629,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.ds;
-				return value;
+				return PropertyManagerInternal.ds;
 			}
  			set
 			{
@@ -1727,8 +1647,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.dt;
-				return value;
+				return PropertyManagerInternal.dt;
 			}
  			set
 			{
@@ -1746,8 +1665,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				bool value = PropertyManagerInternal.l;
-				return value;
+				return PropertyManagerInternal.l;
 			}
  			set
 			{
@@ -1765,8 +1683,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				bool value = PropertyManagerInternal.a;
-				return value;
+				return PropertyManagerInternal.a;
 			}
  			set
 			{
@@ -1784,8 +1701,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.dh;
-				return value;
+				return PropertyManagerInternal.dh;
 			}
  			set
 			{
@@ -1803,8 +1719,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				string value = PropertyManagerInternal.dX;
-				return value;
+				return PropertyManagerInternal.dX;
 			}
  			set
 			{

@@ -7,8 +7,7 @@ namespace App.Interop
 		/// </summary>
 		public static bool IsSupported()
 		{
-			bool a = false;
-			return a;
+			return false;
 		}
 	}
 }
