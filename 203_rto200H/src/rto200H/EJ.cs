@@ -849,8 +849,7 @@ namespace rto200H {
 		/// the same rule that null or empty names are never found.
 		/// </summary>
 		public bool l(string name) {
-			bool exists = (V(name) != null);
-			return exists;
+			return (V(name) != null);
 		}
 
 		/// <summary>
@@ -874,8 +873,7 @@ namespace rto200H {
 		/// Shortcut for the only provider that the static constructor registers.
 		/// </summary>
 		public static EJ b() {
-			EJ repository = k("Twitter");
-			return repository;
+			return k("Twitter");
 		}
 
 		/// <summary>

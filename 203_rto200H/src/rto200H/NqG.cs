@@ -7,8 +7,7 @@ namespace rto200H
 		/// </summary>
 		public static bool l()
 		{
-			bool flag = false;
-			return flag;
+			return false;
 		}
 	}
 }
