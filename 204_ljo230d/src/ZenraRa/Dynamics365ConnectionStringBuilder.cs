@@ -92,8 +92,7 @@ public class Dynamics365ConnectionStringBuilder : DbConnectionStringBuilder {
           sb_.Append(keyLower_, UndocumentedProperties[keyLower_]);
         }
       }
-      string str = sb_.GetConnectionString();
-      return str;
+      return sb_.GetConnectionString();
     }
     set {
       if ( !String.IsNullOrEmpty(value) ) {

@@ -62,8 +62,7 @@ namespace DataProvider.Metadata
 			/// </summary>
 			public List<string[]> GetViewRows()
 			{
-				List<string[]> rows = viewRows;
-				return rows;
+				return viewRows;
 			}
 			/// <summary>
 			/// True exactly when GetFile returns a non-null script, so it inherits the same null,
@@ -71,8 +70,7 @@ namespace DataProvider.Metadata
 			/// </summary>
 			public bool HasFile(string name)
 			{
-				bool found = !(GetFile(name) == null);
-				return found;
+				return !(GetFile(name) == null);
 			}
 			/// <summary>
 			/// Names come back in insertion order, which OrderedDictionary keeps, and in the
@@ -120,8 +118,7 @@ namespace DataProvider.Metadata
 				/// </summary>
 				public static SchemaRegistry GetDefault()
 				{
-					SchemaRegistry registry = OpenSet("Dynamics365");
-					return registry;
+					return OpenSet("Dynamics365");
 				}
 				
 				/// <summary>
@@ -132,8 +129,7 @@ namespace DataProvider.Metadata
 				{
 					string key = name.ToUpper();
 					
-					bool registered = AllFiles.Contains(key);
-					return registered;
+					return AllFiles.Contains(key);
 				}
 				
 				/// <summary>
