@@ -14,17 +14,14 @@ namespace dorvaTor {
     }
 
     public string H() {
-      string ret = name;
-			return ret;
+      return name;
     }
     public string y() {
-      string ret = value;
-			return ret;
+      return value;
     }
 
     public bool f() {
-      bool ret = enabled;
-			return ret;
+      return enabled;
     }
 
     public void l(string newValue) {
