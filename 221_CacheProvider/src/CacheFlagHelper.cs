@@ -4,18 +4,15 @@ namespace CacheProvider {
   /// </summary>
   internal class CacheFlagHelper {
     public static bool HasFlagValue2(int flags) {
-      bool result = ((flags & 2) > 0);
-      return result;
+      return ((flags & 2) > 0);
     }
 
     public static bool HasFlagValue8(int flags) {
-      bool result = ((flags & 8) > 0);
-      return result;
+      return ((flags & 8) > 0);
     }
 
     public static bool HasFlagValue16(int flags) {
-      bool result = ((flags & 16) > 0);
-      return result;
+      return ((flags & 16) > 0);
     }
 
     internal static char[] Separators;
