@@ -133,8 +133,7 @@ namespace System.Data.CData.MongoDB {
             normalizedConnectionString.Append(keyNameLower, UndocumentedProperties[keyNameLower]);
         }
 
-        String connectionString = normalizedConnectionString.GetConnectionString();
-        return connectionString;
+        return normalizedConnectionString.GetConnectionString();
       }
       set {
         // A null or empty string is handed straight to the base class, which clears its
@@ -169,8 +168,7 @@ namespace System.Data.CData.MongoDB {
     [DefaultValue("")]
     public String AuthDatabase {
       get {
-        String result = _AuthDatabase;
-        return result;
+        return _AuthDatabase;
       }
       set {
         _AuthDatabase = value;
@@ -191,8 +189,7 @@ namespace System.Data.CData.MongoDB {
     [RefreshPropertiesAttribute(RefreshProperties.All)]
     public String AuthMechanism {
       get {
-        String result = _AuthMechanism;
-        return result;
+        return _AuthMechanism;
       }
       set {
         _AuthMechanism = value;
@@ -211,8 +208,7 @@ namespace System.Data.CData.MongoDB {
     [RefreshPropertiesAttribute(RefreshProperties.All)]
     public Boolean AutoCache {
       get {
-        Boolean result = _AutoCache;
-        return result;
+        return _AutoCache;
       }
       set {
         _AutoCache = value;
@@ -231,8 +227,7 @@ namespace System.Data.CData.MongoDB {
     [DefaultValue("")]
     public String CacheConnection {
       get {
-        String result = _CacheConnection;
-        return result;
+        return _CacheConnection;
       }
       set {
         _CacheConnection = value;
@@ -251,8 +246,7 @@ namespace System.Data.CData.MongoDB {
     [DefaultValue("")]
     public String CacheLocation {
       get {
-        String result = _CacheLocation;
-        return result;
+        return _CacheLocation;
       }
       set {
         _CacheLocation = value;
@@ -271,8 +265,7 @@ namespace System.Data.CData.MongoDB {
     [DefaultValue(false)]
     public Boolean CacheMetadata {
       get {
-        Boolean result = _CacheMetadata;
-        return result;
+        return _CacheMetadata;
       }
       set {
         _CacheMetadata = value;
@@ -291,8 +284,7 @@ namespace System.Data.CData.MongoDB {
     [DefaultValue("")]
     public String CacheProvider {
       get {
-        String result = _CacheProvider;
-        return result;
+        return _CacheProvider;
       }
       set {
         _CacheProvider = value;
@@ -311,8 +303,7 @@ namespace System.Data.CData.MongoDB {
     [DefaultValue(false)]
     public Boolean CacheQueryResult {
       get {
-        Boolean result = _CacheQueryResult;
-        return result;
+        return _CacheQueryResult;
       }
       set {
         _CacheQueryResult = value;
@@ -332,8 +323,7 @@ namespace System.Data.CData.MongoDB {
     [DefaultValue("")]
     public String Database {
       get {
-        String result = _Database;
-        return result;
+        return _Database;
       }
       set {
         _Database = value;
@@ -353,8 +343,7 @@ namespace System.Data.CData.MongoDB {
     [DefaultValue("")]
     public String FirewallPassword {
       get {
-        String result = _FirewallPassword;
-        return result;
+        return _FirewallPassword;
       }
       set {
         _FirewallPassword = value;
@@ -373,8 +362,7 @@ namespace System.Data.CData.MongoDB {
     [DefaultValue("")]
     public String FirewallPort {
       get {
-        String result = _FirewallPort;
-        return result;
+        return _FirewallPort;
       }
       set {
         _FirewallPort = value;
@@ -393,8 +381,7 @@ namespace System.Data.CData.MongoDB {
     [DefaultValue("")]
     public String FirewallServer {
       get {
-        String result = _FirewallServer;
-        return result;
+        return _FirewallServer;
       }
       set {
         _FirewallServer = value;
@@ -415,8 +402,7 @@ namespace System.Data.CData.MongoDB {
     [RefreshPropertiesAttribute(RefreshProperties.All)]
     public String FirewallType {
       get {
-        String result = _FirewallType;
-        return result;
+        return _FirewallType;
       }
       set {
         _FirewallType = value;
@@ -435,8 +421,7 @@ namespace System.Data.CData.MongoDB {
     [DefaultValue("")]
     public String FirewallUser {
       get {
-        String result = _FirewallUser;
-        return result;
+        return _FirewallUser;
       }
       set {
         _FirewallUser = value;
@@ -455,8 +440,7 @@ namespace System.Data.CData.MongoDB {
     [DefaultValue("")]
     public String FlattenArrays {
       get {
-        String result = _FlattenArrays;
-        return result;
+        return _FlattenArrays;
       }
       set {
         _FlattenArrays = value;
@@ -475,8 +459,7 @@ namespace System.Data.CData.MongoDB {
     [Category("")]
     public Boolean FlattenObjects {
       get {
-        Boolean result = _FlattenObjects;
-        return result;
+        return _FlattenObjects;
       }
       set {
         _FlattenObjects = value;
@@ -497,8 +480,7 @@ namespace System.Data.CData.MongoDB {
     [RefreshPropertiesAttribute(RefreshProperties.All)]
     public String GenerateSchemaFiles {
       get {
-        String result = _GenerateSchemaFiles;
-        return result;
+        return _GenerateSchemaFiles;
       }
       set {
         _GenerateSchemaFiles = value;
@@ -518,8 +500,7 @@ namespace System.Data.CData.MongoDB {
     [DisplayName("Location")]
     public String Location {
       get {
-        String result = _Location;
-        return result;
+        return _Location;
       }
       set {
         _Location = value;
@@ -539,8 +520,7 @@ namespace System.Data.CData.MongoDB {
     [Editor(typeof(FileSelector), typeof(System.Drawing.Design.UITypeEditor))]
     public String Logfile {
       get {
-        String result = _Logfile;
-        return result;
+        return _Logfile;
       }
       set {
         _Logfile = value;
@@ -559,8 +539,7 @@ namespace System.Data.CData.MongoDB {
     [DefaultValue("")]
     public String MaxLogFileSize {
       get {
-        String result = _MaxLogFileSize;
-        return result;
+        return _MaxLogFileSize;
       }
       set {
         _MaxLogFileSize = value;
@@ -579,8 +558,7 @@ namespace System.Data.CData.MongoDB {
     [Category("Caching")]
     public Boolean Offline {
       get {
-        Boolean result = _Offline;
-        return result;
+        return _Offline;
       }
       set {
         _Offline = value;
@@ -599,8 +577,7 @@ namespace System.Data.CData.MongoDB {
     [DefaultValue("")]
     public String Other {
       get {
-        String result = _Other;
-        return result;
+        return _Other;
       }
       set {
         _Other = value;
@@ -621,8 +598,7 @@ namespace System.Data.CData.MongoDB {
     [MyBrowsable]
     public String Password {
       get {
-        String result = _Password;
-        return result;
+        return _Password;
       }
       set {
         _Password = value;
@@ -641,8 +617,7 @@ namespace System.Data.CData.MongoDB {
     [Description("接続に許容されたアイドル時間。")]
     public String PoolIdleTimeout {
       get {
-        String result = _PoolIdleTimeout;
-        return result;
+        return _PoolIdleTimeout;
       }
       set {
         _PoolIdleTimeout = value;
@@ -661,8 +636,7 @@ namespace System.Data.CData.MongoDB {
     [Category("")]
     public String PoolMaxSize {
       get {
-        String result = _PoolMaxSize;
-        return result;
+        return _PoolMaxSize;
       }
       set {
         _PoolMaxSize = value;
@@ -681,8 +655,7 @@ namespace System.Data.CData.MongoDB {
     [DisplayName("Pool Wait Time")]
     public String PoolWaitTime {
       get {
-        String result = _PoolWaitTime;
-        return result;
+        return _PoolWaitTime;
       }
       set {
         _PoolWaitTime = value;
@@ -702,8 +675,7 @@ namespace System.Data.CData.MongoDB {
     [RefreshProperties(RefreshProperties.All)]
     public String Port {
       get {
-        String result = _Port;
-        return result;
+        return _Port;
       }
       set {
         _Port = value;
@@ -722,8 +694,7 @@ namespace System.Data.CData.MongoDB {
     [Description("テーブルのカラムとして疑似カラムが含まれているかどうかを示します。")]
     public String PseudoColumns {
       get {
-        String result = _PseudoColumns;
-        return result;
+        return _PseudoColumns;
       }
       set {
         _PseudoColumns = value;
@@ -742,8 +713,7 @@ namespace System.Data.CData.MongoDB {
     [RefreshProperties(RefreshProperties.All)]
     public Boolean QueryPassthrough {
       get {
-        Boolean result = _QueryPassthrough;
-        return result;
+        return _QueryPassthrough;
       }
       set {
         _QueryPassthrough = value;
@@ -762,8 +732,7 @@ namespace System.Data.CData.MongoDB {
     [Description("このプロパティを使用して、provider からMongoDB へのアクセスを読み取り専用に設定できます。")]
     public Boolean Readonly {
       get {
-        Boolean result = _Readonly;
-        return result;
+        return _Readonly;
       }
       set {
         _Readonly = value;
@@ -782,8 +751,7 @@ namespace System.Data.CData.MongoDB {
     [Description("レプリカセットから読み取るためのストラテジーに設定します。受容される値は、primary、primaryPreferred、secondary、secondaryPreferred、およびnearest です。")]
     public String ReadPreference {
       get {
-        String result = _ReadPreference;
-        return result;
+        return _ReadPreference;
       }
       set {
         _ReadPreference = value;
@@ -802,8 +770,7 @@ namespace System.Data.CData.MongoDB {
     [RefreshProperties(RefreshProperties.All)]
     public String ReplicaSet {
       get {
-        String result = _ReplicaSet;
-        return result;
+        return _ReplicaSet;
       }
       set {
         _ReplicaSet = value;
@@ -822,8 +789,7 @@ namespace System.Data.CData.MongoDB {
     [RefreshProperties(RefreshProperties.All)]
     public String RowScanDepth {
       get {
-        String result = _RowScanDepth;
-        return result;
+        return _RowScanDepth;
       }
       set {
         _RowScanDepth = value;
@@ -863,8 +829,7 @@ namespace System.Data.CData.MongoDB {
     [DefaultValue("")]
     public String Server {
       get {
-        String result = _Server;
-        return result;
+        return _Server;
       }
       set {
         _Server = value;
@@ -883,8 +848,7 @@ namespace System.Data.CData.MongoDB {
     [DefaultValue(false)]
     public Boolean SlaveOK {
       get {
-        Boolean result = _SlaveOK;
-        return result;
+        return _SlaveOK;
       }
       set {
         _SlaveOK = value;
@@ -904,8 +868,7 @@ namespace System.Data.CData.MongoDB {
     [Category("")]
     public String SSLServerCert {
       get {
-        String result = _SSLServerCert;
-        return result;
+        return _SSLServerCert;
       }
       set {
         _SSLServerCert = value;
@@ -924,8 +887,7 @@ namespace System.Data.CData.MongoDB {
     [DisplayName("Support Enhanced SQL")]
     public Boolean SupportEnhancedSQL {
       get {
-        Boolean result = _SupportEnhancedSQL;
-        return result;
+        return _SupportEnhancedSQL;
       }
       set {
         _SupportEnhancedSQL = value;
@@ -944,8 +906,7 @@ namespace System.Data.CData.MongoDB {
     [DefaultValue("")]
     public String Tables {
       get {
-        String result = _Tables;
-        return result;
+        return _Tables;
       }
       set {
         _Tables = value;
@@ -964,8 +925,7 @@ namespace System.Data.CData.MongoDB {
     [DisplayName("Timeout")]
     public String Timeout {
       get {
-        String result = _Timeout;
-        return result;
+        return _Timeout;
       }
       set {
         _Timeout = value;
@@ -984,8 +944,7 @@ namespace System.Data.CData.MongoDB {
     [DefaultValue("RowScan,Recent")]
     public String TypeDetectionScheme {
       get {
-        String result = _TypeDetectionScheme;
-        return result;
+        return _TypeDetectionScheme;
       }
       set {
         _TypeDetectionScheme = value;
@@ -1004,8 +963,7 @@ namespace System.Data.CData.MongoDB {
     [DefaultValue(false)]
     public Boolean UseConnectionPooling {
       get {
-        Boolean result = _UseConnectionPooling;
-        return result;
+        return _UseConnectionPooling;
       }
       set {
         _UseConnectionPooling = value;
@@ -1025,8 +983,7 @@ namespace System.Data.CData.MongoDB {
     [DisplayName("User")]
     public String User {
       get {
-        String result = _User;
-        return result;
+        return _User;
       }
       set {
         _User = value;
@@ -1045,8 +1002,7 @@ namespace System.Data.CData.MongoDB {
     [Category("Authentication")]
     public Boolean UseSSL {
       get {
-        Boolean result = _UseSSL;
-        return result;
+        return _UseSSL;
       }
       set {
         _UseSSL = value;
@@ -1065,8 +1021,7 @@ namespace System.Data.CData.MongoDB {
     [DefaultValue("1")]
     public String Verbosity {
       get {
-        String result = _Verbosity;
-        return result;
+        return _Verbosity;
       }
       set {
         _Verbosity = value;
@@ -1085,8 +1040,7 @@ namespace System.Data.CData.MongoDB {
     [Description("レポートされたビューを使用可能なテーブルのサブセットに制限します。次に例を示します。Views=ViewsA,ViewsB,ViewsC")]
     public String Views {
       get {
-        String result = _Views;
-        return result;
+        return _Views;
       }
       set {
         _Views = value;
