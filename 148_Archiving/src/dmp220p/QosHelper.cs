@@ -4,7 +4,7 @@ using System.Net.Sockets;
 using nsoftware.Sys.Internal.Public;
 
 namespace dmp220p {
-internal sealed class CBW {
+internal sealed class QosHelper {
 		
 	
 	public static void E(Socket tmpLocal, Socket tmpRemote, ref IntPtr tmpQOSHandle, short DSCPValue, ref int flowId, int bSize) {
