@@ -7,7 +7,7 @@ namespace dmp220p {
 internal sealed class QosHelper {
 		
 	
-	public static void E(Socket tmpLocal, Socket tmpRemote, ref IntPtr tmpQOSHandle, short DSCPValue, ref int flowId, int bSize) {
+	public static void ApplyQos(Socket tmpLocal, Socket tmpRemote, ref IntPtr tmpQOSHandle, short DSCPValue, ref int flowId, int bSize) {
 			
 		// A zero DSCP value with a zero bandwidth size means nothing was requested, so the QOS
 		// call is skipped and both ref arguments stay unchanged.
@@ -18,7 +18,7 @@ internal sealed class QosHelper {
 	}
 		
 	
-	public static void D(ref IntPtr tmpQOSHandle) {
+	public static void ReleaseQosHandle(ref IntPtr tmpQOSHandle) {
 			
 		bool shouldReturn = tmpQOSHandle == IntPtr.Zero;
 		if (!shouldReturn) {
