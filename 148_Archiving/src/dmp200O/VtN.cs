@@ -2,7 +2,7 @@ namespace dmp200O {
 /// <summary>
 /// Delegates both directions to VMB.Q and VMB.W; keep them paired.
 /// </summary>
-internal sealed class VtN : VtC {
+internal sealed class VtN : IntegerByteConverter {
 public override void ap(long value, byte[] buffer, int offset, int count) {
 VMB.Q(value, buffer, offset, count);
 }

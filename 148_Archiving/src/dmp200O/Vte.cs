@@ -2,7 +2,7 @@ namespace dmp200O {
 /// <summary>
 /// Pairs VMB.B for writing with VMB.U for reading.
 /// </summary>
-internal sealed class Vte : VtC {
+internal sealed class Vte : IntegerByteConverter {
 public override void ap(long value, byte[] buffer, int offset, int count) {
 VMB.B(value, buffer, offset, count);
 }

@@ -15,8 +15,8 @@ internal Vth(byte[] data) : this(data, 0, data.Length) {
 /// <summary>
 /// Each call returns a new Vte, so no codec instance is shared between containers.
 /// </summary>
-protected internal override VtC uw() {
-VtC codec = new Vte();
+protected internal override IntegerByteConverter uw() {
+IntegerByteConverter codec = new Vte();
 return codec;
 }
 }
