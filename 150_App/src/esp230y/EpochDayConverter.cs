@@ -2,7 +2,7 @@ namespace esp230y
 {
     using System;
 
-    internal sealed class LGU
+    internal sealed class EpochDayConverter
     {
         private static long DaysToEpoch = 719528L;
         private static readonly DateTime Epoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
