@@ -10,7 +10,7 @@ namespace esp230y
         /// <summary>
         /// Turns a day count since 1970-01-01 UTC into a DateTime. For example, 1 gives 1970-01-02.
         /// </summary>
-        public static object G(int days)
+        public static object ToDate(int days)
         {
             object date = Epoch.AddDays(days);
             return date;
