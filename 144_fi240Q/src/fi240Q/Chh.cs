@@ -209,7 +209,7 @@ namespace fi240Q {
 					value = e != null ? string.Concat((string)value, e) : value;
 				break;
 				case 5:
-					value = Chj.I((int)value);
+					value = EpochDayConverter.I((int)value);
 					if (targetType == 5 || targetType == 6) {
 						return value;
 					}
