@@ -123,11 +123,11 @@ namespace ruo240C
                 case 99:
                     return reader.ux(column);
                 case 103:
-                    throw new System.Exception(Kqt.r("SENSITIVITY"));
+                    throw new System.Exception(ErrorMessages.r("SENSITIVITY"));
                 case 104:
                     if (tdsVersion < KqF.dlx)
                     {
-                        throw new System.Exception(Kqt.r("BOUNDARY"));
+                        throw new System.Exception(ErrorMessages.r("BOUNDARY"));
                     }
                     return reader.y(column, metadata, tdsVersion);
                 case 106:

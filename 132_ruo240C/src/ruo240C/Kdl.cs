@@ -202,7 +202,7 @@ namespace ruo240C
                 {
                     return RJ(length, column);
                 }
-                throw new KqY(20, Kqt.U(length, "GUIDTYPE"));
+                throw new KqY(20, ErrorMessages.U(length, "GUIDTYPE"));
             }
             catch (Exception ex)
             {
@@ -249,7 +249,7 @@ namespace ruo240C
                         case 8:
                             return value;
                     }
-                    throw new KqY(1, Kqt.r("INT(" + length + ")"));
+                    throw new KqY(1, ErrorMessages.r("INT(" + length + ")"));
                 }
                 length = TX();
                 switch (length)
@@ -277,7 +277,7 @@ namespace ruo240C
                         }
                         return TY();
                 }
-                throw new KqY(1, Kqt.r("INT(" + length + ")"));
+                throw new KqY(1, ErrorMessages.r("INT(" + length + ")"));
             }
             catch (Exception ex)
             {
@@ -289,7 +289,7 @@ namespace ruo240C
         {
             try
             {
-                throw new KqY(20, Kqt.r("DECIMALTYPE and NUMERICTYPE"));
+                throw new KqY(20, ErrorMessages.r("DECIMALTYPE and NUMERICTYPE"));
             }
             catch (Exception ex)
             {
@@ -321,7 +321,7 @@ namespace ruo240C
                 {
                     return (TX() & 1) > 0;
                 }
-                throw new KqY(1, Kqt.r("BIT(" + length + ")"));
+                throw new KqY(1, ErrorMessages.r("BIT(" + length + ")"));
             }
             catch (Exception ex)
             {
@@ -412,7 +412,7 @@ namespace ruo240C
                 }
                 return new decimal(low, mid, high, bigEndianSign == 0, (byte)scale);
             }
-            throw new KqY(1, Kqt.r("DECIMALN(" + precision + ", " + scale + ")VARLEN: " + length));
+            throw new KqY(1, ErrorMessages.r("DECIMALN(" + precision + ", " + scale + ")VARLEN: " + length));
         }
 
         /// <summary>
@@ -503,7 +503,7 @@ namespace ruo240C
                 }
                 return new decimal(low, mid, high, sign == 0, (byte)scale);
             }
-            throw new KqY(1, Kqt.r("DECIMALN(" + precision + ", " + scale + ")VARLEN: " + length));
+            throw new KqY(1, ErrorMessages.r("DECIMALN(" + precision + ", " + scale + ")VARLEN: " + length));
         }
 
         public object m(KsE column, byte[] key, long version)
@@ -537,7 +537,7 @@ namespace ruo240C
                         }
                         return (double)KYY.p(decrypted);
                     }
-                    throw new KqY(1, Kqt.r("FLTN() VARLEN: " + length));
+                    throw new KqY(1, ErrorMessages.r("FLTN() VARLEN: " + length));
                 }
                 length = TX();
                 if (length == 0)
@@ -560,7 +560,7 @@ namespace ruo240C
                     }
                     return TV();
                 }
-                throw new KqY(1, Kqt.r("FLTN() VARLEN: " + length));
+                throw new KqY(1, ErrorMessages.r("FLTN() VARLEN: " + length));
             }
             catch (Exception ex)
             {
@@ -622,7 +622,7 @@ namespace ruo240C
             {
                 throw new Exception(UK.Io(ex));
             }
-            throw new KqY(1, Kqt.r("MONEY()VARLEN: " + length));
+            throw new KqY(1, ErrorMessages.r("MONEY()VARLEN: " + length));
         }
 
         /// <summary>
@@ -667,7 +667,7 @@ namespace ruo240C
             {
                 throw new Exception(UK.Io(ex));
             }
-            throw new KqY(1, Kqt.r("MONEY()VARLEN: " + length));
+            throw new KqY(1, ErrorMessages.r("MONEY()VARLEN: " + length));
         }
 
         public object S(KsE column, byte[] key)
@@ -694,7 +694,7 @@ namespace ruo240C
                 {
                     return RJ(8, column);
                 }
-                throw new KqY(1, Kqt.r("DATETIMN(" + length + ")"));
+                throw new KqY(1, ErrorMessages.r("DATETIMN(" + length + ")"));
             }
             catch (Exception ex)
             {
@@ -727,7 +727,7 @@ namespace ruo240C
                 {
                     return RJ(length, column);
                 }
-                throw new KqY(1, Kqt.r("DATENTYPE() VARLEN: " + length));
+                throw new KqY(1, ErrorMessages.r("DATENTYPE() VARLEN: " + length));
             }
             catch (Exception ex)
             {
@@ -759,7 +759,7 @@ namespace ruo240C
                 {
                     return RJ(length, column);
                 }
-                throw new KqY(1, Kqt.r("TIMENTYPE(" + scale + ") VARLEN: " + length));
+                throw new KqY(1, ErrorMessages.r("TIMENTYPE(" + scale + ") VARLEN: " + length));
             }
             catch (Exception ex)
             {
@@ -785,7 +785,7 @@ namespace ruo240C
                 {
                     return RJ(length, column);
                 }
-                throw new KqY(1, Kqt.r("TIMENTYPE(" + scale + ") VARLEN: " + length));
+                throw new KqY(1, ErrorMessages.r("TIMENTYPE(" + scale + ") VARLEN: " + length));
             }
             catch (Exception ex)
             {
@@ -822,7 +822,7 @@ namespace ruo240C
                 {
                     return RJ(length, column);
                 }
-                throw new KqY(1, Kqt.r("DATETIMEOFFSETN(" + scale + ") VARLEN: " + dateTimeLength));
+                throw new KqY(1, ErrorMessages.r("DATETIMEOFFSETN(" + scale + ") VARLEN: " + dateTimeLength));
             }
             catch (Exception ex)
             {
@@ -836,7 +836,7 @@ namespace ruo240C
             {
                 if (version >= KqF.dlx)
                 {
-                    throw new KqY(1, Kqt.r("CHAR"));
+                    throw new KqY(1, ErrorMessages.r("CHAR"));
                 }
                 return RJ(TX(), column);
             }
@@ -852,7 +852,7 @@ namespace ruo240C
             {
                 if (version >= KqF.dlx)
                 {
-                    throw new KqY(1, Kqt.r("VARCHAR"));
+                    throw new KqY(1, ErrorMessages.r("VARCHAR"));
                 }
                 return RJ(TX(), column);
             }
@@ -868,7 +868,7 @@ namespace ruo240C
             {
                 if (version >= KqF.dlx)
                 {
-                    throw new KqY(1, Kqt.r("BINARY"));
+                    throw new KqY(1, ErrorMessages.r("BINARY"));
                 }
                 return uR(TX());
             }
@@ -884,7 +884,7 @@ namespace ruo240C
             {
                 if (version >= KqF.dlx)
                 {
-                    throw new KqY(1, Kqt.r("VARBINARY"));
+                    throw new KqY(1, ErrorMessages.r("VARBINARY"));
                 }
                 int length = TX();
                 return uR(length);
@@ -1080,7 +1080,7 @@ namespace ruo240C
         {
             try
             {
-                throw new KqY(1, Kqt.r("XMLTYPE"));
+                throw new KqY(1, ErrorMessages.r("XMLTYPE"));
             }
             catch (Exception ex)
             {
@@ -1092,7 +1092,7 @@ namespace ruo240C
         {
             try
             {
-                throw new KqY(1, Kqt.r("UDTTYPE"));
+                throw new KqY(1, ErrorMessages.r("UDTTYPE"));
             }
             catch (Exception ex)
             {
@@ -1175,7 +1175,7 @@ namespace ruo240C
             {
                 if (version < KqF.dlx)
                 {
-                    throw new KqY(1, Kqt.r("SSVARIANTTYPE"));
+                    throw new KqY(1, ErrorMessages.r("SSVARIANTTYPE"));
                 }
                 int totalLength = Tl();
                 int baseType = TX();
@@ -1303,7 +1303,7 @@ namespace ruo240C
                     }
                 }
                 // Any base type or property length not handled above ends up here.
-                throw new KqY(1, Kqt.D(baseType, propertyLength));
+                throw new KqY(1, ErrorMessages.D(baseType, propertyLength));
             }
             catch (Exception ex)
             {

@@ -28,7 +28,7 @@ namespace ruo240C
             GHH token = parser.q();
             if (token.H == null)
             {
-                throw new KqY(16, Kqt.x(parser.S()));
+                throw new KqY(16, ErrorMessages.x(parser.S()));
             }
             // Variable form: one name, then "=", then an expression, and parsing stops there with
             // a single pair.

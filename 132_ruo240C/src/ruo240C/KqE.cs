@@ -495,7 +495,7 @@ internal class KqE
             }
             catch (Exception)
             {
-                throw new KqY(0, Kqt.m(value, "Binary"));
+                throw new KqY(0, ErrorMessages.m(value, "Binary"));
             }
 
             buffer = new byte[8];
@@ -571,7 +571,7 @@ internal class KqE
                 }
                 catch (Exception)
                 {
-                    throw new KqY(0, Kqt.m(value, "Boolean"));
+                    throw new KqY(0, ErrorMessages.m(value, "Boolean"));
                 }
             }
         }
@@ -585,7 +585,7 @@ internal class KqE
         }
         catch (Exception)
         {
-            throw new KqY(0, Kqt.m(value, "Int32"));
+            throw new KqY(0, ErrorMessages.m(value, "Int32"));
         }
     }
 
@@ -597,7 +597,7 @@ internal class KqE
         }
         catch (Exception)
         {
-            throw new KqY(0, Kqt.m(value, "Int64"));
+            throw new KqY(0, ErrorMessages.m(value, "Int64"));
         }
     }
 
@@ -634,7 +634,7 @@ internal class KqE
                 }
                 else
                 {
-                    throw new KqY(0, Kqt.m(value, "Guid"));
+                    throw new KqY(0, ErrorMessages.m(value, "Guid"));
                 }
             }
         }
@@ -648,7 +648,7 @@ internal class KqE
         }
         catch (Exception)
         {
-            throw new KqY(0, Kqt.m(value, "Double"));
+            throw new KqY(0, ErrorMessages.m(value, "Double"));
         }
     }
 
@@ -684,7 +684,7 @@ internal class KqE
             }
             else
             {
-                throw new KqY(0, Kqt.m(value, "Datetime"));
+                throw new KqY(0, ErrorMessages.m(value, "Datetime"));
             }
         }
         catch (Exception ex)

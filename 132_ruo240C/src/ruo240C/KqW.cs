@@ -238,7 +238,7 @@ internal class KqW : KYi
         }
         else
         {
-            throw new System.IO.IOException(Kqt.xu);
+            throw new System.IO.IOException(ErrorMessages.xu);
         }
     }
 

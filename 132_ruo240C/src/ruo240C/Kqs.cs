@@ -65,7 +65,7 @@ namespace ruo240C {
         public static void E (KWU c, object d) {
             try {
                 // Always throws; the catch rewraps it with code 20, so callers never see code 1.
-                throw new KqY(1, Kqt.r("TYPE_NULLTYPE"));
+                throw new KqY(1, ErrorMessages.r("TYPE_NULLTYPE"));
             } catch (System.Exception ex) {
                 throw new KqY(20, KaK.E(ex));
             }
@@ -77,7 +77,7 @@ namespace ruo240C {
         public static void k (KWU c, object d) {
             try {
                 if (d == null) {
-                    throw new KqY(20, Kqt.v("INT1"));
+                    throw new KqY(20, ErrorMessages.v("INT1"));
                 }
                 // Null is rejected before conversion so the error names the wire type.
                 int h = KqE.C(d);
@@ -93,7 +93,7 @@ namespace ruo240C {
         public static void r (KWU c, object d) {
             try {
                 if (d == null) {
-                    throw new KqY(20, Kqt.v("BIT"));
+                    throw new KqY(20, ErrorMessages.v("BIT"));
                 }
                 bool h = KqE.S(d);
                 c.ia(h ? 1 : 0);
@@ -108,7 +108,7 @@ namespace ruo240C {
         public static void f (KWU c, object d) {
             try {
                 if (d == null) {
-                    throw new KqY(20, Kqt.v("INT2"));
+                    throw new KqY(20, ErrorMessages.v("INT2"));
                 }
                 int h = KqE.C(d);
                 c.iQ(h);
@@ -123,7 +123,7 @@ namespace ruo240C {
         public static void W (KWU c, object d) {
             try {
                 if (d == null) {
-                    throw new KqY(20, Kqt.v("INT4"));
+                    throw new KqY(20, ErrorMessages.v("INT4"));
                 }
                 int h = KqE.C(d);
                 c.iZ(h);
@@ -138,12 +138,12 @@ namespace ruo240C {
         public static void v (KWU c, object d) {
             try {
                 if (d == null) {
-                    throw new KqY(20, Kqt.v("DATETIM4"));
+                    throw new KqY(20, ErrorMessages.v("DATETIM4"));
                 }
                 DateTime date = KqE.dF(d);
                 // Out-of-range dates cannot be written in the fixed width and are rejected.
                 if (KqE.dq(date)) {
-                    throw new KqY(20, Kqt.m(d, "DATETIM4"));
+                    throw new KqY(20, ErrorMessages.m(d, "DATETIM4"));
                 } else {
                     byte[] l = KqE.q(date);
                     c.uV(l);
@@ -159,7 +159,7 @@ namespace ruo240C {
         public static void uI (KWU c, object d) {
             try {
                 if (d == null) {
-                    throw new KqY(20, Kqt.v("FLT4"));
+                    throw new KqY(20, ErrorMessages.v("FLT4"));
                 }
                 float l = (float)KqE.dX(d);
                 c.n(l);
@@ -174,10 +174,10 @@ namespace ruo240C {
         public static void uu (KWU c, object d) {
             try {
                 if (d == null) {
-                    throw new KqY(20, Kqt.v("MONEY"));
+                    throw new KqY(20, ErrorMessages.v("MONEY"));
                 }
                 // Non-null values always fail; only null is checked first.
-                throw new KqY(20, Kqt.r("MONEY"));
+                throw new KqY(20, ErrorMessages.r("MONEY"));
             } catch (System.Exception ex) {
                 throw new KqY(20, KaK.E(ex));
             }             
@@ -189,11 +189,11 @@ namespace ruo240C {
         public static void ux (KWU c, object d) {
             try {
                 if (d == null) {
-                    throw new KqY(20, Kqt.v("DATETIME"));
+                    throw new KqY(20, ErrorMessages.v("DATETIME"));
                 }
                 DateTime date = KqE.dF(d);
                 if (KqE.dj(date)) {
-                    throw new KqY(20, Kqt.m(d, "DATETIME"));
+                    throw new KqY(20, ErrorMessages.m(d, "DATETIME"));
                 } else {
                     byte[] l = KqE.O(date);
                     c.uV(l);
@@ -209,7 +209,7 @@ namespace ruo240C {
         public static void uo (KWU c, object d) {
             try {
                 if (d == null) {
-                    throw new KqY(20, Kqt.v("FLT8"));
+                    throw new KqY(20, ErrorMessages.v("FLT8"));
                 }
                 double l = KqE.dX(d);
                 c.E(l);
@@ -224,10 +224,10 @@ namespace ruo240C {
         public static void up (KWU c, object d) {
             try {
                 if (d == null) {
-                    throw new KqY(20, Kqt.v("MONEY4"));
+                    throw new KqY(20, ErrorMessages.v("MONEY4"));
                 }
                 // Non-null values always fail, as with MONEY.
-                throw new KqY(20, Kqt.r("MONEY4"));
+                throw new KqY(20, ErrorMessages.r("MONEY4"));
             } catch (System.Exception ex) {
                 throw new KqY(20, KaK.E(ex));
             }             
@@ -239,7 +239,7 @@ namespace ruo240C {
         public static void uN (KWU c, object d) {
             try {
                 if (d == null) {
-                    throw new KqY(20, Kqt.v("INT8"));
+                    throw new KqY(20, ErrorMessages.v("INT8"));
                 }
                 long l = KqE.dE(d);
                 c.ud(l);
@@ -262,7 +262,7 @@ namespace ruo240C {
                     // The length byte is already written when a bad-length value throws, so the
                     // buffer then holds a partial entry.
                     if (guid.Length != 16) {
-                        throw new KqY(20, Kqt.m(d, "GUID"));
+                        throw new KqY(20, ErrorMessages.m(d, "GUID"));
                     }
                     c.uV(guid);
                 }
@@ -308,7 +308,7 @@ namespace ruo240C {
                         // Widths other than 1, 2, 4 or 8 throw after the length byte has been
                         // written.
                         default: {
-                            throw new KqY(16, Kqt.r("int(" + d + ")"));
+                            throw new KqY(16, ErrorMessages.r("int(" + d + ")"));
                         }
                     }
                 }
@@ -326,7 +326,7 @@ namespace ruo240C {
                     c.ia(0);
                 } else {
                     // Non-null values always fail.
-                    throw new KqY(20, Kqt.r("DECIMALTYPE and NUMERICTYPE"));
+                    throw new KqY(20, ErrorMessages.r("DECIMALTYPE and NUMERICTYPE"));
                 }
             } catch (System.Exception ex) {
                 throw new KqY(20, KaK.E(ex));
@@ -462,7 +462,7 @@ namespace ruo240C {
                 if (g == null) {
                     c.ia(0);
                 } else {
-                    throw new KqY(20, Kqt.r("MONEYNTYPE"));
+                    throw new KqY(20, ErrorMessages.r("MONEYNTYPE"));
                 }
             } catch (System.Exception ex) {
                 throw new KqY(20, KaK.E(ex));
@@ -593,7 +593,7 @@ namespace ruo240C {
                     c.ia(0x00);
                 } else {
                     // Only null is accepted; values always fail.
-                    throw new KqY(20, Kqt.r("DATETIMEOFFSETNTYPE"));
+                    throw new KqY(20, ErrorMessages.r("DATETIMEOFFSETNTYPE"));
                 }
             } catch (System.Exception ex) {
                 throw new KqY(20, KaK.E(ex));
@@ -609,7 +609,7 @@ namespace ruo240C {
                 if (g == null) {
                     c.ia(0x00);
                 } else {
-                    throw new KqY(20, Kqt.r("CHARTYPE"));
+                    throw new KqY(20, ErrorMessages.r("CHARTYPE"));
                 }
             } catch (System.Exception ex) {
                 throw new KqY(20, KaK.E(ex));
@@ -625,7 +625,7 @@ namespace ruo240C {
                 if (g == null) {
                     c.ia(0x00);
                 } else {
-                    throw new KqY(20, Kqt.r("VARCHARTYPE"));
+                    throw new KqY(20, ErrorMessages.r("VARCHARTYPE"));
                 }
             } catch (System.Exception ex) {
                 throw new KqY(20, KaK.E(ex));
@@ -641,7 +641,7 @@ namespace ruo240C {
                 if (g == null) {
                     c.ia(0x00);
                 } else {
-                    throw new KqY(20, Kqt.r("BINARYTYPE"));
+                    throw new KqY(20, ErrorMessages.r("BINARYTYPE"));
                 }
             } catch (System.Exception ex) {
                 throw new KqY(20, KaK.E(ex));
@@ -657,7 +657,7 @@ namespace ruo240C {
                 if (g == null) {
                     c.ia(0x00);
                 } else {
-                    throw new KqY(20, Kqt.r("VARBINARYTYPE"));
+                    throw new KqY(20, ErrorMessages.r("VARBINARYTYPE"));
                 }
             } catch (System.Exception ex) {
                 throw new KqY(20, KaK.E(ex));
@@ -890,7 +890,7 @@ namespace ruo240C {
 
         public static void dN (KWU c, int d, short e, short f, object g) {
             try {
-                throw new KqY(1, Kqt.r("XMLTYPE"));
+                throw new KqY(1, ErrorMessages.r("XMLTYPE"));
             } catch (System.Exception ex) {
                 throw new KqY(20, KaK.E(ex));
             }
@@ -898,7 +898,7 @@ namespace ruo240C {
 
         public static void dq (KWU c, int d, short e, short f, object g) {
             try {
-                throw new KqY(1, Kqt.r("UDTTYPE"));
+                throw new KqY(1, ErrorMessages.r("UDTTYPE"));
             } catch (System.Exception ex) {
                 throw new KqY(20, KaK.E(ex));
             }
@@ -937,7 +937,7 @@ namespace ruo240C {
                     // Null uses the KqF.dmc marker; values always fail.
                     c.uV(KqF.dmc);
                 } else {
-                    throw new KqY(1, Kqt.r("IMAGETYPE"));
+                    throw new KqY(1, ErrorMessages.r("IMAGETYPE"));
                 }
             } catch (System.Exception ex) {
                 throw new KqY(20, KaK.E(ex));
@@ -969,7 +969,7 @@ namespace ruo240C {
                     // Null writes via uw, unlike the single byte the other writers use.
                     c.uw(0x00);
                 } else {
-                    throw new KqY(20, Kqt.r("SSVARIANTTYPE"));
+                    throw new KqY(20, ErrorMessages.r("SSVARIANTTYPE"));
                 }
             } catch (System.Exception ex) {
                 throw new KqY(20, KaK.E(ex));

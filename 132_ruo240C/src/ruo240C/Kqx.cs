@@ -168,7 +168,7 @@ namespace ruo240C
                     byte[] bytes = reader.uR(length);
                     return KqE.dN(bytes);
                 }
-                throw new KqY(20, Kqt.U(length, "GUIDTYPE"));
+                throw new KqY(20, ErrorMessages.U(length, "GUIDTYPE"));
             }
             catch (System.Exception e)
             {
@@ -213,7 +213,7 @@ namespace ruo240C
                     }
                     return reader.TY();
                 }
-                throw new KqY(1, Kqt.r("INT(" + length + ")"));
+                throw new KqY(1, ErrorMessages.r("INT(" + length + ")"));
             }
             catch (System.Exception e)
             {
@@ -225,7 +225,7 @@ namespace ruo240C
         {
             try
             {
-                throw new KqY(20, Kqt.r("DECIMALTYPE and NUMERICTYPE"));
+                throw new KqY(20, ErrorMessages.r("DECIMALTYPE and NUMERICTYPE"));
             }
             catch (System.Exception e)
             {
@@ -246,7 +246,7 @@ namespace ruo240C
                 {
                     return (reader.TX() & 1) > 0;
                 }
-                throw new KqY(1, Kqt.r("BIT(" + length + ")"));
+                throw new KqY(1, ErrorMessages.r("BIT(" + length + ")"));
             }
             catch (System.Exception e)
             {
@@ -301,7 +301,7 @@ namespace ruo240C
                     }
                     return new decimal(low, middle, high, sign == 0, (byte)scale);
                 }
-                throw new KqY(1, Kqt.r("DECIMALN(" + precision + ", " + scale + ")VARLEN: " + length));
+                throw new KqY(1, ErrorMessages.r("DECIMALN(" + precision + ", " + scale + ")VARLEN: " + length));
             }
             if (length == 0)
             {
@@ -362,7 +362,7 @@ namespace ruo240C
                     }
                     return (double)reader.TV();
                 }
-                throw new KqY(1, Kqt.r("FLTN() VARLEN: " + length));
+                throw new KqY(1, ErrorMessages.r("FLTN() VARLEN: " + length));
             }
             catch (System.Exception e)
             {
@@ -420,7 +420,7 @@ namespace ruo240C
                 throw new System.Exception(UK.Io(e));
             }
             // Any length other than 0, 4 or 8 reaches this point.
-            throw new KqY(1, Kqt.r("MONEY()VARLEN: " + length));
+            throw new KqY(1, ErrorMessages.r("MONEY()VARLEN: " + length));
         }
         
         private static decimal ToMoney(long raw)
@@ -454,7 +454,7 @@ namespace ruo240C
                 {
                     return KqE.C(reader.uR(8), version);
                 }
-                throw new KqY(1, Kqt.r("DATETIMN(" + length + ")"));
+                throw new KqY(1, ErrorMessages.r("DATETIMN(" + length + ")"));
             }
             catch (System.Exception e)
             {
@@ -478,7 +478,7 @@ namespace ruo240C
                 }
                 if (length != 3)
                 {
-                    throw new KqY(1, Kqt.r("DATENTYPE() VARLEN: " + length));
+                    throw new KqY(1, ErrorMessages.r("DATENTYPE() VARLEN: " + length));
                 }
                 byte[] bytes = reader.uR(3);
                 return KqE.E(bytes);
@@ -505,7 +505,7 @@ namespace ruo240C
                 }
                 if (length != 3 && length != 4 && length != 5)
                 {
-                    throw new KqY(1, Kqt.r("TIMENTYPE(" + scale + ") VARLEN: " + length));
+                    throw new KqY(1, ErrorMessages.r("TIMENTYPE(" + scale + ") VARLEN: " + length));
                 }
                 byte[] bytes = reader.uR(length);
                 return KqE.E(bytes, scale);
@@ -532,7 +532,7 @@ namespace ruo240C
                 }
                 if (length != 6 && length != 7 && length != 8)
                 {
-                    throw new KqY(1, Kqt.r("TIMENTYPE(" + scale + ") VARLEN: " + length));
+                    throw new KqY(1, ErrorMessages.r("TIMENTYPE(" + scale + ") VARLEN: " + length));
                 }
                 byte[] bytes = reader.uR(length);
                 return KqE.C(bytes, scale, null);
@@ -562,7 +562,7 @@ namespace ruo240C
                 }
                 if (dataLength != 6 && dataLength != 7 && dataLength != 8)
                 {
-                    throw new KqY(1, Kqt.r("DATETIMEOFFSETN(" + scale + ") VARLEN: " + dataLength));
+                    throw new KqY(1, ErrorMessages.r("DATETIMEOFFSETN(" + scale + ") VARLEN: " + dataLength));
                 }
                 // The date-time bytes and the offset are read only to move the reader past them,
                 // and the result is always null.
@@ -582,7 +582,7 @@ namespace ruo240C
             {
                 if (version >= KqF.dlx)
                 {
-                    throw new KqY(1, Kqt.r("CHAR"));
+                    throw new KqY(1, ErrorMessages.r("CHAR"));
                 }
                 return reader.RV(reader.TX(), Kqv.t);
             }
@@ -598,7 +598,7 @@ namespace ruo240C
             {
                 if (version >= KqF.dlx)
                 {
-                    throw new KqY(1, Kqt.r("VARCHAR"));
+                    throw new KqY(1, ErrorMessages.r("VARCHAR"));
                 }
                 return reader.RV(reader.TX(), Kqv.t);
             }
@@ -614,7 +614,7 @@ namespace ruo240C
             {
                 if (version >= KqF.dlx)
                 {
-                    throw new KqY(1, Kqt.r("BINARY"));
+                    throw new KqY(1, ErrorMessages.r("BINARY"));
                 }
                 return reader.uR(reader.TX());
             }
@@ -630,7 +630,7 @@ namespace ruo240C
             {
                 if (version >= KqF.dlx)
                 {
-                    throw new KqY(1, Kqt.r("VARBINARY"));
+                    throw new KqY(1, ErrorMessages.r("VARBINARY"));
                 }
                 int length = reader.TX();
                 return reader.uR(length);
@@ -787,7 +787,7 @@ namespace ruo240C
         {
             try
             {
-                throw new KqY(1, Kqt.r("XMLTYPE"));
+                throw new KqY(1, ErrorMessages.r("XMLTYPE"));
             }
             catch (System.Exception e)
             {
@@ -799,7 +799,7 @@ namespace ruo240C
         {
             try
             {
-                throw new KqY(1, Kqt.r("UDTTYPE"));
+                throw new KqY(1, ErrorMessages.r("UDTTYPE"));
             }
             catch (System.Exception e)
             {
@@ -879,7 +879,7 @@ namespace ruo240C
             {
                 if (version < KqF.dlx)
                 {
-                    throw new KqY(1, Kqt.r("SSVARIANTTYPE"));
+                    throw new KqY(1, ErrorMessages.r("SSVARIANTTYPE"));
                 }
                 // The total length covers the base-type byte, the property-length byte and the
                 // properties. Each case subtracts these to get the data length, for example
@@ -966,7 +966,7 @@ namespace ruo240C
                     }
                 }
                 // Any base type and property-length pair not handled above ends up here.
-                throw new KqY(1, Kqt.D(baseType, propertyLength));
+                throw new KqY(1, ErrorMessages.D(baseType, propertyLength));
             }
             catch (System.Exception e)
             {
@@ -997,7 +997,7 @@ namespace ruo240C
             {
                 if (totalLength > (ulong)int.MaxValue)
                 {
-                    throw new KqY(1, Kqt.r("PLP VARLEN: " + totalLength));
+                    throw new KqY(1, ErrorMessages.r("PLP VARLEN: " + totalLength));
                 }
                 result = new byte[(int)totalLength];
             }
@@ -1015,7 +1015,7 @@ namespace ruo240C
                 long available = buffer != null ? (long)int.MaxValue - offset : (long)result.Length - offset;
                 if (chunkLength > available)
                 {
-                    throw new KqY(1, Kqt.r("PLP CHUNK VARLEN: " + chunkLength));
+                    throw new KqY(1, ErrorMessages.r("PLP CHUNK VARLEN: " + chunkLength));
                 }
                 byte[] chunk = reader.uR((int)chunkLength);
                 if (buffer != null)

@@ -1026,7 +1026,7 @@ namespace ruo240C {
 			string strNativeName = null;
 			switch (mdata.dnc) {
 				case 31:
-					throw new Exception(Kqt.r("NULLTYPE"));
+					throw new Exception(ErrorMessages.r("NULLTYPE"));
 				case 50:
 				case 104:
 					col = 3;
@@ -1059,7 +1059,7 @@ namespace ruo240C {
 					break;
 				case 55:
 				case 63:
-					throw new Exception(Kqt.r("DECIMALTYPE"));
+					throw new Exception(ErrorMessages.r("DECIMALTYPE"));
 				case 59:
 					col = 15;
 					width = -1;
@@ -1212,7 +1212,7 @@ namespace ruo240C {
 				// Any type code not listed here is rejected with an exception rather than mapped
 				// to a guessed type.
 				default:
-					throw new Exception(Kqt.r(mdata.dnc.ToString()));
+					throw new Exception(ErrorMessages.r(mdata.dnc.ToString()));
 			}
 			vaG<String> alNonNative = new vaG<String>();
 			alNonNative.Add("IsUnsigned");

@@ -197,7 +197,7 @@ namespace ruo240C
                 message = b.Message;
                 throw new System.IO.IOException(message);
             }
-			throw new System.IO.IOException(Kqt.xx);
+			throw new System.IO.IOException(ErrorMessages.xx);
 		}
 
 		public static byte[] I(System.String b, System.Text.Encoding c)

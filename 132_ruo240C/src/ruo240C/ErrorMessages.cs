@@ -5,7 +5,7 @@ namespace ruo240C;
 /// <summary>
 /// Fixed message texts and builders for driver errors.
 /// </summary>
-internal class Kqt
+internal class ErrorMessages
 {
     public static string I = "Unknown command.";
 
