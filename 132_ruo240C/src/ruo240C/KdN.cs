@@ -12,7 +12,7 @@ namespace ruo240C
 		{
 			source = stream;
 			limit = -1;
-			header = new Kqm();
+			header = new PacketHeader();
 			position = 0;
 			scratch = new byte[256];
 			// The first packet is loaded here, so construction blocks until the source returns a
@@ -474,17 +474,17 @@ namespace ruo240C
 					// Limit is set to 8 so the header bytes are read within bounds before limit
 					// becomes the packet's total length.
 					this.limit = 8;
-					Kqm kqm = this.header;
+					PacketHeader kqm = this.header;
 					var array = this.buffer;
 					var num = this.position;
 					this.position = num + 1;
 					kqm.I = (short)(array[num] & byte.MaxValue);
-					Kqm kqm2 = this.header;
+					PacketHeader kqm2 = this.header;
 					var array2 = this.buffer;
 					num = this.position;
 					this.position = num + 1;
 					kqm2.u = (short)(array2[num] & byte.MaxValue);
-					Kqm kqm3 = this.header;
+					PacketHeader kqm3 = this.header;
 					var array3 = this.buffer;
 					num = this.position;
 					this.position = num + 1;
@@ -495,7 +495,7 @@ namespace ruo240C
 					num = this.position;
 					this.position = num + 1;
 					kqm3.dlu = num2 + (array4[num] & byte.MaxValue);
-					Kqm kqm4 = this.header;
+					PacketHeader kqm4 = this.header;
 					var array5 = this.buffer;
 					num = this.position;
 					this.position = num + 1;
@@ -504,12 +504,12 @@ namespace ruo240C
 					num = this.position;
 					this.position = num + 1;
 					kqm4.dlv = num3 + (array6[num] & byte.MaxValue);
-					Kqm kqm5 = this.header;
+					PacketHeader kqm5 = this.header;
 					var array7 = this.buffer;
 					num = this.position;
 					this.position = num + 1;
 					kqm5.x = (short)(array7[num] & byte.MaxValue);
-					Kqm kqm6 = this.header;
+					PacketHeader kqm6 = this.header;
 					var array8 = this.buffer;
 					num = this.position;
 					this.position = num + 1;
@@ -531,7 +531,7 @@ namespace ruo240C
 
 		private int limit;
 
-		private Kqm header;
+		private PacketHeader header;
 
 		private byte[] scratch;
 

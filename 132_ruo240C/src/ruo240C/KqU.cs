@@ -5,16 +5,16 @@ namespace ruo240C;
 /// </summary>
 internal class KqU
 {
-    public Kqm I;
+    public PacketHeader I;
 
     public byte[] dlt;
 
     public KqU()
-        : this(new Kqm())
+        : this(new PacketHeader())
     {
     }
 
-    public KqU(Kqm header)
+    public KqU(PacketHeader header)
     {
         I = header;
     }

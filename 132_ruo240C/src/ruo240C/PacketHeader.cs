@@ -1,6 +1,6 @@
 namespace ruo240C;
 
-internal class Kqm
+internal class PacketHeader
 {
     public short I;
 
