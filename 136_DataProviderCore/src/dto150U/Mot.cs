@@ -69,9 +69,9 @@ namespace dto150U
             this.O = this.SortByName(this.O);
             for (int i = 0; (i < this.O.I()); i++)
             {
-                this.SetOutput("href", ((Moo)(this.O.W(i))).N);
-                this.SetOutput("name", ((Moo)(this.O.W(i))).U);
-                this.SetOutput("kind", ((Moo)(this.O.W(i))).e);
+                this.SetOutput("href", ((WorkspaceItem)(this.O.W(i))).N);
+                this.SetOutput("name", ((WorkspaceItem)(this.O.W(i))).U);
+                this.SetOutput("kind", ((WorkspaceItem)(this.O.W(i))).e);
                 this.PushOutput();
             }
             if ((this.error != null))
@@ -164,9 +164,9 @@ namespace dto150U
                         {
                             href = (base.O + href);
                         }
-                        Moo collection = new Moo();
+                        WorkspaceItem collection = new WorkspaceItem();
                         collection.N = href;
-                        // Moo.e already defaults to "EntitySet", so these branches only say which
+                        // WorkspaceItem.e already defaults to "EntitySet", so these branches only say which
                         // of the three matched.
                         if (name.ToLower().Equals("collection"))
                         {
@@ -207,7 +207,7 @@ namespace dto150U
                 string orderbyKey = this.path.ToLower();
                 if ((orderbyKey.Equals("/service/workspace/collection/title") || (orderbyKey.Equals("/service/workspace/singleton/title") || orderbyKey.Equals("/service/workspace/function-import/title"))))
                 {
-                    Moo collections = ((Moo)(this.O.H()));
+                    WorkspaceItem collections = ((WorkspaceItem)(this.O.H()));
                     collections.U = this.L;
                 }
                 if ((this.error == null))
@@ -241,7 +241,7 @@ namespace dto150U
                     }
                     if ((this.path.ToLower().Equals("/json/value") || this.path.ToLower().Equals("/json/d/entitysets")) && name.Equals(""))
                     {
-                        Moo collections = new Moo();
+                        WorkspaceItem collections = new WorkspaceItem();
                         this.O.Add(collections);
                     }
                 }
@@ -258,7 +258,7 @@ namespace dto150U
             {
                 if (this.path.ToLower().StartsWith("/json/value/"))
                 {
-                    Moo collections = ((Moo)(this.O.H()));
+                    WorkspaceItem collections = ((WorkspaceItem)(this.O.H()));
                     if (this.path.ToLower().Equals("/json/value/name"))
                     {
                         collections.U = this.I(MUP.AM(this.L));
@@ -287,7 +287,7 @@ namespace dto150U
                 {
                     if (this.path.ToLower().Equals("/json/d/entitysets") && name.Equals(""))
                     {
-                        Moo collections = ((Moo)(this.O.H()));
+                        WorkspaceItem collections = ((WorkspaceItem)(this.O.H()));
                         collections.U = this.I(MUP.AM(this.L));
                         collections.N = (base.O + collections.U);
                     }
@@ -376,12 +376,12 @@ namespace dto150U
             MxU result = new MxU();
             for (int i = 0; (i < items.I()); i++)
             {
-                Moo item = ((Moo)(items.W(i)));
+                WorkspaceItem item = ((WorkspaceItem)(items.W(i)));
                 string toFind = item.U;
                 Boolean added = false;
                 for (int index = 0; (index < result.I()); index++)
                 {
-                    Moo value = ((Moo)(result.W(index)));
+                    WorkspaceItem value = ((WorkspaceItem)(result.W(index)));
                     if ((toFind.CompareTo(value.U) < 0))
                     {
                         result.b(item, index);

@@ -7,7 +7,7 @@ using System.Security.Cryptography;
 
 namespace dto150U
 {
-    internal sealed class Moo
+    internal sealed class WorkspaceItem
     {
 #region Fields
         public String e = "EntitySet";
@@ -16,7 +16,7 @@ namespace dto150U
 #endregion
 
 #region Public Methods
-        public Moo()
+        public WorkspaceItem()
         {
         }
 #endregion
