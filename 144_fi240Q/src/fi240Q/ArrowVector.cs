@@ -357,7 +357,7 @@ namespace fi240Q
             // Releases the field and the validity buffer; subclasses release their own buffers
             // after calling this base method.
             field.x();
-            ((hAe)(validityBuffer)).n();
+            ((BufferHolder)(validityBuffer)).n();
         }
     }
 }

@@ -72,7 +72,7 @@ namespace fi240Q
             // The base class releases the field and the validity buffer before the value buffer is
             // released here.
             base.Close();
-            ((hAe)(valueBuffer)).n();
+            ((BufferHolder)(valueBuffer)).n();
         }
     }
 }

@@ -95,7 +95,7 @@ namespace fi240Q
         /// </summary>
         public override void Close()
         {
-            ((hAe)offsetBuffer).n();
+            ((BufferHolder)offsetBuffer).n();
             childVector.Close();
         }
 

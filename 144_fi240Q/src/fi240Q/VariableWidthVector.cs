@@ -80,8 +80,8 @@ namespace fi240Q
         public override void Close()
         {
             base.Close();
-            ((hAe)(dataBuffer)).n();
-            ((hAe)(offsetBuffer)).n();
+            ((BufferHolder)(dataBuffer)).n();
+            ((BufferHolder)(offsetBuffer)).n();
         }
 
         /// <summary>

@@ -7,7 +7,7 @@ namespace fi240Q
 	/// Describes one buffer: offset and length are read from the struct, and the offset is made
 	/// absolute by adding the message body offset.
 	/// </summary>
-	internal class hAs : hAe
+	internal class hAs : BufferHolder
 	{
 		private int dataOffset;
 

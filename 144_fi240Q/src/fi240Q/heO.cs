@@ -6,7 +6,7 @@ namespace fi240Q
 	/// Field node: version 1 stores two 4-byte ints; other versions store two 8-byte longs,
 	/// matching NodeSize.
 	/// </summary>
-	internal class heO : hAe
+	internal class heO : BufferHolder
 	{
 		public heO(int offset, byte[] data, int version) : base(offset, data, version)
 		{

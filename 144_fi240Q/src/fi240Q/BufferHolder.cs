@@ -6,7 +6,7 @@ namespace fi240Q
 	/// Base for fixed-layout structs read straight from a shared byte array at offset K; t is the
 	/// metadata version.
 	/// </summary>
-	internal class hAe
+	internal class BufferHolder
 	{
 		protected internal int K;
 
@@ -14,7 +14,7 @@ namespace fi240Q
 
 		protected internal int t;
 
-		public hAe(int offset, byte[] data, int version)
+		public BufferHolder(int offset, byte[] data, int version)
 		{
 			this.K = offset;
 			this.l = data;
