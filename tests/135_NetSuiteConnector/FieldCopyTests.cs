@@ -10,8 +10,8 @@ namespace Backend.Tests.NetSuite135
         [Fact]
         public void CopyDerivesShortNameOnTarget()
         {
-            var source = new global::dno230Y.qJs { D = "Parent_name", c = "_listRecord" };
-            var target = new global::dno230Y.qJs { u = "stale" };
+            var source = new global::dno230Y.ColumnSettings { D = "Parent_name", c = "_listRecord" };
+            var target = new global::dno230Y.ColumnSettings { u = "stale" };
             source.a(target);
             Assert.Equal("parent", target.u);
             Assert.Equal("", source.u);

@@ -286,7 +286,7 @@ namespace dno230Y
                 {
                     // A list table gets a ListId key column. It is appended rather than sorted,
                     // after the attribute keys.
-                    qJs listId = CreateColumn("ListId", "");
+                    ColumnSettings listId = CreateColumn("ListId", "");
                     listId.J = "250";
                     listId.o = "";
                     listId.djf = true;
@@ -926,7 +926,7 @@ namespace dno230Y
                         }
                     }
                 }
-                qJs column = new qJs();
+                ColumnSettings column = new ColumnSettings();
                 column.i = references;
                 column.F = normalized;
                 column.C = hidden;
@@ -1044,7 +1044,7 @@ namespace dno230Y
                 flag = !columnOverrides.ContainsKey(column.G);
                 if (!flag)
                 {
-                    qJs columnOverride = columnOverrides.M(column.G);
+                    ColumnSettings columnOverride = columnOverrides.M(column.G);
                     flag = !wn.sT(column.djd);
                     if (!flag)
                     {
@@ -1091,23 +1091,23 @@ namespace dno230Y
         }
         private void AddCustomListColumns()
         {
-            qJs valueId = CreateColumn("valueId", "valueId");
+            ColumnSettings valueId = CreateColumn("valueId", "valueId");
             valueId.S = "int";
             valueId.c = "int";
             valueId.G = "customValueList,customValue,valueId";
             valueId.djf = true;
             keyColumns.Add(valueId);
-            qJs value = CreateColumn("value", "value");
+            ColumnSettings value = CreateColumn("value", "value");
             value.S = "string";
             value.c = "string";
             value.G = "customValueList,customValue,value";
             InsertColumn(otherColumns, value);
-            qJs isInactive = CreateColumn("isInactive", "isinactive");
+            ColumnSettings isInactive = CreateColumn("isInactive", "isinactive");
             isInactive.S = "boolean";
             isInactive.c = "boolean";
             isInactive.G = "customValueList,customValue,isInactive";
             InsertColumn(otherColumns, isInactive);
-            qJs abbreviation = CreateColumn("Abbreviation", "abbreviation");
+            ColumnSettings abbreviation = CreateColumn("Abbreviation", "abbreviation");
             abbreviation.S = "string";
             abbreviation.c = "string";
             abbreviation.G = "customValueList,customValue,abbreviation";
@@ -1306,7 +1306,7 @@ namespace dno230Y
                 if (!flag)
                 {
                     bool isSegment = !wn.sT(record.jQ("customsegment_internalid"));
-                    qJs field = new qJs();
+                    ColumnSettings field = new ColumnSettings();
                     field.K = record.jQ("searchrow_internalid");
                     field.Q = record.jQ("scriptid");
                     field.G = record.jQ("searchrow_internalid");
@@ -1371,7 +1371,7 @@ namespace dno230Y
             int count = record.jh("customfieldlist_customfield_internalid");
             for (int index = 0; index < count; index++)
             {
-                qJs field = new qJs();
+                ColumnSettings field = new ColumnSettings();
                 field.Q = record.PN("customfieldlist_customfield_scriptid", index);
                 field.G = field.K = record.PN("customfieldlist_customfield_internalid", index);
                 bool flag = !useScriptId;
@@ -1407,7 +1407,7 @@ namespace dno230Y
         /// Gives the field a unique name, then sets its type, criteria and select type from the
         /// custom field type. Help and inline HTML fields are never added.
         /// </summary>
-        private void AddCustomField(qJs field)
+        private void AddCustomField(ColumnSettings field)
         {
             field.D = GetUniqueName(otherColumns, field.D);
             bool add = true;
@@ -1536,9 +1536,9 @@ namespace dno230Y
                                             }
 
 
-                                            qJs idColumn = new qJs();
-                                            qJs externalIdColumn = new qJs();
-                                            qJs typeColumn = new qJs();
+                                            ColumnSettings idColumn = new ColumnSettings();
+                                            ColumnSettings externalIdColumn = new ColumnSettings();
+                                            ColumnSettings typeColumn = new ColumnSettings();
                                             field.a(idColumn);
                                             field.a(externalIdColumn);
                                             field.a(typeColumn);
@@ -1627,13 +1627,13 @@ namespace dno230Y
         /// followed by 2, 3, and so on until a candidate is not taken. For example, with "memo" and
         /// "memo2" taken, "memo" becomes "memo3". Suffix 1 is never produced: the first retry is 2.
         /// </summary>
-        private string GetUniqueName(qhu<qJs> columns, string baseName)
+        private string GetUniqueName(qhu<ColumnSettings> columns, string baseName)
         {
             string name = baseName;
             usedNames.Clear();
             for (int index = 0; index < columns.C(); index++)
             {
-                qJs column = columns.f(index);
+                ColumnSettings column = columns.f(index);
                 usedNames.H(column.u, "");
             }
 
@@ -1669,7 +1669,7 @@ namespace dno230Y
         /// unique name and inserted at that position. It is appended only when nothing sorts after
         /// it.
         /// </summary>
-        private void InsertColumn(qhu<qJs> columns, qJs column)
+        private void InsertColumn(qhu<ColumnSettings> columns, ColumnSettings column)
         {
             bool inserted = false;
             column.a();
@@ -1696,7 +1696,7 @@ namespace dno230Y
             string lowerName = name.ToLower();
             for (int index = 0; index < columns.C(); index++)
             {
-                qJs existing = columns.f(index);
+                ColumnSettings existing = columns.f(index);
                 // CompareTo is culture-sensitive, so the column order follows the current
                 // culture's rules, not ordinal order.
                 flag = existing.D.ToLower().CompareTo(lowerName) <= 0;
@@ -1732,24 +1732,24 @@ namespace dno230Y
             // parent reference columns.
             isSegment = !(wn.sT(scriptId) || !scriptId.StartsWith("customrecord_cseg"));
             qeR record = records.f(0);
-            qJs internalId = CreateColumn("internalId", "internalId");
+            ColumnSettings internalId = CreateColumn("internalId", "internalId");
             internalId.djf = true;
             internalId.o = "SearchMultiSelectField";
             internalId.W = "SearchColumnSelectField";
             internalId.E = false;
             InsertColumn(keyColumns, internalId);
-            qJs externalId = CreateColumn("externalId", "externalId");
+            ColumnSettings externalId = CreateColumn("externalId", "externalId");
             externalId.o = "SearchMultiSelectField";
             externalId.W = "SearchColumnSelectField";
             InsertColumn(otherColumns, externalId);
-            qJs isInactive = CreateColumn("isInactive", "isInactive");
+            ColumnSettings isInactive = CreateColumn("isInactive", "isInactive");
             isInactive.S = "boolean";
             isInactive.c = "boolean";
             isInactive.o = "SearchBooleanField";
             isInactive.W = "SearchColumnBooleanField";
             InsertColumn(otherColumns, isInactive);
-            qJs column;
-            qJs refColumn;
+            ColumnSettings column;
+            ColumnSettings refColumn;
             // The optional columns follow the include and show flags of the custom record type
             // definition.
             bool flag = !wn.ee(record.jQ("includeName"), false);
@@ -1952,9 +1952,9 @@ namespace dno230Y
         /// except for an internalid name, which takes the internal id size; when neither size is
         /// set, the size is 250.
         /// </summary>
-        private qJs CreateColumn(string name, string internalName)
+        private ColumnSettings CreateColumn(string name, string internalName)
         {
-            qJs column = new qJs();
+            ColumnSettings column = new ColumnSettings();
             column.G = internalName;
             column.D = name;
             column.djd = internalName;
@@ -1989,17 +1989,17 @@ namespace dno230Y
             column.v = false;
             column.k = false;
             column.F = true;
-            qJs result = column;
+            ColumnSettings result = column;
             return result;
         }
         /// <summary>
         /// Emits one metadata row per column. The column size is reported only for string columns.
         /// </summary>
-        private void ReportColumns(qhu<qJs> columns, string table)
+        private void ReportColumns(qhu<ColumnSettings> columns, string table)
         {
             for (int index = 0; index < columns.C(); index++)
             {
-                qJs column = columns.f(index);
+                ColumnSettings column = columns.f(index);
                 string displayName = this.FormatColumnName(column.D);
                 resultContext.NB("BaseSchemaName", schemaName);
                 resultContext.NB("BaseCatalogName", catalogName);
@@ -2115,7 +2115,7 @@ namespace dno230Y
         }
         private void LoadColumnOverrides(string recordType, string searchName)
         {
-            columnOverrides = new hXJ<string, qJs>();
+            columnOverrides = new hXJ<string, ColumnSettings>();
             bool flag = !qqw.f(recordType, "Account");
             if (!flag)
             {
@@ -2307,7 +2307,7 @@ namespace dno230Y
         {
             for (int index = 0; index < entries.Length; index += 5)
             {
-                qJs column = new qJs();
+                ColumnSettings column = new ColumnSettings();
                 column.djd = entries[index + 1];
                 column.V = entries[index + 2];
                 column.o = entries[index + 3];
@@ -2320,7 +2320,7 @@ namespace dno230Y
         /// Global entries order the search column before the criteria column, unlike the per-table
         /// arrays. Only empty fields are filled.
         /// </summary>
-        private void ApplyGlobalOverride(qJs column)
+        private void ApplyGlobalOverride(ColumnSettings column)
         {
             bool flag = !ColumnOverrideMap.ContainsKey(column.G);
             if (!flag)
@@ -2412,9 +2412,9 @@ namespace dno230Y
         private double apiVersion = qyP.p;
         private qhu<qeR> records = new qhu<qeR>();
         private qhu<string> referenceFields = new qhu<string>();
-        private qhu<qJs> otherColumns = new qhu<qJs>();
-        private qhu<qJs> keyColumns = new qhu<qJs>();
-        private hXJ<string, qJs> columnOverrides = new hXJ<string, qJs>();
+        private qhu<ColumnSettings> otherColumns = new qhu<ColumnSettings>();
+        private qhu<ColumnSettings> keyColumns = new qhu<ColumnSettings>();
+        private hXJ<string, ColumnSettings> columnOverrides = new hXJ<string, ColumnSettings>();
         private hXJ<string, string> columnSizes = new hXJ<string, string>();
         private hXJ<string, string> usedNames = new hXJ<string, string>();
         private static object SyncRoot = new object();

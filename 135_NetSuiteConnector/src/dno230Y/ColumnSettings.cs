@@ -2,7 +2,7 @@ using System;
 using dno230Y;
 
 namespace dno230Y {
-	internal sealed class qJs
+	internal sealed class ColumnSettings
 	{
 		public string D = "";
 
@@ -86,7 +86,7 @@ namespace dno230Y {
 		/// second test reads this instance, which now matches target only for the fields just
 		/// copied.
 		/// </summary>
-		public void a(qJs target)
+		public void a(ColumnSettings target)
 		{
 			target.D = this.D;
 			target.K = K;
