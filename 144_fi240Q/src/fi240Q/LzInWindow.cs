@@ -2,7 +2,7 @@ using fi240Q;
 using System.IO;
 namespace fi240Q
 {
-	internal class CIh
+	internal class LzInWindow
 	{
 		public void e()
 		{
