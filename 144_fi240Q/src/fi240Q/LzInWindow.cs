@@ -4,158 +4,158 @@ namespace fi240Q
 {
 	internal class LzInWindow
 	{
-		public void e()
+		public void MoveBlock()
 		{
-			uint offset = this.V + this.ebt - this.keepSizeBefore;
+			uint offset = this.BlockStart + this.CursorPos - this.keepSizeBefore;
 			bool flag = offset != 0U;
 			if (flag)
 			{
 				offset -= 1U;
 			}
-			uint count = this.V + this.I - offset;
+			uint count = this.BlockStart + this.StreamPos - offset;
 			for (uint i = 0U; i < count; i += 1U)
 			{
-				this.ebq[(int)i] = this.ebq[(int)(offset + i)];
+				this.Buffer[(int)i] = this.Buffer[(int)(offset + i)];
 			}
-			this.V -= offset;
+			this.BlockStart -= offset;
 		}
 
-		public virtual void j()
+		public virtual void ReadBlock()
 		{
 			while (!this.streamEndReached)
 			{
-				int size = (int)(0U - this.V + this.ebs - this.I);
+				int size = (int)(0U - this.BlockStart + this.WindowSize - this.StreamPos);
 				bool flag = size == 0;
 				if (flag)
 				{
 					break;
 				}
-				int bytesRead = this.inputStream.Read(this.ebq, (int)(this.V + this.I), size);
+				int bytesRead = this.inputStream.Read(this.Buffer, (int)(this.BlockStart + this.StreamPos), size);
 				bool flag2 = bytesRead == 0;
 				if (flag2)
 				{
-					this.posLimit = this.I;
-					uint position = this.V + this.posLimit;
+					this.posLimit = this.StreamPos;
+					uint position = this.BlockStart + this.posLimit;
 					bool flag3 = position > this.lastSafePosition;
 					if (flag3)
 					{
-						this.posLimit = this.lastSafePosition - this.V;
+						this.posLimit = this.lastSafePosition - this.BlockStart;
 					}
 					this.streamEndReached = true;
 					break;
 				}
-				this.I += (uint)bytesRead;
-				bool flag4 = this.I >= this.ebt + this.keepSizeAfter;
+				this.StreamPos += (uint)bytesRead;
+				bool flag4 = this.StreamPos >= this.CursorPos + this.keepSizeAfter;
 				if (flag4)
 				{
-					this.posLimit = this.I - this.keepSizeAfter;
+					this.posLimit = this.StreamPos - this.keepSizeAfter;
 				}
 			}
 		}
 
-		private void u()
+		private void Free()
 		{
-			this.ebq = null;
+			this.Buffer = null;
 		}
 
-		public void n(uint keepSizeBefore, uint keepSizeAfter, uint keepSizeReserv)
+		public void CreateWindow(uint keepSizeBefore, uint keepSizeAfter, uint keepSizeReserv)
 		{
 			this.keepSizeBefore = keepSizeBefore;
 			this.keepSizeAfter = keepSizeAfter;
 			uint blockSize = keepSizeBefore + keepSizeAfter + keepSizeReserv;
-			bool flag = this.ebq != null && this.ebs == blockSize;
+			bool flag = this.Buffer != null && this.WindowSize == blockSize;
 			if (!flag)
 			{
-				this.u();
-				this.ebs = blockSize;
-				this.ebq = new byte[(long)((ulong)this.ebs)];
+				this.Free();
+				this.WindowSize = blockSize;
+				this.Buffer = new byte[(long)((ulong)this.WindowSize)];
 			}
-			this.lastSafePosition = this.ebs - keepSizeAfter;
+			this.lastSafePosition = this.WindowSize - keepSizeAfter;
 		}
 
-		public void L(Stream stream)
+		public void SetStream(Stream stream)
 		{
 			this.inputStream = stream;
 		}
 
-		public void D()
+		public void ReleaseStream()
 		{
 			this.inputStream = null;
 		}
 
-		public void s()
+		public void Init()
 		{
-			this.V = 0U;
-			this.ebt = 0U;
-			this.I = 0U;
+			this.BlockStart = 0U;
+			this.CursorPos = 0U;
+			this.StreamPos = 0U;
 			this.streamEndReached = false;
-			this.j();
+			this.ReadBlock();
 		}
 
-		public void x()
+		public void MovePos()
 		{
-			this.ebt += 1U;
-			bool flag = this.ebt <= this.posLimit;
+			this.CursorPos += 1U;
+			bool flag = this.CursorPos <= this.posLimit;
 			if (!flag)
 			{
-				uint position = this.V + this.ebt;
+				uint position = this.BlockStart + this.CursorPos;
 				bool flag2 = position > this.lastSafePosition;
 				if (flag2)
 				{
-					this.e();
+					this.MoveBlock();
 				}
-				this.j();
+				this.ReadBlock();
 			}
 		}
 
-		public byte u(int index)
+		public byte GetIndexByte(int index)
 		{
-			return this.ebq[this.V + this.ebt + index];
+			return this.Buffer[this.BlockStart + this.CursorPos + index];
 		}
 
-		public uint B(int index, uint distance, uint limit)
+		public uint GetMatchLen(int index, uint distance, uint limit)
 		{
 			bool flag = this.streamEndReached;
 			if (flag)
 			{
-				flag = this.ebt + index + limit > this.I;
+				flag = this.CursorPos + index + limit > this.StreamPos;
 				if (flag)
 				{
-					limit = this.I - (uint)(this.ebt + index);
+					limit = this.StreamPos - (uint)(this.CursorPos + index);
 				}
 			}
 			distance += 1U;
-			uint start = this.V + this.ebt + (uint)index;
+			uint start = this.BlockStart + this.CursorPos + (uint)index;
 			uint length = 0U;
-			while (length < limit && this.ebq[start + length] == this.ebq[start + length - distance])
+			while (length < limit && this.Buffer[start + length] == this.Buffer[start + length - distance])
 			{
 				length += 1U;
 			}
 			return length;
 		}
 
-		public uint n()
+		public uint GetNumAvailableBytes()
 		{
-			return this.I - this.ebt;
+			return this.StreamPos - this.CursorPos;
 		}
 
-		public void s(int subValue)
+		public void ReduceOffsets(int subValue)
 		{
-			this.V += (uint)subValue;
+			this.BlockStart += (uint)subValue;
 			this.posLimit -= (uint)subValue;
-			this.ebt -= (uint)subValue;
-			this.I -= (uint)subValue;
+			this.CursorPos -= (uint)subValue;
+			this.StreamPos -= (uint)subValue;
 		}
 
-		public uint V;
+		public uint BlockStart;
 
-		public uint ebs;
+		public uint WindowSize;
 
-		public uint ebt;
+		public uint CursorPos;
 
-		public uint I;
+		public uint StreamPos;
 
-		public byte[] ebq = null;
+		public byte[] Buffer = null;
 
 		private Stream inputStream;
 
