@@ -1,9 +1,9 @@
 using fi240Q;
 namespace fi240Q
 {
-	internal class CCN
+	internal class StopFlag
 	{
-		public CCN()
+		public StopFlag()
 		{
 		}
 
