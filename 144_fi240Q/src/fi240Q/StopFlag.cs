@@ -7,7 +7,7 @@ namespace fi240Q
 		{
 		}
 
-		public void B()
+		public void Stop()
 		{
 			this.stopRequested = true;
 		}
