@@ -1,6 +1,6 @@
 namespace esp220t
 {
-internal class jXy
+internal class StopFlag
 {
   public void Y ()
   {
@@ -8,7 +8,7 @@ internal class jXy
     return;
   }
 
-  public jXy ()
+  public StopFlag ()
   {
     return;
   }
