@@ -2,7 +2,7 @@ namespace esp220t
 {
 internal class StopFlag
 {
-  public void Y ()
+  public void Stop ()
   {
     this.stopped = true;
     return;
