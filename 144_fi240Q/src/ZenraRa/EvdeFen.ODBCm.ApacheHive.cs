@@ -26,7 +26,7 @@ namespace ZenraRa {
   [DefaultProperty("AuthScheme")]
   [TypeConverter(typeof(ApacheHiveConnectionStringBuilderPropertySorter))]
   public class ApacheHiveConnectionStringBuilder : DbConnectionStringBuilder {
-    private OA _platPropertyManager;
+    private PropertyManager _platPropertyManager;
 
     public ApacheHiveConnectionStringBuilder() : this("") {
     }
@@ -40,10 +40,10 @@ namespace ZenraRa {
     /// non-empty connection string replaces it with one built for the detected platform.
     /// </summary>
     [Browsable(false)]
-    internal OA PropertyManagerInternal {
+    internal PropertyManager PropertyManagerInternal {
       get {
         if (_platPropertyManager == null) {
-          _platPropertyManager = OA.F(null);
+          _platPropertyManager = PropertyManager.F(null);
         }
 
         return _platPropertyManager;
@@ -92,7 +92,7 @@ namespace ZenraRa {
           base.ConnectionString = value; 
           return;
         } 
-        _platPropertyManager = OA.F(GetPlatform(value));
+        _platPropertyManager = PropertyManager.F(GetPlatform(value));
 
         // Each parsed pair is written back through ConnectionStringWriter, so the string handed to the base is ConnectionStringWriter's
         // form of the input, not the raw text.

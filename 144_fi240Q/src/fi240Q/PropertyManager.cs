@@ -11,7 +11,7 @@ namespace fi240Q {
     /// without spaces, in any case ("Auth Scheme", "authscheme"); the builder's typed properties
     /// read and write the fields themselves.
     /// </summary>
-    internal sealed class OA {
+    internal sealed class PropertyManager {
         internal int K = 300;
         internal string l = "Anonymous";
         internal bool C = false;
@@ -156,15 +156,15 @@ namespace fi240Q {
             { "Zookeeper Namespace", "Rx" }
         };
 
-        private static readonly OA Defaults = new OA();
+        private static readonly PropertyManager Defaults = new PropertyManager();
         private static readonly Regex Spaces = new Regex(@"\s+");
 
         /// <summary>
         /// The platform names the set of settings; this provider has one set, so every platform
         /// gets it.
         /// </summary>
-        public static OA F(string platform) {
-            return new OA();
+        public static PropertyManager F(string platform) {
+            return new PropertyManager();
         }
 
         private static int Find(string key) {
@@ -177,7 +177,7 @@ namespace fi240Q {
         }
 
         private static FieldInfo Field(int i) {
-            return typeof(OA).GetField(Settings[i, 1], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            return typeof(PropertyManager).GetField(Settings[i, 1], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
         }
 
         /// <summary>
