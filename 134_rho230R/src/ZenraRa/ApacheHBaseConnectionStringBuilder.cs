@@ -24,7 +24,7 @@ namespace ZenraRa {
 		/// Replaced whenever a non-empty connection string is assigned, so properties set earlier
 		/// on this instance do not carry over into the new string.
 		/// </summary>
-		private Ux _platPropertyManager;
+		private PropertyManager _platPropertyManager;
 		/// <summary>
 		/// Values for keys in ProviderUndocumentedPropertyList and "_persist_" keys. They are keyed
 		/// by the lowercased name with whitespace removed and are kept apart from the platform
@@ -57,13 +57,13 @@ namespace ZenraRa {
 		}
 
 		[Browsable(false)]
-		internal Ux PropertyManagerInternal {
+		internal PropertyManager PropertyManagerInternal {
 			// We initialize platPropertyManager to an unspecified platform and initialize it later when a Plat is defined in the connection string.
 			get {
 				// Created lazily because the empty-string path of the ConnectionString setter
 				// never assigns _platPropertyManager.
 				if (_platPropertyManager == null) {
-					_platPropertyManager = Ux.P(null);
+					_platPropertyManager = PropertyManager.P(null);
 				}
 				return _platPropertyManager;
 			}
@@ -108,7 +108,7 @@ namespace ZenraRa {
 				// The platform must be resolved before the pairs are parsed, because it decides
 				// which properties the new manager accepts. The old manager and its values are
 				// discarded here.
-				_platPropertyManager = Ux.P(GetPlatform(value));
+				_platPropertyManager = PropertyManager.P(GetPlatform(value));
  				fendavel.ConnectionStringReader parser = new fendavel.ConnectionStringReader(value);
 				fendavel.ConnectionStringPair pair = null;
 				fendavel.ConnectionStringWriter builder = new fendavel.ConnectionStringWriter();

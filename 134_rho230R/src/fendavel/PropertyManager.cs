@@ -11,7 +11,7 @@ namespace fendavel {
     /// without spaces, in any case ("Auth Scheme", "authscheme"); the builder's typed properties
     /// read and write the fields themselves.
     /// </summary>
-    internal sealed class Ux {
+    internal sealed class PropertyManager {
         internal string B = "None";
         internal bool zm = false;
         internal int t = 0;
@@ -129,15 +129,15 @@ namespace fendavel {
             { "Verbosity", "ML" }, { "Views", "Ma" }
         };
 
-        private static readonly Ux Defaults = new Ux();
+        private static readonly PropertyManager Defaults = new PropertyManager();
         private static readonly Regex Spaces = new Regex(@"\s+");
 
         /// <summary>
         /// The platform names the set of settings; this provider has one set, so every platform
         /// gets it.
         /// </summary>
-        public static Ux P(string platform) {
-            return new Ux();
+        public static PropertyManager P(string platform) {
+            return new PropertyManager();
         }
 
         private static int Find(string key) {
@@ -150,7 +150,7 @@ namespace fendavel {
         }
 
         private static FieldInfo Field(int i) {
-            return typeof(Ux).GetField(Settings[i, 1], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            return typeof(PropertyManager).GetField(Settings[i, 1], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
         }
 
         /// <summary>
