@@ -63,7 +63,7 @@ namespace ZenraRa {
 				// Created lazily because the empty-string path of the ConnectionString setter
 				// never assigns _platPropertyManager.
 				if (_platPropertyManager == null) {
-					_platPropertyManager = PropertyManager.P(null);
+					_platPropertyManager = PropertyManager.Create(null);
 				}
 				return _platPropertyManager;
 			}
@@ -108,7 +108,7 @@ namespace ZenraRa {
 				// The platform must be resolved before the pairs are parsed, because it decides
 				// which properties the new manager accepts. The old manager and its values are
 				// discarded here.
-				_platPropertyManager = PropertyManager.P(GetPlatform(value));
+				_platPropertyManager = PropertyManager.Create(GetPlatform(value));
  				fendavel.ConnectionStringReader parser = new fendavel.ConnectionStringReader(value);
 				fendavel.ConnectionStringPair pair = null;
 				fendavel.ConnectionStringWriter builder = new fendavel.ConnectionStringWriter();
@@ -1369,7 +1369,7 @@ namespace ZenraRa {
 		/// </summary>
 		public override void Clear() {
 			base.Clear();
-			PropertyManagerInternal.o();
+			PropertyManagerInternal.Clear();
 			_undocumentedProperties = null;
 			_userInputProperties = null;
 		}
@@ -1381,7 +1381,7 @@ namespace ZenraRa {
 		public override ICollection Keys {
 			get {
 				if (_validKeyWords == null) {
-					List<string> platformProperties = PropertyManagerInternal.A();
+					List<string> platformProperties = PropertyManagerInternal.GetSettableKeywords();
 					_validKeyWords = new ReadOnlyCollection<string>(platformProperties.ToArray());
 				}
 				return _validKeyWords;
@@ -1394,9 +1394,9 @@ namespace ZenraRa {
 			}
 			// Both removals must succeed for true to be returned. The base dictionary holds the
 			// display name, so a normalized key such as "authscheme" is removed under that name.
-			string displayName = PropertyManagerInternal.X(regex.Replace(key, string.Empty).ToLowerInvariant());
+			string displayName = PropertyManagerInternal.GetProperKeyword(regex.Replace(key, string.Empty).ToLowerInvariant());
 			key = string.IsNullOrEmpty(displayName) ? key : displayName;
-			if (base.Remove(key) && PropertyManagerInternal.N(key)) {
+			if (base.Remove(key) && PropertyManagerInternal.RemoveValue(key)) {
 				return true;
 			}
 			else {
@@ -1409,7 +1409,7 @@ namespace ZenraRa {
 		/// covers keys that were set with display names.
 		/// </summary>
 		public override bool ContainsKey(string keyword) {
-			if (PropertyManagerInternal.y(keyword)) {
+			if (PropertyManagerInternal.IsValidKeyword(keyword)) {
 				return true;
 			}
 			return base.ContainsKey(keyword);
@@ -1474,7 +1474,7 @@ namespace ZenraRa {
 			// becomes "maxlogfilesize".
 			key = regex.Replace(key, String.Empty).ToLowerInvariant();
 			value = null;				
-			if (PropertyManagerInternal.M(key, out value)) {
+			if (PropertyManagerInternal.TryGetValue(key, out value)) {
 				return true;
 			}
 			else if (ProviderUndocumentedPropertyList.Contains(key)) {
@@ -1675,8 +1675,8 @@ namespace ZenraRa {
 		/// </summary>
 		private bool TrySetValue(string key, object value) {
 			key = regex.Replace(key, String.Empty).ToLowerInvariant();
-			if (PropertyManagerInternal.N(key, value)) {
-				string pName = PropertyManagerInternal.X(key);
+			if (PropertyManagerInternal.SetValue(key, value)) {
+				string pName = PropertyManagerInternal.GetProperKeyword(key);
 				// If the manager accepts the value but returns no name for the key, the whole set
 				// is reported as failed.
 				if (vE.DZ(pName)) { return false; }
