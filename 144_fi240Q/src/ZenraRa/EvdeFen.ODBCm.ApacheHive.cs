@@ -43,7 +43,7 @@ namespace ZenraRa {
     internal PropertyManager PropertyManagerInternal {
       get {
         if (_platPropertyManager == null) {
-          _platPropertyManager = PropertyManager.F(null);
+          _platPropertyManager = PropertyManager.Create(null);
         }
 
         return _platPropertyManager;
@@ -92,7 +92,7 @@ namespace ZenraRa {
           base.ConnectionString = value; 
           return;
         } 
-        _platPropertyManager = PropertyManager.F(GetPlatform(value));
+        _platPropertyManager = PropertyManager.Create(GetPlatform(value));
 
         // Each parsed pair is written back through ConnectionStringWriter, so the string handed to the base is ConnectionStringWriter's
         // form of the input, not the raw text.
@@ -1880,7 +1880,7 @@ namespace ZenraRa {
     /// </summary>
     public override void Clear() {
       base.Clear();
-      PropertyManagerInternal.b();
+      PropertyManagerInternal.Clear();
       _undocumentedProperties = null;
       _userInputProperties = null;
     }
@@ -1894,7 +1894,7 @@ namespace ZenraRa {
     public override ICollection Keys {
       get {
         if (_validKeyWords == null) {
-          List<string> keywords = PropertyManagerInternal.t();
+          List<string> keywords = PropertyManagerInternal.GetSettableKeywords();
           _validKeyWords = new ReadOnlyCollection<string>(keywords.ToArray());
         }
         return _validKeyWords;
@@ -1910,9 +1910,9 @@ namespace ZenraRa {
       if (UndocumentedProperties.Remove(regex.Replace(key, string.Empty).ToLowerInvariant())) {
         return true;
       }
-      string displayName = PropertyManagerInternal.d(regex.Replace(key, string.Empty).ToLowerInvariant());
+      string displayName = PropertyManagerInternal.GetProperKeyword(regex.Replace(key, string.Empty).ToLowerInvariant());
       key = string.IsNullOrEmpty(displayName) ? key : displayName;
-      if (base.Remove(key) && PropertyManagerInternal.q(key)) {
+      if (base.Remove(key) && PropertyManagerInternal.RemoveValue(key)) {
         return true;
       }
       return false;
@@ -1924,7 +1924,7 @@ namespace ZenraRa {
     /// set in the base dictionary.
     /// </summary>
     public override bool ContainsKey(string keyword) {
-      if (PropertyManagerInternal.W(keyword)) {
+      if (PropertyManagerInternal.IsValidKeyword(keyword)) {
         return true;
       }
       return base.ContainsKey(keyword);
@@ -2002,7 +2002,7 @@ namespace ZenraRa {
     public override bool TryGetValue(string key, out object value) {
       key = ApacheHiveConnectionStringBuilder.regex.Replace(key, string.Empty).ToLowerInvariant();
       value = null;
-      if (PropertyManagerInternal.J(key, out value)) {
+      if (PropertyManagerInternal.TryGetValue(key, out value)) {
         return true;
       }
       else if (ProviderUndocumentedPropertyList.Contains(key)) {
@@ -2213,8 +2213,8 @@ namespace ZenraRa {
     /// </summary>
     private bool TrySetValue(string key, object value) {
       key = ApacheHiveConnectionStringBuilder.regex.Replace(key, string.Empty).ToLowerInvariant();
-      if (PropertyManagerInternal.q(key, value)) {
-        string normalizedkey = PropertyManagerInternal.d(key);
+      if (PropertyManagerInternal.SetValue(key, value)) {
+        string normalizedkey = PropertyManagerInternal.GetProperKeyword(key);
         // A name rejected by this check returns false even though the manager accepted the key, so
         // the indexer throws for it.
         if (jF.oI(normalizedkey)) {

@@ -163,7 +163,7 @@ namespace fi240Q {
         /// The platform names the set of settings; this provider has one set, so every platform
         /// gets it.
         /// </summary>
-        public static PropertyManager F(string platform) {
+        public static PropertyManager Create(string platform) {
             return new PropertyManager();
         }
 
@@ -183,7 +183,7 @@ namespace fi240Q {
         /// <summary>
         /// Puts every setting back to its default.
         /// </summary>
-        public void b() {
+        public void Clear() {
             for (int i = 0; i < Settings.GetLength(0); i++) {
                 Field(i).SetValue(this, Field(i).GetValue(Defaults));
             }
@@ -192,7 +192,7 @@ namespace fi240Q {
         /// <summary>
         /// The names of all settings, in the builder's order.
         /// </summary>
-        public List<string> t() {
+        public List<string> GetSettableKeywords() {
             List<string> names = new List<string>();
             for (int i = 0; i < Settings.GetLength(0); i++) {
                 names.Add(Settings[i, 0]);
@@ -203,18 +203,18 @@ namespace fi240Q {
         /// <summary>
         /// Puts the setting back to its default; false when no setting has that name.
         /// </summary>
-        public bool q(string key) {
+        public bool RemoveValue(string key) {
             int i = Find(key);
             if (i < 0) return false;
             Field(i).SetValue(this, Field(i).GetValue(Defaults));
             return true;
         }
 
-        public bool W(string key) {
+        public bool IsValidKeyword(string key) {
             return Find(key) >= 0;
         }
 
-        public bool J(string key, out object value) {
+        public bool TryGetValue(string key, out object value) {
             int i = Find(key);
             value = i < 0 ? null : Field(i).GetValue(this);
             return i >= 0;
@@ -225,7 +225,7 @@ namespace fi240Q {
         /// "false" for a flag, digits for a number. A null value gives "", false or 0. False when no
         /// setting has that name; a value that does not convert throws.
         /// </summary>
-        public bool q(string key, object value) {
+        public bool SetValue(string key, object value) {
             int i = Find(key);
             if (i < 0) return false;
             FieldInfo field = Field(i);
@@ -239,7 +239,7 @@ namespace fi240Q {
         /// The name the builder keeps the setting under, such as "Auth Scheme" for "authscheme"; null
         /// when no setting has that name.
         /// </summary>
-        public string d(string key) {
+        public string GetProperKeyword(string key) {
             int i = Find(key);
             return i < 0 ? null : Settings[i, 0];
         }
