@@ -78,7 +78,7 @@ namespace ruo200u
 					{
 						toCopy = count;
 					}
-					YXW.M(buffer, offset, this.G, this.l, toCopy);
+					SystemUtil.M(buffer, offset, this.G, this.l, toCopy);
 					this.l += toCopy;
 					if (this.l == 16)
 					{
@@ -101,7 +101,7 @@ namespace ruo200u
 						this.S.TransformBlock(block, 0, block.Length, block, 0);
 						this.B.UQ(block, 0, block.Length);
 					}
-					YXW.M(buffer, offset + wholeBlocks, this.G, 0, count % 16);
+					SystemUtil.M(buffer, offset + wholeBlocks, this.G, 0, count % 16);
 					this.l = count % 16;
 				}
 			}

@@ -233,12 +233,12 @@ internal class YnR
 			{
 				throw new YKM(101, "Unexpected end to extra data.");
 			}
-			YXW.M(extra, offset + 4, field, 0, field.Length);
+			SystemUtil.M(extra, offset + 4, field, 0, field.Length);
 			if (remove)
 			{
 				this.x = new byte[extra.Length - (field.Length + 4)];
-				YXW.M(extra, 0, this.x, 0, offset);
-				YXW.M(extra, offset + 4 + field.Length, this.x, offset, this.x.Length - offset);
+				SystemUtil.M(extra, 0, this.x, 0, offset);
+				SystemUtil.M(extra, offset + 4 + field.Length, this.x, offset, this.x.Length - offset);
 			}
 			return field;
 		}

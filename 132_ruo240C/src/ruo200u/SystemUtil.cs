@@ -5,7 +5,7 @@ namespace ruo200u
   /// <summary>
   /// Time and array copying helpers.
   /// </summary>
-  internal sealed class YXW
+  internal sealed class SystemUtil
   {
     internal static long v()
     {
