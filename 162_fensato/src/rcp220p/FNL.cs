@@ -1,6 +1,6 @@
 namespace rcp220p 
 {
-	internal sealed class FNL : FNi
+	internal sealed class FNL : ColumnEntry
 	{
 		/// <summary>
 		/// A path of exactly one part, the given key.

@@ -14,14 +14,14 @@ namespace rcp220p
         public static readonly int W = -1;
 
 		// Column mappings for the result set.
-		private FNi[] mappings;
+		private ColumnEntry[] mappings;
 
 		// The index to be used for dynamic columns.
 		private int dynamicIndex = W;
 
 		public FNS(int count)
 		{
-			mappings = new FNi[count];
+			mappings = new ColumnEntry[count];
 		}
 
 		/// <summary>
@@ -66,7 +66,7 @@ namespace rcp220p
 
 		public int v(int column)
 		{
-			FNi mapping = mappings[column];
+			ColumnEntry mapping = mappings[column];
 			int result;
 			if (mapping != null)
 			{
@@ -95,7 +95,7 @@ namespace rcp220p
 		/// </summary>
 		public object[] H(int column)
 		{
-			FNi mapping = mappings[column];
+			ColumnEntry mapping = mappings[column];
 			object[] result;
 			if (mapping != null)
 			{
@@ -114,7 +114,7 @@ namespace rcp220p
 		/// </summary>
 		public int G(int column)
 		{
-			FNi mapping = mappings[column];
+			ColumnEntry mapping = mappings[column];
 			int result;
 			if (mapping != null)
 			{

@@ -1,6 +1,6 @@
 namespace rcp220p 
 {
-	internal sealed class FNU : FNi
+	internal sealed class FNU : ColumnEntry
 	{
 		/// <summary>
 		/// A mapping with an empty path.

@@ -4,7 +4,7 @@ namespace rcp220p
 	/// One column mapping: a source index, a type, and a path that is empty unless a subclass sets
 	/// one.
 	/// </summary>
-	internal abstract class FNi
+	internal abstract class ColumnEntry
 	{
 		// Column index.
 		protected internal readonly int a;
@@ -13,7 +13,7 @@ namespace rcp220p
 		protected internal object[] y = new object[0];
 		protected internal object[] h = new object[0];
 
-		protected internal FNi(int index, int type)
+		protected internal ColumnEntry(int index, int type)
 		{
 			a        = index;
 			dataType = type;
