@@ -29,7 +29,7 @@ namespace rcp220p
 		/// </summary>
 		public void x(int column, int index, int type)
 		{
-			mappings[column] = new FNU(index, type);
+			mappings[column] = new DirectColumnEntry(index, type);
 		}
 
 		/// <summary>
