@@ -37,7 +37,7 @@ namespace rcp220p
 		/// </summary>
 		public void y(int column, int index, string key, int type)
 		{
-			mappings[column] = new FNL(index, type, key);
+			mappings[column] = new PathColumnEntry(index, type, key);
 		}
 
 		/// <summary>
@@ -45,7 +45,7 @@ namespace rcp220p
 		/// </summary>
 		public void k(int column, int index, string position, int type)
 		{
-			mappings[column] = new FNL(index, type, int.Parse(position));
+			mappings[column] = new PathColumnEntry(index, type, int.Parse(position));
 		}
 
 		/// <summary>
@@ -53,7 +53,7 @@ namespace rcp220p
 		/// </summary>
 		public void s(int column, int index, int type)
 		{
-			mappings[column] = new FNL(index, type, 0);
+			mappings[column] = new PathColumnEntry(index, type, 0);
 		}
 
 		/// <summary>
@@ -61,7 +61,7 @@ namespace rcp220p
 		/// </summary>
 		public void J(int column, int index, int type)
 		{
-			mappings[column] = new FNL(index, type, 1);
+			mappings[column] = new PathColumnEntry(index, type, 1);
 		}
 
 		public int v(int column)

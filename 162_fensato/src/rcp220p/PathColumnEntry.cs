@@ -1,11 +1,11 @@
 namespace rcp220p 
 {
-	internal sealed class FNL : ColumnEntry
+	internal sealed class PathColumnEntry : ColumnEntry
 	{
 		/// <summary>
 		/// A path of exactly one part, the given key.
 		/// </summary>
-		public FNL(int index, int type, object key) : base(index, type)
+		public PathColumnEntry(int index, int type, object key) : base(index, type)
 		{
 			h = new object[] {key};
 		}
