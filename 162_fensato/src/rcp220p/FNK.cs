@@ -9,7 +9,7 @@ namespace rcp220p
 		// Running row number.
 		private int rowNumber = 0;
 
-		public FNK(FhL owner, FNS mapping, string statement, FRX metadata) : base(owner, mapping, statement, metadata)
+		public FNK(FhL owner, ColumnMapping mapping, string statement, FRX metadata) : base(owner, mapping, statement, metadata)
 		{
 		}
 
@@ -25,7 +25,7 @@ namespace rcp220p
 				object[] path = this.g.H(column);
 
 				object value;
-				if (index == FNS.O)
+				if (index == ColumnMapping.O)
 				{
 					// The row number keeps running across pages for this instance and starts at 1.
 					value = ++rowNumber;

@@ -40,7 +40,7 @@ namespace rcp220p
 			WmV<WmN> expressions = base.R.qO();
 			
 			int flattenIndex = -1;
-			this.O = new FNS(expressions.m());
+			this.O = new ColumnMapping(expressions.m());
 			for (int index = 0; index < expressions.m(); index++)
 			{
 				WmN expression = expressions.W(index); // 表达式
@@ -50,7 +50,7 @@ namespace rcp220p
 				// while rows are expanded.
 				if ("_index".Equals(expression.v()))
                 {
-                    this.O.x(index, FNS.O, 9);
+                    this.O.x(index, ColumnMapping.O, 9);
                     continue;
 				}
 

@@ -12,7 +12,7 @@ namespace rcp220p
 		// The connection settings.
 		protected internal FhQ o;
 		// Column mapping for the result set.
-		protected internal FNS O;
+		protected internal ColumnMapping O;
 
 		// The generated query text.
 		protected internal TQN f = new TQN();
@@ -38,9 +38,9 @@ namespace rcp220p
 			return result;
 		}
 
-        public FNS H()
+        public ColumnMapping H()
         {
-            FNS result = O;
+            ColumnMapping result = O;
             return result;
         }
 

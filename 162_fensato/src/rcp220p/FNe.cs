@@ -7,7 +7,7 @@ namespace rcp220p
 	{
 		static internal byte[] ax;
 
-		public FNe(FhL owner, FNS mapping, string statement, FRX metadata) : base(owner, mapping, statement, metadata)
+		public FNe(FhL owner, ColumnMapping mapping, string statement, FRX metadata) : base(owner, mapping, statement, metadata)
 		{
 		}
 
@@ -54,7 +54,7 @@ namespace rcp220p
 
 					// The index marker yields a 1-based position within this collection; for
 					// example the third element gets 3.
-					if (index == FNS.O)
+					if (index == ColumnMapping.O)
 					{
 						value = (itemIndex + 1);
 					}

@@ -10,7 +10,7 @@ namespace rcp220p
 		private readonly bT tupleStrategy = bT.w;
 
 		// Column mapping for the result set.
-		protected internal readonly FNS g;
+		protected internal readonly ColumnMapping g;
 
 		// The values of the result set for this query.
 		private Wjh<object[]> rows = new Wjh<object[]>();
@@ -33,7 +33,7 @@ namespace rcp220p
 		// The current set of results.
 		private Fgy page;
 
-		protected internal FNm(FhL owner, FNS mapping, string statement, FRX metadata) 
+		protected internal FNm(FhL owner, ColumnMapping mapping, string statement, FRX metadata) 
 		{
 			connection   = owner;
 			g            = mapping;

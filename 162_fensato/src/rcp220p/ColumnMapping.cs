@@ -3,7 +3,7 @@ namespace rcp220p
 	/// <summary>
 	/// Maps each output column to a source index and an optional path inside a nested value.
 	/// </summary>
-	internal sealed class FNS
+	internal sealed class ColumnMapping
 	{
 		/// <summary>
 		/// Marker index for a column that takes the element's position rather than source data.
@@ -19,7 +19,7 @@ namespace rcp220p
 		// The index to be used for dynamic columns.
 		private int dynamicIndex = W;
 
-		public FNS(int count)
+		public ColumnMapping(int count)
 		{
 			mappings = new ColumnEntry[count];
 		}
