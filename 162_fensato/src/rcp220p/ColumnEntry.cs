@@ -7,29 +7,29 @@ namespace rcp220p
 	internal abstract class ColumnEntry
 	{
 		// Column index.
-		protected internal readonly int a;
+		protected internal readonly int sourceIndex;
 		private readonly int dataType;
 
 		protected internal object[] y = new object[0];
-		protected internal object[] h = new object[0];
+		protected internal object[] path = new object[0];
 
 		protected internal ColumnEntry(int index, int type)
 		{
-			a        = index;
+			sourceIndex        = index;
 			dataType = type;
 		}
 
-		public int v()
+		public int GetSourceIndex()
 		{
-			return a;
+			return sourceIndex;
 		}
 
-		public object[] k()
+		public object[] GetPath()
 		{
-			return h;
+			return path;
 		}
 
-		public int f()
+		public int GetDataType()
 		{
 			return dataType;
 		}

@@ -70,7 +70,7 @@ namespace rcp220p
 			int result;
 			if (mapping != null)
 			{
-				result = mapping.v();
+				result = mapping.GetSourceIndex();
 			}
 			else
 			{
@@ -99,7 +99,7 @@ namespace rcp220p
 			object[] result;
 			if (mapping != null)
 			{
-				result = mapping.k();
+				result = mapping.GetPath();
 			}
 			else
 			{
@@ -118,7 +118,7 @@ namespace rcp220p
 			int result;
 			if (mapping != null)
 			{
-				result = mapping.f();
+				result = mapping.GetDataType();
 			}
 			else
 			{

@@ -7,7 +7,7 @@ namespace rcp220p
 		/// </summary>
 		public PathColumnEntry(int index, int type, object key) : base(index, type)
 		{
-			h = new object[] {key};
+			path = new object[] {key};
 		}
 	}
 }
