@@ -34,7 +34,7 @@ namespace ZenraRa {
       ConnectionString = connString;
     }
 
-    rcp240Y.KX _platPropertyManager;
+    rcp240Y.PropertyManager _platPropertyManager;
     Dictionary<string, string> _undocumentedProperties;
     rcp240Y.Cba _userInputProperties;
 
@@ -43,11 +43,11 @@ namespace ZenraRa {
     /// replaces it with one built for the platform named in that string.
     /// </summary>
     [Browsable(false)]
-    internal rcp240Y.KX PropertyManagerInternal {
+    internal rcp240Y.PropertyManager PropertyManagerInternal {
       get
       {
         if (_platPropertyManager == null) {
-          _platPropertyManager = rcp240Y.KX.g(null);
+          _platPropertyManager = rcp240Y.PropertyManager.g(null);
         }
         return _platPropertyManager;
       }
@@ -89,7 +89,7 @@ namespace ZenraRa {
 
         // The property manager is rebuilt for the platform named in the new string before any
         // values are applied. Values held by the previous manager are discarded, not merged.
-        _platPropertyManager = rcp240Y.KX.g(GetPlatform(value));
+        _platPropertyManager = rcp240Y.PropertyManager.g(GetPlatform(value));
 
         XmlDataProvider.ConnectionStringReader connectionStringBuilder = new XmlDataProvider.ConnectionStringReader(value);
         XmlDataProvider.ConnectionStringComposer toUpd = new XmlDataProvider.ConnectionStringComposer();

@@ -7,7 +7,7 @@ namespace rcp240Y
     /// The settings behind CassandraConnectionStringBuilder, one field a setting, each starting at
     /// the default the builder declares.
     /// </summary>
-    internal sealed class KX : EvdeFen.BuilderSettings
+    internal sealed class PropertyManager : EvdeFen.BuilderSettings
     {
         internal bool aao, a, C, aar, T, aaw, aax, n, V, abc, abd, abg, abh, abi, abj, L, y, abm, abn, u;
         internal int t, aat, j, q, abe, m, abf, I, abk, abl;
@@ -41,14 +41,14 @@ namespace rcp240Y
             "lK=Views"
         };
 
-        private KX() : base(typeof(ZenraRa.CassandraConnectionStringBuilder), settings)
+        private PropertyManager() : base(typeof(ZenraRa.CassandraConnectionStringBuilder), settings)
         {
         }
 
         /// <summary>
         /// The platform name is not used: every platform has the same settings.
         /// </summary>
-        public static KX g(string platform) { return new KX(); }
+        public static PropertyManager g(string platform) { return new PropertyManager(); }
 
         public void Q() { ResetAll(); }
 
