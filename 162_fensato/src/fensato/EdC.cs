@@ -6,7 +6,7 @@ namespace fensato
 	/// <summary>
 	/// A single shared marker for tuple positions that were missing from the encoded value.
 	/// </summary>
-	sealed internal class EdC : EdI
+	sealed internal class EdC : DecodedValue
 	{
 		private EdC ()
 		{
@@ -27,10 +27,10 @@ namespace fensato
 
 
 
-		public static EdI e()
+		public static DecodedValue e()
 		{
 
-			EdI result = instance;
+			DecodedValue result = instance;
 
 			return result;
 

@@ -8,7 +8,7 @@ namespace fensato
     /// <summary>
     /// The decoded form of a set. The elements are kept in wire order.
     /// </summary>
-    internal sealed class EdT : EdI
+    internal sealed class EdT : DecodedValue
     {
 
         public object[] e;

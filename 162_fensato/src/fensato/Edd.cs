@@ -5,7 +5,7 @@ namespace fensato
 	/// <summary>
 	/// A single shared marker for a user-type field whose bytes were null.
 	/// </summary>
-	sealed internal class Edd : EdI
+	sealed internal class Edd : DecodedValue
 	{
 		public static readonly Edd V = new Edd();
 

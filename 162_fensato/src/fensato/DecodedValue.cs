@@ -5,9 +5,9 @@ namespace fensato
 	/// <summary>
 	/// Common base for the marker and set values that can appear among decoded values.
 	/// </summary>
-	abstract internal class EdI
+	abstract internal class DecodedValue
 	{
-		protected EdI()
+		protected DecodedValue()
 		{
 		}
 	}
