@@ -939,14 +939,14 @@ namespace fensato
                             EdN elmType = type.j(position);
 
                             // If the bytes run out early, the trailing positions are filled with
-                            // the EdC marker, so the array always has one slot per tuple element.
+                            // the MissingTupleElement marker, so the array always has one slot per tuple element.
                             if (!tupleInput.qk())
                             {
 
                                 for (int rest = position; rest < type.e(); rest++)
                                 {
 
-                                    elements3[rest] = EdC.e();
+                                    elements3[rest] = MissingTupleElement.e();
 
                                 }
 

@@ -6,14 +6,14 @@ namespace fensato
 	/// <summary>
 	/// A single shared marker for tuple positions that were missing from the encoded value.
 	/// </summary>
-	sealed internal class EdC : DecodedValue
+	sealed internal class MissingTupleElement : DecodedValue
 	{
-		private EdC ()
+		private MissingTupleElement ()
 		{
 		}
 
 
-		private static readonly EdC instance = new EdC();
+		private static readonly MissingTupleElement instance = new MissingTupleElement();
 
 
 
