@@ -901,9 +901,9 @@ namespace fensato
 
                                 byte[] attributeValue = ReadValue(udtInput, protocolVersion);
 
-                                // A field with null bytes is stored as the Edd.V marker, not as
+                                // A field with null bytes is stored as the NullFieldValue.V marker, not as
                                 // null, so it stays apart from a missing key.
-                                object value2 = Edd.V;
+                                object value2 = NullFieldValue.V;
 
                                 if (attributeValue != null)
                                 {

@@ -5,11 +5,11 @@ namespace fensato
 	/// <summary>
 	/// A single shared marker for a user-type field whose bytes were null.
 	/// </summary>
-	sealed internal class Edd : DecodedValue
+	sealed internal class NullFieldValue : DecodedValue
 	{
-		public static readonly Edd V = new Edd();
+		public static readonly NullFieldValue V = new NullFieldValue();
 
-		private Edd()
+		private NullFieldValue()
 		{
 
 		}
