@@ -12,10 +12,10 @@ namespace fensato {
         protected internal override void AddRows(VJI<object[]> rows, object[] source) {
             int collectionIndex = mapping.GetCollectionIndex();
             object[] elements = null;
-            // Lists and sets come as EdT, maps as EEV, and anything else is treated as an object
+            // Lists and sets come as DecodedSet, maps as EEV, and anything else is treated as an object
             // array.
-            if (source[collectionIndex] is EdT) {
-                elements = ((EdT)source[collectionIndex]).e;
+            if (source[collectionIndex] is DecodedSet) {
+                elements = ((DecodedSet)source[collectionIndex]).e;
             } else if (source[collectionIndex] is EEV) {
                 EEV map = (EEV)source[collectionIndex];
                 elements = new object[map.X()];

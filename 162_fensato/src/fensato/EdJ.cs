@@ -812,13 +812,13 @@ namespace fensato
 
                 case 34:
 
-                    // A set decodes to EdT and a list to a plain object array. Both read their
+                    // A set decodes to DecodedSet and a list to a plain object array. Both read their
                     // element type from slot 0 of the descriptor.
                     EJV setInput = new EJV(data);
 
                     int setCount = CheckCount(ReadCount(setInput, protocolVersion), data);
 
-                    EdT set = new EdT(setCount);
+                    DecodedSet set = new DecodedSet(setCount);
 
                     for (int setIndex = 0; setIndex < setCount; setIndex++)
                     {

@@ -8,14 +8,14 @@ namespace fensato
     /// <summary>
     /// The decoded form of a set. The elements are kept in wire order.
     /// </summary>
-    internal sealed class EdT : DecodedValue
+    internal sealed class DecodedSet : DecodedValue
     {
 
         public object[] e;
 
 
 
-        public EdT(int size)
+        public DecodedSet(int size)
         {
 
             e = new object[size];
