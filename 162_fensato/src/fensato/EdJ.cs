@@ -55,7 +55,7 @@ namespace fensato
 
 
 
-        private VJI<EdM> rows;
+        private VJI<DecodedRow> rows;
 
 
 
@@ -398,13 +398,13 @@ namespace fensato
 
             rowCount = input.qi();
 
-            rows = new VJI<EdM>();
+            rows = new VJI<DecodedRow>();
 
             for (int index = 0; index < rowCount; index++)
 
             {
 
-                rows.Add(new EdM(ReadRow(input)));
+                rows.Add(new DecodedRow(ReadRow(input)));
 
             }
 

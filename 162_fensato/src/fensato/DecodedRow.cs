@@ -8,7 +8,7 @@ namespace fensato
     /// <summary>
     /// One decoded row. The array is held as given, not copied.
     /// </summary>
-    internal class EdM
+    internal class DecodedRow
 
     {
 
@@ -18,7 +18,7 @@ namespace fensato
 
 
 
-        public EdM(object[] rowValues)
+        public DecodedRow(object[] rowValues)
 
         {
 
