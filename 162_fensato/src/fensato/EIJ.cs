@@ -724,7 +724,7 @@ namespace fensato
         /// UDT layout: keyspace, type name, field count, then for each field its name, type id and
         /// any nested type.
         /// </summary>
-        private static EdN L(EJW reader)
+        private static DataTypeDescriptor L(EJW reader)
         {
             // <type>[<type>...] 
             // Indicates the content type for rows.
@@ -733,14 +733,14 @@ namespace fensato
             int colsCount = reader.qR();
             string[] colsName = new string[colsCount];
             int[] optionIds = new int[colsCount];
-            EdN[] optionValues = new EdN[colsCount];
+            DataTypeDescriptor[] optionValues = new DataTypeDescriptor[colsCount];
             for (int i = 0; i < colsCount; i++)
             {
                 colsName[i] = r(reader);
                 optionIds[i] = reader.qR();
                 optionValues[i] = m(reader, optionIds[i]);
             }
-            var specVal = new EdN(ksName,
+            var specVal = new DataTypeDescriptor(ksName,
                             name, optionIds,
                             optionValues, colsName);
             return specVal;
@@ -749,7 +749,7 @@ namespace fensato
         /// Pass -1 to read the count from the stream, as tuples do; list, set and map pass a fixed
         /// 1 or 2.
         /// </summary>
-        private static EdN o(EJW reader, int n)
+        private static DataTypeDescriptor o(EJW reader, int n)
         {
             // [short] 
             // n, followed by n [option] representing the types of
@@ -759,13 +759,13 @@ namespace fensato
                 n = reader.qR();
             }
             var columnIds = new int[n];
-            var optionValues = new EdN[n];
+            var optionValues = new DataTypeDescriptor[n];
             for (int i = 0; i < n; i++)
             {
                 columnIds[i] = reader.qR();
                 optionValues[i] = m(reader, columnIds[i]);
             }
-            var specVal = new EdN(null, null,
+            var specVal = new DataTypeDescriptor(null, null,
                             columnIds, optionValues, null);
             return specVal;
         }
@@ -773,13 +773,13 @@ namespace fensato
         /// Reads nested type detail only for custom and compound types; simple types read nothing
         /// and give null.
         /// </summary>
-        public static EdN m(EJW reader, int optionId)
+        public static DataTypeDescriptor m(EJW reader, int optionId)
         {
             // If custom type, the type is followed by an immediate value.
             if (0 == optionId)
             {
                 var customType = r(reader);
-                var specVal = new EdN(customType);
+                var specVal = new DataTypeDescriptor(customType);
                 return specVal;
             }
             else if (32 == optionId || 34 == optionId)

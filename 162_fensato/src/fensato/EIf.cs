@@ -14,10 +14,10 @@ internal sealed class EIf:EId {
         }
 
         public override void xk() {
-            if(this.typeParser==null) { this.typeParser=new EIg(this.y);UserType[]types=this.h.xN();for(int i=0;i<types.Length;i++) { UserType type=types[i];typeParser.bD(type); } }String[]tableNames=this.h.xJ(); for(int t=0;t<tableNames.Length;t++) { String table=tableNames[t];EIX[]columns=this.h.yC(table);VJI<Mo>leaves=new VJI<Mo>();EEh<String>path=new EEh<String>();for(int c=0;c<columns.Length;c++) { EIX column=columns[c];path.e(column.V);EdN type=typeParser.b(column.a);int last=leaves.dH()-1;Flatten(EUN.V(column.a),type,path,leaves);if(type.e()==0) { leaves.AR(last+1).j=column.k; }path.e(); }columnsByTable.n(table,leaves.j(typeof(Mo))); }
+            if(this.typeParser==null) { this.typeParser=new EIg(this.y);UserType[]types=this.h.xN();for(int i=0;i<types.Length;i++) { UserType type=types[i];typeParser.bD(type); } }String[]tableNames=this.h.xJ(); for(int t=0;t<tableNames.Length;t++) { String table=tableNames[t];EIX[]columns=this.h.yC(table);VJI<Mo>leaves=new VJI<Mo>();EEh<String>path=new EEh<String>();for(int c=0;c<columns.Length;c++) { EIX column=columns[c];path.e(column.V);DataTypeDescriptor type=typeParser.b(column.a);int last=leaves.dH()-1;Flatten(EUN.V(column.a),type,path,leaves);if(type.e()==0) { leaves.AR(last+1).j=column.k; }path.e(); }columnsByTable.n(table,leaves.j(typeof(Mo))); }
         }
 
-        private void Flatten(int typeCode,EdN type,EEh<String>path,VJI<Mo>leaves) {
+        private void Flatten(int typeCode,DataTypeDescriptor type,EEh<String>path,VJI<Mo>leaves) {
             if((typeCode==32||typeCode==32||typeCode==34)&&flattenOptions.Count>0) { for(int i=0;i<flattenOptions.Count;i++) { path.e(String.Concat(i));Flatten(type.K(0),type.j(0),path,leaves);path.e(); } } else if(type.Q()==0) { Mo leaf=new Mo();leaf.V=typeCode;leaf.w=type.m();int depth=path.c();leaf.t=new String[depth];for(int i=0;i<depth;i++) { leaf.t[i]=path.c(i); }leaves.Add(leaf); } else { for(int i=0;i<type.e();i++) { String field=type.h(i);path.e(field);Flatten(type.K(i),type.j(i),path,leaves);path.e(); } }
         }
 

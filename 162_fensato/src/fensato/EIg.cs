@@ -4,13 +4,13 @@ using System;
 namespace fensato
 {
 	/// <summary>
-	/// Parses column type declarations into EdN descriptors and keeps a per-instance registry of
+	/// Parses column type declarations into DataTypeDescriptor descriptors and keeps a per-instance registry of
 	/// user-defined types, which frozen&lt;...&gt; can name.
 	/// </summary>
 	internal sealed class EIg
 	{
 		private string databaseName = null;
-		private OJM<string, EdN> userTypes = new OJM<string, EdN>();
+		private OJM<string, DataTypeDescriptor> userTypes = new OJM<string, DataTypeDescriptor>();
 
 		public EIg(string database)
 		{
@@ -21,9 +21,9 @@ namespace fensato
 		/// Parses one complete type declaration such as "map&lt;text,
 		/// frozen&lt;list&lt;int&gt;&gt;&gt;"; the whole string is read through a single VMJ.
 		/// </summary>
-		public EdN b(string str)
+		public DataTypeDescriptor b(string str)
 		{
-			EdN v = ParseType(new VMJ(str));
+			DataTypeDescriptor v = ParseType(new VMJ(str));
 			return v;
 		}
 
@@ -35,14 +35,14 @@ namespace fensato
 		private void AddUserType(UserType table)
 		{
 			int[] types = new int[table.C.Length];
-			EdN[] colTypes = new EdN[table.C.Length];
+			DataTypeDescriptor[] colTypes = new DataTypeDescriptor[table.C.Length];
 			string[] names = new string[table.C.Length];
 
 			for (int i = 0; i < table.C.Length; i++)
 			{
 				// Field types are parsed in the order given, so a field may name a user type only
 				// if that type was registered earlier.
-				EdN type = ParseType(new VMJ((string)table.B[i]));
+				DataTypeDescriptor type = ParseType(new VMJ((string)table.B[i]));
 				colTypes[i] = type;
 				// A field whose type has no code in bb, such as a user type or "empty", is stored
 				// as 0.
@@ -50,15 +50,15 @@ namespace fensato
 				names[i] = (string)table.C[i];
 			}
 
-			this.userTypes.n(table.b, new EdN(databaseName, table.b, types, colTypes, names));
+			this.userTypes.n(table.b, new DataTypeDescriptor(databaseName, table.b, types, colTypes, names));
 		}
 
-		private EdN ParseType(VMJ tk)
+		private DataTypeDescriptor ParseType(VMJ tk)
 		{
 			// U looks at the next token without taking it, so the native-type path can still read
 			// the name with o().
 			VMb t = tk.U();
-			EdN n;
+			DataTypeDescriptor n;
 
 			if ("tuple".Equals(t.h))
 			{
@@ -104,10 +104,10 @@ namespace fensato
 			return n;
 		}
 
-		private EdN ParseNativeType(VMJ tk)
+		private DataTypeDescriptor ParseNativeType(VMJ tk)
 		{
 			VMb t = tk.o();
-			EdN z = GetNativeType(t.h);
+			DataTypeDescriptor z = GetNativeType(t.h);
 
 			if (z == null)
 			{
@@ -115,11 +115,11 @@ namespace fensato
 				throw new Exception(t + " is not native type.");
 			}
 
-			EdN n = z;
+			DataTypeDescriptor n = z;
 			return n;
 		}
 
-		private EdN ParseFrozen(VMJ tk)
+		private DataTypeDescriptor ParseFrozen(VMJ tk)
 		{
 			tk.e("<");
 			VMb t = tk.U();
@@ -131,17 +131,17 @@ namespace fensato
 			{
 				tk.o();
 				tk.e(">");
-				EdN z = userTypes.m(t.h);
-				EdN n = z;
+				DataTypeDescriptor z = userTypes.m(t.h);
+				DataTypeDescriptor n = z;
 				return n;
 			}
 
 			else
 			{
-				EdN type = ParseType(tk);
+				DataTypeDescriptor type = ParseType(tk);
 				tk.e(">");
 
-				EdN n = type;
+				DataTypeDescriptor n = type;
 				return n;
 			}
 		}
@@ -151,157 +151,157 @@ namespace fensato
 		/// match uses each descriptor's m(), which is compared with the name exactly, case
 		/// included.
 		/// </summary>
-		private EdN GetNativeType(string cass_type)
+		private DataTypeDescriptor GetNativeType(string cass_type)
 		{
 			if (AsciiType.m().Equals(cass_type))
 			{
-				EdN n = AsciiType;
+				DataTypeDescriptor n = AsciiType;
 				return n;
 			}
 
 			else
 			if (BigintType.m().Equals(cass_type))
 			{
-				EdN n = BigintType;
+				DataTypeDescriptor n = BigintType;
 				return n;
 			}
 
 			else
 			if (BlobType.m().Equals(cass_type))
 			{
-				EdN n = BlobType;
+				DataTypeDescriptor n = BlobType;
 				return n;
 			}
 
 			else
 			if (BooleanType.m().Equals(cass_type))
 			{
-				EdN n = BooleanType;
+				DataTypeDescriptor n = BooleanType;
 				return n;
 			}
 
 			else
 			if (CounterType.m().Equals(cass_type))
 			{
-				EdN n = CounterType;
+				DataTypeDescriptor n = CounterType;
 				return n;
 			}
 
 			else
 			if (DateType.m().Equals(cass_type))
 			{
-				EdN n = DateType;
+				DataTypeDescriptor n = DateType;
 				return n;
 			}
 
 			else
 			if (DecimalType.m().Equals(cass_type))
 			{
-				EdN n = DecimalType;
+				DataTypeDescriptor n = DecimalType;
 				return n;
 			}
 
 			else
 			if (DoubleType.m().Equals(cass_type))
 			{
-				EdN n = DoubleType;
+				DataTypeDescriptor n = DoubleType;
 				return n;
 			}
 
 			else
 			if (FloatType.m().Equals(cass_type))
 			{
-				EdN n = FloatType;
+				DataTypeDescriptor n = FloatType;
 				return n;
 			}
 
 			else
 			if (InetType.m().Equals(cass_type))
 			{
-				EdN n = InetType;
+				DataTypeDescriptor n = InetType;
 				return n;
 			}
 
 			else
 			if (IntType.m().Equals(cass_type))
 			{
-				EdN n = IntType;
+				DataTypeDescriptor n = IntType;
 				return n;
 			}
 
 			else
 			if (SmallintType.m().Equals(cass_type))
 			{
-				EdN n = SmallintType;
+				DataTypeDescriptor n = SmallintType;
 				return n;
 			}
 
 			else
 			if (TextType.m().Equals(cass_type))
 			{
-				EdN n = TextType;
+				DataTypeDescriptor n = TextType;
 				return n;
 			}
 
 			else
 			if (TimeType.m().Equals(cass_type))
 			{
-				EdN n = TimeType;
+				DataTypeDescriptor n = TimeType;
 				return n;
 			}
 
 			else
 			if (TimestampType.m().Equals(cass_type))
 			{
-				EdN n = TimestampType;
+				DataTypeDescriptor n = TimestampType;
 				return n;
 			}
 
 			else
 			if (TimeuuidType.m().Equals(cass_type))
 			{
-				EdN n = TimeuuidType;
+				DataTypeDescriptor n = TimeuuidType;
 				return n;
 			}
 
 			else
 			if (TinyintType.m().Equals(cass_type))
 			{
-				EdN n = TinyintType;
+				DataTypeDescriptor n = TinyintType;
 				return n;
 			}
 
 			else
 			if (UuidType.m().Equals(cass_type))
 			{
-				EdN n = UuidType;
+				DataTypeDescriptor n = UuidType;
 				return n;
 			}
 			else
 			if (VarcharType.m().Equals(cass_type))
 			{
-				EdN n = VarcharType;
+				DataTypeDescriptor n = VarcharType;
 				return n;
 			}
 
 			else
 			if (VarintType.m().Equals(cass_type))
 			{
-				EdN n = VarintType;
+				DataTypeDescriptor n = VarintType;
 				return n;
 			}
 
 			else
 			if (EmptyType.m().Equals(cass_type))
 			{
-				EdN n = EmptyType;
+				DataTypeDescriptor n = EmptyType;
 				return n;
 			}
 
 			else
 			if (DurationType.m().Equals(cass_type))
 			{
-				EdN n = DurationType;
+				DataTypeDescriptor n = DurationType;
 				return n;
 			}
 
@@ -311,12 +311,12 @@ namespace fensato
 			}
 		}
 
-		private EdN ParseTuple(VMJ tk)
+		private DataTypeDescriptor ParseTuple(VMJ tk)
 		{
 			tk.e("<");
 
-			VJI<EdN> v = new VJI<EdN>();
-			EdN type;
+			VJI<DataTypeDescriptor> v = new VJI<DataTypeDescriptor>();
+			DataTypeDescriptor type;
 			VMb t;
 
 			// Reads one or more element types separated by commas. An empty "tuple<>" fails,
@@ -340,12 +340,12 @@ namespace fensato
 			tk.e(">");
 
 			int[] types = new int[v.dH()];
-			EdN[] colTypes = new EdN[v.dH()];
+			DataTypeDescriptor[] colTypes = new DataTypeDescriptor[v.dH()];
 			string[] names = new string[v.dH()];
 
 			for (int i = 0; i < v.dH(); i++)
 			{
-				EdN e = v.AR(i);
+				DataTypeDescriptor e = v.AR(i);
 				colTypes[i] = e;
 				types[i] = bb(e.m());
 				// Tuple elements have no names of their own, so each one is named by its type
@@ -353,41 +353,41 @@ namespace fensato
 				names[i] = e.m();
 			}
 
-			EdN n = new EdN(databaseName, "tuple", types, colTypes, names);
+			DataTypeDescriptor n = new DataTypeDescriptor(databaseName, "tuple", types, colTypes, names);
 			return n;
 		}
 
-		private EdN ParseList(VMJ tk)
+		private DataTypeDescriptor ParseList(VMJ tk)
 		{
 			tk.e("<");
-			EdN type = ParseType(tk);
+			DataTypeDescriptor type = ParseType(tk);
 			tk.e(">");
 
-			EdN n = new EdN(databaseName, "list", new int[]{ bb(type.m()) }, new EdN[]{ type }, null);
+			DataTypeDescriptor n = new DataTypeDescriptor(databaseName, "list", new int[]{ bb(type.m()) }, new DataTypeDescriptor[]{ type }, null);
 			return n;
 		}
 
-		private EdN ParseSet(VMJ tk)
+		private DataTypeDescriptor ParseSet(VMJ tk)
 		{
 			tk.e("<");
-			EdN type = ParseType(tk);
+			DataTypeDescriptor type = ParseType(tk);
 			tk.e(">");
 
-			EdN n = new EdN(databaseName, "set", new int[]{ bb(type.m()) }, new EdN[]{ type }, null);
+			DataTypeDescriptor n = new DataTypeDescriptor(databaseName, "set", new int[]{ bb(type.m()) }, new DataTypeDescriptor[]{ type }, null);
 			return n;
 		}
 
-		private EdN ParseMap(VMJ tk)
+		private DataTypeDescriptor ParseMap(VMJ tk)
 		{
 			tk.e("<");
 			// Map keys go through ParseNativeType, so a collection or frozen key such as
 			// map<frozen<list<int>>, int> throws.
-			EdN key = ParseNativeType(tk);
+			DataTypeDescriptor key = ParseNativeType(tk);
 			tk.e(",");
-			EdN val = ParseType(tk);
+			DataTypeDescriptor val = ParseType(tk);
 			tk.e(">");
 
-			EdN n = new EdN(databaseName, "map", new int[]{ bb(key.m()), bb(val.m()) }, new EdN[]{ key, val }, null);
+			DataTypeDescriptor n = new DataTypeDescriptor(databaseName, "map", new int[]{ bb(key.m()), bb(val.m()) }, new DataTypeDescriptor[]{ key, val }, null);
 			return n;
 		}
 
@@ -554,27 +554,27 @@ namespace fensato
 		/// Native descriptors are shared by every instance and every parse, so callers must not
 		/// change them.
 		/// </summary>
-		private static readonly EdN AsciiType = new EdN("ascii");
-		private static readonly EdN BigintType = new EdN("bigint");
-		private static readonly EdN BlobType = new EdN("blob");
-		private static readonly EdN BooleanType = new EdN("boolean");
-		private static readonly EdN CounterType = new EdN("counter");
-		private static readonly EdN DateType = new EdN("date");
-		private static readonly EdN DecimalType = new EdN("decimal");
-		private static readonly EdN DoubleType = new EdN("double");
-		private static readonly EdN FloatType = new EdN("float");
-		private static readonly EdN InetType = new EdN("inet");
-		private static readonly EdN IntType = new EdN("int");
-		private static readonly EdN SmallintType = new EdN("smallint");
-		private static readonly EdN TextType = new EdN("text");
-		private static readonly EdN TimeType = new EdN("time");
-		private static readonly EdN TimestampType = new EdN("timestamp");
-		private static readonly EdN TimeuuidType = new EdN("timeuuid");
-		private static readonly EdN TinyintType = new EdN("tinyint");
-		private static readonly EdN UuidType = new EdN("uuid");
-		private static readonly EdN VarcharType = new EdN("varchar");
-		private static readonly EdN VarintType = new EdN("varint");
-		private static readonly EdN EmptyType = new EdN("empty");
-		private static readonly EdN DurationType = new EdN("duration");
+		private static readonly DataTypeDescriptor AsciiType = new DataTypeDescriptor("ascii");
+		private static readonly DataTypeDescriptor BigintType = new DataTypeDescriptor("bigint");
+		private static readonly DataTypeDescriptor BlobType = new DataTypeDescriptor("blob");
+		private static readonly DataTypeDescriptor BooleanType = new DataTypeDescriptor("boolean");
+		private static readonly DataTypeDescriptor CounterType = new DataTypeDescriptor("counter");
+		private static readonly DataTypeDescriptor DateType = new DataTypeDescriptor("date");
+		private static readonly DataTypeDescriptor DecimalType = new DataTypeDescriptor("decimal");
+		private static readonly DataTypeDescriptor DoubleType = new DataTypeDescriptor("double");
+		private static readonly DataTypeDescriptor FloatType = new DataTypeDescriptor("float");
+		private static readonly DataTypeDescriptor InetType = new DataTypeDescriptor("inet");
+		private static readonly DataTypeDescriptor IntType = new DataTypeDescriptor("int");
+		private static readonly DataTypeDescriptor SmallintType = new DataTypeDescriptor("smallint");
+		private static readonly DataTypeDescriptor TextType = new DataTypeDescriptor("text");
+		private static readonly DataTypeDescriptor TimeType = new DataTypeDescriptor("time");
+		private static readonly DataTypeDescriptor TimestampType = new DataTypeDescriptor("timestamp");
+		private static readonly DataTypeDescriptor TimeuuidType = new DataTypeDescriptor("timeuuid");
+		private static readonly DataTypeDescriptor TinyintType = new DataTypeDescriptor("tinyint");
+		private static readonly DataTypeDescriptor UuidType = new DataTypeDescriptor("uuid");
+		private static readonly DataTypeDescriptor VarcharType = new DataTypeDescriptor("varchar");
+		private static readonly DataTypeDescriptor VarintType = new DataTypeDescriptor("varint");
+		private static readonly DataTypeDescriptor EmptyType = new DataTypeDescriptor("empty");
+		private static readonly DataTypeDescriptor DurationType = new DataTypeDescriptor("duration");
 	}
 }

@@ -492,7 +492,7 @@ namespace fensato
 
                 int typeCode = input.qR();
 
-                EdN type = EIJ.m(input, typeCode);
+                DataTypeDescriptor type = EIJ.m(input, typeCode);
 
                 result.Add(new EIQ(keyspaceName, tableName, columnName, typeCode, null, type));
 
@@ -582,7 +582,7 @@ namespace fensato
 
                 int typeCode = input.qR();
 
-                EdN type = EIJ.m(input, typeCode);
+                DataTypeDescriptor type = EIJ.m(input, typeCode);
 
                 result.Add(new EIQ(keyspaceName, tableName, columnName, typeCode, null, type));
 
@@ -676,7 +676,7 @@ namespace fensato
         /// Maps a protocol type code to a value. Collections, user types and tuples call back in
         /// for each element, using the element code and type taken from the type descriptor.
         /// </summary>
-        private static object DecodeValue(byte protocolVersion, byte[] data, int typeCode, EdN type)
+        private static object DecodeValue(byte protocolVersion, byte[] data, int typeCode, DataTypeDescriptor type)
         {
 
             switch (typeCode)
@@ -897,7 +897,7 @@ namespace fensato
 
                                 int attributeInd = type.K(fieldIndex);
 
-                                EdN elementType = type.j(fieldIndex);
+                                DataTypeDescriptor elementType = type.j(fieldIndex);
 
                                 byte[] attributeValue = ReadValue(udtInput, protocolVersion);
 
@@ -936,7 +936,7 @@ namespace fensato
 
                             int ind = type.K(position);
 
-                            EdN elmType = type.j(position);
+                            DataTypeDescriptor elmType = type.j(position);
 
                             // If the bytes run out early, the trailing positions are filled with
                             // the MissingTupleElement marker, so the array always has one slot per tuple element.

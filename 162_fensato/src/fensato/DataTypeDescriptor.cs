@@ -9,7 +9,7 @@ namespace fensato
     /// Describes a type. It holds parallel arrays of element type codes, element descriptors and,
     /// for user types, field names.
     /// </summary>
-    internal class EdN
+    internal class DataTypeDescriptor
 
     {
 
@@ -31,11 +31,11 @@ namespace fensato
 
 
 
-        private readonly EdN[] elementTypes;
+        private readonly DataTypeDescriptor[] elementTypes;
 
 
 
-        public EdN(string javaName) : this(null, javaName, new int[0], new EdN[0], null)
+        public DataTypeDescriptor(string javaName) : this(null, javaName, new int[0], new DataTypeDescriptor[0], null)
 
         {
 
@@ -47,7 +47,7 @@ namespace fensato
         /// The elements array, and attributes when given, must be at least as long as codes. Their
         /// entries are copied only up to that length.
         /// </summary>
-        public EdN(string typeLabel, string javaName, int[] codes, EdN[] elements, string[] attributes)
+        public DataTypeDescriptor(string typeLabel, string javaName, int[] codes, DataTypeDescriptor[] elements, string[] attributes)
 
         {
 
@@ -59,7 +59,7 @@ namespace fensato
 
             typeCodes = new int[count];
 
-            elementTypes = new EdN[count];
+            elementTypes = new DataTypeDescriptor[count];
 
             if (attributes != null)
             {
@@ -131,7 +131,7 @@ namespace fensato
 
 
 
-        public EdN j(int index)
+        public DataTypeDescriptor j(int index)
 
         {
 
