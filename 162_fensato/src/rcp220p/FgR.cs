@@ -1,10 +1,10 @@
 namespace rcp220p {
-  internal sealed class FgR : FgP {
+  internal sealed class FgR : DecodedValue {
     public override string ToString ( ) {
       return "None";
     }
-    public static FgP aZ ( ) {
-      FgP value = instance;
+    public static DecodedValue aZ ( ) {
+      DecodedValue value = instance;
       return value;
     }
     private static readonly FgR instance = new FgR ( );

@@ -1,5 +1,5 @@
 namespace rcp220p {
-  internal sealed class Fgh : FgP {
+  internal sealed class Fgh : DecodedValue {
     public object[] k;
     public Fgh ( int size ){
       k = new object[size];

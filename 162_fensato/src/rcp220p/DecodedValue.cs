@@ -1,0 +1,4 @@
+namespace rcp220p {
+  internal abstract class DecodedValue {
+  }
+}

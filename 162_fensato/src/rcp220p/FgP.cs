@@ -1,4 +1,0 @@
-namespace rcp220p {
-  internal abstract class FgP {
-  }
-}
