@@ -564,10 +564,10 @@ namespace rcp220p {
             Fgm elementInfo = typeInfo . k ( index );
             bool hasMore = elements . hC ( );
             if ( !hasMore ) {
-              // When the bytes run out early, each remaining element is filled with the shared FgR
+              // When the bytes run out early, each remaining element is filled with the shared MissingTupleElement
               // marker rather than null.
               for ( int rest = index; rest < typeInfo . T ( ); rest++ ) {
-                tuple [ rest ] = FgR . aZ ( );
+                tuple [ rest ] = MissingTupleElement . aZ ( );
               }
 
               break;

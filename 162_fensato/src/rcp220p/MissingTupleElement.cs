@@ -1,5 +1,5 @@
 namespace rcp220p {
-  internal sealed class FgR : DecodedValue {
+  internal sealed class MissingTupleElement : DecodedValue {
     public override string ToString ( ) {
       return "None";
     }
@@ -7,8 +7,8 @@ namespace rcp220p {
       DecodedValue value = instance;
       return value;
     }
-    private static readonly FgR instance = new FgR ( );
-    private FgR ( ) {
+    private static readonly MissingTupleElement instance = new MissingTupleElement ( );
+    private MissingTupleElement ( ) {
     }
   }
 }
