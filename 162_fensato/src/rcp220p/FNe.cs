@@ -18,9 +18,9 @@ namespace rcp220p
 
 			// A list gives its elements. A map gives [key, value] pairs in the order of its key
 			// iterator. Anything else is cast to an array, and a null array gives no rows.
-			if (source[collectionIndex] is Fgh)
+			if (source[collectionIndex] is DecodedSet)
 			{
-				items = ((Fgh) source[collectionIndex]).k;
+				items = ((DecodedSet) source[collectionIndex]).k;
 			} 
 			else if (source[collectionIndex] is TXQ)
 			{

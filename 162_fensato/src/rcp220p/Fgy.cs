@@ -487,7 +487,7 @@ namespace rcp220p {
         // Protocol versions below 3 use short sizes and short-length elements; version 3 and above
         // use ints for both.
         int size = ReadCollectionSize ( elements, protocolVersion );
-        Fgh set = new Fgh ( size );
+        DecodedSet set = new DecodedSet ( size );
         for ( int index = 0; index < size; index++ ) {
           byte[] item = ReadCollectionElement ( elements, protocolVersion );
           // A set stores its elements in the order they arrive and removes no duplicates.
