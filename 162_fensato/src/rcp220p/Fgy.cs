@@ -13,7 +13,7 @@ namespace rcp220p {
     private int rowCount;
     private int currentRow;
     private FPz reader;
-    private Wjh<Fgj> rows;
+    private Wjh<DecodedRow> rows;
     private FNP schemaChange = null;
     private byte[] preparedId = null;
     private object syncRoot = new object ( );
@@ -189,10 +189,10 @@ namespace rcp220p {
       // Metadata must be read first, because ReadRow sizes and decodes each row from columns.
       columns = ReadRowsMetadata ( stream );
       rowCount = stream . aX ( );
-      rows = new Wjh<Fgj> ( );
+      rows = new Wjh<DecodedRow> ( );
       // int32_t count is the number of records in this result
       for ( int row = 0; row < rowCount; row++ ) {
-        rows . Add ( new Fgj ( this . ReadRow ( stream ) ) );
+        rows . Add ( new DecodedRow ( this . ReadRow ( stream ) ) );
       }
     }
     private FRb[] ReadRowsMetadata ( FPz stream ) {

@@ -1,7 +1,7 @@
 namespace rcp220p {
   // Holds one record of a CassResult
-  internal class Fgj {
-    public Fgj ( object[] values ) {
+  internal class DecodedRow {
+    public DecodedRow ( object[] values ) {
       this . values = values;
     }
     private object[] values;
