@@ -242,7 +242,7 @@ namespace rcp220p {
 
           string columnName = Fjy . m ( stream );
           int typeCode = stream . aY ( );
-          Fgm typeInfo = Fjy . gh ( stream, typeCode );
+          DataTypeDescriptor typeInfo = Fjy . gh ( stream, typeCode );
           list . Add ( new FRb ( columnKeyspace, columnTable, columnName, typeCode, null, typeInfo ) );
         }
 
@@ -299,7 +299,7 @@ namespace rcp220p {
 
         string columnName = Fjy . m ( stream );
         int typeCode = stream . aY ( );
-        Fgm typeInfo = Fjy . gh ( stream, typeCode );
+        DataTypeDescriptor typeInfo = Fjy . gh ( stream, typeCode );
         list . Add ( new FRb ( columnKeyspace, columnTable, columnName, typeCode, null, typeInfo ) );
       }
 
@@ -338,7 +338,7 @@ namespace rcp220p {
     /// Turns one value's bytes into an object according to its type code. Collections, UDTs and
     /// tuples call it again for each element, using the child type info.
     /// </summary>
-    private static object DecodeValue ( byte protocolVersion, byte[] data, int typeCode, Fgm typeInfo ) {
+    private static object DecodeValue ( byte protocolVersion, byte[] data, int typeCode, DataTypeDescriptor typeInfo ) {
       // detect appropriate results casting for different data types
       object result;
       switch ( typeCode ) {
@@ -541,7 +541,7 @@ namespace rcp220p {
             bool noName = Pg . Ti ( fieldName );
             if ( !noName ) {
               int fieldType = typeInfo . A ( index );
-              Fgm fieldInfo = typeInfo . k ( index );
+              DataTypeDescriptor fieldInfo = typeInfo . k ( index );
               byte[] item = ReadCollectionElement ( fields, protocolVersion );
               udt . gq ( fieldName, DecodeValue ( protocolVersion, item, fieldType, fieldInfo ) );
             }
@@ -561,7 +561,7 @@ namespace rcp220p {
         if ( !noInfo ) {
           for ( int index = 0; index < typeInfo . T ( ); index++ ) {
             int elementType = typeInfo . A ( index );
-            Fgm elementInfo = typeInfo . k ( index );
+            DataTypeDescriptor elementInfo = typeInfo . k ( index );
             bool hasMore = elements . hC ( );
             if ( !hasMore ) {
               // When the bytes run out early, each remaining element is filled with the shared MissingTupleElement

@@ -1,24 +1,24 @@
 namespace rcp220p {
   // collection of column metadata, consists of a collection of child type info
-  internal class Fgm {
+  internal class DataTypeDescriptor {
     private readonly string keyspace; // column keyspace
     private readonly string typeName; // type name
     private readonly int childCount; // total child number
     private readonly int[] childTypes; // child type codes
     private readonly string[] fieldNames;
-    private readonly Fgm[] children; // list of sub type info
+    private readonly DataTypeDescriptor[] children; // list of sub type info
     /// <summary>
     /// A leaf type has no children and no field names.
     /// </summary>
-    public Fgm ( string typeName )
-      : this ( null, typeName, new int[0], new Fgm[0], null ) {
+    public DataTypeDescriptor ( string typeName )
+      : this ( null, typeName, new int[0], new DataTypeDescriptor[0], null ) {
     }
-    public Fgm ( string keyspace, string typeName, int[] types, Fgm[] subTypes, string[] names ) {
+    public DataTypeDescriptor ( string keyspace, string typeName, int[] types, DataTypeDescriptor[] subTypes, string[] names ) {
       this . keyspace = keyspace;
       this . typeName = typeName;
       childCount = types . Length;
       this . childTypes = new int[childCount];
-      children = new Fgm[childCount];
+      children = new DataTypeDescriptor[childCount];
       bool noNames = names == null;
       if ( !noNames ) {
         fieldNames = new string[childCount];
@@ -49,7 +49,7 @@ namespace rcp220p {
     }
 
     // sub type info
-    public Fgm k ( int index ) {
+    public DataTypeDescriptor k ( int index ) {
       return children [ index ];
     }
     /// <summary>
