@@ -15,10 +15,10 @@ internal static void y(Ic settings, HHg registry )
    int port = nR.y(settings.IH("port"), 9042);
    HLS parser = new HLS(server, port);
     parser.L();
-   HHz[] nodes = parser.i();
+   ServerAddress[] nodes = parser.i();
    int index = 0;
 while (index < nodes.Length){
-HHz node = nodes[index];
+ServerAddress node = nodes[index];
    HHI info = HHI.L(settings, node.M, node.C);
     string key = HHy.f(node.M, node.C);
 HHy entry = registry.S(key);

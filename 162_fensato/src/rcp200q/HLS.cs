@@ -2,7 +2,7 @@ using System;
 namespace rcp200q {
 internal sealed class HLS 	
 {	
-private HHz[] nodes;
+private ServerAddress[] nodes;
 private readonly string servers;
 private readonly int defaultPort;
 
@@ -13,7 +13,7 @@ public HLS(string serverList, int port)
 }public void L()
 {
  string[] entries = nR.lr(this.servers, ",");
- nodes = new HHz[entries.Length];
+ nodes = new ServerAddress[entries.Length];
  int index = 0;
 while (index < entries.Length){
  string entry = entries[index];
@@ -75,18 +75,18 @@ break;
 }
 pos++;
 }
-HHz node;
+ServerAddress node;
 if (portText.y() > 0 ){
-node = new HHz(host.ToString(), int.Parse(portText.ToString()));
+node = new ServerAddress(host.ToString(), int.Parse(portText.ToString()));
 }else{
-node = new HHz(host.ToString(), this.defaultPort);
+node = new ServerAddress(host.ToString(), this.defaultPort);
 }
   nodes[index] = node;
 index++;
 }}
-internal HHz[] i()
+internal ServerAddress[] i()
 {
-  HHz[] result = this.nodes;
+  ServerAddress[] result = this.nodes;
 return result;
 }
 }

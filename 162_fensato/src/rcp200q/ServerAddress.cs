@@ -1,10 +1,10 @@
 namespace rcp200q {
-internal sealed class HHz 	
+internal sealed class ServerAddress 	
 {	
 public readonly string M;
 public readonly int C;
 
-public HHz(string host, int port)
+public ServerAddress(string host, int port)
 {
     this.M = host;
     this.C = port;
