@@ -23,7 +23,7 @@ namespace ZenraRa
 		/// Holds the typed values. It is replaced whenever a non-empty connection string is
 		/// assigned.
 		/// </summary>
-		private alviNor.Rj _platPropertyManager;
+		private alviNor.PropertyManager _platPropertyManager;
 
 		/// <summary>
 		/// Holds hidden pass-through options by lowercase key as plain text.
@@ -62,7 +62,7 @@ namespace ZenraRa
 		/// Hidden from the property grid because it is an internal handle, not a user option.
 		/// </summary>
 		[Browsable(false)]
-		internal alviNor.Rj PropertyManagerInternal
+		internal alviNor.PropertyManager PropertyManagerInternal
 		{
 			get
 			{
@@ -70,7 +70,7 @@ namespace ZenraRa
 				// setters also work on a builder built from an empty string.
 				if (_platPropertyManager == null)
 				{
-					_platPropertyManager = alviNor.Rj.T(null);
+					_platPropertyManager = alviNor.PropertyManager.T(null);
 				}
 				return _platPropertyManager;
 			}
@@ -121,7 +121,7 @@ namespace ZenraRa
 				// The platform is derived from the raw text before parsing, so the property
 				// manager for that platform is in place before any pair is read. Every assignment
 				// replaces the manager, which drops all typed values set earlier.
-				_platPropertyManager = alviNor.Rj.T(GetPlatform(value));
+				_platPropertyManager = alviNor.PropertyManager.T(GetPlatform(value));
 				alviNor.ConnectionStringReader parser = new alviNor.ConnectionStringReader(value);
 				alviNor.ConnectionStringWriter builder = new alviNor.ConnectionStringWriter();
 				alviNor.ConnectionStringPair pair;

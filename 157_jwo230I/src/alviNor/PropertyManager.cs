@@ -11,7 +11,7 @@ namespace alviNor {
     /// without spaces, in any case ("Auth Scheme", "authscheme"); the builder's typed properties
     /// read and write the fields themselves.
     /// </summary>
-    internal sealed class Rj {
+    internal sealed class PropertyManager {
         internal string i = "OAuth";
         internal bool E = false;
         internal string N = "";
@@ -149,15 +149,15 @@ namespace alviNor {
             { "WSDLURL", "sV" }, { "WSDL Version", "sF" }
         };
 
-        private static readonly Rj Defaults = new Rj();
+        private static readonly PropertyManager Defaults = new PropertyManager();
         private static readonly Regex Spaces = new Regex(@"\s+");
 
         /// <summary>
         /// The platform names the set of settings; this provider has one set, so every platform
         /// gets it.
         /// </summary>
-        public static Rj T(string platform) {
-            return new Rj();
+        public static PropertyManager T(string platform) {
+            return new PropertyManager();
         }
 
         private static int Find(string key) {
@@ -170,7 +170,7 @@ namespace alviNor {
         }
 
         private static FieldInfo Field(int i) {
-            return typeof(Rj).GetField(Settings[i, 1], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            return typeof(PropertyManager).GetField(Settings[i, 1], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
         }
 
         /// <summary>
