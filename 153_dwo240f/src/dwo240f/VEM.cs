@@ -3,7 +3,7 @@ namespace dwo240f {
     /// Formats a column value with the column's "other:format" pattern. Only data type numbers 3, 5
     /// and 6 are supported.
     /// </summary>
-    internal sealed class VEM : VEL {
+    internal sealed class VEM : ColumnRule {
         private string format;
         private int dataType;
         private JEP formatter;

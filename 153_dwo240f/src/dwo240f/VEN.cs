@@ -5,7 +5,7 @@ namespace dwo240f {
     /// Caches each column's filter and format rules by column name. The first registration for a
     /// name wins.
     /// </summary>
-    internal sealed class VEN : VEL {
+    internal sealed class VEN : ColumnRule {
         private DPL<string, VEu> filters = new DPL<string, VEu>();
         private DPL<string, VEM> formats = new DPL<string, VEM>();
 

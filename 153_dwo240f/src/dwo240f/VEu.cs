@@ -6,7 +6,7 @@ namespace dwo240f {
     /// Parsed "other:filter" rule: a list of "name:op,op" entries separated by ";" that maps
     /// operators to request parameter names.
     /// </summary>
-    internal sealed class VEu : VEL {
+    internal sealed class VEu : ColumnRule {
         private DPL<string, string[]> operations = new DPL<string, string[]>();
 
         internal VEu(string filter) {

@@ -2,7 +2,7 @@ namespace dwo240f {
     /// <summary>
     /// Common base type for the per-column rule objects.
     /// </summary>
-    internal class VEL {
+    internal class ColumnRule {
 
     }
 }
