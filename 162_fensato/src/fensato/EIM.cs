@@ -31,7 +31,7 @@ internal sealed class EIM:EId {
         }
 
         private void AddTable(String name,VJI<MW>list) {
-            EIX[]columns=base.h.yC(name);MW table=new MW();table.e=new String[1] { name };table.s=new MU[columns.Length];for(int i=0;i<columns.Length;i++) { MU column=new MU(columns[i].V,EUN.V(columns[i].a),columns[i].a,columns[i].k);table.s[i]=column; }list.Add(table);EEh<String>path=new EEh<String>();path.e(name);for(int i=0;i<columns.Length;i++) { EIX column=columns[i];DataTypeDescriptor type=this.typeParser.b(column.a);path.e(column.V);AddNestedTables(type,path,list);path.e(); }
+            ColumnDefinition[]columns=base.h.yC(name);MW table=new MW();table.e=new String[1] { name };table.s=new MU[columns.Length];for(int i=0;i<columns.Length;i++) { MU column=new MU(columns[i].V,EUN.V(columns[i].a),columns[i].a,columns[i].k);table.s[i]=column; }list.Add(table);EEh<String>path=new EEh<String>();path.e(name);for(int i=0;i<columns.Length;i++) { ColumnDefinition column=columns[i];DataTypeDescriptor type=this.typeParser.b(column.a);path.e(column.V);AddNestedTables(type,path,list);path.e(); }
         }
 
         private void AddNestedTables(DataTypeDescriptor type,EEh<String>path,VJI<MW>list) {

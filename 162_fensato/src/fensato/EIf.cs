@@ -14,7 +14,7 @@ internal sealed class EIf:EId {
         }
 
         public override void xk() {
-            if(this.typeParser==null) { this.typeParser=new EIg(this.y);UserType[]types=this.h.xN();for(int i=0;i<types.Length;i++) { UserType type=types[i];typeParser.bD(type); } }String[]tableNames=this.h.xJ(); for(int t=0;t<tableNames.Length;t++) { String table=tableNames[t];EIX[]columns=this.h.yC(table);VJI<Mo>leaves=new VJI<Mo>();EEh<String>path=new EEh<String>();for(int c=0;c<columns.Length;c++) { EIX column=columns[c];path.e(column.V);DataTypeDescriptor type=typeParser.b(column.a);int last=leaves.dH()-1;Flatten(EUN.V(column.a),type,path,leaves);if(type.e()==0) { leaves.AR(last+1).j=column.k; }path.e(); }columnsByTable.n(table,leaves.j(typeof(Mo))); }
+            if(this.typeParser==null) { this.typeParser=new EIg(this.y);UserType[]types=this.h.xN();for(int i=0;i<types.Length;i++) { UserType type=types[i];typeParser.bD(type); } }String[]tableNames=this.h.xJ(); for(int t=0;t<tableNames.Length;t++) { String table=tableNames[t];ColumnDefinition[]columns=this.h.yC(table);VJI<Mo>leaves=new VJI<Mo>();EEh<String>path=new EEh<String>();for(int c=0;c<columns.Length;c++) { ColumnDefinition column=columns[c];path.e(column.V);DataTypeDescriptor type=typeParser.b(column.a);int last=leaves.dH()-1;Flatten(EUN.V(column.a),type,path,leaves);if(type.e()==0) { leaves.AR(last+1).j=column.k; }path.e(); }columnsByTable.n(table,leaves.j(typeof(Mo))); }
         }
 
         private void Flatten(int typeCode,DataTypeDescriptor type,EEh<String>path,VJI<Mo>leaves) {

@@ -21,7 +21,7 @@ namespace fensato
         public abstract OWC[] xW();
         public abstract Vzb[] yv(string p0);
         public abstract UserType[] xN();
-        public abstract EIX[] yC(string p0);
+        public abstract ColumnDefinition[] yC(string p0);
         public abstract string[] xJ();
 
         /// <summary>
@@ -262,7 +262,7 @@ namespace fensato
         /// strictly greater, so equal Y values keep their order. For example, Y values 1,3,2 become
         /// 3,2,1. An empty or single-item array is left unchanged.
         /// </summary>
-        protected internal void a(EIX[] items)
+        protected internal void a(ColumnDefinition[] items)
         {
             for (int pass = 0; pass < items.Length - 1; pass++)
             {
@@ -272,7 +272,7 @@ namespace fensato
                 {
                     if (items[k].Y > items[k - 1].Y)
                     {
-                        EIX temp = items[k];
+                        ColumnDefinition temp = items[k];
                         items[k] = items[k - 1];
                         items[k - 1] = temp;
                         swapped = true;

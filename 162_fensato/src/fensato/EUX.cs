@@ -164,9 +164,9 @@ namespace fensato
             UserType[] result = new UserType[0];
             return result;
         }
-        public override EIX[] yC(string table)
+        public override ColumnDefinition[] yC(string table)
         {
-            EIX[] result = new EIX[0];
+            ColumnDefinition[] result = new ColumnDefinition[0];
             return result;
         }
         public override string[] xJ()

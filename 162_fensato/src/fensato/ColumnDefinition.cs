@@ -5,7 +5,7 @@ namespace fensato
 	/// <summary>
 	/// Plain holder of three strings and an int. No code in this class reads or writes them.
 	/// </summary>
-	internal sealed class EIX
+	internal sealed class ColumnDefinition
 	{
 		public string V = null;
 		public string k = null;
