@@ -2,9 +2,9 @@ using System.Collections.Generic;
 namespace ks230A
 {
   /// <summary>
-  /// Alias of XjN with the same behavior.
+  /// Alias of SortedMap with the same behavior.
   /// </summary>
-  internal class Xje<TKey,TValue> : XjN<TKey,TValue>
+  internal class Xje<TKey,TValue> : SortedMap<TKey,TValue>
   {
     public Xje()
     {

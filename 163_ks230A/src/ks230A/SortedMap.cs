@@ -5,12 +5,12 @@ namespace ks230A
   /// Sorted dictionary with replace-style set (Mf), indexer get (TQ) and count (W). TQ throws when
   /// the key is absent.
   /// </summary>
-  internal class XjN<TKey,TValue> : SortedDictionary<TKey,TValue>
+  internal class SortedMap<TKey,TValue> : SortedDictionary<TKey,TValue>
   {
-    public XjN()
+    public SortedMap()
     {
     }
-    public XjN(IComparer<TKey> comparer) : base(comparer)
+    public SortedMap(IComparer<TKey> comparer) : base(comparer)
     {
     }
     public void Mf(TKey key,TValue value)
