@@ -13,7 +13,7 @@ public abstract GGw[] yy(string p0);
 public abstract GCy[] tx();
 public abstract GCu[] yN(string p0);
 public abstract UserType[] tD();
-public abstract CqV[] yt(string p0);
+public abstract ColumnDefinition[] yt(string p0);
 public abstract string[] tp();
 protected internal Xd x = new global::rcp240Y.XP((global::rcp240Y.CXb)null);
 public static readonly string m = "CLUSTERING COLUMN";
@@ -132,7 +132,7 @@ return d;
 /// Bubble sort by e, descending. Each pass moves the largest remaining item to the front, working
 /// from the end, and a pass with no swaps ends the sort. Equal keys keep their order.
 /// </summary>
-protected internal void V(CqV[] a) {
+protected internal void V(ColumnDefinition[] a) {
 int pass;
 int start;
 for(pass = 0; pass < a.Length - 1; pass++) {
@@ -142,7 +142,7 @@ swapped = false;
 int index;
 for(index = a.Length - 1; start < index; index--) {
 if(a[index].e > a[index -1].e) {
-CqV temp;
+ColumnDefinition temp;
 temp= a[index];
 a[index]= a[index -1];
 a[index -1] = temp;

@@ -190,9 +190,9 @@ namespace rcp240Y
 			return types;
 		}
 
-	    public override CqV[] yt(string table)
+	    public override ColumnDefinition[] yt(string table)
 	    {
-	        CqV[] columns = new CqV[]{};
+	        ColumnDefinition[] columns = new ColumnDefinition[]{};
 	        return columns;
 	    }
 

@@ -86,7 +86,7 @@ namespace rcp240Y
       {
         // Column metadata is fetched through yt and passed to V before mapping; no rows means an
         // empty result.
-        CqV[] columnRows = this.yt(table);
+        ColumnDefinition[] columnRows = this.yt(table);
         if (columnRows != null && columnRows.Length != 0)
         {
           this.V(columnRows);
@@ -246,7 +246,7 @@ namespace rcp240Y
       return result;
     }
 
-    public override CqV[] yt(string table)
+    public override ColumnDefinition[] yt(string table)
     {
       checked
       {
@@ -261,10 +261,10 @@ namespace rcp240Y
           COH.EscapeLiteral(table)
         });
         Cqi reader = new Cqi(U, sql, false);
-        KJV<CqV> columns = new KJV<CqV>();
+        KJV<ColumnDefinition> columns = new KJV<ColumnDefinition>();
         while (reader.NJ())
         {
-          CqV column = new CqV();
+          ColumnDefinition column = new ColumnDefinition();
           column.o = (string)reader.yi(0);
           column.d = (string)reader.yi(1);
           column.H = (string)reader.yi(2);
@@ -273,7 +273,7 @@ namespace rcp240Y
           columns.Add(column);
         }
         reader.lt();
-        CqV[] result = columns.j(typeof(CqV));
+        ColumnDefinition[] result = columns.j(typeof(ColumnDefinition));
         return result;
       }    
     }

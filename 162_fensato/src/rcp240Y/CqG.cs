@@ -25,11 +25,11 @@ namespace rcp240Y {
       }
       string[] tableNames = F.tp();
       foreach (string tableName in tableNames) {
-        CqV[] columns = F.yt(tableName);
+        ColumnDefinition[] columns = F.yt(tableName);
         KJV<CqG.QK> flattened = new KJV<CqG.QK>();
         Cbw<string> path = new Cbw<string>();
         for (int index = 0; index < columns.Length; index++) {
-          CqV column = columns[index];
+          ColumnDefinition column = columns[index];
           path.P(column.o);
           CyF type = typeParser.X(column.H);
           // Remembers where this column's entries start, so a native column's kind (column.d) goes

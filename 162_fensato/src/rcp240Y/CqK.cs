@@ -84,7 +84,7 @@ namespace rcp240Y {
       }
     }
     private void AddTables(string tableName, KJV<COz.Qx> result) {
-      CqV[] columns = F.yt(tableName);
+      ColumnDefinition[] columns = F.yt(tableName);
       COz.Qx table = new COz.Qx();
       table.P = new string[] { tableName };
       table.r = new COz.QJ[columns.Length];
@@ -97,7 +97,7 @@ namespace rcp240Y {
       Cbw<string> path = new Cbw<string>();
       path.P(tableName);
       for (int index = 0; index < columns.Length; index++) {
-        CqV column = columns[index];
+        ColumnDefinition column = columns[index];
         CyF type = typeParser.X(column.H);
         path.P(column.o);
         AddCollectionTables(type, path, result);
