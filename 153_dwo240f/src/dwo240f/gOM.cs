@@ -368,7 +368,7 @@ namespace dwo240f
 			hO request = new hO(null, base.M, null, 0, "sys_resultset_close.rsd", -1, 0, parameters);
 			hV engine = base.y.H();
 			string scriptName = request.l();
-			hW script = engine.AO(scriptName);
+			SchemaFile script = engine.AO(scriptName);
 			if (script != null)
 			{
 				MelmeTro.RSBContext context = engine.Vs(request, null);

@@ -162,7 +162,7 @@ namespace dwo240f
 				hO request = new hO(null, this.M, null, 0, "sys_resultset_close.rsd", -1, 0, jAC);
 				hV engine = this.y.H();
 				string x = request.l();
-				hW hW = engine.AO(x);
+				SchemaFile hW = engine.AO(x);
 				if (hW != null)
 				{
 					MelmeTro.RSBContext rSBContext = engine.Vs(request, null);

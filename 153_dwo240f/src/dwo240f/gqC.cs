@@ -19,7 +19,7 @@ namespace dwo240f
         private string FindScript(string name)
         {
             string fileName = name + ".rsd";
-            hW script = H().AO(fileName);
+            SchemaFile script = H().AO(fileName);
             return script == null ? null : LA.LU(script.H, fileName);
         }
 
@@ -880,7 +880,7 @@ namespace dwo240f
                     else
                     {
                         hV metadata = H();
-                        hW tableScript = metadata.AO(script);
+                        SchemaFile tableScript = metadata.AO(script);
 
                         // A missing data script is reported as an invalid table, using the table
                         // name rather than the script name.
@@ -904,7 +904,7 @@ namespace dwo240f
                         // time.
                         if (-1 == cachedMethods)
                         {
-                            hW definition = metadata.AO(script);
+                            SchemaFile definition = metadata.AO(script);
                             JVB scriptInfo = metadata.AE(definition);
                             if (null != scriptInfo && null != scriptInfo.TW().j())
                             {

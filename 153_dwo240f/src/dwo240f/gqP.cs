@@ -150,7 +150,7 @@ namespace dwo240f
 
     private void ExecuteStatement(string statementName, gOY.cb call)
     {
-      hW statement = call.brd.AO(statementName);
+      SchemaFile statement = call.brd.AO(statementName);
       bool notFound = statement == null;
       if (notFound)
         throw hN.w("CoreException", "Unsupported operation.");

@@ -193,7 +193,7 @@ namespace dwo240f
 								{
 									continue;
 								}
-								hW scriptFile = provider.Vg(fileName, scriptTypes);
+								SchemaFile scriptFile = provider.Vg(fileName, scriptTypes);
 								// Scripts marked internal, either by their text or by the
 								// other:isinternal attribute on the first item, are never listed.
 								if (scriptFile == null || this.IsInternalScript(scriptFile))
@@ -259,7 +259,7 @@ namespace dwo240f
 					JqO scriptName = new JqO();
 					scriptName.Pu(k).Pu(".").Pu("rsd");
 					hV provider = this.H();
-					hW scriptFile = provider.Vg(scriptName.ToString(), scriptTypes);
+					SchemaFile scriptFile = provider.Vg(scriptName.ToString(), scriptTypes);
 					if (scriptFile != null && !this.IsInternalScript(scriptFile))
 					{
 						gEA<MelmeTro.RSBItem> items = provider.Aq(scriptFile);
@@ -385,7 +385,7 @@ namespace dwo240f
 						{
 							continue;
 						}
-						hW scriptFile = provider.Vg(fileName, scriptTypes);
+						SchemaFile scriptFile = provider.Vg(fileName, scriptTypes);
 						if (scriptFile == null)
 						{
 							continue;
@@ -519,7 +519,7 @@ namespace dwo240f
 			{
 				JqO scriptName = new JqO();
 				scriptName.Pu(k).Pu(".").Pu("rsb");
-				hW scriptFile = provider.Vg(scriptName.ToString(), hV.l);
+				SchemaFile scriptFile = provider.Vg(scriptName.ToString(), hV.l);
 				if (scriptFile != null)
 				{
 					items = provider.Aq(scriptFile);
@@ -547,7 +547,7 @@ namespace dwo240f
 						{
 							continue;
 						}
-						hW scriptFile = provider.Vg(fileName, scriptTypes);
+						SchemaFile scriptFile = provider.Vg(fileName, scriptTypes);
 						if (scriptFile != null)
 						{
 							JVB parsed = provider.AE(scriptFile);
@@ -593,7 +593,7 @@ namespace dwo240f
 			{
 				JqO scriptName = new JqO();
 				scriptName.Pu(k).Pu(".").Pu("rsb");
-				hW scriptFile = provider.Vg(scriptName.ToString(), scriptTypes);
+				SchemaFile scriptFile = provider.Vg(scriptName.ToString(), scriptTypes);
 				if (scriptFile != null)
 				{
 					items = provider.Aq(scriptFile);
@@ -877,7 +877,7 @@ namespace dwo240f
 		public void Of()
 		{
 			hV provider = this.H();
-			hW script = provider.Vg("ClearCache.rsb", hV.l);
+			SchemaFile script = provider.Vg("ClearCache.rsb", hV.l);
 			if (script != null)
 			{
 				JAC props = new JAC();
@@ -905,7 +905,7 @@ namespace dwo240f
 		/// A plain text search of the script source for other:isinternal="true". Quoting or spacing
 		/// that differs does not match.
 		/// </summary>
-		private bool IsInternalScript(hW b)
+		private bool IsInternalScript(SchemaFile b)
 		{
 			if (LA.Gh(b.V))
 			{
@@ -937,7 +937,7 @@ namespace dwo240f
 				bool isTable = statementType == 1 && !statement.K();
 				string scriptName = baseName + "." + (isTable ? "rsd" : "rsb");
 				hV provider = this.H();
-				hW script = provider.Vg(scriptName, this.GetEnabledScriptTypes());
+				SchemaFile script = provider.Vg(scriptName, this.GetEnabledScriptTypes());
 				if (script != null)
 				{
 					if (isTable)
@@ -1365,7 +1365,7 @@ namespace dwo240f
 					{
 						continue;
 					}
-					hW scriptFile = provider.Vg(fileName, fileScriptTypes);
+					SchemaFile scriptFile = provider.Vg(fileName, fileScriptTypes);
 					if (scriptFile == null || this.IsInternalScript(scriptFile))
 					{
 						continue;

@@ -221,7 +221,7 @@ namespace dwo240f
         /// Searches every source: the provider (4), then disk or the store (1), then embedded
         /// scripts (2).
         /// </summary>
-        public hW AO(string path)
+        public SchemaFile AO(string path)
         {
             return Vg(path, hV.M | hV.l | hV.w);
         }
@@ -231,14 +231,14 @@ namespace dwo240f
         /// provider, then store or disk, then embedded. The first hit wins. Returns null for an
         /// empty or malformed path, or when nothing is found.
         /// </summary>
-        public hW Vg(string path, int sources)
+        public SchemaFile Vg(string path, int sources)
         {
             if (LA.Gh(path))
             {
                 return (null);
             }
 
-            hW schemaItem = new hW();
+            SchemaFile schemaItem = new SchemaFile();
             try
             {
                 string directory = System.IO.Path.GetDirectoryName(path);
@@ -490,7 +490,7 @@ namespace dwo240f
             return items.v();
         }
 
-        public gEA<RSBItem> Aq(hW SchemaItem)
+        public gEA<RSBItem> Aq(SchemaFile SchemaItem)
         {
             JAC headers = new JAC();
             headers.j("@info", "1");
@@ -505,7 +505,7 @@ namespace dwo240f
         /// Runs a schema item. With no inline text it runs the file by path. Inline text is parsed
         /// into a JVB, and one parsed script is cached, keyed by its exact text.
         /// </summary>
-        public void VD(RSBContext context, hW SchemaItem)
+        public void VD(RSBContext context, SchemaFile SchemaItem)
         {
             if (LA.Gh(SchemaItem.V))
             {
@@ -567,7 +567,7 @@ namespace dwo240f
             context.Call(operation);
         }
 
-        public void DZ(RSBContext context, hW SchemaItem, JAC httpHeaders)
+        public void DZ(RSBContext context, SchemaFile SchemaItem, JAC httpHeaders)
         {
             if (httpHeaders != null)
             {
@@ -591,7 +591,7 @@ namespace dwo240f
         /// Wraps the item's script in a JWE without running it. File-based items are loaded and i()
         /// is called on them first.
         /// </summary>
-        internal JWE gu(RSBContext context, hW schemaItem, JAC httpHeaders, gOu listener)
+        internal JWE gu(RSBContext context, SchemaFile schemaItem, JAC httpHeaders, gOu listener)
         {
             JJs scriptContext = (JJs)context;
             if (LA.Gh(schemaItem.V))
@@ -617,7 +617,7 @@ namespace dwo240f
         /// Builds the script for an item: inline text wins over the path. Returns null when the
         /// item is null or has neither text nor path.
         /// </summary>
-        internal JVB AE(hW SchemaItem)
+        internal JVB AE(SchemaFile SchemaItem)
         {
             JVB script = null;
             if (SchemaItem != null)

@@ -4,7 +4,7 @@ namespace dwo240f
     /// A located schema file: K is the file name, a its directory, H the full path on disk, V the
     /// inline script text and r the source flag it came from.
     /// </summary>
-    internal class hW
+    internal class SchemaFile
     {
         public string K = null;
         public string a = null;
