@@ -269,7 +269,7 @@ namespace rcp240Y
 		public static void X(Cib writer, int typeCode, object value)
 		{
 			byte[] bytes;
-			if (value is COs)
+			if (value is UnsetValue)
         	{
 			    writer.yA(-2);
 			}

@@ -828,7 +828,7 @@ namespace rcp240Y {
                             KyH<Ksu> projectionEnumerator = projections.q();
                             try {
                                 while (projectionEnumerator.MoveNext()) {
-                                    insertParams.X(null, COs.c, -1);
+                                    insertParams.X(null, UnsetValue.c, -1);
                                 }
                             } finally {
                                 if (projectionEnumerator != null) {

@@ -729,7 +729,7 @@ namespace rcp240Y
                         while (enumerator.MoveNext())
                         {
                             Ksu current = enumerator.Current;
-                            parameters.X(null, COs.c, -1);
+                            parameters.X(null, UnsetValue.c, -1);
                         }
                     }
                     finally
@@ -768,7 +768,7 @@ namespace rcp240Y
                 {
                     if (parameters != null)
                     {
-                        parameters.X(null, COs.c, -1);
+                        parameters.X(null, UnsetValue.c, -1);
                         builder.iN("?");
                     }
                     else

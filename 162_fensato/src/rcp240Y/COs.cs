@@ -1,7 +1,0 @@
-namespace rcp240Y {
-    internal sealed class COs
-    {
-		private COs() { }
-		public static COs c = new COs();
-	}
-}

@@ -1,0 +1,7 @@
+namespace rcp240Y {
+    internal sealed class UnsetValue
+    {
+		private UnsetValue() { }
+		public static UnsetValue c = new UnsetValue();
+	}
+}
