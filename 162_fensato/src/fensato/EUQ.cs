@@ -1,6 +1,6 @@
 namespace fensato {
 
-	internal sealed class EUQ : EUE {
+	internal sealed class EUQ : AuthTokenBuilder {
 
 		public override byte[] yq(object credentials) {
 			string user = ((string[])credentials)[0];

@@ -1,6 +1,6 @@
 namespace fensato {
 
-	internal abstract class EUE {
+	internal abstract class AuthTokenBuilder {
 
 		public abstract byte[] yq(object p0);
 	}
