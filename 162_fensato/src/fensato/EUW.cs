@@ -10,7 +10,7 @@ namespace fensato {
 		private EdX transport;
 		private EUO streamIds;
 		private ry logger;
-		private EUV session;
+		private SessionState session;
 		private bool connected;
 		private string connectionId;
 		private EUd dispatcher;
@@ -19,7 +19,7 @@ namespace fensato {
 
 		public EUW(ry logger, byte cqlVersion, string connectionId) {
 			protocolVersion = cqlVersion;
-			session = new EUV();
+			session = new SessionState();
 			this.connectionId = connectionId;
 			connected = false;
 			this.logger = logger;

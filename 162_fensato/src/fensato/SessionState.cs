@@ -1,10 +1,10 @@
 namespace fensato {
 
-	internal sealed class EUV {
+	internal sealed class SessionState {
 
 		public string W;
 
-		public EUV() {
+		public SessionState() {
 			W = null;
 		}
 	}
