@@ -54,10 +54,10 @@ internal class Csd
 }
 
 /// <summary>
-/// Directory-server authenticator. The bind and search calls report through the CsP callbacks, and
+/// Directory-server authenticator. The bind and search calls report through the ILdapCallbacks callbacks, and
 /// the results are kept in the flag fields checked after each call.
 /// </summary>
-internal class CsN : FV, CsP
+internal class CsN : FV, ILdapCallbacks
 {
 	
 	private eRR ldap;

@@ -8,7 +8,7 @@ namespace rcp240Y {
 /// Callbacks raised by the directory client. Only the bind-result, search-result and entry
 /// callbacks carry meaning for CsN.
 /// </summary>
-internal interface CsP
+internal interface ILdapCallbacks
 {
 	
 	void mg(int messageId, string dn);
