@@ -152,11 +152,11 @@ namespace alviNor
                     else if (dataType == 6)
                     {
                         displayValue = Mv.n(parameterValue).gO("");
-                        parameterValue = Mv.n(parameterValue).gO(Wkt.D);
+                        parameterValue = Mv.n(parameterValue).gO(DateFormats.D);
                     }
                     else if (dataType == 5)
                     {
-                        parameterValue = Mv.n(parameterValue).gO(Wkt.q);
+                        parameterValue = Mv.n(parameterValue).gO(DateFormats.q);
                     }
                     else if (dataType == 3)
                     {

@@ -2,11 +2,11 @@ namespace alviNor
 {
     #region Using directives
     #endregion
-    internal class Wkt
+    internal class DateFormats
     {
         public static string q = "yyyy-MM-dd";
         public static string D = "yyyy-MM-dd\u0027T\u0027HH:mm:ssZ";
-        public Wkt()
+        public DateFormats()
         {
         }
     }
