@@ -3,8 +3,8 @@ namespace dds240O {
 	internal sealed class dAO {
 		private dRs localIds = new dRs();
 		private dRs remoteIds = new dRs();
-		private dAd localId = null;
-		private dAd remoteId = null;
+		private ConnectionId localId = null;
+		private ConnectionId remoteId = null;
 		private long sequence = 0L;
 		private byte[] previousRemoteId = Ozk.I;
 		public dAO()
@@ -38,18 +38,18 @@ namespace dds240O {
 		{
 			for (int index = 0; index < remoteIds.Count; index++)
 			{
-				dAd entry = (dAd)remoteIds[index];
+				ConnectionId entry = (ConnectionId)remoteIds[index];
 				if (entry.v > sequenceNumber)
 				{
-					remoteIds.uM(new dAd(id, sequenceNumber), index);
+					remoteIds.uM(new ConnectionId(id, sequenceNumber), index);
 					return;
 				}
 			}
-			remoteIds.Add(new dAd(id, sequenceNumber));
+			remoteIds.Add(new ConnectionId(id, sequenceNumber));
 		}
-		private dAd NewConnectionId()
+		private ConnectionId NewConnectionId()
 		{
-			return new dAd(ddq.xc(8));
+			return new ConnectionId(ddq.xc(8));
 		}
 	}
 }

@@ -1,13 +1,13 @@
 namespace dds240O {
-	internal sealed class dAd {
+	internal sealed class ConnectionId {
 		public byte[] B = null;
 		public long v = 0L;
 		public int G = 0;
-		public dAd(byte[] id)
+		public ConnectionId(byte[] id)
 		{
 			B = id;
 		}
-		public dAd(byte[] id, long sequenceNumber)
+		public ConnectionId(byte[] id, long sequenceNumber)
 		{
 			B = id;
 			v = sequenceNumber;
