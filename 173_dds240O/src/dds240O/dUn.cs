@@ -5,42 +5,42 @@ namespace dds240O
 {
 	internal sealed class dUn : dOt
 	{
-		private static dUe[] recordTypes;
+		private static DnsRecordType[] recordTypes;
 
 		static dUn()
 		{
-			recordTypes = new dUe[256];
+			recordTypes = new DnsRecordType[256];
 
 			for (int index = 0; index < 256; index++)
 				recordTypes[index] = null;
 
-			recordTypes[1] = new dUe("A", new string[1] {"ADDRESS"});
-			recordTypes[2] = new dUe("NS", new string[1] {"DNAME"});
-			recordTypes[3] = new dUe("MD", new string[1] {"MADNAME"});
-			recordTypes[4] = new dUe("MF", new string[1] {"MADNAME"});
-			recordTypes[5] = new dUe("CNAME", new string[1] {"CNAME"});
-			recordTypes[6] = new dUe("SOA", new string[7] {"MNAME", "RNAME", "SERIAL", "REFRESH", "RETRY", "EXPIRE", "MINIMUM"});
-			recordTypes[7] = new dUe("MB", new string[1] {"MADNAME"});
-			recordTypes[8] = new dUe("MG", new string[1] {"MGMNAME"});
-			recordTypes[9] = new dUe("MR", new string[1] {"NEWNAME"});
-			recordTypes[10] = new dUe("NULL", new string[0]);
-			recordTypes[11] = new dUe("WKS", new string[3] {"ADDRESS", "PROTOCOL", "SERVICEMAP"});
-			recordTypes[12] = new dUe("PTR", new string[1] {"PTRDNAME"});
-			recordTypes[13] = new dUe("HINFO", new string[2] {"CPU", "OS"});
-			recordTypes[14] = new dUe("MINFO", new string[2] {"RMAILBX", "EMAILBX"});
-			recordTypes[15] = new dUe("MX", new string[2] {"PREFERENCE", "EXCHANGE"});
-			recordTypes[16] = new dUe("TXT", new string[1] {"TXT"});
-			recordTypes[17] = new dUe("RP", new string[2] {"MBOXDNAME", "TXTDNAME"});
-			recordTypes[18] = new dUe("AFSDB", new string[2] {"SUBTYPE", "HOSTNAME"});
-			recordTypes[19] = new dUe("X25", new string[1] {"PSDNADDRESS"});
-			recordTypes[20] = new dUe("ISDN", new string[1] {"ISDNADDRESS"});
-			recordTypes[21] = new dUe("RT", new string[2] {"PREFERENCE", "INTERMEDIATE"});
-			recordTypes[28] = new dUe("AAAA", new string[1] {"ADDRESS"});
-			recordTypes[33] = new dUe("SRV", new string[4] {"PRIORITY", "WEIGHT", "PORT", "TARGET"});
-			recordTypes[35] = new dUe("NAPTR", new string[6] {"ORDER", "PRIORITY", "FLAGS", "SERVICES", "REGEXP", "REPLACEMENT"});
-			recordTypes[37] = new dUe("CERT", new string[4] {"TYPE", "KEYTAG", "ALGORITHM", "CERTIFICATE"});
-			recordTypes[38] = new dUe("A6", new string[3] {"PREFIX_LEN", "ADDRESS_SUFFIX", "PREFIX_NAME"});
-			recordTypes[39] = new dUe("DNAME", new string[1] {"DNAME"});
+			recordTypes[1] = new DnsRecordType("A", new string[1] {"ADDRESS"});
+			recordTypes[2] = new DnsRecordType("NS", new string[1] {"DNAME"});
+			recordTypes[3] = new DnsRecordType("MD", new string[1] {"MADNAME"});
+			recordTypes[4] = new DnsRecordType("MF", new string[1] {"MADNAME"});
+			recordTypes[5] = new DnsRecordType("CNAME", new string[1] {"CNAME"});
+			recordTypes[6] = new DnsRecordType("SOA", new string[7] {"MNAME", "RNAME", "SERIAL", "REFRESH", "RETRY", "EXPIRE", "MINIMUM"});
+			recordTypes[7] = new DnsRecordType("MB", new string[1] {"MADNAME"});
+			recordTypes[8] = new DnsRecordType("MG", new string[1] {"MGMNAME"});
+			recordTypes[9] = new DnsRecordType("MR", new string[1] {"NEWNAME"});
+			recordTypes[10] = new DnsRecordType("NULL", new string[0]);
+			recordTypes[11] = new DnsRecordType("WKS", new string[3] {"ADDRESS", "PROTOCOL", "SERVICEMAP"});
+			recordTypes[12] = new DnsRecordType("PTR", new string[1] {"PTRDNAME"});
+			recordTypes[13] = new DnsRecordType("HINFO", new string[2] {"CPU", "OS"});
+			recordTypes[14] = new DnsRecordType("MINFO", new string[2] {"RMAILBX", "EMAILBX"});
+			recordTypes[15] = new DnsRecordType("MX", new string[2] {"PREFERENCE", "EXCHANGE"});
+			recordTypes[16] = new DnsRecordType("TXT", new string[1] {"TXT"});
+			recordTypes[17] = new DnsRecordType("RP", new string[2] {"MBOXDNAME", "TXTDNAME"});
+			recordTypes[18] = new DnsRecordType("AFSDB", new string[2] {"SUBTYPE", "HOSTNAME"});
+			recordTypes[19] = new DnsRecordType("X25", new string[1] {"PSDNADDRESS"});
+			recordTypes[20] = new DnsRecordType("ISDN", new string[1] {"ISDNADDRESS"});
+			recordTypes[21] = new DnsRecordType("RT", new string[2] {"PREFERENCE", "INTERMEDIATE"});
+			recordTypes[28] = new DnsRecordType("AAAA", new string[1] {"ADDRESS"});
+			recordTypes[33] = new DnsRecordType("SRV", new string[4] {"PRIORITY", "WEIGHT", "PORT", "TARGET"});
+			recordTypes[35] = new DnsRecordType("NAPTR", new string[6] {"ORDER", "PRIORITY", "FLAGS", "SERVICES", "REGEXP", "REPLACEMENT"});
+			recordTypes[37] = new DnsRecordType("CERT", new string[4] {"TYPE", "KEYTAG", "ALGORITHM", "CERTIFICATE"});
+			recordTypes[38] = new DnsRecordType("A6", new string[3] {"PREFIX_LEN", "ADDRESS_SUFFIX", "PREFIX_NAME"});
+			recordTypes[39] = new DnsRecordType("DNAME", new string[1] {"DNAME"});
 		}
 
 		// fields

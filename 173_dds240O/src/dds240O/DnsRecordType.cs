@@ -1,12 +1,12 @@
 namespace dds240O
 {
-	internal sealed class dUe
+	internal sealed class DnsRecordType
 	{
 		public string T = "";
 		public int h = 0;
 		public string[] I = new string[0];
 
-		internal dUe(string a, string[] b)
+		internal DnsRecordType(string a, string[] b)
 		{
 			T = a;
 			h = b.Length;
