@@ -258,8 +258,8 @@ namespace owo240q
             bool    ignoreCase;
             Xf    reader;
             epX<mmk> columns;
-            msi<string, NBz>    primaryKeys;
-            NBz    key;
+            msi<string, PrimaryKeyColumn>    primaryKeys;
+            PrimaryKeyColumn    key;
             int    ordinal;
             string   columnCatalog, columnSchema, columnTable, columnName, typeName, autoIncrementValue, defaultValue, comment;
             bool    nullable, isPrimaryKey;
@@ -285,11 +285,11 @@ namespace owo240q
             columns = new epX<mmk>();
             try
             {
-                primaryKeys = new msi<string, NBz>();
+                primaryKeys = new msi<string, PrimaryKeyColumn>();
                 reader = NBJ.P(BuildShowKeysQuery(catalog, schema, table, "PRIMARY", ignoreCase), settings);
                 while (reader.WO())
                 {
-                    key = new NBz ((string) reader.Ay(1, 16), (string) reader.Ay (2, 16), (string) reader.Ay (3, 16), (string) reader.Ay (4, 16), (string) reader.Ay (5, 16), (string) reader.Ay (6, 16), (string) reader.Ay (7, 16));
+                    key = new PrimaryKeyColumn ((string) reader.Ay(1, 16), (string) reader.Ay (2, 16), (string) reader.Ay (3, 16), (string) reader.Ay (4, 16), (string) reader.Ay (5, 16), (string) reader.Ay (6, 16), (string) reader.Ay (7, 16));
                     primaryKeys.P(BuildColumnKey(key.i, key.M, key.j, key.u), key);
                 }
                 ordinal = 0;

@@ -1,7 +1,7 @@
 namespace owo240q
 {
     
-    internal sealed class NBz
+    internal sealed class PrimaryKeyColumn
     {
         
         public string i;
@@ -18,7 +18,7 @@ namespace owo240q
         
         public string e;
         
-        public NBz(string first, string second, string third, string fourth, string fifth, string sixth, string seventh)
+        public PrimaryKeyColumn(string first, string second, string third, string fourth, string fifth, string sixth, string seventh)
         {
             this.i = first;
             this.M = second;
