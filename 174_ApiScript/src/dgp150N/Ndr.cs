@@ -406,7 +406,7 @@ namespace dgp150N
 
 					columns.Q(key, newIndex);
 
-					columnInfos.Add(new Ndk(false, name, typeId));
+					columnInfos.Add(new ColumnInfo(false, name, typeId));
 
 					if (values != null)
 					{

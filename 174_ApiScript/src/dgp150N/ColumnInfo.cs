@@ -3,9 +3,9 @@ namespace dgp150N
 	/// <summary>
 	/// Records the original name and type id of each flattened column.
 	/// </summary>
-	internal sealed class Ndk
+	internal sealed class ColumnInfo
 	{
-		public Ndk(bool flag, string name, int typeId)
+		public ColumnInfo(bool flag, string name, int typeId)
 		{
 			this.flag = flag;
 			this.name = name;
