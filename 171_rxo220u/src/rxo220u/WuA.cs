@@ -16,10 +16,10 @@ namespace rxo220u
         public CERT_TRUST_STATUS e;
         public IntPtr esp;
         /// <summary>
-        /// p and C point to WuV, whose second field is itself a pointer to pointers.
+        /// p and C point to EnhancedKeyUsage, whose second field is itself a pointer to pointers.
         /// </summary>
-        public WuV* p;
-        public WuV* C;
+        public EnhancedKeyUsage* p;
+        public EnhancedKeyUsage* C;
         public char* u;
     }
 }

@@ -1,11 +1,11 @@
 namespace rxo220u
 {
     /// <summary>
-    /// WuV is embedded by value here, so its size depends on pointer width.
+    /// EnhancedKeyUsage is embedded by value here, so its size depends on pointer width.
     /// </summary>
     internal struct WuX
     {
         public uint U;
-        public WuV m;
+        public EnhancedKeyUsage m;
     }
 }

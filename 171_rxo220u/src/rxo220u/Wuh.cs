@@ -3,7 +3,7 @@ namespace rxo220u
     using System.Runtime.InteropServices;
 
     /// <summary>
-    /// Embeds WuX by value, which in turn embeds WuV, so any layout change in those types moves a
+    /// Embeds WuX by value, which in turn embeds EnhancedKeyUsage, so any layout change in those types moves a
     /// and everything after it.
     /// </summary>
     [StructLayout(LayoutKind.Sequential)]
