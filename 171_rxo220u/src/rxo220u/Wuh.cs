@@ -3,13 +3,13 @@ namespace rxo220u
     using System.Runtime.InteropServices;
 
     /// <summary>
-    /// Embeds WuX by value, which in turn embeds EnhancedKeyUsage, so any layout change in those types moves a
+    /// Embeds CertUsageMatch by value, which in turn embeds EnhancedKeyUsage, so any layout change in those types moves a
     /// and everything after it.
     /// </summary>
     [StructLayout(LayoutKind.Sequential)]
     internal struct Wuh
     {
         public int N;
-        public WuX a;
+        public CertUsageMatch a;
     }
 }
