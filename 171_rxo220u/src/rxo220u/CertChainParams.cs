@@ -7,7 +7,7 @@ namespace rxo220u
     /// and everything after it.
     /// </summary>
     [StructLayout(LayoutKind.Sequential)]
-    internal struct Wuh
+    internal struct CertChainParams
     {
         public int N;
         public CertUsageMatch a;
