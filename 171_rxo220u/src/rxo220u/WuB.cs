@@ -4,7 +4,7 @@ namespace rxo220u
     using System.Runtime.InteropServices;
 
     /// <summary>
-    /// O is a pointer to an array of WuA pointers; r is read alongside it, so keep the two fields
+    /// O is a pointer to an array of CertChainElement pointers; r is read alongside it, so keep the two fields
     /// adjacent.
     /// </summary>
     [StructLayout(LayoutKind.Sequential)]
@@ -13,7 +13,7 @@ namespace rxo220u
         public int W;
         public CERT_TRUST_STATUS D;
         public int r;
-        public WuA** O;
+        public CertChainElement** O;
         public void* y;
     }
 }

@@ -4,7 +4,7 @@ namespace rxo220u
     using System.Runtime.InteropServices;
 
     /// <summary>
-    /// W is a pointer to an array of WuB pointers, each of which holds WuA pointer arrays in turn.
+    /// W is a pointer to an array of WuB pointers, each of which holds CertChainElement pointer arrays in turn.
     /// </summary>
     [StructLayout(LayoutKind.Sequential)]
     internal unsafe struct Wup

@@ -9,7 +9,7 @@ namespace rxo220u
     /// while those pointers are used.
     /// </summary>
     [StructLayout(LayoutKind.Sequential)]
-    internal unsafe struct WuA
+    internal unsafe struct CertChainElement
     {
         public int P;
         public CERT_CONTEXT* s;
