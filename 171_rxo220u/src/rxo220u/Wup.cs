@@ -4,7 +4,7 @@ namespace rxo220u
     using System.Runtime.InteropServices;
 
     /// <summary>
-    /// W is a pointer to an array of WuB pointers, each of which holds CertChainElement pointer arrays in turn.
+    /// W is a pointer to an array of CertSimpleChain pointers, each of which holds CertChainElement pointer arrays in turn.
     /// </summary>
     [StructLayout(LayoutKind.Sequential)]
     internal unsafe struct Wup
@@ -12,6 +12,6 @@ namespace rxo220u
         public int i;
         public CERT_TRUST_STATUS f;
         public int n;
-        public WuB** W;
+        public CertSimpleChain** W;
     }
 }

@@ -8,7 +8,7 @@ namespace rxo220u
     /// adjacent.
     /// </summary>
     [StructLayout(LayoutKind.Sequential)]
-    internal unsafe struct WuB
+    internal unsafe struct CertSimpleChain
     {
         public int W;
         public CERT_TRUST_STATUS D;
