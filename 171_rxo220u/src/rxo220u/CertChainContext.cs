@@ -7,7 +7,7 @@ namespace rxo220u
     /// W is a pointer to an array of CertSimpleChain pointers, each of which holds CertChainElement pointer arrays in turn.
     /// </summary>
     [StructLayout(LayoutKind.Sequential)]
-    internal unsafe struct Wup
+    internal unsafe struct CertChainContext
     {
         public int i;
         public CERT_TRUST_STATUS f;
