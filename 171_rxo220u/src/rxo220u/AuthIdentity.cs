@@ -4,7 +4,7 @@ namespace rxo220u
     /// No StructLayout attribute is given, but C# structs default to sequential layout, so field
     /// order still matters to any native reader.
     /// </summary>
-    internal unsafe struct WGZ
+    internal unsafe struct AuthIdentity
     {
         public unsafe char* G;
         public int Y;
