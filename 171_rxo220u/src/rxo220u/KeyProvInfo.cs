@@ -7,7 +7,7 @@ namespace rxo220u
     /// fields take far less.
     /// </summary>
     [StructLayout(LayoutKind.Sequential, Size=0x200)]
-    internal unsafe struct WuW
+    internal unsafe struct KeyProvInfo
     {
         public char* F;
         public char* p;
