@@ -8,7 +8,7 @@ namespace rxo220u
     /// first and s second.
     /// </summary>
     [StructLayout(LayoutKind.Sequential)]
-    internal struct WGR
+    internal struct HandlePair
     {
         public IntPtr d;
         public IntPtr s;
