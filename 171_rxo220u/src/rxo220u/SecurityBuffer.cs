@@ -3,7 +3,7 @@ namespace rxo220u
     using System.Runtime.InteropServices;
 
     [StructLayout(LayoutKind.Sequential)]
-    internal unsafe struct WuQ
+    internal unsafe struct SecurityBuffer
     {
         public int R;
         public int m;
