@@ -3,7 +3,7 @@ namespace rxo220u
     /// <summary>
     /// ess is a pointer to an array of void pointers.
     /// </summary>
-    internal unsafe struct Wue
+    internal unsafe struct ContextList
     {
         internal int a;
         internal int q;
