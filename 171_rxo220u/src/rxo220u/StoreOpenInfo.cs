@@ -7,7 +7,7 @@ namespace rxo220u
     /// builds and may be padded on 64-bit.
     /// </summary>
     [StructLayout(LayoutKind.Sequential)]
-    internal unsafe struct Wun
+    internal unsafe struct StoreOpenInfo
     {
         public int v;
         public uint s;
