@@ -7,7 +7,7 @@ namespace rxo220u
     /// g is a byte pointer paired with the int V that follows it.
     /// </summary>
     [StructLayout(LayoutKind.Sequential)]
-    internal unsafe struct WuI
+    internal unsafe struct CryptAttribute
     {
         internal byte* g;
         internal int V;
