@@ -7,7 +7,7 @@ namespace rxo220u
     /// u is an sbyte pointer and i a char pointer, so the two fields hold text of different widths.
     /// </summary>
     [StructLayout(LayoutKind.Sequential)]
-    internal unsafe struct Wud
+    internal unsafe struct OidInfo
     {
         public int H;
         public sbyte* u;
