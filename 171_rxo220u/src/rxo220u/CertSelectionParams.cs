@@ -7,7 +7,7 @@ namespace rxo220u
     /// Fields follow native order exactly; inserting or removing a field shifts every later offset.
     /// </summary>
     [StructLayout(LayoutKind.Sequential)]
-    internal unsafe struct Wul
+    internal unsafe struct CertSelectionParams
     {
         public uint m;
         public uint l;
