@@ -1,9 +1,9 @@
 namespace rxo220u
 {
     /// <summary>
-    /// Fixes cVX to cdf keys and cVf values; HZ and vv mirror HB and re with those concrete types.
+    /// Fixes IKeyedCollection to cdf keys and cVf values; HZ and vv mirror HB and re with those concrete types.
     /// </summary>
-    internal interface cVe : cVX<cdf, cVf>
+    internal interface cVe : IKeyedCollection<cdf, cVf>
     {
         void HZ(cdf dict, cVf input2);
         cVf vv(cdf dict);

@@ -6,7 +6,7 @@ namespace rxo220u
     /// Declares its own Clear, so implementers of collection interfaces must not let it clash with
     /// ICollection.Clear.
     /// </summary>
-    internal interface cVX<cVh, cVn>
+    internal interface IKeyedCollection<cVh, cVn>
     {
         void HB(cVh input1, cVn input2);
         cVn re(cVh input);
