@@ -6,12 +6,12 @@ namespace rxo220u
     /// Declares its own Clear, so implementers of collection interfaces must not let it clash with
     /// ICollection.Clear.
     /// </summary>
-    internal interface IKeyedCollection<cVh, cVn>
+    internal interface IKeyedCollection<TKey, TValue>
     {
-        void HB(cVh input1, cVn input2);
-        cVn re(cVh input);
+        void HB(TKey input1, TValue input2);
+        TValue re(TKey input);
         void Clear();
-        ICollection<cVh> MH();
-        ICollection<cVn> MI();
+        ICollection<TKey> MH();
+        ICollection<TValue> MI();
     }
 }
