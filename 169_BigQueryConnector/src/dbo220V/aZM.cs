@@ -517,15 +517,15 @@ namespace dbo220V
           aliases.w("_evdefen_" + i, names.Re(i));
         }
       }
-      wia<aZq> columns = new wia<aZq>();
+      wia<SelectedColumn> columns = new wia<SelectedColumn>();
       CollectColumns(source, columns);
       kCw<string, string> converted = new kCw<string, string>();
-      kog<aZq> enumerator = columns.v();
+      kog<SelectedColumn> enumerator = columns.v();
       try
       {
         while (enumerator.MoveNext())
         {
-          aZq column = enumerator.Current;
+          SelectedColumn column = enumerator.Current;
           string columnName = column.J;
           string fieldName = columnName;
           // The partition pseudo-columns get fixed internal field names, which keeps them distinct
@@ -653,7 +653,7 @@ namespace dbo220V
     /// Resolves every output column of a SELECT to its source table, expanding "*" through nested
     /// subqueries or through metadataProvider. Expressions are tied to the first FROM table.
     /// </summary>
-    private void CollectColumns(wtq query, wia<aZq> columns)
+    private void CollectColumns(wtq query, wia<SelectedColumn> columns)
     {
       if (!(query is wjb || query is wjj))
       {
@@ -686,7 +686,7 @@ namespace dbo220V
           wbF column = selected.Current;
           if (!(column is wRk))
           {
-            columns.Add(new aZq(firstFrom == null ? "" : firstFrom.y(), column.H(), true, false));
+            columns.Add(new SelectedColumn(firstFrom == null ? "" : firstFrom.y(), column.H(), true, false));
           }
           else if (column is wvH)
           {
@@ -732,7 +732,7 @@ namespace dbo220V
               tableName = field.du().y();
             }
             wjq table = b(tableName, allTables);
-            columns.Add(new aZq(table.y(), column.H(), column.dd(), false));
+            columns.Add(new SelectedColumn(table.y(), column.H(), column.dd(), false));
           }
         }
       }
@@ -806,19 +806,19 @@ namespace dbo220V
       return byTableName;
     }
 
-    private void AddTableColumns(wjq table, wia<aZq> columns)
+    private void AddTableColumns(wjq table, wia<SelectedColumn> columns)
     {
       if (table.ll())
       {
-        wia<aZq> columnsLocal = new wia<aZq>();
+        wia<SelectedColumn> columnsLocal = new wia<SelectedColumn>();
         CollectColumns(table.c(), columnsLocal);
-        kog<aZq> enumerator = columnsLocal.v();
+        kog<SelectedColumn> enumerator = columnsLocal.v();
         try
         {
           while (enumerator.MoveNext())
           {
-            aZq column = enumerator.Current;
-            columns.Add(new aZq(table.y(), column.J, false, column.l));
+            SelectedColumn column = enumerator.Current;
+            columns.Add(new SelectedColumn(table.y(), column.J, false, column.l));
           }
         }
         finally
@@ -847,7 +847,7 @@ namespace dbo220V
         }
         foreach (wxa column in tableColumns)
         {
-          columns.Add(new aZq(table.y(), column.x(), false, true));
+          columns.Add(new SelectedColumn(table.y(), column.x(), false, true));
         }
       }
     }

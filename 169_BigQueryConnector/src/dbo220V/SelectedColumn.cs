@@ -2,7 +2,7 @@ using dbo220V;
 
 namespace dbo220V
 {
-	internal sealed class aZq
+	internal sealed class SelectedColumn
 	{
 		public readonly string I;
 
@@ -15,7 +15,7 @@ namespace dbo220V
 		/// <summary>
 		/// Holds two strings and two flags, set once here and never changed afterwards.
 		/// </summary>
-		public aZq(string firstText, string secondText, bool firstFlag, bool secondFlag)
+		public SelectedColumn(string firstText, string secondText, bool firstFlag, bool secondFlag)
 		{
 			I = firstText;
 			J = secondText;
