@@ -57,7 +57,7 @@ namespace owo230N
 			rowCount++;
 		}
 
-		private void AddSchemaRow(hXd m)
+		private void AddSchemaRow(ColumnInfo m)
 		{
 			heX row = base.a.gI();
 			row.kq(true);
@@ -229,7 +229,7 @@ namespace owo230N
 
 			for (int index = 0; index < columns.S(); index++)
 			{
-				hXd column = columns.R(index);
+				ColumnInfo column = columns.R(index);
 				string name = column.n;
 
 				map.l(name.ToLower(), (object)map.V());
@@ -238,7 +238,7 @@ namespace owo230N
 			return map;
 		}
 
-		private hrp BuildSchemaRow(hXd b)
+		private hrp BuildSchemaRow(ColumnInfo b)
 		{
 			hrp row = new hrp();
 
@@ -323,7 +323,7 @@ namespace owo230N
 			return result;
 		}
 
-		public void vr(hXd b)
+		public void vr(ColumnInfo b)
 		{
 			if (schemaColumns == null)
 			{
@@ -368,7 +368,7 @@ namespace owo230N
 
 		private hhN schemaColumns = null;
 
-		private hrl<hXd> columns = new hrl<hXd>();
+		private hrl<ColumnInfo> columns = new hrl<ColumnInfo>();
 
 		private rVp<int, hmq> convertersByIndex = null;
 

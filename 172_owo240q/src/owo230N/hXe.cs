@@ -366,9 +366,9 @@ internal class hXe : hb, wO {
         }
     }
 
-    public static hXd vY(heX row)
+    public static ColumnInfo vY(heX row)
     {
-        hXd column = new hXd();
+        ColumnInfo column = new ColumnInfo();
         column.n = OK.KQ(row.kL("name"), "\"", "");
         column.K = OK.KQ(row.kL("database"), "\"", "");
         column.V = OK.KQ(row.kL("schema"), "\"", "");

@@ -12,7 +12,7 @@ namespace owo230N
 
 		private hhN schemaColumns;
 
-		private rVp<int, hXd> columnsByIndex;
+		private rVp<int, ColumnInfo> columnsByIndex;
 
 		private rVp<string, string> chunkHeaders;
 
@@ -28,7 +28,7 @@ namespace owo230N
 			sqlText = "";
 
 			columnMap = new hhN();
-			columnsByIndex = new rVp<int, hXd>();
+			columnsByIndex = new rVp<int, ColumnInfo>();
 
 			string requested = E.kL("objecttype");
 
@@ -589,7 +589,7 @@ namespace owo230N
 			return b;
 		}
 
-		public void vr(hXd b)
+		public void vr(ColumnInfo b)
 		{
 			int index = columnMap.V();
 

@@ -1,6 +1,6 @@
 namespace owo230N
 {
-	internal class hXd
+	internal class ColumnInfo
 	{
 		public string n, K, V, G;
 
