@@ -33,9 +33,9 @@ namespace BigQueryConnector {
 			}
 			else if (KeyComparer.Compare(settingName, "Application Name") == 0)
 			{
-				// Some defaults come from Cb members and not from literals. Their values are fixed
-				// wherever Cb is defined, so check them there before changing a default.
-				this.ProjectId = Cb.cj;
+				// Some defaults come from SettingDefaults members and not from literals. Their values are fixed
+				// wherever SettingDefaults is defined, so check them there before changing a default.
+				this.ProjectId = SettingDefaults.cj;
 			}
 			else if (KeyComparer.Compare(settingName, "Audit Limit") == 0)
 			{
@@ -55,7 +55,7 @@ namespace BigQueryConnector {
 			}
 			else if (KeyComparer.Compare(settingName, "AWS Workload Identity Config") == 0)
 			{
-				this.ServiceAccountEmail = Cb.bz;
+				this.ServiceAccountEmail = SettingDefaults.bz;
 			}
 			else if (KeyComparer.Compare(settingName, "Big Query Options") == 0)
 			{
@@ -75,7 +75,7 @@ namespace BigQueryConnector {
 			}
 			else if (KeyComparer.Compare(settingName, "Cache Driver") == 0)
 			{
-				this.OAuthRefreshToken = Cb.cy;
+				this.OAuthRefreshToken = SettingDefaults.cy;
 			}
 			else if (KeyComparer.Compare(settingName, "Cache Location") == 0)
 			{
@@ -89,7 +89,7 @@ namespace BigQueryConnector {
 			}
 			else if (KeyComparer.Compare(settingName, "Cache Provider") == 0)
 			{
-				this.ProxyUser = Cb.da;
+				this.ProxyUser = SettingDefaults.da;
 			}
 			else if (KeyComparer.Compare(settingName, "Cache Tolerance") == 0)
 			{
@@ -99,7 +99,7 @@ namespace BigQueryConnector {
 			}
 			else if (KeyComparer.Compare(settingName, "Callback URL") == 0)
 			{
-				this.ProxyPassword = Cb.cg;
+				this.ProxyPassword = SettingDefaults.cg;
 			}
 			else if (KeyComparer.Compare(settingName, "Dataset Id") == 0)
 			{
@@ -109,7 +109,7 @@ namespace BigQueryConnector {
 			}
 			else if (KeyComparer.Compare(settingName, "Default Domain") == 0)
 			{
-				this.RetryCount = Cb.cu;
+				this.RetryCount = SettingDefaults.cu;
 			}
 			else if (KeyComparer.Compare(settingName, "Delegated Service Accounts") == 0)
 			{
@@ -136,7 +136,7 @@ namespace BigQueryConnector {
 			}
 			else if (KeyComparer.Compare(settingName, "Firewall Password") == 0)
 			{
-				this.QueryPriority = Cb.ch;
+				this.QueryPriority = SettingDefaults.ch;
 			}
 			else if (KeyComparer.Compare(settingName, "Firewall Port") == 0)
 			{
@@ -166,7 +166,7 @@ namespace BigQueryConnector {
 			}
 			else if (KeyComparer.Compare(settingName, "GCS Bucket Folder") == 0)
 			{
-				this.StorageBucket = Cb.ci;
+				this.StorageBucket = SettingDefaults.ci;
 			}
 			else if (KeyComparer.Compare(settingName, "Generate Schema Files") == 0)
 			{
@@ -268,7 +268,7 @@ namespace BigQueryConnector {
 			}
 			else if (KeyComparer.Compare(settingName, "OAuth JWT Cert") == 0)
 			{
-				this.CatalogFilter = Cb.bX;
+				this.CatalogFilter = SettingDefaults.bX;
 			}
 			else if (KeyComparer.Compare(settingName, "OAuth JWT Cert Password") == 0)
 			{
@@ -351,7 +351,7 @@ namespace BigQueryConnector {
 			}
 			else if (KeyComparer.Compare(settingName, "Proxy Password") == 0)
 			{
-				this.ExportPath = Cb.ct;
+				this.ExportPath = SettingDefaults.ct;
 			}
 			else if (KeyComparer.Compare(settingName, "Proxy Port") == 0)
 			{
@@ -391,7 +391,7 @@ namespace BigQueryConnector {
 			}
 			else if (KeyComparer.Compare(settingName, "RTK") == 0)
 			{
-				this.ClusterColumns = Cb.dm;
+				this.ClusterColumns = SettingDefaults.dm;
 			}
 			else if (KeyComparer.Compare(settingName, "Scope") == 0)
 			{

@@ -3,7 +3,7 @@ namespace BigQueryConnector {
     /// Default texts that ConnectionOptionSetter.HasSetting restores one setting to. Each is the
     /// value ResetSettings gives the same member, as the builder's DefaultValue attributes declare.
     /// </summary>
-    internal static class Cb {
+    internal static class SettingDefaults {
         internal const string bX = "";
         internal const string bz = "";
         internal const string cg = "";
