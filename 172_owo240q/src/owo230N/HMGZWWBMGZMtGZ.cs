@@ -665,8 +665,8 @@ namespace owo230N {
                 input.qr("PKCEVerifier", connection.Ln("PKCEVerifier"));
             }
 
-            for (int i = 0; i < hmS.q.Length; i++) {
-                string propertyName = hmS.q[i];
+            for (int i = 0; i < ConnectionPropertyNames.q.Length; i++) {
+                string propertyName = ConnectionPropertyNames.q[i];
                 if (!OK.ip(connection.Ln(propertyName))) {
                     input.qr(propertyName, connection.Ln(propertyName));
                 }

@@ -1,13 +1,13 @@
 namespace owo230N {
-internal class hmS {
+internal class ConnectionPropertyNames {
     public static string[] g;
     public static string[] q;
 
-    public hmS() 
+    public ConnectionPropertyNames() 
     {
     }
 
-    static hmS() {
+    static ConnectionPropertyNames() {
         string[] values = new string[9];
         values[0] = "url";
         values[1] = "account";
