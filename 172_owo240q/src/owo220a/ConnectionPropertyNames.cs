@@ -1,6 +1,6 @@
 namespace owo220a
 {
-    internal class GoB
+    internal class ConnectionPropertyNames
     {
         // JDBC properties.
         public static string[] h = { "url", "account", "user", "warehouse", "database", "schema", "ignorecase", "rolename", "enablearrow" };
