@@ -1,11 +1,11 @@
 namespace rxo220u
 {
     /// <summary>
-    /// Generic visitor host: vI accepts a cXS whose node type must match cQu.
+    /// Generic visitor host: vI accepts a cXS whose node type must match TNode.
     /// </summary>
-    internal interface cQG<cQu>
+    internal interface cQG<TNode>
     {
-        void vI<j>(cXS<j, cQu> input);
-        cQG<cQu> kQ();
+        void vI<TResult>(cXS<TResult, TNode> input);
+        cQG<TNode> kQ();
     }
 }

@@ -3,8 +3,8 @@ namespace rxo220u
     /// <summary>
     /// The visitor passes itself in, so yL can recurse into child nodes.
     /// </summary>
-    internal interface cXS<cXW, cXA>
+    internal interface cXS<TResult, TNode>
     {
-        cXW yL(cQG<cXA> visitor, cXA node);
+        TResult yL(cQG<TNode> visitor, TNode node);
     }
 }
