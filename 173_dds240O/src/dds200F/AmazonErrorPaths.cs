@@ -1,7 +1,7 @@
 using dds200F;
 
 namespace dds200F 
-{	internal class dxU {
+{	internal class AmazonErrorPaths {
 		/// <summary>
 		/// Paths of the error code and message in an XML error response, with the namespace
 		/// declarations used to read them.
@@ -10,7 +10,7 @@ namespace dds200F
 		public static string[] B = new string[] {"/ErrorResponse/Error/Message"};
 		public static string T = "<ns prefix='amz' name='http://www.melmetro.com/ns?AmazonOps/v1/'/>";
 		public static string o = "<ns name='http://www.melmetro.com/ns?AmazonOps/v1/'/>";
-		private dxU() {
+		private AmazonErrorPaths() {
 		}
 	}
 }
