@@ -5,7 +5,7 @@ namespace dds200F
 		public dxS G = null;
 		public string C = null;
 		public jHy<dxS> g = new jHy<dxS>();
-		public jHy<dxH> e = new jHy<dxH>();
+		public jHy<NameValuePair> e = new jHy<NameValuePair>();
 		public dxS(int value)
 		{	this.N = value;
 		}

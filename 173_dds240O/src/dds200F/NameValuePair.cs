@@ -1,8 +1,8 @@
 namespace dds200F 
-{	internal sealed class dxH
+{	internal sealed class NameValuePair
 	{	public string m = "";
 		public string r = null;
-		public dxH(string name, string value)
+		public NameValuePair(string name, string value)
 		{	this.m = name;
 			this.r = value;
 		}
