@@ -3,27 +3,27 @@ namespace dgp220H {
     /// Holds four ints given at construction, each returned unchanged by its own getter.
     /// </summary>
     internal class MessageHeader {
-        private int firstValue;
-        private int secondValue;
-        private int thirdValue;
-        private int fourthValue;
+        private int messageLength;
+        private int requestId;
+        private int responseId;
+        private int opCode;
         public MessageHeader(int b, int c, int d, int f) {
-            firstValue = b;
-            secondValue = c;
-            thirdValue = d;
-            fourthValue = f;
+            messageLength = b;
+            requestId = c;
+            responseId = d;
+            opCode = f;
         }
         public int U() {
-            return firstValue;
+            return messageLength;
         }
         public int h() {
-            return secondValue;
+            return requestId;
         }
         public int S() {
-            return thirdValue;
+            return responseId;
         }
         public int v() {
-            return fourthValue;
+            return opCode;
         }
     }
 }
