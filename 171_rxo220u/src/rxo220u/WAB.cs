@@ -261,7 +261,7 @@ namespace rxo220u
 		/// </summary>
 		public override WWu HN (int row, int column, int sheet)
 		{
-			WXA change = R.m();
+			RowColumnChange change = R.m();
 			WAp first = null;
 			WAp last = null;
 			bool r1c1 = R.dvp;

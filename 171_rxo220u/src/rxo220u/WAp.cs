@@ -261,7 +261,7 @@ namespace rxo220u
 		/// </summary>
 		public WWu U(int row, int column, int sheet, bool enlarge)
 		{
-			WXA change = R.m ();
+			RowColumnChange change = R.m ();
 			int refSheet, cellRow, cellColumn, start, count, low, high, offset, insertAt, insertCount, rowStart, lowRow, highRow, rowInsertAt;
 			WWu result;
 			// Without an evaluating sheet, the reference's own sheet serves as the context, and

@@ -8,7 +8,7 @@ namespace rxo220u {
 	internal class WSl {
 		private WVZ parser;
 		private WJf lastError;
-		private WXA lastChange;
+		private RowColumnChange lastChange;
 		public WQk X;
 		public WXY dvl;
 		public Wcd dvm;
@@ -172,7 +172,7 @@ namespace rxo220u {
 		public WQk h() {
 			return X;
 		}
-		public WXA m() {
+		public RowColumnChange m() {
 			return lastChange;
 		}
 		/// <summary>
@@ -561,7 +561,7 @@ namespace rxo220u {
 				} /* if */
 				CollectDependents(sheetIndex, -1, fromCol);
 				CollectFormulaCells(sheetIndex, -1, fromCol + count);
-				lastChange = new WXA(sheetIndex, 1, fromCol, count);
+				lastChange = new RowColumnChange(sheetIndex, 1, fromCol, count);
 				DetachCells(sheetIndex, -1, fromCol);
 				UpdateReferences();
 				Sz worksheet = FindSheet(sheetIndex);
@@ -589,7 +589,7 @@ namespace rxo220u {
 				} /* if */
 				CollectDependents(sheetIndex, -1, fromCol);
 				CollectFormulaCells(sheetIndex, -1, fromCol);
-				lastChange = new WXA(sheetIndex, 2, fromCol, count);
+				lastChange = new RowColumnChange(sheetIndex, 2, fromCol, count);
 				DetachCells(sheetIndex, -1, fromCol);
 				UpdateReferences();
 				Sz worksheet = FindSheet(sheetIndex);
@@ -617,7 +617,7 @@ namespace rxo220u {
 				} /* if */
 				CollectDependents(sheetIndex, fromRow, -1);
 				CollectFormulaCells(sheetIndex, fromRow + count, -1);
-				lastChange = new WXA(sheetIndex, 4, fromRow, count);
+				lastChange = new RowColumnChange(sheetIndex, 4, fromRow, count);
 				DetachCells(sheetIndex, fromRow, -1);
 				UpdateReferences();
 				Sz worksheet = FindSheet(sheetIndex);
@@ -645,7 +645,7 @@ namespace rxo220u {
 				} /* if */
 				CollectDependents(sheetIndex, fromRow, -1);
 				CollectFormulaCells(sheetIndex, fromRow, -1);
-				lastChange = new WXA(sheetIndex, 3, fromRow, count);
+				lastChange = new RowColumnChange(sheetIndex, 3, fromRow, count);
 				DetachCells(sheetIndex, fromRow, -1);
 				UpdateReferences();
 				Sz worksheet = FindSheet(sheetIndex);

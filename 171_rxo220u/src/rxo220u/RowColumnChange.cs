@@ -1,13 +1,13 @@
 using rxo220u;
 
 namespace rxo220u {
-  internal class WXA {
+  internal class RowColumnChange {
     private int second;
     private int third;
     private int fourth;
     private int first;
 
-    public WXA (int first, int second, int third, int fourth) {
+    public RowColumnChange (int first, int second, int third, int fourth) {
       this.first = first;
       this.second = second;
       this.third = third;
