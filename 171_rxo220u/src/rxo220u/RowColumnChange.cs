@@ -2,32 +2,32 @@ using rxo220u;
 
 namespace rxo220u {
   internal class RowColumnChange {
-    private int second;
-    private int third;
-    private int fourth;
-    private int first;
+    private int kind;
+    private int start;
+    private int count;
+    private int sheetIndex;
 
-    public RowColumnChange (int first, int second, int third, int fourth) {
-      this.first = first;
-      this.second = second;
-      this.third = third;
-      this.fourth = fourth;
+    public RowColumnChange (int sheetIndex, int kind, int start, int count) {
+      this.sheetIndex = sheetIndex;
+      this.kind = kind;
+      this.start = start;
+      this.count = count;
     }
 
     public int l () {
-      return second;
+      return kind;
     }
 
     public int q () {
-      return third;
+      return start;
     }
 
     public int f () {
-      return fourth;
+      return count;
     }
 
     public int R () {
-      return first;
+      return sheetIndex;
     }
   }
 }
