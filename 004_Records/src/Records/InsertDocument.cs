@@ -33,7 +33,7 @@ namespace Records
             string json = BuildJson(this.context);
 		
             string template = queryTemplate;
-            string[] values = new string[] {tableName, id, json};
+            string[] values = new string[] {tableName.Replace("`", "``"), id, json};
             String query = ArgumentHelper.eX(template, values);
 		
             cds.Pe(query);
@@ -108,7 +108,7 @@ namespace Records
                     }
 
                     string value = CommandBase.X(stmt.Yr("columnvalue", i), stmt.Yr("columntype", i));
-                    sql += "\"" + column + "\": " + value ;
+                    sql += "\"" + column.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\": " + value ;
                 }
             }
 		

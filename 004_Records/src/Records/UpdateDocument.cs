@@ -32,7 +32,7 @@ namespace Records
 
             string setClause = BuildSetClause(this.context);
             string template = queryTemplate;
-            string[] values = new string[] {tableName, id, setClause};
+            string[] values = new string[] {tableName.Replace("`", "``"), id, setClause};
             string query = ArgumentHelper.eX(template, values);
 
             cds.Pe (query);
@@ -74,7 +74,7 @@ namespace Records
                     sql += ", ";
                 }
                 string value = CommandBase.X(stmt.Yr("columnvalue",i), stmt.Yr("columntype", i));
-                sql += column + " = " + value;
+                sql += "`" + column.Replace("`", "``") + "` = " + value;
             }
 		
             return sql;
