@@ -34,9 +34,9 @@ namespace CodeMessages {
             }
 
             if (rssFormatterArgs.Length > 1) {
-                toReturn = "<a href=\"mailto:" + rssFormatterArgs[0] + "?subject=" + rssFormatterArgs[1] + "\">" + value + "</a>";
+                toReturn = "<a href=\"mailto:" + StringUtil.XmlEncode(rssFormatterArgs[0], true) + "?subject=" + System.Uri.EscapeDataString(rssFormatterArgs[1]) + "\">" + StringUtil.XmlEncode(value ?? "", true) + "</a>";
             } else {
-                toReturn = "<a href=\"mailto:" + rssFormatterArgs[0] + "\">" + value + "</a>";
+                toReturn = "<a href=\"mailto:" + StringUtil.XmlEncode(rssFormatterArgs[0], true) + "\">" + StringUtil.XmlEncode(value ?? "", true) + "</a>";
             }
             return toReturn;
         }
