@@ -53,7 +53,12 @@ namespace rfo150q
                 location += FJY.i();
             }
 
+            String folder = location;
             location = location + tableName + ".rsd";
+            if (!IsInsideFolder(folder, location))
+            {
+                throw new FvX("The table name '" + tableName + "' does not resolve to a file inside the Location folder.");
+            }
 
             FwY schema = new FwY();
             schema.vf("");
@@ -83,6 +88,13 @@ namespace rfo150q
             input.dO("result", "success");
             input.dO("schemafile", location);
             input.dC("Schema: " + tableName + ".rsd", "The schema " + location + " was created.");
+        }
+
+        private static bool IsInsideFolder(String folder, String path)
+        {
+            String basePath = System.IO.Path.GetFullPath(folder).TrimEnd(System.IO.Path.DirectorySeparatorChar, System.IO.Path.AltDirectorySeparatorChar) + System.IO.Path.DirectorySeparatorChar;
+            String targetPath = System.IO.Path.GetFullPath(path);
+            return targetPath.StartsWith(basePath, StringComparison.OrdinalIgnoreCase);
         }
 
         public String Pm()
