@@ -314,9 +314,15 @@ namespace SalesforceConnector
             for (int index = 0; index < value.Length; index++)
             {
                 char ch = value[index];
-                // Single quotes are always escaped. Backslashes are escaped except for Like, where
-                // they pass through unchanged. Example: O'Brien becomes 'O\'Brien'.
-                if ((ch == '\\' && filterOperator != ReportFilterOperator.Like) || ch == '\'')
+                // Single quotes are always escaped. Backslashes are escaped except for Like, where a
+                // backslash and the character after it pass through unchanged, unless that character
+                // is a quote or there is none. Example: O'Brien becomes 'O\'Brien'.
+                if (ch == '\\' && filterOperator == ReportFilterOperator.Like && index + 1 < value.Length && value[index + 1] != '\'')
+                {
+                    builder.GD(ch);
+                    ch = value[++index];
+                }
+                else if (ch == '\\' || ch == '\'')
                 {
                     builder.GD('\\');
                 }
