@@ -96,10 +96,12 @@ namespace ralriRen
 				}
 				string data2 = string.Format("<Signature xmlns=\"http://www.w3.org/2000/09/xmldsig#\"><SignedInfo><CanonicalizationMethod Algorithm=\"http://www.w3.org/2001/10/xml-exc-c14n#\"/><SignatureMethod Algorithm=\"http://www.w3.org/2000/09/xmldsig#hmac-sha1\"/>{0}</SignedInfo><SignatureValue>{1}</SignatureValue><KeyInfo><o:SecurityTokenReference xmlns:o=\"http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-wssecurity-secext-1.0.xsd\"><o:Reference URI=\"#_0\" ValueType=\"http://schemas.xmlsoap.org/ws/2005/02/sc/dk\"/></o:SecurityTokenReference></KeyInfo></Signature>", performDigestRefList, signedInfoString);
 				byte[] bytes3 = new byte[16];
+				byte[] bytes4 = new byte[16];
 				byte[] array2 = BYn.Oj(data2);
 				using (RandomNumberGenerator rng = RandomNumberGenerator.Create())
 				{
 					rng.GetBytes(bytes3);
+					rng.GetBytes(bytes4);
 				}
 				string text = wH.H(array2, bytes3, key);
 				text = string.Format("<e:EncryptedData Id=\"{0}\" Type=\"http://www.w3.org/2001/04/xmlenc#{1}\" xmlns:e=\"http://www.w3.org/2001/04/xmlenc#\"><e:EncryptionMethod Algorithm=\"http://www.w3.org/2001/04/xmlenc#aes256-cbc\"/><KeyInfo xmlns=\"http://www.w3.org/2000/09/xmldsig#\"><o:SecurityTokenReference{2}><o:Reference URI=\"#_1\"/></o:SecurityTokenReference></KeyInfo><e:CipherData><e:CipherValue>{3}</e:CipherValue></e:CipherData></e:EncryptedData>", new object[]
@@ -109,7 +111,7 @@ namespace ralriRen
 					"",
 					text
 				});
-				string data3 = wH.H(BYn.Oj(this.requestBody), bytes3, key);
+				string data3 = wH.H(BYn.Oj(this.requestBody), bytes4, key);
 				data3 = string.Format("<e:EncryptedData Id=\"{0}\" Type=\"http://www.w3.org/2001/04/xmlenc#{1}\" xmlns:e=\"http://www.w3.org/2001/04/xmlenc#\"><e:EncryptionMethod Algorithm=\"http://www.w3.org/2001/04/xmlenc#aes256-cbc\"/><KeyInfo xmlns=\"http://www.w3.org/2000/09/xmldsig#\"><o:SecurityTokenReference{2}><o:Reference URI=\"#_1\"/></o:SecurityTokenReference></KeyInfo><e:CipherData><e:CipherValue>{3}</e:CipherValue></e:CipherData></e:EncryptedData>", new object[]
 				{
 					"_3",
