@@ -315,12 +315,12 @@ namespace App.Keyed
                     FilterClause param = e.Current;
                     if (!pathConsumed && param.Column.AU())
                     {
-                        resourcePath = resourcePath + "/" + param.Value;
+                        resourcePath = resourcePath + "/" + Uri.EscapeDataString(param.Value ?? "");
                         pathConsumed = true;
                     }
                     else
                     {
-                        resourcePath = resourcePath.Replace("{" + param.Column.j() + "}", param.Value);
+                        resourcePath = resourcePath.Replace("{" + param.Column.j() + "}", Uri.EscapeDataString(param.Value ?? ""));
                     }
                 }
             }
