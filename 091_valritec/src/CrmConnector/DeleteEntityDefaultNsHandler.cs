@@ -31,7 +31,7 @@ namespace CrmConnector {
                 throw ErrorFactory.j("CoreException", "The Id attribute is null or empty", new object[0]);
             }
             String header = EntityOperationBase.F(cem);
-            String body = String.Format(DeleteBodyTemplate, SoapHelper.g(executionContext.yJ(AttributeName.P)), id);
+            String body = String.Format(DeleteBodyTemplate, SoapHelper.g(executionContext.yJ(AttributeName.P)), System.Security.SecurityElement.Escape(id));
             if (cen) {
                 p(EntityOperationBase.A(cel, header, EntityOperationBase.q("Delete", false), body));
             }

@@ -31,7 +31,7 @@ namespace CrmConnector {
                 throw ErrorFactory.j("CoreException", "The Id attribute is null or empty", new object[0]);
             }
             String header = this.W(cem, "Delete");
-            String body = String.Format(DeleteBodyTemplate, SoapHelper.g(executionContext.yJ(AttributeName.P)), id);
+            String body = String.Format(DeleteBodyTemplate, SoapHelper.g(executionContext.yJ(AttributeName.P)), System.Security.SecurityElement.Escape(id));
             p(SoapHelper.Y(cel, null, header, this.q(executionContext.yJ(AttributeName.r)) + body));
         }
         public override void HandleEndElement(string namespaceUri, string localName, string qualifiedName, bool isEmpty) {
