@@ -44,7 +44,7 @@ namespace rpo150X
 				title=operation.m;
 			page.Tb(Cve.k(title));
 			page.Tb("<div data-role=\"page\" id=\"items\">\n  <div data-role=\"header\">\n");
-			page.Tb("    <h1>").Tb(title).Tb("</h1>\n");
+			page.Tb("    <h1>").Tb(Ceq.y(title)).Tb("</h1>\n");
 			page.Tb("  </div>\n  <div data-role=\"content\">\n    <ul data-role=\"listview\" data-filter=\"true\">\n");
 			Flush(context);
 		}
