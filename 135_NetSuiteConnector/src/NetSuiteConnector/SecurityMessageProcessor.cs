@@ -1895,7 +1895,6 @@ internal sealed class SecurityMessageProcessor : Buffers
           {
             this.VerifySignature(child, signaturePath);
             this.signatureVerified = true;
-            firstError = null;
           }
           catch (Exception e)
           {
