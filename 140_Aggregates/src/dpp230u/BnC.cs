@@ -73,8 +73,13 @@ namespace dpp230u
 
         private void InitNonces()
         {
-            this.signatureNonce = YW.nl(nonce);
-            this.encryptionNonce = YW.nl(nonce);
+            this.signatureNonce = new Byte[16];
+            this.encryptionNonce = new Byte[16];
+            using (RandomNumberGenerator rng = RandomNumberGenerator.Create())
+            {
+                rng.GetBytes(this.signatureNonce);
+                rng.GetBytes(this.encryptionNonce);
+            }
         }
 
         private void DeriveKeys()
@@ -124,7 +129,7 @@ namespace dpp230u
                     header = string.Format(
                         "<s:Envelope xmlns:a=\"http://www.w3.org/2005/08/addressing\" xmlns:s=\"http://www.w3.org/2003/05/soap-envelope\" xmlns:u=\"http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-wssecurity-utility-1.0.xsd\"><s:Header><a:Action s:mustUnderstand=\"1\" u:Id=\"_2\">{0}</a:Action><a:MessageID u:Id=\"_3\">{1}</a:MessageID><a:ReplyTo u:Id=\"_4\"><a:Address>http://www.w3.org/2005/08/addressing/anonymous</a:Address></a:ReplyTo><a:To s:mustUnderstand=\"1\" u:Id=\"_5\">{2}</a:To><o:Security s:mustUnderstand=\"1\" xmlns:o=\"http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-wssecurity-secext-1.0.xsd\"><u:Timestamp u:Id=\"{3}\"><u:Created>{4}</u:Created><u:Expires>{5}</u:Expires></u:Timestamp><c:SecurityContextToken u:Id=\"{6}\" xmlns:c=\"http://schemas.xmlsoap.org/ws/2005/02/sc\"><c:Identifier>{7}</c:Identifier></c:SecurityContextToken><c:DerivedKeyToken u:Id=\"{8}\" xmlns:c=\"http://schemas.xmlsoap.org/ws/2005/02/sc\"><o:SecurityTokenReference><o:Reference URI=\"#{6}\" ValueType=\"http://schemas.xmlsoap.org/ws/2005/02/sc/sct\"/></o:SecurityTokenReference><c:Offset>0</c:Offset><c:Length>24</c:Length><c:Nonce>{9}</c:Nonce></c:DerivedKeyToken><c:DerivedKeyToken u:Id=\"{10}\" xmlns:c=\"http://schemas.xmlsoap.org/ws/2005/02/sc\"><o:SecurityTokenReference><o:Reference URI=\"#{6}\" ValueType=\"http://schemas.xmlsoap.org/ws/2005/02/sc/sct\"/></o:SecurityTokenReference><c:Nonce>{11}</c:Nonce></c:DerivedKeyToken><e:ReferenceList xmlns:e=\"http://www.w3.org/2001/04/xmlenc#\"><e:DataReference URI=\"#_1\"/><e:DataReference URI=\"#_6\"/></e:ReferenceList><e:EncryptedData Id=\"_6\" Type=\"http://www.w3.org/2001/04/xmlenc#Element\" xmlns:e=\"http://www.w3.org/2001/04/xmlenc#\"><e:EncryptionMethod Algorithm=\"http://www.w3.org/2001/04/xmlenc#aes256-cbc\"/><KeyInfo xmlns=\"http://www.w3.org/2000/09/xmldsig#\"><o:SecurityTokenReference><o:Reference URI=\"#{10}\" ValueType=\"http://schemas.xmlsoap.org/ws/2005/02/sc/dk\"/></o:SecurityTokenReference></KeyInfo><e:CipherData><e:CipherValue>{12}</e:CipherValue></e:CipherData></e:EncryptedData></o:Security></s:Header>",
                         action, this.messageId, url, this.timestampId, this.timestamps[0], this.timestamps[1],
-                        tokenId, identifier, securityContext + "-9", nonce, securityContext + "-10", nonce, encryptedSignature);
+                        tokenId, identifier, securityContext + "-9", Convert.ToBase64String(this.signatureNonce), securityContext + "-10", Convert.ToBase64String(this.encryptionNonce), encryptedSignature);
                     envelopeBody = string.Format(
                         "<s:Body u:Id=\"_0\"><e:EncryptedData Id=\"_1\" Type=\"http://www.w3.org/2001/04/xmlenc#Content\" xmlns:e=\"http://www.w3.org/2001/04/xmlenc#\"><e:EncryptionMethod Algorithm=\"http://www.w3.org/2001/04/xmlenc#aes256-cbc\"/><KeyInfo xmlns=\"http://www.w3.org/2000/09/xmldsig#\"><o:SecurityTokenReference xmlns:o=\"http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-wssecurity-secext-1.0.xsd\"><o:Reference URI=\"#{0}\" ValueType=\"http://schemas.xmlsoap.org/ws/2005/02/sc/dk\"/></o:SecurityTokenReference></KeyInfo><e:CipherData><e:CipherValue>{1}</e:CipherValue></e:CipherData></e:EncryptedData></s:Body></s:Envelope>",
                         securityContext + "-10", encryptedBody);
@@ -240,7 +245,7 @@ namespace dpp230u
                 string encryptedSignature = YF.H(YW.qb(signature), iv, encryptionKey);
                 string encryptedBody = YF.H(YW.qb(tokenRequest), iv, encryptionKey);
                 string message = string.Format(tokenRequestTemplate, this.messageId, url, this.timestampId, this.timestamps[0], this.timestamps[1],
-                                tokenId, identifier, nonce, nonce, encryptedSignature, encryptedBody);
+                                tokenId, identifier, Convert.ToBase64String(this.signatureNonce), Convert.ToBase64String(this.encryptionNonce), encryptedSignature, encryptedBody);
                 string response = this.Post(f, message);
                 return response;
             }
