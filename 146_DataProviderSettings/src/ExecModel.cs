@@ -441,7 +441,7 @@ namespace DataProviderSettings
                   _update_template_string.PC(" IS NULL");
                else
                {
-                  _update_template_string.PC("=@").PC(_param.T());
+                  _update_template_string.PC("=@").PC((kx + 1).ToString());
                }
             }
 
