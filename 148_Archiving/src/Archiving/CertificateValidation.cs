@@ -214,12 +214,12 @@ namespace Archiving
                         {
                             CertificateValidation.LogValidationResult(connectionId, logger, description, accepted);
                         }
-                        if (StringHelper.w(candidate, matchStore.GetCountry()))
+                        if (StringHelper.w(candidate, matchStore.GetThumbprintMD5()))
                         {
                             CertificateValidation.LogUserAuthorizedCertificate(connectionId, logger, expected, certificate, true);
                             return true;
                         }
-                        if (StringHelper.w(candidate, matchStore.GetLocality()))
+                        if (StringHelper.w(candidate, matchStore.GetThumbprintSHA1()))
                         {
                             CertificateValidation.LogUserAuthorizedCertificate(connectionId, logger, expected, certificate, true);
                             return true;

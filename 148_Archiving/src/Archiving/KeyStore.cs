@@ -646,13 +646,13 @@ namespace Archiving
             return value;
         }
 
-        public virtual string GetCountry()
+        public virtual string GetThumbprintMD5()
         {
             string value = manager.GetCertificate().dWo();
             return value;
         }
 
-        public virtual string GetLocality()
+        public virtual string GetThumbprintSHA1()
         {
             string value = manager.GetCertificate().dWp();
             return value;
