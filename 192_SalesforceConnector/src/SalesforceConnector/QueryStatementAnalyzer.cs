@@ -459,9 +459,15 @@ namespace SalesforceConnector
             {
                 char c = s[z];
                 // Single quotes are always escaped with a backslash; backslashes are escaped
-                // except in LIKE patterns, where they keep their pattern-escape meaning. For
+                // except in LIKE patterns, where a backslash and the character after it keep their
+                // pattern-escape meaning, unless that character is a quote or there is none. For
                 // example O'Brien becomes 'O\'Brien'.
-                if ((c == '\\' && op != ComparisonOperator.Like) || c == '\'')
+                if (c == '\\' && op == ComparisonOperator.Like && z + 1 < s.Length && s[z + 1] != '\'')
+                {
+                    b.Rb(c);
+                    c = s[++z];
+                }
+                else if (c == '\\' || c == '\'')
                 {
                     b.Rb('\\');
                 }
