@@ -336,7 +336,7 @@ namespace CodeMessages {
             sb.Append("    YAHOO.util.Event.onDOMReady(function(){\r\n");
             sb.Append("        var " + id + "Button = new YAHOO.widget.Button({\r\n");
             sb.Append("            type: '" + buttonType + "',\r\n");
-            sb.Append("            label: '" + label + "',\r\n");
+            sb.Append("            label: '" + System.Web.HttpUtility.JavaScriptStringEncode(label) + "',\r\n");
             sb.Append("            id: '" + id + "',\r\n");
             sb.Append("            name: '" + id + "',\r\n");
             if (buttonType.ToLower().Equals("link")) {
@@ -347,7 +347,7 @@ namespace CodeMessages {
             sb.Append("container: '" + id + "Holder'\r\n");
             sb.Append("});\r\n");
             if (!StringUtil.IsNullOrEmpty(handler)) {
-                sb.Append(id + "Button.on('click', '" + handler + "');\r\n");
+                sb.Append(id + "Button.on('click', " + handler + ");\r\n");
             }
             sb.Append("});\r\n");
             sb.Append("</script>\r\n");
