@@ -77,7 +77,8 @@ namespace ralriRen
 					});
 				}
 				byte[] bytes = BYn.OR(this.nonce);
-				byte[] bytes2 = BYn.OR(this.nonce);
+				string encryptionNonce = Bxi.NewNonce();
+				byte[] bytes2 = BYn.OR(encryptionNonce);
 				byte[] data = this.keyDerivation.c(Bxi.keyLabel, bytes, 192);
 				byte[] key = this.keyDerivation.c(Bxi.keyLabel, bytes2, 256);
 				array = new string[]
@@ -132,7 +133,7 @@ namespace ralriRen
 					this.serverTokenCert,
 					this.cookie,
 					this.nonce,
-					this.nonce,
+					encryptionNonce,
 					this.action
 				});
 			}
