@@ -545,8 +545,8 @@ namespace DataProviderSettings
          kvW filterQuery = pendingFilter;
          pendingFilter = null;
 
-         // Execute immediately if the provider supports the query directly
-         if (ProviderSupport.Supports(_decomposer) && !RequiresDecomposition(_decomposer.L().GetStatement()))
+         // Execute immediately on the provider unless the query is one the model evaluates itself
+         if (!ProviderSupport.Supports(_decomposer) || RequiresDecomposition(_decomposer.L().GetStatement()))
          {
             if (target == null)
                throw new Exception("Provider doesn't support query: " + _decomposer.L().GetSourceText());
