@@ -1388,7 +1388,6 @@ namespace ConnectionProperties {
                         try {
                             this.VerifySignature(child, signaturePath);
                             this.signatureChecked = true;
-                            failure = null;
                         }
                         catch (Exception exception) {
                             if (failure == null) {

@@ -1341,7 +1341,6 @@ namespace DataProvider {
           try{
             VerifySignature(node,signaturePath);
             hasSignedContent=true;
-            except=null;
           }catch(Exception e){
             if(except==null){
               except=new ArchiveException(e);

@@ -2104,7 +2104,6 @@ namespace QueryRewriting
 						{
 							this.VerifySignature(child, signaturePath);
 							signatureVerified = true;
-							failure = null;
 						}
 						catch (System.Exception ex)
 						{

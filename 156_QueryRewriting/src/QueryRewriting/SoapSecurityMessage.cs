@@ -2382,7 +2382,6 @@ namespace QueryRewriting
                {
                   VerifySignature(child, signaturePath);
                   verified = true;
-                  error = null;
                }
                catch (Exception ex)
                {

@@ -1786,7 +1786,6 @@ namespace ConnectionProperties
                     {
                         this.VerifySignature(child, signaturePath);
                         this.signatureVerified = true;
-                        failure = null;
                     }
                     catch (Exception ex)
                     {
