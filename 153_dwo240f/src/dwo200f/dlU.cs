@@ -33,7 +33,7 @@ namespace dwo200f {
 			string authModeName = item.GetAttr("SSHAuthMode");
 			if (Hv.of(authModeName, "None")) {
 				authMode = 0;
-			} else if (Hv.of(authModeName, "PublicKey")) {
+			} else if (Hv.of(authModeName, "Public_Key")) {
 				authMode = 3;
 			} else {
 				authMode = 2;	// 默认就是使用密码

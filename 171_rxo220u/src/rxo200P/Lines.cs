@@ -1156,7 +1156,7 @@ namespace rxo200P {
       client.o(props.g("User", "anonymous"));
       string authMode = props.U("SSHAuthMode");
       if (!LF.CY(authMode, "None")) {
-        if (!LF.CY(authMode, "PublicKey")) {
+        if (!LF.CY(authMode, "Public_Key")) {
           client.e(props.g("Password", "anonymous"));
         } else if (!LF.Sk(props.U("SSHClientCert"))) {
           int certType = LF.eo(props.U("SSHClientCertType"));
