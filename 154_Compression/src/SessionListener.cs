@@ -40,11 +40,17 @@ namespace Compression
 		private ByteStream uploadStream = null;
 		private HeaderCollection listingEntries = null;
 		private byte[] fileData = ByteDefaults.ekh;
+		private System.Net.IPAddress peerAddress = null;
 
 		public SessionListener() : base(null, null, null, null) { }
 		public SessionListener(IFtpServer owner, Socket socket, object tag, string name) : base(owner, socket, tag, name)
 		{
 			server = owner;
+			try
+			{
+				if (socket != null && socket.RemoteEndPoint is System.Net.IPEndPoint) { peerAddress = ((System.Net.IPEndPoint)socket.RemoteEndPoint).Address; }
+			}
+			catch (Exception) { peerAddress = null; }
 		}
 
 		public string GetSessionId() { return sessionId; }
@@ -248,6 +254,7 @@ namespace Compression
 				{
 					string address = this.ParseActiveAddress(parts[1], false);
 					if (address == null) { this.SendReply(451, "Failed to parse address \"" + parts[1] + "\"."); }
+					else if (!this.IsPeerAddress(address)) { this.SendReply(500, "Illegal PORT command."); }
 					else
 					{
 						OpenDataConnection(false, address);
@@ -262,6 +269,7 @@ namespace Compression
 				{
 					string address = this.ParseActiveAddress(parts[1], true);
 					if (address == null) { this.SendReply(451, "Failed to parse address \"" + parts[1] + "\"."); }
+					else if (!this.IsPeerAddress(address)) { this.SendReply(500, "Illegal EPRT command."); }
 					else
 					{
 						OpenDataConnection(false, address);
@@ -778,6 +786,15 @@ namespace Compression
 				catch (Exception) { return null; }
 			}
 			return address;
+		}
+
+		private bool IsPeerAddress(string address)
+		{
+			System.Net.IPAddress requested;
+			if (peerAddress == null || !System.Net.IPAddress.TryParse(ArrayUtilities.l(address, " ", true, false)[0], out requested)) { return false; }
+			System.Net.IPAddress peer = peerAddress.IsIPv4MappedToIPv6 ? peerAddress.MapToIPv4() : peerAddress;
+			if (requested.IsIPv4MappedToIPv6) { requested = requested.MapToIPv4(); }
+			return peer.Equals(requested);
 		}
 
 		private string ResolvePath(string path)

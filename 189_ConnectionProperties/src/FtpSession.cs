@@ -45,6 +45,7 @@ namespace ConnectionProperties
 		private ByteStream receiveStream = null;
 		private NodeList listedEntries = null;
 		private byte[] uploadData = EmptyBytes.f;
+		private System.Net.IPAddress peerAddress = null;
 
 		public FtpSession()
             : base(null, null, null, null)
@@ -55,6 +56,17 @@ namespace ConnectionProperties
 			: base(ftpHost, socket, state, remoteAddress)
 		{
 			host = ftpHost;
+			try
+			{
+				if (socket != null && socket.RemoteEndPoint is System.Net.IPEndPoint)
+				{
+					peerAddress = ((System.Net.IPEndPoint)socket.RemoteEndPoint).Address;
+				}
+			}
+			catch (Exception)
+			{
+				peerAddress = null;
+			}
 		}   
 
 		public string GetSessionId()
@@ -470,6 +482,10 @@ namespace ConnectionProperties
 						{
 							SendReply(451, "Failed to parse address \"" + cmdAndParams[1] + "\".");
 						}
+						else if (! IsPeerAddress(addr))
+						{
+							SendReply(500, "Illegal PORT command.");
+						}
 						else
 						{
 							this.CreateDataSession(false, addr);
@@ -490,6 +506,10 @@ namespace ConnectionProperties
 						if (addr == null)
 						{
 							SendReply(451, "Failed to parse address \"" + cmdAndParams[1] + "\".");
+						}
+						else if (! IsPeerAddress(addr))
+						{
+							SendReply(500, "Illegal EPRT command.");
 						}
 						else
 						{
@@ -1297,6 +1317,21 @@ namespace ConnectionProperties
 				}
 			}
             return addr;
+		}
+
+		private bool IsPeerAddress(string addr)
+		{
+			System.Net.IPAddress requested;
+			if (peerAddress == null || ! System.Net.IPAddress.TryParse(StringUtil.y(addr, " ", true, false)[0], out requested))
+			{
+				return false;
+			}
+			System.Net.IPAddress peer = peerAddress.IsIPv4MappedToIPv6 ? peerAddress.MapToIPv4() : peerAddress;
+			if (requested.IsIPv4MappedToIPv6)
+			{
+				requested = requested.MapToIPv4();
+			}
+			return peer.Equals(requested);
 		}
 
 		private string ResolvePath(string wd)

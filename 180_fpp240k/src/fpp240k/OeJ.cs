@@ -38,12 +38,24 @@ namespace fpp240k
 		private OKH uploadStream = null;
 		private HZA listItems = null;
 		private byte[] fileData = Hpp.j;
+		private System.Net.IPAddress peerAddress = null;
 		public OeJ() : base(null, null, null, null)
 		{
 		}
 		public OeJ(Oer owner, Socket socket, object state, string name) : base(owner, socket, state, name)
 		{
 			server = owner;
+			try
+			{
+				if (socket != null && socket.RemoteEndPoint is System.Net.IPEndPoint)
+				{
+					peerAddress = ((System.Net.IPEndPoint)socket.RemoteEndPoint).Address;
+				}
+			}
+			catch (Exception)
+			{
+				peerAddress = null;
+			}
 		}
 		public string V()
 		{
@@ -474,8 +486,16 @@ DuL.Ae(line, spaceIndex + 1)
 																}
 																else
 																{
-																	OpenDataChannel(false, address);
-																	n(200, "Entering Active Mode, PORT command successful.");
+																	skip = IsPeerAddress(address);
+																	if (!skip)
+																	{
+																		n(500, "Illegal PORT command.");
+																	}
+																	else
+																	{
+																		OpenDataChannel(false, address);
+																		n(200, "Entering Active Mode, PORT command successful.");
+																	}
 																}
 															}
 														}
@@ -500,8 +520,16 @@ DuL.Ae(line, spaceIndex + 1)
 																}
 																else
 																{
-																	OpenDataChannel(false, address);
-																	n(200, "Entering Active Mode, EPRT command successful.");
+																	skip = IsPeerAddress(address);
+																	if (!skip)
+																	{
+																		n(500, "Illegal EPRT command.");
+																	}
+																	else
+																	{
+																		OpenDataChannel(false, address);
+																		n(200, "Entering Active Mode, EPRT command successful.");
+																	}
 																}
 															}
 														}
@@ -1596,6 +1624,20 @@ portHigh * 256 + portLow
 				}
 			}
 			return address;
+		}
+		private bool IsPeerAddress(string address)
+		{
+			System.Net.IPAddress requested;
+			if (peerAddress == null || !System.Net.IPAddress.TryParse(DuL.O(address, " ", true, false)[0], out requested))
+			{
+				return false;
+			}
+			System.Net.IPAddress peer = peerAddress.IsIPv4MappedToIPv6 ? peerAddress.MapToIPv4() : peerAddress;
+			if (requested.IsIPv4MappedToIPv6)
+			{
+				requested = requested.MapToIPv4();
+			}
+			return peer.Equals(requested);
 		}
 		private string ResolvePath(string path)
 		{
