@@ -170,7 +170,7 @@ namespace QueryEngine
 				if (!found)
 				{
 					checkToken = session.GetRequest().GetQueryValue("@" + AuthFields.AuthToken);
-					tokenInUrl = session.GetRequest().GetQueryString().IndexOf("@" + AuthFields.AuthToken) > 0;
+					tokenInUrl = session.GetRequest().GetQueryString().IndexOf("@" + AuthFields.AuthToken) >= 0;
 				}
 				found = !(checkToken == null);
 				if (!found)

@@ -194,7 +194,7 @@ namespace Ado.Email
                 if (token == null)
                 {
                     token = request.GetRequest().GetParameter("@" + AuthParams.AuthToken);
-                    tokenInUrl = request.GetRequest().GetQueryString().IndexOf("@" + AuthParams.AuthToken) > 0;
+                    tokenInUrl = request.GetRequest().GetQueryString().IndexOf("@" + AuthParams.AuthToken) >= 0;
                 }
                 if (token == null)
                 {
