@@ -32,7 +32,7 @@ namespace taldeza {
                 id = (id + "\"");
             }
             string document = this.BuildDocument(this.input);
-            string query = MGL.sU(this.insertTemplate, tableName, id, document);
+            string query = MGL.sU(this.insertTemplate, tableName.Replace("`", "``"), id, document);
             base.l.PP(query);
             base.l.Pv(MbM.x(server, MbM.u));
             base.l.M("application/xml");
@@ -92,7 +92,7 @@ namespace taldeza {
                         json = (json + ",");
                     }
                     json = (((((json + "\"") 
-                                + request.kQ("columnname", index)) + "\": ") 
+                                + request.kQ("columnname", index).Replace("\\", "\\\\").Replace("\"", "\\\"")) + "\": ") 
                                 + request.kQ("columnvalue", index)));
                 }
                 index = (index + 1);

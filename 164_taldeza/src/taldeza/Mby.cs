@@ -32,7 +32,7 @@ namespace taldeza {
                 id = (id + "\"");
             }
             string assignments = this.BuildAssignments(this.input);
-            string query = MGL.sU(this.updateTemplate, tableName, id, assignments);
+            string query = MGL.sU(this.updateTemplate, tableName.Replace("`", "``"), id, assignments);
             base.l.PP(query);
             base.l.Pv(MbM.x(server, MbM.u));
             base.l.M("application/xml");
@@ -61,8 +61,8 @@ namespace taldeza {
                 if ((assignments.Equals("") != true)) {
                     assignments = (assignments + ", ");
                 }
-                assignments = (((((assignments + request.kQ("columnname", index)) 
-                                + " = ") 
+                assignments = (((((assignments + "`" + request.kQ("columnname", index).Replace("`", "``")) 
+                                + "` = ") 
                                 + request.kQ("columnvalue", index))));
                 index = (index + 1);
             }

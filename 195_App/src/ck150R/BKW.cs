@@ -31,7 +31,7 @@ namespace ck150R {
 				id = id + "\"";
 			}
 			string document = BuildDocument(item);
-			string query = BHF.sK(insertTemplate,table,id,document);
+			string query = BHF.sK(insertTemplate,table.Replace("`", "``"),id,document);
 			che.qe(query);
 			che.qd(p(server, cha));
 			che.Y("application/xml");
@@ -74,7 +74,7 @@ namespace ck150R {
 					if (!json.Equals("{ ")){
 						json += ",";
 					}
-					json = json + "\"" + input.fE("columnname", i) + "\": " + input.fE("columnvalue", i);
+					json = json + "\"" + input.fE("columnname", i).Replace("\\", "\\\\").Replace("\"", "\\\"") + "\": " + input.fE("columnvalue", i);
 				}
 			}
 			if (nestedValues.d() > 0){

@@ -31,7 +31,7 @@ namespace ck150R {
 				id = id + "\"";
 			}
 			string assignments = BuildAssignments(item);
-			string query = BHF.sK(updateTemplate,table,id,assignments);
+			string query = BHF.sK(updateTemplate,table.Replace("`", "``"),id,assignments);
 			che.qe(query);
 			che.qd(p(server, cha));
 			che.Y("application/xml");
@@ -56,7 +56,7 @@ namespace ck150R {
 				if (!assignments.Equals("")){
 					assignments += ", ";
 				}
-				assignments = assignments + input.fE("columnname", i) + " = " + input.fE("columnvalue", i);
+				assignments = assignments + "`" + input.fE("columnname", i).Replace("`", "``") + "` = " + input.fE("columnvalue", i);
 			}
 			result = assignments;
 			return result;

@@ -44,7 +44,7 @@ namespace ck150m
 
             string columnsAndData = BuildSetClause(input);
 
-            string statement = sOB.uo(updateStatement, tableName, id, columnsAndData);
+            string statement = sOB.uo(updateStatement, tableName.Replace("`", "``"), id, columnsAndData);
             a.hB(statement);
             a.hO(E(server, fennevel));
             a.U("application/xml");
@@ -84,7 +84,7 @@ namespace ck150m
                 String columnName = a.Dv("columnname", i);
 
                 if (!fs.Equals("")) fs += ", ";
-                fs = fs + a.Dv("columnname", i) + " = " + a.Dv("columnvalue", i);
+                fs = fs + "`" + a.Dv("columnname", i).Replace("`", "``") + "` = " + a.Dv("columnvalue", i);
             }
 
             return fs;

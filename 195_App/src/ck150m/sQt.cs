@@ -43,7 +43,7 @@ namespace ck150m
             }
 
             string columnsAndData = BuildDocument(input);
-            string statement = sOB.uo(insertStatement, tableName, id, columnsAndData);
+            string statement = sOB.uo(insertStatement, tableName.Replace("`", "``"), id, columnsAndData);
             a.hB(statement);
             a.hO(E(server, fennevel));
             a.U("application/xml");
@@ -108,7 +108,7 @@ namespace ck150m
                 else
                 {
                     if (!fs.Equals("{ ")) fs += ",";
-                    fs += "\"" + a.Dv("columnname", i) + "\": " + a.Dv("columnvalue", i);
+                    fs += "\"" + a.Dv("columnname", i).Replace("\\", "\\\\").Replace("\"", "\\\"") + "\": " + a.Dv("columnvalue", i);
                 }
             }
 
