@@ -56,7 +56,12 @@ namespace rys250J {
             if (!ok) {
                 location += idZ.b();
             }
-            string schemaFile = location + functionName;
+            string schemaName = tQ.nM(functionName);
+            ok = !schemaName.StartsWith("_");
+            if (!ok) {
+                schemaName = iVm.W(schemaName, 1);
+            }
+            string schemaFile = location + schemaName;
             ok = !tQ.Eo("View", schemaType);
             string script;
             if (!ok) {
@@ -168,12 +173,12 @@ namespace rys250J {
         private string BuildProcedureScript(string functionName, string description, QiL<FunctionParameter> parameters) {
             iVA script = new iVA();
             script.pI("<api:script xmlns:api='http://apiscript.com/ns?v1'>\r\n");
-            script.pI("  <api:info title='").pI(functionName).pI("' description='").pI(description).pI("'>\r\n");
+            script.pI("  <api:info title='").pI(functionName).pI("' description='").pI(System.Security.SecurityElement.Escape(description)).pI("'>\r\n");
             iVF<FunctionParameter> enumerator = parameters.k();
             try {
                 while (enumerator.MoveNext()) {
                     FunctionParameter parameter = enumerator.Current;
-                    script.pI("    <output name='").pI(parameter.q).pI("'").pI(" type='").pI(parameter.M).pI("'").pI(" description='").pI(parameter.d).pI("'").pI(" columnsize='").pI(parameter.U).pI("'").pI(" required='").pI(parameter.L).pI("'").pI(" other:paramType='").pI(parameter.b).pI("'").pI(" other:tablename='").pI(parameter.P).pI("'").pI(" other:ParameterType='").pI(parameter.f).pI("'").pI(" other:NativeType='").pI(parameter.t).pI("'").pI(" other:StructInfo='").pI(parameter.O).pI("'").pI(" />\r\n");
+                    script.pI("    <output name='").pI(parameter.q).pI("'").pI(" type='").pI(parameter.M).pI("'").pI(" description='").pI(System.Security.SecurityElement.Escape(parameter.d)).pI("'").pI(" columnsize='").pI(parameter.U).pI("'").pI(" required='").pI(parameter.L).pI("'").pI(" other:paramType='").pI(parameter.b).pI("'").pI(" other:tablename='").pI(parameter.P).pI("'").pI(" other:ParameterType='").pI(parameter.f).pI("'").pI(" other:NativeType='").pI(parameter.t).pI("'").pI(" other:StructInfo='").pI(parameter.O).pI("'").pI(" />\r\n");
                 }
             } finally {
                 if (enumerator != null) {
@@ -192,12 +197,12 @@ namespace rys250J {
         private string BuildViewScript(string functionName, string description, QiL<FunctionParameter> inputs, QiL<FunctionParameter> columns, string returnTablesValue) {
             iVA script = new iVA();
             script.pI("<api:script xmlns:api='http://apiscript.com/ns?v1'>\r\n");
-            script.pI("  <api:info title='").pI(functionName).pI("' description='").pI(description).pI("' other:version='20'").pI(">\r\n");
+            script.pI("  <api:info title='").pI(functionName).pI("' description='").pI(System.Security.SecurityElement.Escape(description)).pI("' other:version='20'").pI(">\r\n");
             iVF<FunctionParameter> enumerator = inputs.k();
             try {
                 while (enumerator.MoveNext()) {
                     FunctionParameter parameter = enumerator.Current;
-                    script.pI("    <input name='").pI(parameter.q).pI("'").pI(" type='").pI(parameter.M).pI("'").pI(" description='").pI(parameter.d).pI("'").pI(" columnsize='").pI(parameter.U).pI("'").pI(" precision='").pI(parameter.U).pI("'").pI(" scale='").pI(parameter.w).pI("'").pI(" required='").pI(parameter.L).pI("'").pI(" other:tablename='").pI(parameter.P).pI("'").pI(" other:NativeType='").pI(parameter.t).pI("'").pI(" other:StructInfo='").pI(parameter.O).pI("'").pI(" />\r\n");
+                    script.pI("    <input name='").pI(parameter.q).pI("'").pI(" type='").pI(parameter.M).pI("'").pI(" description='").pI(System.Security.SecurityElement.Escape(parameter.d)).pI("'").pI(" columnsize='").pI(parameter.U).pI("'").pI(" precision='").pI(parameter.U).pI("'").pI(" scale='").pI(parameter.w).pI("'").pI(" required='").pI(parameter.L).pI("'").pI(" other:tablename='").pI(parameter.P).pI("'").pI(" other:NativeType='").pI(parameter.t).pI("'").pI(" other:StructInfo='").pI(parameter.O).pI("'").pI(" />\r\n");
                 }
             } finally {
                 if (enumerator != null) {
@@ -208,7 +213,7 @@ namespace rys250J {
             try {
                 while (enumerator.MoveNext()) {
                     FunctionParameter parameter = enumerator.Current;
-                    script.pI("    <attr name='").pI(parameter.q).pI("'").pI(" type='").pI(parameter.M).pI("'").pI(" description='").pI(parameter.d).pI("'").pI(" columnsize='").pI(parameter.U).pI("'").pI(" precision='").pI(parameter.U).pI("'").pI(" scale='").pI(parameter.w).pI("'").pI(" required='").pI(parameter.L).pI("'").pI(" other:tablename='").pI(parameter.P).pI("'").pI(" other:NativeType='").pI(parameter.t).pI("'").pI(" />\r\n");
+                    script.pI("    <attr name='").pI(parameter.q).pI("'").pI(" type='").pI(parameter.M).pI("'").pI(" description='").pI(System.Security.SecurityElement.Escape(parameter.d)).pI("'").pI(" columnsize='").pI(parameter.U).pI("'").pI(" precision='").pI(parameter.U).pI("'").pI(" scale='").pI(parameter.w).pI("'").pI(" required='").pI(parameter.L).pI("'").pI(" other:tablename='").pI(parameter.P).pI("'").pI(" other:NativeType='").pI(parameter.t).pI("'").pI(" />\r\n");
                 }
             } finally {
                 if (enumerator != null) {

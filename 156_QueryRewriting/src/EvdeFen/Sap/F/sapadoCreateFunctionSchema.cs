@@ -143,7 +143,7 @@ class sapadoCreateFunctionSchema : Hex, sv, KT
 		if(PbT.w(this.schemaType, "View"))
 		{
 			resources.Append("<api:script xmlns:api=\"http://apiscript.com/ns?v1\">\r\n\r\n");
-			resources.Append("  <api:info title=\"").Append(name).Append("\" other:version=\"").Append("20").Append("\" description=\"").Append(schemadescription).Append(".\">\r\n\r\n");
+			resources.Append("  <api:info title=\"").Append(name).Append("\" other:version=\"").Append("20").Append("\" description=\"").Append(System.Security.SecurityElement.Escape(schemadescription)).Append(".\">\r\n\r\n");
 
 			// This is the view branch. Response params, input fields, table outputs and request
 			// inputs are emitted as attrs and inputs in that order.
@@ -239,7 +239,7 @@ class sapadoCreateFunctionSchema : Hex, sv, KT
 		{
 			resources.Append("<api:script xmlns:api=\"http://apiscript.com/ns?v1\">\r\n\r\n");
 
-			resources.Append("  <api:info title=\"" + name + "\" description=\"" + schemadescription + ".\">\r\n\r\n");
+			resources.Append("  <api:info title=\"" + name + "\" description=\"" + System.Security.SecurityElement.Escape(schemadescription) + ".\">\r\n\r\n");
 			resources.Append("");
 
 			foreach(MyIO xmlrow in this.requestParams)
