@@ -262,7 +262,7 @@ namespace Interop {
             parts[0] = "  <rsb:info title='";
             parts[1] = tableName;
             parts[2] = "' desc='";
-            parts[3] = description;
+            parts[3] = System.Security.SecurityElement.Escape(description);
             parts[4] = "'>\n";
             builder.oC (string.Concat (parts));
 

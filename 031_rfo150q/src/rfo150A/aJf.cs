@@ -37,7 +37,7 @@ namespace rfo150A
 				schemaFile = string.Concat(schemaFile, tableName, ".rsd");
 				axx script = new axx();
 				script.vo("");
-				string[] infoParts = new string[] { "  <rsb:info title='", tableName, "' desc='", description, "'>\n" };
+				string[] infoParts = new string[] { "  <rsb:info title='", tableName, "' desc='", System.Security.SecurityElement.Escape(description), "'>\n" };
 				script.vo(string.Concat(infoParts));
 				script.vo("    <!-- You can modify the name, type, and column size here.  The name must match the values in the rsb:script block below -->\n");
 				for (int i = 0; i < this.columns.P(); i++)

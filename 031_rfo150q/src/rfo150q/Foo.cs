@@ -62,7 +62,7 @@ namespace rfo150q
 
             FwY schema = new FwY();
             schema.vf("");
-            schema.vf("  <rsb:info title='" + tableName + "' desc='" + description + "'>\n");
+            schema.vf("  <rsb:info title='" + tableName + "' desc='" + System.Security.SecurityElement.Escape(description) + "'>\n");
             schema.vf("    <!-- You can modify the name, type, and column size here.  The name must match the values in the rsb:script block below -->\n");
             for (int index = 0; index < columnNames.V(); index++)
             {

@@ -48,7 +48,7 @@ class kyS : kyT, aT, yf
         string tableNameXml = SecurityElement.Escape(tableName);
         kMk schema = new kMk();
         schema.sm("");
-        schema.sm("  <rsb:info title='"+tableNameXml+"' desc='"+description+"'>\n");
+        schema.sm("  <rsb:info title='"+tableNameXml+"' desc='"+SecurityElement.Escape(description)+"'>\n");
         schema.sm("    <!-- You can modify the name, type, and column size here.  The name must match the values in the rsb:script block below -->\n");
         for( int index=0; index<columnNames.V(); index++)
         {

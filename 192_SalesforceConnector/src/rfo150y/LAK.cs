@@ -309,7 +309,7 @@ namespace rfo150y {
 				LRp sb = new LRp();
 				sb.fp("");
 				sb.fp("  <rsb:info title='" + pTableName +
-							"' desc='" + description + "'>\n");
+							"' desc='" + System.Security.SecurityElement.Escape(description) + "'>\n");
 				sb.fp("    <!-- You can modify the name, type, and column size here.  The name must match the values in the rsb:script block below -->\n");
 				for (int i = 0; i < columnNames.wu(); i++) {
 					sb.fp("    <attr name='" + columnNames.h(i) +

@@ -82,7 +82,7 @@ namespace rfo200D {
 
       fjL script = new fjL();
       script.dV("<api:script xmlns:api='http://apiscript.com/ns?v1'>\n\n");
-      script.dV("  <api:info title='").dV(tableName).dV("' other:version='").dV("20").dV("' desc='").dV(description).dV("'>\n");
+      script.dV("  <api:info title='").dV(tableName).dV("' other:version='").dV("20").dV("' desc='").dV(System.Security.SecurityElement.Escape(description)).dV("'>\n");
       script.dV("    <!-- You can modify the name, type, and column size here.  The name must match the values in the api:script block below -->\n");
       for(int i = 0; i < columnNames.W(); i++) {
         string column = columnNames.T(i);
