@@ -425,7 +425,7 @@ internal sealed class AtomEntry : CertificateItemBase {
         string type;
         string text;
         if (this.FindAttribute(element.gwc, "type") == null) {
-            output.B(element.DD());
+            output.B(EscapeText(element.DD(), false));
         }
         else {
             type = this.FindAttribute(element.gwc, "type").V();

@@ -330,7 +330,7 @@ namespace DataProvider
 		{
 			if (FindAttribute(child.t, "type") == null)
 			{
-				tmpBuf.AppendText(child.bDZ());
+				tmpBuf.AppendText(EscapeText(child.bDZ(), false));
 			}
 			else
 			{

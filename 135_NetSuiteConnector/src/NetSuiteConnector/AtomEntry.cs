@@ -409,7 +409,7 @@ namespace NetSuiteConnector {
 			bool hasType = FindAttribute(node.attributes, "type") != null;
 
 			if (!hasType) {
-				output.N(node.GetText());
+				output.N(Escape(node.GetText(), false));
 				return;
 			}
 

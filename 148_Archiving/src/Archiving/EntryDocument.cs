@@ -701,7 +701,7 @@ namespace Archiving
         {
             if (this.FindAttribute(parent.d, "type") == null)
             {
-                buffer.A(parent.vs());
+                buffer.A(Escape(parent.vs(), false));
                 return;
             }
             string type = this.FindAttribute(parent.d, "type").M();
