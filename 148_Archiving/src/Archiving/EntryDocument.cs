@@ -674,7 +674,7 @@ namespace Archiving
                 {
                     ElementAttribute tmpAttr = (ElementAttribute)tmpElement.d[j];
                     string attrname = (tmpAttr.U().Length > 0) ? tmpAttr.U() + ":" + tmpAttr.A() : tmpAttr.A();
-                    buffer.A(" " + attrname + "=\"" + tmpAttr.M() + "\"");
+                    buffer.A(" " + attrname + "=\"" + Escape(tmpAttr.M(), true) + "\"");
                 }
                 if (tmpElement.e() == 0 && tmpElement.vs().Length == 0)
                 {
