@@ -87,6 +87,14 @@ internal class StatementExecutor
 					// Request InFile content from client by sending the filename and wait for client's response which must end with empty packet
 					byteArrayBuilder.Skip(5);
 					string fileName = PacketCodec.ReadStringWithLength(byteArrayBuilder, connection.GetServerEncoding());
+					string sentSql = sqlBuilder.GetText();
+					if (StringUtil.IsBlank(fileName) || (sentSql.IndexOf(fileName, StringComparison.Ordinal) < 0 && sentSql.IndexOf(this.EscapeString(fileName), StringComparison.Ordinal) < 0))
+						{
+						// refuse a file the statement does not name: send the empty packet and read the server's reply
+						oDataStream.ResetAndRead(new byte[]{0x00, 0x00, 0x00, (byte)(receiveBuf[3] + 1)}, true);
+						oDataStream.GetCurrentReader().ReadChunk(true);
+						throw ExceptionFactory.CreateDefaultError(MessageTranslator.CreateException("The server requested a local file that the statement does not name.", new object[0]).WithCode(ErrorCode.ExecutionError).Build());
+						}
 					ByteBlob inputStream = null;
 					try
 						{
