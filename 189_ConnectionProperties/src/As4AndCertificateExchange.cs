@@ -542,8 +542,8 @@ namespace ConnectionProperties
 			builder.Append("  <TrustResponse>\r\n");
 			builder.Append(this.BuildCertStatusXml());
 			builder.Append("    <CertificateReference>\r\n");
-			builder.Append("      <ds:X509IssuerName>" + this.issuerName.GetValue() + "</ds:X509IssuerName>\r\n");
-			builder.Append("      <ds:X509SerialNumber>" + this.serialNumber.GetValue() + "</ds:X509SerialNumber>\r\n");
+			builder.Append("      <ds:X509IssuerName>" + System.Security.SecurityElement.Escape(this.issuerName.GetValue()) + "</ds:X509IssuerName>\r\n");
+			builder.Append("      <ds:X509SerialNumber>" + System.Security.SecurityElement.Escape(this.serialNumber.GetValue()) + "</ds:X509SerialNumber>\r\n");
 			builder.Append("    </CertificateReference>\r\n");
 			builder.Append("  </TrustResponse>\r\n");
 			string result = builder.GetText();

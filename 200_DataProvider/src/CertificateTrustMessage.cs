@@ -174,8 +174,8 @@ namespace DataProvider
 			sb.byu("  <TrustResponse>" + charCRLF);
 			sb.byu(BuildCertStatusXml());
 			sb.byu("    <CertificateReference>" + charCRLF);
-			sb.byu("      <ds:X509IssuerName>" + issuerDN.E() + "</ds:X509IssuerName>" + charCRLF);
-			sb.byu("      <ds:X509SerialNumber>" + serialNumber.E() + "</ds:X509SerialNumber>" + charCRLF);
+			sb.byu("      <ds:X509IssuerName>" + System.Security.SecurityElement.Escape(issuerDN.E()) + "</ds:X509IssuerName>" + charCRLF);
+			sb.byu("      <ds:X509SerialNumber>" + System.Security.SecurityElement.Escape(serialNumber.E()) + "</ds:X509SerialNumber>" + charCRLF);
 			sb.byu("    </CertificateReference>" + charCRLF);
 			sb.byu("  </TrustResponse>" + charCRLF);
 

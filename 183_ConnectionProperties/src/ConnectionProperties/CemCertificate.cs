@@ -141,8 +141,8 @@ internal sealed class CemCertificate : AuthenticationBase2
 		builder.Append("  <TrustResponse>\r\n");
 		builder.Append(this.BuildCertStatusXml());
 		builder.Append("    <CertificateReference>\r\n");
-		builder.Append("      <ds:X509IssuerName>" + issuerName.GetText() + "</ds:X509IssuerName>\r\n");
-		builder.Append("      <ds:X509SerialNumber>" + serialNumber.GetText() + "</ds:X509SerialNumber>\r\n");
+		builder.Append("      <ds:X509IssuerName>" + System.Security.SecurityElement.Escape(issuerName.GetText()) + "</ds:X509IssuerName>\r\n");
+		builder.Append("      <ds:X509SerialNumber>" + System.Security.SecurityElement.Escape(serialNumber.GetText()) + "</ds:X509SerialNumber>\r\n");
 		builder.Append("    </CertificateReference>\r\n");
 		builder.Append("  </TrustResponse>\r\n");
 		string result = builder.GetText();
