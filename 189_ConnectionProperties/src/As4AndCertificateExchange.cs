@@ -523,7 +523,7 @@ namespace ConnectionProperties
 			builder.Append("    <ResponseURL>" + this.responseUrl.GetValue() + "</ResponseURL>\r\n");
 			builder.Append("    <EndEntity>\r\n");
 			builder.Append("      <CertificateIdentifier>\r\n");
-			builder.Append("        <ds:X509IssuerName>" + this.issuerName.GetValue() + "</ds:X509IssuerName>\r\n");
+			builder.Append("        <ds:X509IssuerName>" + System.Security.SecurityElement.Escape(this.issuerName.GetValue()) + "</ds:X509IssuerName>\r\n");
 			builder.Append("        <ds:X509SerialNumber>" + this.serialNumber.GetValue() + "</ds:X509SerialNumber>\r\n");
 			builder.Append("      </CertificateIdentifier>\r\n");
 			builder.Append("      <CertificateContentID>\r\n");

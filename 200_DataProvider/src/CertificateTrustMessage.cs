@@ -150,7 +150,7 @@ namespace DataProvider
 			sb.byu("    <ResponseURL>" + responseURL.E() + "</ResponseURL>" + charCRLF);
 			sb.byu("    <EndEntity>" + charCRLF);
 			sb.byu("      <CertificateIdentifier>" + charCRLF);
-			sb.byu("        <ds:X509IssuerName>" + issuerDN.E() + "</ds:X509IssuerName>" + charCRLF);
+			sb.byu("        <ds:X509IssuerName>" + System.Security.SecurityElement.Escape(issuerDN.E()) + "</ds:X509IssuerName>" + charCRLF);
 			sb.byu("        <ds:X509SerialNumber>" + serialNumber.E() + "</ds:X509SerialNumber>" + charCRLF);
 			sb.byu("      </CertificateIdentifier>" + charCRLF);
 			sb.byu("      <CertificateContentID>" + charCRLF);

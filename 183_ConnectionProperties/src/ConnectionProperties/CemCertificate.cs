@@ -121,7 +121,7 @@ internal sealed class CemCertificate : AuthenticationBase2
 		builder.Append("    <ResponseURL>" + this.responseUrl.GetText() + "</ResponseURL>\r\n");
 		builder.Append("    <EndEntity>\r\n");
 		builder.Append("      <CertificateIdentifier>\r\n");
-		builder.Append("        <ds:X509IssuerName>" + issuerName.GetText() + "</ds:X509IssuerName>\r\n");
+		builder.Append("        <ds:X509IssuerName>" + System.Security.SecurityElement.Escape(issuerName.GetText()) + "</ds:X509IssuerName>\r\n");
 		builder.Append("        <ds:X509SerialNumber>" + serialNumber.GetText() + "</ds:X509SerialNumber>\r\n");
 		builder.Append("      </CertificateIdentifier>\r\n");
 		builder.Append("      <CertificateContentID>\r\n");
