@@ -1030,7 +1030,7 @@ namespace ConnectionProperties
 			builder.Append("   xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\"\r\n");
 			builder.Append("   requestId=\"" + this.GetOrCreateRequestId() + "\">\r\n");
 			builder.Append("  <TradingPartnerInfo>\r\n");
-			builder.Append("    <Name qualifier=\"AS2\">" + this.partnerName.GetValue() + "</Name>\r\n");
+			builder.Append("    <Name qualifier=\"AS2\">" + System.Security.SecurityElement.Escape(this.partnerName.GetValue()) + "</Name>\r\n");
 			builder.Append("    <MessageOriginated>\r\n");
 			builder.Append("      " + this.GetMessageOriginated() + "\r\n");
 			builder.Append("    </MessageOriginated>\r\n");
@@ -1054,7 +1054,7 @@ namespace ConnectionProperties
 			builder.Append("   xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\"\r\n");
 			builder.Append("   requestId=\"" + this.GetOrCreateRequestId() + "\">\r\n");
 			builder.Append("  <TradingPartnerInfo>\r\n");
-			builder.Append("    <Name qualifier=\"AS2\">" + this.partnerName.GetValue() + "</Name>\r\n");
+			builder.Append("    <Name qualifier=\"AS2\">" + System.Security.SecurityElement.Escape(this.partnerName.GetValue()) + "</Name>\r\n");
 			builder.Append("    <MessageOriginated>\r\n");
 			builder.Append("      " + this.GetMessageOriginated() + "\r\n");
 			builder.Append("    </MessageOriginated>\r\n");

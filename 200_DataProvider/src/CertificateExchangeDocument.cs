@@ -87,7 +87,7 @@ namespace DataProvider
 			sb.byu("   xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\"\r\n");
 			sb.byu("   requestId=\"" + GetRequestId() + "\">\r\n");
 			sb.byu("  <TradingPartnerInfo>\r\n");
-			sb.byu("    <Name qualifier=\"AS2\">" + AS2Identifier.E() + "</Name>\r\n");
+			sb.byu("    <Name qualifier=\"AS2\">" + System.Security.SecurityElement.Escape(AS2Identifier.E()) + "</Name>\r\n");
 			sb.byu("    <MessageOriginated>\r\n");
 			sb.byu("      " + GetMessageOriginated() + "\r\n");
 			sb.byu("    </MessageOriginated>\r\n");
@@ -119,7 +119,7 @@ namespace DataProvider
 			sb.byu("   xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\"\r\n");
 			sb.byu("   requestId=\"" + GetRequestId() + "\">\r\n");
 			sb.byu("  <TradingPartnerInfo>\r\n");
-			sb.byu("    <Name qualifier=\"AS2\">" + AS2Identifier.E() + "</Name>\r\n");
+			sb.byu("    <Name qualifier=\"AS2\">" + System.Security.SecurityElement.Escape(AS2Identifier.E()) + "</Name>\r\n");
 			sb.byu("    <MessageOriginated>\r\n");
 			sb.byu("      " + GetMessageOriginated() + "\r\n");
 			sb.byu("    </MessageOriginated>\r\n");

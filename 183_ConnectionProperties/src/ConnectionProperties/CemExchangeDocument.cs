@@ -58,7 +58,7 @@ internal sealed class CemExchangeDocument
 		builder.Append("   xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\"\r\n");
 		builder.Append("   requestId=\"" + GetRequestId() + "\">\r\n");
 		builder.Append("  <TradingPartnerInfo>\r\n");
-		builder.Append("    <Name qualifier=\"AS2\">" + partnerName.GetText() + "</Name>\r\n");
+		builder.Append("    <Name qualifier=\"AS2\">" + System.Security.SecurityElement.Escape(partnerName.GetText()) + "</Name>\r\n");
 		builder.Append("    <MessageOriginated>\r\n");
 		builder.Append("      " + GetMessageOriginated() + "\r\n");
 		builder.Append("    </MessageOriginated>\r\n");
@@ -82,7 +82,7 @@ internal sealed class CemExchangeDocument
 		builder.Append("   xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\"\r\n");
 		builder.Append("   requestId=\"" + GetRequestId() + "\">\r\n");
 		builder.Append("  <TradingPartnerInfo>\r\n");
-		builder.Append("    <Name qualifier=\"AS2\">" + partnerName.GetText() + "</Name>\r\n");
+		builder.Append("    <Name qualifier=\"AS2\">" + System.Security.SecurityElement.Escape(partnerName.GetText()) + "</Name>\r\n");
 		builder.Append("    <MessageOriginated>\r\n");
 		builder.Append("      " + GetMessageOriginated() + "\r\n");
 		builder.Append("    </MessageOriginated>\r\n");
