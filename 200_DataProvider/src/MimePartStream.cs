@@ -114,7 +114,7 @@ namespace DataProvider
             }
             if (attachmentName != null && !attachmentName.Equals(""))
             {
-                if ((extpos = attachmentName.IndexOf(".", System.StringComparison.Ordinal)) != -1)
+                if ((extpos = attachmentName.IndexOf(".", 1, System.StringComparison.Ordinal)) != -1)
                 {
                     path_preExt = Path.Combine(dir, StringHelper.yN(attachmentName, 0, extpos));
                     file_ext = StringHelper.ss(attachmentName, extpos);

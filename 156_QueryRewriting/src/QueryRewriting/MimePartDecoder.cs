@@ -125,7 +125,7 @@ namespace QueryRewriting
 			if (name != null && !name.Equals(""))
 			{
 				int num = 0;
-				if ((num = name.IndexOf(".", StringComparison.Ordinal)) != -1)
+				if ((num = name.IndexOf(".", 1, StringComparison.Ordinal)) != -1)
 				{
 					basePath = System.IO.Path.Combine(pendingCmsDir, StringHelper2.Cg(name, 0, num));
 					extension = StringHelper2.Gb(name, num);

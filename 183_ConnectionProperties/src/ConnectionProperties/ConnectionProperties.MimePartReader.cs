@@ -130,7 +130,7 @@ namespace ConnectionProperties
             if (name != null && name.Equals("") == false)
             {
                 int i = 0;
-                if ((i = name.IndexOf(".", System.StringComparison.Ordinal)) != -1)
+                if ((i = name.IndexOf(".", 1, System.StringComparison.Ordinal)) != -1)
                 {
                     basePath = System.IO.Path.Combine(directory, StringUtil.Substring(name, 0, i));
                     extension = StringUtil.SubstringFrom(name, i);
