@@ -274,7 +274,7 @@ namespace DataProvider
 			for (i = 0; i < namespaceAttributes.Count; i++)
 			{
 				NameValuePair2 attr = (NameValuePair2) namespaceAttributes[i];
-				tmpBuf.AppendText(" ");
+				tmpBuf.AppendText(" xmlns");
 				if (!attr.B().Equals("xmlns"))
 				{
 					tmpBuf.AppendText(":");

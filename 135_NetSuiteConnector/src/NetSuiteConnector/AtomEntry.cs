@@ -317,7 +317,7 @@ namespace NetSuiteConnector {
 			while (index < namespaceDeclarations.Count) {
 				NamespaceDeclaration declaration = (NamespaceDeclaration)namespaceDeclarations[index];
 
-				output.N("");
+				output.N(" xmlns");
 
 				bool isDefault = declaration.GetPrefix().Equals("xmlns");
 

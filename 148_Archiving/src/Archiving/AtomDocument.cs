@@ -661,7 +661,7 @@ namespace Archiving
 			for (int i = 0; i < this.m_pAttributes.Count; i++)
 			{
 				NamespaceDeclaration pQName = (NamespaceDeclaration)m_pAttributes[i];
-				memMessage.A("");
+				memMessage.A(" xmlns");
 				if (!(pQName.U().Equals(ATOM_ATTRIBUTE)))
 				{
 					memMessage.A(":");

@@ -649,7 +649,7 @@ namespace Archiving
             for (int i = 0; i < namespaces.Count; i++)
             {
                 NamespaceDeclaration tmpAttr = (NamespaceDeclaration)namespaces[i];
-                buffer.A(" ");
+                buffer.A(" xmlns");
                 if (!tmpAttr.U().Equals("xmlns"))
                 {
                     buffer.A(":");
