@@ -81,8 +81,13 @@ namespace calneRen
 
         private void LoadNonces()
         {
-            this.signatureNonce = TSm.wS(Nonce);
-            this.encryptionNonce = TSm.wS(Nonce);
+            this.signatureNonce = new byte[0x10];
+            this.encryptionNonce = new byte[0x10];
+            using (RandomNumberGenerator rng = RandomNumberGenerator.Create())
+            {
+                rng.GetBytes(this.signatureNonce);
+                rng.GetBytes(this.encryptionNonce);
+            }
         }
 
         private void DeriveKeys()
@@ -117,7 +122,7 @@ namespace calneRen
                 TcN.X(signatureBytes, 0, iv, 0, 0x10);
                 string encryptedSignature = UA.A(TSm.wK(signatureString), iv, this.encryptionKey);
                 string encryptedBody = UA.A(TSm.wK(xml), iv, this.encryptionKey);
-                object[] objArray1 = new object[13] { this.action, this.messageId, this.endpoint, this.timestampId, this.timestamps[0], this.timestamps[1], this.tokenId, this.tokenIdentifier, this.idPrefix + "-9", Nonce, this.idPrefix + "-10", Nonce, encryptedSignature };
+                object[] objArray1 = new object[13] { this.action, this.messageId, this.endpoint, this.timestampId, this.timestamps[0], this.timestamps[1], this.tokenId, this.tokenIdentifier, this.idPrefix + "-9", Convert.ToBase64String(this.signatureNonce), this.idPrefix + "-10", Convert.ToBase64String(this.encryptionNonce), encryptedSignature };
                 string header = string.Format(RequestHeaderTemplate, objArray1);
                 string body = string.Format(RequestBodyTemplate, this.idPrefix + "-10", encryptedBody);
                 response = this.Post(context, header + body);
@@ -186,7 +191,7 @@ namespace calneRen
                 TcN.X(signatureBytes, 0, iv, 0, 0x10);
                 string encryptedSignature = UA.A(TSm.wK(signature), iv, this.encryptionKey);
                 string encryptedBody = UA.A(TSm.wK(request), iv, this.encryptionKey);
-                object[] objArray1 = new object[11] { this.messageId, this.endpoint, this.timestampId, this.timestamps[0], this.timestamps[1], this.tokenId, this.tokenIdentifier, Nonce, Nonce, encryptedSignature, encryptedBody };
+                object[] objArray1 = new object[11] { this.messageId, this.endpoint, this.timestampId, this.timestamps[0], this.timestamps[1], this.tokenId, this.tokenIdentifier, Convert.ToBase64String(this.signatureNonce), Convert.ToBase64String(this.encryptionNonce), encryptedSignature, encryptedBody };
                 string envelope = string.Format(TokenRequestTemplate, objArray1);
                 token = this.Post(context, envelope);
             }

@@ -74,8 +74,13 @@ namespace App.Lookups
         }
         private void InitNonces()
         {
-            signatureNonce = CodecHelper.AS(Nonce);
-            this.encryptionNonce = CodecHelper.AS(Nonce);
+            signatureNonce = new byte[16];
+            this.encryptionNonce = new byte[16];
+            using (System.Security.Cryptography.RandomNumberGenerator rng = System.Security.Cryptography.RandomNumberGenerator.Create())
+            {
+                rng.GetBytes(signatureNonce);
+                rng.GetBytes(this.encryptionNonce);
+            }
         }
         private void DeriveKeys()
         {
@@ -156,9 +161,9 @@ values[5] = timestamps[1];
 values[6] = contextTokenId;
 values[7] = contextIdentifier;
 values[8] = tokenContext + "-9";
-values[9] = Nonce;
+values[9] = Convert.ToBase64String(signatureNonce);
 values[10] = tokenContext + "-10";
-values[11] = Nonce;
+values[11] = Convert.ToBase64String(this.encryptionNonce);
 values[12] = headerCipher;
 header=string.Format(template, values);
                 bodyXml=string.Format(RequestBodyTemplate, tokenContext + "-10", bodyCipher);
@@ -284,8 +289,8 @@ values[3]=timestamps[0];
 values[4]=timestamps[1];
 values[5]=contextTokenId;
 values[6]=contextIdentifier;
-values[7]=Nonce;
-values[8]=Nonce;
+values[7]=Convert.ToBase64String(signatureNonce);
+values[8]=Convert.ToBase64String(this.encryptionNonce);
 values[9]=headerCipher;
 values[10]=bodyCipher;
 message=string.Format(template, values);
