@@ -118,9 +118,14 @@ namespace calneRen
                 string[] valueElements = new string[] { "<s:Body xmlns:s=\"http://www.w3.org/2003/05/soap-envelope\" xmlns:u=\"http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-wssecurity-utility-1.0.xsd\" u:Id=\"_0\">" + Canonicalize(xml) + "</s:Body>", "<a:Action xmlns:a=\"http://www.w3.org/2005/08/addressing\" xmlns:s=\"http://www.w3.org/2003/05/soap-envelope\" xmlns:u=\"http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-wssecurity-utility-1.0.xsd\" u:Id=\"_2\" s:mustUnderstand=\"1\">" + this.action + "</a:Action>", "<a:MessageID xmlns:a=\"http://www.w3.org/2005/08/addressing\" xmlns:u=\"http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-wssecurity-utility-1.0.xsd\" u:Id=\"_3\">" + this.messageId + "</a:MessageID>", "<a:ReplyTo xmlns:a=\"http://www.w3.org/2005/08/addressing\" xmlns:u=\"http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-wssecurity-utility-1.0.xsd\" u:Id=\"_4\"><a:Address>http://www.w3.org/2005/08/addressing/anonymous</a:Address></a:ReplyTo>", "<a:To xmlns:a=\"http://www.w3.org/2005/08/addressing\" xmlns:s=\"http://www.w3.org/2003/05/soap-envelope\" xmlns:u=\"http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-wssecurity-utility-1.0.xsd\" u:Id=\"_5\" s:mustUnderstand=\"1\">" + this.endpoint + "</a:To>", "<u:Timestamp xmlns:u=\"http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-wssecurity-utility-1.0.xsd\" u:Id=\"" + this.timestampId + "\"><u:Created>" + this.timestamps[0] + "</u:Created><u:Expires>" + this.timestamps[1] + "</u:Expires></u:Timestamp>" };
                 string signatureString = this.BuildSignature(digestElements, valueElements, this.idPrefix + "-9");
                 byte[] iv = new byte[0x10];
+                byte[] signatureIv = new byte[0x10];
                 byte[] signatureBytes = TSm.wK(signatureString);
-                TcN.X(signatureBytes, 0, iv, 0, 0x10);
-                string encryptedSignature = UA.A(TSm.wK(signatureString), iv, this.encryptionKey);
+                using (RandomNumberGenerator rng = RandomNumberGenerator.Create())
+                {
+                    rng.GetBytes(signatureIv);
+                    rng.GetBytes(iv);
+                }
+                string encryptedSignature = UA.A(TSm.wK(signatureString), signatureIv, this.encryptionKey);
                 string encryptedBody = UA.A(TSm.wK(xml), iv, this.encryptionKey);
                 object[] objArray1 = new object[13] { this.action, this.messageId, this.endpoint, this.timestampId, this.timestamps[0], this.timestamps[1], this.tokenId, this.tokenIdentifier, this.idPrefix + "-9", Convert.ToBase64String(this.signatureNonce), this.idPrefix + "-10", Convert.ToBase64String(this.encryptionNonce), encryptedSignature };
                 string header = string.Format(RequestHeaderTemplate, objArray1);
@@ -187,9 +192,14 @@ namespace calneRen
                 string[] strArray2 = new string[] { "<s:Body xmlns:s=\"http://www.w3.org/2003/05/soap-envelope\" xmlns:u=\"http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-wssecurity-utility-1.0.xsd\" u:Id=\"_2\">" + Canonicalize(request) + "</s:Body>", "<a:Action xmlns:a=\"http://www.w3.org/2005/08/addressing\" xmlns:s=\"http://www.w3.org/2003/05/soap-envelope\" xmlns:u=\"http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-wssecurity-utility-1.0.xsd\" u:Id=\"_4\" s:mustUnderstand=\"1\">http://schemas.xmlsoap.org/ws/2005/02/trust/RST/SCT</a:Action>", "<a:MessageID xmlns:a=\"http://www.w3.org/2005/08/addressing\" xmlns:u=\"http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-wssecurity-utility-1.0.xsd\" u:Id=\"_5\">" + this.messageId + "</a:MessageID>", "<a:ReplyTo xmlns:a=\"http://www.w3.org/2005/08/addressing\" xmlns:u=\"http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-wssecurity-utility-1.0.xsd\" u:Id=\"_6\"><a:Address>http://www.w3.org/2005/08/addressing/anonymous</a:Address></a:ReplyTo>", "<a:To xmlns:a=\"http://www.w3.org/2005/08/addressing\" xmlns:s=\"http://www.w3.org/2003/05/soap-envelope\" xmlns:u=\"http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-wssecurity-utility-1.0.xsd\" u:Id=\"_7\" s:mustUnderstand=\"1\">" + this.endpoint + "</a:To>", "<u:Timestamp xmlns:u=\"http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-wssecurity-utility-1.0.xsd\" u:Id=\"" + this.timestampId + "\"><u:Created>" + this.timestamps[0] + "</u:Created><u:Expires>" + this.timestamps[1] + "</u:Expires></u:Timestamp>" };
                 string signature = this.BuildSignature(strArray, strArray2, "_0");
                 byte[] iv = new byte[0x10];
+                byte[] signatureIv = new byte[0x10];
                 byte[] signatureBytes = TSm.wK(signature);
-                TcN.X(signatureBytes, 0, iv, 0, 0x10);
-                string encryptedSignature = UA.A(TSm.wK(signature), iv, this.encryptionKey);
+                using (RandomNumberGenerator rng = RandomNumberGenerator.Create())
+                {
+                    rng.GetBytes(signatureIv);
+                    rng.GetBytes(iv);
+                }
+                string encryptedSignature = UA.A(TSm.wK(signature), signatureIv, this.encryptionKey);
                 string encryptedBody = UA.A(TSm.wK(request), iv, this.encryptionKey);
                 object[] objArray1 = new object[11] { this.messageId, this.endpoint, this.timestampId, this.timestamps[0], this.timestamps[1], this.tokenId, this.tokenIdentifier, Convert.ToBase64String(this.signatureNonce), Convert.ToBase64String(this.encryptionNonce), encryptedSignature, encryptedBody };
                 string envelope = string.Format(TokenRequestTemplate, objArray1);

@@ -122,9 +122,14 @@ namespace dpp230u
                     };
                     string signature = BuildSignature(references, signedParts, securityContext + "-9");
                     Byte[] iv = new Byte[16];
+                    Byte[] signatureIv = new Byte[16];
                     Byte[] signatureBytes = YW.qb(signature);
-                    BdW.c(signatureBytes, 0, iv, 0, 16);
-                    string encryptedSignature = YF.H(YW.qb(signature), iv, encryptionKey);
+                    using (RandomNumberGenerator rng = RandomNumberGenerator.Create())
+                    {
+                        rng.GetBytes(signatureIv);
+                        rng.GetBytes(iv);
+                    }
+                    string encryptedSignature = YF.H(YW.qb(signature), signatureIv, encryptionKey);
                     string encryptedBody = YF.H(YW.qb(body), iv, encryptionKey);
                     header = string.Format(
                         "<s:Envelope xmlns:a=\"http://www.w3.org/2005/08/addressing\" xmlns:s=\"http://www.w3.org/2003/05/soap-envelope\" xmlns:u=\"http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-wssecurity-utility-1.0.xsd\"><s:Header><a:Action s:mustUnderstand=\"1\" u:Id=\"_2\">{0}</a:Action><a:MessageID u:Id=\"_3\">{1}</a:MessageID><a:ReplyTo u:Id=\"_4\"><a:Address>http://www.w3.org/2005/08/addressing/anonymous</a:Address></a:ReplyTo><a:To s:mustUnderstand=\"1\" u:Id=\"_5\">{2}</a:To><o:Security s:mustUnderstand=\"1\" xmlns:o=\"http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-wssecurity-secext-1.0.xsd\"><u:Timestamp u:Id=\"{3}\"><u:Created>{4}</u:Created><u:Expires>{5}</u:Expires></u:Timestamp><c:SecurityContextToken u:Id=\"{6}\" xmlns:c=\"http://schemas.xmlsoap.org/ws/2005/02/sc\"><c:Identifier>{7}</c:Identifier></c:SecurityContextToken><c:DerivedKeyToken u:Id=\"{8}\" xmlns:c=\"http://schemas.xmlsoap.org/ws/2005/02/sc\"><o:SecurityTokenReference><o:Reference URI=\"#{6}\" ValueType=\"http://schemas.xmlsoap.org/ws/2005/02/sc/sct\"/></o:SecurityTokenReference><c:Offset>0</c:Offset><c:Length>24</c:Length><c:Nonce>{9}</c:Nonce></c:DerivedKeyToken><c:DerivedKeyToken u:Id=\"{10}\" xmlns:c=\"http://schemas.xmlsoap.org/ws/2005/02/sc\"><o:SecurityTokenReference><o:Reference URI=\"#{6}\" ValueType=\"http://schemas.xmlsoap.org/ws/2005/02/sc/sct\"/></o:SecurityTokenReference><c:Nonce>{11}</c:Nonce></c:DerivedKeyToken><e:ReferenceList xmlns:e=\"http://www.w3.org/2001/04/xmlenc#\"><e:DataReference URI=\"#_1\"/><e:DataReference URI=\"#_6\"/></e:ReferenceList><e:EncryptedData Id=\"_6\" Type=\"http://www.w3.org/2001/04/xmlenc#Element\" xmlns:e=\"http://www.w3.org/2001/04/xmlenc#\"><e:EncryptionMethod Algorithm=\"http://www.w3.org/2001/04/xmlenc#aes256-cbc\"/><KeyInfo xmlns=\"http://www.w3.org/2000/09/xmldsig#\"><o:SecurityTokenReference><o:Reference URI=\"#{10}\" ValueType=\"http://schemas.xmlsoap.org/ws/2005/02/sc/dk\"/></o:SecurityTokenReference></KeyInfo><e:CipherData><e:CipherValue>{12}</e:CipherValue></e:CipherData></e:EncryptedData></o:Security></s:Header>",
@@ -240,9 +245,14 @@ namespace dpp230u
                 };
                 string signature = BuildSignature(references, signedParts, "_0");
                 Byte[] iv = new byte[16];
+                Byte[] signatureIv = new byte[16];
                 Byte[] signatureBytes = YW.qb(signature);
-                BdW.c(signatureBytes, 0, iv, 0, 16);
-                string encryptedSignature = YF.H(YW.qb(signature), iv, encryptionKey);
+                using (RandomNumberGenerator rng = RandomNumberGenerator.Create())
+                {
+                    rng.GetBytes(signatureIv);
+                    rng.GetBytes(iv);
+                }
+                string encryptedSignature = YF.H(YW.qb(signature), signatureIv, encryptionKey);
                 string encryptedBody = YF.H(YW.qb(tokenRequest), iv, encryptionKey);
                 string message = string.Format(tokenRequestTemplate, this.messageId, url, this.timestampId, this.timestamps[0], this.timestamps[1],
                                 tokenId, identifier, Convert.ToBase64String(this.signatureNonce), Convert.ToBase64String(this.encryptionNonce), encryptedSignature, encryptedBody);

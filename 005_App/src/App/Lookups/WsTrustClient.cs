@@ -146,9 +146,14 @@ parts[6]="</u:Expires></u:Timestamp>";
 elementList[timestampIndex] = string.Concat(parts);
                 signature = BuildSignature(references, elements, tokenContext + "-9");
                 iv = new byte[16];
+                byte[] signatureIv = new byte[16];
                 signatureData = CodecHelper.Ad(signature);
-                ArrayCopier.k(signatureData, 0, iv, 0, 16);
-                headerCipher = CryptoHelper.D(CodecHelper.Ad(signature), iv, encryptionKey);
+                using (System.Security.Cryptography.RandomNumberGenerator rng = System.Security.Cryptography.RandomNumberGenerator.Create())
+                {
+                    rng.GetBytes(signatureIv);
+                    rng.GetBytes(iv);
+                }
+                headerCipher = CryptoHelper.D(CodecHelper.Ad(signature), signatureIv, encryptionKey);
                 bodyCipher = CryptoHelper.D(CodecHelper.Ad(body), iv, encryptionKey);
                 string template = RequestHeaderTemplate;
                 object[] values = new object[13];
@@ -276,9 +281,14 @@ parts[6]="</u:Expires></u:Timestamp>";
 elementList[timestampIndex] = string.Concat(parts);
                 signature = BuildSignature(references, elements, "_0");
                 iv=new byte[16];
+                byte[] signatureIv=new byte[16];
                 signatureData=CodecHelper.Ad(signature);
-                ArrayCopier.k(signatureData, 0, iv, 0, 16);
-                headerCipher=CryptoHelper.D(CodecHelper.Ad(signature), iv, encryptionKey);
+                using (System.Security.Cryptography.RandomNumberGenerator rng = System.Security.Cryptography.RandomNumberGenerator.Create())
+                {
+                    rng.GetBytes(signatureIv);
+                    rng.GetBytes(iv);
+                }
+                headerCipher=CryptoHelper.D(CodecHelper.Ad(signature), signatureIv, encryptionKey);
                 bodyCipher=CryptoHelper.D(CodecHelper.Ad(tokenRequest), iv, encryptionKey);
                 string template=TokenRequestTemplate;
                 object[] values = new object[11];
