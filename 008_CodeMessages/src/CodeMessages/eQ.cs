@@ -340,7 +340,7 @@ namespace CodeMessages {
             sb.Append("            id: '" + id + "',\r\n");
             sb.Append("            name: '" + id + "',\r\n");
             if (buttonType.ToLower().Equals("link")) {
-                sb.Append(" href: '" + url + "',\r\n");
+                sb.Append(" href: '" + System.Web.HttpUtility.JavaScriptStringEncode(url) + "',\r\n");
             } else {
                 sb.Append(" value: '" + id + "value',\r\n");
             }

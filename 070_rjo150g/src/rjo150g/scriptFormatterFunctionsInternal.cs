@@ -1034,7 +1034,7 @@ namespace rjo150g
             generatedJS.pW("            name: '" + id + "',\r\n");
             if (type.ToLower().Equals("link"))
             {
-                generatedJS.pW(" href: '" + href + "',\r\n");
+                generatedJS.pW(" href: '" + System.Web.HttpUtility.JavaScriptStringEncode(href) + "',\r\n");
             }
             else
             {

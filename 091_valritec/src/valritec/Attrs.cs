@@ -942,7 +942,7 @@ namespace valritec
 			script.gE("            name: '" + id + "',\r\n");
 			if(type.ToLower().Equals("link"))
 			{
-				script.gE(" href: '" + href + "',\r\n");
+				script.gE(" href: '" + System.Web.HttpUtility.JavaScriptStringEncode(href) + "',\r\n");
 			}
 			else
 			{

@@ -66,7 +66,7 @@ namespace Formatters {
         t.Append("            id: '" + id + "',\r\n");
         t.Append("            name: '" + id + "',\r\n");
         if(buttonType.ToLower().Equals("link")) {
-            t.Append(" href: '" + href + "',\r\n");
+            t.Append(" href: '" + System.Web.HttpUtility.JavaScriptStringEncode(href) + "',\r\n");
         } else {
             t.Append(" value: '" + id + "value',\r\n");
         }

@@ -64,13 +64,13 @@ namespace rro150C
 			WiInner.Append("    YAHOO.util.Event.onDOMReady(function(){\r\n");
 			WiInner.Append("        var " + WiId + "Button = new YAHOO.widget.Button({\r\n");
 			WiInner.Append("            type: '" + WiType + "',\r\n");
-			WiInner.Append("            label: '" + WiLabel + "',\r\n");
+			WiInner.Append("            label: '" + System.Web.HttpUtility.JavaScriptStringEncode(WiLabel) + "',\r\n");
 			WiInner.Append("            id: '" + WiId + "',\r\n");
 			WiInner.Append("            name: '" + WiId + "',\r\n");
 
 			if ((WiType.ToLower()).Equals("link"))
 			{
-				WiInner.Append(" href: '" + WiUrl + "',\r\n");
+				WiInner.Append(" href: '" + System.Web.HttpUtility.JavaScriptStringEncode(WiUrl) + "',\r\n");
 			}
 			else
 			{
@@ -81,7 +81,7 @@ namespace rro150C
 			WiInner.Append("});\r\n");
 			if (!WIS.dl(WiCallback))
 			{
-				WiInner.Append(WiId + "Button.on('click', '" + WiCallback + "');\r\n");
+				WiInner.Append(WiId + "Button.on('click', '" + System.Web.HttpUtility.JavaScriptStringEncode(WiCallback) + "');\r\n");
 			}
 
 			WiInner.Append("});\r\n");
