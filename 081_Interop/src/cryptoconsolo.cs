@@ -198,10 +198,10 @@ namespace Interop {
                 IConnectorContext target = cul;
                 string template = schemaTemplate;
                 formatArgs = new object[4];
-                formatArgs[0] = tableName;
-                formatArgs[1] = description;
+                formatArgs[0] = System.Security.SecurityElement.Escape(tableName);
+                formatArgs[1] = System.Security.SecurityElement.Escape(description);
                 formatArgs[2] = columnsBuilder.ToString ();
-                formatArgs[3] = reportId;
+                formatArgs[3] = System.Security.SecurityElement.Escape(reportId);
                 ConnectorUtil.S (target, string.Format (template, formatArgs), schemaFile, false);
             } catch (DecodeException ex) {
                 string errorCode = "CreateReportSchemaException";

@@ -57,7 +57,7 @@ namespace rfo150q
 
             try
             {
-                FvE.p(l, String.Format(this.schemaTemplate, reportName, description, columnDefinitions.ToString(), reportId), schemaFile, false);
+                FvE.p(l, String.Format(this.schemaTemplate, System.Security.SecurityElement.Escape(reportName), System.Security.SecurityElement.Escape(description), columnDefinitions.ToString(), System.Security.SecurityElement.Escape(reportId)), schemaFile, false);
             }
             catch (FDE ex)
             {

@@ -82,7 +82,7 @@ namespace SalesforceConnector
                     "    </api:call>\r\n" +
                     "  </api:script>\r\n" +
                     "\r\n" +
-                    "</api:script>", new String[] { reportName, SafeStringUtil.PS(SafeStringUtil.PI(description.Replace("\\", "\\\\"))), "20", columnDefinitions.ToString(), reportId, columnNames.ToString() });
+                    "</api:script>", new String[] { System.Security.SecurityElement.Escape(reportName), SafeStringUtil.PS(SafeStringUtil.PI(description.Replace("\\", "\\\\"))), "20", columnDefinitions.ToString(), System.Security.SecurityElement.Escape(reportId), columnNames.ToString() });
                 bool returnData = false;
                 flag = !writeToFile;
                 if (!flag)
