@@ -670,9 +670,9 @@ namespace rno150J
                     return string.Concat(IsSslRequired());
                 }
 					
-				// RequireSSL setting always clears the requirement here, whatever value is
-				// supplied.
-				Rt(null);
+				// RequireSSL=false clears the certificate; true keeps the one that is set.
+				if (!config.X())
+					Rt(null);
 			}
 			else if (config.i("EnableGrant"))
 			{
