@@ -43,7 +43,7 @@ namespace App.Reporting
 			}
 			page.Append(BuildPageHeader(title));
 			page.Append("<div data-role=\"page\" id=\"items\">\n  <div data-role=\"header\">\n");
-			page.Append("    <h1>").Append(title).Append("</h1>\n");
+			page.Append("    <h1>").Append(FeedHelpers.HtmlEncode(title)).Append("</h1>\n");
 			page.Append("  </div>\n  <div data-role=\"content\">\n    <ul data-role=\"listview\" data-filter=\"true\">\n");
 			Flush(batch);
 		}

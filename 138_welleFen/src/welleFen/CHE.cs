@@ -57,7 +57,7 @@ namespace welleFen
             }
             _page.Jk(F(title));
             _page.Jk("<div data-role=\"page\" id=\"items\">\n  <div data-role=\"header\">\n");
-            _page.Jk("    <h1>").Jk(title).Jk("</h1>\n");
+            _page.Jk("    <h1>").Jk(CUN.s(title)).Jk("</h1>\n");
             _page.Jk("  </div>\n  <div data-role=\"content\">\n    <ul data-role=\"listview\" data-filter=\"true\">\n");
             this.Flush(context);
         }
