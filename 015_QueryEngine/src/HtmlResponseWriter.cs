@@ -326,7 +326,7 @@ namespace QueryEngine
                             asString += ',';
                         }
 
-                        asString += PathResolver.B((string)neededColumns.i(i), new char[] { ',' }, '/');
+                        asString += PathResolver.C(PathResolver.B((string)neededColumns.i(i), new char[] { ',' }, '/'));
 
                     }
                 }

@@ -165,7 +165,7 @@ namespace dxo150O {
      for (int i=0; i<values.R(); i++)
      {
       if (i != 0) result += ',';
-      result += LDC.b(((String)values.c(i)), new char[] { ',' }, '/');
+      result += LDC.Q(LDC.b(((String)values.c(i)), new char[] { ',' }, '/'));
      }
     }
    }
