@@ -102,7 +102,7 @@ namespace cia160o
 					 if (childValue != null)
 					 {
 						  atomResponse.Gp(INDENT2 + "<" + childKey + ">"); //$NON-NLS-1$ //$NON-NLS-2$
-						  atomResponse.Gp(childValue);
+						  atomResponse.Gp(FFr.C(childValue));
 						  atomResponse.Gp("</" + childKey + ">\r\n"); //$NON-NLS-1$ //$NON-NLS-2$
 					 }
 					 else
