@@ -44,7 +44,7 @@ namespace CrmConnector
 				throw ExceptionFactory.u("CoreException", "The Id attribute is null or empty");
 			}
 			string text = ConnectorBase2.E(this.A);
-			string text2 = string.Format(DeleteEntityOperation.DeleteRequestTemplate, ConnectorBase.P(connectorContext.no(AttributeNames.d)), id);
+			string text2 = string.Format(DeleteEntityOperation.DeleteRequestTemplate, ConnectorBase.P(connectorContext.no(AttributeNames.d)), System.Security.SecurityElement.Escape(id));
 			if (((ConnectorBase)this).c)
 			{
 				this.G(ConnectorBase2.y(this.cpc, text, ConnectorBase2.r("Delete", false), text2));

@@ -44,7 +44,7 @@ namespace CrmConnector
 				throw ExceptionFactory.u("CoreException", "The Id attribute is null or empty");
 			}
 			string text = this.O(this.A, "Delete");
-			string text2 = string.Format(DeleteEntityWebOperation.DeleteRequestTemplate, ConnectorBase.P(connectorContext.no(AttributeNames.d)), id);
+			string text2 = string.Format(DeleteEntityWebOperation.DeleteRequestTemplate, ConnectorBase.P(connectorContext.no(AttributeNames.d)), System.Security.SecurityElement.Escape(id));
 			this.G(ConnectorBase.y(this.cpc, null, text, this.qv(connectorContext.no(AttributeNames.H)) + text2));
 		}
 
