@@ -144,7 +144,7 @@ namespace Compression
             }
             url += "Login";
             string format = "\"CompanyDB\": \"{0}\", \"UserName\": \"{1}\", \"Password\": \"{2}\"";
-            string[] values = {context.xx("companydb"), context.xx("user"), context.xx("password")};
+            string[] values = {System.Web.HttpUtility.JavaScriptStringEncode(context.xx("companydb")), System.Web.HttpUtility.JavaScriptStringEncode(context.xx("user")), System.Web.HttpUtility.JavaScriptStringEncode(context.xx("password"))};
             Send(context, "{" + StringUtil.kk(format, values) + "}", "POST", url, null, false, true);
             DecimalBuilder cookies = new DecimalBuilder();
             ColumnSchema headers = client.i();
