@@ -31,6 +31,7 @@ namespace taldeza {
             if ((id[(id.Length - 1)] != '"')) {
                 id = (id + "\"");
             }
+            id = ("\"" + (id.Substring(1, (id.Length - 2)).Replace("\\", "\\\\").Replace("\"", "\\\"") + "\""));
             string document = this.BuildDocument(this.input);
             string query = MGL.sU(this.insertTemplate, tableName.Replace("`", "``"), id, document);
             base.l.PP(query);
