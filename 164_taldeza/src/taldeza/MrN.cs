@@ -1109,7 +1109,8 @@ namespace taldeza
                     while (enumerator.MoveNext())
                     {
                         UI parameter = enumerator.get_Current();
-                        query = MGL.U(query, "@" + parameter.l, UA.d(parameters, parameter.t.ToString()).t.ToString());
+                        object value = UA.d(parameters, parameter.t.ToString()).t;
+                        query = MGL.U(query, "@" + parameter.l, (value is string) ? ("\"" + this.EscapeLiteral((string)value, "\"") + "\"") : value.ToString());
                     }
                 }
                 result = query;
