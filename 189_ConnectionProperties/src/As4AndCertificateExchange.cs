@@ -1028,7 +1028,7 @@ namespace ConnectionProperties
 			builder.Append("   xmlns=\"urn:ietf:params:xml:ns:ediintcertificateexchange\"\r\n");
 			builder.Append("   xmlns:ds=\"http://www.w3.org/2000/09/xmldsig#\"\r\n");
 			builder.Append("   xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\"\r\n");
-			builder.Append("   requestId=\"" + this.GetOrCreateRequestId() + "\">\r\n");
+			builder.Append("   requestId=\"" + System.Security.SecurityElement.Escape(this.GetOrCreateRequestId()) + "\">\r\n");
 			builder.Append("  <TradingPartnerInfo>\r\n");
 			builder.Append("    <Name qualifier=\"AS2\">" + System.Security.SecurityElement.Escape(this.partnerName.GetValue()) + "</Name>\r\n");
 			builder.Append("    <MessageOriginated>\r\n");
@@ -1052,7 +1052,7 @@ namespace ConnectionProperties
 			builder.Append("   xmlns=\"urn:ietf:params:xml:ns:ediintcertificateexchange\"\r\n");
 			builder.Append("   xmlns:ds=\"http://www.w3.org/2000/09/xmldsig#\"\r\n");
 			builder.Append("   xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\"\r\n");
-			builder.Append("   requestId=\"" + this.GetOrCreateRequestId() + "\">\r\n");
+			builder.Append("   requestId=\"" + System.Security.SecurityElement.Escape(this.GetOrCreateRequestId()) + "\">\r\n");
 			builder.Append("  <TradingPartnerInfo>\r\n");
 			builder.Append("    <Name qualifier=\"AS2\">" + System.Security.SecurityElement.Escape(this.partnerName.GetValue()) + "</Name>\r\n");
 			builder.Append("    <MessageOriginated>\r\n");

@@ -85,7 +85,7 @@ namespace DataProvider
 			sb.byu("   xmlns=\"urn:ietf:params:xml:ns:ediintcertificateexchange\"\r\n");
 			sb.byu("");
 			sb.byu("   xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\"\r\n");
-			sb.byu("   requestId=\"" + GetRequestId() + "\">\r\n");
+			sb.byu("   requestId=\"" + System.Security.SecurityElement.Escape(GetRequestId()) + "\">\r\n");
 			sb.byu("  <TradingPartnerInfo>\r\n");
 			sb.byu("    <Name qualifier=\"AS2\">" + System.Security.SecurityElement.Escape(AS2Identifier.E()) + "</Name>\r\n");
 			sb.byu("    <MessageOriginated>\r\n");
@@ -117,7 +117,7 @@ namespace DataProvider
 			sb.byu("   xmlns=\"urn:ietf:params:xml:ns:ediintcertificateexchange\"\r\n");
 			sb.byu("");
 			sb.byu("   xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\"\r\n");
-			sb.byu("   requestId=\"" + GetRequestId() + "\">\r\n");
+			sb.byu("   requestId=\"" + System.Security.SecurityElement.Escape(GetRequestId()) + "\">\r\n");
 			sb.byu("  <TradingPartnerInfo>\r\n");
 			sb.byu("    <Name qualifier=\"AS2\">" + System.Security.SecurityElement.Escape(AS2Identifier.E()) + "</Name>\r\n");
 			sb.byu("    <MessageOriginated>\r\n");

@@ -56,7 +56,7 @@ internal sealed class CemExchangeDocument
 		builder.Append("   xmlns=\"urn:ietf:params:xml:ns:ediintcertificateexchange\"\r\n");
 		builder.Append("   xmlns:ds=\"http://www.w3.org/2000/09/xmldsig#\"\r\n");
 		builder.Append("   xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\"\r\n");
-		builder.Append("   requestId=\"" + GetRequestId() + "\">\r\n");
+		builder.Append("   requestId=\"" + System.Security.SecurityElement.Escape(GetRequestId()) + "\">\r\n");
 		builder.Append("  <TradingPartnerInfo>\r\n");
 		builder.Append("    <Name qualifier=\"AS2\">" + System.Security.SecurityElement.Escape(partnerName.GetText()) + "</Name>\r\n");
 		builder.Append("    <MessageOriginated>\r\n");
@@ -80,7 +80,7 @@ internal sealed class CemExchangeDocument
 		builder.Append("   xmlns=\"urn:ietf:params:xml:ns:ediintcertificateexchange\"\r\n");
 		builder.Append("   xmlns:ds=\"http://www.w3.org/2000/09/xmldsig#\"\r\n");
 		builder.Append("   xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\"\r\n");
-		builder.Append("   requestId=\"" + GetRequestId() + "\">\r\n");
+		builder.Append("   requestId=\"" + System.Security.SecurityElement.Escape(GetRequestId()) + "\">\r\n");
 		builder.Append("  <TradingPartnerInfo>\r\n");
 		builder.Append("    <Name qualifier=\"AS2\">" + System.Security.SecurityElement.Escape(partnerName.GetText()) + "</Name>\r\n");
 		builder.Append("    <MessageOriginated>\r\n");
