@@ -160,13 +160,16 @@ private int GetSslMode(){ string U8=v.Qz("sslmode");
 string Hjj=v.Qz("");int Z2;if (!StringUtil.yv(Hjj)&&(Hjj.Equals("465")||Hjj.Equals("587"))){Z2= 0;}else{ if (U8!=null){ if (U8.ToLower().Equals("explicit")){ Z2= 2;}else if (U8.ToLower().Equals("implicit")){ Z2= 1;}else if (U8.ToLower().Equals("none")) { Z2= 3;}else{Z2= 0;} }else Z2= 3;}
 return Z2;
 }
+private int loginLinesToMask=0;
 public void LogMessage (int se ,string yB ){
 string Eb ="";string jg;int We ;string ht;LogSink io;if (se ==0) { Eb="SMTP Client: ";}else if(se ==1){ Eb="SMTP Server: ";}else if(se ==2){ Eb="SMTP Status: ";}
 try{
 if (v!=null){jg=v.Qz("logfile");We =StringUtil.Qj(v.Qz("verbosity"),0);ht=v.Qz("connectionid" );if (!StringUtil.yv(ht)){
 Eb=StringUtil.mw("[Connection: {0}]\t{1}",ht,Eb);}
 io=LogSink.Find(jg);if (se ==0 && yB.Contains("LOGIN")){
-yB="LOGIN *****";}
+yB="LOGIN *****";loginLinesToMask=2;}
+else if (se ==0 && loginLinesToMask>0){
+yB="*****";loginLinesToMask--;}
 else if (se ==0 && yB.StartsWith("AUTH", StringComparison.OrdinalIgnoreCase)){
 yB="AUTH *****";}
 if (io!=null && (We ==2 && se ==2 || (We >2))){

@@ -330,6 +330,8 @@ namespace reo200d {
 			return retVal;
 		}
 
+		private int loginLinesToMask = 0;
+
 		/// <summary>
 		/// Logs the communication between client and the server.
 		/// </summary>
@@ -354,8 +356,14 @@ namespace reo200d {
 						caller = kf.SE("[Connection: {0}]\t{1}", connectionId, caller);
 
 					vJ w = vJ.e(logFilePath);
-					if (p_eventType == 0 && p_message.Contains("LOGIN"))
+					if (p_eventType == 0 && p_message.Contains("LOGIN")) {
 						p_message = "LOGIN *****";
+						loginLinesToMask = 2;
+					}
+					else if (p_eventType == 0 && loginLinesToMask > 0) {
+						p_message = "*****";
+						loginLinesToMask--;
+					}
 
 					if ((w != null) && ((v == 2 && p_eventType == 2) ||	v > 2))
 						w.M(p_eventType == 2 ? 2: 3, "{0}{1}", caller, p_message);  

@@ -313,12 +313,17 @@ namespace Ado.Email {
 			}
 			return mode;
 		}
+		private int loginLinesToMask = 0;
 		public void WriteLog(int level, string message) {
 			try {
 				if (afg != null && logger != null) {
 					if (level == 0) {
 						if (message.Contains("LOGIN")) {
 							message = "LOGIN *****";
+							loginLinesToMask = 2;
+						} else if (loginLinesToMask > 0) {
+							message = "*****";
+							loginLinesToMask--;
 						}
 					}
 					if (level == 2) logger.x(2, LogLevel.tD, message);
