@@ -264,7 +264,8 @@ namespace Compression
 			}
 			else if (command.Equals("EPRT"))
 			{
-				if (argCount != 1) { this.SendReply(501, "Syntax error in parameters or arguments"); }
+				if (this.server != null && !this.server.i()) { this.SendReply(421, "ActiveMode is disabled. Please enable it."); }
+				else if (argCount != 1) { this.SendReply(501, "Syntax error in parameters or arguments"); }
 				else
 				{
 					string address = this.ParseActiveAddress(parts[1], true);

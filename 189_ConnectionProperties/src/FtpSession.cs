@@ -496,7 +496,11 @@ namespace ConnectionProperties
 				}
 				else if (cmd.Equals("EPRT")) // 200 EPRT command successful
 				{					
-					if (cmdAndParamCount != 1)
+					if (this.host != null && ! this.host.y())
+					{
+						SendReply(421, "ActiveMode is disabled. Please enable it.");
+					}
+					else if (cmdAndParamCount != 1)
 					{
 						SendReply(501, "Syntax error in parameters or arguments");
 					}

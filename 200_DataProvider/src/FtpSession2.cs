@@ -329,7 +329,9 @@ namespace DataProvider {
                 }
 
             } else if (command.Equals("EPRT")) {
-                if (argCount != 1) {
+                if ((server != null) && !(server.IsEnabled())) {
+                    this.SendResponse(421, "ActiveMode is disabled. Please enable it.");
+                } else if (argCount != 1) {
                     this.SendResponse(501, "Syntax error in parameters or arguments");
                 } else {
                     string address = ParseAddress(parts[1], true);

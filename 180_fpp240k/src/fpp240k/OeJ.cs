@@ -505,30 +505,38 @@ DuL.Ae(line, spaceIndex + 1)
 														skip = !command.Equals("EPRT");
 														if (!skip)
 														{
-															skip = argCount == 1;
+															skip = server == null || server.g();
 															if (!skip)
 															{
-																n(501, "Syntax error in parameters or arguments");
+																n(421, "ActiveMode is disabled. Please enable it.");
 															}
 															else
 															{
-																string address = ParseAddress(parts[1], true);
-																skip = !(address == null);
+																skip = argCount == 1;
 																if (!skip)
 																{
-																	n(451, "Failed to parse address \"" + parts[1] + "\".");
+																	n(501, "Syntax error in parameters or arguments");
 																}
 																else
 																{
-																	skip = IsPeerAddress(address);
+																	string address = ParseAddress(parts[1], true);
+																	skip = !(address == null);
 																	if (!skip)
 																	{
-																		n(500, "Illegal EPRT command.");
+																		n(451, "Failed to parse address \"" + parts[1] + "\".");
 																	}
 																	else
 																	{
-																		OpenDataChannel(false, address);
-																		n(200, "Entering Active Mode, EPRT command successful.");
+																		skip = IsPeerAddress(address);
+																		if (!skip)
+																		{
+																			n(500, "Illegal EPRT command.");
+																		}
+																		else
+																		{
+																			OpenDataChannel(false, address);
+																			n(200, "Entering Active Mode, EPRT command successful.");
+																		}
 																	}
 																}
 															}

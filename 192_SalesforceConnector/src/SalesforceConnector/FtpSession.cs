@@ -622,6 +622,12 @@ namespace SalesforceConnector
                      }
                      else if (command.Equals("EPRT"))
                      {
+                            if (host != null && !host.IsActiveModeAllowed())
+                            {
+                                    SendStatus(421, "ActiveMode is disabled. Please enable it.");
+                                    return;
+                            }
+
                             if (argCount != 1)
                             {
                                     SendStatus(501, "Syntax error in parameters or arguments");
