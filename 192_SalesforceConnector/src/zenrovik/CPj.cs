@@ -3103,8 +3103,12 @@ namespace zenrovik
 			for (int index = 0; index < value.Length; index++)
 			{
 				char current = value[index];
-				bool escape = (current == '\\' && comparisonOperator != hah.Like) || current == '\'';
-				if (escape)
+				if (current == '\\' && comparisonOperator == hah.Like && index + 1 < value.Length && value[index + 1] != '\'')
+				{
+					builder.yk(current);
+					current = value[++index];
+				}
+				else if (current == '\\' || current == '\'')
 				{
 					builder.yk('\\');
 				}
