@@ -1108,10 +1108,10 @@ namespace App.CertificateSelection
                     certRequest.v.bnt.l(
                         attribute);
                 }
-                certRequest.H.C.E = "1.2.840.113549.1.1.5";
+                certRequest.H.C.E = Se.Qb(GetSignatureAlgorithm());
 
                 encodedKey = rsa.SignData(certRequest.v.f()
-                    , new SHA1CryptoServiceProvider());
+                    , GetSignatureAlgorithm());
 
                 // the leading byte holds the unused bit count
                 byte[] signatureBits = new byte[encodedKey.Length + 1];
