@@ -31,6 +31,7 @@ namespace taldeza {
             if ((id[(id.Length - 1)] != '"')) {
                 id = (id + "\"");
             }
+            id = ("\"" + (id.Substring(1, (id.Length - 2)).Replace("\\", "\\\\").Replace("\"", "\\\"") + "\""));
             string assignments = this.BuildAssignments(this.input);
             string query = MGL.sU(this.updateTemplate, tableName.Replace("`", "``"), id, assignments);
             base.l.PP(query);

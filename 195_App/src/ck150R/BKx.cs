@@ -30,6 +30,7 @@ namespace ck150R {
 			if (id[id.Length-1] != '"'){
 				id = id + "\"";
 			}
+			id = "\"" + id.Substring(1, id.Length-2).Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"";
 			string assignments = BuildAssignments(item);
 			string query = BHF.sK(updateTemplate,table.Replace("`", "``"),id,assignments);
 			che.qe(query);

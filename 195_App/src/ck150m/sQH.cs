@@ -41,6 +41,7 @@ namespace ck150m
             {
                 id = id + "\"";
             }
+            id = "\"" + id.Substring(1, id.Length - 2).Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"";
 
             string columnsAndData = BuildSetClause(input);
 
