@@ -323,7 +323,7 @@ namespace taldeza {
 					Eii<Fq> parameters = context.auv;
 					string value = column.v.e() ? FO.Y(parameters, column.v.bbd).p.ToString() : column.v.bbd;
 					if (column.v.P && !this.IsJsonLiteral(value)) {
-						builder.WK("\""+value+"\"");
+						builder.WK("\""+EscapeLiteral(value, '"')+"\"");
 					} else {
 						builder.WK(value);
 					}
