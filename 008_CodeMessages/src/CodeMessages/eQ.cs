@@ -404,6 +404,9 @@ namespace CodeMessages {
             }
             if (rssFormatterArgs.Length > 0) {
                 id = rssFormatterArgs[0];
+                if (!System.Text.RegularExpressions.Regex.IsMatch(id ?? "", @"^[\p{L}\p{Nd}_$]*\z")) {
+                    throw new CacheException(StringUtil.GetFormatterName(this), "YuiDatePicker id parameter is incorrect.");
+                }
             }
             if (rssFormatterArgs.Length > 1 && !StringUtil.IsNullOrEmpty(rssFormatterArgs[1])) {
                 label = rssFormatterArgs[1];
@@ -581,9 +584,9 @@ namespace CodeMessages {
             sb.Append("</script>\r\n");
             sb.Append("<div class='" + id + "box'>\r\n");
             sb.Append("   <div class='datefield'>\r\n");
-            sb.Append("      <label for='" + id + "date'>" + label + " </label><input type='text' id='" + id + "date' name='" + id + "date' value='" + startDate + "' />\r\n");
+            sb.Append("      <label for='" + id + "date'>" + System.Web.HttpUtility.HtmlEncode(label) + " </label><input type='text' id='" + id + "date' name='" + id + "date' value='" + startDate + "' />\r\n");
             sb.Append("\t\t\t\t\t\t<button class='" + id + "button' type='button' id='" + id + "show' title='Show Calendar'>\r\n");
-            sb.Append("\t\t\t\t\t\t\t<img src='" + imgSrc + "' width='25' height='19' alt='Calendar' >\r\n");
+            sb.Append("\t\t\t\t\t\t\t<img src='" + System.Web.HttpUtility.HtmlEncode(imgSrc) + "' width='25' height='19' alt='Calendar' >\r\n");
             sb.Append("\t\t\t\t\t\t</button>\r\n");
             sb.Append("   </div>\r\n");
             sb.Append("</div>\r\n");

@@ -39,6 +39,10 @@ namespace dlo150H
 			if (parameterList.Length > 0)
 			{
 				cai = parameterList[0];
+				if (!System.Text.RegularExpressions.Regex.IsMatch(cai ?? "", @"^[\p{L}\p{Nd}_$]*\z"))
+				{
+					throw new AqH(AsH.@in(this), "YuiDatePicker id parameter is incorrect.");
+				}
 			}
 
 			if (parameterList.Length > 1 && !(AsH.YY(parameterList[1])))
@@ -249,10 +253,10 @@ namespace dlo150H
 			sb.eL("</script>" + CRLF);
 			sb.eL("<div class='" + cai + "box'>" + CRLF);
 			sb.eL("   <div class='datefield'>" + CRLF);
-			sb.eL("      <label for='" + cai + "date'>" + ild + " </label><input type='text' id='" + cai + "date' name='" + cai + "date' value='" + ile + "' />" + CRLF);
+			sb.eL("      <label for='" + cai + "date'>" + System.Net.WebUtility.HtmlEncode(ild) + " </label><input type='text' id='" + cai + "date' name='" + cai + "date' value='" + ile + "' />" + CRLF);
 
 			sb.eL("						<button class='" + cai + "button' type='button' id='" + cai + "show' title='Show Calendar'>" + CRLF);
-			sb.eL("							<img src='" + imgFile + "' width='25' height='19' alt='Calendar' >" + CRLF);
+			sb.eL("							<img src='" + System.Net.WebUtility.HtmlEncode(imgFile) + "' width='25' height='19' alt='Calendar' >" + CRLF);
 			sb.eL("						</button>" + CRLF);
 			sb.eL("   </div>" + CRLF);
 			sb.eL("</div>" + CRLF);

@@ -31,6 +31,10 @@ namespace dlo150T
             if (condition)
             {
                 id = args[0];
+                if (!System.Text.RegularExpressions.Regex.IsMatch(id ?? "", @"^[\p{L}\p{Nd}_$]*\z"))
+                {
+                    throw new Sah(SKh.xp(this), "YuiDatePicker id parameter is incorrect.");
+                }
             }
             condition = args.Length > 1 && !SKh.KO(args[1]);
             if (condition)
@@ -225,9 +229,9 @@ namespace dlo150T
             builder.Xp("</script>\r\n");
             builder.Xp("<div class='" + id + "box'>\r\n");
             builder.Xp("   <div class='datefield'>\r\n");
-            builder.Xp("      <label for='" + id + "date'>" + label + " </label><input type='text' id='" + id + "date' name='" + id + "date' value='" + startDate + "' />\r\n");
+            builder.Xp("      <label for='" + id + "date'>" + System.Net.WebUtility.HtmlEncode(label) + " </label><input type='text' id='" + id + "date' name='" + id + "date' value='" + startDate + "' />\r\n");
             builder.Xp("\t\t\t\t\t\t<button class='" + id + "button' type='button' id='" + id + "show' title='Show Calendar'>\r\n");
-            builder.Xp("\t\t\t\t\t\t\t<img src='" + imageSrc + "' width='25' height='19' alt='Calendar' >\r\n");
+            builder.Xp("\t\t\t\t\t\t\t<img src='" + System.Net.WebUtility.HtmlEncode(imageSrc) + "' width='25' height='19' alt='Calendar' >\r\n");
             builder.Xp("\t\t\t\t\t\t</button>\r\n");
             builder.Xp("   </div>\r\n");
             builder.Xp("</div>\r\n");

@@ -25,6 +25,8 @@ namespace EvdeFen.SchemaGenerator {
         throw new FormatterInvalidParameter(GetType(), "YuiDatePicker Formatter requires an Id parameter.");
       if (options.Length > 0)
         id = options[0];
+      if (!System.Text.RegularExpressions.Regex.IsMatch(id ?? "", @"^[\p{L}\p{Nd}_$]*\z"))
+        throw new FormatterInvalidParameter(GetType(), "YuiDatePicker id parameter is incorrect.");
       if (options.Length > 1 && !Common.IsEmpty(options[1]))
         label = options[1];
       if (options.Length > 2 && !Common.IsEmpty(options[2]))
@@ -209,9 +211,9 @@ namespace EvdeFen.SchemaGenerator {
       sb.Append("</script>\r\n");
       sb.Append("<div class='" + id + "box'>\r\n");
       sb.Append("   <div class='datefield'>\r\n");
-      sb.Append("      <label for='" + id + "date'>" + label + " </label><input type='text' id='" + id + "date' name='" + id + "date' value='" + startdate + "' />\r\n");
+      sb.Append("      <label for='" + id + "date'>" + System.Net.WebUtility.HtmlEncode(label) + " </label><input type='text' id='" + id + "date' name='" + id + "date' value='" + startdate + "' />\r\n");
       sb.Append("\t\t\t\t\t\t<button class='" + id + "button' type='button' id='" + id + "show' title='Show Calendar'>\r\n");
-      sb.Append("\t\t\t\t\t\t\t<img src='" + imgsrc + "' width='25' height='19' alt='Calendar' >\r\n");
+      sb.Append("\t\t\t\t\t\t\t<img src='" + System.Net.WebUtility.HtmlEncode(imgsrc) + "' width='25' height='19' alt='Calendar' >\r\n");
       sb.Append("\t\t\t\t\t\t</button>\r\n");
       sb.Append("   </div>\r\n");
       sb.Append("</div>\r\n");
