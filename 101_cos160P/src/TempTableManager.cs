@@ -497,10 +497,10 @@ internal partial class TempTableManager : TableBase, ITableSource
 		{
 			tableName += "#Temp";
 		}
-		bool needsBrackets = tableName.IndexOf('[') != 0 && tableName.LastIndexOf(']') != tableName.Length - 1;
+		bool needsBrackets = !(tableName.Length > 1 && tableName.IndexOf('[') == 0 && tableName.LastIndexOf(']') == tableName.Length - 1 && tableName.Substring(1, tableName.Length - 2).Replace("]]", "").IndexOf(']') == -1);
 		if (needsBrackets)
 		{
-			tableName = "[" + tableName + "]";
+			tableName = "[" + tableName.Replace("]", "]]") + "]";
 		}
 		string result = tableName;
 		return result;

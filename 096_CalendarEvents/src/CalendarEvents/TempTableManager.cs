@@ -365,15 +365,15 @@ namespace CalendarEvents
         private String ToTempTableName(String table)
         {
             String result;
-            // The "#Temp" check ignores case, and the result is bracketed unless it already starts
-            // with [ and ends with ].
+            // The "#Temp" check ignores case, and the result is bracketed with ']' doubled unless it
+            // is already one fully bracketed name.
             if (table.ToLower().IndexOf("#Temp".ToLower()) == -1)
             {
                 table += "#Temp";
             }
-            if (table.IndexOf('[') != 0 || table.LastIndexOf(']') != table.Length - 1)
+            if (!(table.Length > 1 && table.IndexOf('[') == 0 && table.LastIndexOf(']') == table.Length - 1 && table.Substring(1, table.Length - 2).Replace("]]", "").IndexOf(']') == -1))
             {
-                table = "[" + table + "]";
+                table = "[" + table.Replace("]", "]]") + "]";
             }
             result = table;
             return result;
