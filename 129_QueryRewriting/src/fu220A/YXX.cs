@@ -81,7 +81,7 @@ namespace fu220A {
 			var isDate = E(column);
 			if( list == null ) {
 				var text = isDate ? f(value.jb()) : value.jb();
-				builder.db(quoted ? "'" : "").db(text).db(quoted ? "'" : "");
+				builder.db(quoted ? "'" : "").db(quoted ? QuoteLiteral(text) : text).db(quoted ? "'" : "");
 			} else {
 				builder.db("(");
 				for( var index = 0; (index < list.Vd()); ++index ) {
@@ -89,7 +89,7 @@ namespace fu220A {
 					if( index != 0 ) {
 						builder.db(",");
 					}
-					builder.db(quoted ? "'" : "").db(text).db(quoted ? "'" : "");
+					builder.db(quoted ? "'" : "").db(quoted ? QuoteLiteral(text) : text).db(quoted ? "'" : "");
 				}
 				builder.db(")");
 			}
@@ -148,6 +148,9 @@ namespace fu220A {
 		protected internal static bool E(WuI column) {
 			var result = ((column.on() == 5) || (column.on() == 6));
 			return result;
+		}
+		static string QuoteLiteral(string text) {
+			return (text == null) ? text : text.Replace("'", "''");
 		}
 	}
 }

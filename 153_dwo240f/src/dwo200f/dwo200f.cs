@@ -497,7 +497,7 @@ namespace dwo200f
 			if (values == null)
 			{
 				string text = escape ? m(value.yM()) : value.yM();
-				sb.CZ((quoted ? "'" : "")).CZ(text).CZ((quoted ? "'" : ""));
+				sb.CZ((quoted ? "'" : "")).CZ(quoted ? QuoteLiteral(text) : text).CZ((quoted ? "'" : ""));
 			}
 			else
 			{
@@ -510,7 +510,7 @@ namespace dwo200f
 					{
 						sb.CZ(",");
 					}
-					sb.CZ((quoted ? "'" : "")).CZ(text).CZ((quoted ? "'" : ""));
+					sb.CZ((quoted ? "'" : "")).CZ(quoted ? QuoteLiteral(text) : text).CZ((quoted ? "'" : ""));
 				}
 				sb.CZ(")");
 			}
@@ -591,6 +591,11 @@ namespace dwo200f
 		{
 			bool escape = column.r() == 5 || column.r() == 6;
 			return escape;
+		}
+
+		private static string QuoteLiteral(string text)
+		{
+			return text == null ? null : text.Replace("'", "''");
 		}
 
 		private pjk<ddo> unsupported;
