@@ -103,7 +103,7 @@ namespace cia160o
 					 atomResponse.Gp(", \"" + childKey + "\":"); //$NON-NLS-1$ //$NON-NLS-2$
 					 if (childValue != null)
 					 {
-						  atomResponse.Gp("\"" + childValue + "\""); //$NON-NLS-1$ //$NON-NLS-2$
+						  atomResponse.Gp("\"" + Frs.g(childValue) + "\""); //$NON-NLS-1$ //$NON-NLS-2$
 					 }
 					 else
 					 {
