@@ -900,6 +900,9 @@ namespace ConnectionProperties {
                     digests.Add(expectedDigest);
                 }
             }
+            if (references.Count == 0) {
+                this.Fail(0x4cb, "Failed to verify signature: the signature has no references.");
+            }
             if (ids.Count > 0) {
                 string signedInfo = this.TransformSignedInfo(canonicalization, prefixList, signaturePath, "", null);
                 try {

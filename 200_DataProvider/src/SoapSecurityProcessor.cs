@@ -852,6 +852,9 @@ namespace DataProvider {
           newDigests.Add(digestValue);
         }
       }
+      if(references.Count==0){
+        this.Fail(1227,"Failed to verify signature: the signature has no references.");
+      }
       if(newIds.Count>0){
         string sigM=this.TransformSignedInfo(c14nAlgorithm,incStr,signaturePath,"",null);
         try{

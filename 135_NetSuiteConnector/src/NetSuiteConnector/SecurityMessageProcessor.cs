@@ -1214,6 +1214,11 @@ internal sealed class SecurityMessageProcessor : Buffers
 
     }
 
+    if (0 == references.Count)
+    {
+      this.Fail(1227, "Failed to verify signature: the signature has no references.");
+    }
+
     if (0 < ids.Count)
     {
       String signedInfo = this.TransformSignature(canonicalizationAlgorithm, inclusivePrefixes, signaturePath, "", (EncryptionConfig)null);

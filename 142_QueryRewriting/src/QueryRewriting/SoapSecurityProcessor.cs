@@ -1364,6 +1364,11 @@ namespace QueryRewriting
 				index++;
 			}
 
+			if (references.Count == 0)
+			{
+				Fail(1227, "Failed to verify signature: the signature has no references.");
+			}
+
 			if (newIds.Count > 0)
 			{
 				string signedInfo = TransformSignature(canonicalizationAlgorithm, inclusivePrefixes, signaturePath, "", null);

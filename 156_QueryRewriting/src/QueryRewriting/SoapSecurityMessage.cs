@@ -1723,6 +1723,10 @@ namespace QueryRewriting
                newDigests.Add(expectedDigest);
             }
          }
+         if (references.Count == 0)
+         {
+            Fail(1227, "Failed to verify signature: the signature has no references.");
+         }
          if (newRefIds.Count > 0)
          {
             string signedInfo = SignSignedInfo(canonicalizationAlgorithm, prefixList, signaturePath, "", signatureDigestMethod, null);

@@ -1129,6 +1129,11 @@ namespace ConnectionProperties
                 }
             }
 
+            if (references.Count == 0)
+            {
+                this.Fail(1227, "Failed to verify signature: the signature has no references.");
+            }
+
             if (ids.Count > 0)
             {
                 string signedInfo = this.TransformSignature(canonicalizationAlgorithm, prefixList, signaturePath, "", null);
